@@ -1,0 +1,24 @@
+namespace Jalsato.Service.Susanoo.ServerAPI
+{
+    /// <summary>
+    /// Resource command for a lord upgrade, with the event time.
+    /// </summary>
+    public class PlayerFieldLordUpgrade : ResourceCommandBase<PlayerFieldLordUpgrade.Request, PlayerFieldLordUpgrade.Response>
+    {
+        #region Request class
+
+        public class Request : ResourceRequest<Request>
+        {
+            public uint master_field_object_id;
+
+            public long event_time;
+        }
+        #endregion
+        #region Response class
+
+        public class Response : ResponseBase<Response>
+        {
+        }
+        #endregion
+    }
+}

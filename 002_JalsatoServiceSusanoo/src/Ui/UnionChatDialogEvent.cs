@@ -1,0 +1,25 @@
+using Jalsato;
+using Jalsato.Lwf;
+using Jalsato.Lwf.CV;
+using Jalsato.Service.Susanoo.CV;
+using Jalsato.Unity;
+using Jalsato.Unity.Cv.Lwf;
+using UnityEngine;
+
+namespace Jalsato.Service.Susanoo.Ui
+{
+	/// <summary>
+	/// Dialog event names. CLOSE comes from the close and OK buttons, and SUBMIT carries the list
+	/// of Param.
+	/// </summary>
+	internal class UnionChatDialogEvent
+	{
+		public UnionChatDialogEvent ()
+		{
+		}
+
+		public static string CLOSE = "CLOSE_UnionChatDialogEvent";
+		public static string SUBMIT = "SUBMIT_UnionChatDialogEvent";
+		public static string OK = "OK_UnionChatDialogEvent";
+	}
+}
