@@ -192,7 +192,7 @@ namespace UnityEngine
         public static int width { get { return Player.ScreenWidth; } }
         public static int height { get { return Player.ScreenHeight; } }
         public static float dpi { get { return Player.ScreenDpi; } }
-        public static ScreenOrientation orientation { get; set; }
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static bool autorotateToLandscapeLeft { get; set; }
         public static bool autorotateToLandscapeRight { get; set; }
         public static bool autorotateToPortrait { get; set; }

@@ -277,7 +277,14 @@ namespace UnityEngine
                 if (m != null)
                 {
                     found = true;
-                    m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { value });
+                    try
+                    {
+                        m.Invoke(c, m.GetParameters().Length == 0 ? null : new object[] { value });
+                    }
+                    catch (TargetInvocationException e)
+                    {
+                        Debug.LogException(e.InnerException);
+                    }
                 }
             }
             if (!found)
@@ -583,6 +590,28 @@ namespace UnityEngine
         {
             get { return rotation.eulerAngles; }
             set { rotation = Quaternion.Euler(value); }
+        }
+
+        public Matrix4x4 localToWorldMatrix
+        {
+            get
+            {
+                Matrix4x4 local = Matrix4x4.TRS(localPosition, localRotation, localScale);
+                return mParent == null ? local : mParent.localToWorldMatrix * local;
+            }
+        }
+
+        // The inverse of localToWorldMatrix, built from the inverse steps (scale must not be zero).
+        public Matrix4x4 worldToLocalMatrix
+        {
+            get
+            {
+                Vector3 s = localScale;
+                Matrix4x4 inverse = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(1f / s.x, 1f / s.y, 1f / s.z))
+                    * Matrix4x4.TRS(Vector3.zero, Quaternion.Inverse(localRotation), Vector3.one)
+                    * Matrix4x4.TRS(-localPosition, Quaternion.identity, Vector3.one);
+                return mParent == null ? inverse : inverse * mParent.worldToLocalMatrix;
+            }
         }
 
         public Vector3 TransformPoint(Vector3 p)

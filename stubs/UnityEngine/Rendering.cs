@@ -220,6 +220,10 @@ namespace UnityEngine
             bounds = new Bounds((min + max) * 0.5f, max - min);
         }
 
+        public void Optimize()
+        {
+        }
+
         public void Clear()
         {
             vertices = null;

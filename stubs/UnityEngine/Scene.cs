@@ -40,6 +40,7 @@ namespace UnityEngine
         private object waitFor;
         private float resumeTime;
         private int stepFrame;
+        private List<Coroutine> waiters;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator root, string methodName)
@@ -104,6 +105,7 @@ namespace UnityEngine
                     if (stack.Count == 0)
                     {
                         Stop();
+                        ResumeWaiters();
                         return;
                     }
                     continue;
@@ -116,6 +118,15 @@ namespace UnityEngine
                     continue;
                 }
                 waitFor = current;
+                Coroutine child = current as Coroutine;
+                if (child != null && !child.done)
+                {
+                    if (child.waiters == null)
+                    {
+                        child.waiters = new List<Coroutine>();
+                    }
+                    child.waiters.Add(this);
+                }
                 WaitForSeconds seconds = current as WaitForSeconds;
                 if (seconds != null)
                 {
@@ -123,6 +134,23 @@ namespace UnityEngine
                 }
                 return;
             }
+        }
+
+        // A coroutine waiting on this one goes on in the same frame, as soon as this one has finished.
+        private void ResumeWaiters()
+        {
+            if (waiters == null)
+            {
+                return;
+            }
+            foreach (Coroutine w in waiters)
+            {
+                if (!w.done && w.waitFor == this && !w.owner.destroyed)
+                {
+                    w.Step();
+                }
+            }
+            waiters = null;
         }
 
         internal void Stop()
