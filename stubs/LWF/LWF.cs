@@ -1,0 +1,260 @@
+// Stand-in for the LWF runtime: an LWF instance holding a tree of plain movies, its handlers and its clock.
+using System;
+using System.Collections.Generic;
+
+namespace LWF
+{
+	public delegate Renderer ProgramObjectConstructor(ProgramObject programObject, int objId, int width, int height);
+
+	public interface IRendererFactory
+	{
+	}
+
+	/// <summary>Handlers registered for movies or buttons of one instance name.</summary>
+	public class Handlers<T>
+	{
+		public readonly Dictionary<string, List<T>> byEvent = new Dictionary<string, List<T>>();
+
+		public void Add(string ev, T h)
+		{
+			if (h == null) { return; }
+			List<T> l;
+			if (!byEvent.TryGetValue(ev, out l)) { byEvent[ev] = l = new List<T>(); }
+			l.Add(h);
+		}
+
+		public T[] Get(string ev)
+		{
+			List<T> l;
+			return byEvent.TryGetValue(ev, out l) ? l.ToArray() : new T[0];
+		}
+	}
+
+	public class Property
+	{
+		public float m_scaleX = 1, m_scaleY = 1, m_translateX, m_translateY;
+
+		public void MoveTo(float x, float y) { m_translateX = x; m_translateY = y; }
+		public void Scale(float x, float y) { m_scaleX *= x; m_scaleY *= y; }
+		public void ScaleTo(float x, float y) { m_scaleX = x; m_scaleY = y; }
+	}
+
+	public class LWF
+	{
+		/// <summary>Every LWF not yet destroyed, oldest first.</summary>
+		public static readonly List<LWF> instances = new List<LWF>();
+
+		public Data data;
+		public IRendererFactory rendererFactory;
+		public Movie rootMovie;
+		public Movie parent;
+		public Property property = new Property();
+		public float scaleByStage = 1;
+		public float frameRate = 30;
+		public float time;
+		public bool interactive = true;
+		public bool intercepted;
+		public bool FreezeAllowed = true;
+		public Button pressed, focus;
+		public float pointX, pointY;
+		public float width, height;
+		public int playMode;
+		private int mFrozenSteps;
+		private bool mDestroyed;
+
+		internal readonly Dictionary<string, List<Action<Movie, Button>>> eventHandlers = new Dictionary<string, List<Action<Movie, Button>>>();
+		internal readonly Dictionary<string, Handlers<Action<Movie>>> movieHandlers = new Dictionary<string, Handlers<Action<Movie>>>();
+		internal readonly Dictionary<string, Handlers<Action<Button>>> buttonHandlers = new Dictionary<string, Handlers<Action<Button>>>();
+		internal readonly Dictionary<string, ProgramObjectConstructor> programObjectConstructors = new Dictionary<string, ProgramObjectConstructor>();
+		internal readonly List<TweenLWF.Tween> tweens = new List<TweenLWF.Tween>();
+
+		public LWF(Data lwfData, IRendererFactory factory)
+		{
+			data = lwfData;
+			rendererFactory = factory;
+			rootMovie = new Movie(this, null, "_root", null);
+			rootMovie.postLoaded = true;
+			instances.Add(this);
+		}
+
+		public string name { get { return data == null ? string.Empty : data.name; } }
+
+		public bool isDestroyed { get { return mDestroyed; } }
+
+		public Movie this[string instanceName] { get { return SearchMovieInstance(instanceName); } }
+
+		public Movie SearchMovieInstance(string instanceName)
+		{
+			if (instanceName == "_root") { return rootMovie; }
+			if (instanceName.StartsWith("_root.")) { return rootMovie[instanceName.Substring(6)]; }
+			return rootMovie.SearchMovieInstance(instanceName, true);
+		}
+
+		/// <summary>Every movie of the tree, attached LWFs excluded.</summary>
+		public List<Movie> Movies()
+		{
+			var list = new List<Movie>();
+			rootMovie.Collect(list, null);
+			return list;
+		}
+
+		public List<Button> Buttons()
+		{
+			var list = new List<Button>();
+			rootMovie.Collect(null, list);
+			return list;
+		}
+
+		public string attachName;
+		public Action<LWF> detachHandler;
+
+		/// <summary>Advances the clock, the tweens and the enter-frame handlers. An attached LWF is advanced by its parent.</summary>
+		public void Exec(float tick = 0, Matrix matrix = null, ColorTransform colorTransform = null)
+		{
+			if (parent == null) { ExecAttached(tick); }
+		}
+
+		internal void ExecAttached(float tick)
+		{
+			if (mDestroyed) { return; }
+			time += tick;
+			foreach (var t in tweens.ToArray()) { t.Step(tick * frameRate); }
+			rootMovie.Exec(tick);
+		}
+
+		public void ForceExec(Matrix matrix = null, ColorTransform colorTransform = null) { Exec(0, matrix, colorTransform); }
+
+		public void ForceExecWithoutProgress(Matrix matrix = null, ColorTransform colorTransform = null) { Exec(0, matrix, colorTransform); }
+
+		public void Update(Matrix matrix = null, ColorTransform colorTransform = null) { rootMovie.Run("update"); }
+
+		public void Render(int renderingIndex = 0, int renderingCount = 0, int renderingOffset = int.MinValue) { rootMovie.Run("render"); }
+
+		public void Destroy()
+		{
+			if (mDestroyed) { return; }
+			rootMovie.Unload();
+			mDestroyed = true;
+			instances.Remove(this);
+		}
+
+		public void SetFrameRate(float rate) { frameRate = rate; }
+
+		public void SetPlayMode(int mode) { playMode = mode; }
+
+		public bool CanFreeze() { return mFrozenSteps > 1 && tweens.Count == 0; }
+
+		public void StepFreeze() { mFrozenSteps++; }
+
+		public void Unfreeze(int count = 0) { mFrozenSteps = 0; }
+
+		public void SetInteractive() { interactive = true; }
+
+		public void InputPoint(int x, int y) { pointX = x; pointY = y; }
+
+		public Button InputPress() { if (focus != null) { pressed = focus; focus.Run("press"); } return pressed; }
+
+		public void InputRelease()
+		{
+			Button b = pressed;
+			pressed = null;
+			if (b != null) { b.Run("release"); }
+		}
+
+		public void ClearFocus(Button button) { if (focus == button) { focus = null; } }
+
+		public void ClearPressed(Button button) { if (pressed == button) { pressed = null; } }
+
+		public int SearchProgramObjectId(string programObjectName)
+		{
+			if (data == null) { return -1; }
+			for (int i = 0; i < data.programObjects.Length; i++)
+			{
+				if (data.strings[data.programObjects[i].stringId] == programObjectName) { return i; }
+			}
+			return -1;
+		}
+
+		public void SetProgramObjectConstructor(string programObjectName, ProgramObjectConstructor programObjectConstructor)
+		{
+			programObjectConstructors[programObjectName] = programObjectConstructor;
+		}
+
+		// LWF level events: the handlers a timeline event (fscommand) runs.
+		public void AddEventHandler(string eventName, Action<Movie, Button> eventHandler)
+		{
+			List<Action<Movie, Button>> l;
+			if (!eventHandlers.TryGetValue(eventName, out l)) { eventHandlers[eventName] = l = new List<Action<Movie, Button>>(); }
+			l.Add(eventHandler);
+		}
+
+		public void SetEH(string eventName, Action<Movie, Button> eventHandler)
+		{
+			eventHandlers.Remove(eventName);
+			AddEventHandler(eventName, eventHandler);
+		}
+
+		public void ClearEH(string eventName) { eventHandlers.Remove(eventName); }
+
+		public void RemoveEventHandler(string eventName, Action<Movie, Button> eventHandler)
+		{
+			List<Action<Movie, Button>> l;
+			if (eventHandlers.TryGetValue(eventName, out l)) { l.Remove(eventHandler); }
+		}
+
+		/// <summary>What the timeline does on an event: runs the LWF handlers, then the movie handlers of that name.</summary>
+		public void DispatchEvent(string eventName, Movie movie = null, Button button = null)
+		{
+			List<Action<Movie, Button>> l;
+			if (eventHandlers.TryGetValue(eventName, out l))
+			{
+				foreach (var h in l.ToArray()) { h(movie ?? rootMovie, button); }
+			}
+			foreach (var m in Movies())
+			{
+				if (m.HasEH(eventName)) { m.DispatchE(eventName); }
+			}
+		}
+
+		public void AddMovieEventHandler(string instanceName, Action<Movie> load = null, Action<Movie> postLoad = null,
+			Action<Movie> unload = null, Action<Movie> enterFrame = null, Action<Movie> update = null, Action<Movie> render = null)
+		{
+			Handlers<Action<Movie>> h;
+			if (!movieHandlers.TryGetValue(instanceName, out h)) { movieHandlers[instanceName] = h = new Handlers<Action<Movie>>(); }
+			h.Add("load", load); h.Add("postLoad", postLoad); h.Add("unload", unload);
+			h.Add("enterFrame", enterFrame); h.Add("update", update); h.Add("render", render);
+			// Movies already there have been loaded: they get their load handlers now.
+			foreach (var m in Movies())
+			{
+				if (m.name != instanceName) { continue; }
+				if (load != null) { load(m); }
+				if (postLoad != null) { postLoad(m); }
+			}
+		}
+
+		public void SetMovieEventHandler(string instanceName, Action<Movie> load = null, Action<Movie> postLoad = null,
+			Action<Movie> unload = null, Action<Movie> enterFrame = null, Action<Movie> update = null, Action<Movie> render = null)
+		{
+			movieHandlers.Remove(instanceName);
+			AddMovieEventHandler(instanceName, load, postLoad, unload, enterFrame, update, render);
+		}
+
+		public void AddButtonEventHandler(string instanceName, Action<Button> load = null, Action<Button> unload = null,
+			Action<Button> enterFrame = null, Action<Button> update = null, Action<Button> render = null,
+			Action<Button> press = null, Action<Button> release = null, Action<Button> rollOver = null, Action<Button> rollOut = null)
+		{
+			Handlers<Action<Button>> h;
+			if (!buttonHandlers.TryGetValue(instanceName, out h)) { buttonHandlers[instanceName] = h = new Handlers<Action<Button>>(); }
+			h.Add("load", load); h.Add("unload", unload); h.Add("enterFrame", enterFrame); h.Add("update", update);
+			h.Add("render", render); h.Add("press", press); h.Add("release", release); h.Add("rollOver", rollOver); h.Add("rollOut", rollOut);
+		}
+
+		public void SetButtonEventHandler(string instanceName, Action<Button> load = null, Action<Button> unload = null,
+			Action<Button> enterFrame = null, Action<Button> update = null, Action<Button> render = null,
+			Action<Button> press = null, Action<Button> release = null, Action<Button> rollOver = null, Action<Button> rollOut = null)
+		{
+			buttonHandlers.Remove(instanceName);
+			AddButtonEventHandler(instanceName, load, unload, enterFrame, update, render, press, release, rollOver, rollOut);
+		}
+	}
+}

@@ -1,0 +1,406 @@
+// Stand-in for the LWF runtime: movies and buttons as plain objects; timeline children appear on demand by name.
+using System;
+using System.Collections.Generic;
+
+namespace LWF
+{
+	public class Object
+	{
+		public LWF lwf;
+		public Movie parent;
+		public string name;
+		protected bool unloaded;
+
+		public string GetFullName()
+		{
+			if (parent == null) { return lwf != null && lwf.parent != null ? lwf.parent.GetFullName() + "." + name : name; }
+			return parent.GetFullName() + "." + name;
+		}
+	}
+
+	public class Movie : Object
+	{
+		/// <summary>The arguments of the event being dispatched: [0] is its name.</summary>
+		public static object[] args;
+
+		public float x, y, scaleX = 1, scaleY = 1, alpha = 1, rotation;
+		public int depth;
+		public bool postLoaded;
+		public string linkageName;
+		public string currentLabel;
+		public bool playing = true;
+		public ColorTransform colorTransform = new ColorTransform();
+		private bool mVisible = true;
+		private int mCurrentFrame = 1;
+		private readonly Dictionary<string, int> mLabels = new Dictionary<string, int>();
+		private readonly Dictionary<string, Movie> mChildren = new Dictionary<string, Movie>();
+		private readonly Dictionary<string, Button> mButtons = new Dictionary<string, Button>();
+		private readonly Dictionary<string, Movie> mAttached = new Dictionary<string, Movie>();
+		private readonly Dictionary<string, LWF> mAttachedLWFs = new Dictionary<string, LWF>();
+		private readonly Dictionary<string, string> mTexts = new Dictionary<string, string>();
+		private readonly Dictionary<string, List<Action>> mEH = new Dictionary<string, List<Action>>();
+		private readonly Handlers<Action<Movie>> mCallbacks = new Handlers<Action<Movie>>();
+		private readonly List<Action> mPending = new List<Action>();
+
+		public Movie(LWF lwf, Movie parent, string name, string linkageName)
+		{
+			this.lwf = lwf;
+			this.parent = parent;
+			this.name = name;
+			this.linkageName = linkageName;
+		}
+
+		public bool Visible { get { return mVisible; } set { mVisible = value; } }
+		public void SetVisible(bool visible) { mVisible = visible; }
+		public int currentFrame { get { return mCurrentFrame; } }
+		public Matrix matrix { get { return new Matrix(scaleX, scaleY, 0, 0, x, y); } }
+		public bool isUnloaded { get { return unloaded; } }
+
+		public void MoveTo(float vx, float vy) { x = vx; y = vy; }
+		public void Move(float vx, float vy) { x += vx; y += vy; }
+		public void ScaleTo(float vx, float vy) { scaleX = vx; scaleY = vy; }
+		public void SetAlpha(float v) { alpha = v; }
+		public void SetColorTransform(ColorTransform c) { colorTransform = c; }
+
+		// Frames and labels: a blank movie keeps what it was told.
+		public void Play() { playing = true; }
+		public void Stop() { playing = false; }
+		public void GotoAndStop(int frameNo) { mCurrentFrame = frameNo; currentLabel = null; playing = false; }
+		public void GotoAndStop(string label) { mCurrentFrame = LabelFrame(label); currentLabel = label; playing = false; }
+		public void GotoAndPlay(int frameNo) { mCurrentFrame = frameNo; currentLabel = null; playing = true; }
+		public void GotoAndPlay(string label) { mCurrentFrame = LabelFrame(label); currentLabel = label; playing = true; }
+
+		private int LabelFrame(string label)
+		{
+			int f;
+			if (!mLabels.TryGetValue(label, out f)) { mLabels[label] = f = mLabels.Count + 2; }
+			return f;
+		}
+
+		public void SetText(string textName, string text) { mTexts[textName] = text; }
+		public string GetText(string textName) { string t; return mTexts.TryGetValue(textName, out t) ? t : string.Empty; }
+		public IEnumerable<KeyValuePair<string, string>> Texts { get { return mTexts; } }
+
+		/// <summary>Measures the text as the renderer would on its next pass (20 px a character, 24 px a line).</summary>
+		public void RequestTextDimensions(string textName, Action<Movie, string, float, float> callback)
+		{
+			mPending.Add(() => {
+				string[] lines = GetText(textName).Split('\n');
+				int max = 0;
+				foreach (var l in lines) { max = Math.Max(max, l.Length); }
+				callback(this, textName, max * 20f, lines.Length * 24f);
+			});
+		}
+
+		// Children, found by name or dotted path; a timeline child is made on first use.
+		public Movie this[string instanceName] { get { return Child(instanceName, true); } }
+
+		private Movie Child(string path, bool create)
+		{
+			Movie m;
+			LWF l;
+			if (mAttached.TryGetValue(path, out m)) { return m; }
+			if (mAttachedLWFs.TryGetValue(path, out l)) { return l.rootMovie; }
+			if (mChildren.TryGetValue(path, out m)) { return m; }
+			int dot = path.IndexOf('.');
+			if (dot > 0)
+			{
+				Movie head = Child(path.Substring(0, dot), create);
+				return head == null ? null : head.Child(path.Substring(dot + 1), create);
+			}
+			if (!create) { return null; }
+			m = new Movie(lwf, this, path, null);
+			mChildren[path] = m;
+			m.Loaded();
+			return m;
+		}
+
+		public Movie SearchMovieInstance(string instanceName, bool recursive = true)
+		{
+			if (recursive && instanceName.IndexOf('.') < 0)
+			{
+				Movie found = Find(instanceName);
+				if (found != null) { return found; }
+			}
+			return Child(instanceName, true);
+		}
+
+		private Movie Find(string instanceName)
+		{
+			var queue = new Queue<Movie>();
+			queue.Enqueue(this);
+			while (queue.Count > 0)
+			{
+				Movie m = queue.Dequeue();
+				Movie c = m.Child(instanceName, false);
+				if (c != null) { return c; }
+				foreach (var k in m.mAttached.Values) { queue.Enqueue(k); }
+				foreach (var k in m.mChildren.Values) { queue.Enqueue(k); }
+			}
+			return null;
+		}
+
+		public Button SearchButtonInstance(string instanceName, bool recursive = true)
+		{
+			int dot = instanceName.LastIndexOf('.');
+			if (dot > 0) { return this[instanceName.Substring(0, dot)].SearchButtonInstance(instanceName.Substring(dot + 1), false); }
+			Button b;
+			if (mButtons.TryGetValue(instanceName, out b)) { return b; }
+			if (recursive)
+			{
+				var list = new List<Button>();
+				Collect(null, list);
+				foreach (var k in list) { if (k.name == instanceName) { return k; } }
+			}
+			b = new Button(lwf, this, instanceName);
+			mButtons[instanceName] = b;
+			b.Run("load");
+			return b;
+		}
+
+		internal void Collect(List<Movie> movies, List<Button> buttons)
+		{
+			if (movies != null) { movies.Add(this); }
+			if (buttons != null) { buttons.AddRange(mButtons.Values); }
+			foreach (var m in mChildren.Values) { m.Collect(movies, buttons); }
+			foreach (var m in mAttached.Values) { m.Collect(movies, buttons); }
+		}
+
+		// Attachments made by the program.
+		public Movie AttachMovie(string linkageName, string attachName, int depth = -1, bool approach = false,
+			Action<Movie> onAttachCallBack = null, Action<Movie> onEnterFrameCallBack = null, Action<Movie> onUnloadCallBack = null,
+			Action<Movie> onUpdateCallBack = null, Action<Movie> onInitializeCallBack = null)
+		{
+			DetachMovie(attachName);
+			var m = new Movie(lwf, this, attachName, linkageName);
+			m.depth = depth >= 0 ? depth : mAttached.Count;
+			mAttached[attachName] = m;
+			m.mCallbacks.Add("load", onAttachCallBack);
+			m.mCallbacks.Add("postLoad", onInitializeCallBack);
+			m.mCallbacks.Add("enterFrame", onEnterFrameCallBack);
+			m.mCallbacks.Add("unload", onUnloadCallBack);
+			m.mCallbacks.Add("update", onUpdateCallBack);
+			m.Loaded();
+			return m;
+		}
+
+		public Movie AttachEmptyMovie(string attachName, int depth = -1, bool approach = false)
+		{
+			return AttachMovie(null, attachName, depth, approach);
+		}
+
+		public Movie GetAttachedMovie(string attachName)
+		{
+			Movie m;
+			return mAttached.TryGetValue(attachName, out m) ? m : null;
+		}
+
+		public void DetachMovie(string attachName)
+		{
+			Movie m;
+			if (!mAttached.TryGetValue(attachName, out m)) { return; }
+			mAttached.Remove(attachName);
+			m.Unload();
+		}
+
+		public void DetachMovie(Movie movie)
+		{
+			if (movie != null && movie.parent == this) { DetachMovie(movie.name); }
+		}
+
+		public void SwapAttachedMovie(string attachName0, string attachName1)
+		{
+			Movie a = GetAttachedMovie(attachName0), b = GetAttachedMovie(attachName1);
+			if (a == null || b == null) { return; }
+			int d = a.depth; a.depth = b.depth; b.depth = d;
+		}
+
+		public void AttachLWFObject(LWF child, string attachName, int depth = -1, bool reorder = false, Action<LWF> detachHandler = null)
+		{
+			DetachLWFObject(attachName);
+			mAttachedLWFs[attachName] = child;
+			child.parent = this;
+			child.attachName = attachName;
+			child.detachHandler = detachHandler;
+		}
+
+		public LWF GetAttachedLWF(string attachName)
+		{
+			LWF l;
+			return mAttachedLWFs.TryGetValue(attachName, out l) ? l : null;
+		}
+
+		public void DetachLWFObject(string attachName)
+		{
+			LWF l;
+			if (!mAttachedLWFs.TryGetValue(attachName, out l)) { return; }
+			mAttachedLWFs.Remove(attachName);
+			l.parent = null;
+			if (l.detachHandler != null) { l.detachHandler(l); }
+		}
+
+		public void DetachLWF(string attachName) { DetachLWFObject(attachName); }
+
+		public IEnumerable<LWF> AttachedLWFs { get { return mAttachedLWFs.Values; } }
+
+		public Point LocalToGlobal(Point point)
+		{
+			float px = point.x, py = point.y;
+			for (Movie m = this; m != null; )
+			{
+				px = px * m.scaleX + m.x;
+				py = py * m.scaleY + m.y;
+				if (m.parent != null) { m = m.parent; continue; }
+				px = px * m.lwf.property.m_scaleX + m.lwf.property.m_translateX;
+				py = py * m.lwf.property.m_scaleY + m.lwf.property.m_translateY;
+				m = m.lwf.parent;
+			}
+			return new Point(px, py);
+		}
+
+		// Events: AddEH/DispatchE and the life-cycle names of LwfEvent.
+		public void AddEH(string type, Action handler)
+		{
+			List<Action> l;
+			if (!mEH.TryGetValue(type, out l)) { mEH[type] = l = new List<Action>(); }
+			l.Add(handler);
+		}
+
+		public void RemoveEH(string type, Action handler)
+		{
+			List<Action> l;
+			if (mEH.TryGetValue(type, out l)) { l.Remove(handler); }
+		}
+
+		public void ClearEH(string type) { mEH.Remove(type); }
+
+		public bool HasEH(string type) { List<Action> l; return mEH.TryGetValue(type, out l) && l.Count > 0; }
+
+		public IEnumerable<string> EventNames { get { foreach (var kv in mEH) { if (kv.Value.Count > 0) { yield return kv.Key; } } } }
+
+		public void DispatchE(string type, params object[] rest)
+		{
+			var a = new object[1 + (rest == null ? 0 : rest.Length)];
+			a[0] = type;
+			if (rest != null) { Array.Copy(rest, 0, a, 1, rest.Length); }
+			DispatchE(a);
+		}
+
+		public void DispatchE(object[] eventArgs)
+		{
+			List<Action> l;
+			if (!mEH.TryGetValue((string)eventArgs[0], out l)) { return; }
+			object[] saved = args;
+			args = eventArgs;
+			try { foreach (var h in l.ToArray()) { h(); } }
+			finally { args = saved; }
+		}
+
+		// Runs the movie handlers of one life-cycle event: callbacks of the attach, the LWF's by name, AddEH.
+		internal void Run(string ev, bool recurse = true)
+		{
+			if (unloaded) { return; }
+			foreach (var h in mCallbacks.Get(ev)) { h(this); }
+			Handlers<Action<Movie>> byName;
+			if (lwf.movieHandlers.TryGetValue(name, out byName)) { foreach (var h in byName.Get(ev)) { h(this); } }
+			if (ev != "load") { DispatchE(ev); }
+			if (!recurse) { return; }
+			foreach (var b in new List<Button>(mButtons.Values)) { b.Run(ev); }
+			foreach (var m in new List<Movie>(mChildren.Values)) { m.Run(ev); }
+			foreach (var m in new List<Movie>(mAttached.Values)) { m.Run(ev); }
+		}
+
+		internal void Loaded()
+		{
+			Run("load", false);
+			postLoaded = true;
+			Run("postLoad", false);
+		}
+
+		internal void Unload()
+		{
+			Run("unload", false);
+			foreach (var m in new List<Movie>(mChildren.Values)) { m.Unload(); }
+			foreach (var m in new List<Movie>(mAttached.Values)) { m.Unload(); }
+			foreach (var k in new List<string>(mAttachedLWFs.Keys)) { DetachLWFObject(k); }
+			unloaded = true;
+		}
+
+		internal void Exec(float tick)
+		{
+			if (unloaded) { return; }
+			if (mPending.Count > 0)
+			{
+				var p = mPending.ToArray();
+				mPending.Clear();
+				foreach (var a in p) { a(); }
+			}
+			Run("enterFrame", false);
+			foreach (var m in new List<Movie>(mChildren.Values)) { m.Exec(tick); }
+			foreach (var m in new List<Movie>(mAttached.Values)) { m.Exec(tick); }
+			foreach (var l in new List<LWF>(mAttachedLWFs.Values)) { l.ExecAttached(tick); }
+		}
+	}
+
+	public class Button : Object
+	{
+		public float width, height, hitX, hitY;
+		private readonly Dictionary<string, List<Action>> mEH = new Dictionary<string, List<Action>>();
+
+		public Button(LWF lwf, Movie parent, string name)
+		{
+			this.lwf = lwf;
+			this.parent = parent;
+			this.name = name;
+		}
+
+		public void AddEH(string type, Action handler)
+		{
+			List<Action> l;
+			if (!mEH.TryGetValue(type, out l)) { mEH[type] = l = new List<Action>(); }
+			l.Add(handler);
+		}
+
+		public void RemoveEH(string type, Action handler)
+		{
+			List<Action> l;
+			if (mEH.TryGetValue(type, out l)) { l.Remove(handler); }
+		}
+
+		public void ClearEH(string type) { mEH.Remove(type); }
+
+		/// <summary>Whether the program registered a handler that a touch on this button would run.</summary>
+		public bool HasHandlers
+		{
+			get
+			{
+				foreach (var l in mEH.Values) { if (l.Count > 0) { return true; } }
+				Handlers<Action<Button>> h;
+				return lwf.buttonHandlers.TryGetValue(name, out h) &&
+					(h.Get("press").Length > 0 || h.Get("release").Length > 0 || h.Get("rollOver").Length > 0);
+			}
+		}
+
+		/// <summary>A touch: press then release, as the renderer's input would deliver them.</summary>
+		public void Press()
+		{
+			lwf.focus = this;
+			lwf.pressed = this;
+			Run("rollOver");
+			Run("press");
+			lwf.pressed = null;
+			Run("release");
+			Run("rollOut");
+			lwf.focus = null;
+		}
+
+		internal void Run(string ev)
+		{
+			if (unloaded || parent.isUnloaded) { return; }
+			Handlers<Action<Button>> byName;
+			if (lwf.buttonHandlers.TryGetValue(name, out byName)) { foreach (var h in byName.Get(ev)) { h(this); } }
+			List<Action> l;
+			if (mEH.TryGetValue(ev, out l)) { foreach (var h in l.ToArray()) { h(); } }
+		}
+	}
+}
