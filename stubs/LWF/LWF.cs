@@ -34,6 +34,7 @@ namespace LWF
 	{
 		public float m_scaleX = 1, m_scaleY = 1, m_translateX, m_translateY;
 
+		public void Move(float x, float y) { m_translateX += x; m_translateY += y; }
 		public void MoveTo(float x, float y) { m_translateX = x; m_translateY = y; }
 		public void Scale(float x, float y) { m_scaleX *= x; m_scaleY *= y; }
 		public void ScaleTo(float x, float y) { m_scaleX = x; m_scaleY = y; }
@@ -150,7 +151,16 @@ namespace LWF
 
 		public void SetInteractive() { interactive = true; }
 
-		public void InputPoint(int x, int y) { pointX = x; pointY = y; }
+		/// <summary>The pointer moves: the button under it (by its hit area) gets the focus.</summary>
+		public Button InputPoint(int x, int y)
+		{
+			pointX = x;
+			pointY = y;
+			focus = null;
+			if (!interactive) { return null; }
+			foreach (var b in Buttons()) { if (b.CheckHit(x, y)) { focus = b; } }
+			return focus;
+		}
 
 		public Button InputPress() { if (focus != null) { pressed = focus; focus.Run("press"); } return pressed; }
 

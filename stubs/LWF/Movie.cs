@@ -51,11 +51,14 @@ namespace LWF
 		}
 
 		public bool Visible { get { return mVisible; } set { mVisible = value; } }
+		public bool visible { get { return mVisible; } set { mVisible = value; } }
 		public void SetVisible(bool visible) { mVisible = visible; }
 		public int currentFrame { get { return mCurrentFrame; } }
 		public Matrix matrix { get { return new Matrix(scaleX, scaleY, 0, 0, x, y); } }
 		public bool isUnloaded { get { return unloaded; } }
 
+		public float GetX() { return x; }
+		public float GetY() { return y; }
 		public void MoveTo(float vx, float vy) { x = vx; y = vy; }
 		public void Move(float vx, float vy) { x += vx; y += vy; }
 		public void ScaleTo(float vx, float vy) { scaleX = vx; scaleY = vy; }
@@ -125,33 +128,35 @@ namespace LWF
 			return Child(instanceName, true);
 		}
 
+		// Breadth first, so the shallowest movie or button of that name wins.
 		private Movie Find(string instanceName)
+		{
+			Movie found = null;
+			Walk(m => (found = m.Child(instanceName, false)) != null);
+			return found;
+		}
+
+		private void Walk(Func<Movie, bool> stop)
 		{
 			var queue = new Queue<Movie>();
 			queue.Enqueue(this);
 			while (queue.Count > 0)
 			{
 				Movie m = queue.Dequeue();
-				Movie c = m.Child(instanceName, false);
-				if (c != null) { return c; }
-				foreach (var k in m.mAttached.Values) { queue.Enqueue(k); }
+				if (stop(m)) { return; }
 				foreach (var k in m.mChildren.Values) { queue.Enqueue(k); }
+				foreach (var k in m.mAttached.Values) { queue.Enqueue(k); }
 			}
-			return null;
 		}
 
 		public Button SearchButtonInstance(string instanceName, bool recursive = true)
 		{
 			int dot = instanceName.LastIndexOf('.');
 			if (dot > 0) { return this[instanceName.Substring(0, dot)].SearchButtonInstance(instanceName.Substring(dot + 1), false); }
-			Button b;
-			if (mButtons.TryGetValue(instanceName, out b)) { return b; }
-			if (recursive)
-			{
-				var list = new List<Button>();
-				Collect(null, list);
-				foreach (var k in list) { if (k.name == instanceName) { return k; } }
-			}
+			Button b = null;
+			if (recursive) { Walk(m => m.mButtons.TryGetValue(instanceName, out b)); }
+			else { mButtons.TryGetValue(instanceName, out b); }
+			if (b != null) { return b; }
 			b = new Button(lwf, this, instanceName);
 			mButtons[instanceName] = b;
 			b.Run("load");
@@ -224,7 +229,7 @@ namespace LWF
 			child.detachHandler = detachHandler;
 		}
 
-		public LWF GetAttachedLWF(string attachName)
+		public LWF SearchAttachedLWF(string attachName)
 		{
 			LWF l;
 			return mAttachedLWFs.TryGetValue(attachName, out l) ? l : null;
@@ -368,6 +373,14 @@ namespace LWF
 		}
 
 		public void ClearEH(string type) { mEH.Remove(type); }
+
+		/// <summary>Whether the point (in the LWF's coordinates) is in the hit area placed by the parent movies.</summary>
+		public bool CheckHit(float px, float py)
+		{
+			Point o = parent.LocalToGlobal(new Point(hitX, hitY));
+			Point e = parent.LocalToGlobal(new Point(hitX + width, hitY + height));
+			return px >= Math.Min(o.x, e.x) && px < Math.Max(o.x, e.x) && py >= Math.Min(o.y, e.y) && py < Math.Max(o.y, e.y);
+		}
 
 		/// <summary>Whether the program registered a handler that a touch on this button would run.</summary>
 		public bool HasHandlers

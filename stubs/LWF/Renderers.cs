@@ -16,7 +16,8 @@ namespace LWF.UnityRenderer
 		public Func<string, Texture2D> textureLoader;
 		public Action<Texture2D> textureUnloader;
 		public float cameraYOffset;
-		public readonly List<string> maskCameras = new List<string>();
+		/// <summary>Cameras added for masks, shared by every factory.</summary>
+		public static readonly List<string> maskCameras = new List<string>();
 
 		public Factory(Data data, GameObject gameObject, float zOffset, float zRate, int renderQueueOffset, Camera camera,
 			string texturePrefix, string fontPrefix, Func<string, Texture2D> textureLoader, Action<Texture2D> textureUnloader)
@@ -26,7 +27,7 @@ namespace LWF.UnityRenderer
 			this.fontPrefix = fontPrefix; this.textureLoader = textureLoader; this.textureUnloader = textureUnloader;
 		}
 
-		public int maskCamerasCount { get { return maskCameras.Count; } }
+		public static int maskCamerasCount { get { return maskCameras.Count; } }
 
 		public void AddCamera(string name)
 		{

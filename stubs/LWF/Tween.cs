@@ -17,6 +17,11 @@ namespace TweenLWF
 			if (tweenTarget == null) { return; }
 			foreach (var t in tweenTarget.lwf.tweens.ToArray()) { if (t.target == tweenTarget) { t.Stop(); } }
 		}
+
+		public static void StopTweens(global::LWF.LWF lwf)
+		{
+			if (lwf != null) { lwf.tweens.Clear(); }
+		}
 	}
 
 	public class Tween
@@ -44,6 +49,7 @@ namespace TweenLWF
 		private float mDelay, mDuration, mElapsed;
 		private Func<float, float> mEasing = t => t;
 		private Action<Movie> mOnComplete;
+		private Action<Movie, float> mOnUpdate;
 		private readonly Dictionary<int, float> mTo = new Dictionary<int, float>();
 		private readonly Dictionary<int, float> mFrom = new Dictionary<int, float>();
 		private bool mBegun;
@@ -61,6 +67,7 @@ namespace TweenLWF
 		public Tween Duration(float frame) { mDuration = frame; return this; }
 		public Tween SetEasing(Func<float, float> easeFunction) { mEasing = easeFunction; return this; }
 		public Tween OnComplete(Action<Movie> onComplete) { mOnComplete = onComplete; return this; }
+		public Tween OnUpdate(Action<Movie, float> onUpdate) { mOnUpdate = onUpdate; return this; }
 
 		public Tween Start()
 		{
@@ -112,6 +119,7 @@ namespace TweenLWF
 			float r = mDuration <= 0 ? 1 : Math.Min(1, (mElapsed - mDelay) / mDuration);
 			float e = r >= 1 ? 1 : mEasing(r);
 			foreach (var kv in mTo) { Set(kv.Key, mFrom[kv.Key] + (kv.Value - mFrom[kv.Key]) * e); }
+			if (mOnUpdate != null) { mOnUpdate(target, e); }
 			if (r < 1) { return; }
 			Stop();
 			if (mOnComplete != null) { mOnComplete(target); }
