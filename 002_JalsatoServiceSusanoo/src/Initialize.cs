@@ -659,7 +659,7 @@ namespace Jalsato.Service.Susanoo
       // succeeded). A failure stores 2, and later launches then skip this block.
       if(googlePlayFirstAuthenticateTried == 0 || googlePlayFirstAuthenticateTried == 1){
         // 認証を行う, 最初の起動で一度しか通らない
-        Social.localUser.Authenticate((bool success) =>
+        UnityEngine.Social.localUser.Authenticate((bool success) =>
         {
           global::Jalsato.Ville.ErrorEngine.Log("GPGS Authenticatication: " + (success ? "succeed!" : "failed!"));
           if(success){
