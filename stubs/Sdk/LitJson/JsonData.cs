@@ -22,16 +22,19 @@ namespace Jalsato.Ville.LitJson
 		public static implicit operator JsonData(bool value) { return new JsonData(new Lit.JsonData(value)); }
 		public static implicit operator JsonData(int value) { return new JsonData(new Lit.JsonData(value)); }
 		public static implicit operator JsonData(long value) { return new JsonData(new Lit.JsonData(value)); }
+		public static implicit operator JsonData(ulong value) { return new JsonData(new Lit.JsonData(unchecked((long)value))); }
 		public static implicit operator JsonData(double value) { return new JsonData(new Lit.JsonData(value)); }
 		public static implicit operator JsonData(string value) { return new JsonData(new Lit.JsonData(value)); }
 
 		// Numbers convert between the numeric kinds (the parser keeps small numbers as int, large as long).
 		public static explicit operator string(JsonData data) { return data.GetString(); }
 		public static explicit operator bool(JsonData data) { return data.GetBoolean(); }
+		public static explicit operator byte(JsonData data) { return (byte)data.GetInt(); }
+		public static explicit operator ushort(JsonData data) { return (ushort)data.GetInt(); }
 		public static explicit operator int(JsonData data) { return data.GetInt(); }
 		public static explicit operator long(JsonData data) { return data.GetLong(); }
 		public static explicit operator uint(JsonData data) { return (uint)data.GetLong(); }
-		public static explicit operator ulong(JsonData data) { return (ulong)data.GetLong(); }
+		public static explicit operator ulong(JsonData data) { return unchecked((ulong)data.GetLong()); }
 		public static explicit operator double(JsonData data) { return data.GetDouble(); }
 		public static explicit operator float(JsonData data) { return (float)data.GetDouble(); }
 
