@@ -1,0 +1,62 @@
+// Stand-in for the Unity player: the console program that starts the game and takes the player's typed lines.
+using System;
+using System.IO;
+
+namespace UnityPlayer
+{
+    /// <summary>
+    /// Usage: UnityPlayer [--data DIR] [--server URL] [--frames N]
+    /// Lines on standard input:
+    ///   frames N              run N frames (default 1)
+    ///   screens               list the open LWF screens with their buttons and events
+    ///   press LWF BUTTON      press a button of an open screen
+    ///   fire LWF EVENT        fire an event of an open screen
+    ///   type TEXT             type TEXT into the open keyboard and close it
+    ///   touch X Y             touch the screen at X,Y for one frame
+    ///   quit
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string data = Path.Combine(Path.GetTempPath(), "susanoo-player");
+            string server = null;
+            int frames = 0;
+            for (int i = 0; i + 1 < args.Length; i += 2)
+            {
+                switch (args[i])
+                {
+                    case "--data": data = args[i + 1]; break;
+                    case "--server": server = args[i + 1]; break;
+                    case "--frames": frames = int.Parse(args[i + 1]); break;
+                    default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
+                }
+            }
+            Host host = new Host(data, server);
+            Console.WriteLine("player: data " + data + ", server " + host.ServerUrl);
+            host.RunFrames(frames);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+                if (words.Length == 0)
+                {
+                    continue;
+                }
+                try
+                {
+                    if (!Commands.Run(host, words))
+                    {
+                        break;
+                    }
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("player: " + e.Message);
+                }
+            }
+            host.Stop();
+            return 0;
+        }
+    }
+}
