@@ -1,0 +1,615 @@
+/* Stand-in for libSusanooPlugin.so (the game's native base/battle engine, S/SusanooPlugin.cs): holds the objects it is given and reports them; computes no battle. */
+#include <stdint.h>
+#include <stdlib.h>
+#include <string.h>
+
+#define VERSION 32
+#define MIN_VERSION 32
+#define FRAME_RATE 30
+#define MAX_SLOTS 4096
+#define DEFAULT_MAP_SIZE 44 /* SusanooConstants.MAP_WIDTH / MAP_HEIGHT */
+
+/* Team (low byte of MapObject.team) */
+#define TEAM_DEFENSE 2
+/* SusanooPlugin.State */
+#define ST_IDLE 0
+#define ST_FLOATING_FIRST 16
+#define ST_FLOATING_LAST 19
+#define ST_BUILDING 22
+#define ST_UPGRADING 23
+#define ST_REMOVING 24
+#define ST_REPAIRING 25
+#define ST_RESTORING 29
+/* SusanooPlugin.GridState bits */
+#define GS_FENCE 0x1
+#define GS_FLOATING_FENCE 0x2
+#define GS_TERRITORY 0x4
+/* MasterFieldObject.ObjectType values the grid cares about */
+#define OT_FENCE 1
+#define OT_SOLDIER 6
+#define OT_LORD 7
+#define OT_NATURE 8
+#define OT_WORKER 9
+#define OT_ALCHEMIST 10
+
+typedef struct { float x, y, z; } Vector3;
+
+#pragma pack(push, 1)
+typedef struct {
+    int32_t id, team, state, stateTimer, animation, hp, maxHp;
+    uint32_t fieldObjectId;
+    int32_t level;
+    Vector3 position, target;
+    int32_t targetId, typeSpecific, reserved;
+    uint64_t fieldLayoutId, statusFlag, statusTrigger;
+} MapObject;
+typedef struct {
+    int32_t frame, battleEndFrame, cutinFrames, numObjects, state, destructionRate, numStaticObjects,
+        numMaterias, numOrbs, numTrophiesToGainOnWin, numTrophiesToGainOnLose,
+        numOffenseUnitsCommitted, numOffenseUnitsKilled, numDefenseUnitsCommitted,
+        numDefenseUnitsKilled, numDarkLords, resourceMonsterHp, numLevel1Runes, numLevel2Runes,
+        numLevel3Runes, numAlchemists, numIdleAlchemists, offenseUnitCostLimit,
+        currentOffenseUnitCost, numTreasureBoxes;
+} Status;
+typedef struct { int32_t active; float radius; Vector3 position; int32_t repeat; } ActiveSkillStatus;
+typedef struct { uint32_t fieldObjectId; int32_t level, quantity, initialQuantity; } StockUnit;
+typedef struct { int32_t materia, orb; } ResourceStatus;
+typedef struct {
+    int32_t id, mapObjectId, militaryLevelId;
+    Vector3 position, previousPosition, from, to, actualTargetPosition;
+    int32_t fireFrame, reachFrame;
+    float distance, verticalForce;
+    int32_t numDamagedObjects, orbitType, targetId;
+} ProjectileObject;
+typedef struct { uint64_t player_id; int32_t reserved, type; Vector3 position; uint32_t comment_id; } DecorationObject;
+#pragma pack(pop)
+
+_Static_assert(sizeof(MapObject) == 96, "MapObject layout");
+_Static_assert(sizeof(Status) == 100, "Status layout");
+_Static_assert(sizeof(ActiveSkillStatus) == 24, "ActiveSkillStatus layout");
+_Static_assert(sizeof(StockUnit) == 16, "StockUnit layout");
+_Static_assert(sizeof(ProjectileObject) == 100, "ProjectileObject layout");
+_Static_assert(sizeof(DecorationObject) == 32, "DecorationObject layout");
+
+typedef void (*StringCallback)(const char *);
+typedef void (*UIntCallback)(uint32_t);
+typedef void (*KeyValueCallback)(int32_t, const char *);
+
+typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; } Slot;
+typedef struct { uint32_t id; int size, type; } MasterRow;
+
+static StringCallback sError, sWarning;
+static UIntCallback sSound;
+static KeyValueCallback sKeyValue;
+
+static MasterRow *sMaster;
+static int sMasterCount;
+
+static Slot sSlots[MAX_SLOTS];
+static int sSlotCount;           /* slots handed out so far; ids are slot indices, never reused */
+static MapObject *sBuffer;       /* the caller's array given to SU_Init, rewritten by SU_Update */
+static int sBufferSize;
+static ProjectileObject *sProjectiles;
+static int sProjectileSize;
+static StockUnit *sStock;
+static int sStockSize;
+static int sWidth = DEFAULT_MAP_SIZE, sHeight = DEFAULT_MAP_SIZE;
+static int sFrame;
+
+/* ---- a tiny JSON scanner: enough to walk objects and arrays and read numbers ---- */
+
+static const char *ws(const char *p)
+{
+    while (p && (*p == ' ' || *p == '\t' || *p == '\n' || *p == '\r')) p++;
+    return p;
+}
+
+static const char *skip_string(const char *p)
+{
+    for (p++; *p && *p != '"'; p++)
+        if (*p == '\\' && p[1]) p++;
+    return *p ? p + 1 : p;
+}
+
+/* Skips one value starting at p; returns the position after it. */
+static const char *skip(const char *p)
+{
+    int depth = 0;
+    p = ws(p);
+    do {
+        if (*p == '"') { p = skip_string(p); continue; }
+        if (*p == '{' || *p == '[') depth++;
+        else if (*p == '}' || *p == ']') depth--;
+        else if (depth == 0) {
+            while (*p && *p != ',' && *p != '}' && *p != ']') p++;
+            return p;
+        }
+        if (*p) p++;
+    } while (*p && depth > 0);
+    return p;
+}
+
+/* Value of key in the object at p ('{'), or NULL. */
+static const char *member(const char *p, const char *key)
+{
+    size_t n = strlen(key);
+    p = ws(p);
+    if (!p || *p != '{') return NULL;
+    p = ws(p + 1);
+    while (*p == '"') {
+        const char *k = p + 1, *end = skip_string(p);
+        int match = (size_t)(end - 1 - k) == n && strncmp(k, key, n) == 0;
+        p = ws(end);
+        if (*p != ':') return NULL;
+        p = ws(p + 1);
+        if (match) return p;
+        p = ws(skip(p));
+        if (*p != ',') return NULL;
+        p = ws(p + 1);
+    }
+    return NULL;
+}
+
+/* Next element of an array: call with the '[' first, then with the previous element. */
+static const char *element(const char *p, int first)
+{
+    p = ws(p);
+    if (!p) return NULL;
+    if (first) {
+        if (*p != '[') return NULL;
+    } else {
+        p = ws(skip(p));
+        if (*p != ',') return NULL;
+    }
+    p = ws(p + 1);
+    return (*p == ']' || *p == 0) ? NULL : p;
+}
+
+static uint64_t u64(const char *p, uint64_t fallback)
+{
+    char *end;
+    uint64_t v;
+    p = ws(p);
+    if (!p) return fallback;
+    if (*p == '"') p++;
+    if (*p == 't') return 1;
+    if (*p == '-') return (uint64_t)strtoll(p, &end, 10);
+    v = strtoull(p, &end, 10);
+    return end == p ? fallback : v;
+}
+
+static int64_t num(const char *obj, const char *key, int64_t fallback)
+{
+    return (int64_t)u64(member(obj, key), (uint64_t)fallback);
+}
+
+/* ---- registry ---- */
+
+static const MasterRow *master_row(uint32_t id)
+{
+    int i;
+    for (i = 0; i < sMasterCount; i++)
+        if (sMaster[i].id == id) return &sMaster[i];
+    return NULL;
+}
+
+static int size_of(uint32_t fieldObjectId)
+{
+    const MasterRow *m = master_row(fieldObjectId);
+    return m && m->size > 0 ? m->size : 1;
+}
+
+static int type_of(uint32_t fieldObjectId)
+{
+    const MasterRow *m = master_row(fieldObjectId);
+    return m ? m->type : 0;
+}
+
+/* Units walk about and take no cells. */
+static int occupies(const Slot *s)
+{
+    int t = type_of(s->o.fieldObjectId);
+    return s->used && t != OT_SOLDIER && t != OT_LORD && t != OT_WORKER && t != OT_ALCHEMIST;
+}
+
+/* A size-n object at (x, y) covers x-n+1..x and y-n+1..y, as the client's Map does. */
+static int covers(const Slot *s, int x, int y)
+{
+    int px = (int)s->o.position.x, py = (int)s->o.position.y, n = size_of(s->o.fieldObjectId);
+    return x <= px && x > px - n && y <= py && y > py - n;
+}
+
+static int slot_at(int x, int y)
+{
+    int i;
+    for (i = sSlotCount - 1; i >= 0; i--)
+        if (occupies(&sSlots[i]) && covers(&sSlots[i], x, y)) return i;
+    return -1;
+}
+
+static Slot *slot(int id)
+{
+    return id >= 0 && id < sSlotCount && sSlots[id].used ? &sSlots[id] : NULL;
+}
+
+static void put(int i)
+{
+    if (!sBuffer || i >= sBufferSize) return;
+    if (sSlots[i].used) {
+        sBuffer[i] = sSlots[i].o;
+    } else {
+        memset(&sBuffer[i], 0, sizeof(MapObject));
+        sBuffer[i].id = -1;
+    }
+}
+
+static int add(uint64_t playerId, int team, uint32_t fieldObjectId, int level, Vector3 pos, int state, uint64_t layoutId)
+{
+    Slot *s;
+    if (sSlotCount >= MAX_SLOTS || (sBuffer && sSlotCount >= sBufferSize)) return -1;
+    s = &sSlots[sSlotCount];
+    memset(s, 0, sizeof(*s));
+    s->used = 1;
+    s->playerId = playerId;
+    s->o.id = sSlotCount;
+    s->o.team = team;
+    s->o.state = state;
+    s->o.fieldObjectId = fieldObjectId;
+    s->o.level = level;
+    s->o.position = pos;
+    s->o.target = pos;
+    s->o.targetId = -1;
+    s->o.fieldLayoutId = layoutId;
+    put(sSlotCount);
+    return sSlotCount++;
+}
+
+/* Map.MapObject.State (JSON "state") to SusanooPlugin.State. */
+static int engine_state(int64_t mapState)
+{
+    switch (mapState) {
+    case 1: return ST_BUILDING;
+    case 2: return ST_UPGRADING;
+    case 3: return ST_REMOVING;
+    case 4: return ST_REPAIRING;
+    case 7: return ST_RESTORING;
+    default: return ST_IDLE;
+    }
+}
+
+static void warn(const char *message)
+{
+    if (sWarning) sWarning(message);
+}
+
+/* ---- entry points ---- */
+
+int SU_GetVersion(void) { return VERSION; }
+
+int SU_GetMinimumVersion(void) { return MIN_VERSION; }
+
+int SU_GetFrameRate(void) { return FRAME_RATE; }
+
+void SU_SetCallbacks(StringCallback error, StringCallback warning, UIntCallback sound, KeyValueCallback keyValue)
+{
+    sError = error;
+    sWarning = warning;
+    sSound = sound;
+    sKeyValue = keyValue;
+}
+
+/* FNV-1a 64 of the version string, as 16 hex digits. */
+void SU_GetHash(uint8_t *buffer, int bufferSize)
+{
+    static const char hex[] = "0123456789abcdef";
+    const char *v = "SusanooPlugin 32";
+    uint64_t h = 1469598103934665603ULL;
+    int i;
+    for (; *v; v++) h = (h ^ (uint8_t)*v) * 1099511628211ULL;
+    if (!buffer || bufferSize <= 0) return;
+    memset(buffer, 0, (size_t)bufferSize);
+    for (i = 0; i < 16 && i < bufferSize - 1; i++) buffer[i] = (uint8_t)hex[(h >> (60 - 4 * i)) & 0xf];
+}
+
+/* Category-2 master: keeps id, size and type of each master_field_object row. 0 on success. */
+int SU_LoadMaster(const char *master)
+{
+    const char *rows, *r;
+    int n = 0;
+    if (!master || *ws(master) != '{') return -1;
+    free(sMaster);
+    sMaster = NULL;
+    sMasterCount = 0;
+    rows = member(master, "master_field_object");
+    for (r = element(rows, 1); r; r = element(r, 0)) n++;
+    if (n == 0) return 0;
+    sMaster = calloc((size_t)n, sizeof(MasterRow));
+    if (!sMaster) return -1;
+    for (r = element(rows, 1); r; r = element(r, 0)) {
+        MasterRow *m = &sMaster[sMasterCount++];
+        m->id = (uint32_t)num(r, "id", 0);
+        m->size = (int)num(r, "size", 1);
+        m->type = (int)num(r, "type", 0);
+    }
+    return 0;
+}
+
+/* json: the player field JSON; its "map" holds width, height and the objects. Returns the count. */
+int SU_Init(const char *json, int bufferSize, MapObject *buffer, uint64_t playerId)
+{
+    const char *map = json ? member(json, "map") : NULL, *list, *o;
+    int i;
+    sSlotCount = 0;
+    sFrame = 0;
+    sBuffer = buffer;
+    sBufferSize = bufferSize;
+    sWidth = sHeight = DEFAULT_MAP_SIZE;
+    if (!map) map = json; /* a bare map object works too */
+    sWidth = (int)num(map, "width", DEFAULT_MAP_SIZE);
+    sHeight = (int)num(map, "height", DEFAULT_MAP_SIZE);
+    list = member(map, "objects");
+    if (!list) list = member(map, "static_field_object");
+    if (!list) warn("SU_Init: no map objects in json");
+    for (o = element(list, 1); o; o = element(o, 0)) {
+        Vector3 pos;
+        pos.x = (float)num(o, "x", 0);
+        pos.y = (float)num(o, "y", 0);
+        pos.z = 0;
+        if (add(playerId, TEAM_DEFENSE, (uint32_t)num(o, "master_field_object_id", 0),
+                (int)num(o, "field_object_level", 1), pos, engine_state(num(o, "state", 0)),
+                (uint64_t)num(o, "field_layout_id", 0)) < 0) {
+            warn("SU_Init: buffer full");
+            break;
+        }
+    }
+    for (i = sSlotCount; buffer && i < bufferSize; i++) put(i);
+    return sSlotCount;
+}
+
+void SU_Destroy(void)
+{
+    sSlotCount = 0;
+    sBuffer = NULL;
+    sBufferSize = 0;
+    sProjectiles = NULL;
+    sProjectileSize = 0;
+    sStock = NULL;
+    sStockSize = 0;
+    sFrame = 0;
+}
+
+void SU_Update(void)
+{
+    int i;
+    sFrame++;
+    for (i = 0; i < sSlotCount; i++) put(i);
+    for (i = 0; sProjectiles && i < sProjectileSize; i++) sProjectiles[i].id = -1;
+}
+
+void SU_GetStatus(Status *status)
+{
+    int i;
+    memset(status, 0, sizeof(*status));
+    status->frame = sFrame;
+    status->numObjects = sSlotCount;
+    for (i = 0; i < sSlotCount; i++) {
+        if (!sSlots[i].used) continue;
+        if (occupies(&sSlots[i])) status->numStaticObjects++;
+        if (type_of(sSlots[i].o.fieldObjectId) == OT_ALCHEMIST) status->numAlchemists++;
+    }
+    status->numIdleAlchemists = status->numAlchemists;
+}
+
+int SU_AddObject(uint64_t playerId, int team, uint32_t fieldObjectId, int level, Vector3 *position)
+{
+    return add(playerId, team, fieldObjectId, level, *position, ST_IDLE, 0);
+}
+
+int SU_GetGridState(int x, int y)
+{
+    int i = slot_at(x, y), state = 0;
+    if (i < 0) return 0;
+    if (type_of(sSlots[i].o.fieldObjectId) == OT_FENCE)
+        state |= sSlots[i].o.state >= ST_FLOATING_FIRST && sSlots[i].o.state <= ST_FLOATING_LAST ? GS_FLOATING_FENCE : GS_FENCE;
+    if (type_of(sSlots[i].o.fieldObjectId) != OT_NATURE) state |= GS_TERRITORY;
+    return state;
+}
+
+int SU_IsFence(int x, int y)
+{
+    return (SU_GetGridState(x, y) & GS_FENCE) != 0;
+}
+
+int SU_GetIdByPosition(Vector3 *position)
+{
+    int x = (int)position->x, y = (int)position->y, i;
+    for (i = sSlotCount - 1; i >= 0; i--)
+        if (sSlots[i].used && (int)sSlots[i].o.position.x == x && (int)sSlots[i].o.position.y == y) return i;
+    return slot_at(x, y);
+}
+
+int SU_SetState(int id, int state)
+{
+    Slot *s = slot(id);
+    if (!s) return -1;
+    s->o.state = state;
+    put(id);
+    return 0;
+}
+
+int SU_SetLevel(int id, int level)
+{
+    Slot *s = slot(id);
+    if (!s) return -1;
+    s->o.level = level;
+    put(id);
+    return 0;
+}
+
+int SU_SetViewState(int id, int viewState)
+{
+    Slot *s = slot(id);
+    if (!s) return -1;
+    s->viewState = viewState;
+    return 0;
+}
+
+int SU_MoveObject(int id, Vector3 *position)
+{
+    Slot *s = slot(id);
+    if (!s) return -1;
+    s->o.position = *position;
+    s->o.target = *position;
+    put(id);
+    return 0;
+}
+
+int SU_RemoveObject(int id)
+{
+    Slot *s = slot(id);
+    if (!s) return -1;
+    s->used = 0;
+    put(id);
+    return 0;
+}
+
+/* Is the size-n square whose highest cell is (x, y) inside the map and free? */
+static int square_free(int n, int x, int y)
+{
+    int i, j;
+    if (x - n + 1 < 0 || y - n + 1 < 0 || x >= sWidth || y >= sHeight) return 0;
+    for (i = 0; i < n; i++)
+        for (j = 0; j < n; j++)
+            if (slot_at(x - i, y - j) >= 0) return 0;
+    return 1;
+}
+
+/* Searches rings around position outward; takes the nearest free square of the first ring that has one. */
+int SU_FindClosestAvailablePosition(int size, Vector3 *position)
+{
+    int cx = (int)position->x, cy = (int)position->y, r, dx, dy;
+    int limit = (sWidth > sHeight ? sWidth : sHeight) * 2;
+    if (size < 1) size = 1;
+    for (r = 0; r <= limit; r++) {
+        int best = -1, bx = 0, by = 0;
+        for (dx = -r; dx <= r; dx++) {
+            for (dy = -r; dy <= r; dy++) {
+                if (abs(dx) != r && abs(dy) != r) continue;
+                if (square_free(size, cx + dx, cy + dy) && (best < 0 || dx * dx + dy * dy < best)) {
+                    best = dx * dx + dy * dy;
+                    bx = cx + dx;
+                    by = cy + dy;
+                }
+            }
+        }
+        if (best >= 0) {
+            position->x = (float)bx;
+            position->y = (float)by;
+            return 1;
+        }
+    }
+    return 0;
+}
+
+int SU_GetResourceStatus(int id, ResourceStatus *status)
+{
+    memset(status, 0, sizeof(*status));
+    return slot(id) ? 0 : -1;
+}
+
+void SU_SetProjectileBuffer(int bufferSize, ProjectileObject *buffer)
+{
+    int i;
+    sProjectiles = buffer;
+    sProjectileSize = buffer ? bufferSize : 0;
+    for (i = 0; i < sProjectileSize; i++) sProjectiles[i].id = -1;
+}
+
+int SU_SetStockUnitBuffer(uint64_t playerId, int bufferSize, StockUnit *buffer)
+{
+    (void)playerId;
+    sStock = buffer;
+    sStockSize = buffer ? bufferSize : 0;
+    return 0;
+}
+
+/* ---- battle, skills and decorations: this stand-in runs no battle, so there is nothing to report ---- */
+
+void SU_QuitBattle(void) {}
+
+void SU_Evacuate(void) {}
+
+int SU_IsPaused(void) { return 0; }
+
+int SU_IsValidProjectile(int id) { (void)id; return 0; }
+
+int SU_CanPlaceOffenseUnit(Vector3 *position) { (void)position; return 0; }
+
+int SU_HasUnionUnits(uint64_t playerId) { (void)playerId; return 0; }
+
+int SU_ReleaseUnionUnits(uint64_t playerId, Vector3 *position) { (void)playerId; (void)position; return -1; }
+
+int SU_ActivateLordSkill2(uint64_t playerId, uint32_t fieldObjectId) { (void)playerId; (void)fieldObjectId; return -1; }
+
+int SU_GetLordCharge(uint64_t playerId, uint32_t fieldObjectId, int level, int *charge, int *used)
+{
+    (void)playerId; (void)fieldObjectId; (void)level;
+    *charge = 0;
+    *used = 0;
+    return 3; /* LordStatus.NotInitialized */
+}
+
+int SU_GetActiveSkillStatus(int id, ActiveSkillStatus *status)
+{
+    (void)id;
+    memset(status, 0, sizeof(*status));
+    return -1;
+}
+
+int SU_GetPassiveSkillRadius(int id, float *radius) { (void)id; *radius = 0; return -1; }
+
+int SU_GetDrainPositionsSize(int targetId) { (void)targetId; return 0; }
+
+int SU_GetDrainPosition(int targetId, Vector3 *positions) { (void)targetId; (void)positions; return 0; }
+
+int SU_GetObjectSpeed(int targetId, float *attackSpeed, float *moveSpeed)
+{
+    *attackSpeed = 1;
+    *moveSpeed = 1;
+    return slot(targetId) ? 0 : -1;
+}
+
+int SU_Comment(uint64_t playerId, Vector3 *position, uint32_t commentId) { (void)playerId; (void)position; (void)commentId; return -1; }
+
+int SU_AddPointer(uint64_t playerId, Vector3 *position) { (void)playerId; (void)position; return -1; }
+
+int SU_GetDecorationStatusSize(void) { return 0; }
+
+int SU_GetDecorationStatus(DecorationObject *decorations) { (void)decorations; return 0; }
+
+int SU_AllocateAlchemist(int targetId) { (void)targetId; return -1; }
+
+int SU_FreeAlchemist(int alchemistId) { (void)alchemistId; return -1; }
+
+void SU_AddWorker(int random) { (void)random; }
+
+int SU_SetLord(int lordSquareId, uint32_t fieldObjectId, int level) { (void)lordSquareId; (void)fieldObjectId; (void)level; return -1; }
+
+int SU_UnsetLord(int lordSquareId) { (void)lordSquareId; return -1; }
+
+int SU_AddBuildingSoldier(uint32_t fieldObjectId, int level, Vector3 *position, int gateId)
+{
+    int id = add(0, TEAM_DEFENSE, fieldObjectId, level, *position, ST_IDLE, 0);
+    (void)gateId;
+    if (id >= 0) sSlots[id].buildingSoldier = 1;
+    return id;
+}
+
+/* Sends away the newest soldier of that kind standing in the base. */
+int SU_SendBuildingSoldier(uint32_t fieldObjectId)
+{
+    int i;
+    for (i = sSlotCount - 1; i >= 0; i--)
+        if (sSlots[i].used && sSlots[i].buildingSoldier && sSlots[i].o.fieldObjectId == fieldObjectId) return SU_RemoveObject(i);
+    return -1;
+}
