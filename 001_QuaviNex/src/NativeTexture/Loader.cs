@@ -46,9 +46,9 @@ namespace NativeTexture
             return header;
         }
 
-        public static bool Load(byte[] data, bool mipmap, out Container container)
+        public static bool Load(byte[] data, bool isLinear, out Container container)
         {
-            mipmap = false;
+            bool mipmap = false;
 
             int pos;
             var header = GetHeader(data, out pos);
