@@ -420,12 +420,17 @@ int SU_IsFence(int x, int y)
     return (SU_GetGridState(x, y) & GS_FENCE) != 0;
 }
 
+/* An object placed at that cell, else one covering it, else a unit standing there. */
 int SU_GetIdByPosition(Vector3 *position)
 {
-    int x = (int)position->x, y = (int)position->y, i;
-    for (i = sSlotCount - 1; i >= 0; i--)
-        if (sSlots[i].used && (int)sSlots[i].o.position.x == x && (int)sSlots[i].o.position.y == y) return i;
-    return slot_at(x, y);
+    int x = (int)position->x, y = (int)position->y, i, unit = -1;
+    for (i = sSlotCount - 1; i >= 0; i--) {
+        if (!sSlots[i].used || (int)sSlots[i].o.position.x != x || (int)sSlots[i].o.position.y != y) continue;
+        if (occupies(&sSlots[i])) return i;
+        if (unit < 0) unit = i;
+    }
+    i = slot_at(x, y);
+    return i >= 0 ? i : unit;
 }
 
 int SU_SetState(int id, int state)
