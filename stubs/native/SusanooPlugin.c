@@ -78,6 +78,8 @@ typedef void (*KeyValueCallback)(int32_t, const char *);
 typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; } Slot;
 typedef struct { uint32_t id; int size, type; } MasterRow;
 
+/* Kept only: this stand-in raises no errors, sounds or events. The C# side does not keep its
+   delegates alive, so calling them after a collection would not be safe anyway. */
 static StringCallback sError, sWarning;
 static UIntCallback sSound;
 static KeyValueCallback sKeyValue;
@@ -277,11 +279,6 @@ static int engine_state(int64_t mapState)
     }
 }
 
-static void warn(const char *message)
-{
-    if (sWarning) sWarning(message);
-}
-
 /* ---- entry points ---- */
 
 int SU_GetVersion(void) { return VERSION; }
@@ -343,13 +340,11 @@ int SU_Init(const char *json, int bufferSize, MapObject *buffer, uint64_t player
     sFrame = 0;
     sBuffer = buffer;
     sBufferSize = bufferSize;
-    sWidth = sHeight = DEFAULT_MAP_SIZE;
     if (!map) map = json; /* a bare map object works too */
     sWidth = (int)num(map, "width", DEFAULT_MAP_SIZE);
     sHeight = (int)num(map, "height", DEFAULT_MAP_SIZE);
     list = member(map, "objects");
     if (!list) list = member(map, "static_field_object");
-    if (!list) warn("SU_Init: no map objects in json");
     for (o = element(list, 1); o; o = element(o, 0)) {
         Vector3 pos;
         pos.x = (float)num(o, "x", 0);
@@ -357,10 +352,7 @@ int SU_Init(const char *json, int bufferSize, MapObject *buffer, uint64_t player
         pos.z = 0;
         if (add(playerId, TEAM_DEFENSE, (uint32_t)num(o, "master_field_object_id", 0),
                 (int)num(o, "field_object_level", 1), pos, engine_state(num(o, "state", 0)),
-                (uint64_t)num(o, "field_layout_id", 0)) < 0) {
-            warn("SU_Init: buffer full");
-            break;
-        }
+                (uint64_t)num(o, "field_layout_id", 0)) < 0) break;
     }
     for (i = sSlotCount; buffer && i < bufferSize; i++) put(i);
     return sSlotCount;
