@@ -13,8 +13,11 @@
 #define TEAM_DEFENSE 2
 /* SusanooPlugin.State */
 #define ST_IDLE 0
-#define ST_FLOATING_FIRST 16
-#define ST_FLOATING_LAST 19
+#define ST_SELECTED 15
+#define ST_FLOATING_CAN_PLACE 16
+#define ST_FLOATING_CANNOT_PLACE 17
+#define ST_FLOATING_BUTTON_CAN_PLACE 18
+#define ST_FLOATING_BUTTON_CANNOT_PLACE 19
 #define ST_BUILDING 22
 #define ST_UPGRADING 23
 #define ST_REMOVING 24
@@ -24,6 +27,10 @@
 #define GS_FENCE 0x1
 #define GS_FLOATING_FENCE 0x2
 #define GS_TERRITORY 0x4
+/* SusanooPlugin.ViewState */
+#define VS_SELECTED 1
+#define VS_CURSOR 2
+#define VS_CURSOR_WITH_BUTTON 3
 /* MasterFieldObject.ObjectType values the grid cares about */
 #define OT_FENCE 1
 #define OT_SOLDIER 6
@@ -207,11 +214,22 @@ static int type_of(uint32_t fieldObjectId)
     return m ? m->type : 0;
 }
 
+static int is_unit(const Slot *s)
+{
+    int t = type_of(s->o.fieldObjectId);
+    return t == OT_SOLDIER || t == OT_LORD || t == OT_WORKER || t == OT_ALCHEMIST;
+}
+
+/* An object under the placement cursor hovers: it takes no cells until it is put down. */
+static int floating(const Slot *s)
+{
+    return s->viewState == VS_CURSOR || s->viewState == VS_CURSOR_WITH_BUTTON;
+}
+
 /* Units walk about and take no cells. */
 static int occupies(const Slot *s)
 {
-    int t = type_of(s->o.fieldObjectId);
-    return s->used && t != OT_SOLDIER && t != OT_LORD && t != OT_WORKER && t != OT_ALCHEMIST;
+    return s->used && !is_unit(s) && !floating(s);
 }
 
 /* A size-n object at (x, y) covers x-n+1..x and y-n+1..y, as the client's Map does. */
@@ -234,11 +252,35 @@ static Slot *slot(int id)
     return id >= 0 && id < sSlotCount && sSlots[id].used ? &sSlots[id] : NULL;
 }
 
+/* Can the hovering object i be put down where it is: inside the map, on cells nothing takes? */
+static int can_place(int i)
+{
+    const Slot *s = &sSlots[i];
+    int px = (int)s->o.position.x, py = (int)s->o.position.y, n = size_of(s->o.fieldObjectId), x, y;
+    if (px - n + 1 < 0 || py - n + 1 < 0 || px >= sWidth || py >= sHeight) return 0;
+    for (x = px - n + 1; x <= px; x++)
+        for (y = py - n + 1; y <= py; y++)
+            if (slot_at(x, y) >= 0) return 0;
+    return 1;
+}
+
+/* The state reported for slot i: the view state (selected, under the cursor) shows over the stored one. */
+static int reported_state(int i)
+{
+    switch (sSlots[i].viewState) {
+    case VS_SELECTED: return ST_SELECTED;
+    case VS_CURSOR: return can_place(i) ? ST_FLOATING_CAN_PLACE : ST_FLOATING_CANNOT_PLACE;
+    case VS_CURSOR_WITH_BUTTON: return can_place(i) ? ST_FLOATING_BUTTON_CAN_PLACE : ST_FLOATING_BUTTON_CANNOT_PLACE;
+    default: return sSlots[i].o.state;
+    }
+}
+
 static void put(int i)
 {
     if (!sBuffer || i >= sBufferSize) return;
     if (sSlots[i].used) {
         sBuffer[i] = sSlots[i].o;
+        sBuffer[i].state = reported_state(i);
     } else {
         memset(&sBuffer[i], 0, sizeof(MapObject));
         sBuffer[i].id = -1;
@@ -399,11 +441,17 @@ int SU_AddObject(uint64_t playerId, int team, uint32_t fieldObjectId, int level,
 
 int SU_GetGridState(int x, int y)
 {
-    int i = slot_at(x, y), state = 0;
-    if (i < 0) return 0;
-    if (type_of(sSlots[i].o.fieldObjectId) == OT_FENCE)
-        state |= sSlots[i].o.state >= ST_FLOATING_FIRST && sSlots[i].o.state <= ST_FLOATING_LAST ? GS_FLOATING_FENCE : GS_FENCE;
-    if (type_of(sSlots[i].o.fieldObjectId) != OT_NATURE) state |= GS_TERRITORY;
+    int i, state = 0;
+    for (i = 0; i < sSlotCount; i++) {
+        const Slot *s = &sSlots[i];
+        if (!s->used || is_unit(s) || !covers(s, x, y)) continue;
+        if (floating(s)) {
+            if (type_of(s->o.fieldObjectId) == OT_FENCE) state |= GS_FLOATING_FENCE;
+            continue;
+        }
+        if (type_of(s->o.fieldObjectId) == OT_FENCE) state |= GS_FENCE;
+        if (type_of(s->o.fieldObjectId) != OT_NATURE) state |= GS_TERRITORY;
+    }
     return state;
 }
 
@@ -448,6 +496,7 @@ int SU_SetViewState(int id, int viewState)
     Slot *s = slot(id);
     if (!s) return -1;
     s->viewState = viewState;
+    put(id);
     return 0;
 }
 
