@@ -82,7 +82,7 @@ typedef void (*StringCallback)(const char *);
 typedef void (*UIntCallback)(uint32_t);
 typedef void (*KeyValueCallback)(int32_t, const char *);
 
-typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; } Slot;
+typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; int size, type; } Slot;
 typedef struct { uint32_t id; int size, type; } MasterRow;
 
 /* Kept only: this stand-in raises no errors, sounds or events. The C# side does not keep its
@@ -202,22 +202,17 @@ static const MasterRow *master_row(uint32_t id)
     return NULL;
 }
 
-static int size_of(uint32_t fieldObjectId)
+/* Size and type of the slot's object from the master (size 1, no type when the master lacks it). */
+static void classify(Slot *s)
 {
-    const MasterRow *m = master_row(fieldObjectId);
-    return m && m->size > 0 ? m->size : 1;
-}
-
-static int type_of(uint32_t fieldObjectId)
-{
-    const MasterRow *m = master_row(fieldObjectId);
-    return m ? m->type : 0;
+    const MasterRow *m = master_row(s->o.fieldObjectId);
+    s->size = m && m->size > 0 ? m->size : 1;
+    s->type = m ? m->type : 0;
 }
 
 static int is_unit(const Slot *s)
 {
-    int t = type_of(s->o.fieldObjectId);
-    return t == OT_SOLDIER || t == OT_LORD || t == OT_WORKER || t == OT_ALCHEMIST;
+    return s->type == OT_SOLDIER || s->type == OT_LORD || s->type == OT_WORKER || s->type == OT_ALCHEMIST;
 }
 
 /* An object under the placement cursor hovers: it takes no cells until it is put down. */
@@ -235,7 +230,7 @@ static int occupies(const Slot *s)
 /* A size-n object at (x, y) covers x-n+1..x and y-n+1..y, as the client's Map does. */
 static int covers(const Slot *s, int x, int y)
 {
-    int px = (int)s->o.position.x, py = (int)s->o.position.y, n = size_of(s->o.fieldObjectId);
+    int px = (int)s->o.position.x, py = (int)s->o.position.y, n = s->size;
     return x <= px && x > px - n && y <= py && y > py - n;
 }
 
@@ -256,7 +251,7 @@ static Slot *slot(int id)
 static int can_place(int i)
 {
     const Slot *s = &sSlots[i];
-    int px = (int)s->o.position.x, py = (int)s->o.position.y, n = size_of(s->o.fieldObjectId), x, y;
+    int px = (int)s->o.position.x, py = (int)s->o.position.y, n = s->size, x, y;
     if (px - n + 1 < 0 || py - n + 1 < 0 || px >= sWidth || py >= sHeight) return 0;
     for (x = px - n + 1; x <= px; x++)
         for (y = py - n + 1; y <= py; y++)
@@ -304,6 +299,7 @@ static int add(uint64_t playerId, int team, uint32_t fieldObjectId, int level, V
     s->o.target = pos;
     s->o.targetId = -1;
     s->o.fieldLayoutId = layoutId;
+    classify(s);
     put(sSlotCount);
     return sSlotCount++;
 }
@@ -361,15 +357,14 @@ int SU_LoadMaster(const char *master)
     sMasterCount = 0;
     rows = member(master, "master_field_object");
     for (r = element(rows, 1); r; r = element(r, 0)) n++;
-    if (n == 0) return 0;
-    sMaster = calloc((size_t)n, sizeof(MasterRow));
-    if (!sMaster) return -1;
-    for (r = element(rows, 1); r; r = element(r, 0)) {
+    if (n > 0 && !(sMaster = calloc((size_t)n, sizeof(MasterRow)))) return -1;
+    for (r = element(rows, 1); r && n > 0; r = element(r, 0)) {
         MasterRow *m = &sMaster[sMasterCount++];
         m->id = (uint32_t)num(r, "id", 0);
         m->size = (int)num(r, "size", 1);
         m->type = (int)num(r, "type", 0);
     }
+    for (n = 0; n < sSlotCount; n++) classify(&sSlots[n]);
     return 0;
 }
 
@@ -429,7 +424,7 @@ void SU_GetStatus(Status *status)
     for (i = 0; i < sSlotCount; i++) {
         if (!sSlots[i].used) continue;
         if (occupies(&sSlots[i])) status->numStaticObjects++;
-        if (type_of(sSlots[i].o.fieldObjectId) == OT_ALCHEMIST) status->numAlchemists++;
+        if (sSlots[i].type == OT_ALCHEMIST) status->numAlchemists++;
     }
     status->numIdleAlchemists = status->numAlchemists;
 }
@@ -446,11 +441,11 @@ int SU_GetGridState(int x, int y)
         const Slot *s = &sSlots[i];
         if (!s->used || is_unit(s) || !covers(s, x, y)) continue;
         if (floating(s)) {
-            if (type_of(s->o.fieldObjectId) == OT_FENCE) state |= GS_FLOATING_FENCE;
+            if (s->type == OT_FENCE) state |= GS_FLOATING_FENCE;
             continue;
         }
-        if (type_of(s->o.fieldObjectId) == OT_FENCE) state |= GS_FENCE;
-        if (type_of(s->o.fieldObjectId) != OT_NATURE) state |= GS_TERRITORY;
+        if (s->type == OT_FENCE) state |= GS_FENCE;
+        if (s->type != OT_NATURE) state |= GS_TERRITORY;
     }
     return state;
 }
