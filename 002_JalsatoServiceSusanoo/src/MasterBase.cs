@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
+using Jalsato.Ville.LitJson;
 
 namespace Jalsato.Service.Susanoo
 {
@@ -27,6 +28,50 @@ namespace Jalsato.Service.Susanoo
 
 		public virtual void OnLoad()
 		{
+		}
+
+		/// <summary>
+		/// Each row object becomes one E: a snake_case key sets the PascalCase property of the same
+		/// name (keys without a property are skipped), and "id" is the row's key. OnLoad runs last.
+		/// </summary>
+		public void Load(JsonData pData)
+		{
+			var rows = new Dictionary<K, E>();
+			for (int i = 0; i < pData.Count; i++) {
+				JsonData row = pData[i];
+				E e = new E();
+				K key = default(K);
+				foreach (string name in row.Keys) {
+					JsonData value = row[name];
+					if (value == null) {
+						continue;
+					}
+					string text = value.ToString();
+					if (name == "id") {
+						key = GetKey(text);
+					}
+					PropertyInfo p = typeof(E).GetProperty(ToPascalCase(name), BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+					MethodInfo setter = p == null ? null : p.GetSetMethod(true);
+					if (setter != null) {
+						setter.Invoke(e, new object[] { ToValue(p.PropertyType, text) });
+					}
+				}
+				rows[key] = e;
+			}
+			data = rows;
+			OnLoad();
+		}
+
+		private static object ToValue(Type t, string text)
+		{
+			if (t.IsEnum) {
+				long n;
+				if (long.TryParse(text, out n)) {
+					return Enum.ToObject(t, n);
+				}
+				return Enum.Parse(t, text);
+			}
+			return Convert.ChangeType(text, t, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		private static string ToPascalCase(string s)

@@ -17,6 +17,16 @@ namespace Jalsato.Service.Susanoo
 		/// マスター読み込み完了ステップ(経過を調べるため)
 		/// </summary>
 		public static int CurrentLoadAllStep = 0;
+
+		/// <summary>
+		/// Master categories as the server numbers them.
+		/// </summary>
+		public static class Categories
+		{
+			public const int Fields = 2;
+			public const int Shop = 3;
+			public const int Assets = SusanooConstants.MASTER_CATEGORY_ASSET;
+		}
 		
 		/// <summary>
 		/// バックグラウンドスレッドで発生した例外.

@@ -463,6 +463,19 @@ namespace Jalsato.Service.Susanoo
         /// </summary>
         public const uint UNKNOWN_ERROR                              = 180000000;
 
+		/// <summary>
+		/// Texts of the start-up gates, shown before the text master is loaded (the local JSON file
+		/// holds them).
+		/// </summary>
+		public static class TEXT_ID
+		{
+			public const uint COMMON_CAPTION                              = 111000100;
+			public const uint GGL_LOGIN_ERROR                             = 111000004;
+			public const uint CLIENT_VERSION_ERROR_DOWNLOAD_THE_LATEST    = DOWNLOAD_NEW_APP;
+			public const uint CONNECTING_TO_BATTLE                        = STILL_WHILE_BATTLE;
+			public const uint GAME_DATA_ERROR_DETAIL                      = RTS_INITIALIZE_FAILED;
+		}
+
 		/// <summary> "__EMPTY__" code change in empty string </summary>
 		static string EMPTY = "__EMPTY__";
 		
