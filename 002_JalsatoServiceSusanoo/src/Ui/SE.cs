@@ -1,0 +1,10 @@
+namespace Jalsato.Service.Susanoo.Ui
+{
+	/// <summary>
+	/// Sound ids of the UI effects.
+	/// </summary>
+	public enum SE : uint
+	{
+		TAP = 91,
+	}
+}
