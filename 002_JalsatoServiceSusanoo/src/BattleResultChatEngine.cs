@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Jalsato.Service.Susanoo.Ui;
-using Jalsato.Service.Susanoo.UserData.Data;
+using LobbyChat = Jalsato.Service.Susanoo.UserData.Data.LobbyChat;
 using ChatData = Jalsato.Service.Susanoo.Ui.UnionChat.ChatData;
 
 namespace Jalsato.Service.Susanoo {

@@ -13,8 +13,7 @@ using Jalsato.Service.Susanoo.Ui;
 
 using Error = Jalsato.Service.Susanoo.UserData.Data.Error;
 using PlayerRune = Jalsato.Service.Susanoo.UserData.Player.Rune;
-using Jalsato.Service.Susanoo.UserData.Map;
-using Jalsato.Service.Susanoo.UserData.Player;
+using MapObject = Jalsato.Service.Susanoo.UserData.Map.MapObject;
 using Jalsato.Service.Susanoo.UserData.Notification;
 
 namespace Jalsato.Service.Susanoo

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using Jalsato.Ville;
-using SusanooPlugin;
+using ViewState = Jalsato.Service.Susanoo.SusanooPlugin.ViewState;
 
 using Jalsato.Service.Susanoo.Ui;
 using Jalsato.Service.Susanoo.UserData;
-using Jalsato.Service.Susanoo.UserData.Map;
-using Jalsato.Service.Susanoo.UserData.Player;
+using MapObject = Jalsato.Service.Susanoo.UserData.Map.MapObject;
+using Rune = Jalsato.Service.Susanoo.UserData.Player.Rune;
 using System.Linq;
 using Jalsato.Service.Susanoo.UserData.Product;
 using Error = Jalsato.Service.Susanoo.UserData.Data.Error;

@@ -1,5 +1,3 @@
-using Jalsato.Service.Susanoo.Battle.Action;
-using Jalsato.Service.Susanoo.Battle.Field;
 using Jalsato.Service.Susanoo.Map;
 using Jalsato.Service.Susanoo.Ui;
 using Jalsato.Ville;

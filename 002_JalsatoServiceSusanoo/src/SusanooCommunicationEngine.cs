@@ -10,7 +10,7 @@ using UnityEngine;
 
 namespace Jalsato.Service.Susanoo
 {
-	using RtsClient;
+	using RtsResponse = RtsClient.RtsResponse;
 
 	/// <summary>
 	/// 通信エンジンコンポーネント

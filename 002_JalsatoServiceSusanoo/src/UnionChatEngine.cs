@@ -1,8 +1,9 @@
-using Jalsato.Service.Susanoo.ServerAPI.Union;
-using Jalsato.Service.Susanoo.UserData.Data;
-using Jalsato.Service.Susanoo.UserData.Map;
+using Unit = Jalsato.Service.Susanoo.ServerAPI.Union.Unit;
+using ChatData = Jalsato.Service.Susanoo.UserData.Data.ChatData;
+using UnionChatData = Jalsato.Service.Susanoo.UserData.Data.UnionChatData;
+using ReinforcementData = Jalsato.Service.Susanoo.UserData.Data.ReinforcementData;
 using Jalsato.Service.Susanoo.Ui;
-using Jalsato.Service.Susanoo.Ui.MyUnion;
+using UnionInfo = Jalsato.Service.Susanoo.Ui.MyUnion.UnionInfo;
 using UnityEngine;
 
 namespace Jalsato.Service.Susanoo {

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
-using SusanooPlugin;
-using Jalsato.Service.Susanoo.UserData.Map;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
+using Animation = Jalsato.Service.Susanoo.SusanooPlugin.Animation;
 using ImprovementState = Jalsato.Service.Susanoo.UserData.Map.MapObject.State;
 
 namespace Jalsato.Service.Susanoo.Map

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
-using SusanooPlugin;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
+using Animation = Jalsato.Service.Susanoo.SusanooPlugin.Animation;
 
 namespace Jalsato.Service.Susanoo.Map
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using SusanooPlugin;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
 
 namespace Jalsato.Service.Susanoo.Map
 {

@@ -1,4 +1,7 @@
-using SusanooPlugin;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
+using ActiveSkillStatus = Jalsato.Service.Susanoo.SusanooPlugin.ActiveSkillStatus;
+using Animation = Jalsato.Service.Susanoo.SusanooPlugin.Animation;
+using Color = Jalsato.Service.Susanoo.SusanooPlugin.Color;
 using Jalsato.Ville;
 using Jalsato.Service.Altair;
 using Jalsato.Service.Eden;

@@ -1,4 +1,4 @@
-using SusanooPlugin;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
 using Jalsato.Ville;
 
 namespace Jalsato.Service.Susanoo.Map

@@ -6,7 +6,7 @@
 
 using System.Collections.Generic;
 using Jalsato.Ville.LwfMesh;
-using SusanooPlugin;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
 using Jalsato.Ville;
 using Jalsato.Ville.LitJson;
 

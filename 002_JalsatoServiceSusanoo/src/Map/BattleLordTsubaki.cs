@@ -1,4 +1,5 @@
-using SusanooPlugin;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
+using ActiveSkillStatus = Jalsato.Service.Susanoo.SusanooPlugin.ActiveSkillStatus;
 
 namespace Jalsato.Service.Susanoo.Map
 {

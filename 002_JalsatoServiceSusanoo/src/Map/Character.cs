@@ -1,9 +1,10 @@
 using UnityEngine;
 using System;
 using Jalsato.Ville;
-using SusanooPlugin;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
+using State = Jalsato.Service.Susanoo.SusanooPlugin.State;
 using Jalsato.Service.Eden;
-using Animation = SusanooPlugin.Animation;
+using Animation = Jalsato.Service.Susanoo.SusanooPlugin.Animation;
 
 namespace Jalsato.Service.Susanoo.Map
 {

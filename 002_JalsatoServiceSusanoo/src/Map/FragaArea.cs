@@ -1,7 +1,6 @@
 using UnityEngine;
-using SusanooPlugin;
-using ActiveSkillStatus = SusanooPlugin.ActiveSkillStatus;
-using GeneralCooldownStatus = SusanooPlugin.GeneralCooldownStatus;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
+using ActiveSkillStatus = Jalsato.Service.Susanoo.SusanooPlugin.ActiveSkillStatus;
 
 namespace Jalsato.Service.Susanoo.Map
 {

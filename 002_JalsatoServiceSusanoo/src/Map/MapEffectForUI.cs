@@ -1,6 +1,6 @@
 using Jalsato.Ville;
 using Jalsato.Service.Eden;
-using Jalsato.Service.Susanoo.UserData.Map;
+using MapObject = Jalsato.Service.Susanoo.UserData.Map.MapObject;
 using System.Collections.Generic;
 using UnityEngine;
 

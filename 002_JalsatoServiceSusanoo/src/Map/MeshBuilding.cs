@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using SusanooPlugin;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
 using Jalsato.Ville;
 using Jalsato.Ville.LwfMesh;
 

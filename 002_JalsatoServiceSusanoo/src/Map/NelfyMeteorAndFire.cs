@@ -1,7 +1,5 @@
 using UnityEngine;
-using SusanooPlugin;
-using ActiveSkillStatus = SusanooPlugin.ActiveSkillStatus;
-using GeneralCooldownStatus = SusanooPlugin.GeneralCooldownStatus;
+using ActiveSkillStatus = Jalsato.Service.Susanoo.SusanooPlugin.ActiveSkillStatus;
 
 namespace Jalsato.Service.Susanoo.Map
 {

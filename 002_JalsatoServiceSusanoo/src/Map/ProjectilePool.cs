@@ -6,7 +6,6 @@
 
 using System.Collections.Generic;
 using Jalsato.Ville.LwfMesh;
-using SusanooPlugin;
 using Jalsato.Ville;
 using Jalsato.Ville.LitJson;
 

@@ -1,4 +1,4 @@
-using SusanooPlugin;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
 
 namespace Jalsato.Service.Susanoo.Map
 {

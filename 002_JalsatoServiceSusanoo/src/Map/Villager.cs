@@ -1,6 +1,6 @@
 using UnityEngine;
 using Jalsato.Ville;
-using SusanooPlugin;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
 
 namespace Jalsato.Service.Susanoo.Map
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Jalsato;
-using Jalsato.Service.Susanoo.UserData.Map;
+using MapObject = Jalsato.Service.Susanoo.UserData.Map.MapObject;
 
 ////
 //// Susano'o Client API classes for PlayerFieldObjectLayoutMove

@@ -1,5 +1,5 @@
 using Jalsato;
-using Jalsato.Service.Susanoo.UserData.Player;
+using Rune = Jalsato.Service.Susanoo.UserData.Player.Rune;
 
 ////
 //// Susano'o Client API classes for PlayerFieldRuneSet

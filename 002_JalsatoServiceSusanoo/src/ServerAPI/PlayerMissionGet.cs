@@ -1,5 +1,4 @@
 using Jalsato;
-using Jalsato.Service.Susanoo.UserData.Player;
 
 ////
 //// Susano'o Client API classes for PlayerMissionGet

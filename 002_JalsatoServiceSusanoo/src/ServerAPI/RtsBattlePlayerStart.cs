@@ -3,8 +3,7 @@ using Jalsato.Ville.LitJson;
 namespace Jalsato.Service.Susanoo.ServerAPI
 {
 	using System;
-	using Jalsato.Service.Susanoo.LocalData;
-	using RtsClient;
+	using RtsResponse = RtsClient.RtsResponse;
 
 	public class RtsBattlePlayerStart : BattlePlayerStart, IRtsCommand
 	{
@@ -29,8 +28,8 @@ namespace Jalsato.Service.Susanoo.ServerAPI
 				// to failure. The casts assume both keys hold integers.
 				RtsResponse response = new RtsResponse
 					{
-						status = (RtsResponse.RtsStatus)(((int)respJson["status"] == (int)RtsResponse.RtsStatus.Status_Success)
-					     && ((int)respJson["code"] == (int)RtsResponse.Error.Empty) ? RtsResponse.RtsStatus.Status_Success : RtsResponse.RtsStatus.Status_Fail)
+						status = (((int)respJson["status"] == 1)
+					     && ((int)respJson["code"] == 0) ? 1 : 0)
 				};
 				this.onReceive (this, response);
 			};

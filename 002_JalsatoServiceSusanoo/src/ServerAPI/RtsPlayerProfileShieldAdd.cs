@@ -1,4 +1,4 @@
-using RtsClient;
+using PlayerShieldAddResponse = Jalsato.Service.Susanoo.RtsClient.PlayerShieldAddResponse;
 
 namespace Jalsato.Service.Susanoo.ServerAPI
 {
@@ -11,7 +11,7 @@ namespace Jalsato.Service.Susanoo.ServerAPI
 			// successful replies.
 			Rts.SharedInstance().RtsMain.OnReceivedPlayerShieldAdd = (PlayerShieldAddResponse response) =>
 			{
-				if(response.status != RtsResponse.RtsStatus.Status_Success)
+				if(response.status != 1)
 				{
 					throw new SusanooException (MasterText.GetText(111000000u), true);
 				}

@@ -1,6 +1,6 @@
 namespace Jalsato.Service.Susanoo.ServerAPI
 {
-	using RtsClient;
+	using UnionCreateResponse = RtsClient.UnionCreateResponse;
 
 	public class RtsUnionAdd : UnionAdd, IRtsCommand
 	{

@@ -1,7 +1,6 @@
 namespace Jalsato.Service.Susanoo.ServerAPI
 {
-	using RtsClient;
-	using Jalsato.Service.Susanoo.LocalData;
+	using UnionLeaveResponse = RtsClient.UnionLeaveResponse;
 	
 	public class RtsUnionLeave : UnionLeave, IRtsCommand
 	{

@@ -1,7 +1,6 @@
 namespace Jalsato.Service.Susanoo.ServerAPI
 {
-	using RtsClient;
-	using Jalsato.Service.Susanoo.LocalData;
+	using UnionMemberKickResponse = RtsClient.UnionMemberKickResponse;
 	
 	public class RtsUnionMemberKick : UnionMemberKick, IRtsCommand
 	{

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Jalsato.Service.Eden;
 using Jalsato.Service.Susanoo.UserData;
-using Jalsato.Service.Susanoo.UserData.Map;
+using MapObject = Jalsato.Service.Susanoo.UserData.Map.MapObject;
 using UnityEngine;
 
 namespace Jalsato.Service.Susanoo.Tutorial

@@ -1,7 +1,7 @@
 namespace Jalsato.Service.Susanoo.Tutorial
 {
 	using Jalsato.Service.Susanoo.Ui;
-	using Jalsato.Service.Susanoo.UserData.Tutorial;
+	using Scene = Jalsato.Service.Susanoo.UserData.Tutorial.Scene;
 	using System.Collections.Generic;
 
 	public sealed class OpeningMovie : TutorialBase

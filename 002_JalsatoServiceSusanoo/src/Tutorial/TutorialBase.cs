@@ -1,6 +1,6 @@
 namespace Jalsato.Service.Susanoo.Tutorial
 {
-	using Jalsato.Service.Susanoo.UserData.Tutorial;
+	using Scene = Jalsato.Service.Susanoo.UserData.Tutorial.Scene;
 	using System.Collections.Generic;
 
 	public abstract class TutorialBase

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MyUnion;
 using MovieClipLWFCommon;
 
 namespace Jalsato.Service.Susanoo.Ui{

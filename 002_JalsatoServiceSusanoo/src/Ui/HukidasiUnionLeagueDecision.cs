@@ -1,7 +1,6 @@
 using UnityEngine;
 using TweenLWF;
 
-using MyUnion;
 
 
 namespace Jalsato.Service.Susanoo.Ui{

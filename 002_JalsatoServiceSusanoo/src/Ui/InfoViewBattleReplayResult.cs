@@ -1,4 +1,3 @@
-using Game;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

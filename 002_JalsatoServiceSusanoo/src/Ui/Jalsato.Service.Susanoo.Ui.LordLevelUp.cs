@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using LWF;
-using Message;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

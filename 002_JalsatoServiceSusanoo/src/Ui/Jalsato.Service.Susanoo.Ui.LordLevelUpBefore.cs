@@ -1,6 +1,5 @@
 using UnityEngine;
 using LWF;
-using Message;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

@@ -1,5 +1,4 @@
 using LWF;
-using Message;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

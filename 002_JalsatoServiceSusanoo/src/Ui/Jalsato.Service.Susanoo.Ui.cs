@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Jalsato.Service.Susanoo.UserData;
 using Jalsato.Service.Susanoo.Data;
-using Jalsato.Service.Susanoo.UserData.Player;
+using Rune = Jalsato.Service.Susanoo.UserData.Player.Rune;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

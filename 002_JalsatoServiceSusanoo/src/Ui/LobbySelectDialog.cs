@@ -1,6 +1,5 @@
 using LWF;
 using TweenLWF;
-using TweenLWF.Tween.Easing;
 using UnityEngine;
 
 namespace Jalsato.Service.Susanoo.Ui
@@ -96,7 +95,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				.ScaleY( this._mcScale )
 				.Duration( 6 )
 				.Delay( 1 )
-				.SetEasing( Back.Out )
+				.SetEasing( TweenLWF.Tween.Easing.Back.Out )
 				.Start();
 		}
 		

@@ -1,7 +1,6 @@
 using System;
 using LWF;
 using TweenLWF;
-using TweenLWF.Tween.Easing;
 using Jalsato.Service.Susanoo.Tutorial;
 
 namespace Jalsato.Service.Susanoo.Ui
@@ -189,7 +188,7 @@ namespace Jalsato.Service.Susanoo.Ui
 
 			// Six-frame Back.Out pop-in after a one-frame delay; the effect is added only after it
 			// completes.
-			LWFTween.AddTween(tweenTarget: mc).Alpha(finalValue: 1.0f).ScaleX(finalValue: _mcScale).ScaleY(finalValue: _mcScale).Duration(frame: 6).Delay(frame: 1).SetEasing(easeFunction: Back.Out).OnComplete((Action<Movie>)((__) =>
+			LWFTween.AddTween(tweenTarget: mc).Alpha(finalValue: 1.0f).ScaleX(finalValue: _mcScale).ScaleY(finalValue: _mcScale).Duration(frame: 6).Delay(frame: 1).SetEasing(easeFunction: TweenLWF.Tween.Easing.Back.Out).OnComplete((Action<Movie>)((__) =>
 			{
 				_addEffect();
 			})).Start();

@@ -1,6 +1,5 @@
 using UnityEngine;
 using TweenLWF;
-using TweenLWF.Tween.Easing;
 
 namespace Jalsato.Service.Susanoo.Ui
 {
@@ -151,7 +150,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				.ScaleY(this._mcScale)
 				.Duration(6)
 				.Delay(1)
-				.SetEasing(Back.Out)
+				.SetEasing(TweenLWF.Tween.Easing.Back.Out)
 				.Start();
 		}
 		private void _close()

@@ -2,7 +2,6 @@ using UnityEngine;
 using LWFProxy = LWF.LWF;
 namespace Jalsato.Service.Susanoo.Ui
 {
-	using Jalsato.Service.Susanoo.UserData.Data;
 	
 	/// <summary>
 	/// One reusable row. initialize runs again each time the unit is recycled, so every setter

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalsato.Service.Susanoo.UserData.Data;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

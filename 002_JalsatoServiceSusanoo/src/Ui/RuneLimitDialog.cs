@@ -1,6 +1,5 @@
 using UnityEngine;
 using TweenLWF;
-using TweenLWF.Tween;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

@@ -3,8 +3,8 @@ using System;
 using UnityEngine;
 using Jalsato;
 using Jalsato.Service.Susanoo.UserData;
-using Jalsato.Service.Susanoo.UserData.Data;
-using Jalsato.Service.Susanoo.UserData.Map;
+using Error = Jalsato.Service.Susanoo.UserData.Data.Error;
+using MapObject = Jalsato.Service.Susanoo.UserData.Map.MapObject;
 using Jalsato.Service.Susanoo.UserData.Logic;
 using Jalsato.Service.Susanoo.UserData.Production;
 

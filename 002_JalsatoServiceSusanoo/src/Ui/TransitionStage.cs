@@ -2,7 +2,6 @@ namespace Jalsato.Service.Susanoo.Ui
 {
 	using Jalsato.Ville;
 	using LWF;
-	using Ui;
 
 	/// <summary>
 	/// Plays a transition in three phases driven by LWF frame events: "start", then the loop

@@ -1,7 +1,6 @@
 namespace Jalsato.Service.Susanoo.Ui
 {
 	using LWF;
-	using Ui;
 
 	/// <summary>
 	/// Event type names dispatched by the transition views. ON_END is also sent by

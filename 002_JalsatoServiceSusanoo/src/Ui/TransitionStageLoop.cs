@@ -1,7 +1,6 @@
 namespace Jalsato.Service.Susanoo.Ui
 {
 	using LWF;
-	using Ui;
 
 	/// <summary>
 	/// A transition without a start phase. It is built hidden, stopped and already centred. Play

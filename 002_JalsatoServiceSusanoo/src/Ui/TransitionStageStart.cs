@@ -3,7 +3,6 @@ using UnityEngine;
 namespace Jalsato.Service.Susanoo.Ui
 {
 	using LWF;
-	using Ui;
 
 	/// <summary>
 	/// Start phase only. Its start event dispatches TransitionStageEvent.ON_LOOP, so listeners

@@ -1,9 +1,8 @@
 using Bridafen.Ui;
 using Jalsato.Service.Susanoo.UserData;
-using Jalsato.Service.Susanoo.UserData.Data;
+using RuneRarity = Jalsato.Service.Susanoo.UserData.Data.RuneRarity;
 using Jalsato.Ville;
 using LWF;
-using Ui;
 using UnityEngine;
 using TweenLWF;
 

@@ -1,7 +1,6 @@
 using Jalsato.Service.Susanoo.UserData;
 using Jalsato.Ville;
 using LWF;
-using Ui;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

@@ -1,7 +1,6 @@
 using System;
 using LWF;
 using TweenLWF;
-using TweenLWF.Tween.Easing;
 using Jalsato.Service.Susanoo.Tutorial;
 using Jalsato.Service.Susanoo.Tweens;
 
@@ -241,7 +240,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				LWFTween.AddTween(self._charaRight)
 					.X(x)
 					.Duration(6)
-					.SetEasing(Quadratic.Out)
+					.SetEasing(TweenLWF.Tween.Easing.Quadratic.Out)
 					.OnComplete((__)=>{
 						
 						self.mc.AttachMovie(self.LINKAGE_HUKIDASI_R, "hukidasiR", -1, false, 
@@ -302,7 +301,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				LWFTween.AddTween(this._charaRight)
 					.X(this._width + 10)
 					.Duration(6)
-					.SetEasing(Quadratic.Out)
+					.SetEasing(TweenLWF.Tween.Easing.Quadratic.Out)
 					.OnComplete((__)=>{
 						self.mc.DetachMovie("charaR");
 						self._charaRight = null;
@@ -350,7 +349,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				LWFTween.AddTween(self._charaLeft)
 					.X(W_CL)
 					.Duration(6)
-					.SetEasing(Quadratic.Out)
+					.SetEasing(TweenLWF.Tween.Easing.Quadratic.Out)
 					.OnComplete((__)=>{
 						self.mc.AttachMovie(self.LINKAGE_HUKIDASI_L, "hukidasiL", -1, false, 
 						null,
@@ -400,7 +399,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				LWFTween.AddTween(this._charaLeft)
 					.X(-395)
 					.Duration(6)
-					.SetEasing(Quadratic.Out)
+					.SetEasing(TweenLWF.Tween.Easing.Quadratic.Out)
 					.OnComplete((__)=>{
 						self.mc.DetachMovie("charaL");
 						self._charaLeft = null;

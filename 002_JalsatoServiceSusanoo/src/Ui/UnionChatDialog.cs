@@ -5,7 +5,6 @@ using Jalsato.Service.Susanoo.CV;
 using Jalsato.Unity;
 using Jalsato.Unity.Cv.Lwf;
 using TweenLWF;
-using TweenLWF.Tween;
 using UnityEngine;
 
 namespace Jalsato.Service.Susanoo.Ui
@@ -179,7 +178,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			// anim
 			mc.Visible = true;
 			LWFTween.AddTween (mc).Alpha (1f)
-				.ScaleX (_mcScale).ScaleY(_mcScale).Duration (6).Delay (1).SetEasing (Easing.Back.Out).Start ();
+				.ScaleX (_mcScale).ScaleY(_mcScale).Duration (6).Delay (1).SetEasing (Tween.Easing.Back.Out).Start ();
 		}
 
 		/// <summary>

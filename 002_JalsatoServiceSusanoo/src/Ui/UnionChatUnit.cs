@@ -7,7 +7,6 @@ using Jalsato.Service.Susanoo.CV;
 using Jalsato.Unity;
 using Jalsato.Unity.Cv.Lwf;
 using TweenLWF;
-using TweenLWF.Tween;
 using UnityEngine;
 
 namespace Jalsato.Service.Susanoo.Ui

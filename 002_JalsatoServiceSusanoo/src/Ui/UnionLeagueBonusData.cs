@@ -1,6 +1,5 @@
 using Jalsato.Service.Susanoo.Models;
 using UnityEngine;
-using MyUnion;
 
 
 

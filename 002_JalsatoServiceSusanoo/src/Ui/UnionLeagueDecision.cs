@@ -1,6 +1,5 @@
 using UnityEngine;
 using TweenLWF;
-using MyUnion;
 
 using Jalsato.Service.Susanoo.Models;
 using Jalsato.Service.Susanoo.Ui;

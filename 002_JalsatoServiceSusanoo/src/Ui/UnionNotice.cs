@@ -1,6 +1,5 @@
 using System;
 using LWF;
-using Jalsato.Service.Susanoo.UserData.Player;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MyUnion;
 
 namespace Jalsato.Service.Susanoo.Ui{
     /// <summary>

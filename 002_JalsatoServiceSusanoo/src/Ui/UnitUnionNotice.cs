@@ -1,6 +1,6 @@
 using System;
 using LWF;
-using Jalsato.Service.Susanoo.UserData.Player;
+using UnionNotification = Jalsato.Service.Susanoo.UserData.Player.UnionNotification;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

@@ -2,7 +2,6 @@ using System;
 using Jalsato.Ville.LitJson;
 using Jalsato.Service.Susanoo.ServerAPI;
 using Jalsato.Service.Susanoo.Ui;
-using Jalsato.Service.Susanoo.Ui.UnionChat;
 
 namespace Jalsato.Service.Susanoo.UserData {
 	public partial class Data {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Jalsato.Service.Susanoo.ServerAPI;
-using Jalsato.Service.Susanoo.Ui.Tutorial;
 using RequestType = Jalsato.Service.Susanoo.ServerAPI.WarRequest.RequestType;
 using Jalsato.Service.Susanoo.Ui.War.Select;
 using Jalsato.Service.Susanoo.Ui.War.Scout;
@@ -13,13 +12,9 @@ using Jalsato.Service.Susanoo.Ui.War.Cutscene;
 using Jalsato.Service.Susanoo.Ui.MyGoods;
 using Jalsato.Service.Susanoo.Ui.UserData;
 using Jalsato.Service.Susanoo.Ui.List;
-using Jalsato.Service.Susanoo.Map.Building;
 using Jalsato.Service.Susanoo.Ui.Quest3;
 using Jalsato.Service.Susanoo.Ui.Training;
 using Jalsato.Service.Susanoo.Ui.UnitFormation;
-using Jalsato.Service.Susanoo.Ui.MyUnion;
-using Jalsato.Service.Susanoo.Ui.UnionCreate;
-using Jalsato.Service.Susanoo.Ui.UnionJoin;
 using Jalsato.Service.Susanoo.Ui.UnitPerformance;
 
 namespace Jalsato.Service.Susanoo.UserData

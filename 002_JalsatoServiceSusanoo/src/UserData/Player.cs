@@ -14,8 +14,11 @@ using Jalsato.Service.Susanoo.ServerAPI.Drawer;
 using Jalsato.Service.Susanoo.ServerAPI.Lobby;
 using Jalsato.Service.Susanoo.ServerAPI.ShieldIris;
 using Jalsato.Service.Susanoo.Soldier;
-using Jalsato.Service.Susanoo.ServerAPI.Mission;
-using Jalsato.Service.Susanoo.ServerAPI.Union;
+using Member = Jalsato.Service.Susanoo.ServerAPI.Union.Member;
+using RequiredTrophy = Jalsato.Service.Susanoo.ServerAPI.Union.RequiredTrophy;
+using TalkType = Jalsato.Service.Susanoo.ServerAPI.Union.TalkType;
+using StyleType = Jalsato.Service.Susanoo.ServerAPI.Union.StyleType;
+using QualifyType = Jalsato.Service.Susanoo.ServerAPI.Union.QualifyType;
 
 namespace Jalsato.Service.Susanoo.UserData
 {
