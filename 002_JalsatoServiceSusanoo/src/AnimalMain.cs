@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LWF;
-using LWFUnity;
 using UnityEngine;
 using Jalsato.Service.Susanoo;
 using Jalsato.Service.Susanoo.Ui;

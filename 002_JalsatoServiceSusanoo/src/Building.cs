@@ -8,12 +8,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using Jalsato.Service.Eden;
 using Jalsato.Service.Susanoo.Map;
-using Jalsato.Service.Susanoo.Service.Union;
 using Jalsato.Service.Susanoo.Tutorial;
 using Jalsato.Service.Susanoo.UserData;
 using MapObject = Jalsato.Service.Susanoo.UserData.Map.MapObject;
 using UnionNotification = Jalsato.Service.Susanoo.UserData.Player.UnionNotification;
-using Jalsato.Service.Susanoo.Monetization;
 using Event = Jalsato.Service.Susanoo.Tutorial.Event;
 
 namespace Jalsato.Service.Susanoo {

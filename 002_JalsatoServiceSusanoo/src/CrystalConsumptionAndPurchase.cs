@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Jalsato.Ville;
-using Jalsato.FacebookSdk;
-using Jalsato.Ubs;
-using Jalsato.Operate.TaskExecution;
 using QuaviNex;
 using System;
 using Jalsato.Service.Susanoo.Ui;

@@ -3,9 +3,7 @@ using UnityEngine;
 using Jalsato.Ville;
 
 using Jalsato.Service.Susanoo.Map;
-using Jalsato.Service.Susanoo.PreBuiltLibs.IgnoreOption;
 using Jalsato.Service.Susanoo.UserData;
-using Jalsato.Service.Susanoo.Utility;
 
 namespace Jalsato.Service.Susanoo{
 	/// <summary>

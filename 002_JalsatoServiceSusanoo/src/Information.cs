@@ -14,7 +14,6 @@ using Jalsato.Service.Susanoo.Ui;
 using Error = Jalsato.Service.Susanoo.UserData.Data.Error;
 using PlayerRune = Jalsato.Service.Susanoo.UserData.Player.Rune;
 using MapObject = Jalsato.Service.Susanoo.UserData.Map.MapObject;
-using Jalsato.Service.Susanoo.UserData.Notification;
 
 namespace Jalsato.Service.Susanoo
 {

@@ -10,9 +10,7 @@ using Jalsato.Service.Susanoo.UserData;
 using MapObject = Jalsato.Service.Susanoo.UserData.Map.MapObject;
 using Rune = Jalsato.Service.Susanoo.UserData.Player.Rune;
 using System.Linq;
-using Jalsato.Service.Susanoo.UserData.Product;
 using Error = Jalsato.Service.Susanoo.UserData.Data.Error;
-using Jalsato.Service.Susanoo.UserData.Union;
 
 namespace Jalsato.Service.Susanoo {
 

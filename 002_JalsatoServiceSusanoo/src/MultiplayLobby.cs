@@ -2,7 +2,6 @@ using Jalsato.Ville;
 using Jalsato.Service.Susanoo;
 using Jalsato.Service.Susanoo.Ui;
 using System.Text.RegularExpressions;
-using ExtensionMethods;
 using UnityEngine;
 
 namespace Jalsato.Service.Susanoo

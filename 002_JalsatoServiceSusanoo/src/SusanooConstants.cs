@@ -1,5 +1,4 @@
 using UnityEngine;
-using Jalsato.FacebookSdk;
 
 namespace Jalsato.Service.Susanoo
 {

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Jalsato.Ville;
-using Jalsato.Service.Susanoo.Net;
 using Jalsato.Service.Susanoo.Ui;
 
 namespace Jalsato.Service.Susanoo

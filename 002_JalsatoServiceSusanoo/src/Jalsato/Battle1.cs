@@ -21,7 +21,7 @@ namespace Jalsato
 						int oneSecondFrame = SusanooPlugin.GetFrameRate();
 						steps = new List<Step>()
 						{
-							new Step.Builder().AddActionAsTrigger(new ActionWaitEvent(Event.TutorialBattleLoaded,Event.LoadTutorialBattle))
+							new Step.Builder().AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.TutorialBattleLoaded,Susanoo.Tutorial.Event.LoadTutorialBattle))
 								.AddAction(new Simple(delegate{
 									Jalsato.Service.Eden.Interaction.Instance.HoldMap = true;
 									MapCamera.Instance.InitCameraPosition();
@@ -34,7 +34,7 @@ namespace Jalsato
 									// only after the step it is attached to completes.
 									AnimalMain.Instance.UserData.Tutorial.SendProgress(UserData.Tutorial.Progress.Save2);
 								}).Build(),
-							new Step.Builder().AddActionAsTrigger(new ActionWaitEvent(Event.BattleStarted,Event.StartBattle)).Build(),
+							new Step.Builder().AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.BattleStarted,Susanoo.Tutorial.Event.StartBattle)).Build(),
 							new Step.Builder().AddActionAsTrigger(new ActionTimer(2f)).Build(),
 							new Step.Builder().AddActionAsTrigger(new ActionTutorialWindow("tutorial.Battle_Tips_1")).Build(),
 							new Step.Builder().AddActionAsTrigger(new ActionSelectUnit(3)).Build(),
@@ -78,7 +78,7 @@ namespace Jalsato
 								}).Build(),
 							new Step.Builder().AddActionAsTrigger(new ActionUpdateBattle(9*oneSecondFrame)).Build(),
 							new Step.Builder().AddActionAsTrigger(new ActionTutorialWindow("tutorial.Battle_Tips_4")).Build(),
-							new Step.Builder().AddActionAsTrigger(new ActionWaitEvent(Event.ActiveSkillReady,Event.BattleUpdate)).Build(),
+							new Step.Builder().AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.ActiveSkillReady,Susanoo.Tutorial.Event.BattleUpdate)).Build(),
 							new Step.Builder().AddActionAsTrigger(new ActionSelectUnit(0)).Build(),
 							new Step.Builder().AddActionAsTrigger(new ActionUpdateBattle(21*oneSecondFrame)).Build(),
 							new Step.Builder().AddActionAsTrigger(new ActionMoveCamera(3,29,3,0.3f)).Build(),
@@ -116,7 +116,7 @@ namespace Jalsato
 									SoundUtil.StopSkillSE2(609000,true);
 								}, null))
 								.AddActionAsTrigger(new ActionTutorialMessage(4)).Build(),
-							new Step.Builder().AddActionAsTrigger(new ActionWaitEvent(Event.ExitBattle)).Build(),
+							new Step.Builder().AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.ExitBattle)).Build(),
 						};
 					}
 				}

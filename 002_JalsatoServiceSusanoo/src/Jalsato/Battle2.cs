@@ -19,7 +19,7 @@ namespace Jalsato
 						int oneSecondFrame = SusanooPlugin.GetFrameRate();
 						steps = new List<Step>
 						{
-							new Step.Builder().AddActionAsTrigger(new ActionWaitEvent(Event.TutorialBattleLoaded,Event.LoadTutorialBattle))
+							new Step.Builder().AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.TutorialBattleLoaded,Susanoo.Tutorial.Event.LoadTutorialBattle))
 								.AddAction(new Simple(delegate{
 									MapCamera.Instance.InitCameraPosition();
 									SusanooSoundEngine.GetInstance().Play(2u);
@@ -30,7 +30,7 @@ namespace Jalsato
 								}, null))
 								.AddActionAsTrigger(new ActionTutorialMessage(23)).Build(),
 							new Step.Builder().SetName("start battle")
-								.AddActionAsTrigger(new ActionWaitEvent(Event.BattleStarted, new Event[]{Event.StartBattle,Event.SelectUnit}))
+								.AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.BattleStarted, new Event[]{Susanoo.Tutorial.Event.StartBattle,Susanoo.Tutorial.Event.SelectUnit}))
 								.Build(),
 							new Step.Builder().AddActionAsTrigger(new ActionUpdateBattle(100*oneSecondFrame,true)).Build(),
 							new Step.Builder().SetName("select unit").AddActionAsTrigger(new ActionSelectUnitAny())
@@ -38,7 +38,7 @@ namespace Jalsato
 							new Step.Builder().SetName("place unit").AddActionAsTrigger(new ActionPlaceUnitAll(new Vector3(21f,38f),10))
 								.Build(),
 							new Step.Builder().AddActionAsTrigger(new ActionUpdateBattle(180*oneSecondFrame,true)).Build(),
-							new Step.Builder().AddActionAsTrigger(new ActionWaitEvent(Event.ExitBattle)).Build(),
+							new Step.Builder().AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.ExitBattle)).Build(),
 						};
 					}
 				}

@@ -3,7 +3,6 @@ using ActiveSkillStatus = Jalsato.Service.Susanoo.SusanooPlugin.ActiveSkillStatu
 using Animation = Jalsato.Service.Susanoo.SusanooPlugin.Animation;
 using Color = Jalsato.Service.Susanoo.SusanooPlugin.Color;
 using Jalsato.Ville;
-using Jalsato.Service.Altair;
 using Jalsato.Service.Eden;
 
 namespace Jalsato.Service.Susanoo.Map

@@ -5,7 +5,6 @@
 //
 
 using UnityEngine;
-using Jalsato.Ville.LwfMesh;
 using Jalsato.Ville;
 
 ///<summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
 using Jalsato.Ville;
-using Jalsato.Ville.LwfMesh;
 
 namespace Jalsato.Service.Susanoo.Map
 {

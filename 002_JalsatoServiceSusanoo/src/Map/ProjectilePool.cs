@@ -5,7 +5,6 @@
 //
 
 using System.Collections.Generic;
-using Jalsato.Ville.LwfMesh;
 using Jalsato.Ville;
 using Jalsato.Ville.LitJson;
 

@@ -5,7 +5,6 @@
 //
 
 using System.Collections.Generic;
-using Jalsato.Ville.LwfMesh;
 using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
 using Jalsato.Ville;
 using Jalsato.Ville.LitJson;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Jalsato.Ville;
 using Jalsato.Service.Susanoo.Map;
-using Jalsato.Service.Susanoo.Sound;
 using Jalsato.Service.Susanoo.Ui;
 using Jalsato.Service.Eden;
 

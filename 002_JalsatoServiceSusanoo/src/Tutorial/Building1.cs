@@ -45,7 +45,7 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 1
             //-----
             steps.Add(new Step.Builder()
-                .AddActionAsTrigger(new ActionWaitEvent(Event.BuildingStarted))
+                .AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.BuildingStarted))
                 .AddAction(new Simple(() =>
                 {
                     // Released only in the post action of step 58, so the map stays held for the
@@ -90,19 +90,19 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 6
             //-----
             steps.Add(new Step.Builder().SetName("shop button")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.StartShop, MC_36_UI_SHOP)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.StartShop, MC_36_UI_SHOP)).Build());
             //-----
             // 7
             //-----
             steps.Add(new Step.Builder().SetName("resource button")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.ShopResource, MC_37_SHOP_RESOURCE)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.ShopResource, MC_37_SHOP_RESOURCE)).Build());
             //-----
             // 8
             //-----
             steps.Add(new Step.Builder().SetName("materia mine")
                 .AddAction(new Simple(() => TutorialEngine.Instance.TargetFieldPosition = MATERIA_MINE_POSITION))
                 .AddActionAsTrigger(new ActionWaitUITap(
-                    Event.ShopItem, MateriaMineShopIndex,
+                    Susanoo.Tutorial.Event.ShopItem, MateriaMineShopIndex,
                     MC_38_SHOP_RESOURCE_MATERIA_MINING_MACHINE)).Build());
             //-----
             // 9
@@ -127,13 +127,13 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 13
             //-----
             steps.Add(new Step.Builder().SetName("shorten")
-                .AddActionAsTrigger(new ActionFieldMenuTap(Event.FieldObjectMenu, "ON_PRESS_USE_GEM_BUILDINGMENU",
+                .AddActionAsTrigger(new ActionFieldMenuTap(Susanoo.Tutorial.Event.FieldObjectMenu, "ON_PRESS_USE_GEM_BUILDINGMENU",
                     MC_40_BUILDING_TIME_SHORTENING)).Build());
             //-----
             // 14
             //-----
             steps.Add(new Step.Builder().SetName("confirm crystal")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.ConfirmCrystalUse, MC_CONFIRM_CRYSTAL))
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.ConfirmCrystalUse, MC_CONFIRM_CRYSTAL))
                 .AddPostAction(() => ServerTime.Instance.Hold = false).Build());
             //-----
             // 15
@@ -147,7 +147,7 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 16
             //-----
             steps.Add(new Step.Builder()
-                .AddActionAsTrigger(new ActionWaitEvent(Event.CancelMapTap)).Build());
+                .AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.CancelMapTap)).Build());
             //-----
             // 17
             //-----
@@ -162,13 +162,13 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 19
             //-----
             steps.Add(new Step.Builder()
-                .AddActionAsTrigger(new ActionFieldMenuTap(Event.FieldObjectMenu, "ON_PRESS_UPGRADE_BUILDINGMENU",
+                .AddActionAsTrigger(new ActionFieldMenuTap(Susanoo.Tutorial.Event.FieldObjectMenu, "ON_PRESS_UPGRADE_BUILDINGMENU",
                     MC_48c_BUILDING_PALACE_UPGRADE)).Build());
             //-----
             // 20
             //-----
             steps.Add(new Step.Builder()
-                .AddActionAsTrigger(new ActionWaitUITap(Event.ConfirmUpgrade, MC_48d_WINDOW_PALACE_UPGRADE)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.ConfirmUpgrade, MC_48d_WINDOW_PALACE_UPGRADE)).Build());
             //-----
             // 21
             //-----
@@ -179,13 +179,13 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 22
             //-----
             steps.Add(new Step.Builder().SetName("shorten")
-                .AddActionAsTrigger(new ActionFieldMenuTap(Event.FieldObjectMenu, "ON_PRESS_USE_GEM_BUILDINGMENU",
+                .AddActionAsTrigger(new ActionFieldMenuTap(Susanoo.Tutorial.Event.FieldObjectMenu, "ON_PRESS_USE_GEM_BUILDINGMENU",
                     MC_40_BUILDING_TIME_SHORTENING)).Build());
             //-----
             // 23
             //-----
             steps.Add(new Step.Builder().SetName("confirm crystal")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.ConfirmCrystalUse, MC_CONFIRM_CRYSTAL))
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.ConfirmCrystalUse, MC_CONFIRM_CRYSTAL))
                 .AddPostAction(() => ServerTime.Instance.Hold = false).Build());
             //-----
             // 24
@@ -197,7 +197,7 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 25
             //-----
             steps.Add(new Step.Builder()
-                .AddActionAsTrigger(new ActionWaitEvent(Event.CancelMapTap)).Build());
+                .AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.CancelMapTap)).Build());
             //-----
             // 26
             //-----
@@ -215,18 +215,18 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 28
             //-----
             steps.Add(new Step.Builder().SetName("shop button")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.StartShop, MC_36_UI_SHOP)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.StartShop, MC_36_UI_SHOP)).Build());
             //-----
             // 29
             //-----
             steps.Add(new Step.Builder().SetName("defense button")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.ShopDefense, MC_51_SHOP_DEFENSE)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.ShopDefense, MC_51_SHOP_DEFENSE)).Build());
             //-----
             // 30
             //-----
             steps.Add(new Step.Builder().SetName("iced magic battery")
                 .AddActionAsTrigger(new ActionWaitUITap(
-                    Event.ShopItem, 1, MC_52_SHOP_DEFENCE_ICED_MAGIC_BATTERY)).Build());
+                    Susanoo.Tutorial.Event.ShopItem, 1, MC_52_SHOP_DEFENCE_ICED_MAGIC_BATTERY)).Build());
             //-----
             // 31
             //-----
@@ -250,19 +250,19 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 35
             //-----
             steps.Add(new Step.Builder().SetName("shorten")
-                .AddActionAsTrigger(new ActionFieldMenuTap(Event.FieldObjectMenu, "ON_PRESS_USE_GEM_BUILDINGMENU",
+                .AddActionAsTrigger(new ActionFieldMenuTap(Susanoo.Tutorial.Event.FieldObjectMenu, "ON_PRESS_USE_GEM_BUILDINGMENU",
                     MC_40_BUILDING_TIME_SHORTENING)).Build());
             //-----
             // 36
             //-----
             steps.Add(new Step.Builder().SetName("confirm crystal")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.ConfirmCrystalUse, MC_CONFIRM_CRYSTAL))
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.ConfirmCrystalUse, MC_CONFIRM_CRYSTAL))
                 .AddPostAction(() => ServerTime.Instance.Hold = false).Build());
             //-----
             // 37
             //-----
             steps.Add(new Step.Builder()
-                .AddActionAsTrigger(new ActionWaitEvent(Event.CancelMapTap)).Build());
+                .AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.CancelMapTap)).Build());
             //-----
             // 38
             //-----
@@ -275,18 +275,18 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 39
             //-----
             steps.Add(new Step.Builder().SetName("shop button")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.StartShop, MC_36_UI_SHOP)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.StartShop, MC_36_UI_SHOP)).Build());
             //-----
             // 40
             //-----
             steps.Add(new Step.Builder().SetName("defense button")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.ShopDefense, MC_51_SHOP_DEFENSE)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.ShopDefense, MC_51_SHOP_DEFENSE)).Build());
             //-----
             // 41
             //-----
             steps.Add(new Step.Builder().SetName("fence")
                 .AddActionAsTrigger(new ActionWaitUITap(
-                    Event.ShopItem, 0, MC_57_SHOP_DEFENCE_CASTLE_WALL)).Build());
+                    Susanoo.Tutorial.Event.ShopItem, 0, MC_57_SHOP_DEFENCE_CASTLE_WALL)).Build());
             //-----
             // 42
             //-----
@@ -354,7 +354,7 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 51
             //-----
             steps.Add(new Step.Builder().SetName("start training")
-                .AddActionAsTrigger(new ActionFieldMenuTap(Event.FieldObjectMenu, "ON_PRESS_SOLDIER_MAKE_BUILDINGMENU",
+                .AddActionAsTrigger(new ActionFieldMenuTap(Susanoo.Tutorial.Event.FieldObjectMenu, "ON_PRESS_SOLDIER_MAKE_BUILDINGMENU",
                     MC_75_BUILDING_FIGHTER_TRAINING))
                 .AddPostAction(() => ServerTime.Instance.Hold = true).Build());
             //-----
@@ -366,18 +366,18 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 53
             //-----
             steps.Add(new Step.Builder().SetName("complete making now")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.TapShorten, MC_78_BUILDING_TIME_SHORTENING)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.TapShorten, MC_78_BUILDING_TIME_SHORTENING)).Build());
             //-----
             // 54
             //-----
             steps.Add(new Step.Builder().SetName("confirm crystal")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.ConfirmCrystalUse, MC_CONFIRM_CRYSTAL))
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.ConfirmCrystalUse, MC_CONFIRM_CRYSTAL))
                 .AddPostAction(() => ServerTime.Instance.Hold = false).Build());
             //-----
             // 55
             //-----
             steps.Add(new Step.Builder().SetName("close window")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.CloseWindow, CLOSE_WINDOW)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.CloseWindow, CLOSE_WINDOW)).Build());
             //-----
             // 56
             //-----

@@ -29,7 +29,7 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 1
             //-----
             steps.Add(new Step.Builder().SetName("start building")
-                .AddActionAsTrigger(new ActionWaitEvent(Event.BuildingStarted))
+                .AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.BuildingStarted))
                 .AddAction(new Simple(() =>
                 {
                     // Cleared only in the last step, after the tutorial message there.
@@ -68,18 +68,18 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 7
             //-----
             steps.Add(new Step.Builder().SetName("shop button")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.StartShop, MC_36_UI_SHOP)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.StartShop, MC_36_UI_SHOP)).Build());
             //-----
             // 8
             //-----
             steps.Add(new Step.Builder().SetName("army button")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.ShopArmy, MC_102_SHOP_ARMY)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.ShopArmy, MC_102_SHOP_ARMY)).Build());
             //-----
             // 9
             //-----
             steps.Add(new Step.Builder().SetName("lordsquare")
                 .AddActionAsTrigger(new ActionWaitUITap(
-                    Event.ShopItem, LordSquareShopIndex,
+                    Susanoo.Tutorial.Event.ShopItem, LordSquareShopIndex,
                     MC_103_SHOP_LORD_SQUARE)).Build());
             //-----
             // 10
@@ -104,51 +104,51 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 14
             //-----
             steps.Add(new Step.Builder().SetName("shorten")
-                .AddActionAsTrigger(new ActionFieldMenuTap(Event.FieldObjectMenu, "ON_PRESS_USE_GEM_BUILDINGMENU",
+                .AddActionAsTrigger(new ActionFieldMenuTap(Susanoo.Tutorial.Event.FieldObjectMenu, "ON_PRESS_USE_GEM_BUILDINGMENU",
                     MC_40_BUILDING_TIME_SHORTENING)).Build());
             //-----
             // 15
             //-----
             steps.Add(new Step.Builder().SetName("confirm crystal")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.ConfirmCrystalUse, MC_CONFIRM_CRYSTAL))
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.ConfirmCrystalUse, MC_CONFIRM_CRYSTAL))
                 .AddPostAction(() => ServerTime.Instance.Hold = false).Build());
             //-----
             // 16
             //-----
             steps.Add(new Step.Builder().SetName("shop button")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.StartShop, MC_36_UI_SHOP)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.StartShop, MC_36_UI_SHOP)).Build());
             //-----
             // 17
             //-----
             steps.Add(new Step.Builder().SetName("lord button")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.ShopLord, MC_108_SHOP_LORD)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.ShopLord, MC_108_SHOP_LORD)).Build());
             //-----
             // 18
             //-----
             steps.Add(new Step.Builder().SetName("lord susanoo")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.ShopItem, SusanooShopIndex,
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.ShopItem, SusanooShopIndex,
                     MC_109_SHOP_LORD_SUSANOO)).Build());
             //-----
             // 19
             //-----
             steps.Add(new Step.Builder().SetName("popup ok")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.PopupOk, MC_109b_CONFIRM_PURCHASE_LORD)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.PopupOk, MC_109b_CONFIRM_PURCHASE_LORD)).Build());
             //-----
             // 20
             //-----
             steps.Add(new Step.Builder().SetName("confirm susanoo")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.CloseLord, MC_109b_SHOP_LORD_SUSANOO)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.CloseLord, MC_109b_SHOP_LORD_SUSANOO)).Build());
             //-----
             // 21
             //-----
             steps.Add(new Step.Builder().SetName("change lord")
-                .AddActionAsTrigger(new ActionFieldMenuTap(Event.FieldObjectMenu, "ON_PRESS_LORD_CHANGE_BUILDINGMENU",
+                .AddActionAsTrigger(new ActionFieldMenuTap(Susanoo.Tutorial.Event.FieldObjectMenu, "ON_PRESS_LORD_CHANGE_BUILDINGMENU",
                     MC_112_BUILDING_LORD_CHANGE)).Build());
             //-----
             // 22
             //-----
             steps.Add(new Step.Builder().SetName("select lord")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.SelectLord,
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.SelectLord,
                     MC_113_WINDOW_LORD_CATALOG_SUSANOO)).Build());
             //-----
             // 23

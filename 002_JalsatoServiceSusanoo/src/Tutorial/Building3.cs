@@ -29,7 +29,7 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 1
             //-----
             steps.Add(new Step.Builder().SetName("starting building 3")
-                .AddActionAsTrigger(new ActionWaitEvent(Event.BuildingStarted))
+                .AddActionAsTrigger(new ActionWaitEvent(Susanoo.Tutorial.Event.BuildingStarted))
                 .AddAction(new Simple(() =>
                 {
                     Interaction.Instance.HoldMap = true;
@@ -63,12 +63,12 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 6
             //-----
             steps.Add(new Step.Builder().SetName("sub menu")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.SubMenu, MC_120b_UI_HOME)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.SubMenu, MC_120b_UI_HOME)).Build());
             //-----
             // 7
             //-----
             steps.Add(new Step.Builder().SetName("mission")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.Mission, MC_120c_UI_HOME_MISSION)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.Mission, MC_120c_UI_HOME_MISSION)).Build());
             //-----
             // 8
             //-----
@@ -78,22 +78,22 @@ namespace Jalsato.Service.Susanoo.Tutorial
             // 9
             //-----
             steps.Add(new Step.Builder().SetName("close window")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.CloseWindow, CLOSE_WINDOW)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.CloseWindow, CLOSE_WINDOW)).Build());
             //-----
             // 10
             //-----
             steps.Add(new Step.Builder().SetName("go battle")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.GoBattle, MC_120d_UI_BATTLE)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.GoBattle, MC_120d_UI_BATTLE)).Build());
             //-----
             // 11
             //-----
             steps.Add(new Step.Builder().SetName("select area")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.NpcArea, MC_120f_BATTLE_AREA)).Build());
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.NpcArea, MC_120f_BATTLE_AREA)).Build());
             //-----
             // 12
             //-----
             steps.Add(new Step.Builder().SetName("select stage")
-                .AddActionAsTrigger(new ActionWaitUITap(Event.NpcStage, MC_120g_BATTLE_AREA_STAGE))
+                .AddActionAsTrigger(new ActionWaitUITap(Susanoo.Tutorial.Event.NpcStage, MC_120g_BATTLE_AREA_STAGE))
                 .AddPostAction(() => Interaction.Instance.HoldMap = false).Build());
 
             this.steps = steps;

@@ -1,4 +1,3 @@
-using Jalsato.Service.Susanoo.Data;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

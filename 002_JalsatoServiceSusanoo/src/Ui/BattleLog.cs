@@ -1,7 +1,6 @@
 using UnityEngine;
 using LWF;
 using TweenLWF;
-using Jalsato.BeyondAudio;
 
 namespace Jalsato.Service.Susanoo.Ui {
 	/// <summary>

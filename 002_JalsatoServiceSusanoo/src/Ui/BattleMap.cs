@@ -1,7 +1,6 @@
 using System;
 using LWF;
 using System.Collections.Generic;
-using FrontendData;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

@@ -1,4 +1,3 @@
-using JalsatoWrap4.unity;
 using LWF;
 using UnityEngine;
 

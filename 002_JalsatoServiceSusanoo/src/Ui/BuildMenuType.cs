@@ -1,6 +1,5 @@
 using UnityEngine;
 using Jalsato.Util;
-using Jalsato.Unity.Scope;
 
 namespace Jalsato.Service.Susanoo.Ui {
 	/// <summary>

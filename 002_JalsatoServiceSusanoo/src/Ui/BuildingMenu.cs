@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using GameDataTable;
 using LWF;
 using Jalsato.Service.Susanoo.Ui;
-using JalsatoUtility;
 using TweenLWF;
 
 namespace Jalsato.Service.Susanoo.Ui

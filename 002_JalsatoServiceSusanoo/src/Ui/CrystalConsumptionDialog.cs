@@ -65,7 +65,7 @@ internal class CrystalConsumptionDialog : ViewBase {
                 _yesButton.GotoAndStop("ENABLED");
                 return;
             }
-            TutorialEngine.Instance.Event(Tutorial.Event.ConfirmCrystalUse);
+            TutorialEngine.Instance.Event(Susanoo.Tutorial.Event.ConfirmCrystalUse);
             OnTap();
             self.DispatchE(CrystalConsumptionDialogEvent.YES);
         });

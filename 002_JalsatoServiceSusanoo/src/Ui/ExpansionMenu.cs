@@ -95,11 +95,11 @@ namespace Jalsato.Service.Susanoo.Ui
 
                 // The block is set even when the tutorial skips the event, so a skipped tap still
                 // locks input.
-                if (TutorialEngine.Instance.ShouldSkip(Tutorial.Event.SubMenu)) {
+                if (TutorialEngine.Instance.ShouldSkip(Susanoo.Tutorial.Event.SubMenu)) {
                     return;
                 }
 
-                TutorialEngine.Instance.Event(Tutorial.Event.SubMenu);
+                TutorialEngine.Instance.Event(Susanoo.Tutorial.Event.SubMenu);
                 this._openMenu();
                 this._onPressArrow();
             });
@@ -183,11 +183,11 @@ namespace Jalsato.Service.Susanoo.Ui
 				
                 // Mission is the only item that goes through a tutorial event. The other items
                 // only refuse while the tutorial is busy.
-                if (TutorialEngine.Instance.ShouldSkip(Tutorial.Event.Mission)) {
+                if (TutorialEngine.Instance.ShouldSkip(Susanoo.Tutorial.Event.Mission)) {
                     return;
                 }
 
-                TutorialEngine.Instance.Event(Tutorial.Event.Mission);
+                TutorialEngine.Instance.Event(Susanoo.Tutorial.Event.Mission);
                 this._onPressMission();
             });
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MovieClipLWFCommon;
 
 namespace Jalsato.Service.Susanoo.Ui{
     /// <summary>

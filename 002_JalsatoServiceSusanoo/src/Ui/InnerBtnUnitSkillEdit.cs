@@ -1,8 +1,4 @@
 using Jalsato;
-using Jalsato.Service.Susanoo.Data;
-using Jalsato.Service.Susanoo.Language;
-using Jalsato.Service.Susanoo.Storage;
-using IFacebook.MiniJSON;
 using LWF;
 using UnityEngine;
 namespace Jalsato.Service.Susanoo.Ui

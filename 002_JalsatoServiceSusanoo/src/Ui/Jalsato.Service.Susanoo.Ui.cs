@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using Jalsato.Service.Susanoo.UserData;
-using Jalsato.Service.Susanoo.Data;
 using Rune = Jalsato.Service.Susanoo.UserData.Player.Rune;
 
 namespace Jalsato.Service.Susanoo.Ui

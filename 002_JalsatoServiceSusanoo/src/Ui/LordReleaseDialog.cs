@@ -144,7 +144,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			Action onPressCloseBtn = () =>
 			{
 				// The tutorial hears the close before listeners get CLOSE.
-				TutorialEngine.Instance.Event(Tutorial.Event.CloseLord);
+				TutorialEngine.Instance.Event(Susanoo.Tutorial.Event.CloseLord);
 				_close();
 			};
 

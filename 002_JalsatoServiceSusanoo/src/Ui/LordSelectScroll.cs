@@ -251,7 +251,7 @@ namespace Jalsato.Service.Susanoo.Ui
 					DispatchE("ON_SELECT_LORD_LUKO");
 					break;
 				case "lord_kyzer":
-					TutorialEngine.Instance.Event(Tutorial.Event.SelectLord);
+					TutorialEngine.Instance.Event(Susanoo.Tutorial.Event.SelectLord);
 					DispatchE("ON_SELECT_LORD_KYZER");
 					break;
 				case "lord_didi":

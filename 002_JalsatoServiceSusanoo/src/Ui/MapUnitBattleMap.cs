@@ -1,11 +1,8 @@
 using UnityEngine;
 
-using Pointcast;
-using Jalsato.Service.Susanoo.Sound;
 
 using LWF;
 
-using WebSocketSharp;
 
 namespace Jalsato.Service.Susanoo.Ui {
     //--------------------------------------------------

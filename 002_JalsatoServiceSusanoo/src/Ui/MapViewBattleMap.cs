@@ -147,7 +147,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		
 		private void _goArea(int areaNum, uint areaId)
 		{
-			TutorialEngine.Instance.Event(Tutorial.Event.NpcArea, null);
+			TutorialEngine.Instance.Event(Susanoo.Tutorial.Event.NpcArea, null);
 			_btnBack.ClearEH(SubButton.PRESS);
 			_btnBack.disable();
 			_btnBack.setVisible(false);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LWF;
 using UnityEngine;
-using Jalsato.Service.Susanoo.ContentInfo;
 using Jalsato.Service.Susanoo.UserData;
 
 namespace Jalsato.Service.Susanoo.Ui

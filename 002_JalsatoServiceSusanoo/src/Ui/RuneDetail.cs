@@ -1,4 +1,3 @@
-using JalsatoUnityCommon.Category.Collections;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

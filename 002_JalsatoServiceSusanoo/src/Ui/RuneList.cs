@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using LWF;
-using Jalsato.Unity;
-using Jalsato.NativeBridge;
 using Jalsato.Service.Susanoo;
-using Jalsato.Service.Susanoo.ApiResult;
-using Jalsato.Unity.Showcase;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

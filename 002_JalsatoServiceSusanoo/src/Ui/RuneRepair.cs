@@ -5,8 +5,6 @@ using Jalsato;
 using Jalsato.Service.Susanoo.UserData;
 using Error = Jalsato.Service.Susanoo.UserData.Data.Error;
 using MapObject = Jalsato.Service.Susanoo.UserData.Map.MapObject;
-using Jalsato.Service.Susanoo.UserData.Logic;
-using Jalsato.Service.Susanoo.UserData.Production;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

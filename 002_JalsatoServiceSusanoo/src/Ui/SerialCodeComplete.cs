@@ -1,6 +1,5 @@
 using Jalsato;
 using TweenLWF;
-using Jalsato.Unity.Ui;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

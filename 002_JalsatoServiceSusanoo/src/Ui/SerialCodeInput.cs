@@ -1,4 +1,3 @@
-using Jalsato.Unity.Ui;
 using TweenLWF;
 
 namespace Jalsato.Service.Susanoo.Ui

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using LWF;
-using LWFUnity;
 using TweenLWF;
 using Jalsato.Ville;
 using Jalsato.Service.Susanoo.Tutorial;
@@ -576,7 +575,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			// ここの開発の優先度が低いため、ここでチュートリアル中は下記の処理を飛ばしてもらうことにした.
 			for(int i = 0; i < len; i++)
 			{
-				if (TutorialEngine.Instance.ShouldSkip(Tutorial.Event.ShopItem, i))
+				if (TutorialEngine.Instance.ShouldSkip(Susanoo.Tutorial.Event.ShopItem, i))
 					continue;
 
 				var shownTar = _btnShowcaseArr[i];
@@ -622,7 +621,7 @@ namespace Jalsato.Service.Susanoo.Ui
 							_buttonType = 2;
 							_isButtonPressed = true;
 							_anyPressed = true;
-							TutorialEngine.Instance.Event(Tutorial.Event.ShopItem, i);
+							TutorialEngine.Instance.Event(Susanoo.Tutorial.Event.ShopItem, i);
 						}
 						break;
 					}

@@ -1,5 +1,4 @@
 using Jalsato;
-using Jalsato.Middleware.RapidGui;
 using LWF;
 
 namespace Jalsato.Service.Susanoo.Ui {

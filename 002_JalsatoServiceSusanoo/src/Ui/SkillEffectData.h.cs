@@ -1,8 +1,6 @@
 using Jalsato;
-using Jalsato.Middleware.RapidGui;
 using LWF;
 using UnityEngine;
-using Jalsato.Unity;
 
 namespace Jalsato.Service.Susanoo.Ui {
 	/// <summary>

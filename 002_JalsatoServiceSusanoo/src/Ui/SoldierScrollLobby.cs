@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Jalsato.Service.Susanoo.Data;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

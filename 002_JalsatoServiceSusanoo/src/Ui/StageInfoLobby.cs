@@ -1,5 +1,4 @@
 using System;
-using Jalsato.Service.Susanoo.Data;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using WebSocketSharp;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

@@ -1,4 +1,3 @@
-using Jalsato.Service.Susanoo.Interface;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

@@ -1,4 +1,3 @@
-using Bridafen.Ui;
 using Jalsato.Service.Susanoo.UserData;
 using RuneRarity = Jalsato.Service.Susanoo.UserData.Data.RuneRarity;
 using Jalsato.Ville;

@@ -2,7 +2,6 @@ using System;
 using LWF;
 using TweenLWF;
 using Jalsato.Service.Susanoo.Tutorial;
-using Jalsato.Service.Susanoo.Tweens;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

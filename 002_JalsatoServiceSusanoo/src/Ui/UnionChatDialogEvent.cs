@@ -1,9 +1,4 @@
 using Jalsato;
-using Jalsato.Lwf;
-using Jalsato.Lwf.CV;
-using Jalsato.Service.Susanoo.CV;
-using Jalsato.Unity;
-using Jalsato.Unity.Cv.Lwf;
 using UnityEngine;
 
 namespace Jalsato.Service.Susanoo.Ui

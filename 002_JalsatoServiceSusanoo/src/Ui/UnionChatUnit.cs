@@ -1,11 +1,6 @@
 using System;
 using System.Linq;
 using Jalsato;
-using Jalsato.Lwf;
-using Jalsato.Lwf.CV;
-using Jalsato.Service.Susanoo.CV;
-using Jalsato.Unity;
-using Jalsato.Unity.Cv.Lwf;
 using TweenLWF;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ namespace Jalsato.Service.Susanoo.Ui
 {
 	using UnityEngine;
 	using System.Runtime.CompilerServices;
-	using Valdelia.Mai;
 
 	public class UnionJoinDetail : ViewBase
 	{

@@ -1,7 +1,6 @@
 namespace Jalsato.Service.Susanoo.Ui
 {
     using UnityEngine;
-    using Valdelia.Mai;
 
     internal class UnionJoinDetailEvent
     {

@@ -1,4 +1,3 @@
-using Jalsato.Service.Susanoo.Models;
 using UnityEngine;
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TweenLWF;
 
-using Jalsato.Service.Susanoo.Models;
 using Jalsato.Service.Susanoo.Ui;
 
 namespace Jalsato.Service.Susanoo.Ui{

@@ -1,5 +1,4 @@
 using Jalsato;
-using Jalsato.Unity.Ui;
 
 namespace Jalsato.Service.Susanoo.Ui
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LWF;
-using Jalsato.Susanoo.Engine.LWF;
 using Jalsato.Service.Susanoo;
 using TweenLWF;
 namespace Jalsato.Service.Susanoo.Ui

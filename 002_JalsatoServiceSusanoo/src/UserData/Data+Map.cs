@@ -1,8 +1,5 @@
 using System;
-using Jalsato.Service.Susanoo.Id;
 using Jalsato.Service.Susanoo.Ui;
-using Jalsato.NW;
-using Jalsato.Service.Susanoo.NW;
 using Jalsato.Service.Susanoo.ServerAPI;
 
 namespace Jalsato.Service.Susanoo.UserData {

@@ -3,19 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Jalsato.Service.Susanoo.ServerAPI;
-using RequestType = Jalsato.Service.Susanoo.ServerAPI.WarRequest.RequestType;
-using Jalsato.Service.Susanoo.Ui.War.Select;
-using Jalsato.Service.Susanoo.Ui.War.Scout;
-using Jalsato.Service.Susanoo.Ui.My;
 using Jalsato.Service.Susanoo.Ui;
-using Jalsato.Service.Susanoo.Ui.War.Cutscene;
-using Jalsato.Service.Susanoo.Ui.MyGoods;
-using Jalsato.Service.Susanoo.Ui.UserData;
-using Jalsato.Service.Susanoo.Ui.List;
-using Jalsato.Service.Susanoo.Ui.Quest3;
-using Jalsato.Service.Susanoo.Ui.Training;
-using Jalsato.Service.Susanoo.Ui.UnitFormation;
-using Jalsato.Service.Susanoo.Ui.UnitPerformance;
 
 namespace Jalsato.Service.Susanoo.UserData
 {

@@ -1,12 +1,9 @@
 using UnityEngine;
 using System;
 
-using UnityEngine.EventSystems;
 using Jalsato.Ville;
-using Jalsato.Service.Susanoo.Context;
 
 using Jalsato.Service.Susanoo.ServerAPI;
-using Jalsato.Service.Susanoo.Asset;
 using Jalsato.Service.Susanoo.Ui;
 using Facebook;
 using System.Collections.Generic;
@@ -14,9 +11,6 @@ using Jalsato.Ville.LitJson;
 
 using Jalsato.Service.Susanoo.Map;
 
-using Jalsato.Ville.Bridge;
-using Jalsato.Service.Susanoo.Bridge;
-using Jalsato.Service.Susanoo.Util;
 
 namespace Jalsato.Service.Susanoo.UserData
 {

@@ -5,8 +5,6 @@ using System.Linq;
 using UnityEngine;
 using QuaviNex;
 using Jalsato.Service.Susanoo.Ui;
-using Jalsato.Service.Susanoo.Facebook;
-using Jalsato.Service.Susanoo.Utility;
 using Jalsato.Ville.LitJson;
 
 namespace Jalsato.Service.Susanoo.UserData

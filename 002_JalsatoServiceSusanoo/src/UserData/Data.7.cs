@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using Jalsato.Service.Susanoo.ServerAPI;
 using Jalsato.Service.Susanoo.Ui;
-using AppUtil;
-using Language;
 
 using Jalsato.Service.Susanoo;
 using Jalsato.Ville;
 
-using Jalsato.Service.Susanoo.UserData.Union;
 using Jalsato.Ville.LitJson;
 
 namespace Jalsato.Service.Susanoo.UserData {
@@ -282,16 +279,6 @@ public partial class Data {
         }
         return masterArr;
     }
-
-	public Materia Materia {
-		get { return this.player.materia; }
-	}
-	public Orb Orb {
-		get { return this.player.orb; }
-	}
-	public Crystal Crystal {
-		get { return this.player.crystal; }
-	}
 
     /// <summary>
     /// チュートリアル時にマテリアを設定する

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Jalsato.Ville;
-using Jalsato.Ville.Lwf;
 using Jalsato.Service.Susanoo.ServerAPI;
 using Jalsato.Service.Susanoo;
 using Jalsato.Service.Susanoo.Ui;
-using Jalsato.Lwf;
 using Jalsato.Social;
 
 namespace Jalsato.Service.Susanoo.UserData {

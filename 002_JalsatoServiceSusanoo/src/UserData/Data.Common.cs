@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Jalsato.Service.Susanoo.Ui;
 using Jalsato.Service.Susanoo.ServerAPI;
 
-using LordSkillEffectType = Jalsato.Service.Susanoo.MasterData.MasterFieldLordSkillEffect.SkillType;
+using LordSkillEffectType = Jalsato.Service.Susanoo.MasterFieldLordSkillEffect.SkillType;
 
 namespace Jalsato.Service.Susanoo.UserData
 {

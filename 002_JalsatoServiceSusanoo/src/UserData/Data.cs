@@ -3,13 +3,9 @@ using System;
 using System.Collections.Generic;
 using Jalsato.Ville;		
 using Jalsato.Ville.LitJson;
-using Jalsato.Ville.CommunicationIncrementV2;
 using Jalsato.Service.Susanoo.Ui;
 using Jalsato.Service.Susanoo.ServerAPI;
-using Jalsato.Service.Susanoo.ServerAPI.Adv;
-using Jalsato.Service.Susanoo.ServerAPICommon;
 using Facebook;
-using Jalsato.Service.Lobby;
 
 namespace Jalsato.Service.Susanoo.UserData
 {

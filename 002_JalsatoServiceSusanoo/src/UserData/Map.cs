@@ -4,7 +4,6 @@ using Jalsato.Ville;
 using Jalsato.Ville.LitJson;
 using Jalsato.Service.Susanoo.ServerAPI;
 using Jalsato.Service.Susanoo.Ui;
-using Jalsato.Service.Susanoo.UserData.SlotDelay;
 using UnityEngine;
 
 namespace Jalsato.Service.Susanoo.UserData {

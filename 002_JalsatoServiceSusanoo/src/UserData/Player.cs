@@ -5,15 +5,9 @@ using System.Text;
 
 using UnityEngine;
 
-using Jalsato.Service.Susanoo.ServerAPI.Infrastructure;
 using Jalsato.Ville;
 using Jalsato.Ville.LitJson;
 using Jalsato.Service.Susanoo.Ui;
-using Jalsato.Service.Susanoo.ServerAPI.World;
-using Jalsato.Service.Susanoo.ServerAPI.Drawer;
-using Jalsato.Service.Susanoo.ServerAPI.Lobby;
-using Jalsato.Service.Susanoo.ServerAPI.ShieldIris;
-using Jalsato.Service.Susanoo.Soldier;
 using Member = Jalsato.Service.Susanoo.ServerAPI.Union.Member;
 using RequiredTrophy = Jalsato.Service.Susanoo.ServerAPI.Union.RequiredTrophy;
 using TalkType = Jalsato.Service.Susanoo.ServerAPI.Union.TalkType;

@@ -1,6 +1,4 @@
-using Gee.XDBG;
 using Jalsato.Ville;
-using Jalsato.Service.Hestia;
 using Jalsato.Service.Susanoo.Ui;
 using Jalsato.Service.Susanoo;
 
@@ -12,7 +10,6 @@ using System.Collections.Generic;
 using TweenLWF;
 
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 namespace Jalsato.Service.Eden
 {
