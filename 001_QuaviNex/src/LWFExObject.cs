@@ -123,7 +123,7 @@ public class LWFExObject : LWFObject
 
             System.Action<Texture2D> textureUnloader = delegate (Texture2D texture)
             {
-                Object.Destroy(texture);
+                UnityEngine.Object.Destroy(texture);
             };
 
             // The combined-mesh renderer is used only when the animation has exactly one texture.

@@ -110,7 +110,7 @@ public class LWFExPlayer : LWFPlayer
 
             System.Action<Texture2D> textureUnloader = delegate (Texture2D texture)
             {
-                Object.Destroy(texture);
+                UnityEngine.Object.Destroy(texture);
             };
 
             factory = new LWF.CombinedMeshRenderer.Factory(lwfData, gameObject, mZOffset, mZRate, mRenderQueueOffset, mCamera, mInstanceId + ":", string.Empty, textureLoader, textureUnloader);

@@ -156,7 +156,7 @@ namespace Jalsato.Service.Susanoo
 		private void StateAddRtsShelter()
 		{
 			// A replay client has already been connected, so no shelter is added.
-			if (rts.ClientType == RtsClient.ClientTypes.REPLAY) {
+			if (rts.ClientType == RtsClient.Type.REPLAY) {
 				//リプレイ時はこちらにくる前にRTSを接続済みななので何もしない
 				mStateMachine.SwitchTo(StateSyncStartBattle);
 				return;

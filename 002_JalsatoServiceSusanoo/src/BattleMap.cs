@@ -409,7 +409,7 @@ namespace Jalsato.Service.Susanoo {
                 this.isDisableShieldConfDone = false;
                 var confMessage = MasterText.GetText(11000007);
 
-                Jalsato.Ville.ViewEngine.GetInstance().ShowPopup(
+                ViewEngine.GetInstance().ShowPopup(
                     LwfPopupWindow.WindowType.S,
                     LwfPopupWindow.BackgroundType.NORMAL,
                     LwfPopupWindow.Label.SHOW_OK_CANCEL,
@@ -716,7 +716,7 @@ namespace Jalsato.Service.Susanoo {
 
         //-------
         void DisplayCannotUnlockDialog(string msg) {
-            Jalsato.Ville.ViewEngine.GetInstance().ShowPopup(LwfPopupWindow.WindowType.S,
+            ViewEngine.GetInstance().ShowPopup(LwfPopupWindow.WindowType.S,
                                                           LwfPopupWindow.BackgroundType.NORMAL,
                                                           LwfPopupWindow.Label.SHOW_OK,
                                                           msg,
@@ -739,7 +739,7 @@ namespace Jalsato.Service.Susanoo {
             // StateWaitUnlockAreaConfirmationByOrb waits for this answer.
             this.isUnlockAreaByOrbConfirmationDone = false;
 
-            Jalsato.Ville.ViewEngine.GetInstance().ShowPopup(LwfPopupWindow.WindowType.S,
+            ViewEngine.GetInstance().ShowPopup(LwfPopupWindow.WindowType.S,
                                                           LwfPopupWindow.BackgroundType.NORMAL,
                                                           LwfPopupWindow.Label.SHOW_OK_CANCEL,
                                                           msg,

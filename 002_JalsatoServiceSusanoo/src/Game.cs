@@ -268,14 +268,14 @@ namespace Jalsato.Service.Susanoo{
 			battleInfo = new Battle.Info();
 			
 			// initData is filled by the callback, and StateWaitTutorialBattleData polls until it
-			// is non-null; a mode of 1 selects the FB tutorial battle.
+			// is non-null; a mode of 1 selects tutorial battle 1.
 			int battleMode = tutorial.GetTutorialBattle(delegate(string json) {
 				battleInfo.initData = json;
 			});			
 			
 			battleInfo.SetModes ( (battleMode == 1) ?
-				Battle.Info.BattleMode.TUTORIAL_GO_FB :
-				Battle.Info.BattleMode.TUTORIAL_GO_PVP,
+				Battle.Info.BattleMode.TUTORIAL_BATTLE_1 :
+				Battle.Info.BattleMode.TUTORIAL_BATTLE_2,
 				Battle.Info.PlayMode.NORMAL,Battle.Info.AttackMode.OFFENSE,Battle.Info.RevengeMode.NOT_REVENGE
 			);
 		}

@@ -642,7 +642,7 @@ namespace Jalsato.Service.Susanoo
 			ViewEngine.GetInstance().AddWindowUI( SKILL_DETAIL_UI_NAME, (object c) =>
 			{
 				SkillDetail c_ = c as SkillDetail;
-				MasterFieldObject fieldObject = MasterFieldObject.Get(lordID);
+				MasterFieldObject.Element fieldObject = MasterFieldObject.Get(lordID);
 				c_.init(fieldObject.NameLwf, aSkill, pSkill);
 			},()=> {
 				if (funcClose != null) {funcClose();};

@@ -885,7 +885,7 @@ namespace Jalsato.Service.Susanoo
     {
       if (assetDownloadDone)
       {
-        if (result == ArchiveDownloader.STATUS.Success)
+        if (result == ArchiveDownloader.STATUS.NO_ERROR)
         {
           // The stored version is updated only after a successful download. After a failed
           // download the versions still differ, so the next run downloads again.
@@ -1083,7 +1083,7 @@ namespace Jalsato.Service.Susanoo
     RtsConnect rtsConnect;
 
     bool assetDownloadDone = false;
-    ArchiveDownloader.STATUS result = ArchiveDownloader.STATUS.Success;
+    ArchiveDownloader.STATUS result = ArchiveDownloader.STATUS.NO_ERROR;
     Dictionary<int, string> updateMasterCategories;
 
     bool showPreviousBattleWindow = false;

@@ -217,7 +217,7 @@ namespace Jalsato.Service.Susanoo
 				"RUNE_GET_AND_NEXT_TreasureLotteryEvent",
 				() => {
 					AnimalMain.Instance.UserData.Tutorial.OpenTipDialog(
-						Tutorial.Dialog.GetFirstRune,
+						UserData.Tutorial.Dialog.GetFirstRune,
 						() => {
 							AnimalMain.Instance.UserData.GetTreasure();
 							// Takes the rune and requests another draw. RUNE_GET below takes the
@@ -232,7 +232,7 @@ namespace Jalsato.Service.Susanoo
 				"RUNE_GET_TreasureLotteryEvent",
 				() => {
 					AnimalMain.Instance.UserData.Tutorial.OpenTipDialog(
-						Tutorial.Dialog.GetFirstRune,
+						UserData.Tutorial.Dialog.GetFirstRune,
 						() => {
 							AnimalMain.Instance.UserData.GetTreasure();
 							this.isFinish = true;

@@ -23,7 +23,8 @@ namespace Jalsato.Service.Susanoo
 		public enum Type
 		{
 			MAIN,
-			SUB
+			SUB,
+			REPLAY
 		}
 		
 		public enum ConnectionStatusType
@@ -261,7 +262,7 @@ namespace Jalsato.Service.Susanoo
 			client.Free(info.Pkt);
 		}
 		
-		void EventCb(EventInfo info)
+		void EventCb(Izanagi.EventInfo info)
 		{
 			switch (info.Event) {
 			case ClientEvent.ConnectSuccess:
@@ -1951,7 +1952,7 @@ namespace Jalsato.Service.Susanoo
 		
 		public class UnionJoinResponse : RtsResponse
 		{
-			public Union union;
+			public ServerAPI.Union union;
 			public uint code;
 			public long next_available_time;
 		}
@@ -2111,10 +2112,10 @@ namespace Jalsato.Service.Susanoo
 			public string union_name;
 			public uint master_field_object_id;
 			public string message;
-			public Union.QualifyType qualify;
-			public Union.RequiredTrophy required_trophy;
-			public Union.TalkType talk;
-			public Union.StyleType style;
+			public ServerAPI.Union.QualifyType qualify;
+			public ServerAPI.Union.RequiredTrophy required_trophy;
+			public ServerAPI.Union.TalkType talk;
+			public ServerAPI.Union.StyleType style;
 		}
 
 		public void UnionCreate(
@@ -2124,10 +2125,10 @@ namespace Jalsato.Service.Susanoo
 			string unionName,
 			uint masterFieldObjectId,
 			string message,
-			Union.QualifyType qualify,
-			Union.RequiredTrophy requiredTrophy,
-			Union.TalkType talk,
-			Union.StyleType style)
+			ServerAPI.Union.QualifyType qualify,
+			ServerAPI.Union.RequiredTrophy requiredTrophy,
+			ServerAPI.Union.TalkType talk,
+			ServerAPI.Union.StyleType style)
 		{
 			UnionCreateInfo info = new UnionCreateInfo();
 			info.materia_before = materiaBefore;

@@ -26,7 +26,7 @@ namespace Jalsato.Service.Susanoo
 		public const int		MAP_HEIGHT					=	44;
 		
 		// Locale : Japanese
-		public const MasterAsset.Locales LOCALE				= MasterAsset.Locales.Japanese;
+		public const MasterAsset.Locales LOCALE				= MasterAsset.Locales.ja_JP;
 		
 		// Number of daily present downloading
 		public const int		NUM_PRESENT_DOWNLOAD		= 100;

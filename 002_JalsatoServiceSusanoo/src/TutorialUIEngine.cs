@@ -603,7 +603,7 @@ namespace Jalsato.Service.Susanoo
                     if (m.parent == null) { lwf = m.lwf; }
                 }
                 if (lwf != null) {
-                    var factory = (UnityRenderer.Factory)lwf.rendererFactory;
+                    var factory = (LWF.UnityRenderer.Factory)lwf.rendererFactory;
                     factory.AddCamera("ta");
                     yOffset     = factory.cameraYOffset;
                 }

@@ -4,6 +4,7 @@
 // バトルロードオブジェクトラッパークラスについてのファイル
 //
 
+using System;
 using System.Collections.Generic;
 using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
 using Jalsato.Ville;

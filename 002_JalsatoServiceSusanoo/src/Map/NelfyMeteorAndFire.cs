@@ -1,4 +1,5 @@
 using UnityEngine;
+using Jalsato.Ville;
 using ActiveSkillStatus = Jalsato.Service.Susanoo.SusanooPlugin.ActiveSkillStatus;
 
 namespace Jalsato.Service.Susanoo.Map

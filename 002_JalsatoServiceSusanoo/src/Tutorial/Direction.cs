@@ -39,7 +39,7 @@ namespace Jalsato.Service.Susanoo.Tutorial
 				.AddPostAction(() => {
 					Jalsato.Service.Susanoo.Ui.Ui ui = ViewEngine.GetInstance().GetUIController<Jalsato.Service.Susanoo.Ui.Ui> ("Ui");
 					ui.mc.Visible = true;
-					Jalsato.Service.Susanoo.LwfIntegration.ForciblyInvisibleLwf.Remove ("ui.lwf");
+					global::LwfIntegration.ForciblyInvisibleLwf.Remove ("ui.lwf");
 					Jalsato.Service.Eden.Interaction.Instance.HoldMap = false;
 				})
 				.Build()

@@ -22,7 +22,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		
 		private SoldierScrollBattleResultMulti _soldierScroll;
 		private Movie _btnMcSoldierScroll;
-		private LWF.Button _btnSoldierScroll;
+		private Button _btnSoldierScroll;
 		
 		private float _width;
 		private float _height;
@@ -66,7 +66,7 @@ namespace Jalsato.Service.Susanoo.Ui
 					{ 
 						// The player id is read from args index 1, which matches the {ON_INFO,
 						// playerId} array the unit dispatches.
-						self._showInfo((ulong)((object[])LWF.Movie.args)[1]);
+						self._showInfo((ulong)((object[])Movie.args)[1]);
 					});
 					userUnitBattleResultMulti.init(i, userData.PlayerId, userData.UserName, userData.IsSelf, userData.PercentNum);
 					self._unitArr.Add(userUnitBattleResultMulti);

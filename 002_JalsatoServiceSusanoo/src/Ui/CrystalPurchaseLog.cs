@@ -82,8 +82,8 @@ internal class CrystalPurchaseLog : ViewBase {
         setY(getMcPoint().y);
     }
 
-    public LWF.Point getMcPoint() {
-        return new LWF.Point(-438.0f, -256.0f);
+    public Point getMcPoint() {
+        return new Point(-438.0f, -256.0f);
     }
 
     public void init(CrystalPurchaseLog.CrystalNum crystalNum, ListEx<Log> logs) {

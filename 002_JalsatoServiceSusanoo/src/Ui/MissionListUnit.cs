@@ -11,7 +11,7 @@ namespace Jalsato.Service.Susanoo.Ui
 	{
 		private int _id;
 		
-		private MissionCategory _missionType;
+		private UserData.Data.MissionCategory _missionType;
 		
 		private string _missionName;
 		
@@ -138,14 +138,14 @@ namespace Jalsato.Service.Susanoo.Ui
 			return this._id;
 		}
 		
-		public void setMissionType(MissionCategory value)
+		public void setMissionType(UserData.Data.MissionCategory value)
 		{
 			this._missionType = value;
-			if (value == MissionCategory.Building)
+			if (value == UserData.Data.MissionCategory.Building)
 			{
 				this._mcMissionTypeIcon.GotoAndStop("building");
 			}
-			else if (value == MissionCategory.Battle)
+			else if (value == UserData.Data.MissionCategory.Battle)
 			{
 				this._mcMissionTypeIcon.GotoAndStop("battle");
 			}
@@ -156,7 +156,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			return ;
 		}
 		
-		public MissionCategory getMissionType()
+		public UserData.Data.MissionCategory getMissionType()
 		{
 			return this._missionType;
 		}

@@ -12,7 +12,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		/// </summary>
 		public int					id;
 		public uint					missionId;
-		public MissionCategory		missionType;
+		public UserData.Data.MissionCategory		missionType;
 		public string				missionName;
 		/// <summary>
 		/// Percentage, drawn against a gauge of 100.
@@ -26,7 +26,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		/// The reward arguments are bundled into one MissionRewardInfo, which the row reads as
 		/// data.reward.
 		/// </summary>
-		public MissionUnitDetail(int id, uint missionId, MissionCategory missionType, string missionName, int progress, bool clear, MissionRuneData rune1, MissionRuneData rune2, int rewardMateria, int rewardOrb, int rewardCrystal, string rewardFlagNameLwf)
+		public MissionUnitDetail(int id, uint missionId, UserData.Data.MissionCategory missionType, string missionName, int progress, bool clear, MissionRuneData rune1, MissionRuneData rune2, int rewardMateria, int rewardOrb, int rewardCrystal, string rewardFlagNameLwf)
 		{
 			this.id					= id;
 			this.missionId			= missionId;

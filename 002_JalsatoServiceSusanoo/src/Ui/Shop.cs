@@ -349,8 +349,8 @@ namespace Jalsato.Service.Susanoo.Ui
 			{
 				// On tablet the layout is computed at half size and the movie is drawn at 2x. For
 				// example, a width of 2048 gives _width 1024.
-				this._width = Jalsato.Aquarium.MathEx.Floor(width * 0.5f);
-				this._height = Jalsato.Aquarium.MathEx.Floor(height * 0.5f);
+				this._width = MathEx.Floor(width * 0.5f);
+				this._height = MathEx.Floor(height * 0.5f);
 				this.mc.scaleX = this.mc.scaleY = 2f;
 			}
 			else

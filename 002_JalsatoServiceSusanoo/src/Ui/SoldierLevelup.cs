@@ -80,7 +80,7 @@ internal class SoldierLevelup : ViewBase {
     /// showing.
     /// </summary>
     public AfterLevelupSoldier _afterLevelup;
-    private LWF.Movie _targetScroll;
+    private Movie _targetScroll;
     private SoldierLevelupScroll _scroll;
 
 
@@ -94,7 +94,7 @@ internal class SoldierLevelup : ViewBase {
     private float _height;
     private bool _isTablet;
 
-    public SoldierLevelup (LWF.Movie mc, float width, float height, bool isTablet) : base(mc) {
+    public SoldierLevelup (Movie mc, float width, float height, bool isTablet) : base(mc) {
 
         _targetScroll = this.mc.SearchMovieInstance("targetScroll", true);
         _width = width;
@@ -107,8 +107,8 @@ internal class SoldierLevelup : ViewBase {
     /// Fixed placement applied at the end of init. The scroll takes this.mc plus the _targetScroll
     /// offset as its origin.
     /// </summary>
-    public LWF.Point getMcPoint() {
-        return new LWF.Point(-424, -255);
+    public Point getMcPoint() {
+        return new Point(-424, -255);
     }
 
     public void init(ListEx<SoldierLevelupData> soldierLevelupDataArr, bool isLevelup, LevelupData lvUpData)

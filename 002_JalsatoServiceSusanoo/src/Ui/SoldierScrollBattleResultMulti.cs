@@ -10,7 +10,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		private Movie _target;
 		private ListEx<UnitSoldierScrollBattleResultMulti> _btnArr;
 		private UnitSoldierScrollBattleResultMulti _nowBtn;
-		private LWF.Button _btnBase;
+		private Button _btnBase;
 		private Movie _scrollMaskSet;
 		private PaperEdgeCol _paperEdge;
 		
@@ -63,7 +63,7 @@ namespace Jalsato.Service.Susanoo.Ui
 
 		public SoldierScrollBattleResultMulti(Movie mc): base(mc)
 		{
-			this._btnBase = (LWF.Button) ButtonSearcher.search(this.mc, "btnBase");
+			this._btnBase = (Button) ButtonSearcher.search(this.mc, "btnBase");
 			
 			this._scrollMaskSet = this.mc.SearchMovieInstance("scrollMaskSet", true);
 			
@@ -153,7 +153,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			}
 			
 			// Input is armed only when the "show" animation reaches its ON_SHOW event.
-			this.lwfSetEventHandler(this.ON_SHOW, (Movie m, LWF.Button b) => { self._onShow(); }); 
+			this.lwfSetEventHandler(this.ON_SHOW, (Movie m, Button b) => { self._onShow(); }); 
 			
 			this.mc.GotoAndPlay("show");
 		}

@@ -62,7 +62,7 @@ namespace Jalsato.Service.Susanoo.Ui
 
 		private float _mcScale = 1.0f;
 
-		private ListEx<Ui.TreasureRuneData> _runeDataArr;
+		private ListEx<TreasureRuneData> _runeDataArr;
 
 		private int prizeRuneIndex;
 
@@ -114,44 +114,44 @@ namespace Jalsato.Service.Susanoo.Ui
 			_black.alpha = 0.85f;
 		}
 
-		public void init(TreasureQueue.BoxType type, ListEx<Ui.TreasureRuneData> runeDataArr)
+		public void init(TreasureQueue.BoxType type, ListEx<TreasureRuneData> runeDataArr)
 		{
 			TreasureLottery self = this;
 			// Nine info handlers, for slots 0 to 8. They are added only here, while retryLottery
 			// and nextTreasure reuse them, and finalize clears them.
-			_runeCandidate.AddEH(Ui.RuneCandidate.PRESS_INFO0, () =>
+			_runeCandidate.AddEH(RuneCandidate.PRESS_INFO0, () =>
 					{
 						self._showRuneInfo(0);
 					});
-			_runeCandidate.AddEH(Ui.RuneCandidate.PRESS_INFO1, () =>
+			_runeCandidate.AddEH(RuneCandidate.PRESS_INFO1, () =>
 					{
 						self._showRuneInfo(1);
 					});
-			_runeCandidate.AddEH(Ui.RuneCandidate.PRESS_INFO2, () =>
+			_runeCandidate.AddEH(RuneCandidate.PRESS_INFO2, () =>
 					{
 						self._showRuneInfo(2);
 					});
-			_runeCandidate.AddEH(Ui.RuneCandidate.PRESS_INFO3, () =>
+			_runeCandidate.AddEH(RuneCandidate.PRESS_INFO3, () =>
 					{
 						self._showRuneInfo(3);
 					});
-			_runeCandidate.AddEH(Ui.RuneCandidate.PRESS_INFO4, () =>
+			_runeCandidate.AddEH(RuneCandidate.PRESS_INFO4, () =>
 					{
 						self._showRuneInfo(4);
 					});
-			_runeCandidate.AddEH(Ui.RuneCandidate.PRESS_INFO5, () =>
+			_runeCandidate.AddEH(RuneCandidate.PRESS_INFO5, () =>
 					{
 						self._showRuneInfo(5);
 					});
-			_runeCandidate.AddEH(Ui.RuneCandidate.PRESS_INFO6, () =>
+			_runeCandidate.AddEH(RuneCandidate.PRESS_INFO6, () =>
 					{
 						self._showRuneInfo(6);
 					});
-			_runeCandidate.AddEH(Ui.RuneCandidate.PRESS_INFO7, () =>
+			_runeCandidate.AddEH(RuneCandidate.PRESS_INFO7, () =>
 					{
 						self._showRuneInfo(7);
 					});
-			_runeCandidate.AddEH(Ui.RuneCandidate.PRESS_INFO8, () =>
+			_runeCandidate.AddEH(RuneCandidate.PRESS_INFO8, () =>
 					{
 						self._showRuneInfo(8);
 					});
@@ -421,7 +421,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		// 抽出し直し時 新しくデータ受け取る
 		// 宝箱完成
 		// 宝箱が出てる状態
-		public void retryLottery(TreasureQueue.BoxType type, ListEx<Ui.TreasureRuneData> runeDataArr)
+		public void retryLottery(TreasureQueue.BoxType type, ListEx<TreasureRuneData> runeDataArr)
 		{
 			// 結果画面消す
 			_removeResultView();
@@ -461,7 +461,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		// 数換わる
 		// 次の宝箱出てくる
 		// 結果消す
-		public void nextTreasure(TreasureQueue.BoxType type, ListEx<Ui.TreasureRuneData> runeDataArr)
+		public void nextTreasure(TreasureQueue.BoxType type, ListEx<TreasureRuneData> runeDataArr)
 		{
 			_removeResultView();
 
@@ -612,15 +612,15 @@ namespace Jalsato.Service.Susanoo.Ui
 			_removeResultView();
 			_removeTreasureBox();
 
-			_runeCandidate.ClearEH(Ui.RuneCandidate.PRESS_INFO0);
-			_runeCandidate.ClearEH(Ui.RuneCandidate.PRESS_INFO1);
-			_runeCandidate.ClearEH(Ui.RuneCandidate.PRESS_INFO2);
-			_runeCandidate.ClearEH(Ui.RuneCandidate.PRESS_INFO3);
-			_runeCandidate.ClearEH(Ui.RuneCandidate.PRESS_INFO4);
-			_runeCandidate.ClearEH(Ui.RuneCandidate.PRESS_INFO5);
-			_runeCandidate.ClearEH(Ui.RuneCandidate.PRESS_INFO6);
-			_runeCandidate.ClearEH(Ui.RuneCandidate.PRESS_INFO7);
-			_runeCandidate.ClearEH(Ui.RuneCandidate.PRESS_INFO8);
+			_runeCandidate.ClearEH(RuneCandidate.PRESS_INFO0);
+			_runeCandidate.ClearEH(RuneCandidate.PRESS_INFO1);
+			_runeCandidate.ClearEH(RuneCandidate.PRESS_INFO2);
+			_runeCandidate.ClearEH(RuneCandidate.PRESS_INFO3);
+			_runeCandidate.ClearEH(RuneCandidate.PRESS_INFO4);
+			_runeCandidate.ClearEH(RuneCandidate.PRESS_INFO5);
+			_runeCandidate.ClearEH(RuneCandidate.PRESS_INFO6);
+			_runeCandidate.ClearEH(RuneCandidate.PRESS_INFO7);
+			_runeCandidate.ClearEH(RuneCandidate.PRESS_INFO8);
 			_runeCandidate.finalize();
 			_runeCandidate = null;
 

@@ -19,7 +19,7 @@ namespace Jalsato.Service.Susanoo.UserData
     {
         private void ApproveRequest(Player.UnionNotificationResult.Type type, ulong unionNotificationId, bool approved, Action<bool, string> onReceive)
         {
-            Member.ApprovalType approval = approved ? Member.ApprovalType.Approve : Member.ApprovalType.Reject;
+            Member.ApprovalType approval = approved ? Member.ApprovalType.Approved : Member.ApprovalType.Rejected;
             UnionMemberApproval cmd = new UnionMemberApproval();
             cmd.request.player_notification_union_id = unionNotificationId;
             cmd.request.approval = approval;

@@ -14,6 +14,11 @@ using Jalsato.Service.Susanoo.Map;
 
 namespace Jalsato.Service.Susanoo.UserData
 {
+    using MapObject = Map.MapObject;
+    using Barrack = Map.Barrack;
+    using Blacksmith = Map.Blacksmith;
+    using AlchemistHouse = Map.AlchemistHouse;
+
     public partial class Data
     {
         // This method calculates how many buildings (by master field object id)

@@ -12,6 +12,7 @@ using Jalsato.Service.Susanoo.ServerAPI;
 using Jalsato.Service.Susanoo.Ui;
 
 namespace Jalsato.Service.Susanoo.UserData {
+    using Mission = Jalsato.Service.Susanoo.ServerAPI.Mission;
 
     public partial class Data {
 		
@@ -975,11 +976,11 @@ namespace Jalsato.Service.Susanoo.UserData {
             return MasterUnionFlag.GetNameLwfById(player.union.masterUnionFlagId);
         }
         
-        public Union.Member.Role GetPlayerUnionRole()
+        public ServerAPI.Union.Member.Role GetPlayerUnionRole()
         {
             if (player.union == null)
             {
-                return Union.Member.Role.Unclassified;
+                return ServerAPI.Union.Member.Role.Unclassified;
             }
             
             return player.union.role;

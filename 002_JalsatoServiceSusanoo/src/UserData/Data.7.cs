@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Jalsato.Service.Susanoo.ServerAPI;
 using Jalsato.Service.Susanoo.Ui;

@@ -7,6 +7,7 @@ using LordSkillEffectType = Jalsato.Service.Susanoo.MasterFieldLordSkillEffect.S
 
 namespace Jalsato.Service.Susanoo.UserData
 {
+	using Mission = Jalsato.Service.Susanoo.ServerAPI.Mission;
 	public partial class Data
 	{
 		/// <summary>

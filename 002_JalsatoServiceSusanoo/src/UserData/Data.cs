@@ -50,7 +50,7 @@ namespace Jalsato.Service.Susanoo.UserData
 		private long lastUpdate = 0;
 		public Data.LobbyChat lobbyChat = new Data.LobbyChat();
 		private BuildingEngine buildingEngine = null;
-		private Dictionary<uint, Mission.Status> missionCache = null;
+		private Dictionary<uint, ServerAPI.Mission.Status> missionCache = null;
 		public Data.LobbyInfo.AddUser addUser;
 		public Data.LobbyInfo.UpdateUser updateUser;
 		public Data.LobbyInfo.RemoveUser removeUser;
