@@ -287,7 +287,7 @@ namespace Jalsato.Service.Susanoo
 			{
 				BattleResult result = this.replayEngine.GetResult();
 				// Star count is the condition index plus one, so a null condition shows 1 star.
-				int valueOrDefault = MasterExchange.GetStarConditionFromDestructionRate(this.destructionRate, true).GetValueOrDefault() + 1;
+				int valueOrDefault = MasterExchange.GetStarConditionFromDestructionRate(this.destructionRate, true) + 1;
 				int offenseTrophy = MasterExchange.GetOffenseTrophy(this.destructionRate, result.trophiesToGainOnWin, result.trophiesToGainOnLose);
 				// The attacker's trophy gain is shown negated as the change on the other side.
 				int trophiesToDelta = -offenseTrophy;
@@ -325,7 +325,7 @@ namespace Jalsato.Service.Susanoo
 					bool flag2 = AnimalMain.Instance.UserData.replayMode == UserData.Data.ReplayMode.OFFENSE;
 					// Offense replays show the condition plus one. Defense replays use the
 					// non-offense condition without the plus one.
-					battleReplayResult.init(result.remainingMateria, result.remainingOrbs, trophiesToDelta, this.data.numDefenseTreasureBoxes, this.data.defenseMateria - result.remainingMateria, this.data.defenseOrb - result.remainingOrbs, offenseTrophy, result.numTreasureBoxes, flag2, this.info.IsPvpBattle(), this.destructionRate, flag2 ? valueOrDefault : MasterExchange.GetStarConditionFromDestructionRate(this.destructionRate, false).GetValueOrDefault(), result.usedLords[key], result.usedSoldiers[key], result.unionUnitsCommitted[key] ? MasterUnionFlag.GetNameLwfById(num3) : null);
+					battleReplayResult.init(result.remainingMateria, result.remainingOrbs, trophiesToDelta, this.data.numDefenseTreasureBoxes, this.data.defenseMateria - result.remainingMateria, this.data.defenseOrb - result.remainingOrbs, offenseTrophy, result.numTreasureBoxes, flag2, this.info.IsPvpBattle(), this.destructionRate, flag2 ? valueOrDefault : MasterExchange.GetStarConditionFromDestructionRate(this.destructionRate, false), result.usedLords[key], result.usedSoldiers[key], result.unionUnitsCommitted[key] ? MasterUnionFlag.GetNameLwfById(num3) : null);
 				}
 				battleReplayResult.AddEH(BattleReplayResultEvent.BACK_HOME, delegate
 				{
@@ -388,7 +388,7 @@ namespace Jalsato.Service.Susanoo
 				}
 				int destructionRate = this.replayEngine.DestructionRate;
 				// Here a null condition yields 0 stars, since the null survives the addition.
-				int valueOrDefault = (MasterExchange.GetStarConditionFromDestructionRate(destructionRate, true) + 1).GetValueOrDefault();
+				int valueOrDefault = (MasterExchange.GetStarConditionFromDestructionRate(destructionRate, true) + 1);
 				bool flag5 = destructionRate != this.destructionRate;
 				if (flag5)
 				{

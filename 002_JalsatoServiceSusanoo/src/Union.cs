@@ -709,15 +709,15 @@ namespace Jalsato.Service.Susanoo {
 				string.Empty,
 				string.Empty,
 				string.Empty,
-				yesDelegator: () =>
+				okPopup: () =>
 				{
 					this.shouldResignUnion = true;
 				},
-				noDelegator: () =>
+				cancelPopup: () =>
 				{
 					this.shouldResignUnion = false;
 				},
-				post: () =>
+				postPopup: () =>
 				{
 					this.isResignUnionConfirmationDone = true;
 				});
@@ -1886,7 +1886,7 @@ namespace Jalsato.Service.Susanoo {
 				string.Empty,
 				string.Empty,
 				string.Empty,
-				yesDelegator: () =>
+				okPopup: () =>
 				{
 					AnimalMain.Instance.UserData.LeaveUnion();
 
@@ -1898,10 +1898,10 @@ namespace Jalsato.Service.Susanoo {
 						unionJoinObjInternal.callUnionJoinEvent_PUSH_JOIN();
 					}
 				},
-				noDelegator: () =>
+				cancelPopup: () =>
 				{
 				},
-				post: () =>
+				postPopup: () =>
 				{
 				});
 		}

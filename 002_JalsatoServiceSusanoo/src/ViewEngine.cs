@@ -501,7 +501,7 @@ public class ViewEngine
         return mBlockTagList.Contains(tag);
     }
 
-    public void BlockInteraction(string tag, bool showCommonLoading, float duration = 0)
+    public void BlockInteraction(string tag, bool showCommonLoading = true, float duration = 0)
     {
         // Tags are not counted. One UnlockInteraction removes a tag no matter how many times it
         // was blocked.
@@ -1055,7 +1055,7 @@ public class ViewEngine
         RemoveView(uiName);
     }
 
-    public void RemoveUI(string[] uiNames)
+    public void RemoveUI(params string[] uiNames)
     {
         for (int i = 0, iLen = uiNames.Length; i < iLen; ++i)
         {

@@ -150,14 +150,14 @@ namespace Jalsato.Service.Susanoo.Map
             trapEffectPlayer = new TrapEffectPlayer(building.gameObject, fieldObjectName, fieldObjectSize);
         }
 
-        protected void InitHp(bool hpAlwaysDisplayed, ref SusanooPlugin.MapObject obj)
+        protected void InitHp(bool isDispable, ref SusanooPlugin.MapObject obj)
         {
             collider = Factory<ColliderProgramObject>.Create("COLLIDER", building.gameObject);
             collider.Init(building, true);
             // The gauge hangs under the collider, which hangs under the building model, so
             // InitMeshBuilding must run first.
             hpGauge = Factory<MeshHpGauge>.Create("HP_GAUGE", collider.gameObject);
-            hpGauge.Init(hpAlwaysDisplayed, ref obj);
+            hpGauge.Init(isDispable, ref obj);
 
             // Seeding prevHp keeps the first UpdateHp from redrawing the gauge when the hp is
             // unchanged.

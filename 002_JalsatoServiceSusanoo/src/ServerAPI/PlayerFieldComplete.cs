@@ -16,7 +16,9 @@ namespace Jalsato.Service.Susanoo.ServerAPI
             RuneReparationComplete,
             SoldierUpgradeComplete,
             SpecificSoldierProductionComplete,
-            AccumulatedSoldierProductionComplete
+            AccumulatedSoldierProductionComplete,
+            MissionAcclaimComplete,
+            MissionCompleteParameter
         }
 
         public class Request : RequestBase<Request>

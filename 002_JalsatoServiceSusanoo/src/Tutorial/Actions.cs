@@ -321,8 +321,8 @@ namespace Jalsato.Service.Susanoo.Tutorial
 		bool palace;
 		int id;
 		
-		public ActionMapTap(bool palace = false) {
-			this.palace = palace;
+		public ActionMapTap(bool change = false) {
+			this.palace = change;
 		}
 		public override void Init () {
 			// The target id is resolved at Init, so it reflects the palace or the current field

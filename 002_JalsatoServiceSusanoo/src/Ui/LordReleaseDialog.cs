@@ -42,7 +42,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			: base(mc)
 		{
 			_black = this.mc.SearchMovieInstance("black");
-			_btn = ButtonSearcher.search(component: _black, name: "btn");
+			_btn = ButtonSearcher.search(_black, "btn");
 
 			_btnClose = new SubButton(mc: this.mc.SearchMovieInstance("btnCloseLordReleaseDialog"));
 			_btnGoShop = new SubButton(mc: this.mc.SearchMovieInstance("btnGoShopLordReleaseDialog"));

@@ -101,7 +101,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		public LordSelectScroll(Movie mc, float width, float height, bool isTablet)
 			: base(mc)
 		{
-			_btnBase = ButtonSearcher.search(component: this.mc, name: "btnBase");
+			_btnBase = ButtonSearcher.search(this.mc, "btnBase");
 			_scrollMaskSet = this.mc.SearchMovieInstance("scrollMaskSet", true);
 			_target = _scrollMaskSet.SearchMovieInstance("target", true);
 			_paperEdge = new PaperEdgeCol(
@@ -201,7 +201,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			// Example: 7 cards make 4 columns, 1012 wide, more than 784, so _btnsW = 1012 - 784 -
 			// 27 + 2 = 203 and the scroll runs from -203 to 27. Six cards, 759 wide, need no
 			// swipe.
-			var maxCol = MathEx.Ceil(value: (float)_btnArr.Length / 2);
+			var maxCol = MathEx.Ceil((float)_btnArr.Length / 2);
 			if ((DISTANCE_X + BTN_W) * maxCol > SHOW_AREA_W)
 			{
 				// (All width) - (Show area width) - (Scroll default) + (Small adj)
@@ -583,7 +583,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			// Calc for PaperEdge
 			var diffTarget = _target.x - _beforeTargetX;
 			
-			_paperEdge.setMove(move: diffTarget);
+			_paperEdge.setMove(diffTarget);
 			
 			// After calc *for ScrollBar
 			_scrollBar.setScroll(SHOW_AREA_W, (BTN_W + DISTANCE_X) * MathEx.Ceil((float)_btnArr.Length / 2), TARGET_X, _target.x);
@@ -782,7 +782,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			}
 			
 			_scrollBar.setScroll(SHOW_AREA_W, _btnsW, TARGET_X, _target.x);
-			_paperEdge.setMove(move: _target.x - beforeDiff);
+			_paperEdge.setMove(_target.x - beforeDiff);
 
 			_checkShowcaseVisible();
 		}

@@ -28,7 +28,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			mc.DispatchE(type, null, null);
 		}
 		
-		public void DispatchEventE(object[] args)
+		public void DispatchEventE(params object[] args)
 		{
 			mc.DispatchE(args);
 		}

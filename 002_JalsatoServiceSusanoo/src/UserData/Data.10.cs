@@ -744,7 +744,7 @@ namespace Jalsato.Service.Susanoo.UserData
 							missionParameter.MasterMissionEvaluationId == 23
 							? ServerAPI.PlayerFieldComplete.EventType.MissionAcclaimComplete
 							: ServerAPI.PlayerFieldComplete.EventType.MissionCompleteParameter;
-					SendCompleteEvent(eventType);
+					SendCompleteEvent(eventType, 0);
 					player.soldier_mission_parameters.RemoveAt(i);
 				}
 			}
