@@ -45,7 +45,7 @@ namespace Jalsato.Service.Susanoo.Map
 		/// </summary>
 		protected override void ChangeHp(ref MapObject obj)
 		{
-			ushort _hp = obj.hp;
+			int _hp = obj.hp;
 			if (prevHp > _hp)
 			{
 				SetRemainResourceForBattle(ref obj);

@@ -193,7 +193,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		/** Unitが表示領域内かどうか判定し、表示・非表示を分ける **/
 		private void _checkShowcaseVisible()
 		{
-			for (var i = 0, len = _btnArr.Length; i < len; i++)
+			for (int i = 0, len = _btnArr.Length; i < len; i++)
 			{
 				var unit = _btnArr[i];
 				if (unit != null)

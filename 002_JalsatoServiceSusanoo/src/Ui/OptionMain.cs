@@ -89,7 +89,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			this._black.y = (float)(-(float)MathEx.Floor(this._height));
 			this._black.scaleX = this._width / this._btn.width * 2f;
 			this._black.scaleY = this._height / this._btn.height * 2f;
-			this._black.alpha = this.BLACK_FRONT_ALPHA;
+			this._black.alpha = ViewBase.BLACK_FRONT_ALPHA;
 			OptionMain self = this;
 			this._btnClose.AddEH(SubButton.PRESS, delegate
 			{

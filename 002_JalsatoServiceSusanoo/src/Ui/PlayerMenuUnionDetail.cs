@@ -97,9 +97,9 @@ namespace Jalsato.Service.Susanoo.Ui {
     {
       switch (_playerMemberType)
       {
-        case MyUnion.MY_UNION_MEMBER_TYPE_MEMBER:
+        case MyUnion.PlayerInfo.MEMBER_TYPE_MEMBER:
           return (unionDetailBtnType == BtnType.Visit);
-        case MyUnion.MY_UNION_MEMBER_TYPE_ELDER:
+        case MyUnion.PlayerInfo.MEMBER_TYPE_ELDER:
           return (unionDetailBtnType == BtnType.Visit || unionDetailBtnType == BtnType.Exclude);
         default:
           return true;

@@ -465,7 +465,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				// Only the crystals beyond what the player holds count as shortage. A cost of 50
 				// with 30 held gives 20, and holding 50 or more gives 0. The comparison is made
 				// first so the uint subtraction can never wrap.
-				var shortagePrice = (ulong)shouldPrice > now ? (uint)(shouldPrice - now) : 0;
+				var shortagePrice = shouldPrice > now ? (uint)(shouldPrice - now) : 0;
 				MapTap.runeRepairCrystalConsumptionAndPurchase.Init(shouldPrice, shortagePrice, delegate(object a) {
 					AnimalMain.Instance.UserData.StartRuneRepair(_blacksmith, r);
 					int n, u;

@@ -103,7 +103,7 @@ namespace Jalsato.Service.Susanoo.Ui
       this._btnExit.AddEH(SubButton.PRESS, () => { DispatchE(UnionDetailEvent.PUSH_RESIGN); });
       this._btnExit.init();
 
-      if (playerMemberType == MyUnion.MY_UNION_MEMBER_TYPE_LEADER)
+      if (playerMemberType == MyUnion.PlayerInfo.MEMBER_TYPE_LEADER)
       {
         this._btnEdit.AddEH(SubButton.PRESS, () => { DispatchE(UnionDetailEvent.PUSH_EDIT); });
         this._btnEdit.init();
@@ -600,11 +600,11 @@ namespace Jalsato.Service.Susanoo.Ui
     {
       switch (memberType)
       {
-        case MyUnion.MY_UNION_MEMBER_TYPE_MEMBER:
+        case MyUnion.PlayerInfo.MEMBER_TYPE_MEMBER:
           return LINKAGE_PLAYER_MENU_MEMBER;
-        case MyUnion.MY_UNION_MEMBER_TYPE_ELDER:
+        case MyUnion.PlayerInfo.MEMBER_TYPE_ELDER:
           return LINKAGE_PLAYER_MENU_ELDER;
-        case MyUnion.MY_UNION_MEMBER_TYPE_LEADER:
+        case MyUnion.PlayerInfo.MEMBER_TYPE_LEADER:
           return LINKAGE_PLAYER_MENU_LEADER;
         // Unknown member types get the elder menu layout.
         default:

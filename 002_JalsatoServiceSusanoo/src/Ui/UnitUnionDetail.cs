@@ -82,9 +82,9 @@ namespace Jalsato.Service.Susanoo.Ui {
     {
       switch (memberType)
       {
-        case MyUnion.MY_UNION_MEMBER_TYPE_MEMBER:
+        case MyUnion.PlayerInfo.MEMBER_TYPE_MEMBER:
           return "default";
-        case MyUnion.MY_UNION_MEMBER_TYPE_ELDER:
+        case MyUnion.PlayerInfo.MEMBER_TYPE_ELDER:
           return "elder";
         // Any type other than member or elder shows the leader icon.
         default:

@@ -70,8 +70,8 @@ public class BattleLog {
 				if (log_i ["union_master_field_object_id"] != null && (uint)log_i ["union_master_field_object_id"] != 0) {
 					defaultFieldId = (uint)log_i ["union_master_field_object_id"];
 				}
-				var nameLwf = MasterUnionFlag.GetNameLwfById(defaultFieldId);
-				unionDataArr.Add (MakeUnionInfo (nameLwf));
+				var unionNameLwf = MasterUnionFlag.GetNameLwfById(defaultFieldId);
+				unionDataArr.Add (MakeUnionInfo (unionNameLwf));
 			}
 			
 			// Ally lists exist only in abyss gate battles; all other modes leave them null.

@@ -211,8 +211,8 @@ namespace Jalsato.Service.Susanoo.UserData
             // An AttackArea of 0 picks the first text; any other value picks the second.
             var areaTypeText = fieldMilitaryLevel.AttackArea == 0 ? MasterText.GetText(10000200) : MasterText.GetText(10000201);
             // Text ids are a base plus the target code taken from the military master.
-            var priorityTargetText = MasterText.GetText(10000100 + fieldMilitary.PriorityTarget);
-            var attackTargetText = MasterText.GetText(10000000 + fieldMilitary.AttackTarget);
+            var priorityTargetText = MasterText.GetText((uint)(10000100 + fieldMilitary.PriorityTarget));
+            var attackTargetText = MasterText.GetText((uint)(10000000 + fieldMilitary.AttackTarget));
 
             defenseData = new BuildingDetailDefenseData(rangeText, areaTypeText, attackTargetText, priorityTargetText, true);
         }
