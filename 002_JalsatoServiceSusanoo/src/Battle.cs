@@ -972,7 +972,7 @@ namespace Jalsato.Service.Susanoo
 			}
 
 			// ジャンルSEを停止
-			SusanooSoundEngine.GetInstance().Stop(MasterSound.SoundCategory.JINGLE, true);
+			SusanooSoundEngine.GetInstance().Stop(MasterSound.SoundCategory.ME, true);
 
 			// 結果に応じたSEを鳴らす
 			SusanooSoundEngine.GetInstance().Play(seId);

@@ -238,7 +238,7 @@ namespace Jalsato.Service.Susanoo{
 			// Polled every frame until both the title is closed and the server data has arrived.
 			if (TitleClosed && userData != null)
 			{
-				if (userData.GetFacebookState() == UserData.Data.FacebookState.NOT_INITIALIZED) {
+				if (userData.GetFacebookState() == UserData.Data.FacebookState.NotInitialized) {
 					userData.FacebookInit(delegate() {});
 				}
 				

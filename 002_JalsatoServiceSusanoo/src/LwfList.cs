@@ -624,7 +624,7 @@ public class LwfList : LwfIntegration {
 			if (lwfBase != null) {
 				// Children start inactive. UpdateAttachLWFs activates them only while their item
 				// is visible. Null results are kept so the index still counts as built.
-				lwfBase.Deactivate();
+				lwfBase.gameObject.SetActive(false);
 			}
 			attachlwfs.Add(new AttachLWFData(pConstructorData.TargetMovieSuffix, lwfBase));
 		}
@@ -684,7 +684,7 @@ public class LwfList : LwfIntegration {
 			if (lwf.LwfBase == null) {
 				continue;
 			}
-			lwf.LwfBase.Deactivate();
+			lwf.LwfBase.gameObject.SetActive(false);
 			lwf.LwfBase.DetachFromParent();
 		}
 	}

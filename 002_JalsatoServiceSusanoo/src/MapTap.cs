@@ -2842,13 +2842,13 @@ public class MapTap {
 
         var mapDataLvMasterData = MasterFieldObjectLevel.GetIdByFieldObjectIdAndLevel( (uint)EnumUtil.LordSquareId.UnionFlag, 1);
         var masterDataList = MasterFieldObjectLevelUnlock.GetByFieldObjectLevelId(mapDataLvMasterData);  //floor,level etc
-        // A palace-level shortfall must map to exactly one BUILDING unlock row. Anything else
+        // A palace-level shortfall must map to exactly one Palace unlock row. Anything else
         // throws.
         if(masterDataList.Count != 1) {
           throw new System.InvalidOperationException("unexpected # of unlocks " + masterDataList.Count );
         }
         var requirementMaster = masterDataList[0];
-        if(requirementMaster.Type != MasterFieldObjectLevelUnlock.Type.BUILDING) {
+        if(requirementMaster.Type != MasterFieldObjectLevelUnlock.RequiredType.Palace) {
           throw new System.InvalidOperationException("unsupported type " + requirementMaster.Type );
         }
         totalUpgradeRequirement = (int)requirementMaster.Required;
@@ -2924,7 +2924,7 @@ public class MapTap {
           throw new System.InvalidOperationException("unexpected # of unlocks " + masterDataList.Count );
         }
         var requirementMaster = masterDataList[0];
-        if(requirementMaster.Type != MasterFieldObjectLevelUnlock.Type.BUILDING) {
+        if(requirementMaster.Type != MasterFieldObjectLevelUnlock.RequiredType.Palace) {
           throw new System.InvalidOperationException("unsupported type " + requirementMaster.Type );
         }
 

@@ -1727,7 +1727,7 @@ namespace Jalsato.Service.Susanoo
 					int ready = (int)player.ready; //	0:未決定 1:決定
 					
 					// Any ready value other than 1 counts as Unready. welled is always false here.
-					LobbyInfo.PlayerStatus.Status state = (ready == 1) ? LobbyInfo.PlayerStatus.Status.Ready : LobbyInfo.PlayerStatus.Status.Unready;
+					LobbyInfo.PlayerStatus.Status state = (ready == 1) ? LobbyInfo.PlayerStatus.Status.Ready : LobbyInfo.PlayerStatus.Status.NotReady;
 					bool welled = false;
 					
 					playerStatus.Add(

@@ -66,7 +66,7 @@ public class SusanooSoundEngine : MonoBehaviour, IDisposable
 				if (source != null) {
 					// Assigning a source marks the sound so UpdateSounds loads its clip and starts
 					// it on its next pass.
-					source.loop = !((this.Master.Category & MasterSound.SoundCategory.Loop) == 0);
+					source.loop = !((this.Master.Category & MasterSound.SoundCategory.Loopable) == 0);
 				}
 				SourceNeedsUpdate = true;
 			}
@@ -309,7 +309,7 @@ public class SusanooSoundEngine : MonoBehaviour, IDisposable
 	public void Dispose()
 	{
 		Mute(MasterSound.SoundCategory.All, true);
-		Stop(MasterSound.SoundCategory.BGM|MasterSound.SoundCategory.ME|MasterSound.SoundCategory.SE|MasterSound.SoundCategory.Cache|MasterSound.SoundCategory.Loop|MasterSound.SoundCategory.Soloist, false);
+		Stop(MasterSound.SoundCategory.BGM|MasterSound.SoundCategory.ME|MasterSound.SoundCategory.SE|MasterSound.SoundCategory.Cached|MasterSound.SoundCategory.Loopable|MasterSound.SoundCategory.Exclusive, false);
 	}
 
 	#region PRIVATE
@@ -368,9 +368,9 @@ public class SusanooSoundEngine : MonoBehaviour, IDisposable
 			else if ((MasterSound.SoundCategory.SE & category) != 0) {
 				int index = IndexOfSoundInList(this.mSoundsSE, s);
 				if (index >= 0) {
-					// A Soloist request for a file already playing is dropped; otherwise it takes
+					// An Exclusive request for a file already playing is dropped; otherwise it takes
 					// over that sound's source and restarts.
-					if ((category & MasterSound.SoundCategory.Soloist) != 0) {
+					if ((category & MasterSound.SoundCategory.Exclusive) != 0) {
 					} else {
 						s.Source = mSoundsSE[index].Source;
 						mSoundsSE[index] = s;
@@ -401,7 +401,7 @@ public class SusanooSoundEngine : MonoBehaviour, IDisposable
 			else if ((MasterSound.SoundCategory.ME & category) != 0) {
 				int index = IndexOfSoundInList(this.mSoundsME, s);
 				if (index >= 0) {
-					if ((category & MasterSound.SoundCategory.Soloist) != 0) {
+					if ((category & MasterSound.SoundCategory.Exclusive) != 0) {
 					} else {
 						s.Source = mSoundsME[index].Source;
 						mSoundsME[index] = s;
@@ -412,7 +412,7 @@ public class SusanooSoundEngine : MonoBehaviour, IDisposable
 					// lower-priority ME.
 					index = IndexOfSoundInList(this.mSoundsSE, s);
 					if (index >= 0) {
-						if ((category & MasterSound.SoundCategory.Soloist) != 0) {
+						if ((category & MasterSound.SoundCategory.Exclusive) != 0) {
 						} else {
 							// try to play as ME
 							s.Source = mSoundsSE[index].Source;
@@ -527,7 +527,7 @@ public class SusanooSoundEngine : MonoBehaviour, IDisposable
 		var category = sound.Master.Category;
 		// Clips flagged Cache are kept in a 50-entry least-recently-used cache keyed by filename,
 		// with the most recently used clip at the front of the list.
-		if ((category & MasterSound.SoundCategory.Cache) != 0
+		if ((category & MasterSound.SoundCategory.Cached) != 0
 			&& mCacheDictionary.ContainsKey(sound.Master.Filename)) {
 			audioClip = mCacheDictionary[sound.Master.Filename];
 			// The clip name must equal the filename because eviction removes the dictionary entry
@@ -538,7 +538,7 @@ public class SusanooSoundEngine : MonoBehaviour, IDisposable
 		} else {
 			// Uncached sounds are loaded from Resources under "Sound/" every time they start.
 			audioClip = Resources.Load(SoundPreffix + sound.Master.Filename) as AudioClip;
-			if ((category & MasterSound.SoundCategory.Cache) != 0
+			if ((category & MasterSound.SoundCategory.Cached) != 0
 				&& audioClip != null) {
 				mCacheDictionary.Add(sound.Master.Filename, audioClip);
 				audioClip.name = sound.Master.Filename;

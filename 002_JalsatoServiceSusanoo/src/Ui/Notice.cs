@@ -240,7 +240,7 @@ namespace Jalsato.Service.Susanoo.Ui
                     case Jalsato.Service.Susanoo.UserData.Player.Notification.Height.Small:
                         bannerLinkage = DEFAULT_BANNER_S;
                         break;
-                    case Jalsato.Service.Susanoo.UserData.Player.Notification.Height.Middle:
+                    case Jalsato.Service.Susanoo.UserData.Player.Notification.Height.Medium:
                         bannerLinkage = DEFAULT_BANNER_M;
                         break;
                     case Jalsato.Service.Susanoo.UserData.Player.Notification.Height.Large:

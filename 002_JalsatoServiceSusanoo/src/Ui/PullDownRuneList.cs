@@ -119,7 +119,7 @@ namespace Jalsato.Service.Susanoo.Ui
 						// Units are stacked at (77 + 12) * i, so the third unit (i = 2) sits at y
 						// = 178.
 						unit.setY((BTN_H + DISTANCE) * i );
-						_btnArr.push( unit );
+						_btnArr.Add( unit );
 					}, null, null, null, null, null
 				);
 			}

@@ -135,10 +135,10 @@ namespace Jalsato.Service.Susanoo.Ui
 		public void setUnionJoinDetailObj (ref UnionJoinDetail unionJoinDetailObj)
 		{
 			this.unionJoinDetailObj = unionJoinDetailObj;
-			this.unionJoinDetailObj.AddEH (UnionJoinDetailEvent.JOIN_IN, delegate() {
+			this.unionJoinDetailObj.AddEH (UnionJoinDetailEvent.PUSH_JOIN, delegate() {
 				this.DispatchE (UnionJoinEvent.PUSH_JOIN);
 			});
-			this.unionJoinDetailObj.AddEH (UnionJoinDetailEvent.VISIT, delegate() {
+			this.unionJoinDetailObj.AddEH (UnionJoinDetailEvent.PUSH_PLAYER_VISIT_NEW, delegate() {
 				this.DispatchE (UnionJoinEvent.PUSH_PLAYER_VISIT);
 			});
 		}

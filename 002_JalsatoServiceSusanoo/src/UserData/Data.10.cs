@@ -541,7 +541,7 @@ namespace Jalsato.Service.Susanoo.UserData
 			MasterFieldObjectLevelUpgrade.Type resourceType = useResource.ResourceType;
 			uint resourceCost = useResource.ResourceQuantity;
 			totalAmount = resourceCost;
-            if (resourceType != MasterFieldObjectLevelUpgrade.Type.GetResource)
+            if (resourceType != MasterFieldObjectLevelUpgrade.Type.Materia)
             {
                 throw new ArgumentException("unsupported type " + resourceType);
             }

@@ -110,7 +110,7 @@ namespace Jalsato.Service.Susanoo.UserData
             long quantity;
             GetResourceCancelReturnAmountAndType(mapObject, out type, out quantity);
             // Only materia refunds are expected here; any other refund type throws.
-            if (type != MasterFieldObjectLevelUpgrade.Type.MATERIA)
+            if (type != MasterFieldObjectLevelUpgrade.Type.Materia)
             {
                 throw new InvalidOperationException("unexpected type " + type);
             }
@@ -682,7 +682,7 @@ namespace Jalsato.Service.Susanoo.UserData
         private bool TryGetResourceInfo(MapObject mapObject, ushort level, byte type, long now, out uint resource, out uint maxResource)
         {
             // Any type other than materia is read as orb.
-            if (type == (byte)MasterFieldObjectLevelUpgrade.Type.MATERIA)
+            if (type == (byte)MasterFieldObjectLevelUpgrade.Type.Materia)
             {
                 resource = mapObject.materia;
             }
@@ -954,7 +954,7 @@ namespace Jalsato.Service.Susanoo.UserData
             {
                 throw new InvalidOperationException("no master upgrade for ID:" + fieldObjectLevelId);
             }
-            if (upgrade.ResourceType != MasterFieldObjectLevelUpgrade.Type.MATERIA)
+            if (upgrade.ResourceType != MasterFieldObjectLevelUpgrade.Type.Materia)
             {
                 throw new InvalidOperationException("unsupported type " + upgrade.ResourceType);
             }

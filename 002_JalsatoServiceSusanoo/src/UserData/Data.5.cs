@@ -262,8 +262,8 @@ namespace Jalsato.Service.Susanoo.UserData {
             int runeId1, runeId2;
             player.world.GetRuneInformation(fieldId, out runeId1, out runeId2);
 
-            // Only the Private and PrivateJoin types count as private here.
-            isPrivate = ((lobbyInfo.type == LobbyInfo.Type.Private) || (lobbyInfo.type == LobbyInfo.Type.PrivateJoin));
+            // Only the PrivateCreate and PrivateJoin types count as private here.
+            isPrivate = ((lobbyInfo.type == LobbyInfo.Type.PrivateCreate) || (lobbyInfo.type == LobbyInfo.Type.PrivateJoin));
                 
             stageData = new LobbyStage(
                     MasterText.GetText(masterWorldField.Name),

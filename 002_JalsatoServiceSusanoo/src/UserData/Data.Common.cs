@@ -400,7 +400,7 @@ namespace Jalsato.Service.Susanoo.UserData
 				MasterFieldLordSkillEffect.Element skillEnhance = MasterFieldLordSkillEffect.Get(enhanceId);
 				if (skillEnhance.Type == type)
 				{
-					if (skillEnhance.EffectType == MasterFieldLordSkillEffect.EffectTypes.Absolute)
+					if (skillEnhance.EffectType == MasterFieldLordSkillEffect.EffectTypes.Integer)
 					{
 						extraNum += skillEnhance.GetEffectNumberToShow() * 100 / baseNum;
 					}
@@ -466,12 +466,12 @@ namespace Jalsato.Service.Susanoo.UserData
 							{
 								// Self-targeted effects count only when the rune sits on the lord
 								// being shown.
-								if ((target.Type == MasterFieldLordRuneEffectTarget.TargetTypes.Self 
+								if ((target.Type == MasterFieldLordRuneEffectTarget.TargetTypes.UserLord 
 									&& lord == playerLord) 
 									|| target.Type == MasterFieldLordRuneEffectTarget.TargetTypes.UserAll 
 									|| target.Type == MasterFieldLordRuneEffectTarget.TargetTypes.UserAllLord)
 								{
-									if (runeEffect.ActionType == MasterFieldLordRuneEffect.ActionTypes.Absolute)
+									if (runeEffect.ActionType == MasterFieldLordRuneEffect.ActionTypes.Point)
 									{
 										// Absolute values are converted to a percentage of
 										// baseNum, the same way skill enhancements are.

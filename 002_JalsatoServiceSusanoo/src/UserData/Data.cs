@@ -32,7 +32,7 @@ namespace Jalsato.Service.Susanoo.UserData
 		private const uint UNION_DESCRIPTION_MAX_LENGTH = 66;
 		private const ulong UNION_JOIN_WAITING_ID = ulong.MaxValue;
 
-		private static FacebookState facebookState = FacebookState.Login;
+		private static FacebookState facebookState = FacebookState.NotInitialized;
 		private bool cachedCodeDataSuccess = false;
 		private bool isSendingCode = false;
 		private bool gpgsAuthenticating = false;
@@ -68,7 +68,7 @@ namespace Jalsato.Service.Susanoo.UserData
 		private uint displayingLeagueId = 0;
 		private uint displayingUnionLeagueId = 0;
 		private HashSet<int> tappedFullMateriaMineList = new HashSet<int>();
-		private Data.CampaignType campaignType = Data.CampaignType.NONE;
+		private Data.CampaignType campaignType = Data.CampaignType.NotClassified;
 		private SerialCodeData cachedCodeData = null;
 		private List<ulong> toastedMsgId = new List<ulong>();
 		private string unionUpdateMessage;
@@ -289,7 +289,7 @@ namespace Jalsato.Service.Susanoo.UserData
 				Map.MapObject mapObject = house.Target;
 				if (mapObject == null) return true;
 				if (exceptionType != null && (mapObject.masterFieldObject.Type == (MasterFieldObject.ObjectType)exceptionType)) continue;
-				if (mapObject.state == Map.MapObject.State.Free) continue;
+				if (mapObject.state == Map.MapObject.State.Idle) continue;
 				if (!(mapObject.end_time > serverTime)) continue;
 				uint required = RequiredCrystalToFinishState(mapObject);
 				if (minimum > required)
