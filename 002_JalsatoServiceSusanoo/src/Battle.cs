@@ -156,7 +156,7 @@ namespace Jalsato.Service.Susanoo
 		private void StateAddRtsShelter()
 		{
 			// A replay client has already been connected, so no shelter is added.
-			if (rts.ClientType == RtsClient.ClientTypes.REPLAY) {
+			if (rts.ClientType == RtsClient.Type.REPLAY) {
 				//リプレイ時はこちらにくる前にRTSを接続済みななので何もしない
 				mStateMachine.SwitchTo(StateSyncStartBattle);
 				return;
@@ -972,7 +972,7 @@ namespace Jalsato.Service.Susanoo
 			}
 
 			// ジャンルSEを停止
-			SusanooSoundEngine.GetInstance().Stop(MasterSound.SoundCategory.JINGLE, true);
+			SusanooSoundEngine.GetInstance().Stop(MasterSound.SoundCategory.ME, true);
 
 			// 結果に応じたSEを鳴らす
 			SusanooSoundEngine.GetInstance().Play(seId);

@@ -3,9 +3,7 @@ using UnityEngine;
 using Jalsato.Ville;
 
 using Jalsato.Service.Susanoo.Map;
-using Jalsato.Service.Susanoo.PreBuiltLibs.IgnoreOption;
 using Jalsato.Service.Susanoo.UserData;
-using Jalsato.Service.Susanoo.Utility;
 
 namespace Jalsato.Service.Susanoo{
 	/// <summary>
@@ -240,7 +238,7 @@ namespace Jalsato.Service.Susanoo{
 			// Polled every frame until both the title is closed and the server data has arrived.
 			if (TitleClosed && userData != null)
 			{
-				if (userData.GetFacebookState() == UserData.Data.FacebookState.NOT_INITIALIZED) {
+				if (userData.GetFacebookState() == UserData.Data.FacebookState.NotInitialized) {
 					userData.FacebookInit(delegate() {});
 				}
 				
@@ -270,14 +268,14 @@ namespace Jalsato.Service.Susanoo{
 			battleInfo = new Battle.Info();
 			
 			// initData is filled by the callback, and StateWaitTutorialBattleData polls until it
-			// is non-null; a mode of 1 selects the FB tutorial battle.
+			// is non-null; a mode of 1 selects tutorial battle 1.
 			int battleMode = tutorial.GetTutorialBattle(delegate(string json) {
 				battleInfo.initData = json;
 			});			
 			
 			battleInfo.SetModes ( (battleMode == 1) ?
-				Battle.Info.BattleMode.TUTORIAL_GO_FB :
-				Battle.Info.BattleMode.TUTORIAL_GO_PVP,
+				Battle.Info.BattleMode.TUTORIAL_BATTLE_1 :
+				Battle.Info.BattleMode.TUTORIAL_BATTLE_2,
 				Battle.Info.PlayMode.NORMAL,Battle.Info.AttackMode.OFFENSE,Battle.Info.RevengeMode.NOT_REVENGE
 			);
 		}

@@ -13,9 +13,7 @@ using Jalsato.Service.Susanoo.Ui;
 
 using Error = Jalsato.Service.Susanoo.UserData.Data.Error;
 using PlayerRune = Jalsato.Service.Susanoo.UserData.Player.Rune;
-using Jalsato.Service.Susanoo.UserData.Map;
-using Jalsato.Service.Susanoo.UserData.Player;
-using Jalsato.Service.Susanoo.UserData.Notification;
+using MapObject = Jalsato.Service.Susanoo.UserData.Map.MapObject;
 
 namespace Jalsato.Service.Susanoo
 {
@@ -644,7 +642,7 @@ namespace Jalsato.Service.Susanoo
 			ViewEngine.GetInstance().AddWindowUI( SKILL_DETAIL_UI_NAME, (object c) =>
 			{
 				SkillDetail c_ = c as SkillDetail;
-				MasterFieldObject fieldObject = MasterFieldObject.Get(lordID);
+				MasterFieldObject.Element fieldObject = MasterFieldObject.Get(lordID);
 				c_.init(fieldObject.NameLwf, aSkill, pSkill);
 			},()=> {
 				if (funcClose != null) {funcClose();};

@@ -1,8 +1,7 @@
 using UnityEngine;
 using System;
-using SusanooPlugin;
+using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
 using Jalsato.Ville;
-using Jalsato.Ville.LwfMesh;
 
 namespace Jalsato.Service.Susanoo.Map
 {

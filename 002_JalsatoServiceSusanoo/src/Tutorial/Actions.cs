@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Jalsato.Ville;
 using Jalsato.Service.Susanoo.Map;
-using Jalsato.Service.Susanoo.Sound;
 using Jalsato.Service.Susanoo.Ui;
 using Jalsato.Service.Eden;
 
@@ -322,8 +321,8 @@ namespace Jalsato.Service.Susanoo.Tutorial
 		bool palace;
 		int id;
 		
-		public ActionMapTap(bool palace = false) {
-			this.palace = palace;
+		public ActionMapTap(bool change = false) {
+			this.palace = change;
 		}
 		public override void Init () {
 			// The target id is resolved at Init, so it reflects the palace or the current field

@@ -1,7 +1,6 @@
 using System;
 using LWF;
 using TweenLWF;
-using TweenLWF.Tween.Easing;
 using Jalsato.Service.Susanoo.Tutorial;
 
 namespace Jalsato.Service.Susanoo.Ui
@@ -43,7 +42,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			: base(mc)
 		{
 			_black = this.mc.SearchMovieInstance("black");
-			_btn = ButtonSearcher.search(component: _black, name: "btn");
+			_btn = ButtonSearcher.search(_black, "btn");
 
 			_btnClose = new SubButton(mc: this.mc.SearchMovieInstance("btnCloseLordReleaseDialog"));
 			_btnGoShop = new SubButton(mc: this.mc.SearchMovieInstance("btnGoShopLordReleaseDialog"));
@@ -145,7 +144,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			Action onPressCloseBtn = () =>
 			{
 				// The tutorial hears the close before listeners get CLOSE.
-				TutorialEngine.Instance.Event(Tutorial.Event.CloseLord);
+				TutorialEngine.Instance.Event(Susanoo.Tutorial.Event.CloseLord);
 				_close();
 			};
 
@@ -189,7 +188,7 @@ namespace Jalsato.Service.Susanoo.Ui
 
 			// Six-frame Back.Out pop-in after a one-frame delay; the effect is added only after it
 			// completes.
-			LWFTween.AddTween(tweenTarget: mc).Alpha(finalValue: 1.0f).ScaleX(finalValue: _mcScale).ScaleY(finalValue: _mcScale).Duration(frame: 6).Delay(frame: 1).SetEasing(easeFunction: Back.Out).OnComplete((Action<Movie>)((__) =>
+			LWFTween.AddTween(tweenTarget: mc).Alpha(finalValue: 1.0f).ScaleX(finalValue: _mcScale).ScaleY(finalValue: _mcScale).Duration(frame: 6).Delay(frame: 1).SetEasing(easeFunction: TweenLWF.Tween.Easing.Back.Out).OnComplete((Action<Movie>)((__) =>
 			{
 				_addEffect();
 			})).Start();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LWF;
 using UnityEngine;
-using Jalsato.Service.Susanoo.ContentInfo;
 using Jalsato.Service.Susanoo.UserData;
 
 namespace Jalsato.Service.Susanoo.Ui
@@ -241,7 +240,7 @@ namespace Jalsato.Service.Susanoo.Ui
                     case Jalsato.Service.Susanoo.UserData.Player.Notification.Height.Small:
                         bannerLinkage = DEFAULT_BANNER_S;
                         break;
-                    case Jalsato.Service.Susanoo.UserData.Player.Notification.Height.Middle:
+                    case Jalsato.Service.Susanoo.UserData.Player.Notification.Height.Medium:
                         bannerLinkage = DEFAULT_BANNER_M;
                         break;
                     case Jalsato.Service.Susanoo.UserData.Player.Notification.Height.Large:

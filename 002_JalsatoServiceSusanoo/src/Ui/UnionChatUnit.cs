@@ -1,13 +1,7 @@
 using System;
 using System.Linq;
 using Jalsato;
-using Jalsato.Lwf;
-using Jalsato.Lwf.CV;
-using Jalsato.Service.Susanoo.CV;
-using Jalsato.Unity;
-using Jalsato.Unity.Cv.Lwf;
 using TweenLWF;
-using TweenLWF.Tween;
 using UnityEngine;
 
 namespace Jalsato.Service.Susanoo.Ui

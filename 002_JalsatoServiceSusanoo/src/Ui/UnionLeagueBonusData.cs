@@ -1,6 +1,4 @@
-using Jalsato.Service.Susanoo.Models;
 using UnityEngine;
-using MyUnion;
 
 
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using TweenLWF;
-using MyUnion;
 
-using Jalsato.Service.Susanoo.Models;
 using Jalsato.Service.Susanoo.Ui;
 
 namespace Jalsato.Service.Susanoo.Ui{

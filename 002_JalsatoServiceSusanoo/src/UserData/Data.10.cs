@@ -541,7 +541,7 @@ namespace Jalsato.Service.Susanoo.UserData
 			MasterFieldObjectLevelUpgrade.Type resourceType = useResource.ResourceType;
 			uint resourceCost = useResource.ResourceQuantity;
 			totalAmount = resourceCost;
-            if (resourceType != MasterFieldObjectLevelUpgrade.Type.GetResource)
+            if (resourceType != MasterFieldObjectLevelUpgrade.Type.Materia)
             {
                 throw new ArgumentException("unsupported type " + resourceType);
             }
@@ -744,7 +744,7 @@ namespace Jalsato.Service.Susanoo.UserData
 							missionParameter.MasterMissionEvaluationId == 23
 							? ServerAPI.PlayerFieldComplete.EventType.MissionAcclaimComplete
 							: ServerAPI.PlayerFieldComplete.EventType.MissionCompleteParameter;
-					SendCompleteEvent(eventType);
+					SendCompleteEvent(eventType, 0);
 					player.soldier_mission_parameters.RemoveAt(i);
 				}
 			}

@@ -1,12 +1,9 @@
 using UnityEngine;
 using System;
 
-using UnityEngine.EventSystems;
 using Jalsato.Ville;
-using Jalsato.Service.Susanoo.Context;
 
 using Jalsato.Service.Susanoo.ServerAPI;
-using Jalsato.Service.Susanoo.Asset;
 using Jalsato.Service.Susanoo.Ui;
 using Facebook;
 using System.Collections.Generic;
@@ -14,12 +11,14 @@ using Jalsato.Ville.LitJson;
 
 using Jalsato.Service.Susanoo.Map;
 
-using Jalsato.Ville.Bridge;
-using Jalsato.Service.Susanoo.Bridge;
-using Jalsato.Service.Susanoo.Util;
 
 namespace Jalsato.Service.Susanoo.UserData
 {
+    using MapObject = Map.MapObject;
+    using Barrack = Map.Barrack;
+    using Blacksmith = Map.Blacksmith;
+    using AlchemistHouse = Map.AlchemistHouse;
+
     public partial class Data
     {
         // This method calculates how many buildings (by master field object id)
@@ -111,7 +110,7 @@ namespace Jalsato.Service.Susanoo.UserData
             long quantity;
             GetResourceCancelReturnAmountAndType(mapObject, out type, out quantity);
             // Only materia refunds are expected here; any other refund type throws.
-            if (type != MasterFieldObjectLevelUpgrade.Type.MATERIA)
+            if (type != MasterFieldObjectLevelUpgrade.Type.Materia)
             {
                 throw new InvalidOperationException("unexpected type " + type);
             }
@@ -212,8 +211,8 @@ namespace Jalsato.Service.Susanoo.UserData
             // An AttackArea of 0 picks the first text; any other value picks the second.
             var areaTypeText = fieldMilitaryLevel.AttackArea == 0 ? MasterText.GetText(10000200) : MasterText.GetText(10000201);
             // Text ids are a base plus the target code taken from the military master.
-            var priorityTargetText = MasterText.GetText(10000100 + fieldMilitary.PriorityTarget);
-            var attackTargetText = MasterText.GetText(10000000 + fieldMilitary.AttackTarget);
+            var priorityTargetText = MasterText.GetText((uint)(10000100 + fieldMilitary.PriorityTarget));
+            var attackTargetText = MasterText.GetText((uint)(10000000 + fieldMilitary.AttackTarget));
 
             defenseData = new BuildingDetailDefenseData(rangeText, areaTypeText, attackTargetText, priorityTargetText, true);
         }
@@ -683,7 +682,7 @@ namespace Jalsato.Service.Susanoo.UserData
         private bool TryGetResourceInfo(MapObject mapObject, ushort level, byte type, long now, out uint resource, out uint maxResource)
         {
             // Any type other than materia is read as orb.
-            if (type == (byte)MasterFieldObjectLevelUpgrade.Type.MATERIA)
+            if (type == (byte)MasterFieldObjectLevelUpgrade.Type.Materia)
             {
                 resource = mapObject.materia;
             }
@@ -955,7 +954,7 @@ namespace Jalsato.Service.Susanoo.UserData
             {
                 throw new InvalidOperationException("no master upgrade for ID:" + fieldObjectLevelId);
             }
-            if (upgrade.ResourceType != MasterFieldObjectLevelUpgrade.Type.MATERIA)
+            if (upgrade.ResourceType != MasterFieldObjectLevelUpgrade.Type.Materia)
             {
                 throw new InvalidOperationException("unsupported type " + upgrade.ResourceType);
             }

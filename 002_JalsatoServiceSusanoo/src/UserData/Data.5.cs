@@ -12,6 +12,7 @@ using Jalsato.Service.Susanoo.ServerAPI;
 using Jalsato.Service.Susanoo.Ui;
 
 namespace Jalsato.Service.Susanoo.UserData {
+    using Mission = Jalsato.Service.Susanoo.ServerAPI.Mission;
 
     public partial class Data {
 		
@@ -261,8 +262,8 @@ namespace Jalsato.Service.Susanoo.UserData {
             int runeId1, runeId2;
             player.world.GetRuneInformation(fieldId, out runeId1, out runeId2);
 
-            // Only the Private and PrivateJoin types count as private here.
-            isPrivate = ((lobbyInfo.type == LobbyInfo.Type.Private) || (lobbyInfo.type == LobbyInfo.Type.PrivateJoin));
+            // Only the PrivateCreate and PrivateJoin types count as private here.
+            isPrivate = ((lobbyInfo.type == LobbyInfo.Type.PrivateCreate) || (lobbyInfo.type == LobbyInfo.Type.PrivateJoin));
                 
             stageData = new LobbyStage(
                     MasterText.GetText(masterWorldField.Name),
@@ -975,11 +976,11 @@ namespace Jalsato.Service.Susanoo.UserData {
             return MasterUnionFlag.GetNameLwfById(player.union.masterUnionFlagId);
         }
         
-        public Union.Member.Role GetPlayerUnionRole()
+        public ServerAPI.Union.Member.Role GetPlayerUnionRole()
         {
             if (player.union == null)
             {
-                return Union.Member.Role.Unclassified;
+                return ServerAPI.Union.Member.Role.Unclassified;
             }
             
             return player.union.role;

@@ -3,10 +3,11 @@ using System.Collections.Generic;
 using Jalsato.Service.Susanoo.Ui;
 using Jalsato.Service.Susanoo.ServerAPI;
 
-using LordSkillEffectType = Jalsato.Service.Susanoo.MasterData.MasterFieldLordSkillEffect.SkillType;
+using LordSkillEffectType = Jalsato.Service.Susanoo.MasterFieldLordSkillEffect.SkillType;
 
 namespace Jalsato.Service.Susanoo.UserData
 {
+	using Mission = Jalsato.Service.Susanoo.ServerAPI.Mission;
 	public partial class Data
 	{
 		/// <summary>
@@ -67,11 +68,11 @@ namespace Jalsato.Service.Susanoo.UserData
 				int hpFormer = (int)lordFormLevel.Hp;
 				// Text ids are a fixed base plus the master field value, so the text table must
 				// hold an entry for every value the field can take.
-				string type = MasterText.GetText(10001000 + fieldObject.TypeSpecific);
-				string priorityTarget = MasterText.GetText(10000100 + military.PriorityTarget);
+				string type = MasterText.GetText((uint)(10001000 + fieldObject.TypeSpecific));
+				string priorityTarget = MasterText.GetText((uint)(10000100 + military.PriorityTarget));
 				string attackArea = militaryLevel.AttackArea == 0 ? MasterText.GetText(10000200) : MasterText.GetText(10000201);
-				string attackRange = MasterText.GetText((uint)(militaryLevel.AttackRange == 0 ? 10000300 : 10000301)) + " (" + MasterText.GetText(10000000 + military.AttackTarget) + ")";
-				string layer = MasterText.GetText(10000400 + fieldObject.Layer) + " (" + MasterText.GetText(15000000) + ": " + militaryLevel.MoveSpeed/10 + ")";
+				string attackRange = MasterText.GetText((uint)(militaryLevel.AttackRange == 0 ? 10000300 : 10000301)) + " (" + MasterText.GetText((uint)(10000000 + military.AttackTarget)) + ")";
+				string layer = MasterText.GetText((uint)(10000400 + fieldObject.Layer)) + " (" + MasterText.GetText(15000000) + ": " + militaryLevel.MoveSpeed/10 + ")";
 				MasterFieldLord.Element masterLord = MasterFieldLord.Get(lordSelect.LordId);
 				string skillName = MasterText.GetText(masterLord.PassiveSkillName);
 				string activeSkillName = MasterText.GetText(masterLord.ActiveSkillName);
@@ -399,7 +400,7 @@ namespace Jalsato.Service.Susanoo.UserData
 				MasterFieldLordSkillEffect.Element skillEnhance = MasterFieldLordSkillEffect.Get(enhanceId);
 				if (skillEnhance.Type == type)
 				{
-					if (skillEnhance.EffectType == MasterFieldLordSkillEffect.EffectTypes.Absolute)
+					if (skillEnhance.EffectType == MasterFieldLordSkillEffect.EffectTypes.Integer)
 					{
 						extraNum += skillEnhance.GetEffectNumberToShow() * 100 / baseNum;
 					}
@@ -465,12 +466,12 @@ namespace Jalsato.Service.Susanoo.UserData
 							{
 								// Self-targeted effects count only when the rune sits on the lord
 								// being shown.
-								if ((target.Type == MasterFieldLordRuneEffectTarget.TargetTypes.Self 
+								if ((target.Type == MasterFieldLordRuneEffectTarget.TargetTypes.UserLord 
 									&& lord == playerLord) 
 									|| target.Type == MasterFieldLordRuneEffectTarget.TargetTypes.UserAll 
 									|| target.Type == MasterFieldLordRuneEffectTarget.TargetTypes.UserAllLord)
 								{
-									if (runeEffect.ActionType == MasterFieldLordRuneEffect.ActionTypes.Absolute)
+									if (runeEffect.ActionType == MasterFieldLordRuneEffect.ActionTypes.Point)
 									{
 										// Absolute values are converted to a percentage of
 										// baseNum, the same way skill enhancements are.

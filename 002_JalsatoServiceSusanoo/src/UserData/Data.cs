@@ -3,13 +3,9 @@ using System;
 using System.Collections.Generic;
 using Jalsato.Ville;		
 using Jalsato.Ville.LitJson;
-using Jalsato.Ville.CommunicationIncrementV2;
 using Jalsato.Service.Susanoo.Ui;
 using Jalsato.Service.Susanoo.ServerAPI;
-using Jalsato.Service.Susanoo.ServerAPI.Adv;
-using Jalsato.Service.Susanoo.ServerAPICommon;
 using Facebook;
-using Jalsato.Service.Lobby;
 
 namespace Jalsato.Service.Susanoo.UserData
 {
@@ -36,7 +32,7 @@ namespace Jalsato.Service.Susanoo.UserData
 		private const uint UNION_DESCRIPTION_MAX_LENGTH = 66;
 		private const ulong UNION_JOIN_WAITING_ID = ulong.MaxValue;
 
-		private static FacebookState facebookState = FacebookState.Login;
+		private static FacebookState facebookState = FacebookState.NotInitialized;
 		private bool cachedCodeDataSuccess = false;
 		private bool isSendingCode = false;
 		private bool gpgsAuthenticating = false;
@@ -54,7 +50,7 @@ namespace Jalsato.Service.Susanoo.UserData
 		private long lastUpdate = 0;
 		public Data.LobbyChat lobbyChat = new Data.LobbyChat();
 		private BuildingEngine buildingEngine = null;
-		private Dictionary<uint, Mission.Status> missionCache = null;
+		private Dictionary<uint, ServerAPI.Mission.Status> missionCache = null;
 		public Data.LobbyInfo.AddUser addUser;
 		public Data.LobbyInfo.UpdateUser updateUser;
 		public Data.LobbyInfo.RemoveUser removeUser;
@@ -72,7 +68,7 @@ namespace Jalsato.Service.Susanoo.UserData
 		private uint displayingLeagueId = 0;
 		private uint displayingUnionLeagueId = 0;
 		private HashSet<int> tappedFullMateriaMineList = new HashSet<int>();
-		private Data.CampaignType campaignType = Data.CampaignType.NONE;
+		private Data.CampaignType campaignType = Data.CampaignType.NotClassified;
 		private SerialCodeData cachedCodeData = null;
 		private List<ulong> toastedMsgId = new List<ulong>();
 		private string unionUpdateMessage;
@@ -293,7 +289,7 @@ namespace Jalsato.Service.Susanoo.UserData
 				Map.MapObject mapObject = house.Target;
 				if (mapObject == null) return true;
 				if (exceptionType != null && (mapObject.masterFieldObject.Type == (MasterFieldObject.ObjectType)exceptionType)) continue;
-				if (mapObject.state == Map.MapObject.State.Free) continue;
+				if (mapObject.state == Map.MapObject.State.Idle) continue;
 				if (!(mapObject.end_time > serverTime)) continue;
 				uint required = RequiredCrystalToFinishState(mapObject);
 				if (minimum > required)
