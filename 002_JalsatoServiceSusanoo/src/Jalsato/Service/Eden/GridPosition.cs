@@ -5,12 +5,15 @@ namespace Jalsato.Service.Eden
 	/// <summary>
 	/// A map cell. The grid is drawn as a diamond on the map root's XY plane: x runs to the upper
 	/// right and y to the upper left, so cell (x, y) lies at ((x - y) * HALF_WIDTH, (x + y) *
-	/// HALF_HEIGHT). The conversion has no origin offset, so it also converts cell offsets.
+	/// HALF_HEIGHT), and its depth grows by DEPTH per step away from the viewer (x + y), so cells
+	/// further back are drawn behind. The conversion has no origin offset, so it also converts
+	/// cell offsets.
 	/// </summary>
 	public struct GridPosition
 	{
 		public const float HALF_WIDTH = 0.5f;
 		public const float HALF_HEIGHT = 0.25f;
+		public const float DEPTH = 1.0f;
 
 		public int x;
 		public int y;
@@ -27,12 +30,12 @@ namespace Jalsato.Service.Eden
 		}
 
 		/// <summary>
-		/// z is kept as the depth. groundDistance raises the point above the ground by that many
+		/// z is added to the depth. groundDistance raises the point above the ground by that many
 		/// world units, e.g. to aim the camera at a character's body rather than its feet.
 		/// </summary>
 		public static Vector3 GridCordinateToPosition(float x, float y, float z = 0f, float groundDistance = 0f)
 		{
-			return new Vector3((x - y) * HALF_WIDTH, (x + y) * HALF_HEIGHT + groundDistance, z);
+			return new Vector3((x - y) * HALF_WIDTH, (x + y) * HALF_HEIGHT + groundDistance, (x + y) * DEPTH + z);
 		}
 
 		/// <summary>
