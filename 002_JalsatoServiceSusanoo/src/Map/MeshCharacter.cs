@@ -231,13 +231,19 @@ namespace Jalsato.Service.Susanoo.Map
 			if (directionTable == null) {
 				MakeDirectionTable();
 			}
-			int index = Mathf.FloorToInt(Mathf.Repeat(angle, 360f) / 90f) % 4;
+			int index = Mathf.FloorToInt(Normalize(angle) / 90f) % 4;
 			return directionTable[index];
+		}
+
+		private static float Normalize(float angle)
+		{
+			angle %= 360f;
+			return angle < 0 ? angle + 360f : angle;
 		}
 
 		private static DirectionType SideDirection(float angle)
 		{
-			return Mathf.Repeat(angle, 360f) < 180f ? DirectionType.R : DirectionType.L;
+			return Normalize(angle) < 180f ? DirectionType.R : DirectionType.L;
 		}
 		#endregion
 
