@@ -38,6 +38,16 @@ namespace Jalsato.Service.Susanoo
 		// Union Default
 		public const int		NOT_BELONG_TO_UNION			= 0;
 
+		// RTS player init reply: status, and error when status is not success
+		public const int		CONNECT_STATUS_SUCCESS				= 1;
+		public const int		CONNECT_ERROR_DEFENDING				= 1;	// the village is under attack
+		public const int		CONNECT_ERROR_PREVIOUS_BATTLE		= 2;	// the player's previous battle is still running
+		public const int		CONNECT_ERROR_BAD_CLIENT_VERSION	= 3;
+		public const int		CONNECT_ERROR_INVALID_STATUS		= 4;
+		public const int		CONNECT_ERROR_INVALID_USER_ID		= 5;
+		public const int		CONNECT_ERROR_INVALID_SESSION		= 6;
+		public const int		CONNECT_ERROR_ALREADY_FINISHED		= 7;
+
 		// Happy Rule
 		public const int		MAXIMUM_USERNAME_LENGTH     = 12;
 		public const int		MAXIMUM_CHAT_MESSAGE_LENGTH = 125;
