@@ -1,0 +1,233 @@
+// Stands in for the game server's village commands: it records what the client did, it computes no rules.
+using System;
+using System.Collections.Generic;
+using LitJson;
+
+namespace GameServer
+{
+	/// <summary>
+	/// Handlers that change the signed-in player so that the next player/field/all shows the
+	/// change: objects added, moved, upgraded, cancelled, completed, removed; name, tutorial,
+	/// shield. Timers come from the master tables (time_to_complete of the level reached).
+	/// </summary>
+	public static class Field
+	{
+		enum State { Idle, Building, Upgrading, Removing }
+
+		// PlayerFieldComplete.EventType
+		const int BuildingConstructionComplete = 0, BuildingUpgradeComplete = 1;
+
+		public static void Register(Dictionary<string, Action<JsonData, JsonData>> handlers, GameState state)
+		{
+			handlers["player/field/object/layout/add"] = (req, rep) => Add(state, req, rep);
+			handlers["player/field/object/layout/move"] = (req, rep) => {
+				JsonData commands = Json.Get(req, "commands");
+				for (int i = 0; commands != null && i < commands.Count; i++) {
+					JsonData o = Find(state, Json.ULong(commands[i], "field_layout_id"));
+					if (o != null) {
+						o["x"] = (int)Json.Long(commands[i], "x");
+						o["y"] = (int)Json.Long(commands[i], "y");
+					}
+				}
+			};
+			handlers["player/field/object/layout/upgrade"] = (req, rep) => {
+				JsonData o = Find(state, Json.ULong(req, "field_layout_id"));
+				if (o != null) {
+					int level = (int)Json.Long(o, "field_object_level") + 1;
+					Start(state, o, State.Upgrading, Json.Long(req, "event_time", GameState.Now), level);
+				}
+			};
+			Action<JsonData, JsonData> cancel = (req, rep) => {
+				JsonData o = Find(state, Json.ULong(req, "field_layout_id"));
+				if (o == null) {
+					return;
+				}
+				if (Json.Long(o, "state") == (int)State.Building) {
+					Remove(state, o);
+				} else {
+					SetState(o, State.Idle, 0);
+				}
+			};
+			handlers["player/field/object/layout/cancel"] = cancel;
+			handlers["player/field/object/layout/upgrade/cancel"] = cancel;
+			handlers["player/field/object/obstacle/delete/cancel"] = cancel;
+			Action<JsonData, JsonData> finish = (req, rep) => Finish(state, Find(state, Json.ULong(req, "field_layout_id")));
+			handlers["player/field/object/layout/shorten"] = finish;
+			handlers["player/field/object/layout/upgrade/shorten"] = finish;
+			handlers["player/field/complete"] = (req, rep) => {
+				int type = (int)Json.Long(req, "event_type");
+				if (type == BuildingConstructionComplete || type == BuildingUpgradeComplete) {
+					Finish(state, Find(state, Json.ULong(req, "field_layout_id")));
+				}
+				rep["soldier_progress"] = Json.Array();
+			};
+			handlers["player/field/object/obstacle/delete"] = (req, rep) => {
+				JsonData o = Find(state, Json.ULong(req, "field_layout_id"));
+				if (o != null) {
+					Start(state, o, State.Removing, Json.Long(req, "event_time", GameState.Now), (int)Json.Long(o, "field_object_level"));
+				}
+			};
+			handlers["player/field/object/obstacle/delete/complete"] = (req, rep) => {
+				Remove(state, Find(state, Json.ULong(req, "field_layout_id")));
+				rep["type"] = 0;
+				rep["quantity"] = 0;
+			};
+			Action<JsonData, JsonData> delete = (req, rep) => Remove(state, Find(state, Json.ULong(req, "field_layout_id")));
+			handlers["player/field/object/decoration/delete"] = delete;
+			handlers["player/field/object/trap/delete"] = delete;
+			handlers["player/field/object/layout/sell"] = delete;
+			handlers["player/field/resource/materia/collect"] = (req, rep) => {
+				JsonData o = Find(state, Json.ULong(req, "field_layout_id"));
+				if (o != null) {
+					o["materia"] = 0;
+					o["last_update_time"] = Json.Long(req, "event_time", GameState.Now);
+				}
+			};
+			handlers["player/profile/name/set"] = (req, rep) => state.Player["player"]["player_name"] = Json.Str(req, "name") ?? "";
+			handlers["tutorial/progress/set"] = (req, rep) => {
+				JsonData tutorial = Json.Get(state.Player["player"], "tutorial");
+				if (tutorial != null) {
+					tutorial["scene_id"] = (int)Json.Long(req, "scene_id");
+					tutorial["cleared"] = Json.Long(req, "progress") >= Json.Long(req, "total_scene") && Json.Long(req, "total_scene") > 0;
+				}
+			};
+			handlers["tutorial/dialog/open"] = (req, rep) => {
+				JsonData tutorial = Json.Get(state.Player["player"], "tutorial");
+				if (tutorial != null) {
+					tutorial["dialogs"].Add((int)Json.Long(req, "dialog_id"));
+				}
+			};
+			handlers["player/profile/shield/add"] = (req, rep) => rep["shield_expire_time"] = AddShield(state, (uint)Json.Long(req, "field_object_id"), Json.Long(req, "event_time", GameState.Now));
+			handlers["player/field/object/treasure/layout/collect"] = (req, rep) => rep["treasure_queue"] = Json.Get(state.Player["player"], "treasure_queue") ?? Json.Array();
+		}
+
+		/// <summary>Shield expiry: the later of now and the current expiry, plus the shield's available_time.</summary>
+		public static long AddShield(GameState state, uint shieldId, long eventTime)
+		{
+			JsonData player = state.Player["player"];
+			long seconds = 86400;
+			JsonData row = Json.Get(state.MasterTable(3, "master_shield"), shieldId.ToString());
+			if (row != null) {
+				seconds = Json.Long(row, "available_time", seconds);
+			}
+			long expire = Math.Max(eventTime, Json.Long(player, "shield_expire_time")) + seconds;
+			player["shield_expire_time"] = expire;
+			return expire;
+		}
+
+		/// <summary>The player takes the resource values the client reports after its action.</summary>
+		public static void StoreResources(JsonData player, JsonData request)
+		{
+			foreach (string resource in new string[] { "materia", "orb", "crystal" }) {
+				JsonData after = Json.Get(request, resource + "_after") ?? Json.Get(Json.Get(request, "client_data"), resource + "_after");
+				if (after != null) {
+					player["player"][resource] = Json.Long(request.ContainsKey(resource + "_after") ? request : request["client_data"], resource + "_after");
+				}
+			}
+		}
+
+		static JsonData Objects(GameState state)
+		{
+			return state.Player["map"]["objects"];
+		}
+
+		static JsonData Find(GameState state, ulong fieldLayoutId)
+		{
+			JsonData objects = Objects(state);
+			for (int i = 0; i < objects.Count; i++) {
+				if (Json.ULong(objects[i], "field_layout_id") == fieldLayoutId) {
+					return objects[i];
+				}
+			}
+			return null;
+		}
+
+		static void Remove(GameState state, JsonData o)
+		{
+			if (o == null) {
+				return;
+			}
+			JsonData objects = Objects(state);
+			JsonData kept = Json.Array();
+			for (int i = 0; i < objects.Count; i++) {
+				if (!ReferenceEquals(objects[i], o)) {
+					kept.Add(objects[i]);
+				}
+			}
+			state.Player["map"]["objects"] = kept;
+		}
+
+		static void Add(GameState state, JsonData request, JsonData reply)
+		{
+			ulong id = state.NextId++;
+			JsonData o = Json.Object();
+			o["field_layout_id"] = (long)id;
+			o["x"] = (int)Json.Long(request, "x");
+			o["y"] = (int)Json.Long(request, "y");
+			o["master_field_object_id"] = Json.Long(request, "master_field_object_id");
+			o["field_object_level"] = 0;
+			o["state"] = (int)State.Idle;
+			o["end_time"] = 0L;
+			o["last_update_time"] = Json.Long(request, "event_time", GameState.Now);
+			o["devastation"] = false;
+			o["orb"] = 0;
+			o["materia"] = 0;
+			o["target_field_layout_id"] = 0;
+			o["lord_master_field_object_id"] = 0;
+			o["player_rune_id"] = 0;
+			o["ammo"] = 0;
+			Objects(state).Add(o);
+			Start(state, o, State.Building, Json.Long(request, "event_time", GameState.Now), 1);
+			reply["field_layout_id"] = (long)id;
+		}
+
+		/// <summary>A timer of the master's time_to_complete for the level reached; 0 s finishes at once.</summary>
+		static void Start(GameState state, JsonData o, State s, long eventTime, int level)
+		{
+			long seconds = UpgradeSeconds(state, (uint)Json.Long(o, "master_field_object_id"), level);
+			SetState(o, s, eventTime + seconds);
+			if (seconds == 0 && s != State.Removing) {
+				Finish(state, o);
+			}
+		}
+
+		static void Finish(GameState state, JsonData o)
+		{
+			if (o == null) {
+				return;
+			}
+			State s = (State)Json.Long(o, "state");
+			if (s == State.Building) {
+				o["field_object_level"] = Math.Max(1, (int)Json.Long(o, "field_object_level"));
+			} else if (s == State.Upgrading) {
+				o["field_object_level"] = (int)Json.Long(o, "field_object_level") + 1;
+			} else if (s == State.Removing) {
+				Remove(state, o);
+				return;
+			}
+			SetState(o, State.Idle, 0);
+		}
+
+		static void SetState(JsonData o, State s, long endTime)
+		{
+			o["state"] = (int)s;
+			o["end_time"] = endTime;
+		}
+
+		static long UpgradeSeconds(GameState state, uint masterFieldObjectId, int level)
+		{
+			JsonData levels = state.MasterTable(2, "master_field_object_level");
+			JsonData upgrades = state.MasterTable(3, "master_field_object_level_upgrade");
+			if (levels == null || upgrades == null) {
+				return 0;
+			}
+			foreach (string key in levels.Keys) {
+				JsonData row = levels[key];
+				if (Json.Long(row, "master_field_object_id") == masterFieldObjectId && Json.Long(row, "field_object_level") == level) {
+					return Json.Long(Json.Get(upgrades, Json.Long(row, "id").ToString()), "time_to_complete");
+				}
+			}
+			return 0;
+		}
+	}
+}

@@ -1,0 +1,115 @@
+// Stands in for the game server's storage: master tables and players, kept in memory.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using LitJson;
+
+namespace GameServer
+{
+	/// <summary>
+	/// Reads the data folder: master_2.json and master_3.json (tables of master categories 2
+	/// and 3), assets.txt (one archive path a line, the rows of master_asset, category 4),
+	/// player.json (the signed-in player) and players/*.json (other players to visit and fight).
+	/// Commands change the players here; nothing is written back to the files.
+	/// </summary>
+	public class GameState
+	{
+		public readonly object Lock = new object();
+		readonly Dictionary<int, string> masters = new Dictionary<int, string>();
+		readonly Dictionary<int, string> versions = new Dictionary<int, string>();
+
+		public GameState(string directory)
+		{
+			SessionToken = Guid.NewGuid().ToString("N");
+			masters[2] = File.ReadAllText(Path.Combine(directory, "master_2.json"));
+			masters[3] = File.ReadAllText(Path.Combine(directory, "master_3.json"));
+			masters[4] = AssetMaster(File.ReadAllLines(Path.Combine(directory, "assets.txt")));
+			foreach (KeyValuePair<int, string> master in masters) {
+				versions[master.Key] = Hash(Encoding.UTF8.GetBytes(master.Value)).Substring(0, 8);
+			}
+			Player = JsonMapper.ToObject(File.ReadAllText(Path.Combine(directory, "player.json")));
+			Others = new List<JsonData>();
+			foreach (string file in Directory.GetFiles(Path.Combine(directory, "players"), "*.json")) {
+				Others.Add(JsonMapper.ToObject(File.ReadAllText(file)));
+			}
+			LastLoginTime = Now - 3600;
+			NextId = 1000;
+		}
+
+		public string SessionToken { get; private set; }
+		/// <summary>The signed-in player: the player/field/all reply without status and times.</summary>
+		public JsonData Player { get; private set; }
+		public List<JsonData> Others { get; private set; }
+		public long LastLoginTime { get; set; }
+		/// <summary>Ids of new objects, battles, lobbies and unions.</summary>
+		public ulong NextId { get; set; }
+		public readonly Dictionary<ulong, JsonData> Lobbies = new Dictionary<ulong, JsonData>();
+
+		public static long Now {
+			get { return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds; }
+		}
+
+		public IEnumerable<int> Categories { get { return masters.Keys; } }
+		public string MasterJson(int category) { string s; masters.TryGetValue(category, out s); return s; }
+		public string MasterVersion(int category) { string s; versions.TryGetValue(category, out s); return s; }
+
+		public JsonData MasterTable(int category, string table)
+		{
+			return Json.Get(JsonMapper.ToObject(masters[category]), table);
+		}
+
+		public JsonData FindPlayer(ulong playerId)
+		{
+			if (Json.ULong(Player["player"], "player_id") == playerId) {
+				return Player;
+			}
+			return Others.Find(p => Json.ULong(p["player"], "player_id") == playerId);
+		}
+
+		public static string Hash(byte[] bytes)
+		{
+			using (SHA1 sha1 = SHA1.Create()) {
+				return BitConverter.ToString(sha1.ComputeHash(bytes)).Replace("-", "").ToLowerInvariant();
+			}
+		}
+
+		/// <summary>
+		/// Rows Id, Version, Path, Hash, Type, Locale: the hash is that of the archive the CDN
+		/// serves for the path, so a client keeps an archive it already has.
+		/// </summary>
+		static string AssetMaster(string[] lines)
+		{
+			JsonData table = new JsonData();
+			table.SetJsonType(JsonType.Object);
+			uint id = 0;
+			foreach (string line in lines) {
+				string path = line.Trim();
+				if (path.Length == 0 || path.StartsWith("#")) {
+					continue;
+				}
+				id++;
+				JsonData row = new JsonData();
+				row["id"] = id;
+				row["version"] = "1";
+				row["path"] = path;
+				row["hash"] = Hash(Cdn.Placeholder(path));
+				row["type"] = 0;
+				row["locale"] = 0;
+				table[id.ToString()] = row;
+			}
+			JsonData all = new JsonData();
+			all["master_asset"] = table;
+			return all.ToJson();
+		}
+
+		/// <summary>Answer of one real-time command, or null for none.</summary>
+		public JsonData RtsCommand(ushort type, ushort group, uint code, ulong playerId, JsonData request, Action<ushort, uint, JsonData> push)
+		{
+			lock (Lock) {
+				return RtsCommands.Answer(this, type, group, code, playerId, request, push);
+			}
+		}
+	}
+}

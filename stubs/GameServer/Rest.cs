@@ -1,0 +1,146 @@
+// Stands in for the game server's REST API: one answer per endpoint, from the data files and the request.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using LitJson;
+
+namespace GameServer
+{
+	/// <summary>
+	/// Endpoints are the client's command class names split at capitals (PlayerFieldAll ->
+	/// player/field/all), listed in endpoints.txt. A listed endpoint answers status 1 with what its
+	/// handler adds; any other answers status 0 with an error. Requests that carry
+	/// materia/orb/crystal _after set the player's resources to those values.
+	/// </summary>
+	public class Rest
+	{
+		readonly Server server;
+		readonly GameState state;
+		readonly HashSet<string> endpoints = new HashSet<string>();
+		readonly Dictionary<string, Action<JsonData, JsonData>> handlers = new Dictionary<string, Action<JsonData, JsonData>>();
+
+		public Rest(Server server)
+		{
+			this.server = server;
+			state = server.State;
+			foreach (string line in File.ReadAllLines(Path.Combine(server.DataDirectory, "endpoints.txt"))) {
+				if (line.Trim().Length > 0 && !line.StartsWith("#")) {
+					endpoints.Add(line.Trim());
+				}
+			}
+			handlers["meta/all"] = MetaAll;
+			handlers["master/maintenance"] = (req, rep) => { rep["is_in_maintenance"] = false; rep["message"] = ""; };
+			handlers["master/all"] = MasterAll;
+			handlers["player/field/all"] = (req, rep) => PlayerData(rep, state.Player, "building");
+			handlers["player/field/get"] = PlayerFieldGet;
+			handlers["player/update/all"] = PlayerUpdateAll;
+			Field.Register(handlers, state);
+		}
+
+		public JsonData Handle(string endpoint, JsonData request)
+		{
+			JsonData reply = Json.Ok();
+			if (!endpoints.Contains(endpoint)) {
+				reply["status"] = 0;
+				reply["error"] = 1;
+				reply["message"] = "unknown endpoint " + endpoint;
+				return reply;
+			}
+			lock (state.Lock) {
+				Action<JsonData, JsonData> handler;
+				if (handlers.TryGetValue(endpoint, out handler)) {
+					handler(request, reply);
+				}
+				Field.StoreResources(state.Player, request);
+			}
+			return reply;
+		}
+
+		void MetaAll(JsonData request, JsonData reply)
+		{
+			JsonData masters = Json.Array();
+			foreach (int category in state.Categories) {
+				JsonData info = Json.Object();
+				info["master_category"] = category;
+				info["version"] = state.MasterVersion(category);
+				masters.Add(info);
+			}
+			JsonData meta = Json.Object();
+			meta["master"] = masters;
+			meta["client"] = Json.Array();
+			reply["meta"] = meta;
+			reply["www"] = Url(server.Url + "rest");
+			reply["cdn"] = Url(server.Url + "cdn");
+			JsonData rts = Json.Object();
+			rts["host"] = "127.0.0.1";
+			rts["port"] = server.RtsPort;
+			rts["session_token"] = state.SessionToken;
+			reply["rts"] = rts;
+			reply["install"] = Url(server.Url + "install");
+		}
+
+		static JsonData Url(string url)
+		{
+			JsonData d = Json.Object();
+			d["url"] = url;
+			return d;
+		}
+
+		void MasterAll(JsonData request, JsonData reply)
+		{
+			int category = (int)Json.Long(request, "master_category");
+			string json = state.MasterJson(category);
+			if (json == null) {
+				reply["status"] = 0;
+				reply["error"] = 1;
+				reply["message"] = "no master category " + category;
+				return;
+			}
+			JsonData tables = JsonMapper.ToObject(json);
+			foreach (string key in tables.Keys) {
+				reply[key] = tables[key];
+			}
+			reply["master_category"] = category;
+			reply["version"] = state.MasterVersion(category);
+		}
+
+		/// <summary>The keys Data.Load reads: map, conf (times of now), player, battle_log.</summary>
+		void PlayerData(JsonData reply, JsonData player, string mode)
+		{
+			foreach (string key in player.Keys) {
+				reply[key] = Json.Copy(player[key]);
+			}
+			JsonData conf = Json.Get(reply, "conf") ?? Json.Object();
+			conf["mode"] = mode;
+			conf["last_login_time"] = state.LastLoginTime;
+			conf["server_time"] = GameState.Now;
+			if (Json.Get(conf, "review") == null) {
+				conf["review"] = false;
+			}
+			reply["conf"] = conf;
+		}
+
+		void PlayerFieldGet(JsonData request, JsonData reply)
+		{
+			JsonData player = state.FindPlayer(Json.ULong(request, "player_id"));
+			if (player == null) {
+				reply["status"] = 0;
+				reply["error"] = 1;
+				reply["message"] = "no player " + Json.ULong(request, "player_id");
+				return;
+			}
+			PlayerData(reply, player, "visit");
+		}
+
+		void PlayerUpdateAll(JsonData request, JsonData reply)
+		{
+			reply["present_count"] = 0;
+			reply["union_notification_count"] = 0;
+			reply["announce_notification_count"] = 0;
+			JsonData mission = Json.Get(state.Player["player"], "mission");
+			reply["mission_complete_total"] = mission != null ? Json.Long(mission, "mission_complete_total") : 0;
+			reply["server_time"] = GameState.Now;
+			reply["message"] = Json.Array();
+		}
+	}
+}

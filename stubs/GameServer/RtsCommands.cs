@@ -1,0 +1,238 @@
+// Stands in for the game's real-time server commands: init, shield, shelter, battles, lobby, union.
+using System;
+using System.Collections.Generic;
+using LitJson;
+
+namespace GameServer
+{
+	/// <summary>
+	/// One answer per command (type/group/code), JSON with status 1, error 0 and the fields the
+	/// client reads; updates (code 2) and cancels (code 4) of battles get none. Pushes (lobby to
+	/// battle, battle start) go through push(group, code, json).
+	/// </summary>
+	public static class RtsCommands
+	{
+		const int MultiBattleWaitMilliseconds = 3000;
+
+		public static JsonData Answer(GameState state, ushort type, ushort group, uint code, ulong playerId, JsonData request, Action<ushort, uint, JsonData> push)
+		{
+			JsonData reply = Reply();
+			if (type == 0 && group == 0 && (code == 0 || code == 2)) {
+				reply["frame"] = 0;
+				reply["last_login_time"] = state.LastLoginTime;
+				return reply;
+			}
+			if (type != 1) {
+				return reply;
+			}
+			switch (group) {
+			case 201:
+				if (code == 6) {
+					Field.StoreResources(state.Player, request);
+					reply["shield_expire_time"] = Field.AddShield(state, (uint)Json.Long(request, "field_object_id"), Json.Long(request, "event_time", GameState.Now));
+				}
+				return reply;
+			case 1001:
+			case 1002:
+				if (code == 1) {
+					Field.StoreResources(state.Player, request);
+					return BattleInit(state, group == 1001 ? "battle_npc" : "battle_pvp", request);
+				}
+				if (code == 3) {
+					reply["code"] = 0;
+					reply["battle_id"] = (long)(state.NextId - 1);
+					return reply;
+				}
+				return null;
+			case 1004:
+				if (code == 9) {
+					push(1004, 10, WaitTime());
+					return reply;
+				}
+				if (code == 3) {
+					push(1004, 6, Reply());
+				}
+				return null;
+			case 1:
+				return Lobby(state, code, playerId, request, push);
+			case 701:
+				reply["code"] = 0;
+				if (code == 4) {
+					Field.StoreResources(state.Player, request);
+					ulong unionId = state.NextId++;
+					reply["union_id"] = (long)unionId;
+					state.Player["player"]["union_id"] = (long)unionId;
+				} else if (code == 6) {
+					reply["union"] = Union(Json.ULong(request, "union_id"));
+					reply["next_available_time"] = 0;
+					state.Player["player"]["union_id"] = (long)Json.ULong(request, "union_id");
+				} else if (code == 8) {
+					state.Player["player"]["union_id"] = 0;
+				}
+				return reply;
+			case 702:
+				reply["code"] = 0;
+				return reply;
+			}
+			return reply;
+		}
+
+		static JsonData Reply()
+		{
+			JsonData reply = Json.Ok();
+			reply["message"] = "";
+			return reply;
+		}
+
+		static JsonData WaitTime()
+		{
+			JsonData started = Reply();
+			started["wait_time"] = MultiBattleWaitMilliseconds;
+			return started;
+		}
+
+		/// <summary>
+		/// Battle set-up: conf (mode, field, battle id, time) and the two sides, the defence being
+		/// the first other player (map and player as player/field/get gives them).
+		/// </summary>
+		static JsonData BattleInit(GameState state, string mode, JsonData request)
+		{
+			JsonData reply = Reply();
+			reply["code"] = 0;
+			ulong battleId = state.NextId++;
+			JsonData conf = Json.Object();
+			conf["mode"] = mode;
+			conf["battle_id"] = (long)battleId;
+			conf["master_world_field_id"] = Json.Long(request, "master_world_field_id");
+			conf["server_time"] = GameState.Now;
+			reply["battle_id"] = (long)battleId;
+			reply["conf"] = conf;
+			JsonData players = Json.Object();
+			players["offense"] = Side(state.Player);
+			ulong target = Json.ULong(request, "target_player_id");
+			JsonData defense = (target != 0 ? state.FindPlayer(target) : null) ?? (state.Others.Count > 0 ? state.Others[0] : state.Player);
+			players["defense"] = Side(defense);
+			reply["players"] = players;
+			return reply;
+		}
+
+		static JsonData Side(JsonData player)
+		{
+			JsonData side = Json.Object();
+			side["map"] = Json.Copy(player["map"]);
+			side["player"] = Json.Copy(player["player"]);
+			return side;
+		}
+
+		static JsonData Union(ulong unionId)
+		{
+			JsonData union = Json.Object();
+			union["union_id"] = (long)unionId;
+			union["union_name"] = "Union " + unionId;
+			union["master_field_object_id"] = 1;
+			union["message"] = "";
+			union["qualify"] = 0;
+			union["union_trophy"] = 0;
+			union["union_members"] = 1;
+			union["required_trophy"] = 0;
+			union["talk"] = 0;
+			union["style"] = 0;
+			union["master_union_league_id"] = 1;
+			return union;
+		}
+
+		/// <summary>
+		/// Lobby codes: 1 create private, 2 join private, 7 search-join public, 3 leave, 5 ready,
+		/// 6 unready. Every answer carries the lobby; once all its players are ready the battle
+		/// set-up is pushed as 1004/4.
+		/// </summary>
+		static JsonData Lobby(GameState state, uint code, ulong playerId, JsonData request, Action<ushort, uint, JsonData> push)
+		{
+			JsonData reply = Reply();
+			JsonData lobby = null;
+			foreach (JsonData l in state.Lobbies.Values) {
+				if (Member(l, playerId) != null) {
+					lobby = l;
+				}
+			}
+			switch (code) {
+			case 1:
+			case 7:
+				lobby = Json.Object();
+				ulong id = state.NextId++;
+				lobby["id"] = (long)id;
+				lobby["field_id"] = Json.Long(request, "field_id");
+				lobby["type"] = code == 1 ? 2 : 1;
+				lobby["players"] = Json.Array();
+				state.Lobbies[id] = lobby;
+				Join(lobby, playerId);
+				break;
+			case 2:
+				state.Lobbies.TryGetValue(Json.ULong(request, "id"), out lobby);
+				if (lobby == null) {
+					reply["status"] = 0;
+					reply["error"] = 1;
+					return reply;
+				}
+				Join(lobby, playerId);
+				break;
+			case 3:
+				if (lobby != null) {
+					state.Lobbies.Remove(Json.ULong(lobby, "id"));
+				}
+				return reply;
+			case 5:
+			case 6:
+				JsonData member = lobby != null ? Member(lobby, playerId) : null;
+				if (member != null) {
+					member["ready"] = code == 5 ? 1 : 0;
+				}
+				break;
+			}
+			if (lobby == null) {
+				reply["status"] = 0;
+				reply["error"] = 1;
+				return reply;
+			}
+			reply["lobby"] = Json.Copy(lobby);
+			if (code == 5 && AllReady(lobby)) {
+				JsonData request1004 = Json.Object();
+				request1004["master_world_field_id"] = Json.Long(lobby, "field_id");
+				push(1004, 4, BattleInit(state, "battle_abyss_gate", request1004));
+			}
+			return reply;
+		}
+
+		static void Join(JsonData lobby, ulong playerId)
+		{
+			if (Member(lobby, playerId) == null) {
+				JsonData member = Json.Object();
+				member["id"] = (long)playerId;
+				member["ready"] = 0;
+				lobby["players"].Add(member);
+			}
+		}
+
+		static JsonData Member(JsonData lobby, ulong playerId)
+		{
+			JsonData players = lobby["players"];
+			for (int i = 0; i < players.Count; i++) {
+				if (Json.ULong(players[i], "id") == playerId) {
+					return players[i];
+				}
+			}
+			return null;
+		}
+
+		static bool AllReady(JsonData lobby)
+		{
+			JsonData players = lobby["players"];
+			for (int i = 0; i < players.Count; i++) {
+				if (Json.Long(players[i], "ready") != 1) {
+					return false;
+				}
+			}
+			return true;
+		}
+	}
+}
