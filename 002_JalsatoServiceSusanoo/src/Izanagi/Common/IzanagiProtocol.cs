@@ -151,7 +151,7 @@ namespace Izanagi.Common
             }
 
             try {
-                sha1Managed.Clear();
+                sha1Managed.Initialize();
                 sha1Managed.TransformBlock(header, 0, IzanagiOffsetHash, header, 0);
                 if(payload != null) {
                     sha1Managed.TransformBlock(payload, 0, pkt.PayloadLength, payload, 0);
