@@ -86,15 +86,19 @@ namespace GameServer
 			handlers["player/profile/name/set"] = (req, rep) => state.Player["player"]["player_name"] = Json.Str(req, "name") ?? "";
 			handlers["tutorial/progress/set"] = (req, rep) => {
 				JsonData tutorial = Json.Get(state.Player["player"], "tutorial");
+				// Scene 7 (Building3) is the last one: reaching it clears the tutorial, as the client counts it.
+				bool cleared = Json.Long(req, "scene_id") >= 7;
 				if (tutorial != null) {
 					tutorial["scene_id"] = (int)Json.Long(req, "scene_id");
-					tutorial["cleared"] = Json.Long(req, "progress") >= Json.Long(req, "total_scene") && Json.Long(req, "total_scene") > 0;
+					tutorial["cleared"] = cleared;
 				}
+				rep["cleared"] = cleared ? 1 : 0;
 			};
 			handlers["tutorial/dialog/open"] = (req, rep) => {
 				JsonData tutorial = Json.Get(state.Player["player"], "tutorial");
 				if (tutorial != null) {
 					tutorial["dialogs"].Add((int)Json.Long(req, "dialog_id"));
+					rep["opened_dialog_ids"] = Json.Copy(tutorial["dialogs"]);
 				}
 			};
 			handlers["player/profile/shield/add"] = (req, rep) => rep["shield_expire_time"] = AddShield(state, (uint)Json.Long(req, "field_object_id"), Json.Long(req, "event_time", GameState.Now));

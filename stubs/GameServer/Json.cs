@@ -72,6 +72,9 @@ namespace GameServer
 
 		public static JsonData Copy(JsonData d)
 		{
+			if (d == null || !(d.IsObject || d.IsArray)) {
+				return d;
+			}
 			return JsonMapper.ToObject(d.ToJson());
 		}
 	}

@@ -10,13 +10,15 @@ namespace GameServer
 	/// Endpoints are the client's command class names split at capitals (PlayerFieldAll ->
 	/// player/field/all), listed in endpoints.txt. A listed endpoint answers status 1 with what its
 	/// handler adds; any other answers status 0 with an error. Requests that carry
-	/// materia/orb/crystal _after set the player's resources to those values.
+	/// materia/orb/crystal _after set the player's resources to those values. replies.json holds
+	/// the fixed fields of endpoints without a handler (empty lists, code 0).
 	/// </summary>
 	public class Rest
 	{
 		readonly Server server;
 		readonly GameState state;
 		readonly HashSet<string> endpoints = new HashSet<string>();
+		readonly JsonData replies;
 		readonly Dictionary<string, Action<JsonData, JsonData>> handlers = new Dictionary<string, Action<JsonData, JsonData>>();
 
 		public Rest(Server server)
@@ -28,12 +30,24 @@ namespace GameServer
 					endpoints.Add(line.Trim());
 				}
 			}
+			replies = JsonMapper.ToObject(File.ReadAllText(Path.Combine(server.DataDirectory, "replies.json")));
 			handlers["meta/all"] = MetaAll;
 			handlers["master/maintenance"] = (req, rep) => { rep["is_in_maintenance"] = false; rep["message"] = ""; };
 			handlers["master/all"] = MasterAll;
 			handlers["player/field/all"] = (req, rep) => PlayerData(rep, state.Player, "building");
 			handlers["player/field/get"] = PlayerFieldGet;
 			handlers["player/update/all"] = PlayerUpdateAll;
+			handlers["union/search"] = (req, rep) => rep["union"] = RtsCommands.Union(Json.ULong(req, "union_id"));
+			handlers["player/treasure/close"] = (req, rep) => rep["player_rune_id"] = (long)state.NextId++;
+			handlers["player/treasure/relottery"] = (req, rep) => rep["treasure_queue"] = Json.Copy(Json.Get(state.Player["player"], "treasure_queue")) ?? Json.Array();
+			handlers["battle/npc/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", Json.Get(req, "client_data") ?? req));
+			handlers["battle/player/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_pvp", Json.Get(req, "client_data") ?? req));
+			handlers["tutorial/battle/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", req));
+			handlers["battle/player/replay"] = (req, rep) => {
+				Merge(rep, RtsCommands.BattleInit(state, "battle_replay", req));
+				rep["battle_id"] = Json.Long(req, "battle_id");
+				rep["frames"] = Json.Array();
+			};
 			Field.Register(handlers, state);
 		}
 
@@ -46,6 +60,12 @@ namespace GameServer
 				reply["message"] = "unknown endpoint " + endpoint;
 				return reply;
 			}
+			JsonData fields = Json.Get(replies, endpoint);
+			if (fields != null) {
+				foreach (string key in fields.Keys) {
+					reply[key] = Json.Copy(fields[key]);
+				}
+			}
 			lock (state.Lock) {
 				Action<JsonData, JsonData> handler;
 				if (handlers.TryGetValue(endpoint, out handler)) {
@@ -54,6 +74,13 @@ namespace GameServer
 				Field.StoreResources(state.Player, request);
 			}
 			return reply;
+		}
+
+		static void Merge(JsonData reply, JsonData fields)
+		{
+			foreach (string key in fields.Keys) {
+				reply[key] = fields[key];
+			}
 		}
 
 		void MetaAll(JsonData request, JsonData reply)

@@ -95,7 +95,7 @@ namespace GameServer
 		/// Battle set-up: conf (mode, field, battle id, time) and the two sides, the defence being
 		/// the first other player (map and player as player/field/get gives them).
 		/// </summary>
-		static JsonData BattleInit(GameState state, string mode, JsonData request)
+		public static JsonData BattleInit(GameState state, string mode, JsonData request)
 		{
 			JsonData reply = Reply();
 			reply["code"] = 0;
@@ -124,7 +124,7 @@ namespace GameServer
 			return side;
 		}
 
-		static JsonData Union(ulong unionId)
+		public static JsonData Union(ulong unionId)
 		{
 			JsonData union = Json.Object();
 			union["union_id"] = (long)unionId;
