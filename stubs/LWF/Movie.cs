@@ -171,20 +171,22 @@ namespace LWF
 			foreach (var m in mAttached.Values) { m.Collect(movies, buttons); }
 		}
 
-		// Attachments made by the program.
+		// Attachments made by the program. The callbacks follow the runtime's order (load, post-load, unload,
+		// enter-frame, update, render): the first two run at once, in the attach, the callers rely on it.
 		public Movie AttachMovie(string linkageName, string attachName, int depth = -1, bool approach = false,
 			Action<Movie> onAttachCallBack = null, Action<Movie> onEnterFrameCallBack = null, Action<Movie> onUnloadCallBack = null,
-			Action<Movie> onUpdateCallBack = null, Action<Movie> onInitializeCallBack = null)
+			Action<Movie> onUpdateCallBack = null, Action<Movie> onInitializeCallBack = null, Action<Movie> onRenderCallBack = null)
 		{
 			DetachMovie(attachName);
 			var m = new Movie(lwf, this, attachName, linkageName);
 			m.depth = depth >= 0 ? depth : mAttached.Count;
 			mAttached[attachName] = m;
 			m.mCallbacks.Add("load", onAttachCallBack);
-			m.mCallbacks.Add("postLoad", onInitializeCallBack);
-			m.mCallbacks.Add("enterFrame", onEnterFrameCallBack);
+			m.mCallbacks.Add("postLoad", onEnterFrameCallBack);
 			m.mCallbacks.Add("unload", onUnloadCallBack);
-			m.mCallbacks.Add("update", onUpdateCallBack);
+			m.mCallbacks.Add("enterFrame", onUpdateCallBack);
+			m.mCallbacks.Add("update", onInitializeCallBack);
+			m.mCallbacks.Add("render", onRenderCallBack);
 			m.Loaded();
 			return m;
 		}
