@@ -24,12 +24,12 @@ namespace LWF.Host
 			return null;
 		}
 
-		/// <summary>Full names ("_root.a.btn") of the buttons of that LWF that have handlers a touch would run.</summary>
+		/// <summary>Full names ("_root.a.btn") of the shown buttons of that LWF that have handlers a touch would run.</summary>
 		public static List<string> Buttons(string lwfName)
 		{
 			LWF l = Find(lwfName);
 			if (l == null) { return new List<string>(); }
-			return l.Buttons().Where(b => b.HasHandlers).Select(b => b.GetFullName()).Distinct().ToList();
+			return l.Buttons().Where(b => b.HasHandlers && b.parent.IsShown).Select(b => b.GetFullName()).Distinct().ToList();
 		}
 
 		/// <summary>Event names registered on that LWF: its own handlers and those of its movies (enter-frame and life-cycle names excluded).</summary>
@@ -53,13 +53,13 @@ namespace LWF.Host
 				.Select(m => new KeyValuePair<string, string>(m.GetFullName(), m.currentLabel)).ToList();
 		}
 
-		/// <summary>A touch on the button (full or instance name): its rollOver, press, release and rollOut handlers run. False when no such button has handlers.</summary>
+		/// <summary>A touch on a shown button (full or instance name): its rollOver, press, release and rollOut handlers run. False when no such button has handlers.</summary>
 		public static bool Press(string lwfName, string buttonName)
 		{
 			LWF l = Find(lwfName);
 			if (l == null) { return false; }
-			Button b = l.Buttons().FirstOrDefault(k => k.HasHandlers && k.GetFullName() == buttonName)
-				?? l.Buttons().FirstOrDefault(k => k.HasHandlers && k.name == buttonName);
+			var shown = l.Buttons().Where(k => k.HasHandlers && k.parent.IsShown).ToList();
+			Button b = shown.FirstOrDefault(k => k.GetFullName() == buttonName) ?? shown.FirstOrDefault(k => k.name == buttonName);
 			if (b == null) { return false; }
 			b.Press();
 			return true;

@@ -13,7 +13,7 @@ namespace LWF
 
 		public string GetFullName()
 		{
-			if (parent == null) { return lwf != null && lwf.parent != null ? lwf.parent.GetFullName() + "." + name : name; }
+			if (parent == null) { return lwf != null && lwf.parent != null ? lwf.parent.GetFullName() + "." + lwf.attachName : name; }
 			return parent.GetFullName() + "." + name;
 		}
 	}
@@ -56,6 +56,16 @@ namespace LWF
 		public int currentFrame { get { return mCurrentFrame; } }
 		public Matrix matrix { get { return new Matrix(scaleX, scaleY, 0, 0, x, y); } }
 		public bool isUnloaded { get { return unloaded; } }
+
+		/// <summary>Visible with every parent movie, up through the LWFs it is attached to.</summary>
+		public bool IsShown
+		{
+			get
+			{
+				for (Movie m = this; m != null; m = m.parent ?? m.lwf.parent) { if (!m.mVisible || m.unloaded) { return false; } }
+				return true;
+			}
+		}
 
 		public float GetX() { return x; }
 		public float GetY() { return y; }
