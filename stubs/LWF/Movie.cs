@@ -13,7 +13,7 @@ namespace LWF
 
 		public string GetFullName()
 		{
-			if (parent == null) { return lwf != null && lwf.parent != null ? lwf.parent.GetFullName() + "." + name : name; }
+			if (parent == null) { return lwf != null && lwf.parent != null ? lwf.parent.GetFullName() + "." + lwf.attachName : name; }
 			return parent.GetFullName() + "." + name;
 		}
 	}
@@ -56,6 +56,16 @@ namespace LWF
 		public int currentFrame { get { return mCurrentFrame; } }
 		public Matrix matrix { get { return new Matrix(scaleX, scaleY, 0, 0, x, y); } }
 		public bool isUnloaded { get { return unloaded; } }
+
+		/// <summary>Visible with every parent movie, up through the LWFs it is attached to.</summary>
+		public bool IsShown
+		{
+			get
+			{
+				for (Movie m = this; m != null; m = m.parent ?? m.lwf.parent) { if (!m.mVisible || m.unloaded) { return false; } }
+				return true;
+			}
+		}
 
 		public float GetX() { return x; }
 		public float GetY() { return y; }
@@ -171,20 +181,22 @@ namespace LWF
 			foreach (var m in mAttached.Values) { m.Collect(movies, buttons); }
 		}
 
-		// Attachments made by the program.
+		// Attachments made by the program. The callbacks follow the runtime's order (load, post-load, unload,
+		// enter-frame, update, render): the first two run at once, in the attach, the callers rely on it.
 		public Movie AttachMovie(string linkageName, string attachName, int depth = -1, bool approach = false,
 			Action<Movie> onAttachCallBack = null, Action<Movie> onEnterFrameCallBack = null, Action<Movie> onUnloadCallBack = null,
-			Action<Movie> onUpdateCallBack = null, Action<Movie> onInitializeCallBack = null)
+			Action<Movie> onUpdateCallBack = null, Action<Movie> onInitializeCallBack = null, Action<Movie> onRenderCallBack = null)
 		{
 			DetachMovie(attachName);
 			var m = new Movie(lwf, this, attachName, linkageName);
 			m.depth = depth >= 0 ? depth : mAttached.Count;
 			mAttached[attachName] = m;
 			m.mCallbacks.Add("load", onAttachCallBack);
-			m.mCallbacks.Add("postLoad", onInitializeCallBack);
-			m.mCallbacks.Add("enterFrame", onEnterFrameCallBack);
+			m.mCallbacks.Add("postLoad", onEnterFrameCallBack);
 			m.mCallbacks.Add("unload", onUnloadCallBack);
-			m.mCallbacks.Add("update", onUpdateCallBack);
+			m.mCallbacks.Add("enterFrame", onUpdateCallBack);
+			m.mCallbacks.Add("update", onInitializeCallBack);
+			m.mCallbacks.Add("render", onRenderCallBack);
 			m.Loaded();
 			return m;
 		}
