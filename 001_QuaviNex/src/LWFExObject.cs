@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using System.IO;
 using LWF;
 using LWF.Format;
-using LWF.Interface;
 using LWF.UnityRenderer;
 
 /// <summary>
@@ -123,7 +122,7 @@ public class LWFExObject : LWFObject
 
             System.Action<Texture2D> textureUnloader = delegate (Texture2D texture)
             {
-                Object.Destroy(texture);
+                UnityEngine.Object.Destroy(texture);
             };
 
             // The combined-mesh renderer is used only when the animation has exactly one texture.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.IO;
 using LWF;
 using LWF.Format;
-using LWF.Interface;
 using LWF.UnityRenderer;
 
 /// <summary>
@@ -110,7 +109,7 @@ public class LWFExPlayer : LWFPlayer
 
             System.Action<Texture2D> textureUnloader = delegate (Texture2D texture)
             {
-                Object.Destroy(texture);
+                UnityEngine.Object.Destroy(texture);
             };
 
             factory = new LWF.CombinedMeshRenderer.Factory(lwfData, gameObject, mZOffset, mZRate, mRenderQueueOffset, mCamera, mInstanceId + ":", string.Empty, textureLoader, textureUnloader);
