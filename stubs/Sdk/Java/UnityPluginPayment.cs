@@ -11,7 +11,8 @@ namespace Sdk.Java
 	public class UnityPluginPayment
 	{
 		const string RECEIVER = "GGLReceiver";
-		const string XUID = "1000000001";
+		// The account's user id: the player id of the server stand-in's starter player.
+		const string XUID = "1001";
 		const string CODE_NOT_AUTHORIZED = "14";
 		const string CODE_CANCELLED = "1";
 		const string CODE_NO_UNFINISHED_ORDER = "17000";
