@@ -4,7 +4,6 @@ using System.Text.RegularExpressions;
 using System.IO;
 using LWF;
 using LWF.Format;
-using LWF.Interface;
 using LWF.UnityRenderer;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.IO;
 using LWF;
 using LWF.Format;
-using LWF.Interface;
 using LWF.UnityRenderer;
 
 /// <summary>
