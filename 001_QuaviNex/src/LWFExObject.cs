@@ -115,7 +115,7 @@ public class LWFExObject : LWFObject
                 }
 
                 NativeTexture.Container container;
-                NativeTexture.Loader.Load(bytes, mipmap: false, container: out container);
+                NativeTexture.Loader.Load(bytes, isLinear: false, container: out container);
                 LWF.Format.Texture texture = textures[basename];
                 return container.texture2D;
             };

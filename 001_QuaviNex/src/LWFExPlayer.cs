@@ -102,7 +102,7 @@ public class LWFExPlayer : LWFPlayer
                 }
 
                 NativeTexture.Container container;
-                NativeTexture.Loader.Load(bytes, mipmap: false, container: out container);
+                NativeTexture.Loader.Load(bytes, isLinear: false, container: out container);
                 LWF.Format.Texture texture = textures[basename.Split(':')[1]];
                 return container.texture2D;
             };

@@ -60,7 +60,7 @@ public class UnityLWF
 			}
 		
 			NativeTexture.Container container;
-			NativeTexture.Loader.Load(arc.Get("font_texture.gl"), mipmap: false, container: out container);
+			NativeTexture.Loader.Load(arc.Get("font_texture.gl"), isLinear: false, container: out container);
 
             LWFObject.SetBitmapFontLoader(delegate(string name) {
                 return data;
