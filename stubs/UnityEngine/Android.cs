@@ -52,11 +52,6 @@ namespace UnityEngine
             return Java.Convert<FieldType>(Java.GetStatic(type, fieldName));
         }
 
-        public FieldType Get<FieldType>(string fieldName)
-        {
-            return Java.Convert<FieldType>(Java.GetField(type, instance, fieldName));
-        }
-
         public IntPtr GetRawObject()
         {
             return Java.Handle(instance);

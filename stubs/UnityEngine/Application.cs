@@ -64,8 +64,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static SystemLanguage systemLanguage { get { return Player.SystemLanguage; } }
         public static int targetFrameRate { get; set; }
-        public static int loadedLevel { get; private set; }
-        public static bool isPlaying { get { return true; } }
 
         public static string persistentDataPath
         {
@@ -80,7 +78,6 @@ namespace UnityEngine
 
         public static void LoadLevel(int index)
         {
-            loadedLevel = index;
             Scene.loadRequested = true;
         }
 
@@ -116,22 +113,12 @@ namespace UnityEngine
             Write(message, LogType.Log);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(message, LogType.Log);
-        }
-
         public static void LogWarning(object message)
         {
             Write(message, LogType.Warning);
         }
 
         public static void LogError(object message)
-        {
-            Write(message, LogType.Error);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write(message, LogType.Error);
         }
@@ -184,7 +171,6 @@ namespace UnityEngine
         public static float deltaTime { get { return mDeltaTime; } }
         public static int frameCount { get { return mFrameCount; } }
         public static float realtimeSinceStartup { get { return mRealtime; } }
-        public static float timeScale { get; set; } = 1f;
     }
 
     public sealed class Screen
@@ -195,8 +181,6 @@ namespace UnityEngine
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
         public static bool autorotateToLandscapeLeft { get; set; }
         public static bool autorotateToLandscapeRight { get; set; }
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
@@ -211,7 +195,6 @@ namespace UnityEngine
         public static int systemMemorySize { get { return Player.SystemMemorySize; } }
         public static string deviceModel { get { return Player.DeviceModel; } }
         public static string operatingSystem { get { return Player.OperatingSystem; } }
-        public static string deviceUniqueIdentifier { get { return Player.DeviceUniqueIdentifier; } }
     }
 
     // Kept in <persistentDataPath>/PlayerPrefs.txt: one "kind<TAB>key<TAB>value" line each, loaded lazily, written by Save.
@@ -304,17 +287,6 @@ namespace UnityEngine
             return v == null ? defaultValue : int.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, 'f', value.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            string v = Get(key, 'f');
-            return v == null ? defaultValue : float.Parse(v, System.Globalization.CultureInfo.InvariantCulture);
-        }
-
         public static void SetString(string key, string value)
         {
             Set(key, 's', value ?? string.Empty);
@@ -343,14 +315,6 @@ namespace UnityEngine
             lock (sync)
             {
                 Prefs.Remove(key);
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (sync)
-            {
-                Prefs.Clear();
             }
         }
 

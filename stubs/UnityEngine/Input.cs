@@ -17,30 +17,14 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
     public enum KeyCode
     {
         None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        A = 97,
-        B = 98,
-        C = 99,
-        D = 100,
-        S = 115,
-        W = 119,
-        Menu = 319,
-        Mouse0 = 323,
-        Mouse1 = 324,
-        Mouse2 = 325
+        A = 97
     }
 
     public sealed class Input
@@ -56,9 +40,7 @@ namespace UnityEngine
         internal static Vector3 mouse_position;
 
         public static int touchCount { get { return touchList.Count; } }
-        public static Touch[] touches { get { return touchList.ToArray(); } }
         public static Vector3 mousePosition { get { return mouse_position; } }
-        public static bool multiTouchEnabled { get; set; }
 
         public static Touch GetTouch(int index)
         {
@@ -75,24 +57,9 @@ namespace UnityEngine
             return mouse[button] && !prevMouse[button];
         }
 
-        public static bool GetMouseButtonUp(int button)
-        {
-            return !mouse[button] && prevMouse[button];
-        }
-
         public static bool GetKey(KeyCode key)
         {
             return keys.Contains(key);
-        }
-
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return keys.Contains(key) && !prevKeys.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return !keys.Contains(key) && prevKeys.Contains(key);
         }
 
         // "Fire1" is also held while the left mouse button or a touch is down (Unity's default input mapping).
@@ -101,15 +68,6 @@ namespace UnityEngine
             return buttons.Contains(buttonName) || (buttonName == "Fire1" && (mouse[0] || touchList.Count > 0));
         }
 
-        public static bool GetButtonDown(string buttonName)
-        {
-            return buttons.Contains(buttonName) && !prevButtons.Contains(buttonName);
-        }
-
-        public static bool GetButtonUp(string buttonName)
-        {
-            return !buttons.Contains(buttonName) && prevButtons.Contains(buttonName);
-        }
     }
 
     public enum TouchScreenKeyboardType
@@ -135,36 +93,14 @@ namespace UnityEngine
 
         public string text { get; set; }
         public bool done { get; internal set; }
-        public bool wasCanceled { get; internal set; }
-        public bool active { get; set; }
-        public static bool hideInput { get; set; }
+        internal bool active { get; set; }
 
         public static TouchScreenKeyboard Open(string text)
         {
-            return Open(text, TouchScreenKeyboardType.Default, true, false, false, false, string.Empty);
-        }
-
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
-        {
-            return Open(text, keyboardType, true, false, false, false, string.Empty);
-        }
-
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection)
-        {
-            return Open(text, keyboardType, autocorrection, false, false, false, string.Empty);
+            return Open(text, TouchScreenKeyboardType.Default, true, false);
         }
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline)
-        {
-            return Open(text, keyboardType, autocorrection, multiline, false, false, string.Empty);
-        }
-
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure)
-        {
-            return Open(text, keyboardType, autocorrection, multiline, secure, false, string.Empty);
-        }
-
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection, bool multiline, bool secure, bool alert, string textPlaceholder)
         {
             TouchScreenKeyboard k = new TouchScreenKeyboard(text ?? string.Empty);
             Player.Keyboard = k;

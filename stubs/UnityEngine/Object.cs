@@ -66,16 +66,6 @@ namespace UnityEngine
             Scene.Destroy(obj);
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            Scene.Destroy(obj);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            Scene.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject;
@@ -144,9 +134,7 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return mActiveSelf; } }
         public string tag { get; set; }
-        public int layer { get; set; }
-
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get
             {
@@ -214,7 +202,7 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>() where T : class
+        internal T[] GetComponents<T>() where T : class
         {
             List<T> list = new List<T>();
             foreach (Component c in components)
@@ -239,7 +227,7 @@ namespace UnityEngine
             return GetComponentsInChildren<T>(false);
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class
+        internal T[] GetComponentsInChildren<T>(bool includeInactive) where T : class
         {
             List<T> list = new List<T>();
             Collect(this, includeInactive, list);
@@ -257,11 +245,6 @@ namespace UnityEngine
             {
                 Collect(child.gameObject, includeInactive, list);
             }
-        }
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null);
         }
 
         public void SendMessage(string methodName, object value)
@@ -319,20 +302,9 @@ namespace UnityEngine
             set { if (mGameObject == null) { base.name = value; } else { mGameObject.name = value; } }
         }
 
-        public string tag
-        {
-            get { return mGameObject.tag; }
-            set { mGameObject.tag = value; }
-        }
-
         public T GetComponent<T>() where T : class
         {
             return mGameObject == null ? null : mGameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return mGameObject == null ? null : mGameObject.GetComponent(type);
         }
 
         public T GetComponentInChildren<T>() where T : class
@@ -345,15 +317,6 @@ namespace UnityEngine
             return mGameObject.GetComponentsInChildren<T>();
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class
-        {
-            return mGameObject.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            mGameObject.SendMessage(methodName, value);
-        }
     }
 
     public class Behaviour : Component
@@ -374,10 +337,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled
-        {
-            get { return mEnabled && gameObject != null && gameObject.activeInHierarchy; }
-        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -437,26 +396,7 @@ namespace UnityEngine
             }
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines.ToArray())
-            {
-                if (c.root == routine)
-                {
-                    c.Stop();
-                }
-            }
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.Stop();
-            }
-        }
-
-        public void StopAllCoroutines()
+        internal void StopAllCoroutines()
         {
             foreach (Coroutine c in coroutines.ToArray())
             {
@@ -464,35 +404,6 @@ namespace UnityEngine
             }
         }
 
-        public void Invoke(string methodName, float time)
-        {
-            StartCoroutine(InvokeLater(methodName, time), "Invoke:" + methodName);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            StopCoroutine("Invoke:" + methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return coroutines.Exists(c => c.methodName == "Invoke:" + methodName);
-        }
-
-        private IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            MethodInfo m = Lifecycle.FindMessage(GetType(), methodName, null);
-            if (m != null)
-            {
-                m.Invoke(this, null);
-            }
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public class Transform : Component, IEnumerable
@@ -514,7 +425,7 @@ namespace UnityEngine
             set { SetParent(value); }
         }
 
-        public void SetParent(Transform value)
+        internal void SetParent(Transform value)
         {
             if (mParent != null)
             {
@@ -524,14 +435,10 @@ namespace UnityEngine
             if (value != null)
             {
                 value.children.Add(this);
-                if (value.gameObject != null && value.gameObject.keepOnLoad)
-                {
-                    gameObject.keepOnLoad = false;
-                }
             }
         }
 
-        public Transform root
+        internal Transform root
         {
             get
             {
@@ -544,25 +451,6 @@ namespace UnityEngine
             }
         }
 
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
-        public Transform Find(string name)
-        {
-            foreach (Transform c in children)
-            {
-                if (c.gameObject.name == name)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
         public Vector3 position
         {
             get { return mParent == null ? localPosition : mParent.TransformPoint(localPosition); }
@@ -573,32 +461,6 @@ namespace UnityEngine
         {
             get { return mParent == null ? localRotation : mParent.rotation * localRotation; }
             set { localRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
-        }
-
-        public Vector3 lossyScale
-        {
-            get { return mParent == null ? localScale : Vector3.Scale(mParent.lossyScale, localScale); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Matrix4x4 localToWorldMatrix
-        {
-            get
-            {
-                Matrix4x4 local = Matrix4x4.TRS(localPosition, localRotation, localScale);
-                return mParent == null ? local : mParent.localToWorldMatrix * local;
-            }
         }
 
         // The inverse of localToWorldMatrix, built from the inverse steps (scale must not be zero).
@@ -614,13 +476,13 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 TransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = localRotation * Vector3.Scale(localScale, p) + localPosition;
             return mParent == null ? local : mParent.TransformPoint(local);
         }
 
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             if (mParent != null)
             {
@@ -630,19 +492,14 @@ namespace UnityEngine
             return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
         }
 
+        public void Translate(Vector3 translation)
+        {
+            position += rotation * translation;
+        }
+
         private static float Div(float a, float b)
         {
             return b == 0f ? 0f : a / b;
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            localPosition += translation;
-        }
-
-        public void Rotate(Vector3 eulerAngles)
-        {
-            localRotation = localRotation * Quaternion.Euler(eulerAngles);
         }
 
         public IEnumerator GetEnumerator()

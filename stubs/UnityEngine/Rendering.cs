@@ -91,8 +91,8 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
+        public int width { get; internal set; }
+        public int height { get; internal set; }
         public FilterMode filterMode { get; set; }
         public int anisoLevel { get; set; }
         public TextureWrapMode wrapMode { get; set; }
@@ -112,29 +112,17 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height)
-            : this(width, height, TextureFormat.ARGB32, true)
-        {
-        }
-
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
             this.width = width;
             this.height = height;
-            this.format = format;
-        }
-
-        public TextureFormat format { get; private set; }
-
-        public void Apply()
-        {
         }
 
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
         {
         }
 
-        public bool LoadImage(byte[] data)
+        internal bool LoadImage(byte[] data)
         {
             int w, h;
             if (!PngSize(data, out w, out h))
@@ -144,10 +132,6 @@ namespace UnityEngine
             width = w;
             height = h;
             return true;
-        }
-
-        public void UpdateExternalTexture(IntPtr nativeTex)
-        {
         }
 
         // The width and height from a PNG header (the pixels stay blank).
@@ -180,18 +164,9 @@ namespace UnityEngine
             color = Color.white;
         }
 
-        public Material(Material source)
-        {
-            shader = source.shader;
-            mainTexture = source.mainTexture;
-            color = source.color;
-            renderQueue = source.renderQueue;
-        }
-
-        public Shader shader { get; set; }
+        internal Shader shader { get; set; }
         public Texture mainTexture { get; set; }
         public Color color { get; set; }
-        public int renderQueue { get; set; }
     }
 
     public sealed class Mesh : Object
@@ -199,9 +174,7 @@ namespace UnityEngine
         public Vector3[] vertices { get; set; }
         public Vector2[] uv { get; set; }
         public int[] triangles { get; set; }
-        public Color32[] colors32 { get; set; }
-        public Color[] colors { get; set; }
-        public Bounds bounds { get; set; }
+        internal Bounds bounds { get; set; }
 
         public void RecalculateBounds()
         {
@@ -222,15 +195,6 @@ namespace UnityEngine
 
         public void Optimize()
         {
-        }
-
-        public void Clear()
-        {
-            vertices = null;
-            uv = null;
-            triangles = null;
-            colors32 = null;
-            colors = null;
         }
 
         public void CombineMeshes(CombineInstance[] combine)
@@ -276,7 +240,6 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-        public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
     }
 
     public class Renderer : Component
@@ -306,31 +269,32 @@ namespace UnityEngine
     {
         public float orthographicSize { get; set; } = 5f;
         public bool orthographic { get; set; }
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; }
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
 
+        // The first enabled camera tagged "MainCamera"; without one, the first enabled camera (of the first GameObject that has one).
         public static Camera main
         {
             get
             {
+                Camera first = null;
                 foreach (GameObject go in Scene.objects)
                 {
-                    if (!go.destroyed && go.activeInHierarchy)
+                    Camera c = go.destroyed || !go.activeInHierarchy ? null : go.GetComponent<Camera>();
+                    if (c != null && c.enabled)
                     {
-                        Camera c = go.GetComponent<Camera>();
-                        if (c != null && c.enabled)
+                        if (go.tag == "MainCamera")
                         {
                             return c;
                         }
+                        if (first == null)
+                        {
+                            first = c;
+                        }
                     }
                 }
-                return null;
+                return first;
             }
         }
 
@@ -358,7 +322,6 @@ namespace UnityEngine
 
     public sealed class AudioClip : Object
     {
-        public float length { get; internal set; }
     }
 
     public sealed class AudioSource : Behaviour
@@ -369,8 +332,6 @@ namespace UnityEngine
         public bool loop { get; set; }
         public bool mute { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
-        public bool playOnAwake { get; set; }
 
         // Nothing is heard: a looping clip plays until stopped, any other ends at once.
         public bool isPlaying { get { return playing && loop; } }
@@ -380,16 +341,7 @@ namespace UnityEngine
             playing = clip != null;
         }
 
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
         public void Stop()
-        {
-            playing = false;
-        }
-
-        public void Pause()
         {
             playing = false;
         }
@@ -439,7 +391,6 @@ namespace UnityEngine
                 fontStyle = other.fontStyle;
                 alignment = other.alignment;
                 font = other.font;
-                wordWrap = other.wordWrap;
                 normal.textColor = other.normal.textColor;
             }
         }
@@ -448,8 +399,6 @@ namespace UnityEngine
         public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
         public Font font { get; set; }
-        public bool wordWrap { get; set; }
-        public bool richText { get; set; }
         public GUIStyleState normal { get; set; }
         public GUIStyleState hover { get; set; }
         public GUIStyleState active { get; set; }
@@ -461,8 +410,6 @@ namespace UnityEngine
     {
         public GUIStyle window { get; set; } = new GUIStyle();
         public GUIStyle button { get; set; } = new GUIStyle();
-        public GUIStyle label { get; set; } = new GUIStyle();
-        public GUIStyle box { get; set; } = new GUIStyle();
     }
 
     // OnGUI is never called by the frame loop; these only keep what they are given.
@@ -556,7 +503,7 @@ namespace UnityEngine
             }
             if (Array.IndexOf(ImageExtensions, ext) >= 0)
             {
-                Texture2D texture = new Texture2D(8, 8);
+                Texture2D texture = new Texture2D(8, 8, TextureFormat.ARGB32, false);
                 texture.LoadImage(File.ReadAllBytes(file));
                 return texture;
             }

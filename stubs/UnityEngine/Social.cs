@@ -15,8 +15,6 @@ namespace UnityEngine.SocialPlatforms
         ILocalUser localUser { get; }
         void ReportScore(long score, string board, Action<bool> callback);
         void ReportProgress(string achievementID, double progress, Action<bool> callback);
-        void ShowAchievementsUI();
-        void ShowLeaderboardUI();
     }
 
     // The platform in place until a service (Google Play Games) sets Social.Active: nothing signs in, reports fail.
@@ -48,14 +46,6 @@ namespace UnityEngine.SocialPlatforms
                 callback(false);
             }
         }
-
-        public void ShowAchievementsUI()
-        {
-        }
-
-        public void ShowLeaderboardUI()
-        {
-        }
     }
 }
 
@@ -81,16 +71,6 @@ namespace UnityEngine
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
             active.ReportProgress(achievementID, progress, callback);
-        }
-
-        public static void ShowAchievementsUI()
-        {
-            active.ShowAchievementsUI();
-        }
-
-        public static void ShowLeaderboardUI()
-        {
-            active.ShowLeaderboardUI();
         }
     }
 }

@@ -17,22 +17,13 @@ namespace UnityEngine
         private float mProgress;
         private WebRequest mRequest;
 
-        public WWW(string url) : this(url, null, null)
-        {
-        }
-
-        public WWW(string url, byte[] postData) : this(url, postData, null)
-        {
-        }
-
-        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        public WWW(string url)
         {
             this.url = url;
-            responseHeaders = new Dictionary<string, string>();
             string lower = url.ToLowerInvariant();
             if (lower.StartsWith("http://") || lower.StartsWith("https://"))
             {
-                Thread t = new Thread(() => Fetch(postData, headers));
+                Thread t = new Thread(Fetch);
                 t.IsBackground = true;
                 t.Start();
             }
@@ -45,9 +36,7 @@ namespace UnityEngine
         public string url { get; private set; }
         public bool isDone { get { return mDone; } }
         public float progress { get { return mDone ? 1f : mProgress; } }
-        public float uploadProgress { get { return mDone ? 1f : 0f; } }
         public ThreadPriority threadPriority { get; set; }
-        public Dictionary<string, string> responseHeaders { get; private set; }
 
         public string error { get { return mDone ? mError : null; } }
 
@@ -101,38 +90,12 @@ namespace UnityEngine
             mDone = true;
         }
 
-        private void Fetch(byte[] postData, Dictionary<string, string> headers)
+        private void Fetch()
         {
             try
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                 mRequest = request;
-                if (headers != null)
-                {
-                    foreach (KeyValuePair<string, string> h in headers)
-                    {
-                        if (h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
-                        {
-                            request.ContentType = h.Value;
-                        }
-                        else
-                        {
-                            request.Headers[h.Key] = h.Value;
-                        }
-                    }
-                }
-                if (postData != null)
-                {
-                    request.Method = "POST";
-                    if (request.ContentType == null)
-                    {
-                        request.ContentType = "application/x-www-form-urlencoded";
-                    }
-                    using (Stream s = request.GetRequestStream())
-                    {
-                        s.Write(postData, 0, postData.Length);
-                    }
-                }
                 HttpWebResponse response;
                 try
                 {
@@ -149,10 +112,6 @@ namespace UnityEngine
                 }
                 using (response)
                 {
-                    foreach (string key in response.Headers.AllKeys)
-                    {
-                        responseHeaders[key.ToUpperInvariant()] = response.Headers[key];
-                    }
                     long length = response.ContentLength;
                     MemoryStream body = new MemoryStream();
                     using (Stream s = response.GetResponseStream())
@@ -190,17 +149,12 @@ namespace UnityEngine
         // Form encoding: Uri.EscapeDataString with '+' for spaces.
         public static string EscapeURL(string s)
         {
-            return EscapeURL(s, Encoding.UTF8);
-        }
-
-        public static string EscapeURL(string s, Encoding e)
-        {
             if (s == null)
             {
                 return null;
             }
             StringBuilder b = new StringBuilder();
-            foreach (byte c in e.GetBytes(s))
+            foreach (byte c in Encoding.UTF8.GetBytes(s))
             {
                 if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9') || c == '-' || c == '_' || c == '.' || c == '~')
                 {
@@ -216,11 +170,6 @@ namespace UnityEngine
                 }
             }
             return b.ToString();
-        }
-
-        public static string UnEscapeURL(string s)
-        {
-            return s == null ? null : Uri.UnescapeDataString(s.Replace('+', ' '));
         }
     }
 }

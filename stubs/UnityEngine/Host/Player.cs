@@ -30,7 +30,6 @@ namespace UnityEngine.Host
         public static int SystemMemorySize { get; set; } = 2048;
         public static string DeviceModel { get; set; } = "UnityPlayer stand-in";
         public static string OperatingSystem { get; set; } = "Android OS 4.4.2 / API-19";
-        public static string DeviceUniqueIdentifier { get; set; } = "00000000000000000000000000000000";
         public static SystemLanguage SystemLanguage { get; set; } = SystemLanguage.Japanese;
         public static bool IsDebugBuild { get; set; }
 
@@ -65,16 +64,6 @@ namespace UnityEngine.Host
             }
         }
 
-        public static void CancelKeyboard()
-        {
-            if (Keyboard != null)
-            {
-                Keyboard.wasCanceled = true;
-                Keyboard.done = true;
-                Keyboard.active = false;
-            }
-        }
-
         // Thread-safe: the action runs on the main thread at the start of the next frame.
         public static void Post(Action action)
         {
@@ -105,10 +94,9 @@ namespace UnityEngine.Host
             lock (pendingTouches)
             {
                 int i = pendingTouches.FindIndex(t => t.fingerId == fingerId);
-                Touch touch = new Touch { fingerId = fingerId, position = new Vector2(x, y), phase = phase, tapCount = 1 };
+                Touch touch = new Touch { fingerId = fingerId, position = new Vector2(x, y), phase = phase };
                 if (i >= 0)
                 {
-                    touch.deltaPosition = touch.position - pendingTouches[i].position;
                     pendingTouches[i] = touch;
                 }
                 else
@@ -178,7 +166,6 @@ namespace UnityEngine.Host
                     else
                     {
                         t.phase = TouchPhase.Stationary;
-                        t.deltaPosition = Vector2.zero;
                         pendingTouches[i] = t;
                     }
                 }
