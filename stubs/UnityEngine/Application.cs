@@ -152,8 +152,9 @@ namespace UnityEngine
                     Console.Out.Flush();
                 }
             }
+            // Like Unity, the callback hears only what the main thread logs.
             Application.LogCallback callback = Application.logCallback;
-            if (callback != null)
+            if (callback != null && System.Threading.Thread.CurrentThread.ManagedThreadId == Player.mainThreadId)
             {
                 callback(text, stackTrace, type);
             }

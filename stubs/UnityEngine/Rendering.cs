@@ -478,18 +478,23 @@ namespace UnityEngine
             {
                 return null;
             }
-            foreach (string file in Directory.GetFiles(dir, stem + ".*"))
+            // An exact name first, then one differing only in case.
+            foreach (bool exact in new[] { true, false })
             {
-                string ext = Path.GetExtension(file).ToLowerInvariant();
-                if (Path.GetFileNameWithoutExtension(file) != stem || ext == ".meta")
+                foreach (string file in Directory.GetFiles(dir))
                 {
-                    continue;
-                }
-                Object asset = LoadFile(file, ext);
-                if (asset != null && systemTypeInstance.IsInstanceOfType(asset))
-                {
-                    asset.name = stem;
-                    return asset;
+                    string ext = Path.GetExtension(file).ToLowerInvariant();
+                    string name = Path.GetFileNameWithoutExtension(file);
+                    if (ext == ".meta" || !(exact ? name == stem : string.Equals(name, stem, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        continue;
+                    }
+                    Object asset = LoadFile(file, ext);
+                    if (asset != null && systemTypeInstance.IsInstanceOfType(asset))
+                    {
+                        asset.name = name;
+                        return asset;
+                    }
                 }
             }
             return null;

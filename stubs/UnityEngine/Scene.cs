@@ -158,16 +158,21 @@ namespace UnityEngine
     internal static class Lifecycle
     {
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        private static readonly Dictionary<string, MethodInfo> cache = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> cache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
         // A message method of that name (no argument, or one argument when a value is given), searched up to MonoBehaviour.
         internal static MethodInfo FindMessage(Type type, string name, object value)
         {
-            string key = type.AssemblyQualifiedName + ":" + name + ":" + (value == null ? "" : value.GetType().FullName);
+            string key = value == null ? name : name + ":" + value.GetType().FullName;
             lock (cache)
             {
+                Dictionary<string, MethodInfo> byName;
+                if (!cache.TryGetValue(type, out byName))
+                {
+                    cache[type] = byName = new Dictionary<string, MethodInfo>();
+                }
                 MethodInfo found;
-                if (cache.TryGetValue(key, out found))
+                if (byName.TryGetValue(key, out found))
                 {
                     return found;
                 }
@@ -196,7 +201,7 @@ namespace UnityEngine
                         found = none;
                     }
                 }
-                cache[key] = found;
+                byName[key] = found;
                 return found;
             }
         }

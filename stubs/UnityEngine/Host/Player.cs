@@ -14,6 +14,9 @@ namespace UnityEngine.Host
         private static readonly bool[] pendingMouse = new bool[3];
         private static Vector3 pendingMousePosition;
         private static bool sceneLoaded;
+        private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        private static long lastFrameTicks;
+        internal static int mainThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
 
         public static string PersistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "UnityPlayer", "persistent");
         public static string StreamingAssetsPath { get; set; } = Path.Combine("Assets", "StreamingAssets");
@@ -23,10 +26,13 @@ namespace UnityEngine.Host
         public static Action SceneLoader { get; set; }
 
         public static float FrameTime { get; set; } = 0.033f;
+
+        // When set, RunFrame waits until FrameTime of wall-clock time has passed since the last frame (for hosts that wait on I/O threads).
+        public static bool Paced { get; set; }
         public static int ScreenWidth { get; set; } = 1136;
         public static int ScreenHeight { get; set; } = 640;
         public static float ScreenDpi { get; set; } = 326f;
-        public static string GraphicsDeviceName { get; set; } = "Adreno (TM) 330";
+        public static string GraphicsDeviceName { get; set; } = "Stand-in renderer";
         public static int SystemMemorySize { get; set; } = 2048;
         public static string DeviceModel { get; set; } = "UnityPlayer stand-in";
         public static string OperatingSystem { get; set; } = "Android OS 4.4.2 / API-19";
@@ -190,6 +196,16 @@ namespace UnityEngine.Host
         // coroutines, LateUpdate, pending destroys and a requested level load. The first frame loads the scene first.
         public static void RunFrame()
         {
+            mainThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+            if (Paced)
+            {
+                int wait = (int)(FrameTime * 1000 - (clock.ElapsedMilliseconds - lastFrameTicks));
+                if (wait > 0)
+                {
+                    System.Threading.Thread.Sleep(wait);
+                }
+            }
+            lastFrameTicks = clock.ElapsedMilliseconds;
             if (!sceneLoaded)
             {
                 sceneLoaded = true;
