@@ -282,11 +282,24 @@ namespace UnityEngine.Host
             return Scene.objects.FindAll(o => !o.destroyed);
         }
 
-        // Back to a fresh player: destroys every object, clears time, input, messages, log callback and loaded prefs
+        // What quitting the app does: OnApplicationQuit on every live script, then every object is destroyed (OnDestroy).
+        public static void Quit()
+        {
+            foreach (MonoBehaviour b in Scene.Behaviours())
+            {
+                if (!b.destroyed && b.awoken)
+                {
+                    Lifecycle.Send(b, "OnApplicationQuit");
+                }
+            }
+            Scene.Reset();
+        }
+
+        // Back to a fresh player: Quit(), then clears time, input, messages, log callback and loaded prefs
         // (settings such as paths and SceneLoader stay). The next RunFrame loads the scene again.
         public static void Reset()
         {
-            Scene.Reset();
+            Quit();
             lock (posted)
             {
                 posted.Clear();
