@@ -42,6 +42,7 @@ namespace UnityEngine
             return !ReferenceEquals(o, null) && !o.destroyed;
         }
 
+        // Like Unity: a destroyed object equals null (and any other destroyed one), so the engine's own lists remove by reference.
         public override bool Equals(object other)
         {
             if (other != null && !(other is Object))
@@ -429,7 +430,7 @@ namespace UnityEngine
         {
             if (mParent != null)
             {
-                mParent.children.Remove(this);
+                mParent.children.RemoveAll(t => ReferenceEquals(t, this));
             }
             mParent = value;
             if (value != null)

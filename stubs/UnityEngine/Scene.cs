@@ -354,7 +354,7 @@ namespace UnityEngine
                 go.transform.SetParent(null);
                 go.transform.destroyed = true;
                 go.destroyed = true;
-                objects.Remove(go);
+                objects.RemoveAll(o => ReferenceEquals(o, go));
             }
             else if (c != null)
             {
@@ -375,7 +375,7 @@ namespace UnityEngine
                 c.destroyed = true;
                 if (c.gameObject != null)
                 {
-                    c.gameObject.components.Remove(c);
+                    c.gameObject.components.RemoveAll(o => ReferenceEquals(o, c));
                 }
             }
             else
