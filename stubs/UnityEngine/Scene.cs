@@ -21,14 +21,9 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -163,16 +158,21 @@ namespace UnityEngine
     internal static class Lifecycle
     {
         private const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        private static readonly Dictionary<string, MethodInfo> cache = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> cache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
         // A message method of that name (no argument, or one argument when a value is given), searched up to MonoBehaviour.
         internal static MethodInfo FindMessage(Type type, string name, object value)
         {
-            string key = type.AssemblyQualifiedName + ":" + name + ":" + (value == null ? "" : value.GetType().FullName);
+            string key = value == null ? name : name + ":" + value.GetType().FullName;
             lock (cache)
             {
+                Dictionary<string, MethodInfo> byName;
+                if (!cache.TryGetValue(type, out byName))
+                {
+                    cache[type] = byName = new Dictionary<string, MethodInfo>();
+                }
                 MethodInfo found;
-                if (cache.TryGetValue(key, out found))
+                if (byName.TryGetValue(key, out found))
                 {
                     return found;
                 }
@@ -201,7 +201,7 @@ namespace UnityEngine
                         found = none;
                     }
                 }
-                cache[key] = found;
+                byName[key] = found;
                 return found;
             }
         }
@@ -354,7 +354,7 @@ namespace UnityEngine
                 go.transform.SetParent(null);
                 go.transform.destroyed = true;
                 go.destroyed = true;
-                objects.Remove(go);
+                objects.RemoveAll(o => ReferenceEquals(o, go));
             }
             else if (c != null)
             {
@@ -375,7 +375,7 @@ namespace UnityEngine
                 c.destroyed = true;
                 if (c.gameObject != null)
                 {
-                    c.gameObject.components.Remove(c);
+                    c.gameObject.components.RemoveAll(o => ReferenceEquals(o, c));
                 }
             }
             else

@@ -14,6 +14,9 @@ namespace UnityEngine.Host
         private static readonly bool[] pendingMouse = new bool[3];
         private static Vector3 pendingMousePosition;
         private static bool sceneLoaded;
+        private static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        private static long lastFrameTicks;
+        internal static int mainThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
 
         public static string PersistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "UnityPlayer", "persistent");
         public static string StreamingAssetsPath { get; set; } = Path.Combine("Assets", "StreamingAssets");
@@ -23,14 +26,16 @@ namespace UnityEngine.Host
         public static Action SceneLoader { get; set; }
 
         public static float FrameTime { get; set; } = 0.033f;
+
+        // When set, RunFrame waits until FrameTime of wall-clock time has passed since the last frame (for hosts that wait on I/O threads).
+        public static bool Paced { get; set; }
         public static int ScreenWidth { get; set; } = 1136;
         public static int ScreenHeight { get; set; } = 640;
         public static float ScreenDpi { get; set; } = 326f;
-        public static string GraphicsDeviceName { get; set; } = "Adreno (TM) 330";
+        public static string GraphicsDeviceName { get; set; } = "Stand-in renderer";
         public static int SystemMemorySize { get; set; } = 2048;
         public static string DeviceModel { get; set; } = "UnityPlayer stand-in";
         public static string OperatingSystem { get; set; } = "Android OS 4.4.2 / API-19";
-        public static string DeviceUniqueIdentifier { get; set; } = "00000000000000000000000000000000";
         public static SystemLanguage SystemLanguage { get; set; } = SystemLanguage.Japanese;
         public static bool IsDebugBuild { get; set; }
 
@@ -65,16 +70,6 @@ namespace UnityEngine.Host
             }
         }
 
-        public static void CancelKeyboard()
-        {
-            if (Keyboard != null)
-            {
-                Keyboard.wasCanceled = true;
-                Keyboard.done = true;
-                Keyboard.active = false;
-            }
-        }
-
         // Thread-safe: the action runs on the main thread at the start of the next frame.
         public static void Post(Action action)
         {
@@ -105,10 +100,9 @@ namespace UnityEngine.Host
             lock (pendingTouches)
             {
                 int i = pendingTouches.FindIndex(t => t.fingerId == fingerId);
-                Touch touch = new Touch { fingerId = fingerId, position = new Vector2(x, y), phase = phase, tapCount = 1 };
+                Touch touch = new Touch { fingerId = fingerId, position = new Vector2(x, y), phase = phase };
                 if (i >= 0)
                 {
-                    touch.deltaPosition = touch.position - pendingTouches[i].position;
                     pendingTouches[i] = touch;
                 }
                 else
@@ -178,7 +172,6 @@ namespace UnityEngine.Host
                     else
                     {
                         t.phase = TouchPhase.Stationary;
-                        t.deltaPosition = Vector2.zero;
                         pendingTouches[i] = t;
                     }
                 }
@@ -203,6 +196,16 @@ namespace UnityEngine.Host
         // coroutines, LateUpdate, pending destroys and a requested level load. The first frame loads the scene first.
         public static void RunFrame()
         {
+            mainThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
+            if (Paced)
+            {
+                int wait = (int)(FrameTime * 1000 - (clock.ElapsedMilliseconds - lastFrameTicks));
+                if (wait > 0)
+                {
+                    System.Threading.Thread.Sleep(wait);
+                }
+            }
+            lastFrameTicks = clock.ElapsedMilliseconds;
             if (!sceneLoaded)
             {
                 sceneLoaded = true;
@@ -279,11 +282,24 @@ namespace UnityEngine.Host
             return Scene.objects.FindAll(o => !o.destroyed);
         }
 
-        // Back to a fresh player: destroys every object, clears time, input, messages, log callback and loaded prefs
+        // What quitting the app does: OnApplicationQuit on every live script, then every object is destroyed (OnDestroy).
+        public static void Quit()
+        {
+            foreach (MonoBehaviour b in Scene.Behaviours())
+            {
+                if (!b.destroyed && b.awoken)
+                {
+                    Lifecycle.Send(b, "OnApplicationQuit");
+                }
+            }
+            Scene.Reset();
+        }
+
+        // Back to a fresh player: Quit(), then clears time, input, messages, log callback and loaded prefs
         // (settings such as paths and SceneLoader stay). The next RunFrame loads the scene again.
         public static void Reset()
         {
-            Scene.Reset();
+            Quit();
             lock (posted)
             {
                 posted.Clear();
