@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using QuaviNex.KeywordFilter;
+using Result = QuaviNex.KeywordFilter.Result;
 
 namespace Jalsato.Service.Susanoo
 {

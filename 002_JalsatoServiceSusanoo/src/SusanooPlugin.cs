@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Jalsato.Ville;
 using UnityEngine;
+using AOT;
 
 namespace Jalsato.Service.Susanoo
 {

@@ -6,6 +6,7 @@
 
 using System;
 using System.Collections.Generic;
+using MeshSource = Jalsato.Ville.LwfMesh.MeshSource;
 using MapObject = Jalsato.Service.Susanoo.SusanooPlugin.MapObject;
 using Jalsato.Ville;
 using Jalsato.Ville.LitJson;
