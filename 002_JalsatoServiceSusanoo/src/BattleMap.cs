@@ -414,26 +414,18 @@ namespace Jalsato.Service.Susanoo {
                     LwfPopupWindow.BackgroundType.NORMAL,
                     LwfPopupWindow.Label.SHOW_OK_CANCEL,
                     confMessage,
-                    informationText2: string.Empty,
-                    okButtonText: string.Empty,
-                    cancelButtonText: string.Empty,
-                    labelOKPosX: 0, labelOKPosY: 0, labelCancelPosX: 0, labelCancelPosY: 0,
-                    messagePosX: 0, messagePosY: 0,
-                    onPostInitDelegator     : null,
-                    onPostInstMessageDelegateor: () => {
+                    postPopup: () => {
                     // The wait state polls this flag; shouldDisableShield, set by the OK or cancel
                     // button, decides where it goes.
                     this.isDisableShieldConfDone = true;
                 },
-                    onOkButtonPushDelegator : () => {
+                    okPopup : () => {
                     CreateBattleInfo();
                     this.shouldDisableShield = true;
                 },
-                    onCancelButtonPushDelegator: () => {
+                    cancelPopup: () => {
                     this.shouldDisableShield = false;
-                },
-                    onBackButtonPushDelegator: null,
-                    isLeaveSE               : false);
+                });
 
                 mStateMachine.SwitchTo(this.StateWaitDisableShieldConfirmation);
             } else {
@@ -719,17 +711,7 @@ namespace Jalsato.Service.Susanoo {
             ViewEngine.GetInstance().ShowPopup(LwfPopupWindow.WindowType.S,
                                                           LwfPopupWindow.BackgroundType.NORMAL,
                                                           LwfPopupWindow.Label.SHOW_OK,
-                                                          msg,
-                                                          informationText2: string.Empty,
-                                                          okButtonText: string.Empty,
-                                                          cancelButtonText: string.Empty,
-                                                          labelOKPosX: 0, labelOKPosY: 0, labelCancelPosX: 0, labelCancelPosY: 0,
-                                                          messagePosX: 0, messagePosY: 0,
-                                                          onPostInitDelegator: null,
-                                                          onPostInstMessageDelegateor: null,
-                                                          onOkButtonPushDelegator: null,
-                                                          onCancelButtonPushDelegator: null,
-                                                          onBackButtonPushDelegator: null
+                                                          msg
                                                           );
         }
 
@@ -743,23 +725,15 @@ namespace Jalsato.Service.Susanoo {
                                                           LwfPopupWindow.BackgroundType.NORMAL,
                                                           LwfPopupWindow.Label.SHOW_OK_CANCEL,
                                                           msg,
-                                                          informationText2: string.Empty,
-                                                          okButtonText: string.Empty,
-                                                          cancelButtonText: string.Empty,
-                                                          labelOKPosX: 0, labelOKPosY: 0, labelCancelPosX: 0, labelCancelPosY: 0,
-                                                          messagePosX: 0, messagePosY: 0,
-                                                          onPostInitDelegator: null,
-                                                          onPostInstMessageDelegateor: () => {
+                                                          postPopup: () => {
                 this.isUnlockAreaByOrbConfirmationDone = true;
             },
-                                                          onOkButtonPushDelegator: () => {
+                                                          okPopup: () => {
                 this.shouldUnlockAreaByOrb = true;
             },
-                                                          onCancelButtonPushDelegator: () => {
+                                                          cancelPopup: () => {
                 this.shouldUnlockAreaByOrb = false;
-            },
-                                                          onBackButtonPushDelegator: null,
-                                                          isLeaveSE: false
+            }
                                                           );
         }
 

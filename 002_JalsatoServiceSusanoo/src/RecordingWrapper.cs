@@ -1,4 +1,5 @@
 using UnityEngine;
+using Jalsato.Ville;
 
 namespace Jalsato.Service.Susanoo
 {

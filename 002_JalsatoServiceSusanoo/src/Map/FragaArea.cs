@@ -32,7 +32,7 @@ namespace Jalsato.Service.Susanoo.Map
 			// radius is passed by ref, so it is reset to 1 again in case the failed lookup changed
 			// it.
 			radius = 1f;
-			if (GetPassiveSkillRadius(obj.id, ref radius) < 0)
+			if (SusanooPlugin.GetPassiveSkillRadius(obj.id, ref radius) < 0)
 			{
 				radius = 1f;
 			}

@@ -38,7 +38,7 @@ namespace Jalsato.Service.Susanoo.Map
 
 			ActiveSkillStatus activeSkillStatus = new ActiveSkillStatus();
 			// A failed lookup is only logged; initialisation still completes.
-			if (GetActiveSkillStatus(mapObjectId, ref activeSkillStatus) < 0)
+			if (SusanooPlugin.GetActiveSkillStatus(mapObjectId, ref activeSkillStatus) < 0)
 			{
 				ErrorEngine.LogError("Failure GetActiveSkillStatus. ID = " + mapObjectId.ToString());
 			}
@@ -52,7 +52,7 @@ namespace Jalsato.Service.Susanoo.Map
 		public void PlayMeteor()
 		{
 			ActiveSkillStatus activeSkillStatus = new ActiveSkillStatus();
-			GetActiveSkillStatus(mapObjectId, ref activeSkillStatus);
+			SusanooPlugin.GetActiveSkillStatus(mapObjectId, ref activeSkillStatus);
 
 			skillEffectPlayer.PlayNelfyMeteor(activeSkillStatus.position, goToLeft);
 			prevTime = Time.realtimeSinceStartup;
@@ -77,7 +77,7 @@ namespace Jalsato.Service.Susanoo.Map
 					if (diffTime >= FIRE_APPEAR_TIME / MapRootObject.Instance.GameFrameRateRatio)
 					{
 						ActiveSkillStatus activeSkillStatus = new ActiveSkillStatus();
-						GetActiveSkillStatus(mapObjectId, ref activeSkillStatus);
+						SusanooPlugin.GetActiveSkillStatus(mapObjectId, ref activeSkillStatus);
 						if (activeSkillStatus.active == true)
 						{
 							skillEffectPlayer.PlayNelfyFire(activeSkillStatus.radius, activeSkillStatus.position, gameObject);
@@ -100,7 +100,7 @@ namespace Jalsato.Service.Susanoo.Map
 					if (Time.realtimeSinceStartup - prevTime >= FIRE_LOOP_DURATION / MapRootObject.Instance.GameFrameRateRatio)
 					{
 						ActiveSkillStatus activeSkillStatus = new ActiveSkillStatus();
-						GetActiveSkillStatus(mapObjectId, ref activeSkillStatus);
+						SusanooPlugin.GetActiveSkillStatus(mapObjectId, ref activeSkillStatus);
 						if (activeSkillStatus.active == true)
 						{
 							skillEffectPlayer.PlayNelfyFire(activeSkillStatus.radius, activeSkillStatus.position, gameObject);

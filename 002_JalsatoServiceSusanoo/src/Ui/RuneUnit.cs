@@ -178,7 +178,7 @@ namespace Jalsato.Service.Susanoo.Ui
 																			_runeEffectData.isPercent,
 																			_runeEffectData.value
 											);
-											self._runeEffectArr.push (runeEffectUnit);
+											self._runeEffectArr.Add (runeEffectUnit);
 										}, null, null, null, null, null
 									);
 								}

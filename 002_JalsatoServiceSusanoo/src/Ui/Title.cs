@@ -1,7 +1,6 @@
 using LWF;
 using UnityEngine;
 using TweenLWF;
-using SoundCommand;
 
 namespace Jalsato.Service.Susanoo.Ui
 {
@@ -181,7 +180,7 @@ namespace Jalsato.Service.Susanoo.Ui
             _btn.AddEH(LwfButtonEvent.PRESS, delegate {
                                                  _btn.ClearEH(LwfButtonEvent.PRESS);
                                                  _showBlack();
-                                                 SoundCommand.SusanooSoundEngine.GetInstance().Play(SoundCommand.ESusanooSE.SE_SYSTEM_04);
+                                                 SusanooSoundEngine.GetInstance().Play(SoundCommand.ESusanooSE.SE_SYSTEM_04);
                                              });
 
             _addCopyRight();

@@ -79,7 +79,7 @@ namespace Jalsato.Service.Susanoo.Ui
             isNowLoading = false;
             isIdle = false;
 
-            SoundCommand.SusanooSoundEngine.GetInstance().Play(SoundCommand.ESusanooSE.SE_SYSTEM_44);
+            SusanooSoundEngine.GetInstance().Play(SoundCommand.ESusanooSE.SE_SYSTEM_44);
             startedTransitionSound = true;
 
             // Each event handler clears itself, so it fires at most once per movie.
@@ -175,7 +175,7 @@ namespace Jalsato.Service.Susanoo.Ui
 
             // The closing sound only pairs with Start's opening sound; black fades play neither.
             if (startedTransitionSound) {
-                SoundCommand.SusanooSoundEngine.GetInstance().Play(SoundCommand.ESusanooSE.SE_SYSTEM_45);
+                SusanooSoundEngine.GetInstance().Play(SoundCommand.ESusanooSE.SE_SYSTEM_45);
                 startedTransitionSound = false;
             }
 

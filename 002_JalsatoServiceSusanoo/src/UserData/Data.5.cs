@@ -113,7 +113,7 @@ namespace Jalsato.Service.Susanoo.UserData {
         }
 
         /// <summary>
-        /// The cache is marked DONE as soon as the request is queued, without waiting for the
+        /// The cache is marked CompletedAndRewarded as soon as the request is queued, without waiting for the
         /// server reply. The reply only updates the mission-complete badge count.
         /// </summary>
         public void GetMissionReward(uint missionId)
@@ -129,7 +129,7 @@ namespace Jalsato.Service.Susanoo.UserData {
                 UpdateNumberOfNotification();
             };
             
-            missionCache[missionId] = Mission.Status.DONE;
+            missionCache[missionId] = Mission.Status.CompletedAndRewarded;
         }
         
         /// <summary>
