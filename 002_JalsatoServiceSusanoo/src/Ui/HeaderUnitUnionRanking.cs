@@ -29,7 +29,7 @@ namespace Jalsato.Service.Susanoo.Ui
         public HeaderUnitUnionRanking(LWF.Movie mc) : base(mc)
         {
             _btnInfo = new SubButton(this.mc.SearchMovieInstance("btnInfoRanking", true));
-            _baseBtn = LWF_TItem.ButtonSearcher.search(this.mc, "baseBtn");
+            _baseBtn = ButtonSearcher.search(this.mc, "baseBtn");
             _restTimeView = new RestTimeView(this.mc.SearchMovieInstance("restTimeView", true),false);
             _numMateria = new NumDigit8(this.mc.SearchMovieInstance("numMateria", true));
             _numOrb = new NumDigit8(this.mc.SearchMovieInstance("numOrb", true));

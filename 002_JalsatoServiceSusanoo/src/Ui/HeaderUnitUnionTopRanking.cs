@@ -44,7 +44,7 @@ namespace Jalsato.Service.Susanoo.Ui
         public HeaderUnitUnionTopRanking(LWF.Movie mc) : base(mc)
         {
             _btnInfo = new SubButton(this.mc.SearchMovieInstance("btnInfoRanking", true));
-            _baseBtn = LWF_TItem.ButtonSearcher.search(this.mc, "baseBtn");
+            _baseBtn = ButtonSearcher.search(this.mc, "baseBtn");
             _restTimeView = new RestTimeView(this.mc.SearchMovieInstance("restTimeView", true),false);
 
             _bonusUnit1 = new UnionBonusUnitRanking(this.mc.SearchMovieInstance("bonusUnit1", true));

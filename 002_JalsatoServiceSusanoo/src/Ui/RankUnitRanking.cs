@@ -39,7 +39,7 @@ namespace Jalsato.Service.Susanoo.Ui
         public RankUnitRanking(LWF.Movie mc) : base(mc)
         {
             _btnMc = this.mc.SearchMovieInstance("btnMc", true);
-            _btn = LWF_TItem.ButtonSearcher.search(_btnMc, "btn");
+            _btn = ButtonSearcher.search(_btnMc, "btn");
 
             _numTrophy = new NumDigit8(this.mc.SearchMovieInstance("numTrophy", true));
             _numDefense = new NumDigit3(this.mc.SearchMovieInstance("numDefense", true));

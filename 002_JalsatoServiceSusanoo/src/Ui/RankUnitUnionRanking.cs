@@ -41,7 +41,7 @@ namespace Jalsato.Service.Susanoo.Ui
         public RankUnitUnionRanking(LWF.Movie mc, string unitName = null) : base(mc)
         {
             _btnMc = this.mc.SearchMovieInstance("btnMc", true);
-            _btn = LWF_TItem.ButtonSearcher.search(_btnMc, "btn");
+            _btn = ButtonSearcher.search(_btnMc, "btn");
 
             _numTrophy = new NumDigit8(this.mc.SearchMovieInstance("numTrophy", true));
             _numMax = new NumDigit3(this.mc.SearchMovieInstance("numMax", true));
