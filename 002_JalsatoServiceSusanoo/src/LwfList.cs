@@ -411,7 +411,7 @@ public class LwfList : LwfIntegration {
 			// index.
 			Action<int, Button> e = (index, button) => {
 				ClearFocus();
-				FireEvent (tEventName, index, index);
+				FireEvent (tEventName, index, new object[] { index });
 			};
 			SetButtonEventHandlerForCell(tButtonName, null, null, e);
 		}

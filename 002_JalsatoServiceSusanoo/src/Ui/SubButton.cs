@@ -80,7 +80,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		{
 			var self = this;
 			mc.GotoAndStop(this.FRAME_ENABLE);
-			this._btn.AddEH(LwfButtonEvent.PRESS, (Button b) => {
+			this._btn.AddEH(LwfButtonEvent.PRESS, () => {
 				self._onPress();
 			});
 			this._isEnabled = true;
