@@ -64,8 +64,13 @@ namespace Jalsato.Ville
 					source.loaded = true;
 					var callbacks = source.callbacks;
 					source.callbacks = new List<Action<LwfMesh.Data>>();
+					// Each waiting mesh loads on its own: one failing does not stop the others.
 					foreach (var c in callbacks) {
-						c(source.data);
+						try {
+							c(source.data);
+						} catch (Exception e) {
+							ErrorEngine.LogError("[LwfMeshResourceCache] " + e);
+						}
 					}
 				});
 				return;
