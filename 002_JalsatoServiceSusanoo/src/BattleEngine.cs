@@ -84,6 +84,12 @@ namespace Jalsato.Service.Susanoo
 				colors[id] = BattlePlayerColor.Green;
 			}
 
+			// The plugin reads the defence map from "map"; data that carries it only under the
+			// defending player gets it copied up.
+			if (json["map"] == null && json["players"] != null && json["players"]["defense"] != null && json["players"]["defense"]["map"] != null) {
+				json["map"] = json["players"]["defense"]["map"];
+				initData = json.ToJson();
+			}
 			int result = Init(initData, buffer.Length, ref buffer[0], playerId);
 			if (result < 0) {
 				ErrorEngine.LogError("[BattleEngine] SU_Init failed: " + result);
