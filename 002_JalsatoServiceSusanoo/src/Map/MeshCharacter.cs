@@ -333,7 +333,7 @@ namespace Jalsato.Service.Susanoo.Map
 
 		public override void Update()
 		{
-			if (initialized && updateAnimationFlag && defaultName != null) {
+			if (initialized && updateAnimationFlag && HasMesh(defaultName)) {
 				updateAnimationFlag = false;
 				PlaySequence(SequenceName, 0, defaultName);
 			}

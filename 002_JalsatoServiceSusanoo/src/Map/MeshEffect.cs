@@ -138,6 +138,9 @@ namespace Jalsato.Service.Susanoo.Map
 		private void StartMesh()
 		{
 			string key = meshIndex.ToString();
+			if (!HasMesh(key)) {
+				return;
+			}
 			PlaySequence(null, 0, key);
 			int offset = endOffsets != null && meshIndex < endOffsets.Length ? endOffsets[meshIndex] : 1;
 			endFrame = FrameCount(null, key) - offset;

@@ -88,6 +88,12 @@ namespace Jalsato.Service.Susanoo.Map
 			transform.localRotation = Camera.main.gameObject.transform.rotation * Quaternion.Euler(0, 0, angle);
 		}
 
+		/// <summary>True when the mesh of this key was loaded (its art may be missing).</summary>
+		protected bool HasMesh(string key)
+		{
+			return data != null && key != null && data.ContainsKey(key);
+		}
+
 		public Vector3 GetWorldPosition()
 		{
 			return transform.position;
