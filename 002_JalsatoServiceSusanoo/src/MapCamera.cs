@@ -3,6 +3,7 @@ using UnityEngine;
 using Jalsato.Ville;
 using Jalsato.Service.Eden;
 using Jalsato.Service.Susanoo.Map;
+using Jalsato.Service.Susanoo.Ui;
 
 /// <summary>
 /// The orthographic camera that looks at the map root (tagged as the main camera; the UI has its
@@ -82,13 +83,18 @@ public class MapCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The camera model keeps the position and zoom the home view returns to.
+	/// The camera model is the player's saved view (the zoom is saved on every pinch); the home
+	/// view returns to it. A position at the origin means none was saved, and the map centre is
+	/// used.
 	/// </summary>
 	public void InitCameraModel()
 	{
-		model = new CameraData();
-		model.Position = HomePosition();
-		model.OrthographicSize = DefaultSize();
+		PresentationCameraModel pcm = PresentationCameraModel.Get();
+		model = pcm != null && pcm.Current != null ? pcm.Current : new CameraData();
+		if (model.Position == Vector3.zero) {
+			model.Position = HomePosition();
+		}
+		model.OrthographicSize = Mathf.Clamp(model.OrthographicSize, ClientCapability.MAP_MIN_ORTHOGRAPHIC_SIZE, ClientCapability.MAP_MAX_ORTHOGRAPHIC_SIZE);
 		InitCameraPosition();
 	}
 
