@@ -131,7 +131,6 @@ namespace Jalsato.Ville
 				}
 				meshFilters[i] = target.AddComponent<MeshFilter>();
 				meshRenderers[i] = target.AddComponent<MeshRenderer>();
-				meshRenderers[i].enabled = false;
 			}
 			if (pendingSources == 0) {
 				Loaded();
