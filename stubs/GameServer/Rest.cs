@@ -40,19 +40,32 @@ namespace GameServer
 			handlers["union/search"] = (req, rep) => rep["union"] = RtsCommands.Union(Json.ULong(req, "union_id"));
 			handlers["player/treasure/close"] = (req, rep) => rep["player_rune_id"] = (long)state.NextId++;
 			handlers["player/treasure/relottery"] = (req, rep) => rep["treasure_queue"] = Json.Copy(Json.Get(state.Player["player"], "treasure_queue")) ?? Json.Array();
-			handlers["battle/npc/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", Json.Get(req, "client_data") ?? req));
-			handlers["battle/player/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_pvp", Json.Get(req, "client_data") ?? req));
-			handlers["tutorial/battle/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", req));
+			handlers["battle/npc/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", Json.Get(req, "client_data") ?? req, PlayerId));
+			handlers["battle/player/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_pvp", Json.Get(req, "client_data") ?? req, PlayerId));
+			handlers["tutorial/battle/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", req, PlayerId));
 			handlers["battle/player/replay"] = (req, rep) => {
-				Merge(rep, RtsCommands.BattleInit(state, "battle_replay", req));
+				Merge(rep, RtsCommands.BattleInit(state, "battle_replay", req, PlayerId));
 				rep["battle_id"] = Json.Long(req, "battle_id");
 				rep["frames"] = Json.Array();
 			};
 			Field.Register(handlers, state);
 		}
 
-		public JsonData Handle(string endpoint, JsonData request)
+		/// <summary>The signed-in player's id.</summary>
+		ulong PlayerId { get { return Json.ULong(state.Player["player"], "player_id"); } }
+
+		/// <summary>
+		/// xuid is the request's X-SU-XUID header (null before sign-in): the player of the data
+		/// file takes that id, this stand-in serving one signed-in player.
+		/// </summary>
+		public JsonData Handle(string endpoint, JsonData request, string xuid)
 		{
+			ulong id;
+			if (xuid != null && ulong.TryParse(xuid, out id) && id != PlayerId) {
+				lock (state.Lock) {
+					state.Player["player"]["player_id"] = (long)id;
+				}
+			}
 			JsonData reply = Json.Ok();
 			if (!endpoints.Contains(endpoint)) {
 				reply["status"] = 0;

@@ -36,7 +36,7 @@ namespace GameServer
 			case 1002:
 				if (code == 1) {
 					Field.StoreResources(state.Player, request);
-					return BattleInit(state, group == 1001 ? "battle_npc" : "battle_pvp", request);
+					return BattleInit(state, group == 1001 ? "battle_npc" : "battle_pvp", request, playerId);
 				}
 				if (code == 3) {
 					reply["code"] = 0;
@@ -92,35 +92,62 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Battle set-up: conf (mode, field, battle id, time) and the two sides, the defence being
-		/// the first other player (map and player as player/field/get gives them).
+		/// Battle set-up in the keys the battle controller reads: conf (mode, offense_cost_limit,
+		/// battle id, field, time), players.offense (a list: the attacker with its units) and
+		/// players.defense (the defender, the first other player unless a target is named, with
+		/// its map).
 		/// </summary>
-		public static JsonData BattleInit(GameState state, string mode, JsonData request)
+		public static JsonData BattleInit(GameState state, string mode, JsonData request, ulong playerId)
 		{
 			JsonData reply = Reply();
 			reply["code"] = 0;
 			ulong battleId = state.NextId++;
 			JsonData conf = Json.Object();
 			conf["mode"] = mode;
+			conf["offense_cost_limit"] = OffenseCostLimit;
 			conf["battle_id"] = (long)battleId;
 			conf["master_world_field_id"] = Json.Long(request, "master_world_field_id");
 			conf["server_time"] = GameState.Now;
 			reply["battle_id"] = (long)battleId;
 			reply["conf"] = conf;
 			JsonData players = Json.Object();
-			players["offense"] = Side(state.Player);
+			JsonData offense = Json.Array();
+			offense.Add(Side(state.Player, playerId));
+			players["offense"] = offense;
 			ulong target = Json.ULong(request, "target_player_id");
-			JsonData defense = (target != 0 ? state.FindPlayer(target) : null) ?? (state.Others.Count > 0 ? state.Others[0] : state.Player);
-			players["defense"] = Side(defense);
+			JsonData defender = (target != 0 ? state.FindPlayer(target) : null) ?? (state.Others.Count > 0 ? state.Others[0] : state.Player);
+			JsonData defense = Side(defender, Json.ULong(defender["player"], "player_id"));
+			defense["map"] = Json.Copy(defender["map"]);
+			players["defense"] = defense;
 			reply["players"] = players;
 			return reply;
 		}
 
-		static JsonData Side(JsonData player)
+		const int OffenseCostLimit = 100;
+
+		static JsonData Side(JsonData data, ulong playerId)
 		{
+			JsonData player = data["player"];
 			JsonData side = Json.Object();
-			side["map"] = Json.Copy(player["map"]);
-			side["player"] = Json.Copy(player["player"]);
+			side["player_id"] = (long)playerId;
+			side["player_name"] = Json.Str(player, "player_name");
+			side["trophy"] = Json.Long(player, "trophy");
+			side["personal_league_id"] = Json.Long(player, "personal_league_id");
+			side["master_union_league_id"] = 0;
+			side["union_master_field_object_id"] = 0;
+			JsonData units = Json.Array();
+			foreach (string list in new string[] { "player_unit", "lord" }) {
+				JsonData from = Json.Get(player, list);
+				for (int i = 0; from != null && i < from.Count; i++) {
+					JsonData unit = Json.Object();
+					unit["master_field_object_id"] = Json.Long(from[i], "master_field_object_id");
+					unit["field_object_level"] = Json.Long(from[i], "field_object_level");
+					unit["quantity"] = Json.Long(from[i], "quantity", 1);
+					units.Add(unit);
+				}
+			}
+			side["unit"] = units;
+			side["union_unit"] = Json.Copy(Json.Get(player, "union_unit")) ?? Json.Array();
 			return side;
 		}
 
@@ -198,7 +225,7 @@ namespace GameServer
 			if (code == 5 && AllReady(lobby)) {
 				JsonData request1004 = Json.Object();
 				request1004["master_world_field_id"] = Json.Long(lobby, "field_id");
-				push(1004, 4, BattleInit(state, "battle_abyss_gate", request1004));
+				push(1004, 4, BattleInit(state, "battle_abyss_gate", request1004, playerId));
 			}
 			return reply;
 		}

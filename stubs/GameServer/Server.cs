@@ -95,7 +95,7 @@ namespace GameServer
 					using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8)) {
 						text = reader.ReadToEnd();
 					}
-					JsonData reply = rest.Handle(path.Substring("/rest/".Length).Trim('/'), ParsePayload(text));
+					JsonData reply = rest.Handle(path.Substring("/rest/".Length).Trim('/'), ParsePayload(text), context.Request.Headers["X-SU-XUID"]);
 					body = Encoding.UTF8.GetBytes(reply.ToJson());
 					response.ContentType = "application/json; charset=utf-8";
 				} else if (path.StartsWith("/cdn/")) {
