@@ -11,7 +11,8 @@ namespace GameServer
 	/// <summary>
 	/// Reads the data folder: master_2.json and master_3.json (tables of master categories 2
 	/// and 3), assets.txt (one archive path a line, the rows of master_asset, category 4),
-	/// player.json (the signed-in player) and players/*.json (other players to visit and fight).
+	/// player.json (the signed-in player), players/*.json (other players to visit and fight) and
+	/// archives.json (entries of the CDN's multi-entry archives).
 	/// Commands change the players here; nothing is written back to the files.
 	/// </summary>
 	public class GameState
@@ -23,9 +24,10 @@ namespace GameServer
 		public GameState(string directory)
 		{
 			SessionToken = Guid.NewGuid().ToString("N");
+			Cdn = new Cdn(directory);
 			masters[2] = File.ReadAllText(Path.Combine(directory, "master_2.json"));
 			masters[3] = File.ReadAllText(Path.Combine(directory, "master_3.json"));
-			masters[4] = AssetMaster(File.ReadAllLines(Path.Combine(directory, "assets.txt")));
+			masters[4] = AssetMaster(Cdn, File.ReadAllLines(Path.Combine(directory, "assets.txt")));
 			foreach (KeyValuePair<int, string> master in masters) {
 				versions[master.Key] = Hash(Encoding.UTF8.GetBytes(master.Value)).Substring(0, 8);
 			}
@@ -39,6 +41,7 @@ namespace GameServer
 		}
 
 		public string SessionToken { get; private set; }
+		public Cdn Cdn { get; private set; }
 		/// <summary>The signed-in player: the player/field/all reply without status and times.</summary>
 		public JsonData Player { get; private set; }
 		public List<JsonData> Others { get; private set; }
@@ -79,7 +82,7 @@ namespace GameServer
 		/// Rows Id, Version, Path, Hash, Type, Locale: the hash is that of the archive the CDN
 		/// serves for the path, so a client keeps an archive it already has.
 		/// </summary>
-		static string AssetMaster(string[] lines)
+		static string AssetMaster(Cdn cdn, string[] lines)
 		{
 			JsonData table = new JsonData();
 			table.SetJsonType(JsonType.Object);
@@ -94,7 +97,7 @@ namespace GameServer
 				row["id"] = id;
 				row["version"] = "1";
 				row["path"] = path;
-				row["hash"] = Hash(Cdn.Placeholder(path));
+				row["hash"] = Hash(cdn.Placeholder(path));
 				row["type"] = 0;
 				row["locale"] = 0;
 				table[id.ToString()] = row;

@@ -99,7 +99,7 @@ namespace GameServer
 					body = Encoding.UTF8.GetBytes(reply.ToJson());
 					response.ContentType = "application/json; charset=utf-8";
 				} else if (path.StartsWith("/cdn/")) {
-					body = Cdn.Archive(path.Substring("/cdn/".Length));
+					body = State.Cdn.Archive(path.Substring("/cdn/".Length));
 					response.ContentType = "application/octet-stream";
 				} else {
 					response.StatusCode = 404;
