@@ -102,7 +102,7 @@ namespace GameServer
 				}
 			};
 			handlers["player/profile/shield/add"] = (req, rep) => rep["shield_expire_time"] = AddShield(state, (uint)Json.Long(req, "field_object_id"), Json.Long(req, "event_time", GameState.Now));
-			handlers["player/field/object/treasure/layout/collect"] = (req, rep) => rep["treasure_queue"] = Json.Get(state.Player["player"], "treasure_queue") ?? Json.Array();
+			handlers["player/field/object/treasure/layout/collect"] = (req, rep) => rep["treasure_queue"] = Json.Copy(Json.Get(state.Player["player"], "treasure_queue")) ?? Json.Array();
 		}
 
 		/// <summary>Shield expiry: the later of now and the current expiry, plus the shield's available_time.</summary>

@@ -70,12 +70,30 @@ namespace GameServer
 			return d;
 		}
 
+		/// <summary>
+		/// Deep copy built member by member: LitJson caches the text of a value on its first
+		/// ToJson and a change deeper down does not clear it, so live state is never serialised.
+		/// </summary>
 		public static JsonData Copy(JsonData d)
 		{
-			if (d == null || !(d.IsObject || d.IsArray)) {
-				return d;
+			if (d == null) {
+				return null;
 			}
-			return JsonMapper.ToObject(d.ToJson());
+			if (d.IsObject) {
+				JsonData copy = Object();
+				foreach (string key in d.Keys) {
+					copy[key] = Copy(d[key]);
+				}
+				return copy;
+			}
+			if (d.IsArray) {
+				JsonData copy = Array();
+				for (int i = 0; i < d.Count; i++) {
+					copy.Add(Copy(d[i]));
+				}
+				return copy;
+			}
+			return d;
 		}
 	}
 }

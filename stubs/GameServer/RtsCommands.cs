@@ -49,6 +49,12 @@ namespace GameServer
 					push(1004, 10, WaitTime());
 					return reply;
 				}
+				if (code == 2 && Json.Get(request, "frames") != null && request["frames"].Count > 0) {
+					// The players' frame entries are relayed to the lobby (here: the sender) as 1004/5.
+					JsonData updated = Reply();
+					updated["frames"] = request["frames"];
+					push(1004, 5, updated);
+				}
 				if (code == 3) {
 					push(1004, 6, Reply());
 				}
