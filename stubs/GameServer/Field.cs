@@ -7,8 +7,8 @@ namespace GameServer
 {
 	/// <summary>
 	/// Handlers that change the signed-in player so that the next player/field/all shows the
-	/// change: objects added, moved, upgraded, cancelled, completed, removed; name, tutorial,
-	/// shield. Timers come from the master tables (time_to_complete of the level reached).
+	/// change: objects added, moved, upgraded, cancelled, completed, removed; lords added and
+	/// placed, runes sold, marked and read, flags bought; name, tutorial, shield. Timers come from the master tables (time_to_complete of the level reached).
 	/// </summary>
 	public static class Field
 	{
@@ -101,6 +101,64 @@ namespace GameServer
 					rep["opened_dialog_ids"] = Json.Copy(tutorial["dialogs"]);
 				}
 			};
+			handlers["player/field/lord/add"] = (req, rep) => {
+				JsonData player = state.Player["player"];
+				long id = Json.Long(req, "master_field_object_id");
+				if (Find(player["lord"], "master_field_object_id", id) == null) {
+					JsonData lord = Json.Object();
+					lord["master_field_object_id"] = id;
+					lord["field_object_level"] = 1;
+					lord["new_lord"] = true;
+					lord["opened_skill_tier"] = 1;
+					lord["rune_attached"] = Json.Array();
+					lord["skill_enhanced"] = Json.Array();
+					lord["recipe"] = Json.Array();
+					player["lord"].Add(lord);
+				}
+			};
+			handlers["player/field/lord/set"] = (req, rep) => {
+				JsonData o = Find(state, Json.ULong(req, "field_layout_id"));
+				if (o != null) {
+					o["lord_master_field_object_id"] = Json.Long(req, "master_field_object_id");
+				}
+			};
+			handlers["player/field/lord/read"] = (req, rep) => {
+				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
+				if (lord != null) {
+					lord["new_lord"] = false;
+				}
+			};
+			handlers["player/field/rune/sell"] = (req, rep) => {
+				JsonData ids = Json.Get(req, "player_rune_ids");
+				for (int i = 0; ids != null && i < ids.Count; i++) {
+					JsonData runes = state.Player["player"]["rune"];
+					JsonData kept = Json.Array();
+					for (int j = 0; j < runes.Count; j++) {
+						if (Json.Long(runes[j], "player_rune_id") != long.Parse(ids[i].ToString())) {
+							kept.Add(runes[j]);
+						}
+					}
+					state.Player["player"]["rune"] = kept;
+				}
+			};
+			Action<JsonData, JsonData, bool> favorite = (req, rep, on) => {
+				JsonData ids = Json.Get(req, "player_rune_ids");
+				for (int i = 0; ids != null && i < ids.Count; i++) {
+					JsonData rune = Find(state.Player["player"]["rune"], "player_rune_id", long.Parse(ids[i].ToString()));
+					if (rune != null) {
+						rune["favorite"] = on;
+					}
+				}
+			};
+			handlers["player/field/rune/favorite/set"] = (req, rep) => favorite(req, rep, true);
+			handlers["player/field/rune/favorite/unset"] = (req, rep) => favorite(req, rep, false);
+			handlers["player/field/rune/read"] = (req, rep) => {
+				JsonData rune = Find(state.Player["player"]["rune"], "player_rune_id", Json.Long(req, "player_rune_id"));
+				if (rune != null) {
+					rune["new_rune"] = false;
+				}
+			};
+			handlers["union/flag/add"] = (req, rep) => state.Player["player"]["union_flags_purchased"].Add(Json.Long(req, "master_field_object_id"));
 			handlers["player/profile/shield/add"] = (req, rep) => rep["shield_expire_time"] = AddShield(state, (uint)Json.Long(req, "field_object_id"), Json.Long(req, "event_time", GameState.Now));
 			handlers["player/field/object/treasure/layout/collect"] = (req, rep) => rep["treasure_queue"] = Json.Copy(Json.Get(state.Player["player"], "treasure_queue")) ?? Json.Array();
 		}
@@ -128,6 +186,17 @@ namespace GameServer
 					player["player"][resource] = Json.Long(request.ContainsKey(resource + "_after") ? request : request["client_data"], resource + "_after");
 				}
 			}
+		}
+
+		/// <summary>The element of a list whose key member has the value, or null.</summary>
+		static JsonData Find(JsonData list, string key, long value)
+		{
+			for (int i = 0; list != null && i < list.Count; i++) {
+				if (Json.Long(list[i], key) == value) {
+					return list[i];
+				}
+			}
+			return null;
 		}
 
 		static JsonData Objects(GameState state)
