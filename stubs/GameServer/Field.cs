@@ -168,7 +168,7 @@ namespace GameServer
 		{
 			JsonData player = state.Player["player"];
 			long seconds = 86400;
-			JsonData row = Json.Get(state.MasterTable(3, "master_shield"), shieldId.ToString());
+			JsonData row = Find(state.MasterTable(3, "master_shield"), "id", shieldId);
 			if (row != null) {
 				seconds = Json.Long(row, "available_time", seconds);
 			}
@@ -290,14 +290,11 @@ namespace GameServer
 		static long UpgradeSeconds(GameState state, uint masterFieldObjectId, int level)
 		{
 			JsonData levels = state.MasterTable(2, "master_field_object_level");
-			JsonData upgrades = state.MasterTable(3, "master_field_object_level_upgrade");
-			if (levels == null || upgrades == null) {
-				return 0;
-			}
-			foreach (string key in levels.Keys) {
-				JsonData row = levels[key];
+			for (int i = 0; levels != null && i < levels.Count; i++) {
+				JsonData row = levels[i];
 				if (Json.Long(row, "master_field_object_id") == masterFieldObjectId && Json.Long(row, "field_object_level") == level) {
-					return Json.Long(Json.Get(upgrades, Json.Long(row, "id").ToString()), "time_to_complete");
+					JsonData upgrade = Find(state.MasterTable(3, "master_field_object_level_upgrade"), "id", Json.Long(row, "id"));
+					return Json.Long(upgrade, "time_to_complete");
 				}
 			}
 			return 0;

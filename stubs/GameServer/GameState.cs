@@ -84,8 +84,7 @@ namespace GameServer
 		/// </summary>
 		static string AssetMaster(Cdn cdn, string[] lines)
 		{
-			JsonData table = new JsonData();
-			table.SetJsonType(JsonType.Object);
+			JsonData table = Json.Array();
 			uint id = 0;
 			foreach (string line in lines) {
 				string path = line.Trim();
@@ -100,7 +99,7 @@ namespace GameServer
 				row["hash"] = Hash(cdn.Placeholder(path));
 				row["type"] = 0;
 				row["locale"] = 0;
-				table[id.ToString()] = row;
+				table.Add(row);
 			}
 			JsonData all = new JsonData();
 			all["master_asset"] = table;
