@@ -43,11 +43,7 @@ namespace GameServer
 			handlers["battle/npc/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", Json.Get(req, "client_data") ?? req, PlayerId));
 			handlers["battle/player/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_pvp", Json.Get(req, "client_data") ?? req, PlayerId));
 			handlers["tutorial/battle/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", req, PlayerId));
-			handlers["battle/player/replay"] = (req, rep) => {
-				Merge(rep, RtsCommands.BattleInit(state, "battle_replay", req, PlayerId));
-				rep["battle_id"] = Json.Long(req, "battle_id");
-				rep["frames"] = Json.Array();
-			};
+			handlers["battle/player/replay"] = BattlePlayerReplay;
 			Field.Register(handlers, state);
 		}
 
@@ -170,6 +166,35 @@ namespace GameServer
 				return;
 			}
 			PlayerData(reply, player, "visit");
+		}
+
+		/// <summary>
+		/// A battle of the player's log: init_data (the set-up, its map also as
+		/// static_field_object) and an empty trace of recorded updates.
+		/// </summary>
+		void BattlePlayerReplay(JsonData request, JsonData reply)
+		{
+			long battleId = Json.Long(request, "battle_id");
+			foreach (string side in new string[] { "offense", "defense" }) {
+				JsonData log = Json.Get(state.Player["battle_log"], side);
+				for (int i = 0; log != null && i < log.Count; i++) {
+					if (Json.Long(log[i], "battle_id") != battleId) {
+						continue;
+					}
+					JsonData enemy = state.FindPlayer(Json.ULong(log[i]["enemy"], "player_id")) ?? state.Others[0];
+					bool offense = side == "offense";
+					JsonData attacker = offense ? state.Player : enemy;
+					JsonData init = RtsCommands.BattleSetup(state, Json.Str(log[i], "mode"), attacker, Json.ULong(attacker["player"], "player_id"), offense ? enemy : state.Player, 0);
+					init["map"]["static_field_object"] = Json.Copy(init["map"]["objects"]);
+					reply["battle_id"] = battleId;
+					reply["init_data"] = init;
+					reply["trace"] = Json.Array();
+					return;
+				}
+			}
+			reply["status"] = 0;
+			reply["error"] = 1;
+			reply["message"] = "no battle " + battleId;
 		}
 
 		void PlayerUpdateAll(JsonData request, JsonData reply)

@@ -105,6 +105,14 @@ namespace GameServer
 		/// </summary>
 		public static JsonData BattleInit(GameState state, string mode, JsonData request, ulong playerId)
 		{
+			ulong target = Json.ULong(request, "target_player_id");
+			JsonData defender = (target != 0 ? state.FindPlayer(target) : null) ?? (state.Others.Count > 0 ? state.Others[0] : state.Player);
+			return BattleSetup(state, mode, state.Player, playerId, defender, Json.Long(request, "master_world_field_id"));
+		}
+
+		/// <summary>The set-up of a battle of attacker against defender; "map" is the defender's map.</summary>
+		public static JsonData BattleSetup(GameState state, string mode, JsonData attacker, ulong attackerId, JsonData defender, long fieldId)
+		{
 			JsonData reply = Reply();
 			reply["code"] = 0;
 			ulong battleId = state.NextId++;
@@ -112,20 +120,20 @@ namespace GameServer
 			conf["mode"] = mode;
 			conf["offense_cost_limit"] = OffenseCostLimit;
 			conf["battle_id"] = (long)battleId;
-			conf["master_world_field_id"] = Json.Long(request, "master_world_field_id");
+			conf["master_world_field_id"] = fieldId;
 			conf["server_time"] = GameState.Now;
 			reply["battle_id"] = (long)battleId;
 			reply["conf"] = conf;
 			JsonData players = Json.Object();
 			JsonData offense = Json.Array();
-			offense.Add(Side(state.Player, playerId));
+			offense.Add(Side(attacker, attackerId));
 			players["offense"] = offense;
-			ulong target = Json.ULong(request, "target_player_id");
-			JsonData defender = (target != 0 ? state.FindPlayer(target) : null) ?? (state.Others.Count > 0 ? state.Others[0] : state.Player);
 			JsonData defense = Side(defender, Json.ULong(defender["player"], "player_id"));
+			defense["treasure_box_num"] = 0;
 			defense["map"] = Json.Copy(defender["map"]);
 			players["defense"] = defense;
 			reply["players"] = players;
+			reply["map"] = Json.Copy(defender["map"]);
 			return reply;
 		}
 
