@@ -134,6 +134,7 @@ namespace LWF
 		public void Destroy()
 		{
 			if (mDestroyed) { return; }
+			if (parent != null) { parent.RemoveAttachedLWF(this); }
 			rootMovie.Unload();
 			mDestroyed = true;
 			instances.Remove(this);
@@ -233,10 +234,12 @@ namespace LWF
 			if (!movieHandlers.TryGetValue(instanceName, out h)) { movieHandlers[instanceName] = h = new Handlers<Action<Movie>>(); }
 			h.Add("load", load); h.Add("postLoad", postLoad); h.Add("unload", unload);
 			h.Add("enterFrame", enterFrame); h.Add("update", update); h.Add("render", render);
-			// Movies already there have been loaded: they get their load handlers now.
-			foreach (var m in Movies())
+			// The timeline has an instance of that name: made now if not yet there (its load handlers run as it loads),
+			// else the movies already there get their load handlers at once.
+			List<Movie> existing = Movies().FindAll(m => m.name == instanceName);
+			if (existing.Count == 0) { SearchMovieInstance(instanceName); }
+			foreach (var m in existing)
 			{
-				if (m.name != instanceName) { continue; }
 				if (load != null) { load(m); }
 				if (postLoad != null) { postLoad(m); }
 			}
@@ -257,6 +260,7 @@ namespace LWF
 			if (!buttonHandlers.TryGetValue(instanceName, out h)) { buttonHandlers[instanceName] = h = new Handlers<Action<Button>>(); }
 			h.Add("load", load); h.Add("unload", unload); h.Add("enterFrame", enterFrame); h.Add("update", update);
 			h.Add("render", render); h.Add("press", press); h.Add("release", release); h.Add("rollOver", rollOver); h.Add("rollOut", rollOut);
+			rootMovie.SearchButtonInstance(instanceName, true);
 		}
 
 		public void SetButtonEventHandler(string instanceName, Action<Button> load = null, Action<Button> unload = null,

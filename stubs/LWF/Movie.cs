@@ -258,6 +258,13 @@ namespace LWF
 
 		public void DetachLWF(string attachName) { DetachLWFObject(attachName); }
 
+		internal void RemoveAttachedLWF(LWF child)
+		{
+			LWF l;
+			if (mAttachedLWFs.TryGetValue(child.attachName, out l) && l == child) { mAttachedLWFs.Remove(child.attachName); }
+			child.parent = null;
+		}
+
 		public IEnumerable<LWF> AttachedLWFs { get { return mAttachedLWFs.Values; } }
 
 		public Point LocalToGlobal(Point point)
@@ -353,6 +360,7 @@ namespace LWF
 				foreach (var a in p) { a(); }
 			}
 			Run("enterFrame", false);
+			foreach (var b in new List<Button>(mButtons.Values)) { b.Run("enterFrame"); }
 			foreach (var m in new List<Movie>(mChildren.Values)) { m.Exec(tick); }
 			foreach (var m in new List<Movie>(mAttached.Values)) { m.Exec(tick); }
 			foreach (var l in new List<LWF>(mAttachedLWFs.Values)) { l.ExecAttached(tick); }
