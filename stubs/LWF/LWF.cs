@@ -52,20 +52,17 @@ namespace LWF
 		public Property property = new Property();
 		public float scaleByStage = 1;
 		public float frameRate = 30;
-		public float time;
 		public bool interactive = true;
 		public bool intercepted;
 		public bool FreezeAllowed = true;
 		public Button pressed, focus;
 		public float pointX, pointY;
 		public float width, height;
-		public int playMode;
 		private int mFrozenSteps;
 		private bool mDestroyed;
 
 		internal readonly Dictionary<string, List<Action<Movie, Button>>> eventHandlers = new Dictionary<string, List<Action<Movie, Button>>>();
 		internal readonly Dictionary<string, Handlers<Action<Movie>>> movieHandlers = new Dictionary<string, Handlers<Action<Movie>>>();
-		internal readonly Dictionary<string, Handlers<Action<Button>>> buttonHandlers = new Dictionary<string, Handlers<Action<Button>>>();
 		internal readonly Dictionary<string, ProgramObjectConstructor> programObjectConstructors = new Dictionary<string, ProgramObjectConstructor>();
 		internal readonly List<TweenLWF.Tween> tweens = new List<TweenLWF.Tween>();
 
@@ -79,8 +76,6 @@ namespace LWF
 		}
 
 		public string name { get { return data == null ? string.Empty : data.name; } }
-
-		public bool isDestroyed { get { return mDestroyed; } }
 
 		public Movie this[string instanceName] { get { return SearchMovieInstance(instanceName); } }
 
@@ -118,7 +113,6 @@ namespace LWF
 		internal void ExecAttached(float tick)
 		{
 			if (mDestroyed) { return; }
-			time += tick;
 			foreach (var t in tweens.ToArray()) { t.Step(tick * frameRate); }
 			rootMovie.Exec(tick);
 		}
@@ -142,15 +136,11 @@ namespace LWF
 
 		public void SetFrameRate(float rate) { frameRate = rate; }
 
-		public void SetPlayMode(int mode) { playMode = mode; }
-
 		public bool CanFreeze() { return mFrozenSteps > 1 && tweens.Count == 0; }
 
 		public void StepFreeze() { mFrozenSteps++; }
 
 		public void Unfreeze(int count = 0) { mFrozenSteps = 0; }
-
-		public void SetInteractive() { interactive = true; }
 
 		/// <summary>The pointer moves: the button under it (by its hit area) gets the focus.</summary>
 		public Button InputPoint(int x, int y)
@@ -207,19 +197,16 @@ namespace LWF
 
 		public void ClearEH(string eventName) { eventHandlers.Remove(eventName); }
 
-		public void RemoveEventHandler(string eventName, Action<Movie, Button> eventHandler)
-		{
-			List<Action<Movie, Button>> l;
-			if (eventHandlers.TryGetValue(eventName, out l)) { l.Remove(eventHandler); }
-		}
-
 		/// <summary>What the timeline does on an event: runs the LWF handlers, then the movie handlers of that name.</summary>
 		public void DispatchEvent(string eventName, Movie movie = null, Button button = null)
 		{
 			List<Action<Movie, Button>> l;
 			if (eventHandlers.TryGetValue(eventName, out l))
 			{
-				foreach (var h in l.ToArray()) { h(movie ?? rootMovie, button); }
+				object[] saved = Movie.args;
+				Movie.args = new object[] { eventName };
+				try { foreach (var h in l.ToArray()) { h(movie ?? rootMovie, button); } }
+				finally { Movie.args = saved; }
 			}
 			foreach (var m in Movies())
 			{
@@ -250,25 +237,6 @@ namespace LWF
 		{
 			movieHandlers.Remove(instanceName);
 			AddMovieEventHandler(instanceName, load, postLoad, unload, enterFrame, update, render);
-		}
-
-		public void AddButtonEventHandler(string instanceName, Action<Button> load = null, Action<Button> unload = null,
-			Action<Button> enterFrame = null, Action<Button> update = null, Action<Button> render = null,
-			Action<Button> press = null, Action<Button> release = null, Action<Button> rollOver = null, Action<Button> rollOut = null)
-		{
-			Handlers<Action<Button>> h;
-			if (!buttonHandlers.TryGetValue(instanceName, out h)) { buttonHandlers[instanceName] = h = new Handlers<Action<Button>>(); }
-			h.Add("load", load); h.Add("unload", unload); h.Add("enterFrame", enterFrame); h.Add("update", update);
-			h.Add("render", render); h.Add("press", press); h.Add("release", release); h.Add("rollOver", rollOver); h.Add("rollOut", rollOut);
-			rootMovie.SearchButtonInstance(instanceName, true);
-		}
-
-		public void SetButtonEventHandler(string instanceName, Action<Button> load = null, Action<Button> unload = null,
-			Action<Button> enterFrame = null, Action<Button> update = null, Action<Button> render = null,
-			Action<Button> press = null, Action<Button> release = null, Action<Button> rollOver = null, Action<Button> rollOut = null)
-		{
-			buttonHandlers.Remove(instanceName);
-			AddButtonEventHandler(instanceName, load, unload, enterFrame, update, render, press, release, rollOver, rollOut);
 		}
 	}
 }

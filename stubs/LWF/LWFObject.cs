@@ -88,28 +88,10 @@ public class LWFObject : MonoBehaviour
 		target.SetProgramObjectConstructor(programObjectName, programObjectConstructor);
 	}
 
-	public void AddEventHandler(string eventName, Action<Movie, Button> eventHandler)
-	{
-		AddLoadCallback(o => lwf.AddEventHandler(eventName, eventHandler));
-	}
-
-	public void AddMovieEventHandler(string instanceName, Action<Movie> load = null, Action<Movie> postLoad = null,
-		Action<Movie> unload = null, Action<Movie> enterFrame = null, Action<Movie> update = null, Action<Movie> render = null)
-	{
-		AddLoadCallback(o => lwf.AddMovieEventHandler(instanceName, load, postLoad, unload, enterFrame, update, render));
-	}
-
 	public void SetMovieEventHandler(string instanceName, Action<Movie> load = null, Action<Movie> postLoad = null,
 		Action<Movie> unload = null, Action<Movie> enterFrame = null, Action<Movie> update = null, Action<Movie> render = null)
 	{
 		AddLoadCallback(o => lwf.SetMovieEventHandler(instanceName, load, postLoad, unload, enterFrame, update, render));
-	}
-
-	public void AddButtonEventHandler(string instanceName, Action<Button> load = null, Action<Button> unload = null,
-		Action<Button> enterFrame = null, Action<Button> update = null, Action<Button> render = null,
-		Action<Button> press = null, Action<Button> release = null, Action<Button> rollOver = null, Action<Button> rollOut = null)
-	{
-		AddLoadCallback(o => lwf.AddButtonEventHandler(instanceName, load, unload, enterFrame, update, render, press, release, rollOver, rollOut));
 	}
 
 	/// <summary>Runs the handler on the named movie once the LWF is loaded; immortal keeps it for later loads of that movie.</summary>

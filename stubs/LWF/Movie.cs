@@ -23,7 +23,7 @@ namespace LWF
 		/// <summary>The arguments of the event being dispatched: [0] is its name.</summary>
 		public static object[] args;
 
-		public float x, y, scaleX = 1, scaleY = 1, alpha = 1, rotation;
+		public float x, y, scaleX = 1, scaleY = 1, alpha = 1;
 		public int depth;
 		public bool postLoaded;
 		public string linkageName;
@@ -54,7 +54,7 @@ namespace LWF
 		public bool visible { get { return mVisible; } set { mVisible = value; } }
 		public void SetVisible(bool visible) { mVisible = visible; }
 		public int currentFrame { get { return mCurrentFrame; } }
-		public Matrix matrix { get { return new Matrix(scaleX, scaleY, 0, 0, x, y); } }
+		public Matrix matrix { get { return new Matrix(scaleX, scaleY, x, y); } }
 		public bool isUnloaded { get { return unloaded; } }
 
 		/// <summary>Visible with every parent movie, up through the LWFs it is attached to.</summary>
@@ -70,7 +70,6 @@ namespace LWF
 		public float GetX() { return x; }
 		public float GetY() { return y; }
 		public void MoveTo(float vx, float vy) { x = vx; y = vy; }
-		public void Move(float vx, float vy) { x += vx; y += vy; }
 		public void ScaleTo(float vx, float vy) { scaleX = vx; scaleY = vy; }
 		public void SetAlpha(float v) { alpha = v; }
 		public void SetColorTransform(ColorTransform c) { colorTransform = c; }
@@ -92,7 +91,6 @@ namespace LWF
 
 		public void SetText(string textName, string text) { mTexts[textName] = text; }
 		public string GetText(string textName) { string t; return mTexts.TryGetValue(textName, out t) ? t : string.Empty; }
-		public IEnumerable<KeyValuePair<string, string>> Texts { get { return mTexts; } }
 
 		/// <summary>Measures the text as the renderer would on its next pass (20 px a character, 24 px a line).</summary>
 		public void RequestTextDimensions(string textName, Action<Movie, string, float, float> callback)
@@ -225,13 +223,6 @@ namespace LWF
 			if (movie != null && movie.parent == this) { DetachMovie(movie.name); }
 		}
 
-		public void SwapAttachedMovie(string attachName0, string attachName1)
-		{
-			Movie a = GetAttachedMovie(attachName0), b = GetAttachedMovie(attachName1);
-			if (a == null || b == null) { return; }
-			int d = a.depth; a.depth = b.depth; b.depth = d;
-		}
-
 		public void AttachLWFObject(LWF child, string attachName, int depth = -1, bool reorder = false, Action<LWF> detachHandler = null)
 		{
 			DetachLWFObject(attachName);
@@ -264,8 +255,6 @@ namespace LWF
 			if (mAttachedLWFs.TryGetValue(child.attachName, out l) && l == child) { mAttachedLWFs.Remove(child.attachName); }
 			child.parent = null;
 		}
-
-		public IEnumerable<LWF> AttachedLWFs { get { return mAttachedLWFs.Values; } }
 
 		public Point LocalToGlobal(Point point)
 		{
@@ -407,10 +396,8 @@ namespace LWF
 		{
 			get
 			{
-				foreach (var l in mEH.Values) { if (l.Count > 0) { return true; } }
-				Handlers<Action<Button>> h;
-				return lwf.buttonHandlers.TryGetValue(name, out h) &&
-					(h.Get("press").Length > 0 || h.Get("release").Length > 0 || h.Get("rollOver").Length > 0);
+				foreach (var kv in mEH) { if (kv.Key != "enterFrame" && kv.Key != "load" && kv.Value.Count > 0) { return true; } }
+				return false;
 			}
 		}
 
@@ -430,8 +417,6 @@ namespace LWF
 		internal void Run(string ev)
 		{
 			if (unloaded || parent.isUnloaded) { return; }
-			Handlers<Action<Button>> byName;
-			if (lwf.buttonHandlers.TryGetValue(name, out byName)) { foreach (var h in byName.Get(ev)) { h(this); } }
 			List<Action> l;
 			if (mEH.TryGetValue(ev, out l)) { foreach (var h in l.ToArray()) { h(); } }
 		}

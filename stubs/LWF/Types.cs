@@ -9,12 +9,10 @@ namespace LWF
 
 	public class Matrix
 	{
-		public float scaleX = 1, scaleY = 1, skew0, skew1, translateX, translateY;
-		public Matrix() { }
-		public Matrix(float scaleX, float scaleY, float skew0, float skew1, float translateX, float translateY)
+		public float scaleX, scaleY, translateX, translateY;
+		public Matrix(float scaleX, float scaleY, float translateX, float translateY)
 		{
-			this.scaleX = scaleX; this.scaleY = scaleY; this.skew0 = skew0; this.skew1 = skew1;
-			this.translateX = translateX; this.translateY = translateY;
+			this.scaleX = scaleX; this.scaleY = scaleY; this.translateX = translateX; this.translateY = translateY;
 		}
 	}
 
@@ -106,6 +104,6 @@ namespace LWF.Format
 
 	public class ProgramObject
 	{
-		public int stringId, width, height, matrixId, colorTransformId;
+		public int stringId, width, height, matrixId;
 	}
 }
