@@ -54,11 +54,11 @@ namespace LWF
 		public float frameRate = 30;
 		public bool interactive = true;
 		public bool intercepted;
-		public bool FreezeAllowed = true;
+		public bool FreezeAllowed;
 		public Button pressed, focus;
 		public float pointX, pointY;
 		public float width, height;
-		private int mFrozenSteps;
+		private int mUnfrozenSteps = 1;
 		private bool mDestroyed;
 
 		internal readonly Dictionary<string, List<Action<Movie, Button>>> eventHandlers = new Dictionary<string, List<Action<Movie, Button>>>();
@@ -136,11 +136,12 @@ namespace LWF
 
 		public void SetFrameRate(float rate) { frameRate = rate; }
 
-		public bool CanFreeze() { return mFrozenSteps > 1 && tweens.Count == 0; }
+		// Freezing: once no tween runs and the steps asked for by Unfreeze are done, the last frame may be reused.
+		public bool CanFreeze() { return FreezeAllowed && mUnfrozenSteps <= 0 && tweens.Count == 0; }
 
-		public void StepFreeze() { mFrozenSteps++; }
+		public void StepFreeze() { if (mUnfrozenSteps > 0) { mUnfrozenSteps--; } }
 
-		public void Unfreeze(int count = 0) { mFrozenSteps = 0; }
+		public void Unfreeze(int count = 1) { mUnfrozenSteps = Math.Max(count, 1); }
 
 		/// <summary>The pointer moves: the button under it (by its hit area) gets the focus.</summary>
 		public Button InputPoint(int x, int y)
