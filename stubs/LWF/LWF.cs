@@ -123,7 +123,11 @@ namespace LWF
 
 		public void Update(Matrix matrix = null, ColorTransform colorTransform = null) { rootMovie.Run("update"); }
 
-		public void Render(int renderingIndex = 0, int renderingCount = 0, int renderingOffset = int.MinValue) { rootMovie.Run("render"); }
+		public void Render()
+		{
+			rootMovie.Run("render");
+			rootMovie.Run("postRender");
+		}
 
 		public void Destroy()
 		{
@@ -216,12 +220,13 @@ namespace LWF
 		}
 
 		public void AddMovieEventHandler(string instanceName, Action<Movie> load = null, Action<Movie> postLoad = null,
-			Action<Movie> unload = null, Action<Movie> enterFrame = null, Action<Movie> update = null, Action<Movie> render = null)
+			Action<Movie> unload = null, Action<Movie> enterFrame = null, Action<Movie> update = null, Action<Movie> render = null,
+			Action<Movie> postRender = null)
 		{
 			Handlers<Action<Movie>> h;
 			if (!movieHandlers.TryGetValue(instanceName, out h)) { movieHandlers[instanceName] = h = new Handlers<Action<Movie>>(); }
 			h.Add("load", load); h.Add("postLoad", postLoad); h.Add("unload", unload);
-			h.Add("enterFrame", enterFrame); h.Add("update", update); h.Add("render", render);
+			h.Add("enterFrame", enterFrame); h.Add("update", update); h.Add("render", render); h.Add("postRender", postRender);
 			// The timeline has an instance of that name: made now if not yet there (its load handlers run as it loads),
 			// else the movies already there get their load handlers at once.
 			List<Movie> existing = Movies().FindAll(m => m.name == instanceName);

@@ -180,10 +180,11 @@ namespace LWF
 		}
 
 		// Attachments made by the program. The callbacks follow the runtime's order (load, post-load, unload,
-		// enter-frame, update, render): the first two run at once, in the attach, the callers rely on it.
+		// enter-frame, update, render, post-render): the first two run at once, in the attach, the callers rely on it.
 		public Movie AttachMovie(string linkageName, string attachName, int depth = -1, bool approach = false,
 			Action<Movie> onAttachCallBack = null, Action<Movie> onEnterFrameCallBack = null, Action<Movie> onUnloadCallBack = null,
-			Action<Movie> onUpdateCallBack = null, Action<Movie> onInitializeCallBack = null, Action<Movie> onRenderCallBack = null)
+			Action<Movie> onUpdateCallBack = null, Action<Movie> onInitializeCallBack = null, Action<Movie> onRenderCallBack = null,
+			Action<Movie> onPostRenderCallBack = null)
 		{
 			DetachMovie(attachName);
 			var m = new Movie(lwf, this, attachName, linkageName);
@@ -195,6 +196,7 @@ namespace LWF
 			m.mCallbacks.Add("enterFrame", onUpdateCallBack);
 			m.mCallbacks.Add("update", onInitializeCallBack);
 			m.mCallbacks.Add("render", onRenderCallBack);
+			m.mCallbacks.Add("postRender", onPostRenderCallBack);
 			m.Loaded();
 			return m;
 		}
