@@ -10,8 +10,8 @@ namespace LWF
 	{
 	}
 
-	/// <summary>Handlers registered for movies or buttons of one instance name.</summary>
-	public class Handlers<T>
+	/// <summary>Handlers by event name.</summary>
+	internal class Handlers<T>
 	{
 		public readonly Dictionary<string, List<T>> byEvent = new Dictionary<string, List<T>>();
 
