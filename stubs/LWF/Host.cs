@@ -24,6 +24,13 @@ namespace LWF.Host
 			return null;
 		}
 
+		/// <summary>Whether that LWF's root movie is shown (visible, and so are the movies it is attached to).</summary>
+		public static bool Shown(string lwfName)
+		{
+			LWF l = Find(lwfName);
+			return l != null && l.rootMovie.IsShown;
+		}
+
 		/// <summary>Full names ("_root.a.btn") of the shown buttons of that LWF that have handlers a touch would run.</summary>
 		public static List<string> Buttons(string lwfName)
 		{
