@@ -1,5 +1,4 @@
 // Stand-in for the LWF renderer's input and timeline, for the Unity player stand-in and the tests: press a button, fire an event.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -47,7 +46,7 @@ namespace LWF.Host
 			if (l == null) { return names; }
 			foreach (var kv in l.eventHandlers) { if (kv.Value.Count > 0) { names.Add(kv.Key); } }
 			foreach (var m in l.Movies()) { names.AddRange(m.EventNames); }
-			var lifeCycle = new[] { LwfEvent.LOAD, LwfEvent.POST_LOAD, LwfEvent.UN_LOAD, LwfEvent.ENTER_FRAME, "update", "render" };
+			var lifeCycle = new[] { LwfEvent.LOAD, LwfEvent.POST_LOAD, LwfEvent.UN_LOAD, LwfEvent.ENTER_FRAME, "update", "render", "postRender" };
 			return names.Where(n => !lifeCycle.Contains(n)).Distinct().ToList();
 		}
 
