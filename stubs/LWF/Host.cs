@@ -1,5 +1,4 @@
 // Stand-in for the LWF renderer's input and timeline, for the Unity player stand-in and the tests: press a button, fire an event.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -24,6 +23,13 @@ namespace LWF.Host
 			return null;
 		}
 
+		/// <summary>Whether that LWF's root movie is shown (visible, and so are the movies it is attached to).</summary>
+		public static bool Shown(string lwfName)
+		{
+			LWF l = Find(lwfName);
+			return l != null && l.rootMovie.IsShown;
+		}
+
 		/// <summary>Full names ("_root.a.btn") of the shown buttons of that LWF that have handlers a touch would run.</summary>
 		public static List<string> Buttons(string lwfName)
 		{
@@ -40,7 +46,7 @@ namespace LWF.Host
 			if (l == null) { return names; }
 			foreach (var kv in l.eventHandlers) { if (kv.Value.Count > 0) { names.Add(kv.Key); } }
 			foreach (var m in l.Movies()) { names.AddRange(m.EventNames); }
-			var lifeCycle = new[] { LwfEvent.LOAD, LwfEvent.POST_LOAD, LwfEvent.UN_LOAD, LwfEvent.ENTER_FRAME, "update", "render" };
+			var lifeCycle = new[] { LwfEvent.LOAD, LwfEvent.POST_LOAD, LwfEvent.UN_LOAD, LwfEvent.ENTER_FRAME, "update", "render", "postRender" };
 			return names.Where(n => !lifeCycle.Contains(n)).Distinct().ToList();
 		}
 

@@ -10,8 +10,8 @@ namespace LWF
 	{
 	}
 
-	/// <summary>Handlers registered for movies or buttons of one instance name.</summary>
-	public class Handlers<T>
+	/// <summary>Handlers by event name.</summary>
+	internal class Handlers<T>
 	{
 		public readonly Dictionary<string, List<T>> byEvent = new Dictionary<string, List<T>>();
 
@@ -52,20 +52,17 @@ namespace LWF
 		public Property property = new Property();
 		public float scaleByStage = 1;
 		public float frameRate = 30;
-		public float time;
 		public bool interactive = true;
 		public bool intercepted;
-		public bool FreezeAllowed = true;
+		public bool FreezeAllowed;
 		public Button pressed, focus;
 		public float pointX, pointY;
 		public float width, height;
-		public int playMode;
-		private int mFrozenSteps;
+		private int mUnfrozenSteps = 1;
 		private bool mDestroyed;
 
 		internal readonly Dictionary<string, List<Action<Movie, Button>>> eventHandlers = new Dictionary<string, List<Action<Movie, Button>>>();
 		internal readonly Dictionary<string, Handlers<Action<Movie>>> movieHandlers = new Dictionary<string, Handlers<Action<Movie>>>();
-		internal readonly Dictionary<string, Handlers<Action<Button>>> buttonHandlers = new Dictionary<string, Handlers<Action<Button>>>();
 		internal readonly Dictionary<string, ProgramObjectConstructor> programObjectConstructors = new Dictionary<string, ProgramObjectConstructor>();
 		internal readonly List<TweenLWF.Tween> tweens = new List<TweenLWF.Tween>();
 
@@ -79,8 +76,6 @@ namespace LWF
 		}
 
 		public string name { get { return data == null ? string.Empty : data.name; } }
-
-		public bool isDestroyed { get { return mDestroyed; } }
 
 		public Movie this[string instanceName] { get { return SearchMovieInstance(instanceName); } }
 
@@ -118,7 +113,6 @@ namespace LWF
 		internal void ExecAttached(float tick)
 		{
 			if (mDestroyed) { return; }
-			time += tick;
 			foreach (var t in tweens.ToArray()) { t.Step(tick * frameRate); }
 			rootMovie.Exec(tick);
 		}
@@ -129,11 +123,16 @@ namespace LWF
 
 		public void Update(Matrix matrix = null, ColorTransform colorTransform = null) { rootMovie.Run("update"); }
 
-		public void Render(int renderingIndex = 0, int renderingCount = 0, int renderingOffset = int.MinValue) { rootMovie.Run("render"); }
+		public void Render()
+		{
+			rootMovie.Run("render");
+			rootMovie.Run("postRender");
+		}
 
 		public void Destroy()
 		{
 			if (mDestroyed) { return; }
+			if (parent != null) { parent.RemoveAttachedLWF(this); }
 			rootMovie.Unload();
 			mDestroyed = true;
 			instances.Remove(this);
@@ -141,15 +140,12 @@ namespace LWF
 
 		public void SetFrameRate(float rate) { frameRate = rate; }
 
-		public void SetPlayMode(int mode) { playMode = mode; }
+		// Freezing: once no tween runs and the steps asked for by Unfreeze are done, the last frame may be reused.
+		public bool CanFreeze() { return FreezeAllowed && mUnfrozenSteps <= 0 && tweens.Count == 0; }
 
-		public bool CanFreeze() { return mFrozenSteps > 1 && tweens.Count == 0; }
+		public void StepFreeze() { if (mUnfrozenSteps > 0) { mUnfrozenSteps--; } }
 
-		public void StepFreeze() { mFrozenSteps++; }
-
-		public void Unfreeze(int count = 0) { mFrozenSteps = 0; }
-
-		public void SetInteractive() { interactive = true; }
+		public void Unfreeze(int count = 1) { mUnfrozenSteps = Math.Max(count, 1); }
 
 		/// <summary>The pointer moves: the button under it (by its hit area) gets the focus.</summary>
 		public Button InputPoint(int x, int y)
@@ -206,19 +202,16 @@ namespace LWF
 
 		public void ClearEH(string eventName) { eventHandlers.Remove(eventName); }
 
-		public void RemoveEventHandler(string eventName, Action<Movie, Button> eventHandler)
-		{
-			List<Action<Movie, Button>> l;
-			if (eventHandlers.TryGetValue(eventName, out l)) { l.Remove(eventHandler); }
-		}
-
 		/// <summary>What the timeline does on an event: runs the LWF handlers, then the movie handlers of that name.</summary>
 		public void DispatchEvent(string eventName, Movie movie = null, Button button = null)
 		{
 			List<Action<Movie, Button>> l;
 			if (eventHandlers.TryGetValue(eventName, out l))
 			{
-				foreach (var h in l.ToArray()) { h(movie ?? rootMovie, button); }
+				object[] saved = Movie.args;
+				Movie.args = new object[] { eventName };
+				try { foreach (var h in l.ToArray()) { h(movie ?? rootMovie, button); } }
+				finally { Movie.args = saved; }
 			}
 			foreach (var m in Movies())
 			{
@@ -227,16 +220,19 @@ namespace LWF
 		}
 
 		public void AddMovieEventHandler(string instanceName, Action<Movie> load = null, Action<Movie> postLoad = null,
-			Action<Movie> unload = null, Action<Movie> enterFrame = null, Action<Movie> update = null, Action<Movie> render = null)
+			Action<Movie> unload = null, Action<Movie> enterFrame = null, Action<Movie> update = null, Action<Movie> render = null,
+			Action<Movie> postRender = null)
 		{
 			Handlers<Action<Movie>> h;
 			if (!movieHandlers.TryGetValue(instanceName, out h)) { movieHandlers[instanceName] = h = new Handlers<Action<Movie>>(); }
 			h.Add("load", load); h.Add("postLoad", postLoad); h.Add("unload", unload);
-			h.Add("enterFrame", enterFrame); h.Add("update", update); h.Add("render", render);
-			// Movies already there have been loaded: they get their load handlers now.
-			foreach (var m in Movies())
+			h.Add("enterFrame", enterFrame); h.Add("update", update); h.Add("render", render); h.Add("postRender", postRender);
+			// The timeline has an instance of that name: made now if not yet there (its load handlers run as it loads),
+			// else the movies already there get their load handlers at once.
+			List<Movie> existing = Movies().FindAll(m => m.name == instanceName);
+			if (existing.Count == 0) { SearchMovieInstance(instanceName); }
+			foreach (var m in existing)
 			{
-				if (m.name != instanceName) { continue; }
 				if (load != null) { load(m); }
 				if (postLoad != null) { postLoad(m); }
 			}
@@ -247,24 +243,6 @@ namespace LWF
 		{
 			movieHandlers.Remove(instanceName);
 			AddMovieEventHandler(instanceName, load, postLoad, unload, enterFrame, update, render);
-		}
-
-		public void AddButtonEventHandler(string instanceName, Action<Button> load = null, Action<Button> unload = null,
-			Action<Button> enterFrame = null, Action<Button> update = null, Action<Button> render = null,
-			Action<Button> press = null, Action<Button> release = null, Action<Button> rollOver = null, Action<Button> rollOut = null)
-		{
-			Handlers<Action<Button>> h;
-			if (!buttonHandlers.TryGetValue(instanceName, out h)) { buttonHandlers[instanceName] = h = new Handlers<Action<Button>>(); }
-			h.Add("load", load); h.Add("unload", unload); h.Add("enterFrame", enterFrame); h.Add("update", update);
-			h.Add("render", render); h.Add("press", press); h.Add("release", release); h.Add("rollOver", rollOver); h.Add("rollOut", rollOut);
-		}
-
-		public void SetButtonEventHandler(string instanceName, Action<Button> load = null, Action<Button> unload = null,
-			Action<Button> enterFrame = null, Action<Button> update = null, Action<Button> render = null,
-			Action<Button> press = null, Action<Button> release = null, Action<Button> rollOver = null, Action<Button> rollOut = null)
-		{
-			buttonHandlers.Remove(instanceName);
-			AddButtonEventHandler(instanceName, load, unload, enterFrame, update, render, press, release, rollOver, rollOut);
 		}
 	}
 }
