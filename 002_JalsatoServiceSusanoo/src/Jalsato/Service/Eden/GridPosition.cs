@@ -49,12 +49,12 @@ namespace Jalsato.Service.Eden
 		}
 
 		/// <summary>
-		/// The cell that contains the hit point (fractions are dropped).
+		/// The cell that contains the hit point; fractions round up, as Grid.ToGrid does.
 		/// </summary>
 		public static void GridPositionFromHitPoint(Vector3 hitPoint, out GridPosition position)
 		{
 			Vector3 grid = ToGridCordinateFromHitPoint(hitPoint);
-			position = new GridPosition(Mathf.FloorToInt(grid.x), Mathf.FloorToInt(grid.y));
+			position = new GridPosition(Mathf.CeilToInt(grid.x), Mathf.CeilToInt(grid.y));
 		}
 
 		public override string ToString()
