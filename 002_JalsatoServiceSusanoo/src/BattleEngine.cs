@@ -74,7 +74,7 @@ namespace Jalsato.Service.Susanoo
 
 			JsonData json = JsonMapper.ToObject(initData);
 			JsonData conf = json["conf"];
-			int frameRate = Mathf.Max(1, GetFrameRate());
+			int frameRate = Math.Max(1, GetFrameRate());
 			endFrame = conf != null && conf["end_frame"] != null ? (int)conf["end_frame"] : DEFAULT_BATTLE_SECONDS * frameRate;
 			offenseCostLimit = conf != null && conf["offense_cost_limit"] != null ? (int)conf["offense_cost_limit"] : 0;
 			JsonData offense = json["players"] != null ? json["players"]["offense"] : null;
@@ -171,18 +171,18 @@ namespace Jalsato.Service.Susanoo
 
 		public int GetTotalTimeInSeconds()
 		{
-			return endFrame / Mathf.Max(1, GetFrameRate());
+			return endFrame / Math.Max(1, GetFrameRate());
 		}
 
 		public int GetTimeLeft()
 		{
-			return Mathf.Max(0, endFrame - Frame) / Mathf.Max(1, GetFrameRate());
+			return Math.Max(0, endFrame - Frame) / Math.Max(1, GetFrameRate());
 		}
 
 		/// <summary>The unit cost still available to the player.</summary>
 		public int GetOffenseUnitCost()
 		{
-			return Mathf.Max(0, offenseCostLimit - costUsed);
+			return Math.Max(0, offenseCostLimit - costUsed);
 		}
 
 		public new void QuitBattle()
@@ -451,7 +451,7 @@ namespace Jalsato.Service.Susanoo
 			if (info.IsMultiBattle() && rts.MultiUpdateAddObjectByQ(Frame, appFrame) > 0) {
 				return;
 			}
-			if (Frame % Mathf.Max(1, GetFrameRate()) != 0) {
+			if (Frame % Math.Max(1, GetFrameRate()) != 0) {
 				return;
 			}
 			if (info.IsMultiBattle()) {

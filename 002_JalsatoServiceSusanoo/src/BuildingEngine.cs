@@ -42,7 +42,7 @@ namespace Jalsato.Service.Susanoo
 			{
 				Status status = new Status();
 				GetStatus(ref status);
-				return Mathf.Clamp(status.numObjects, 0, buffer.Length);
+				return System.Math.Min(System.Math.Max(status.numObjects, 0), buffer.Length);
 			}
 		}
 

@@ -154,7 +154,7 @@ public class MapCamera : MonoBehaviour
 	/// <summary>A drag of delta pixels moves the map with the finger.</summary>
 	public void TranslateCameraByScreenPos(Vector2 delta)
 	{
-		float unitsPerPixel = camera.orthographicSize * 2f / Mathf.Max(1, Screen.height);
+		float unitsPerPixel = camera.orthographicSize * 2f / Math.Max(1, Screen.height);
 		TranslateCameraByWorldPos(new Vector3(delta.x * unitsPerPixel, delta.y * unitsPerPixel, 0));
 	}
 

@@ -77,7 +77,7 @@ namespace Jalsato.Service.Susanoo
 
 		public int TimeInSeconds
 		{
-			get { return Frame / Mathf.Max(1, GetFrameRate()); }
+			get { return Frame / System.Math.Max(1, GetFrameRate()); }
 		}
 
 		public int DestructionRate

@@ -19,7 +19,7 @@ namespace Jalsato.Service.Susanoo.Map
 
 		public int Percent
 		{
-			get { return maxHp > 0 ? UnityEngine.Mathf.Clamp(hp * 100 / maxHp, 0, 100) : 0; }
+			get { return maxHp > 0 ? System.Math.Min(System.Math.Max(hp * 100 / maxHp, 0), 100) : 0; }
 		}
 
 		public void Init(bool hpAlwaysDisplayed, ref SusanooPlugin.MapObject obj)
