@@ -41,6 +41,7 @@ namespace LWF
 		private readonly Dictionary<string, List<Action>> mEH = new Dictionary<string, List<Action>>();
 		private readonly Handlers<Action<Movie>> mCallbacks = new Handlers<Action<Movie>>();
 		private readonly List<Action> mPending = new List<Action>();
+		private bool mIsAttachTarget;
 
 		public Movie(LWF lwf, Movie parent, string name, string linkageName)
 		{
@@ -103,10 +104,15 @@ namespace LWF
 			});
 		}
 
-		// Children, found by name or dotted path; a timeline child is made on first use.
-		public Movie this[string instanceName] { get { return Child(instanceName, true); } }
+		// Children, found by name or dotted path; a timeline child is made on first use. A movie the program
+		// attaches to is a container: there the indexer answers only what is in it, as the callers' checks expect.
+		public Movie this[string instanceName] { get { return Child(instanceName, false); } }
 
-		private Movie Child(string path, bool create)
+		private enum Make { No, Timeline, Always }
+
+		private Movie Child(string path, bool always) { return Child(path, always ? Make.Always : Make.Timeline); }
+
+		private Movie Child(string path, Make make)
 		{
 			Movie m;
 			LWF l;
@@ -116,10 +122,10 @@ namespace LWF
 			int dot = path.IndexOf('.');
 			if (dot > 0)
 			{
-				Movie head = Child(path.Substring(0, dot), create);
-				return head == null ? null : head.Child(path.Substring(dot + 1), create);
+				Movie head = Child(path.Substring(0, dot), make);
+				return head == null ? null : head.Child(path.Substring(dot + 1), make);
 			}
-			if (!create) { return null; }
+			if (make == Make.No || (make == Make.Timeline && mIsAttachTarget)) { return null; }
 			m = new Movie(lwf, this, path, null);
 			mChildren[path] = m;
 			m.Loaded();
@@ -136,11 +142,14 @@ namespace LWF
 			return Child(instanceName, true);
 		}
 
+		/// <summary>The path from the root, as LWF["_root.a.b"] takes it: made on demand.</summary>
+		internal Movie Path(string path) { return Child(path, true); }
+
 		// Breadth first, so the shallowest movie or button of that name wins.
 		private Movie Find(string instanceName)
 		{
 			Movie found = null;
-			Walk(m => (found = m.Child(instanceName, false)) != null);
+			Walk(m => (found = m.Child(instanceName, Make.No)) != null);
 			return found;
 		}
 
@@ -160,7 +169,7 @@ namespace LWF
 		public Button SearchButtonInstance(string instanceName, bool recursive = true)
 		{
 			int dot = instanceName.LastIndexOf('.');
-			if (dot > 0) { return this[instanceName.Substring(0, dot)].SearchButtonInstance(instanceName.Substring(dot + 1), false); }
+			if (dot > 0) { return Child(instanceName.Substring(0, dot), true).SearchButtonInstance(instanceName.Substring(dot + 1), false); }
 			Button b = null;
 			if (recursive) { Walk(m => m.mButtons.TryGetValue(instanceName, out b)); }
 			else { mButtons.TryGetValue(instanceName, out b); }
@@ -187,6 +196,7 @@ namespace LWF
 			Action<Movie> onPostRenderCallBack = null)
 		{
 			DetachMovie(attachName);
+			mIsAttachTarget = true;
 			var m = new Movie(lwf, this, attachName, linkageName);
 			m.depth = depth >= 0 ? depth : mAttached.Count;
 			mAttached[attachName] = m;
@@ -228,6 +238,7 @@ namespace LWF
 		public void AttachLWFObject(LWF child, string attachName, int depth = -1, bool reorder = false, Action<LWF> detachHandler = null)
 		{
 			DetachLWFObject(attachName);
+			mIsAttachTarget = true;
 			mAttachedLWFs[attachName] = child;
 			child.parent = this;
 			child.attachName = attachName;
