@@ -51,7 +51,7 @@ namespace LWF
 		public Movie parent;
 		public Property property = new Property();
 		public float scaleByStage = 1;
-		public float frameRate = 30;
+		public int frameRate = 30;
 		public bool interactive = true;
 		public bool intercepted;
 		public bool FreezeAllowed;
@@ -138,7 +138,7 @@ namespace LWF
 			instances.Remove(this);
 		}
 
-		public void SetFrameRate(float rate) { frameRate = rate; }
+		public void SetFrameRate(int rate) { frameRate = rate; }
 
 		// Freezing: once no tween runs and the steps asked for by Unfreeze are done, the last frame may be reused.
 		public bool CanFreeze() { return FreezeAllowed && mUnfrozenSteps <= 0 && tweens.Count == 0; }

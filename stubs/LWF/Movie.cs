@@ -211,6 +211,11 @@ namespace LWF
 			return m;
 		}
 
+		public Movie AttachMovie(string linkageName, string attachName, Action<Movie> onAttachCallBack, Action<Movie> onEnterFrameCallBack)
+		{
+			return AttachMovie(linkageName, attachName, -1, false, onAttachCallBack, onEnterFrameCallBack);
+		}
+
 		public Movie AttachEmptyMovie(string attachName, int depth = -1, bool approach = false)
 		{
 			return AttachMovie(null, attachName, depth, approach);
@@ -432,6 +437,15 @@ namespace LWF
 			if (unloaded || parent.isUnloaded) { return; }
 			List<Action> l;
 			if (mEH.TryGetValue(ev, out l)) { foreach (var h in l.ToArray()) { h(); } }
+		}
+	}
+
+	public static class ButtonExtension
+	{
+		/// <summary>A handler that takes the button (an extension, so that a parameterless delegate goes to Button.AddEH).</summary>
+		public static void AddEH(this Button button, string type, Action<Button> handler)
+		{
+			button.AddEH(type, () => handler(button));
 		}
 	}
 }
