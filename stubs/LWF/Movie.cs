@@ -243,6 +243,7 @@ namespace LWF
 		public void AttachLWFObject(LWF child, string attachName, int depth = -1, bool reorder = false, Action<LWF> detachHandler = null)
 		{
 			DetachLWFObject(attachName);
+			if (child.parent != null) { child.parent.RemoveAttachedLWF(child); }
 			mIsAttachTarget = true;
 			mAttachedLWFs[attachName] = child;
 			child.parent = this;
