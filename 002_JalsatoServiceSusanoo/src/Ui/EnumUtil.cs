@@ -1,0 +1,27 @@
+namespace Jalsato.Service.Susanoo.Ui
+{
+	public static class EnumUtil
+	{
+		/// <summary>
+		/// Resource types of the master tables (materia 0, orb 1, crystal 2 as in the upgrade
+		/// master; troops are the capacity of the union flag).
+		/// </summary>
+		public enum ResourceType : byte
+		{
+			MATERIA = 0,
+			ARTIFACT = 1,
+			CRYSTAL = 2,
+			TROOP = 3,
+		}
+
+		public enum LordSquareId : uint
+		{
+			UnionFlag = MasterFieldObject.ID_UNION_FLAG,
+		}
+
+		public enum ArtilleryId : uint
+		{
+			UnionArtillery = 310000,
+		}
+	}
+}
