@@ -560,9 +560,9 @@ public class MapTap {
           }
         }
 
-        // Example: one locked lord, one unselected and one selected here, with the object in Rest.
+        // Example: one locked lord, one unselected and one selected here, with the lord recovering (Repairing).
         // The count is 1 and the target is "2", so the suffix becomes empty.
-        if(numberOfSummonableLords > 0 && targetId == "2" && activeMapObj.state == MapObject.State.Rest) {
+        if(numberOfSummonableLords > 0 && targetId == "2" && activeMapObj.state == MapObject.State.Repairing) {
           targetId = string.Empty;
         }
       }
