@@ -16,7 +16,7 @@ namespace Jalsato.Ville
 
 		public bool DisableLog { get; set; }
 
-		public StateMachine(string pName)
+		public StateMachine(string pName = "")
 		{
 			mName = pName;
 		}
