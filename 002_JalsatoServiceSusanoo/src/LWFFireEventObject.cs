@@ -56,7 +56,7 @@ public class LWFFireEventObject : LWFTypeScriptCompatibleObject
 	/// <summary>
 	/// Calls the handler named pEventName with pData; an event without a handler does nothing here.
 	/// </summary>
-	public virtual void FireEvent(string pEventName, object pData, object[] pParams = null)
+	public virtual void FireEvent(string pEventName, object pData, params object[] pParams)
 	{
 		MethodInfo method = GetType().GetMethod(pEventName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new System.Type[] { typeof(object) }, null);
 		if (method != null && isHandler(method)) {

@@ -16,6 +16,8 @@ namespace Jalsato.Ville
 
 		public bool DisableLog { get; set; }
 
+		public StateMachine() : this(null) { }
+
 		public StateMachine(string pName)
 		{
 			mName = pName;
