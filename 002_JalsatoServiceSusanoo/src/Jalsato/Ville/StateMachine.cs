@@ -65,12 +65,15 @@ namespace Jalsato.Ville
 			mCurrent = null;
 		}
 
+		/// <summary>
+		/// A change of state is logged unless DisableLog is set.
+		/// </summary>
 		private void setState(Action pState)
 		{
-			mCurrent = pState;
-			if (!DisableLog && pState != null) {
+			if (!DisableLog && pState != null && !pState.Equals(mCurrent)) {
 				ErrorEngine.Log("[StateMachine:{0}] {1}", mName, pState.Method.Name);
 			}
+			mCurrent = pState;
 		}
 	}
 }
