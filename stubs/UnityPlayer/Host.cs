@@ -36,7 +36,6 @@ namespace UnityPlayer
             WebRequest.RegisterPrefix(FixedApiRoot, Redirect.Instance);
             Sdk.JavaStandIns.RegisterAll();
             UnityEngine.Host.Player.SceneLoader = LoadScene;
-            LoadScene();
         }
 
         public void RunFrames(int frames)

@@ -1,6 +1,7 @@
 // Stand-in for the Unity player: the console program that starts the game and takes the player's typed lines.
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 
 namespace UnityPlayer
 {
@@ -17,6 +18,9 @@ namespace UnityPlayer
     /// </summary>
     public static class Program
     {
+        [DllImport("libc")]
+        static extern void _exit(int status);
+
         public static int Main(string[] args)
         {
             string data = Path.Combine(Path.GetTempPath(), "susanoo-player");
@@ -56,6 +60,10 @@ namespace UnityPlayer
                 }
             }
             host.Stop();
+            // The game's worker threads (archive loader, downloader) are foreground threads that
+            // wait for work; the player ended the process without waiting for them.
+            Console.Out.Flush();
+            _exit(0);
             return 0;
         }
     }

@@ -16,7 +16,9 @@ namespace Jalsato.Ville
 
 		public bool DisableLog { get; set; }
 
-		public StateMachine(string pName = "")
+		public StateMachine() : this(null) { }
+
+		public StateMachine(string pName)
 		{
 			mName = pName;
 		}
@@ -63,12 +65,15 @@ namespace Jalsato.Ville
 			mCurrent = null;
 		}
 
+		/// <summary>
+		/// A change of state is logged unless DisableLog is set.
+		/// </summary>
 		private void setState(Action pState)
 		{
-			mCurrent = pState;
-			if (!DisableLog && pState != null) {
-				ErrorEngine.Log("[StateMachine:{0}] {1}", mName, pState.Method.Name);
+			if (!DisableLog && pState != null && !pState.Equals(mCurrent)) {
+				UnityEngine.Debug.Log("[StateMachine:" + mName + "] " + pState.Method.Name);
 			}
+			mCurrent = pState;
 		}
 	}
 }
