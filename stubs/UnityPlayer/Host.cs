@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Net;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 namespace UnityPlayer
@@ -20,6 +21,9 @@ namespace UnityPlayer
 
         public Host(string persistentDataPath, string serverUrl)
         {
+            // Mono can deadlock when two threads run Regex's class initialisation at once (the archive
+            // worker and the main thread at the first archive load); the player runs it first.
+            new Regex("^(.*):(\\d+)(\\.[a-z]+)$", RegexOptions.IgnoreCase).Match(string.Empty);
             string assets = FindAssets();
             Directory.CreateDirectory(persistentDataPath);
             UnityEngine.Host.Player.PersistentDataPath = persistentDataPath;
