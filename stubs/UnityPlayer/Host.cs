@@ -40,6 +40,9 @@ namespace UnityPlayer
             WebRequest.RegisterPrefix(FixedApiRoot, Redirect.Instance);
             Sdk.JavaStandIns.RegisterAll();
             UnityEngine.Host.Player.SceneLoader = LoadScene;
+            // Frames run in real time, as on the device, so the server's replies arrive within the
+            // game's own time limits.
+            UnityEngine.Host.Player.Paced = true;
         }
 
         public void RunFrames(int frames)
