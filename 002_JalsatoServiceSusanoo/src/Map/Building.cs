@@ -66,7 +66,7 @@ namespace Jalsato.Service.Susanoo.Map
         //-  Protected Method  -//
         protected void InitCommon(MapEngine mapEngine, ref SusanooPlugin.MapObject obj)
         {
-            Init(mapEngine, ref obj);
+            base.Init(mapEngine, ref obj);
             
             fieldObjectId = obj.fieldObjectId;
             fieldObjectName = MasterFieldObject.GetLwfNameById(obj.fieldObjectId);
