@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using LWF.Host;
+using UnityPlayer;
+using Xunit;
+
+// The game runs on the Unity stand-in's static scene: one game per test process, one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Susanoo.Tests
+{
+    /// <summary>
+    /// The program as the player stand-in starts it (scene, frames, server stand-in in-process),
+    /// driven the way a person would: pressing buttons and letting the timeline fire its events.
+    /// </summary>
+    public sealed class Game : IDisposable
+    {
+        static Game current;
+        readonly Log log = new Log();
+        public Host Host { get; private set; }
+
+        Game()
+        {
+            Console.SetOut(log);
+            string data = Path.Combine(Path.GetTempPath(), "susanoo-tests-" + Guid.NewGuid().ToString("N"));
+            Host = new Host(data, null);
+        }
+
+        /// <summary>The game at its home screen, started once per test process.</summary>
+        public static Game AtHome()
+        {
+            if (current == null)
+            {
+                current = new Game();
+                current.Start();
+            }
+            return current;
+        }
+
+        /// <summary>First start: terms, title, then the home screen (Building.StateWait).</summary>
+        void Start()
+        {
+            Tap("firstAgreementDialog", "btnStartFirstAgreementDialog");
+            Until(() => LwfHost.Buttons("title").Contains("_root.btn"), 3000);
+            Assert.True(LwfHost.Press("title", "_root.btn"));
+            Assert.True(LwfHost.Fire("title", "gameStartTitle"));
+            Until(() => log.Has("[StateMachine:Building] StateWait"), 3000);
+        }
+
+        /// <summary>A SubButton press: the press, then the event the press animation ends with.</summary>
+        public void Tap(string lwf, string button)
+        {
+            Until(() => LwfHost.Buttons(lwf).Any(b => b.Contains("." + button + ".")), 3000);
+            Assert.True(LwfHost.Press(lwf, "_root." + button + ".btn") || LwfHost.Press(lwf, LwfHost.Buttons(lwf).First(b => b.Contains("." + button + "."))));
+            Until(() => LwfHost.Events(lwf).Contains("onPress" + button), 100);
+            Assert.True(LwfHost.Fire(lwf, "onPress" + button));
+            Frames(1);
+        }
+
+        public void Frames(int n)
+        {
+            UnityEngine.Host.Player.RunFrames(n);
+        }
+
+        public void Until(Func<bool> condition, int maxFrames)
+        {
+            Assert.True(UnityEngine.Host.Player.RunUntil(condition, maxFrames), "not reached within " + maxFrames + " frames; last lines:\n" + log.Tail());
+        }
+
+        public bool Logged(string line)
+        {
+            return log.Has(line);
+        }
+
+        public void Dispose()
+        {
+        }
+
+        /// <summary>Keeps what the program prints, so a test can see where the state machines are.</summary>
+        sealed class Log : TextWriter
+        {
+            readonly List<string> lines = new List<string>();
+            readonly StringBuilder partial = new StringBuilder();
+
+            public override Encoding Encoding { get { return Encoding.UTF8; } }
+
+            public override void Write(char value)
+            {
+                lock (lines)
+                {
+                    if (value == '\n')
+                    {
+                        lines.Add(partial.ToString());
+                        partial.Clear();
+                    }
+                    else if (value != '\r')
+                    {
+                        partial.Append(value);
+                    }
+                }
+            }
+
+            public bool Has(string line)
+            {
+                lock (lines)
+                {
+                    return lines.Contains(line);
+                }
+            }
+
+            public string Tail()
+            {
+                lock (lines)
+                {
+                    return string.Join("\n", lines.Skip(Math.Max(0, lines.Count - 30)));
+                }
+            }
+        }
+    }
+}
