@@ -60,6 +60,22 @@ namespace Susanoo.Tests
             Frames(1);
         }
 
+        /// <summary>A plain LWF button: waits until the screen shows it, presses it, runs a frame.</summary>
+        public void Press(string lwf, string fullButtonName)
+        {
+            Until(() => LwfHost.Buttons(lwf).Contains(fullButtonName), 3000);
+            Assert.True(LwfHost.Press(lwf, fullButtonName));
+            Frames(1);
+        }
+
+        /// <summary>What the timeline does on reaching an event or label: waits until the screen listens for it.</summary>
+        public void Fire(string lwf, string eventName)
+        {
+            Until(() => LwfHost.Events(lwf).Contains(eventName), 3000);
+            Assert.True(LwfHost.Fire(lwf, eventName));
+            Frames(1);
+        }
+
         public void Frames(int n)
         {
             UnityEngine.Host.Player.RunFrames(n);
