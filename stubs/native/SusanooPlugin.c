@@ -38,6 +38,9 @@
 #define OT_NATURE 8
 #define OT_WORKER 9
 #define OT_ALCHEMIST 10
+/* Master ids the C# names as constants (UserData/Map.cs) */
+#define ID_LORD_SQUARE 107000
+#define ID_ALCHEMIST_HOUSE 109000
 
 typedef struct { float x, y, z; } Vector3;
 
@@ -82,7 +85,8 @@ typedef void (*StringCallback)(const char *);
 typedef void (*UIntCallback)(uint32_t);
 typedef void (*KeyValueCallback)(int32_t, const char *);
 
-typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; int size, type; } Slot;
+/* target: the object an alchemist house works on (-1 none); lord: the lord standing on a lord square (-1 none). */
+typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; int size, type; int target, lord; uint64_t targetLayout; } Slot;
 typedef struct { uint32_t id; int size, type; } MasterRow;
 
 /* Kept only: this stand-in raises no errors, sounds or events. The C# side does not keep its
@@ -234,12 +238,23 @@ static int covers(const Slot *s, int x, int y)
     return x <= px && x > px - n && y <= py && y > py - n;
 }
 
-static int slot_at(int x, int y)
+/* The object taking cell (x, y), other than slot except; -1 when the cell is free. */
+static int slot_at_except(int x, int y, int except)
 {
     int i;
     for (i = sSlotCount - 1; i >= 0; i--)
-        if (occupies(&sSlots[i]) && covers(&sSlots[i], x, y)) return i;
+        if (i != except && occupies(&sSlots[i]) && covers(&sSlots[i], x, y)) return i;
     return -1;
+}
+
+static int slot_at(int x, int y)
+{
+    return slot_at_except(x, y, -1);
+}
+
+static int is_house(const Slot *s)
+{
+    return s->used && s->o.fieldObjectId == ID_ALCHEMIST_HOUSE && !floating(s);
 }
 
 static Slot *slot(int id)
@@ -247,15 +262,15 @@ static Slot *slot(int id)
     return id >= 0 && id < sSlotCount && sSlots[id].used ? &sSlots[id] : NULL;
 }
 
-/* Can the hovering object i be put down where it is: inside the map, on cells nothing takes? */
+/* Can object i stay where it is: inside the map, on cells no other object takes (a unit only needs the map)? */
 static int can_place(int i)
 {
     const Slot *s = &sSlots[i];
-    int px = (int)s->o.position.x, py = (int)s->o.position.y, n = s->size, x, y;
+    int px = (int)s->o.position.x, py = (int)s->o.position.y, n = is_unit(s) ? 1 : s->size, x, y;
     if (px - n + 1 < 0 || py - n + 1 < 0 || px >= sWidth || py >= sHeight) return 0;
-    for (x = px - n + 1; x <= px; x++)
+    for (x = px - n + 1; x <= px && !is_unit(s); x++)
         for (y = py - n + 1; y <= py; y++)
-            if (slot_at(x, y) >= 0) return 0;
+            if (slot_at_except(x, y, i) >= 0) return 0;
     return 1;
 }
 
@@ -276,6 +291,8 @@ static void put(int i)
     if (sSlots[i].used) {
         sBuffer[i] = sSlots[i].o;
         sBuffer[i].state = reported_state(i);
+        /* A house whose alchemist is out reports typeSpecific 1 (Map/Building.cs plays the castle's action at 0). */
+        if (is_house(&sSlots[i])) sBuffer[i].typeSpecific = sSlots[i].target >= 0;
     } else {
         memset(&sBuffer[i], 0, sizeof(MapObject));
         sBuffer[i].id = -1;
@@ -299,6 +316,8 @@ static int add(uint64_t playerId, int team, uint32_t fieldObjectId, int level, V
     s->o.target = pos;
     s->o.targetId = -1;
     s->o.fieldLayoutId = layoutId;
+    s->target = -1;
+    s->lord = -1;
     classify(s);
     put(sSlotCount);
     return sSlotCount++;
@@ -383,15 +402,24 @@ int SU_Init(const char *json, int bufferSize, MapObject *buffer, uint64_t player
     list = member(map, "objects");
     if (!list) list = member(map, "static_field_object");
     for (o = element(list, 1); o; o = element(o, 0)) {
+        int id;
         Vector3 pos;
         pos.x = (float)num(o, "x", 0);
         pos.y = (float)num(o, "y", 0);
         pos.z = 0;
-        if (add(playerId, TEAM_DEFENSE, (uint32_t)num(o, "master_field_object_id", 0),
-                (int)num(o, "field_object_level", 1), pos, engine_state(num(o, "state", 0)),
-                (uint64_t)num(o, "field_layout_id", 0)) < 0) break;
+        id = add(playerId, TEAM_DEFENSE, (uint32_t)num(o, "master_field_object_id", 0),
+                 (int)num(o, "field_object_level", 1), pos, engine_state(num(o, "state", 0)),
+                 (uint64_t)num(o, "field_layout_id", 0));
+        if (id < 0) break;
+        sSlots[id].targetLayout = is_house(&sSlots[id]) ? (uint64_t)num(o, "target_field_layout_id", 0) : 0;
     }
-    for (i = sSlotCount; buffer && i < bufferSize; i++) put(i);
+    /* A house at work names its target by layout id (0: idle); the engine keeps the target's id. */
+    for (i = 0; i < sSlotCount; i++) {
+        int t;
+        for (t = 0; sSlots[i].targetLayout != 0 && t < sSlotCount; t++)
+            if (t != i && sSlots[t].o.fieldLayoutId == sSlots[i].targetLayout) sSlots[i].target = t;
+    }
+    for (i = 0; buffer && i < bufferSize; i++) put(i);
     return sSlotCount;
 }
 
@@ -424,9 +452,10 @@ void SU_GetStatus(Status *status)
     for (i = 0; i < sSlotCount; i++) {
         if (!sSlots[i].used) continue;
         if (occupies(&sSlots[i])) status->numStaticObjects++;
-        if (sSlots[i].type == OT_ALCHEMIST) status->numAlchemists++;
+        if (!is_house(&sSlots[i])) continue;
+        status->numAlchemists++;
+        if (sSlots[i].target < 0) status->numIdleAlchemists++;
     }
-    status->numIdleAlchemists = status->numAlchemists;
 }
 
 int SU_AddObject(uint64_t playerId, int team, uint32_t fieldObjectId, int level, Vector3 *position)
@@ -495,6 +524,7 @@ int SU_SetViewState(int id, int viewState)
     return 0;
 }
 
+/* 0 (Data.Error.NoError) when the object may stay at the new cell, 1 when it may not (MapTap keeps it hovering). */
 int SU_MoveObject(int id, Vector3 *position)
 {
     Slot *s = slot(id);
@@ -502,15 +532,26 @@ int SU_MoveObject(int id, Vector3 *position)
     s->o.position = *position;
     s->o.target = *position;
     put(id);
-    return 0;
+    if (s->lord >= 0) SU_MoveObject(s->lord, position);
+    return can_place(id) ? 0 : 1;
 }
 
+/* A lord goes with its square; a house whose target goes is idle again. */
 int SU_RemoveObject(int id)
 {
     Slot *s = slot(id);
+    int i;
     if (!s) return -1;
     s->used = 0;
     put(id);
+    if (s->lord >= 0) SU_RemoveObject(s->lord);
+    for (i = 0; i < sSlotCount; i++) {
+        if (sSlots[i].target == id) {
+            sSlots[i].target = -1;
+            put(i);
+        }
+        if (sSlots[i].lord == id) sSlots[i].lord = -1;
+    }
     return 0;
 }
 
@@ -584,7 +625,16 @@ int SU_IsPaused(void) { return 0; }
 
 int SU_IsValidProjectile(int id) { (void)id; return 0; }
 
-int SU_CanPlaceOffenseUnit(Vector3 *position) { (void)position; return 0; }
+/* position in grid coordinates (GridPosition.ToGridCordinateFromHitPoint); its cell rounds up as Grid.ToGrid does.
+   A unit may land inside the map on a cell no object takes and outside the territory. */
+int SU_CanPlaceOffenseUnit(Vector3 *position)
+{
+    int x = (int)position->x, y = (int)position->y;
+    if ((float)x < position->x) x++;
+    if ((float)y < position->y) y++;
+    if (x < 0 || y < 0 || x >= sWidth || y >= sHeight) return 0;
+    return slot_at(x, y) < 0 && (SU_GetGridState(x, y) & GS_TERRITORY) == 0;
+}
 
 int SU_HasUnionUnits(uint64_t playerId) { (void)playerId; return 0; }
 
@@ -628,15 +678,57 @@ int SU_GetDecorationStatusSize(void) { return 0; }
 
 int SU_GetDecorationStatus(DecorationObject *decorations) { (void)decorations; return 0; }
 
-int SU_AllocateAlchemist(int targetId) { (void)targetId; return -1; }
+/* Sends the alchemist of the first idle house to targetId; returns the house's id, -1 when none is idle. */
+int SU_AllocateAlchemist(int targetId)
+{
+    int i;
+    if (!slot(targetId)) return -1;
+    for (i = 0; i < sSlotCount; i++) {
+        if (is_house(&sSlots[i]) && sSlots[i].target < 0) {
+            sSlots[i].target = targetId;
+            put(i);
+            return i;
+        }
+    }
+    return -1;
+}
 
-int SU_FreeAlchemist(int alchemistId) { (void)alchemistId; return -1; }
+/* Calls the alchemist of house alchemistId home: 0, or -1 when that is no house at work. */
+int SU_FreeAlchemist(int alchemistId)
+{
+    Slot *s = slot(alchemistId);
+    if (!s || !is_house(s) || s->target < 0) return -1;
+    s->target = -1;
+    put(alchemistId);
+    return 0;
+}
 
 void SU_AddWorker(int random) { (void)random; }
 
-int SU_SetLord(int lordSquareId, uint32_t fieldObjectId, int level) { (void)lordSquareId; (void)fieldObjectId; (void)level; return -1; }
+int SU_UnsetLord(int lordSquareId);
 
-int SU_UnsetLord(int lordSquareId) { (void)lordSquareId; return -1; }
+/* Puts a lord of that kind and level on the square (replacing the one there); returns the lord's id, -1 on failure. */
+int SU_SetLord(int lordSquareId, uint32_t fieldObjectId, int level)
+{
+    Slot *s = slot(lordSquareId);
+    int id;
+    if (!s) return -1;
+    SU_UnsetLord(lordSquareId);
+    id = add(s->playerId, s->o.team, fieldObjectId, level, s->o.position, ST_IDLE, 0);
+    if (id >= 0) sSlots[lordSquareId].lord = id;
+    return id;
+}
+
+/* Takes the lord off the square: 0, or -1 when it has none. */
+int SU_UnsetLord(int lordSquareId)
+{
+    Slot *s = slot(lordSquareId);
+    int lord;
+    if (!s || s->lord < 0) return -1;
+    lord = s->lord;
+    s->lord = -1;
+    return SU_RemoveObject(lord);
+}
 
 int SU_AddBuildingSoldier(uint32_t fieldObjectId, int level, Vector3 *position, int gateId)
 {
