@@ -450,16 +450,60 @@ namespace UnityEngine
     {
         public Vector3 point { get; set; }
         public Collider collider { get; set; }
+        public float distance { get; set; }
     }
 
-    // No physics scene: no ray hits anything.
+    // The physics scene is the box colliders of the live, active objects; a ray hits the nearest box it enters.
     public static class Physics
     {
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = new RaycastHit();
-            return false;
+            float nearest = float.PositiveInfinity;
+            foreach (GameObject go in Scene.objects)
+            {
+                if (go.destroyed || !go.activeInHierarchy)
+                {
+                    continue;
+                }
+                foreach (BoxCollider box in go.GetComponents<BoxCollider>())
+                {
+                    float t;
+                    if (Enter(box, ray, out t) && t < nearest)
+                    {
+                        nearest = t;
+                        hitInfo = new RaycastHit { point = ray.origin + ray.direction * t, collider = box, distance = t };
+                    }
+                }
+            }
+            return hitInfo.collider != null;
         }
 
+        // Slab test in the box's local space (the transform is affine, so t stays the world distance along the ray).
+        // A ray starting inside the box does not hit it, as in Unity.
+        private static bool Enter(BoxCollider box, Ray ray, out float t)
+        {
+            Vector3 o = box.transform.InverseTransformPoint(ray.origin);
+            Vector3 d = box.transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+            Vector3 min = box.center - box.size * 0.5f, max = box.center + box.size * 0.5f;
+            float enter = float.NegativeInfinity, exit = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(d[i]) < 1e-9f)
+                {
+                    if (o[i] < min[i] || o[i] > max[i])
+                    {
+                        t = 0f;
+                        return false;
+                    }
+                    continue;
+                }
+                float t0 = (min[i] - o[i]) / d[i], t1 = (max[i] - o[i]) / d[i];
+                enter = Math.Max(enter, Math.Min(t0, t1));
+                exit = Math.Min(exit, Math.Max(t0, t1));
+            }
+            t = enter;
+            return enter >= 0f && enter <= exit;
+        }
     }
 }

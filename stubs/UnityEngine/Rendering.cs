@@ -259,10 +259,11 @@ namespace UnityEngine
     {
     }
 
+    // Unity's defaults for a box added to an object without a mesh: a unit cube on the object's origin.
     public sealed class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
-        public Vector3 size { get; set; }
+        public Vector3 size { get; set; } = Vector3.one;
     }
 
     public sealed class Camera : Behaviour
@@ -313,10 +314,15 @@ namespace UnityEngine
             return new Vector3(local.x / UnitsPerPixel + Screen.width / 2f, local.y / UnitsPerPixel + Screen.height / 2f, local.z);
         }
 
+        // Unity's default near clip plane; the code never changes it.
+        private const float NearClipPlane = 0.3f;
+
+        // Orthographic (as every camera of the code is): from the near plane under the screen point along the camera's forward.
         public Ray ScreenPointToRay(Vector3 p)
         {
-            Vector3 origin = ScreenToWorldPoint(new Vector3(p.x, p.y, 0f));
-            return new Ray(origin, transform.rotation * Vector3.forward);
+            Quaternion rotation = transform.rotation;
+            Vector3 local = new Vector3((p.x - Screen.width / 2f) * UnitsPerPixel, (p.y - Screen.height / 2f) * UnitsPerPixel, NearClipPlane);
+            return new Ray(transform.position + rotation * local, rotation * Vector3.forward);
         }
     }
 
