@@ -86,7 +86,7 @@ typedef void (*UIntCallback)(uint32_t);
 typedef void (*KeyValueCallback)(int32_t, const char *);
 
 /* target: the object an alchemist house works on (-1 none); lord: the lord standing on a lord square (-1 none). */
-typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; int size, type; int target, lord; uint64_t targetLayout; } Slot;
+typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; int size, type; int target, lord; uint64_t targetLayout; ResourceStatus resources; } Slot;
 typedef struct { uint32_t id; int size, type; } MasterRow;
 
 /* Kept only: this stand-in raises no errors, sounds or events. The C# side does not keep its
@@ -412,6 +412,8 @@ int SU_Init(const char *json, int bufferSize, MapObject *buffer, uint64_t player
                  (uint64_t)num(o, "field_layout_id", 0));
         if (id < 0) break;
         sSlots[id].targetLayout = is_house(&sSlots[id]) ? (uint64_t)num(o, "target_field_layout_id", 0) : 0;
+        sSlots[id].resources.materia = (int32_t)num(o, "materia", 0);
+        sSlots[id].resources.orb = (int32_t)num(o, "orb", 0);
     }
     /* A house at work names its target by layout id (0: idle); the engine keeps the target's id. */
     for (i = 0; i < sSlotCount; i++) {
@@ -593,10 +595,14 @@ int SU_FindClosestAvailablePosition(int size, Vector3 *position)
     return 0;
 }
 
+/* The materia and orb the object was given in the map JSON (no battle takes any). */
 int SU_GetResourceStatus(int id, ResourceStatus *status)
 {
+    Slot *s = slot(id);
     memset(status, 0, sizeof(*status));
-    return slot(id) ? 0 : -1;
+    if (!s) return -1;
+    *status = s->resources;
+    return 0;
 }
 
 void SU_SetProjectileBuffer(int bufferSize, ProjectileObject *buffer)
