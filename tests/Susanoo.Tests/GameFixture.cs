@@ -20,10 +20,32 @@ namespace Susanoo.Tests
             LoadMasters();
         }
 
-        public static void LoadMasters()
+        // The server's master tables, optionally edited (table name, row id, column, value), saved and loaded as at start-up.
+        public static void LoadMasters(params object[] edits)
         {
-            MasterLoader.Save(2, File.ReadAllText(Path.Combine(DataDir, "master_2.json")), "1");
-            MasterLoader.Save(3, File.ReadAllText(Path.Combine(DataDir, "master_3.json")), "1");
+            JsonData fields = JsonMapper.ToObject(File.ReadAllText(Path.Combine(DataDir, "master_2.json")));
+            JsonData shop = JsonMapper.ToObject(File.ReadAllText(Path.Combine(DataDir, "master_3.json")));
+            for (int i = 0; i < edits.Length; i += 4)
+            {
+                JsonData table = fields[(string)edits[i]] ?? shop[(string)edits[i]];
+                JsonData row = null;
+                for (int r = 0; r < table.Count; r++)
+                {
+                    if ((long)table[r]["id"] == Convert.ToInt64(edits[i + 1]))
+                    {
+                        row = table[r];
+                    }
+                }
+                if (row == null)
+                {
+                    row = JsonMapper.ToObject("{}");
+                    row["id"] = Convert.ToInt64(edits[i + 1]);
+                    table.Add(row);
+                }
+                row[(string)edits[i + 2]] = Convert.ToInt64(edits[i + 3]);
+            }
+            MasterLoader.Save(2, fields.ToJson(), "1");
+            MasterLoader.Save(3, shop.ToJson(), "1");
             MasterLoader.LoadAll();
         }
 
@@ -54,6 +76,20 @@ namespace Susanoo.Tests
                 }
             }
             throw new DirectoryNotFoundException("stubs/GameServer/Data");
+        }
+    }
+
+    // Tests that edit master rows put the server's tables back afterwards.
+    public abstract class EditedMasters : IDisposable
+    {
+        protected EditedMasters(params object[] edits)
+        {
+            GameFixture.LoadMasters(edits);
+        }
+
+        public void Dispose()
+        {
+            GameFixture.LoadMasters();
         }
     }
 
