@@ -65,6 +65,16 @@ namespace Susanoo.Tests
             return Data.Load(json.ToJson());
         }
 
+        // AnimalMain as the program reads it (Instance, UserData, APIRoot), on an inactive object so its start-up does not run.
+        public static AnimalMain Main(Data data)
+        {
+            var go = new UnityEngine.GameObject("AnimalMain");
+            go.SetActive(false);
+            AnimalMain.Instance = go.AddComponent<AnimalMain>();
+            AnimalMain.Instance.UserData = data;
+            return AnimalMain.Instance;
+        }
+
         static string FindData()
         {
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
