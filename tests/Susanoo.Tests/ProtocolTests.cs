@@ -177,5 +177,25 @@ namespace Susanoo.Tests
                 }
             }
         }
+
+        static int ToastCount()
+        {
+            return ((System.Collections.IList)typeof(Toast).GetField("mMessages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Toast.SharedInstance())).Count;
+        }
+
+        [Fact(Skip = "fault: Data.UpdateMessage returns at the first id already toasted, so a new id after it in the same reply is never toasted (S/UserData/Data.12.cs:756)")]
+        public void EachServerMessageIsToastedOnce()
+        {
+            var data = AnimalMain.Instance.UserData;
+            string badge = "\"status\":1,\"server_time\":" + data.GetServerTime() + ",\"present_count\":0,\"union_notification_count\":0,\"announce_notification_count\":0,\"mission_complete_total\":0";
+            Toast.SharedInstance().ClearMessages();
+            reply = "{" + badge + ",\"message\":[{\"id\":1,\"text\":\"a\"}]}";
+            data.UpdateAll();
+            RunFrames(40);
+            reply = "{" + badge + ",\"message\":[{\"id\":1,\"text\":\"a\"},{\"id\":2,\"text\":\"b\"}]}";
+            data.UpdateAll();
+            RunFrames(40);
+            Assert.Equal(2, ToastCount());
+        }
     }
 }
