@@ -8,7 +8,7 @@ using Xunit;
 namespace Susanoo.Tests
 {
     // Masters and the starter player from the server stand-in's data files, through the program's loaders.
-    public class GameFixture
+    public class GameFixture : IDisposable
     {
         public static readonly string DataDir = FindData();
 
@@ -18,6 +18,17 @@ namespace Susanoo.Tests
             Directory.CreateDirectory(UnityEngine.Host.Player.PersistentDataPath);
             Sdk.JavaStandIns.RegisterAll();
             LoadMasters();
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Directory.Delete(UnityEngine.Host.Player.PersistentDataPath, true);
+            }
+            catch (IOException)
+            {
+            }
         }
 
         // The server's master tables, optionally edited (table name, row id, column, value), saved and loaded as at start-up.
