@@ -14,7 +14,8 @@ namespace Susanoo.Tests
 
         public GameFixture()
         {
-            UnityEngine.Host.Player.PersistentDataPath = Path.Combine(Path.GetTempPath(), "susanoo-tests-" + Guid.NewGuid().ToString("N"));
+            UnityEngine.Host.Player.PersistentDataPath = Path.Combine(Path.GetTempPath(), "susanoo-tests");
+            Dispose();
             Directory.CreateDirectory(UnityEngine.Host.Player.PersistentDataPath);
             Sdk.JavaStandIns.RegisterAll();
             LoadMasters();
