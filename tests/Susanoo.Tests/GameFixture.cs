@@ -63,8 +63,8 @@ namespace Susanoo.Tests
 
         public const long Now = 1700000000;
 
-        // The starter player with the conf the server adds (Rest.cs), edited by the test before Data.Load.
-        public static Data NewData(Action<JsonData> edit = null)
+        // The starter player with the conf the server adds (Rest.cs), edited by the test.
+        public static string PlayerJson(Action<JsonData> edit = null)
         {
             JsonData json = JsonMapper.ToObject(File.ReadAllText(Path.Combine(DataDir, "player.json")));
             json["conf"]["mode"] = "building";
@@ -74,7 +74,41 @@ namespace Susanoo.Tests
             {
                 edit(json);
             }
-            return Data.Load(json.ToJson());
+            return json.ToJson();
+        }
+
+        public static Data NewData(Action<JsonData> edit = null)
+        {
+            return Data.Load(PlayerJson(edit));
+        }
+
+        // The home field as Building.InitPlayerField makes it: Data.Load, then the building engine on the same json.
+        public static Data NewField(Action<JsonData> edit = null)
+        {
+            string json = PlayerJson(edit);
+            Data data = Data.Load(json);
+            Main(data);
+            data.SetBuildingEngine(new BuildingEngine(json, false));
+            return data;
+        }
+
+        // The map object with that field_layout_id in the player json.
+        public static JsonData Object(JsonData json, int layoutId)
+        {
+            JsonData objects = json["map"]["objects"];
+            for (int i = 0; i < objects.Count; i++)
+            {
+                if ((int)objects[i]["field_layout_id"] == layoutId)
+                {
+                    return objects[i];
+                }
+            }
+            JsonData added = JsonMapper.ToObject(objects[0].ToJson());
+            added["field_layout_id"] = layoutId;
+            added["x"] = 2 + 4 * (layoutId % 10);
+            added["y"] = 2 + 4 * (layoutId / 10);
+            objects.Add(added);
+            return added;
         }
 
         // AnimalMain as the program reads it (Instance, UserData, APIRoot), on an inactive object so its start-up does not run.
@@ -109,7 +143,7 @@ namespace Susanoo.Tests
             GameFixture.LoadMasters(edits);
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             GameFixture.LoadMasters();
         }
