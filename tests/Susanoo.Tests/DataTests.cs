@@ -240,5 +240,26 @@ namespace Susanoo.Tests
             data.CancelProducingSoldier(barrack, 500000, info);
             Assert.Equal(25, data.GetPlayerMateria());
         }
+
+        [Fact]
+        public void TombPayoutStopsAtTheMateriaLimit()
+        {
+            Masters("master_field_object", 163000, "type", 12, "master_field_object", 163000, "size", 1, "master_field_object", 163000, "name_lwf", "tomb",
+                "master_field_object_level", 163001, "master_field_object_id", 163000, "master_field_object_level", 163001, "field_object_level", 1,
+                "master_field_object_level_upgrade", 163001, "master_field_object_level_id", 163001,
+                "master_field_object_level_upgrade", 163001, "resource_quantity", 40);
+            var data = Field(j => {
+                j["player"]["materia"] = 900;
+                for (int t = 21; t <= 24; t++)
+                {
+                    Set(j, t, "master_field_object_id", 163000);
+                }
+            });
+            List<MapObject> removed;
+            int counted;
+            uint each, last;
+            data.RemoveTombs(out removed, out counted, out each, out last);
+            Assert.Equal(new object[] { 4, 3, 40u, 20u, 1000L }, new object[] { removed.Count, counted, each, last, data.GetPlayerMateria() });
+        }
     }
 }

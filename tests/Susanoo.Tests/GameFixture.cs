@@ -54,7 +54,8 @@ namespace Susanoo.Tests
                     row["id"] = Convert.ToInt64(edits[i + 1]);
                     table.Add(row);
                 }
-                row[(string)edits[i + 2]] = Convert.ToInt64(edits[i + 3]);
+                string text = edits[i + 3] as string;
+                row[(string)edits[i + 2]] = text != null ? (JsonData)text : Convert.ToInt64(edits[i + 3]);
             }
             MasterLoader.Save(2, fields.ToJson(), "1");
             MasterLoader.Save(3, shop.ToJson(), "1");
