@@ -261,5 +261,20 @@ namespace Susanoo.Tests
             data.RemoveTombs(out removed, out counted, out each, out last);
             Assert.Equal(new object[] { 4, 3, 40u, 20u, 1000L }, new object[] { removed.Count, counted, each, last, data.GetPlayerMateria() });
         }
+
+        [Fact]
+        public void UpgradeShortagePaysAllHeldPlusCrystalOrThrowsUntouched()
+        {
+            // 0 s, so no alchemist is allocated (the native stand-in allocates none).
+            Masters("master_field_object_level_upgrade", 101002, "time_to_complete", 0, "master_exchange", 22, "type", 0, "master_exchange", 22, "from_value", 100, "master_exchange", 22, "to_value", 1,
+                "master_exchange", 23, "type", 0, "master_exchange", 23, "from_value", 1000, "master_exchange", 23, "to_value", 10);
+            var poor = Field(j => { j["player"]["materia"] = 320; j["player"]["crystal"] = 0; });
+            Assert.Throws<InvalidOperationException>(() => poor.UpgradeObject(At(poor, 2)));
+            Assert.Equal(new long[] { 320, 0 }, new[] { poor.GetPlayerMateria(), poor.GetPlayerCrystal() });
+            var data = Field(j => { j["player"]["materia"] = 320; j["player"]["crystal"] = 100; });
+            Assert.Equal(Error.NoError, data.UpgradeObject(At(data, 2)));
+            Assert.Equal(new long[] { 0, 100 - Converter.MateriaToCrystal(180) }, new[] { data.GetPlayerMateria(), data.GetPlayerCrystal() });
+            Assert.Equal(2, At(data, 2).field_object_level);
+        }
     }
 }

@@ -163,4 +163,33 @@ namespace Susanoo.Tests
             Assert.Throws<System.FormatException>(() => Entry("", 0, 0).OpenedCount);
         }
     }
+
+    // Job 12: a gate's free room is its capacity less the value of the soldiers in it, and may go negative.
+    [Collection("Game")]
+    public class GateTests : EditedMasters
+    {
+        public GateTests() : base("master_field_object", 105000, "type", 2, "master_field_object", 105000, "size", 3,
+            "master_field_object", 105000, "name_lwf", "gate",
+            "master_field_object_level", 105001, "master_field_object_id", 105000, "master_field_object_level", 105001, "field_object_level", 1,
+            "master_field_resource_level", 90, "master_field_object_level_id", 105001, "master_field_resource_level", 90, "type", 2,
+            "master_field_resource_level", 90, "capacity", 100, "master_field_object", 500000, "value", 3)
+        {
+        }
+
+        [Fact]
+        public void AvailableValueIsCapacityLessHeldValue()
+        {
+            var gate = new Map.Gate(1, 1, 0, 0, 105000, 1, Map.MapObject.State.Idle, 0);
+            for (int i = 0; i < 20; i++)
+            {
+                gate.AddSoldier(500000);
+            }
+            Assert.Equal(40, gate.AvailableValue);
+            for (int i = 0; i < 20; i++)
+            {
+                gate.AddSoldier(500000);
+            }
+            Assert.Equal(-20, gate.AvailableValue);
+        }
+    }
 }
