@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Jalsato.Service.Susanoo;
+using ServerAPI = Jalsato.Service.Susanoo.ServerAPI;
 using Jalsato.Service.Susanoo.UserData;
 using Jalsato.Ville.LitJson;
 using Xunit;
@@ -275,6 +276,16 @@ namespace Susanoo.Tests
             Assert.Equal(Error.NoError, data.UpgradeObject(At(data, 2)));
             Assert.Equal(new long[] { 0, 100 - Converter.MateriaToCrystal(180) }, new[] { data.GetPlayerMateria(), data.GetPlayerCrystal() });
             Assert.Equal(2, At(data, 2).field_object_level);
+        }
+
+        [Fact]
+        public void UnionGuardsRefuseBeforeAnythingIsSentOrCharged()
+        {
+            var data = Field();
+            Assert.Throws<ArgumentException>(() => data.SendReinforcements(new ServerAPI.Union.Unit[0], 2, null));
+            Assert.Throws<ArgumentException>(() => data.SendReinforcements(new[] { new ServerAPI.Union.Unit { master_field_object_id = 500000, quantity = 0 } }, 2, null));
+            Assert.Throws<ArgumentException>(() => data.PurchaseUnionFlag(999999));
+            Assert.Equal(100, data.GetPlayerCrystal());
         }
     }
 }

@@ -58,6 +58,13 @@ namespace Susanoo.Tests
         }
 
         [Fact]
+        public void OrderWithoutNeedCautionIsRefused()
+        {
+            Assert.Throws<NullReferenceException>(() => new Order("{\"purchase_id\":\"p\",\"product_id\":\"x\"}"));
+            Assert.Throws<InvalidCastException>(() => new Order("{\"purchase_id\":\"p\",\"need_caution\":\"true\"}"));
+        }
+
+        [Fact]
         public void FailureCodeOnlyFromADigitString()
         {
             QueryOrder("q");
