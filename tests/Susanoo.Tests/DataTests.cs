@@ -287,5 +287,19 @@ namespace Susanoo.Tests
             Assert.Throws<ArgumentException>(() => data.PurchaseUnionFlag(999999));
             Assert.Equal(100, data.GetPlayerCrystal());
         }
+
+        [Fact]
+        public void UpdateCompletesADueUpgradeAndRecomputesTheLimit()
+        {
+            var data = Field(j => {
+                Set(j, 2, "state", 2);
+                Set(j, 2, "end_time", Now);
+                Set(j, 6, "target_field_layout_id", 2);
+            });
+            var storage = At(data, 2);
+            data.Update();
+            Assert.Equal(new object[] { 2, MapObject.State.Idle, 0L }, new object[] { (int)storage.field_object_level, storage.state, storage.end_time });
+            Assert.Equal(4500, data.GetPlayerMaxMateria());
+        }
     }
 }
