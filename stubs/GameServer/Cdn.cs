@@ -8,26 +8,57 @@ namespace GameServer
 {
 	/// <summary>
 	/// Archive for "&lt;version&gt;/&lt;locale&gt;/&lt;type&gt;/&lt;path&gt;": "ARC0", uint32 count, then per entry
-	/// uint32 name length, UTF-8 name, uint32 data length, data (little-endian). A path listed in
-	/// archives.json (the map's mesh archives) holds those entries, each an empty mesh (frame rate
-	/// 30, every table and the sequence list empty); any other path holds one empty entry
+	/// uint32 name length, UTF-8 name, uint32 data length, data (little-endian). The map's mesh
+	/// archives are those the client's own tables name (MapEngine/mesh_sources_info.json and
+	/// effect_mesh_sources_info.json, arc "Susanoo/&lt;path&gt;.arc"): each of their mesh entries is a
+	/// blank mesh (frame rate 30, every table and the sequence list empty), except the ground
+	/// meshes "sheet" and "shadow", which MeshGround reads directly: they hold one empty frame in
+	/// a sequence "_root@:&lt;name_lwf&gt;" per field object. Any other path holds one empty entry
 	/// "&lt;basename&gt;.lwf", which the LWF stand-in loads as a blank movie.
 	/// </summary>
 	public class Cdn
 	{
-		const int MeshFrameRate = 30, MeshTableCount = 14;
+		const int MeshFrameRate = 30, MeshPoolCount = 6;
+		const string ArchiveRoot = "Susanoo/", ArchiveExtension = ".arc";
+		static readonly string[] GroundMeshes = { "sheet", "shadow" };
 
 		readonly Dictionary<string, List<string>> entries = new Dictionary<string, List<string>>();
+		readonly List<string> fieldObjectNames;
 
-		public Cdn(string directory)
+		/// <summary>fieldObjectNames: name_lwf of every master field object.</summary>
+		public Cdn(string directory, List<string> fieldObjectNames)
 		{
-			JsonData archives = JsonMapper.ToObject(File.ReadAllText(Path.Combine(directory, "archives.json")));
-			foreach (string path in archives.Keys) {
-				List<string> names = new List<string>();
-				for (int i = 0; i < archives[path].Count; i++) {
-					names.Add(archives[path][i].ToString());
+			this.fieldObjectNames = fieldObjectNames;
+			ReadMeshTable(Path.Combine(directory, "MapEngine/mesh_sources_info.json"), "arc", "mesh");
+			ReadMeshTable(Path.Combine(directory, "MapEngine/effect_mesh_sources_info.json"), "arc", "mesh");
+			ReadMeshTable(Path.Combine(directory, "MapEngine/effect_mesh_sources_info.json"), "add_arc", "add_mesh");
+		}
+
+		/// <summary>Paths of the mesh archives, as master_asset rows name them.</summary>
+		public IEnumerable<string> MeshArchives { get { return entries.Keys; } }
+
+		void ReadMeshTable(string file, string arcKey, string meshKey)
+		{
+			JsonData table = JsonMapper.ToObject(File.ReadAllText(file));
+			foreach (string name in table.Keys) {
+				string arc = Json.Str(table[name], arcKey);
+				string mesh = Json.Str(table[name], meshKey);
+				if (arc == null || mesh == null) {
+					continue;
 				}
-				entries[path] = names;
+				if (arc.StartsWith(ArchiveRoot)) {
+					arc = arc.Substring(ArchiveRoot.Length);
+				}
+				if (arc.EndsWith(ArchiveExtension)) {
+					arc = arc.Substring(0, arc.Length - ArchiveExtension.Length);
+				}
+				List<string> names;
+				if (!entries.TryGetValue(arc, out names)) {
+					entries[arc] = names = new List<string>();
+				}
+				if (!names.Contains(mesh)) {
+					names.Add(mesh);
+				}
 			}
 		}
 
@@ -35,8 +66,8 @@ namespace GameServer
 		{
 			string[] parts = cdnPath.Split(new char[] { '/' }, 4);
 			string path = parts.Length == 4 ? parts[3] : cdnPath;
-			if (path.EndsWith(".arc")) {
-				path = path.Substring(0, path.Length - ".arc".Length);
+			if (path.EndsWith(ArchiveExtension)) {
+				path = path.Substring(0, path.Length - ArchiveExtension.Length);
 			}
 			return Placeholder(path);
 		}
@@ -48,10 +79,11 @@ namespace GameServer
 			List<string> names;
 			writer.Write(Encoding.ASCII.GetBytes("ARC0"));
 			if (entries.TryGetValue(path, out names)) {
-				byte[] mesh = EmptyMesh();
+				byte[] blank = Mesh(new List<string>());
+				byte[] ground = Mesh(fieldObjectNames);
 				writer.Write((uint)names.Count);
 				foreach (string name in names) {
-					Entry(writer, name, mesh);
+					Entry(writer, name, System.Array.IndexOf(GroundMeshes, name) >= 0 ? ground : blank);
 				}
 			} else {
 				writer.Write((uint)1);
@@ -70,12 +102,47 @@ namespace GameServer
 			writer.Write(data);
 		}
 
-		static byte[] EmptyMesh()
+		/// <summary>
+		/// A mesh in the layout OfflineRenderedMesh reads: frame rate, six empty pools, then (when
+		/// there are sequences) one empty vertex, uv, triangle and colour list, one empty event
+		/// list, no program objects, one mesh of those lists, and per name a sequence
+		/// "_root@:&lt;name&gt;" of that one frame looping to itself. No names: every table empty.
+		/// </summary>
+		static byte[] Mesh(List<string> sequenceNames)
 		{
 			MemoryStream stream = new MemoryStream();
 			BinaryWriter writer = new BinaryWriter(stream);
 			writer.Write(MeshFrameRate);
-			for (int i = 0; i < MeshTableCount; i++) {
+			for (int i = 0; i < MeshPoolCount; i++) {
+				writer.Write(0);
+			}
+			int lists = sequenceNames.Count > 0 ? 1 : 0;
+			for (int i = 0; i < 5; i++) {
+				// vec2, vec3, int, colour and event lists: each one empty list
+				writer.Write(lists);
+				if (lists == 1) {
+					writer.Write(0);
+				}
+			}
+			writer.Write(0);
+			writer.Write(lists);
+			if (lists == 1) {
+				// vertices, uv, colours, triangles, and the unnamed fifth field
+				for (int i = 0; i < 5; i++) {
+					writer.Write(0);
+				}
+			}
+			writer.Write(sequenceNames.Count);
+			foreach (string name in sequenceNames) {
+				writer.Write(0);
+				writer.Write(1);
+				writer.Write(0);
+				writer.Write(1);
+				writer.Write(0);
+				writer.Write(1);
+				writer.Write("_root");
+				writer.Write(":" + name);
+				writer.Write(0);
 				writer.Write(0);
 			}
 			writer.Flush();

@@ -10,9 +10,9 @@ namespace GameServer
 {
 	/// <summary>
 	/// Reads the data folder: master_2.json and master_3.json (tables of master categories 2
-	/// and 3), assets.txt (one archive path a line, the rows of master_asset, category 4),
-	/// player.json (the signed-in player), players/*.json (other players to visit and fight) and
-	/// archives.json (entries of the CDN's multi-entry archives).
+	/// and 3), assets.txt (one archive path a line, the rows of master_asset, category 4, with
+	/// the CDN's mesh archives), player.json (the signed-in player), players/*.json (other
+	/// players to visit and fight) and MapEngine/ (the client's mesh tables, for the CDN).
 	/// Commands change the players here; nothing is written back to the files.
 	/// </summary>
 	public class GameState
@@ -24,10 +24,17 @@ namespace GameServer
 		public GameState(string directory)
 		{
 			SessionToken = Guid.NewGuid().ToString("N");
-			Cdn = new Cdn(directory);
 			masters[2] = File.ReadAllText(Path.Combine(directory, "master_2.json"));
 			masters[3] = File.ReadAllText(Path.Combine(directory, "master_3.json"));
-			masters[4] = AssetMaster(Cdn, File.ReadAllLines(Path.Combine(directory, "assets.txt")));
+			List<string> names = new List<string>();
+			JsonData fieldObjects = MasterTable(2, "master_field_object");
+			for (int i = 0; fieldObjects != null && i < fieldObjects.Count; i++) {
+				names.Add(Json.Str(fieldObjects[i], "name_lwf"));
+			}
+			Cdn = new Cdn(directory, names);
+			List<string> assets = new List<string>(File.ReadAllLines(Path.Combine(directory, "assets.txt")));
+			assets.AddRange(Cdn.MeshArchives);
+			masters[4] = AssetMaster(Cdn, assets);
 			foreach (KeyValuePair<int, string> master in masters) {
 				versions[master.Key] = Hash(Encoding.UTF8.GetBytes(master.Value)).Substring(0, 8);
 			}
@@ -82,7 +89,7 @@ namespace GameServer
 		/// Rows Id, Version, Path, Hash, Type, Locale: the hash is that of the archive the CDN
 		/// serves for the path, so a client keeps an archive it already has.
 		/// </summary>
-		static string AssetMaster(Cdn cdn, string[] lines)
+		static string AssetMaster(Cdn cdn, List<string> lines)
 		{
 			JsonData table = Json.Array();
 			uint id = 0;
