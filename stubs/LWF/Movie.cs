@@ -20,7 +20,7 @@ namespace LWF
 
 	public class Movie : Object
 	{
-		/// <summary>The arguments of the event being dispatched: [0] is its name.</summary>
+		/// <summary>The arguments of the event being dispatched: [0] is its name, then the data attached to it.</summary>
 		public static object[] args;
 
 		public float x, y, scaleX = 1, scaleY = 1, alpha = 1;
@@ -310,11 +310,23 @@ namespace LWF
 
 		public IEnumerable<string> EventNames { get { foreach (var kv in mEH) { if (kv.Value.Count > 0) { yield return kv.Key; } } } }
 
+		/// <summary>
+		/// Dispatches type with rest as its data: args = [type, rest...]. Without data (no rest, or
+		/// only nulls, as ViewBase.DispatchE sends) args = [type], except inside the dispatch of the
+		/// same event, whose args stay: a view forwarding an event (WindowBase) passes the data the
+		/// screen attached on to the handlers of the next movie.
+		/// </summary>
 		public void DispatchE(string type, params object[] rest)
 		{
-			var a = new object[1 + (rest == null ? 0 : rest.Length)];
+			bool data = rest != null && Array.Exists(rest, o => o != null);
+			if (!data && args != null && args.Length > 0 && type.Equals(args[0]))
+			{
+				DispatchE(args);
+				return;
+			}
+			var a = new object[1 + (data ? rest.Length : 0)];
 			a[0] = type;
-			if (rest != null) { Array.Copy(rest, 0, a, 1, rest.Length); }
+			if (data) { Array.Copy(rest, 0, a, 1, rest.Length); }
 			DispatchE(a);
 		}
 
