@@ -10,7 +10,9 @@
 #define DEFAULT_MAP_SIZE 44 /* SusanooConstants.MAP_WIDTH / MAP_HEIGHT */
 
 /* Team (low byte of MapObject.team) */
+#define TEAM_OFFENSE 1
 #define TEAM_DEFENSE 2
+#define MAX_UNION_UNITS 64
 /* SusanooPlugin.State */
 #define ST_IDLE 0
 #define ST_SELECTED 15
@@ -88,6 +90,8 @@ typedef void (*KeyValueCallback)(int32_t, const char *);
 /* target: the object an alchemist house works on (-1 none); lord: the lord standing on a lord square (-1 none). */
 typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; int size, type; int target, lord; uint64_t targetLayout; ResourceStatus resources; } Slot;
 typedef struct { uint32_t id; int size, type; } MasterRow;
+/* A union unit an offense player brings (battle JSON players.offense[].union_unit), until it is released. */
+typedef struct { uint64_t playerId; uint32_t fieldObjectId; int level, quantity; } UnionUnit;
 
 /* Kept only: this stand-in raises no errors, sounds or events. The C# side does not keep its
    delegates alive, so calling them after a collection would not be safe anyway. */
@@ -108,6 +112,8 @@ static StockUnit *sStock;
 static int sStockSize;
 static int sWidth = DEFAULT_MAP_SIZE, sHeight = DEFAULT_MAP_SIZE;
 static int sFrame;
+static UnionUnit sUnion[MAX_UNION_UNITS];
+static int sUnionCount;
 
 /* ---- a tiny JSON scanner: enough to walk objects and arrays and read numbers ---- */
 
@@ -421,6 +427,17 @@ int SU_Init(const char *json, int bufferSize, MapObject *buffer, uint64_t player
         for (t = 0; sSlots[i].targetLayout != 0 && t < sSlotCount; t++)
             if (t != i && sSlots[t].o.fieldLayoutId == sSlots[i].targetLayout) sSlots[i].target = t;
     }
+    sUnionCount = 0;
+    for (o = element(member(member(json, "players"), "offense"), 1); o; o = element(o, 0)) {
+        const char *u;
+        for (u = element(member(o, "union_unit"), 1); u && sUnionCount < MAX_UNION_UNITS; u = element(u, 0)) {
+            UnionUnit *unit = &sUnion[sUnionCount++];
+            unit->playerId = (uint64_t)num(o, "player_id", 0);
+            unit->fieldObjectId = (uint32_t)num(u, "master_field_object_id", 0);
+            unit->level = (int)num(u, "field_object_level", num(u, "soldier_level", 1));
+            unit->quantity = (int)num(u, "quantity", 1);
+        }
+    }
     for (i = 0; buffer && i < bufferSize; i++) put(i);
     return sSlotCount;
 }
@@ -428,6 +445,7 @@ int SU_Init(const char *json, int bufferSize, MapObject *buffer, uint64_t player
 void SU_Destroy(void)
 {
     sSlotCount = 0;
+    sUnionCount = 0;
     sBuffer = NULL;
     sBufferSize = 0;
     sProjectiles = NULL;
@@ -642,9 +660,24 @@ int SU_CanPlaceOffenseUnit(Vector3 *position)
     return slot_at(x, y) < 0 && (SU_GetGridState(x, y) & GS_TERRITORY) == 0;
 }
 
-int SU_HasUnionUnits(uint64_t playerId) { (void)playerId; return 0; }
+int SU_HasUnionUnits(uint64_t playerId)
+{
+    int i;
+    for (i = 0; i < sUnionCount; i++)
+        if (sUnion[i].playerId == playerId && sUnion[i].quantity > 0) return 1;
+    return 0;
+}
 
-int SU_ReleaseUnionUnits(uint64_t playerId, Vector3 *position) { (void)playerId; (void)position; return -1; }
+/* Puts every union unit the player still holds at position: 0, or -1 when there are none. */
+int SU_ReleaseUnionUnits(uint64_t playerId, Vector3 *position)
+{
+    int i;
+    if (!SU_HasUnionUnits(playerId)) return -1;
+    for (i = 0; i < sUnionCount; i++)
+        for (; sUnion[i].playerId == playerId && sUnion[i].quantity > 0; sUnion[i].quantity--)
+            if (add(playerId, TEAM_OFFENSE, sUnion[i].fieldObjectId, sUnion[i].level, *position, ST_IDLE, 0) < 0) return 0;
+    return 0;
+}
 
 int SU_ActivateLordSkill2(uint64_t playerId, uint32_t fieldObjectId) { (void)playerId; (void)fieldObjectId; return -1; }
 
