@@ -40,6 +40,11 @@ namespace UnityPlayer
             WebRequest.RegisterPrefix(FixedApiRoot, Redirect.Instance);
             Sdk.JavaStandIns.RegisterAll();
             UnityEngine.Host.Player.SceneLoader = LoadScene;
+            // The player's first frame loads the scene; after frames have run (tests) it loads now.
+            if (Time.frameCount > 0)
+            {
+                LoadScene();
+            }
             // Frames run in real time, as on the device, so the server's replies arrive within the
             // game's own time limits.
             UnityEngine.Host.Player.Paced = true;

@@ -6,12 +6,23 @@ using System.Text;
 using LWF.Host;
 using UnityPlayer;
 using Xunit;
+using Xunit.Abstractions;
 
-// The game runs on the Unity stand-in's static scene: one game per test process, one test at a time.
+// The game runs on the Unity stand-in's static scene: one game per test process, one test at a time,
+// and the tests that play it (collection "Play") after those that call the program's parts directly.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Susanoo.Tests.PlayLast", "Susanoo.Tests")]
 
 namespace Susanoo.Tests
 {
+    public sealed class PlayLast : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(c => c.DisplayName == "Play" ? 1 : 0);
+        }
+    }
+
     /// <summary>
     /// The program as the player stand-in starts it (scene, frames, server stand-in in-process),
     /// driven the way a person would: pressing buttons and letting the timeline fire its events.
