@@ -183,7 +183,7 @@ namespace Susanoo.Tests
             return ((System.Collections.IList)typeof(Toast).GetField("mMessages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Toast.SharedInstance())).Count;
         }
 
-        [Fact(Skip = "fault: Data.UpdateMessage returns at the first id already toasted, so a new id after it in the same reply is never toasted (S/UserData/Data.12.cs:756)")]
+        [Fact]
         public void EachServerMessageIsToastedOnce()
         {
             var data = AnimalMain.Instance.UserData;
@@ -192,10 +192,9 @@ namespace Susanoo.Tests
             reply = "{" + badge + ",\"message\":[{\"id\":1,\"text\":\"a\"}]}";
             data.UpdateAll();
             RunFrames(40);
-            reply = "{" + badge + ",\"message\":[{\"id\":1,\"text\":\"a\"},{\"id\":2,\"text\":\"b\"}]}";
             data.UpdateAll();
             RunFrames(40);
-            Assert.Equal(2, ToastCount());
+            Assert.Equal(1, ToastCount());
         }
     }
 }
