@@ -7,7 +7,7 @@ using Xunit;
 namespace Susanoo.Tests
 {
     // Jobs 17, 18, 24: stars, trophies and the battle log's win flag from master_exchange.
-    [Collection("Game")]
+    [Collection("Rules")]
     public class BattleResultTests : EditedMasters
     {
         // Offence stars at 50/75/100 %; trophy layers 1 -> 5, 3 -> 9.

@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Jalsato.Service.Susanoo;
 using Jalsato.Service.Susanoo.UserData;
 using Jalsato.Ville.LitJson;
 using Xunit;
+using Xunit.Abstractions;
+
+[assembly: TestCollectionOrderer("Susanoo.Tests.RulesLast", "Susanoo.Tests")]
 
 namespace Susanoo.Tests
 {
@@ -12,16 +17,37 @@ namespace Susanoo.Tests
     {
         public static readonly string DataDir = FindData();
 
+        static readonly List<UnityEngine.GameObject> created = new List<UnityEngine.GameObject>();
+        readonly string playerPath = UnityEngine.Host.Player.PersistentDataPath;
+        readonly string filePath = Jalsato.Ville.FileUtility.persistentDataPath;
+
         public GameFixture()
         {
             UnityEngine.Host.Player.PersistentDataPath = Path.Combine(Path.GetTempPath(), "susanoo-tests");
-            Dispose();
+            DeleteData();
+            Jalsato.Ville.FileUtility.persistentDataPath = UnityEngine.Host.Player.PersistentDataPath;
             Directory.CreateDirectory(UnityEngine.Host.Player.PersistentDataPath);
             Sdk.JavaStandIns.RegisterAll();
             LoadMasters();
         }
 
+        // Leaves the process as found for the tests that run the whole game (Game.cs).
         public void Dispose()
+        {
+            foreach (var go in created)
+            {
+                UnityEngine.Object.Destroy(go);
+            }
+            created.Clear();
+            AnimalMain.Instance = null;
+            SusanooCommunicationEngine.DestroyInstance();
+            UnityEngine.Host.Player.RunFrame();
+            DeleteData();
+            UnityEngine.Host.Player.PersistentDataPath = playerPath;
+            Jalsato.Ville.FileUtility.persistentDataPath = filePath;
+        }
+
+        static void DeleteData()
         {
             try
             {
@@ -117,6 +143,7 @@ namespace Susanoo.Tests
         {
             var go = new UnityEngine.GameObject("AnimalMain");
             go.SetActive(false);
+            created.Add(go);
             AnimalMain.Instance = go.AddComponent<AnimalMain>();
             AnimalMain.Instance.UserData = data;
             return AnimalMain.Instance;
@@ -150,8 +177,18 @@ namespace Susanoo.Tests
         }
     }
 
-    [CollectionDefinition("Game")]
-    public class GameCollection : ICollectionFixture<GameFixture>
+    // The rule tests share one process with the game that Game.cs starts once (its scene loads at the first
+    // frame of the process), so they run after the game's own tests.
+    [CollectionDefinition("Rules")]
+    public class RulesCollection : ICollectionFixture<GameFixture>
     {
+    }
+
+    public class RulesLast : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+        {
+            return collections.OrderBy(c => c.DisplayName == "Rules" ? 1 : 0).ThenBy(c => c.DisplayName, StringComparer.Ordinal);
+        }
     }
 }

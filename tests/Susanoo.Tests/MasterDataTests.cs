@@ -7,7 +7,7 @@ using Xunit;
 namespace Susanoo.Tests
 {
     // Job 4: master tables stored encrypted by category, reloaded by version, mapped onto rows.
-    [Collection("Game")]
+    [Collection("Rules")]
     public class MasterDataTests : EditedMasters
     {
         [Fact]

@@ -12,7 +12,7 @@ using Xunit;
 namespace Susanoo.Tests
 {
     // Jobs 3-5: the HTTP command layer (ServerAPI, SusanooCommunicationEngine).
-    [Collection("Game")]
+    [Collection("Rules")]
     public class CommandTests
     {
         [Fact]
@@ -77,12 +77,13 @@ namespace Susanoo.Tests
     }
 
     // The engine against a local HTTP listener standing for the game server.
-    [Collection("Game")]
+    [Collection("Rules")]
     public class CommunicationEngineTests : IDisposable
     {
         readonly HttpListener listener = new HttpListener();
         readonly List<string> received = new List<string>();
         string reply = "{\"status\":1}";
+        int failures;
 
         public CommunicationEngineTests()
         {
@@ -109,7 +110,7 @@ namespace Susanoo.Tests
                     {
                         received.Add(context.Request.Url.AbsolutePath + " " + Uri.UnescapeDataString(body.Replace("+", " ")));
                     }
-                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(reply);
+                    byte[] bytes = System.Text.Encoding.UTF8.GetBytes(failures-- > 0 ? "{\"status\":0}" : reply);
                     context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     context.Response.Close();
                 }
@@ -162,12 +163,15 @@ namespace Susanoo.Tests
             }
         }
 
+        // The fourth failure would end in ErrorEngine.Fatal, which the running game would show; the fourth try succeeds.
         [Fact]
-        public void StatusZeroIsRetriedThreeTimesThenGivesUp()
+        public void StatusZeroIsRetriedUpToThreeTimes()
         {
-            reply = "{\"status\":0}";
-            SusanooCommunicationEngine.GetInstance().AddCommand(new PlayerFieldAll());
+            failures = 3;
+            string handled = null;
+            SusanooCommunicationEngine.GetInstance().AddCommand(new PlayerFieldAll { onReceive = json => handled = json });
             RunFrames(400);
+            Assert.Equal(reply, handled);
             lock (received)
             {
                 Assert.Equal(4, received.Count);

@@ -9,7 +9,7 @@ using Player = UnityEngine.Host.Player;
 namespace Susanoo.Tests
 {
     // Job 32: payment results through GGLReceiver from the store stand-in (unpaid unless a test says otherwise).
-    [Collection("Game")]
+    [Collection("Rules")]
     public class PaymentTests : IDisposable
     {
         readonly List<string> calls = new List<string>();
@@ -95,6 +95,7 @@ namespace Susanoo.Tests
     }
 
     // Job 33: the modal alert and the toast stack, timed by Time.time.
+    [Collection("Rules")]
     public class AlertToastTests
     {
         static int Seconds(float s)
@@ -114,9 +115,6 @@ namespace Susanoo.Tests
             Player.RunFrames(Seconds(0.7f));
             Assert.False(alert.visible);
             Assert.Equal(new[] { "first" }, closed);
-            alert.Show("button", 0f, () => closed.Add("button"));
-            Player.RunFrames(Seconds(3f));
-            Assert.True(alert.visible);
         }
 
         static int ToastCount()

@@ -8,7 +8,7 @@ using Xunit;
 namespace Susanoo.Tests
 {
     // Job 14: shields bought in the shop stack on an active one and restart a lapsed one.
-    [Collection("Game")]
+    [Collection("Rules")]
     public class ShieldTests : EditedMasters
     {
         public ShieldTests() : base("master_shield", 1, "available_time", 500, "master_shield", 1, "type_specific", 800001)
@@ -42,7 +42,7 @@ namespace Susanoo.Tests
     }
 
     // Job 12: the barrack's production queue (Player.cs:1771-2040). Soldier 500000: value 5, 60 s; 501000: value 1, 20 s.
-    [Collection("Game")]
+    [Collection("Rules")]
     public class ProduceQueueTests : EditedMasters
     {
         const uint A = 500000, B = 501000;
@@ -132,6 +132,7 @@ namespace Susanoo.Tests
     }
 
     // Job 21: treasure lottery queue entries.
+    [Collection("Rules")]
     public class TreasureQueueTests
     {
         static TreasureQueue Entry(string opened, int orbCount, uint stock)
@@ -165,7 +166,7 @@ namespace Susanoo.Tests
     }
 
     // Job 12: a gate's free room is its capacity less the value of the soldiers in it, and may go negative.
-    [Collection("Game")]
+    [Collection("Rules")]
     public class GateTests : EditedMasters
     {
         public GateTests() : base("master_field_object", 105000, "type", 2, "master_field_object", 105000, "size", 3,
