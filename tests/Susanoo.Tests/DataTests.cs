@@ -266,8 +266,7 @@ namespace Susanoo.Tests
         [Fact]
         public void UpgradeShortagePaysAllHeldPlusCrystalOrThrowsUntouched()
         {
-            // 0 s, so no alchemist is allocated (the native stand-in allocates none).
-            Masters("master_field_object_level_upgrade", 101002, "time_to_complete", 0, "master_exchange", 22, "type", 0, "master_exchange", 22, "from_value", 100, "master_exchange", 22, "to_value", 1,
+            Masters("master_exchange", 22, "type", 0, "master_exchange", 22, "from_value", 100, "master_exchange", 22, "to_value", 1,
                 "master_exchange", 23, "type", 0, "master_exchange", 23, "from_value", 1000, "master_exchange", 23, "to_value", 10);
             var poor = Field(j => { j["player"]["materia"] = 320; j["player"]["crystal"] = 0; });
             Assert.Throws<InvalidOperationException>(() => poor.UpgradeObject(At(poor, 2)));
@@ -275,7 +274,7 @@ namespace Susanoo.Tests
             var data = Field(j => { j["player"]["materia"] = 320; j["player"]["crystal"] = 100; });
             Assert.Equal(Error.NoError, data.UpgradeObject(At(data, 2)));
             Assert.Equal(new long[] { 0, 100 - Converter.MateriaToCrystal(180) }, new[] { data.GetPlayerMateria(), data.GetPlayerCrystal() });
-            Assert.Equal(2, At(data, 2).field_object_level);
+            Assert.Equal(MapObject.State.Upgrading, At(data, 2).state);
         }
 
         [Fact]
