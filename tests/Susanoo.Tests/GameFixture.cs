@@ -20,18 +20,21 @@ namespace Susanoo.Tests
         static readonly List<UnityEngine.GameObject> created = new List<UnityEngine.GameObject>();
         readonly string playerPath = UnityEngine.Host.Player.PersistentDataPath;
         readonly string filePath = Jalsato.Ville.FileUtility.persistentDataPath;
+        readonly bool paced = UnityEngine.Host.Player.Paced;
+        readonly AnimalMain main = AnimalMain.Instance;
 
         public GameFixture()
         {
             UnityEngine.Host.Player.PersistentDataPath = Path.Combine(Path.GetTempPath(), "susanoo-tests");
             DeleteData();
             Jalsato.Ville.FileUtility.persistentDataPath = UnityEngine.Host.Player.PersistentDataPath;
+            UnityEngine.Host.Player.Paced = false;
             Directory.CreateDirectory(UnityEngine.Host.Player.PersistentDataPath);
             Sdk.JavaStandIns.RegisterAll();
             LoadMasters();
         }
 
-        // Leaves the process as found for the tests that run the whole game (Game.cs).
+        // Puts back what it changed in the process the whole-game tests (Game.cs) share.
         public void Dispose()
         {
             foreach (var go in created)
@@ -39,12 +42,13 @@ namespace Susanoo.Tests
                 UnityEngine.Object.Destroy(go);
             }
             created.Clear();
-            AnimalMain.Instance = null;
+            AnimalMain.Instance = main;
             SusanooCommunicationEngine.DestroyInstance();
             UnityEngine.Host.Player.RunFrame();
             DeleteData();
             UnityEngine.Host.Player.PersistentDataPath = playerPath;
             Jalsato.Ville.FileUtility.persistentDataPath = filePath;
+            UnityEngine.Host.Player.Paced = paced;
         }
 
         static void DeleteData()
