@@ -49,12 +49,7 @@ namespace Susanoo.Tests
 
         static void RunUntil(Func<bool> done)
         {
-            for (int i = 0; i < 600 && !done(); i++)
-            {
-                Player.RunFrame();
-                System.Threading.Thread.Sleep(2);
-            }
-            Assert.True(done());
+            GameFixture.RunUntil(done);
         }
 
         [Fact]

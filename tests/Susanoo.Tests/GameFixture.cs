@@ -153,6 +153,18 @@ namespace Susanoo.Tests
             return AnimalMain.Instance;
         }
 
+        // Runs frames until done (background threads and sockets answer in wall-clock time), at most 20 s.
+        public static void RunUntil(Func<bool> done)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.Elapsed.TotalSeconds < 20)
+            {
+                UnityEngine.Host.Player.RunFrame();
+                System.Threading.Thread.Sleep(2);
+            }
+            Assert.True(done());
+        }
+
         static string FindData()
         {
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)

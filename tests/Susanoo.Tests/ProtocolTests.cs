@@ -120,6 +120,14 @@ namespace Susanoo.Tests
             }
         }
 
+        int Count()
+        {
+            lock (received)
+            {
+                return received.Count;
+            }
+        }
+
         void RunFrames(int frames)
         {
             for (int i = 0; i < frames; i++)
@@ -154,7 +162,8 @@ namespace Susanoo.Tests
             engine.AddCommand(new PlayerFieldLordSkillReset { onReceive = j => { } });
             engine.AddCommand(new PlayerFieldAll { onReceive = j => { } });
             engine.AddCommand(new PlayerMissionStatus { onReceive = j => { } });
-            RunFrames(200);
+            GameFixture.RunUntil(() => Count() >= 2);
+            RunFrames(100);
             lock (received)
             {
                 Assert.Equal(2, received.Count);
@@ -170,7 +179,7 @@ namespace Susanoo.Tests
             failures = 3;
             string handled = null;
             SusanooCommunicationEngine.GetInstance().AddCommand(new PlayerFieldAll { onReceive = json => handled = json });
-            RunFrames(400);
+            GameFixture.RunUntil(() => handled != null);
             Assert.Equal(reply, handled);
             lock (received)
             {
@@ -195,10 +204,12 @@ namespace Susanoo.Tests
             Toast.SharedInstance().ClearMessages();
             reply = "{" + badge + ",\"message\":[{\"id\":1,\"text\":\"a\"}]}";
             data.UpdateAll();
-            RunFrames(40);
+            GameFixture.RunUntil(() => Count() == 1);
+            RunFrames(20);
             reply = "{" + badge + ",\"message\":[{\"id\":1,\"text\":\"a\"},{\"id\":2,\"text\":\"b\"}]}";
             data.UpdateAll();
-            RunFrames(40);
+            GameFixture.RunUntil(() => Count() == 2);
+            RunFrames(20);
             Assert.Equal(2, ToastCount());
         }
     }
