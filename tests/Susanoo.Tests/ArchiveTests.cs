@@ -99,6 +99,23 @@ namespace Susanoo.Tests
             Assert.Null(results[small]);
         }
 
+        [Fact]
+        public void OneLoadResultIsDeliveredPerFrame()
+        {
+            var done = new List<Archive>();
+            for (int i = 0; i < 3; i++)
+            {
+                string path = "t/" + Guid.NewGuid().ToString("N") + ".arc";
+                Write(path, Entry("e", "e"));
+                ArchiveLoader.SharedInstance().Load(path, a => done.Add(a));
+            }
+            System.Threading.Thread.Sleep(1000);
+            Player.RunFrame();
+            Assert.Single(done);
+            Player.RunFrame();
+            Assert.Equal(2, done.Count);
+        }
+
         static ArchiveDownloader.STATUS Download(string path, string url, string hash, bool overwrite = false)
         {
             ArchiveDownloader.STATUS? status = null;
