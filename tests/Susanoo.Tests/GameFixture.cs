@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Jalsato.Service.Susanoo;
 using Jalsato.Service.Susanoo.UserData;
 using Jalsato.Ville.LitJson;
 using Xunit;
+using Xunit.Abstractions;
 
 namespace Susanoo.Tests
 {
@@ -12,16 +15,41 @@ namespace Susanoo.Tests
     {
         public static readonly string DataDir = FindData();
 
+        static readonly List<UnityEngine.GameObject> created = new List<UnityEngine.GameObject>();
+        readonly string playerPath = UnityEngine.Host.Player.PersistentDataPath;
+        readonly string filePath = Jalsato.Ville.FileUtility.persistentDataPath;
+        readonly bool paced = UnityEngine.Host.Player.Paced;
+        readonly AnimalMain main = AnimalMain.Instance;
+
         public GameFixture()
         {
             UnityEngine.Host.Player.PersistentDataPath = Path.Combine(Path.GetTempPath(), "susanoo-tests");
-            Dispose();
+            DeleteData();
+            Jalsato.Ville.FileUtility.persistentDataPath = UnityEngine.Host.Player.PersistentDataPath;
+            UnityEngine.Host.Player.Paced = false;
             Directory.CreateDirectory(UnityEngine.Host.Player.PersistentDataPath);
             Sdk.JavaStandIns.RegisterAll();
             LoadMasters();
         }
 
+        // Puts back what it changed in the process the whole-game tests (Game.cs) share.
         public void Dispose()
+        {
+            foreach (var go in created)
+            {
+                UnityEngine.Object.Destroy(go);
+            }
+            created.Clear();
+            AnimalMain.Instance = main;
+            SusanooCommunicationEngine.DestroyInstance();
+            UnityEngine.Host.Player.RunFrame();
+            DeleteData();
+            UnityEngine.Host.Player.PersistentDataPath = playerPath;
+            Jalsato.Ville.FileUtility.persistentDataPath = filePath;
+            UnityEngine.Host.Player.Paced = paced;
+        }
+
+        static void DeleteData()
         {
             try
             {
@@ -117,9 +145,22 @@ namespace Susanoo.Tests
         {
             var go = new UnityEngine.GameObject("AnimalMain");
             go.SetActive(false);
+            created.Add(go);
             AnimalMain.Instance = go.AddComponent<AnimalMain>();
             AnimalMain.Instance.UserData = data;
             return AnimalMain.Instance;
+        }
+
+        // Runs frames until done (background threads and sockets answer in wall-clock time), at most 20 s.
+        public static void RunUntil(Func<bool> done)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.Elapsed.TotalSeconds < 20)
+            {
+                UnityEngine.Host.Player.RunFrame();
+                System.Threading.Thread.Sleep(2);
+            }
+            Assert.True(done());
         }
 
         static string FindData()
@@ -150,8 +191,10 @@ namespace Susanoo.Tests
         }
     }
 
-    [CollectionDefinition("Game")]
-    public class GameCollection : ICollectionFixture<GameFixture>
+    // The rule tests share one process with the game that Game.cs starts once; they run before the tests
+    // that play it (collection "Play").
+    [CollectionDefinition("Rules")]
+    public class RulesCollection : ICollectionFixture<GameFixture>
     {
     }
 }
