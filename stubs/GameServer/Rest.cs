@@ -168,9 +168,12 @@ namespace GameServer
 			PlayerData(reply, player, "visit");
 		}
 
+		/// <summary>Length of a logged battle: 180 s at the engine's 30 frames a second.</summary>
+		const int ReplayFrames = 180 * 30;
+
 		/// <summary>
-		/// A battle of the player's log: init_data (the set-up, its map also as
-		/// static_field_object) and an empty trace of recorded updates.
+		/// A battle of the player's log: init_data (the set-up of the battle) and trace, the
+		/// recorded real-time updates (objects with frame and the entries in frames).
 		/// </summary>
 		void BattlePlayerReplay(JsonData request, JsonData reply)
 		{
@@ -185,10 +188,17 @@ namespace GameServer
 					bool offense = side == "offense";
 					JsonData attacker = offense ? state.Player : enemy;
 					JsonData init = RtsCommands.BattleSetup(state, Json.Str(log[i], "mode"), attacker, Json.ULong(attacker["player"], "player_id"), offense ? enemy : state.Player, 0);
-					init["map"]["static_field_object"] = Json.Copy(init["map"]["objects"]);
+					init["battle_id"] = battleId;
+					init["conf"]["battle_id"] = battleId;
 					reply["battle_id"] = battleId;
 					reply["init_data"] = init;
+					// The log keeps no recording: one update at the battle's last frame, without entries.
+					JsonData end = Json.Object();
+					end["frame"] = ReplayFrames;
+					end["last_app_frame"] = ReplayFrames;
+					end["frames"] = Json.Array();
 					reply["trace"] = Json.Array();
+					reply["trace"].Add(end);
 					return;
 				}
 			}

@@ -100,8 +100,8 @@ namespace GameServer
 		/// <summary>
 		/// Battle set-up in the keys the battle controller reads: conf (mode, offense_cost_limit,
 		/// battle id, field, time), players.offense (a list: the attacker with its units) and
-		/// players.defense (the defender, the first other player unless a target is named, with
-		/// its map).
+		/// players.defense (the defender, the first other player unless a target is named) and map
+		/// (the defender's, see StaticMap).
 		/// </summary>
 		public static JsonData BattleInit(GameState state, string mode, JsonData request, ulong playerId)
 		{
@@ -130,11 +130,54 @@ namespace GameServer
 			players["offense"] = offense;
 			JsonData defense = Side(defender, Json.ULong(defender["player"], "player_id"));
 			defense["treasure_box_num"] = 0;
-			defense["map"] = Json.Copy(defender["map"]);
 			players["defense"] = defense;
 			reply["players"] = players;
-			reply["map"] = Json.Copy(defender["map"]);
+			reply["map"] = StaticMap(defender, attackerId);
 			return reply;
+		}
+
+		/// <summary>
+		/// The defender's map as battles read it: width, height and static_field_object, its
+		/// objects each with what the defender keeps in it: "unit" (the lord placed on it) and
+		/// "materia_multi"/"orb_multi" (its stored materia and orb, per attacking player).
+		/// </summary>
+		static JsonData StaticMap(JsonData defender, ulong attackerId)
+		{
+			JsonData map = Json.Object();
+			map["width"] = Json.Long(defender["map"], "width");
+			map["height"] = Json.Long(defender["map"], "height");
+			JsonData objects = Json.Array();
+			JsonData from = defender["map"]["objects"];
+			for (int i = 0; i < from.Count; i++) {
+				JsonData o = Json.Copy(from[i]);
+				long lordId = Json.Long(o, "lord_master_field_object_id");
+				if (lordId != 0) {
+					JsonData lords = Json.Get(defender["player"], "lord");
+					JsonData unit = Json.Object();
+					unit["master_field_object_id"] = lordId;
+					unit["field_object_level"] = 1;
+					for (int j = 0; lords != null && j < lords.Count; j++) {
+						if (Json.Long(lords[j], "master_field_object_id") == lordId) {
+							unit["field_object_level"] = Json.Long(lords[j], "field_object_level", 1);
+						}
+					}
+					unit["quantity"] = 1;
+					o["unit"] = Json.Array();
+					o["unit"].Add(unit);
+				}
+				foreach (string resource in new string[] { "materia", "orb" }) {
+					if (Json.Long(o, resource) > 0) {
+						JsonData share = Json.Object();
+						share["player_id"] = (long)attackerId;
+						share["quantity"] = Json.Long(o, resource);
+						o[resource + "_multi"] = Json.Array();
+						o[resource + "_multi"].Add(share);
+					}
+				}
+				objects.Add(o);
+			}
+			map["static_field_object"] = objects;
+			return map;
 		}
 
 		const int OffenseCostLimit = 100;
