@@ -68,8 +68,9 @@ namespace Jalsato.Service.Susanoo
 						ShouldHandleResume = false;
 					}
 				}
-				ErrorEngine.Update ();
 			});
+			// Outside the state's Try, so a state that throws every frame still lets the error dialog show.
+			ErrorEngine.Try (ErrorEngine.Update);
 		}
 
 		void initState ()

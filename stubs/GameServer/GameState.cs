@@ -49,6 +49,12 @@ namespace GameServer
 		/// <summary>Ids of new objects, battles, lobbies and unions.</summary>
 		public ulong NextId { get; set; }
 		public readonly Dictionary<ulong, JsonData> Lobbies = new Dictionary<ulong, JsonData>();
+		/// <summary>Tests only: the maintenance message; while set, calls but master/maintenance answer status 2.</summary>
+		public string Maintenance { get; set; }
+		/// <summary>Tests only: meta/all leaves out www, as for a client version no longer accepted.</summary>
+		public bool RefuseClient { get; set; }
+		/// <summary>Tests only: the error the real-time init answers (0: accepted).</summary>
+		public int RtsInitError { get; set; }
 
 		public static long Now {
 			get { return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds; }

@@ -32,7 +32,7 @@ namespace GameServer
 			}
 			replies = JsonMapper.ToObject(File.ReadAllText(Path.Combine(server.DataDirectory, "replies.json")));
 			handlers["meta/all"] = MetaAll;
-			handlers["master/maintenance"] = (req, rep) => { rep["is_in_maintenance"] = false; rep["message"] = ""; };
+			handlers["master/maintenance"] = (req, rep) => { rep["is_in_maintenance"] = state.Maintenance != null; rep["message"] = state.Maintenance ?? ""; };
 			handlers["master/all"] = MasterAll;
 			handlers["player/field/all"] = (req, rep) => PlayerData(rep, state.Player, "building");
 			handlers["player/field/get"] = PlayerFieldGet;
@@ -67,6 +67,12 @@ namespace GameServer
 				reply["status"] = 0;
 				reply["error"] = 1;
 				reply["message"] = "unknown endpoint " + endpoint;
+				return reply;
+			}
+			string maintenance = state.Maintenance;
+			if (maintenance != null && endpoint != "master/maintenance") {
+				reply["status"] = 2;
+				reply["message"] = maintenance;
 				return reply;
 			}
 			JsonData fields = Json.Get(replies, endpoint);
@@ -105,7 +111,9 @@ namespace GameServer
 			meta["master"] = masters;
 			meta["client"] = Json.Array();
 			reply["meta"] = meta;
-			reply["www"] = Url(server.Url + "rest");
+			if (!state.RefuseClient) {
+				reply["www"] = Url(server.Url + "rest");
+			}
 			reply["cdn"] = Url(server.Url + "cdn");
 			JsonData rts = Json.Object();
 			rts["host"] = "127.0.0.1";

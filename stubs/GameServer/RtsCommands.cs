@@ -20,6 +20,10 @@ namespace GameServer
 			if (type == 0 && group == 0 && (code == 0 || code == 2)) {
 				reply["frame"] = 0;
 				reply["last_login_time"] = state.LastLoginTime;
+				if (state.RtsInitError != 0) {
+					reply["status"] = 0;
+					reply["error"] = state.RtsInitError;
+				}
 				return reply;
 			}
 			if (type != 1) {

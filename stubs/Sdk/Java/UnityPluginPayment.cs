@@ -21,6 +21,7 @@ namespace Sdk.Java
 
 		static UnityPluginPayment sInstance;
 		static bool sPaid;
+		static string sAuthorizeFailure;
 
 		string mApplicationId;
 		string mApplicationSecret;
@@ -43,6 +44,14 @@ namespace Sdk.Java
 			sPaid = paid;
 		}
 
+		/// <summary>
+		/// Tests only: authorize answers FAILED with this code (null: it succeeds again).
+		/// </summary>
+		public static void SetAuthorizeFailure(string code)
+		{
+			sAuthorizeFailure = code;
+		}
+
 		public void initializePayment(object activity, string applicationId, string applicationSecret, IDictionary config)
 		{
 			mApplicationId = applicationId;
@@ -55,6 +64,11 @@ namespace Sdk.Java
 			if (mUuid == null)
 			{
 				Fail("payment_initialized", CODE_NOT_AUTHORIZED, "payment is not initialized");
+				return;
+			}
+			if (sAuthorizeFailure != null)
+			{
+				Fail("payment_initialized", sAuthorizeFailure, "authorization refused");
 				return;
 			}
 			mAuthorized = true;

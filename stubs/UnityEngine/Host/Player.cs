@@ -264,12 +264,12 @@ namespace UnityEngine.Host
             return condition();
         }
 
-        // OnApplicationPause(paused) on every live script, as when the app goes to the background and back.
+        // OnApplicationPause(paused) on every running script (enabled, on an active object), as when the app goes to the background and back.
         public static void Pause(bool paused)
         {
             foreach (MonoBehaviour b in Scene.Behaviours())
             {
-                if (!b.destroyed && b.awoken)
+                if (b.awoken && Scene.Runs(b))
                 {
                     Lifecycle.Send(b, "OnApplicationPause", paused);
                 }
