@@ -1,0 +1,307 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using LWF.Host;
+using UnityEngine;
+using Xunit;
+
+namespace Susanoo.Tests
+{
+    // Jobs 1-4: error dialog and restart, first-run rules, start-up gates, master and asset update.
+    // Each test restarts the game and brings it back to the home screen.
+    public class Jobs01To04Tests
+    {
+        const string Home = "[StateMachine:Building] StateWait";
+
+        [Fact]
+        public void AnErrorShowsOnePopupWhoseEndRestartsTheGameToTheTitle()
+        {
+            Game game = Game.AtHome();
+            Lines log = Lines.Mark();
+            // Back from the background, player/update/all finds the server in maintenance.
+            game.Host.Server.State.Maintenance = "Back at noon";
+            UnityEngine.Host.Player.Pause(true);
+            UnityEngine.Host.Player.Pause(false);
+            game.Fire("PopupWindow", "ShowEnd");
+            game.Host.Server.State.Maintenance = null;
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => log.Has("[StateMachine:Main] StateAppInit"), 300);
+            // The maintenance seen before the restart is checked first; its end restarts once more.
+            BackHome(game, log);
+            Assert.True(log.Has("[StateMachine:Initialize] StateMaintenance"));
+            Assert.False(log.Has("[StateMachine:Main] StateStartAgreementDialog"));
+        }
+
+        static void BackHome(Game game, Lines log)
+        {
+            game.Until(() => log.Has("[StateMachine:Initialize] StateDone"), 900);
+            game.Frames(30);
+            game.Press("title", "_root.btn");
+            game.Fire("title", "gameStartTitle");
+            game.Until(() => log.Has(Home), 900);
+        }
+
+        static Lines Restart()
+        {
+            Lines log = Lines.Mark();
+            AnimalMain.Instance.Restart();
+            return log;
+        }
+
+        /// <summary>Runs frames without waiting for the wall clock, for the game's minute-long timers.</summary>
+        static void Unpaced(Game game, Func<bool> condition, int maxFrames)
+        {
+            UnityEngine.Host.Player.Paced = false;
+            try
+            {
+                game.Until(condition, maxFrames);
+            }
+            finally
+            {
+                UnityEngine.Host.Player.Paced = true;
+            }
+        }
+
+        static string Label(string lwf, string movie)
+        {
+            return LwfHost.Labels(lwf).FirstOrDefault(l => l.Key.EndsWith(movie)).Value;
+        }
+
+        [Fact]
+        public void AnInterruptedInstallIsRedoneAtTheNextStart()
+        {
+            Game game = Game.AtHome();
+            string archive = ArchiveLoader.SharedInstance().GetFullPath("Susanoo/ui/alertBattle.arc");
+            PlayerPrefs.SetString("ApplicationVersion", "");
+            File.Delete(archive);
+            Lines log = Restart();
+            BackHome(game, log);
+            Assert.True(log.Has("[StateMachine:Main] StateInstallFirstPrioriryAssets"));
+            Assert.True(File.Exists(archive));
+            Assert.Equal("1.1.2080", PlayerPrefs.GetString("ApplicationVersion"));
+        }
+
+        [Fact]
+        public void OnlyStartAgreesToTheTerms()
+        {
+            Game game = Game.AtHome();
+            PlayerPrefs.SetInt("AgreementPassed", 0);
+            Lines log = Restart();
+            game.Tap("firstAgreementDialog", "btnAgreementFirstAgreementDialog");
+            game.Until(() => LwfHost.Names().Any(n => n.Contains("Information")), 300);
+            Assert.Equal(0, PlayerPrefs.GetInt("AgreementPassed"));
+            game.Tap("firstAgreementDialog", "btnStartFirstAgreementDialog");
+            Assert.Equal(1, PlayerPrefs.GetInt("AgreementPassed"));
+            BackHome(game, log);
+        }
+
+        [Fact]
+        public void MaintenanceWaitsPollingEveryMinuteAndItsEndRestarts()
+        {
+            Game game = Game.AtHome();
+            GameServer.GameState server = game.Host.Server.State;
+            server.Maintenance = "Back at noon";
+            Lines log = Restart();
+            game.Until(() => log.Has("[StateMachine:Initialize] StateShowMaintenanceDialog"), 600);
+            game.Frames(10);
+            Assert.True(LwfHost.Shown("alertWaiting"));
+            Assert.Equal("maintenance", Label("alertWaiting", "header"));
+            // A changed message reaches the dialog with the next poll, a minute later.
+            log = Lines.Mark();
+            server.Maintenance = "Back at one";
+            Unpaced(game, () => log.Has("[StateMachine:Initialize] StateShowMaintenanceDialog"), 2100);
+            log = Lines.Mark();
+            server.Maintenance = null;
+            Unpaced(game, () => log.Has("[StateMachine:Main] StateAppInit"), 2100);
+            BackHome(game, log);
+        }
+
+        [Fact]
+        public void AClientTheServerNoLongerAcceptsWaitsOnTheUpdateScreen()
+        {
+            Game game = Game.AtHome();
+            game.Host.Server.State.RefuseClient = true;
+            Lines log = Restart();
+            game.Tap("alertWaiting", "btnLinkAndroid");
+            Assert.Equal("update", Label("alertWaiting", "header"));
+            Assert.Contains(game.Host.Server.Url + "install", UnityEngine.Host.Player.OpenedUrls);
+            game.Frames(100);
+            Assert.False(log.Has("[StateMachine:Initialize] StateRtsConnect"));
+            game.Host.Server.State.RefuseClient = false;
+            log = Restart();
+            BackHome(game, log);
+        }
+
+        [Fact]
+        public void APreviousBattleStillRunningIsWaitedForAndRetried()
+        {
+            Game game = Game.AtHome();
+            game.Host.Server.State.RtsInitError = Jalsato.Service.Susanoo.SusanooConstants.CONNECT_ERROR_PREVIOUS_BATTLE;
+            Lines log = Restart();
+            game.Until(() => log.Has("[StateMachine:Initialize] StateWaitPreviousBattle"), 600);
+            game.Frames(10);
+            Assert.Equal("battle", Label("alertWaiting", "header"));
+            game.Host.Server.State.RtsInitError = 0;
+            Unpaced(game, () => log.Has("[StateMachine:Initialize] StateCheckMeta"), 600);
+            BackHome(game, log);
+            Assert.False(LwfHost.Shown("alertWaiting"));
+        }
+
+        [Fact]
+        public void AnOutdatedClientVersionOnTheRealTimeServerIsFatal()
+        {
+            Game game = Game.AtHome();
+            game.Host.Server.State.RtsInitError = Jalsato.Service.Susanoo.SusanooConstants.CONNECT_ERROR_BAD_CLIENT_VERSION;
+            Lines log = Restart();
+            game.Fire("PopupWindow", "OkPress");
+            game.Host.Server.State.RtsInitError = 0;
+            game.Fire("PopupWindow", "Done");
+            Assert.False(log.Has("[StateMachine:Initialize] StateCheckMeta"));
+            log = Lines.Mark();
+            BackHome(game, log);
+        }
+
+        [Fact]
+        public void AuthorizeFailure14ShowsTheIdAndRestarts()
+        {
+            Game game = Game.AtHome();
+            Sdk.Java.UnityPluginPayment.SetAuthorizeFailure("14");
+            Lines log = Restart();
+            game.Fire("PopupWindow", "OkPress");
+            Sdk.Java.UnityPluginPayment.SetAuthorizeFailure(null);
+            game.Fire("PopupWindow", "Done");
+            // OK raises the login error, which ends in the error popup and a restart.
+            game.Fire("PopupWindow", "Done");
+            Assert.False(log.Has("[StateMachine:Initialize] StateGGLQueryXuid"));
+            log = Lines.Mark();
+            BackHome(game, log);
+        }
+
+        [Fact]
+        public void AuthorizeFailure10006IsMaintenance()
+        {
+            Game game = Game.AtHome();
+            Sdk.Java.UnityPluginPayment.SetAuthorizeFailure("10006");
+            Lines log = Restart();
+            game.Until(() => log.Has("[StateMachine:Initialize] StateMaintenance"), 600);
+            Sdk.Java.UnityPluginPayment.SetAuthorizeFailure(null);
+            log = Lines.Mark();
+            BackHome(game, log);
+        }
+
+        [Fact]
+        public void AnOutdatedMasterIsReloaded()
+        {
+            Game game = Game.AtHome();
+            Jalsato.Service.Susanoo.MasterLoader.Save(3, "{}", "old");
+            Lines log = Restart();
+            BackHome(game, log);
+            Assert.True(log.Has("[StateMachine:Initialize] StateRequestMaster"));
+            Assert.Equal(game.Host.Server.State.MasterVersion(3), Jalsato.Service.Susanoo.MasterLoader.GetVersion(3));
+        }
+
+        [Fact]
+        public void AssetsDownloadAgainOnlyWhereTheStoredHashDiffers()
+        {
+            Game game = Game.AtHome();
+            string kept = ArchiveLoader.SharedInstance().GetFullPath("Susanoo/ui/shop.arc");
+            string stale = ArchiveLoader.SharedInstance().GetFullPath("Susanoo/ui/optionMain.arc");
+            string hash = File.ReadAllText(stale + ".meta");
+            DateTime keptWritten = File.GetLastWriteTimeUtc(kept);
+            File.WriteAllText(stale + ".meta", "stale");
+            File.WriteAllBytes(stale, new byte[0]);
+            PlayerPrefs.SetString("AssetVersion", "");
+            Lines log = Restart();
+            BackHome(game, log);
+            Assert.True(log.Has("[StateMachine:Initialize] StateStartAssetDownload"));
+            Assert.False(log.Has("[StateMachine:Initialize] StateRequestMaster"));
+            Assert.Equal(hash, File.ReadAllText(stale + ".meta"));
+            Assert.NotEmpty(File.ReadAllBytes(stale));
+            Assert.Equal(keptWritten, File.GetLastWriteTimeUtc(kept));
+            Assert.NotEqual("", PlayerPrefs.GetString("AssetVersion"));
+        }
+
+        [Fact]
+        public void AFailedAssetDownloadRestarts()
+        {
+            Game game = Game.AtHome();
+            string blocked = ArchiveLoader.SharedInstance().GetFullPath("Susanoo/ui/optionMain.arc");
+            File.Delete(blocked);
+            Directory.CreateDirectory(blocked);
+            PlayerPrefs.SetString("AssetVersion", "");
+            Lines log = Restart();
+            game.Until(() => log.Has("[StateMachine:Initialize] StateWaitAssetDownload"), 1200);
+            log = Lines.Mark();
+            game.Until(() => log.Has("[StateMachine:Main] StateStart"), 600);
+            Assert.Equal("", PlayerPrefs.GetString("AssetVersion"));
+            Directory.Delete(blocked);
+            BackHome(game, log);
+            Assert.True(File.Exists(blocked));
+        }
+
+        /// <summary>Lines the program prints from the moment of Mark on.</summary>
+        sealed class Lines : TextWriter
+        {
+            static Lines current;
+            readonly TextWriter inner;
+            readonly List<string> lines = new List<string>();
+            readonly StringBuilder partial = new StringBuilder();
+
+            Lines(TextWriter inner)
+            {
+                this.inner = inner;
+            }
+
+            public static Lines Mark()
+            {
+                if (current == null)
+                {
+                    current = new Lines(Console.Out);
+                    Console.SetOut(current);
+                }
+                lock (current.lines)
+                {
+                    current.lines.Clear();
+                }
+                return current;
+            }
+
+            public override Encoding Encoding { get { return Encoding.UTF8; } }
+
+            public override void Write(char value)
+            {
+                inner.Write(value);
+                lock (lines)
+                {
+                    if (value == '\n')
+                    {
+                        lines.Add(partial.ToString());
+                        partial.Clear();
+                    }
+                    else if (value != '\r')
+                    {
+                        partial.Append(value);
+                    }
+                }
+            }
+
+            public bool Has(string line)
+            {
+                lock (lines)
+                {
+                    return lines.Contains(line);
+                }
+            }
+
+            public string Tail()
+            {
+                lock (lines)
+                {
+                    return string.Join("\n", lines.Skip(Math.Max(0, lines.Count - 40)));
+                }
+            }
+        }
+    }
+}
