@@ -168,7 +168,7 @@ namespace GameServer
 		{
 			JsonData player = state.Player["player"];
 			long seconds = 86400;
-			JsonData row = Find(state.MasterTable(3, "master_shield"), "id", shieldId);
+			JsonData row = Find(state.MasterTable(3, "master_shield"), "type_specific", shieldId);
 			if (row != null) {
 				seconds = Json.Long(row, "available_time", seconds);
 			}
