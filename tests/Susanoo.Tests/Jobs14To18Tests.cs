@@ -1,0 +1,72 @@
+using System.Linq;
+using Jalsato.Service.Susanoo;
+using LWF.Host;
+using Xunit;
+
+namespace Susanoo.Tests
+{
+    // Jobs 14-18: world map, battles, battle log, replay, visit.
+    public class Jobs14To18Tests
+    {
+        /// <summary>What a list cell of a screen sends: the event with its data, on the movie that listens for it.</summary>
+        static void Send(Game game, string lwf, params object[] eventWithData)
+        {
+            game.Until(() => LwfHost.Events(lwf).Contains((string)eventWithData[0]), 3000);
+            LwfHost.Find(lwf).Movies().First(m => m.EventNames.Contains((string)eventWithData[0])).DispatchE(eventWithData);
+            game.Frames(1);
+        }
+
+        /// <summary>The home screen's HUD is back and the own village loaded.</summary>
+        static bool AtHome()
+        {
+            return LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn") && AnimalMain.Instance.UserData != null && !LwfHost.Shown("battleMap") && !LwfHost.Shown("anotherField");
+        }
+
+        /// <summary>Waits as Game.Until does, playing the screen transition's timeline to its end meanwhile.</summary>
+        static void Until(Game game, System.Func<bool> condition, int maxFrames)
+        {
+            game.Until(() => {
+                foreach (string e in new[] { "blackFadeOut onFadeOut", "transitionStage onStartTransitionStage", "transitionStage onLoopTransitionStage", "transitionStage onEndTransitionStage" }) {
+                    string[] lwfAndEvent = e.Split(' ');
+                    if (LwfHost.Events(lwfAndEvent[0]).Contains(lwfAndEvent[1])) {
+                        LwfHost.Fire(lwfAndEvent[0], lwfAndEvent[1]);
+                    }
+                }
+                return condition();
+            }, maxFrames);
+        }
+
+        static void OpenBattleLog(Game game)
+        {
+            game.Fire("ui", "SHOW_WINDOW_BATTLELOG");
+            game.Until(() => game.Logged("[StateMachine:Building] StateBattleLog"), 300);
+        }
+
+        [Fact]
+        public void WorldMapEntersTheFirstAreaAndCloses()
+        {
+            Game game = Game.AtHome();
+            game.Fire("ui", "SHOW_WINDOW_BATTLE");
+            game.Press("battleMap", "_root.mapView.targetMap.map1.point1.btn");
+            game.Fire("battleMap", "onHideAreaPoint");
+            game.Fire("battleMap", "goArea_mapUnit");
+            game.Until(() => LwfHost.Buttons("battleMap").Contains("_root.header.btnBackBattleMap.btn"), 300);
+            game.Tap("battleMap", "btnCloseBattleMap");
+            game.Until(() => game.Logged("[StateMachine:BattleMap] StateDone"), 300);
+            game.Until(AtHome, 300);
+        }
+
+        [Fact]
+        public void VisitShowsTheRivalsVillageAndComesBackToTheOwn()
+        {
+            Game game = Game.AtHome();
+            ulong own = AnimalMain.Instance.UserData.GetPlayerId();
+            OpenBattleLog(game);
+            Send(game, "battleLog", "VISIT_PLAYER_BattleLogEvent", 2002UL);
+            Until(game, () => LwfHost.Shown("anotherField"), 600);
+            Assert.Equal("Rival", AnimalMain.Instance.UserData.GetPlayerName());
+            Send(game, "anotherField", "BACK_HOME_AnotherFieldEvent");
+            Until(game, () => AtHome() && AnimalMain.Instance.UserData.GetPlayerId() == own, 900);
+        }
+    }
+}
