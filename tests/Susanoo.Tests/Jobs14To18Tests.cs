@@ -1,5 +1,7 @@
 using System.Linq;
 using Jalsato.Service.Susanoo;
+using Jalsato.Service.Susanoo.UserData;
+using Jalsato.Ville.LitJson;
 using LWF.Host;
 using Xunit;
 
@@ -67,6 +69,54 @@ namespace Susanoo.Tests
             Assert.Equal("Rival", AnimalMain.Instance.UserData.GetPlayerName());
             Send(game, "anotherField", "BACK_HOME_AnotherFieldEvent");
             Until(game, () => AtHome() && AnimalMain.Instance.UserData.GetPlayerId() == own, 900);
+        }
+
+        [Fact]
+        public void NpcBattleOfTheFirstStage()
+        {
+            Game game = Game.AtHome();
+            game.Fire("ui", "SHOW_WINDOW_BATTLE");
+            game.Press("battleMap", "_root.mapView.targetMap.map1.point1.btn");
+            game.Fire("battleMap", "onHideAreaPoint");
+            game.Fire("battleMap", "goArea_mapUnit");
+            Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 1u);
+            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattle"), 1500);
+        }
+
+        /// <summary>The starter player (palace level 1: a search costs 50 materia) with other materia.</summary>
+        static Data Player(Game game, int materia)
+        {
+            JsonData player = JsonMapper.ToObject(game.Host.Server.State.Player.ToJson());
+            player["player"]["materia"] = materia;
+            player["conf"]["last_login_time"] = GameServer.GameState.Now;
+            player["conf"]["server_time"] = GameServer.GameState.Now;
+            return Data.Load(player.ToJson());
+        }
+
+        [Fact]
+        public void PvpSearchPaysMateriaThenCrystalForTheShortfallRevengeIsFree()
+        {
+            Game game = Game.AtHome();
+            long mb, ma, ob, oa, cb, ca;
+            Player(game, 80).EnterPvpBattleMode(out mb, out ma, out ob, out oa, out cb, out ca);
+            Assert.Equal(new long[] { 80, 30, 100, 100 }, new[] { mb, ma, cb, ca });
+            Player(game, 30).EnterPvpBattleMode(out mb, out ma, out ob, out oa, out cb, out ca);
+            Assert.Equal(new long[] { 30, 0, 100, 100 - Converter.MateriaToCrystal(20) }, new[] { mb, ma, cb, ca });
+            Assert.Equal(ob, oa);
+            Player(game, 30).EnterRevengeBattleMode(out mb, out ma, out ob, out oa, out cb, out ca);
+            Assert.Equal(new long[] { 30, 30, 100, 100 }, new[] { mb, ma, cb, ca });
+        }
+
+        [Fact]
+        public void OnlyARandomPvpBattleGoesOnToTheNextField()
+        {
+            Battle.Info info = new Battle.Info();
+            info.SetModes(Battle.Info.GetBattleMode("no such mode"), Battle.Info.PlayMode.NORMAL, Battle.Info.AttackMode.OFFENSE, Battle.Info.RevengeMode.NOT_REVENGE);
+            Assert.True(info.CanGoToNextField());
+            info.SetModes(Battle.Info.BattleMode.PVP_BATTLE, Battle.Info.PlayMode.NORMAL, Battle.Info.AttackMode.OFFENSE, Battle.Info.RevengeMode.REVENGE);
+            Assert.False(info.CanGoToNextField());
+            info.SetModes(Battle.Info.GetBattleMode("battle_npc"), Battle.Info.PlayMode.NORMAL, Battle.Info.AttackMode.OFFENSE, Battle.Info.RevengeMode.NOT_REVENGE);
+            Assert.False(info.CanGoToNextField());
         }
     }
 }
