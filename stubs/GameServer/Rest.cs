@@ -45,6 +45,7 @@ namespace GameServer
 			handlers["tutorial/battle/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", req, PlayerId));
 			handlers["battle/player/replay"] = BattlePlayerReplay;
 			Field.Register(handlers, state);
+			Social.Register(handlers, state);
 		}
 
 		/// <summary>The signed-in player's id.</summary>
@@ -152,6 +153,9 @@ namespace GameServer
 			conf["server_time"] = GameState.Now;
 			if (Json.Get(conf, "review") == null) {
 				conf["review"] = false;
+			}
+			if (Json.Get(conf, "current_season") == null) {
+				conf["current_season"] = Social.Season();
 			}
 			reply["conf"] = conf;
 		}

@@ -1,0 +1,93 @@
+// Stands in for the game server's present box, rankings, unions and union chat: it keeps what the client sent, it computes no rules.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LitJson;
+
+namespace GameServer
+{
+	/// <summary>
+	/// Presents are the signed-in player's "presents" list (player.json); presentbox/get removes the
+	/// ids it names. Rankings list the players of a league by trophies. Unions made by the
+	/// real-time create command are kept in GameState.Unions with their members and chat.
+	/// </summary>
+	public static class Social
+	{
+		public static void Register(Dictionary<string, Action<JsonData, JsonData>> handlers, GameState state)
+		{
+			handlers["presentbox/list"] = (req, rep) => rep["presents"] = Json.Copy(Json.Get(state.Player, "presents")) ?? Json.Array();
+			handlers["presentbox/get"] = (req, rep) => {
+				JsonData ids = Json.Get(req, "player_present_ids");
+				JsonData presents = Json.Get(state.Player, "presents");
+				JsonData kept = Json.Array();
+				for (int i = 0; presents != null && i < presents.Count; i++) {
+					ulong id = Json.ULong(presents[i], "player_present_id");
+					bool received = false;
+					for (int j = 0; ids != null && j < ids.Count; j++) {
+						received |= (ulong)(long)ids[j] == id;
+					}
+					if (!received) {
+						kept.Add(presents[i]);
+					}
+				}
+				state.Player["presents"] = kept;
+			};
+			handlers["ranking/personal/player/get"] = (req, rep) => {
+				JsonData ranking = Json.Array();
+				ranking.Add(Rank(state, state.Player));
+				rep["ranking"] = ranking;
+			};
+			handlers["ranking/personal/range/get"] = (req, rep) => {
+				long league = Json.Long(req, "master_personal_league_id");
+				JsonData ranking = Json.Array();
+				foreach (JsonData p in Players(state).Where(p => Json.Long(p["player"], "personal_league_id") == league)) {
+					ranking.Add(Rank(state, p));
+				}
+				rep["ranking"] = ranking;
+				rep["ranking_count"] = ranking.Count;
+			};
+		}
+
+		/// <summary>The union league season: active, a day old, a week to go (the client reads "mitme").</summary>
+		public static JsonData Season()
+		{
+			JsonData season = Json.Object();
+			season["id"] = 1;
+			season["status"] = 100;
+			season["opened_at"] = GameState.Now - 86400;
+			season["closed_at"] = GameState.Now + 7 * 86400;
+			season["mitme"] = GameState.Now - 86400;
+			season["top_master_union_league_id"] = 1;
+			return season;
+		}
+
+		static IEnumerable<JsonData> Players(GameState state)
+		{
+			return new JsonData[] { state.Player }.Concat(state.Others).OrderByDescending(p => Json.Long(p["player"], "trophy"));
+		}
+
+		/// <summary>A ranking row: the player's place among all players by trophies.</summary>
+		static JsonData Rank(GameState state, JsonData data)
+		{
+			JsonData player = data["player"];
+			JsonData row = Json.Object();
+			row["rank"] = Players(state).ToList().IndexOf(data) + 1;
+			row["player_id"] = (long)Json.ULong(player, "player_id");
+			row["mark"] = 0;
+			row["diff"] = 0;
+			JsonData p = Json.Object();
+			p["name"] = Json.Str(player, "player_name");
+			p["trophy"] = Json.Long(player, "trophy");
+			p["offense_win_count"] = 0;
+			p["defense_win_count"] = 0;
+			row["player"] = p;
+			JsonData union = Json.Object();
+			ulong unionId = Json.ULong(player, "union_id");
+			union["id"] = (long)unionId;
+			union["master_field_object_id"] = 0;
+			union["name"] = "";
+			row["union"] = union;
+			return row;
+		}
+	}
+}

@@ -1,0 +1,67 @@
+using System.Linq;
+using System.Reflection;
+using Jalsato.Service.Susanoo;
+using Jalsato.Ville;
+using LWF.Host;
+using Xunit;
+using UserDataData = Jalsato.Service.Susanoo.UserData.Data;
+
+namespace Susanoo.Tests
+{
+    // Jobs 19-23: multiplayer lobby, union, union chat and reinforcements, ranking, info window.
+    public class Jobs19To23Tests
+    {
+        static UserDataData Data { get { return AnimalMain.Instance.UserData; } }
+
+        /// <summary>A property of the view shown in the window (the screen classes are internal).</summary>
+        static object ViewProperty(string name)
+        {
+            object window = ViewEngine.GetInstance().GetUIController<object>("windowBase");
+            object view = window.GetType().GetField("view", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+            return view.GetType().GetProperty(name).GetValue(view, null);
+        }
+
+        /// <summary>A press once the screen takes input again (a person cannot press while it loads).</summary>
+        static void PressWhenReady(Game game, string lwf, string button)
+        {
+            game.Until(() => LwfHost.Buttons(lwf).Contains(button) && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Press(lwf, button);
+        }
+
+        static void CloseWindow(Game game)
+        {
+            game.Fire("windowBase", "CLOSE_WINDOWBASE");
+            game.Until(() => !LwfHost.Shown("windowBase"), 300);
+        }
+
+        [Fact]
+        public void PresentBoxReceivesAllPresents()
+        {
+            Game game = Game.AtHome();
+            long orb = Data.GetPlayerOrb();
+            game.Fire("ui", "SHOW_WINDOW_INFO");
+            PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
+            game.Until(() => game.Logged("[StateMachine:Building] StatePresentBox"), 300);
+            game.Tap("presentBox", "btnAllGetPresentBox");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => game.Host.Server.State.Player["presents"].Count == 0, 300);
+            Assert.Equal(orb + 100, Data.GetPlayerOrb());
+            Assert.Equal(orb + 100, (long)game.Host.Server.State.Player["player"]["orb"]);
+            CloseWindow(game);
+        }
+
+        [Fact]
+        public void RankingShowsTheOwnPlaceAndTheUnionLeagues()
+        {
+            Game game = Game.AtHome();
+            game.Fire("ui", "SHOW_WINDOW_RANKING");
+            game.Until(() => game.Logged("[StateMachine:Building] StateRanking"), 300);
+            // The rival of the server's players has more trophies.
+            Assert.Equal(2, ViewProperty("SelfRankNum"));
+            PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
+            game.Until(() => game.Logged("[StateMachine:Building] StateUnionRanking"), 300);
+            CloseWindow(game);
+        }
+    }
+}
