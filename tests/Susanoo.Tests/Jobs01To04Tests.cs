@@ -51,12 +51,12 @@ namespace Susanoo.Tests
         }
 
         /// <summary>Runs frames without waiting for the wall clock, for the game's minute-long timers.</summary>
-        static void Unpaced(Game game, Func<bool> condition, int maxFrames)
+        static bool Unpaced(Func<bool> condition, int maxFrames)
         {
             UnityEngine.Host.Player.Paced = false;
             try
             {
-                game.Until(condition, maxFrames);
+                return UnityEngine.Host.Player.RunUntil(condition, maxFrames);
             }
             finally
             {
@@ -111,10 +111,11 @@ namespace Susanoo.Tests
             // A changed message reaches the dialog with the next poll, a minute later.
             log = Lines.Mark();
             server.Maintenance = "Back at one";
-            Unpaced(game, () => log.Has("[StateMachine:Initialize] StateShowMaintenanceDialog"), 2100);
+            Assert.False(Unpaced(() => log.Has("[StateMachine:Initialize] StateShowMaintenanceDialog"), 900));
+            Assert.True(Unpaced(() => log.Has("[StateMachine:Initialize] StateShowMaintenanceDialog"), 1500));
             log = Lines.Mark();
             server.Maintenance = null;
-            Unpaced(game, () => log.Has("[StateMachine:Main] StateAppInit"), 2100);
+            Assert.True(Unpaced(() => log.Has("[StateMachine:Main] StateAppInit"), 2100));
             BackHome(game, log);
         }
 
@@ -144,7 +145,7 @@ namespace Susanoo.Tests
             game.Frames(10);
             Assert.Equal("battle", Label("alertWaiting", "header"));
             game.Host.Server.State.RtsInitError = 0;
-            Unpaced(game, () => log.Has("[StateMachine:Initialize] StateCheckMeta"), 600);
+            Assert.True(Unpaced(() => log.Has("[StateMachine:Initialize] StateCheckMeta"), 600));
             BackHome(game, log);
             Assert.False(LwfHost.Shown("alertWaiting"));
         }
