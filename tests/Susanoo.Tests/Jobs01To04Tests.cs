@@ -18,7 +18,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AnErrorShowsOnePopupWhoseEndRestartsTheGameToTheTitle()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             Lines log = Lines.Mark();
             // Back from the background, player/update/all finds the server in maintenance.
             game.Host.Server.State.Maintenance = "Back at noon";
@@ -32,6 +32,14 @@ namespace Susanoo.Tests
             BackHome(game, log);
             Assert.True(log.Has("[StateMachine:Initialize] StateMaintenance"));
             Assert.False(log.Has("[StateMachine:Main] StateStartAgreementDialog"));
+        }
+
+        /// <summary>The game at home, with the player pointed at the game's data again (other tests may move it).</summary>
+        static Game AtHome()
+        {
+            Game game = Game.AtHome();
+            UnityEngine.Host.Player.PersistentDataPath = Jalsato.Ville.FileUtility.persistentDataPath;
+            return game;
         }
 
         static void BackHome(Game game, Lines log)
@@ -72,7 +80,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AnInterruptedInstallIsRedoneAtTheNextStart()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             string archive = ArchiveLoader.SharedInstance().GetFullPath("Susanoo/ui/alertBattle.arc");
             PlayerPrefs.SetString("ApplicationVersion", "");
             File.Delete(archive);
@@ -86,7 +94,7 @@ namespace Susanoo.Tests
         [Fact]
         public void OnlyStartAgreesToTheTerms()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             PlayerPrefs.SetInt("AgreementPassed", 0);
             Lines log = Restart();
             game.Tap("firstAgreementDialog", "btnAgreementFirstAgreementDialog");
@@ -100,7 +108,7 @@ namespace Susanoo.Tests
         [Fact]
         public void MaintenanceWaitsPollingEveryMinuteAndItsEndRestarts()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             GameServer.GameState server = game.Host.Server.State;
             server.Maintenance = "Back at noon";
             Lines log = Restart();
@@ -122,7 +130,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AClientTheServerNoLongerAcceptsWaitsOnTheUpdateScreen()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             game.Host.Server.State.RefuseClient = true;
             Lines log = Restart();
             game.Tap("alertWaiting", "btnLinkAndroid");
@@ -138,7 +146,7 @@ namespace Susanoo.Tests
         [Fact]
         public void APreviousBattleStillRunningIsWaitedForAndRetried()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             game.Host.Server.State.RtsInitError = Jalsato.Service.Susanoo.SusanooConstants.CONNECT_ERROR_PREVIOUS_BATTLE;
             Lines log = Restart();
             game.Until(() => log.Has("[StateMachine:Initialize] StateWaitPreviousBattle"), 600);
@@ -153,7 +161,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AnOutdatedClientVersionOnTheRealTimeServerIsFatal()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             game.Host.Server.State.RtsInitError = Jalsato.Service.Susanoo.SusanooConstants.CONNECT_ERROR_BAD_CLIENT_VERSION;
             Lines log = Restart();
             game.Fire("PopupWindow", "OkPress");
@@ -167,7 +175,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AuthorizeFailure14ShowsTheIdAndRestarts()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             Sdk.Java.UnityPluginPayment.SetAuthorizeFailure("14");
             Lines log = Restart();
             game.Fire("PopupWindow", "OkPress");
@@ -183,7 +191,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AuthorizeFailure10006IsMaintenance()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             Sdk.Java.UnityPluginPayment.SetAuthorizeFailure("10006");
             Lines log = Restart();
             game.Until(() => log.Has("[StateMachine:Initialize] StateMaintenance"), 600);
@@ -195,7 +203,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AnOutdatedMasterIsReloaded()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             Jalsato.Service.Susanoo.MasterLoader.Save(3, "{}", "old");
             Lines log = Restart();
             BackHome(game, log);
@@ -206,7 +214,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AssetsDownloadAgainOnlyWhereTheStoredHashDiffers()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             string kept = ArchiveLoader.SharedInstance().GetFullPath("Susanoo/ui/shop.arc");
             string stale = ArchiveLoader.SharedInstance().GetFullPath("Susanoo/ui/optionMain.arc");
             string hash = File.ReadAllText(stale + ".meta");
@@ -227,7 +235,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AFailedAssetDownloadRestarts()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             string blocked = ArchiveLoader.SharedInstance().GetFullPath("Susanoo/ui/optionMain.arc");
             File.Delete(blocked);
             Directory.CreateDirectory(blocked);
