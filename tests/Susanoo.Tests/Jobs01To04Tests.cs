@@ -16,7 +16,7 @@ namespace Susanoo.Tests
         const string Home = "[StateMachine:Building] StateWait";
 
         [Fact]
-        public void AnErrorShowsOnePopupWhoseEndRestartsTheGameToTheTitle()
+        public void AnErrorShowsAPopupWhoseEndRestartsTheGameToTheTitle()
         {
             Game game = AtHome();
             Lines log = Lines.Mark();
