@@ -34,6 +34,30 @@ namespace Susanoo.Tests
             Assert.False(log.Has("[StateMachine:Main] StateStartAgreementDialog"));
         }
 
+        [Fact]
+        public void TenMinutesWithoutATouchAtHomeEndInTheErrorPopupAndARestart()
+        {
+            Game game = AtHome();
+            UnityEngine.Host.Player.SetButton("Fire1", true);
+            game.Frames(1);
+            UnityEngine.Host.Player.SetButton("Fire1", false);
+            Lines log = Lines.Mark();
+            int frames = 0;
+            UnityEngine.Host.Player.FrameTime = 1f;
+            try
+            {
+                Assert.True(Unpaced(() => ++frames > 0 && LwfHost.Events("PopupWindow").Contains("OkPress"), 700));
+            }
+            finally
+            {
+                UnityEngine.Host.Player.FrameTime = 0.033f;
+            }
+            Assert.InRange(frames, 600, 700);
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            BackHome(game, log);
+        }
+
         /// <summary>The game at home, with the player pointed at the game's data again (other tests may move it).</summary>
         static Game AtHome()
         {
