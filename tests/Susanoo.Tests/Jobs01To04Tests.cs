@@ -16,9 +16,9 @@ namespace Susanoo.Tests
         const string Home = "[StateMachine:Building] StateWait";
 
         [Fact]
-        public void AnErrorShowsOnePopupWhoseEndRestartsTheGameToTheTitle()
+        public void AnErrorShowsAPopupWhoseEndRestartsTheGameToTheTitle()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             Lines log = Lines.Mark();
             // Back from the background, player/update/all finds the server in maintenance.
             game.Host.Server.State.Maintenance = "Back at noon";
@@ -32,6 +32,38 @@ namespace Susanoo.Tests
             BackHome(game, log);
             Assert.True(log.Has("[StateMachine:Initialize] StateMaintenance"));
             Assert.False(log.Has("[StateMachine:Main] StateStartAgreementDialog"));
+        }
+
+        [Fact]
+        public void TenMinutesWithoutATouchAtHomeEndInTheErrorPopupAndARestart()
+        {
+            Game game = AtHome();
+            UnityEngine.Host.Player.SetButton("Fire1", true);
+            game.Frames(1);
+            UnityEngine.Host.Player.SetButton("Fire1", false);
+            Lines log = Lines.Mark();
+            int frames = 0;
+            UnityEngine.Host.Player.FrameTime = 1f;
+            try
+            {
+                Assert.True(Unpaced(() => ++frames > 0 && LwfHost.Events("PopupWindow").Contains("OkPress"), 700));
+            }
+            finally
+            {
+                UnityEngine.Host.Player.FrameTime = 0.033f;
+            }
+            Assert.InRange(frames, 600, 700);
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            BackHome(game, log);
+        }
+
+        /// <summary>The game at home, with the player pointed at the game's data again (other tests may move it).</summary>
+        static Game AtHome()
+        {
+            Game game = Game.AtHome();
+            UnityEngine.Host.Player.PersistentDataPath = Jalsato.Ville.FileUtility.persistentDataPath;
+            return game;
         }
 
         static void BackHome(Game game, Lines log)
@@ -51,12 +83,12 @@ namespace Susanoo.Tests
         }
 
         /// <summary>Runs frames without waiting for the wall clock, for the game's minute-long timers.</summary>
-        static void Unpaced(Game game, Func<bool> condition, int maxFrames)
+        static bool Unpaced(Func<bool> condition, int maxFrames)
         {
             UnityEngine.Host.Player.Paced = false;
             try
             {
-                game.Until(condition, maxFrames);
+                return UnityEngine.Host.Player.RunUntil(condition, maxFrames);
             }
             finally
             {
@@ -72,7 +104,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AnInterruptedInstallIsRedoneAtTheNextStart()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             string archive = ArchiveLoader.SharedInstance().GetFullPath("Susanoo/ui/alertBattle.arc");
             PlayerPrefs.SetString("ApplicationVersion", "");
             File.Delete(archive);
@@ -86,7 +118,7 @@ namespace Susanoo.Tests
         [Fact]
         public void OnlyStartAgreesToTheTerms()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             PlayerPrefs.SetInt("AgreementPassed", 0);
             Lines log = Restart();
             game.Tap("firstAgreementDialog", "btnAgreementFirstAgreementDialog");
@@ -100,7 +132,7 @@ namespace Susanoo.Tests
         [Fact]
         public void MaintenanceWaitsPollingEveryMinuteAndItsEndRestarts()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             GameServer.GameState server = game.Host.Server.State;
             server.Maintenance = "Back at noon";
             Lines log = Restart();
@@ -111,17 +143,18 @@ namespace Susanoo.Tests
             // A changed message reaches the dialog with the next poll, a minute later.
             log = Lines.Mark();
             server.Maintenance = "Back at one";
-            Unpaced(game, () => log.Has("[StateMachine:Initialize] StateShowMaintenanceDialog"), 2100);
+            Assert.False(Unpaced(() => log.Has("[StateMachine:Initialize] StateShowMaintenanceDialog"), 900));
+            Assert.True(Unpaced(() => log.Has("[StateMachine:Initialize] StateShowMaintenanceDialog"), 1500));
             log = Lines.Mark();
             server.Maintenance = null;
-            Unpaced(game, () => log.Has("[StateMachine:Main] StateAppInit"), 2100);
+            Assert.True(Unpaced(() => log.Has("[StateMachine:Main] StateAppInit"), 2100));
             BackHome(game, log);
         }
 
         [Fact]
         public void AClientTheServerNoLongerAcceptsWaitsOnTheUpdateScreen()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             game.Host.Server.State.RefuseClient = true;
             Lines log = Restart();
             game.Tap("alertWaiting", "btnLinkAndroid");
@@ -137,14 +170,14 @@ namespace Susanoo.Tests
         [Fact]
         public void APreviousBattleStillRunningIsWaitedForAndRetried()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             game.Host.Server.State.RtsInitError = Jalsato.Service.Susanoo.SusanooConstants.CONNECT_ERROR_PREVIOUS_BATTLE;
             Lines log = Restart();
             game.Until(() => log.Has("[StateMachine:Initialize] StateWaitPreviousBattle"), 600);
             game.Frames(10);
             Assert.Equal("battle", Label("alertWaiting", "header"));
             game.Host.Server.State.RtsInitError = 0;
-            Unpaced(game, () => log.Has("[StateMachine:Initialize] StateCheckMeta"), 600);
+            Assert.True(Unpaced(() => log.Has("[StateMachine:Initialize] StateCheckMeta"), 600));
             BackHome(game, log);
             Assert.False(LwfHost.Shown("alertWaiting"));
         }
@@ -152,7 +185,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AnOutdatedClientVersionOnTheRealTimeServerIsFatal()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             game.Host.Server.State.RtsInitError = Jalsato.Service.Susanoo.SusanooConstants.CONNECT_ERROR_BAD_CLIENT_VERSION;
             Lines log = Restart();
             game.Fire("PopupWindow", "OkPress");
@@ -166,7 +199,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AuthorizeFailure14ShowsTheIdAndRestarts()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             Sdk.Java.UnityPluginPayment.SetAuthorizeFailure("14");
             Lines log = Restart();
             game.Fire("PopupWindow", "OkPress");
@@ -182,7 +215,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AuthorizeFailure10006IsMaintenance()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             Sdk.Java.UnityPluginPayment.SetAuthorizeFailure("10006");
             Lines log = Restart();
             game.Until(() => log.Has("[StateMachine:Initialize] StateMaintenance"), 600);
@@ -194,7 +227,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AnOutdatedMasterIsReloaded()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             Jalsato.Service.Susanoo.MasterLoader.Save(3, "{}", "old");
             Lines log = Restart();
             BackHome(game, log);
@@ -205,7 +238,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AssetsDownloadAgainOnlyWhereTheStoredHashDiffers()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             string kept = ArchiveLoader.SharedInstance().GetFullPath("Susanoo/ui/shop.arc");
             string stale = ArchiveLoader.SharedInstance().GetFullPath("Susanoo/ui/optionMain.arc");
             string hash = File.ReadAllText(stale + ".meta");
@@ -226,7 +259,7 @@ namespace Susanoo.Tests
         [Fact]
         public void AFailedAssetDownloadRestarts()
         {
-            Game game = Game.AtHome();
+            Game game = AtHome();
             string blocked = ArchiveLoader.SharedInstance().GetFullPath("Susanoo/ui/optionMain.arc");
             File.Delete(blocked);
             Directory.CreateDirectory(blocked);
