@@ -1,7 +1,11 @@
 using System.Linq;
+using Jalsato.Service.Eden;
+using Jalsato.Service.Susanoo;
 using Jalsato.Service.Susanoo.UserData;
 using Jalsato.Ville.LitJson;
 using LWF.Host;
+using UnityEngine;
+using Player = UnityEngine.Host.Player;
 using Xunit;
 
 namespace Susanoo.Tests
@@ -25,7 +29,62 @@ namespace Susanoo.Tests
             // Level 1 costs 100 materia (master_field_object_level_upgrade 106001).
             Assert.Equal(materia - 100, data.GetPlayerMateria());
             Assert.Equal(materia - 100, (long)game.Host.Server.State.Player["player"]["materia"]);
-            Assert.DoesNotContain(UnityEngine.Host.Player.Objects(), o => o.name == "LWFFieldOkCancel" && o.activeSelf);
+            Assert.DoesNotContain(Player.Objects(), o => o.name == "LWFFieldOkCancel" && o.activeSelf);
+        }
+
+        [Fact]
+        public void PalaceUpgradeFromTheBuildingMenuThenFinishedNowWithCrystals()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria(), crystal = data.GetPlayerCrystal();
+            TapObject(game, 1);
+            game.Tap("buildingMenu", "btnBuildingMenuUpdate");
+            game.Tap("buildingDetail", "btnPriceBuildingDetail");
+            JsonData palace = Object(game, 1);
+            game.Until(() => (int)palace["state"] == 2, 100);
+            game.Frames(30);
+            // Level 2 costs 200 materia and takes 120 s (master_field_object_level_upgrade 100002).
+            Assert.Equal(materia - 200, data.GetPlayerMateria());
+            game.Tap("buildingMenu", "btnBuildingMenuUseGem");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => (int)Object(game, 1)["field_object_level"] == 2, 100);
+            // 120 s left cost TimeToCrystal(120) = 1 crystal (rows 60 s -> 1, 3600 s -> 20).
+            Assert.Equal(crystal - 1, data.GetPlayerCrystal());
+            Assert.Equal(crystal - 1, (long)game.Host.Server.State.Player["player"]["crystal"]);
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        static JsonData Object(Game game, long layoutId)
+        {
+            foreach (JsonData o in Objects(game))
+            {
+                if ((long)o["field_layout_id"] == layoutId)
+                {
+                    return o;
+                }
+            }
+            return null;
+        }
+
+        // A touch on the middle of a village object, at the screen point the map camera shows it.
+        static void TapObject(Game game, long layoutId)
+        {
+            JsonData o = Object(game, layoutId);
+            float half = MasterFieldObject.GetSizeById((uint)(long)o["master_field_object_id"]) / 2f;
+            TapMap(game, (int)o["x"] + 1 - half, (int)o["y"] + 1 - half);
+        }
+
+        static void TapMap(Game game, float x, float y)
+        {
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            Vector3 p = MapCamera.Instance.camera.WorldToScreenPoint(GridPosition.GridCordinateToPosition(x, y));
+            Player.SetTouch(p.x, p.y, TouchPhase.Began);
+            game.Frames(2);
+            Player.SetTouch(p.x, p.y, TouchPhase.Ended);
+            game.Frames(10);
         }
 
         static JsonData Objects(Game game)
