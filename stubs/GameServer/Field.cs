@@ -8,7 +8,7 @@ namespace GameServer
 	/// <summary>
 	/// Handlers that change the signed-in player so that the next player/field/all shows the
 	/// change: objects added, moved, upgraded, cancelled, completed, removed; lords added and
-	/// placed, runes sold, marked and read, flags bought; name, tutorial, shield. Timers come from the master tables (time_to_complete of the level reached).
+	/// placed, runes sold, marked and read, flags bought; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
 	/// </summary>
 	public static class Field
 	{
@@ -160,7 +160,27 @@ namespace GameServer
 			};
 			handlers["union/flag/add"] = (req, rep) => state.Player["player"]["union_flags_purchased"].Add(Json.Long(req, "master_field_object_id"));
 			handlers["player/profile/shield/add"] = (req, rep) => rep["shield_expire_time"] = AddShield(state, (uint)Json.Long(req, "field_object_id"), Json.Long(req, "event_time", GameState.Now));
+			handlers["player/field/military/barrack/train"] = (req, rep) => Train(state, req);
 			handlers["player/field/object/treasure/layout/collect"] = (req, rep) => rep["treasure_queue"] = Json.Copy(Json.Get(state.Player["player"], "treasure_queue")) ?? Json.Array();
+		}
+
+		/// <summary>The barrack's snapshot: the client's materia and crystal, soldiers and that barrack's queue.</summary>
+		static void Train(GameState state, JsonData request)
+		{
+			JsonData player = state.Player["player"];
+			player["materia"] = Json.Long(request, "materia");
+			player["crystal"] = Json.Long(request, "crystal");
+			player["player_unit"] = Json.Copy(Json.Get(request, "soldier")) ?? Json.Array();
+			JsonData queue = Json.Get(request, "produce_queue"), queues = Json.Array(), old = Json.Get(player, "produce_queue");
+			for (int i = 0; old != null && i < old.Count; i++) {
+				if (queue == null || Json.Long(old[i], "barrack_id") != Json.Long(queue, "barrack_id")) {
+					queues.Add(old[i]);
+				}
+			}
+			if (queue != null) {
+				queues.Add(Json.Copy(queue));
+			}
+			player["produce_queue"] = queues;
 		}
 
 		/// <summary>Shield expiry: the later of now and the current expiry, plus the shield's available_time.</summary>

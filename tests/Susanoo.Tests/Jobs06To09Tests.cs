@@ -57,6 +57,61 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
+        [Fact]
+        public void TappingTheMineCollectsItsMateria()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria();
+            TapObject(game, 4);
+            // The mine is full (stored since long ago): capacity 500 (master_field_resource_level 11).
+            Assert.Equal(materia + 500, data.GetPlayerMateria());
+            Assert.Equal(materia + 500, (long)game.Host.Server.State.Player["player"]["materia"]);
+            Assert.Equal(0, (int)Object(game, 4)["materia"]);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        [Fact]
+        public void BarrackMenuTrainsAFighterAndTheServerKeepsTheQueue()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria();
+            TapObject(game, 5);
+            game.Tap("buildingMenu", "btnBuildingMenuSoldierMake");
+            game.Until(() => LwfHost.Buttons("barrackMenu").Any(b => b.EndsWith(".selectBtnSwipe")), 300);
+            // A touch on the first tile's make button (193 x 54 at the tile's corner; the 54-wide info button is left of x 54).
+            object scroll = Field(BarrackMenu(), "_scrollSelect");
+            LWF.Movie units = (LWF.Movie)Field(scroll, "_targetUnit"), mc = (LWF.Movie)Field(scroll, "mc");
+            mc.lwf.InputPoint((int)(100 + units.x + (float)Field(scroll, "_pointPlusX")), (int)(20 + units.y + (float)Field(scroll, "_pointPlusY")));
+            game.Press("barrackMenu", LwfHost.Buttons("barrackMenu").First(b => b.EndsWith(".selectBtnSwipe")));
+            // Fighter: 25 materia (master_field_soldier_construction_level 500001).
+            Assert.Equal(materia - 25, data.GetPlayerMateria());
+            game.Tap("windowBase", "btnCloseWindowBase");
+            JsonData player = game.Host.Server.State.Player["player"];
+            game.Until(() => (long)player["materia"] == materia - 25, 100);
+            JsonData queue = player["produce_queue"][0];
+            Assert.Equal(5, (long)queue["barrack_id"]);
+            Assert.Equal(500000, (long)queue["soldier"][0]["master_field_object_id"]);
+            Assert.Equal(1, (int)queue["soldier"][0]["quantity"]);
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        // The barrack window's controller (Ui.BarrackMenu, internal to the game) as MapTap reaches it.
+        static object BarrackMenu()
+        {
+            System.Reflection.Assembly assembly = typeof(AnimalMain).Assembly;
+            System.Type windowBase = assembly.GetType("Jalsato.Service.Susanoo.Ui.WindowBase");
+            object window = typeof(ViewEngine).GetMethod("GetUIController").MakeGenericMethod(windowBase).Invoke(ViewEngine.GetInstance(), new object[] { "windowBase" });
+            return windowBase.GetMethod("View").MakeGenericMethod(assembly.GetType("Jalsato.Service.Susanoo.Ui.BarrackMenu")).Invoke(window, null);
+        }
+
+        static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+        }
+
         static JsonData Object(Game game, long layoutId)
         {
             foreach (JsonData o in Objects(game))
