@@ -181,4 +181,44 @@ namespace Susanoo.Tests
             game.Tap("shop", "btnBuyDetailView");
         }
     }
+
+    // Job 7: finishing now costs the time left in crystals (TimeToCrystal rows 60 s -> 1, 3600 s -> 20); an
+    // expired timer costs nothing, is not offered and charges nothing.
+    [Collection("Rules")]
+    public class FinishNowRules : EditedMasters
+    {
+        [Fact]
+        public void PriceIsTheTimeLeftInCrystalsAndAnExpiredTimerIsNotOffered()
+        {
+            Data data = GameFixture.NewField(j => {
+                j["player"]["crystal"] = 10;
+                GameFixture.Object(j, 2)["state"] = 2;
+                GameFixture.Object(j, 2)["end_time"] = GameFixture.Now + 1830;
+                GameFixture.Object(j, 3)["state"] = 2;
+                GameFixture.Object(j, 3)["end_time"] = GameFixture.Now;
+            });
+            ServerTime.Instance.Hold = false;
+            ServerTime.Instance.SetTime(GameFixture.Now);
+            ServerTime.Instance.Hold = true;
+            uint shortage, required;
+            // (1830 - 60) / (3540 / 19) + 1 = 10.5, rounded away from zero.
+            Assert.False(data.CanFinishNow(At(data, 2), out shortage, out required));
+            Assert.Equal(new uint[] { 11, 1, 11 }, new uint[] { required, shortage, data.GetFinishNowCrystalAmount(At(data, 2).id) });
+            Assert.Equal(0u, data.GetFinishNowCrystalAmount(At(data, 3).id));
+            Assert.Throws<System.InvalidOperationException>(() => data.CanFinishNow(At(data, 3), out shortage));
+            data.FinishNow(At(data, 3));
+            Assert.Equal(10, data.GetPlayerCrystal());
+        }
+
+        static Map.MapObject At(Data data, ulong layoutId)
+        {
+            return Enumerable.Range(0, 64).Select(i => data.FindById(i)).First(o => o != null && o.field_layout_id == layoutId);
+        }
+
+        public override void Dispose()
+        {
+            ServerTime.Instance.Hold = false;
+            base.Dispose();
+        }
+    }
 }
