@@ -182,11 +182,12 @@ namespace Susanoo.Tests
         }
     }
 
-    // Job 7: finishing now costs the time left in crystals (TimeToCrystal rows 60 s -> 1, 3600 s -> 20); an
-    // expired timer costs nothing, is not offered and charges nothing.
+    // Jobs 6 and 7: the rules of building and finishing now, on the server stand-in's player.
     [Collection("Rules")]
-    public class FinishNowRules : EditedMasters
+    public class BuildingRules : EditedMasters
     {
+        // Job 7: finishing now costs the time left in crystals (TimeToCrystal rows 60 s -> 1, 3600 s -> 20); an
+        // expired timer costs nothing, is not offered and charges nothing.
         [Fact]
         public void PriceIsTheTimeLeftInCrystalsAndAnExpiredTimerIsNotOffered()
         {
@@ -208,6 +209,23 @@ namespace Susanoo.Tests
             Assert.Throws<System.InvalidOperationException>(() => data.CanFinishNow(At(data, 3), out shortage));
             data.FinishNow(At(data, 3));
             Assert.Equal(10, data.GetPlayerCrystal());
+        }
+
+        // Job 6: with the only alchemist busy, buildings, defences, fences, resources and nature need one; the
+        // alchemist house itself and decorations do not (palace level 2, so each is under its cap).
+        [Fact]
+        public void ConstructionNeedsAFreeAlchemistExceptForTheHouseAndDecorations()
+        {
+            Data data = GameFixture.NewField(j => {
+                GameFixture.Object(j, 1)["field_object_level"] = 2;
+                GameFixture.Object(j, 3)["state"] = 2;
+                GameFixture.Object(j, 3)["end_time"] = GameFixture.Now + 600;
+                GameFixture.Object(j, 6)["target_field_layout_id"] = 3;
+            });
+            uint shortage;
+            MasterFieldObjectLevelUpgrade.Type type;
+            Assert.Equal(new[] { Data.Error.NoAlchemistAvailable, Data.Error.NoAlchemistAvailable, Data.Error.NoError, Data.Error.NoError },
+                new uint[] { 106000, 304000, 109000, 900000 }.Select(id => data.CanConstructBuilding(id, out shortage, out type)).ToArray());
         }
 
         static Map.MapObject At(Data data, ulong layoutId)
