@@ -1,7 +1,11 @@
 using System.Linq;
+using Jalsato.Service.Eden;
+using Jalsato.Service.Susanoo;
 using Jalsato.Service.Susanoo.UserData;
 using Jalsato.Ville.LitJson;
 using LWF.Host;
+using UnityEngine;
+using Player = UnityEngine.Host.Player;
 using Xunit;
 
 namespace Susanoo.Tests
@@ -25,7 +29,117 @@ namespace Susanoo.Tests
             // Level 1 costs 100 materia (master_field_object_level_upgrade 106001).
             Assert.Equal(materia - 100, data.GetPlayerMateria());
             Assert.Equal(materia - 100, (long)game.Host.Server.State.Player["player"]["materia"]);
-            Assert.DoesNotContain(UnityEngine.Host.Player.Objects(), o => o.name == "LWFFieldOkCancel" && o.activeSelf);
+            Assert.DoesNotContain(Player.Objects(), o => o.name == "LWFFieldOkCancel" && o.activeSelf);
+        }
+
+        [Fact]
+        public void PalaceUpgradeFromTheBuildingMenuThenFinishedNowWithCrystals()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria(), crystal = data.GetPlayerCrystal();
+            TapObject(game, 1);
+            game.Tap("buildingMenu", "btnBuildingMenuUpdate");
+            game.Tap("buildingDetail", "btnPriceBuildingDetail");
+            JsonData palace = Object(game, 1);
+            game.Until(() => (int)palace["state"] == 2, 100);
+            game.Frames(30);
+            // Level 2 costs 200 materia and takes 120 s (master_field_object_level_upgrade 100002).
+            Assert.Equal(materia - 200, data.GetPlayerMateria());
+            game.Tap("buildingMenu", "btnBuildingMenuUseGem");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => (int)Object(game, 1)["field_object_level"] == 2, 100);
+            // 120 s left cost TimeToCrystal(120) = 1 crystal (rows 60 s -> 1, 3600 s -> 20).
+            Assert.Equal(crystal - 1, data.GetPlayerCrystal());
+            Assert.Equal(crystal - 1, (long)game.Host.Server.State.Player["player"]["crystal"]);
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        [Fact]
+        public void TappingTheMineCollectsItsMateria()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria();
+            TapObject(game, 4);
+            // The mine is full (stored since long ago): capacity 500 (master_field_resource_level 11).
+            Assert.Equal(materia + 500, data.GetPlayerMateria());
+            Assert.Equal(materia + 500, (long)game.Host.Server.State.Player["player"]["materia"]);
+            Assert.Equal(0, (int)Object(game, 4)["materia"]);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        [Fact]
+        public void BarrackMenuTrainsAFighterAndTheServerKeepsTheQueue()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria();
+            TapObject(game, 5);
+            game.Tap("buildingMenu", "btnBuildingMenuSoldierMake");
+            game.Until(() => LwfHost.Buttons("barrackMenu").Any(b => b.EndsWith(".selectBtnSwipe")), 300);
+            // A touch on the first tile's make button (193 x 54 at the tile's corner; the 54-wide info button is left of x 54).
+            object scroll = Field(BarrackMenu(), "_scrollSelect");
+            LWF.Movie units = (LWF.Movie)Field(scroll, "_targetUnit"), mc = (LWF.Movie)Field(scroll, "mc");
+            mc.lwf.InputPoint((int)(100 + units.x + (float)Field(scroll, "_pointPlusX")), (int)(20 + units.y + (float)Field(scroll, "_pointPlusY")));
+            game.Press("barrackMenu", LwfHost.Buttons("barrackMenu").First(b => b.EndsWith(".selectBtnSwipe")));
+            // Fighter: 25 materia (master_field_soldier_construction_level 500001).
+            Assert.Equal(materia - 25, data.GetPlayerMateria());
+            game.Tap("windowBase", "btnCloseWindowBase");
+            JsonData player = game.Host.Server.State.Player["player"];
+            game.Until(() => (long)player["materia"] == materia - 25, 100);
+            JsonData queue = player["produce_queue"][0];
+            Assert.Equal(5, (long)queue["barrack_id"]);
+            Assert.Equal(500000, (long)queue["soldier"][0]["master_field_object_id"]);
+            Assert.Equal(1, (int)queue["soldier"][0]["quantity"]);
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        // The barrack window's controller (Ui.BarrackMenu, internal to the game) as MapTap reaches it.
+        static object BarrackMenu()
+        {
+            System.Reflection.Assembly assembly = typeof(AnimalMain).Assembly;
+            System.Type windowBase = assembly.GetType("Jalsato.Service.Susanoo.Ui.WindowBase");
+            object window = typeof(ViewEngine).GetMethod("GetUIController").MakeGenericMethod(windowBase).Invoke(ViewEngine.GetInstance(), new object[] { "windowBase" });
+            return windowBase.GetMethod("View").MakeGenericMethod(assembly.GetType("Jalsato.Service.Susanoo.Ui.BarrackMenu")).Invoke(window, null);
+        }
+
+        static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+        }
+
+        static JsonData Object(Game game, long layoutId)
+        {
+            foreach (JsonData o in Objects(game))
+            {
+                if ((long)o["field_layout_id"] == layoutId)
+                {
+                    return o;
+                }
+            }
+            return null;
+        }
+
+        // A touch on the middle of a village object, at the screen point the map camera shows it.
+        static void TapObject(Game game, long layoutId)
+        {
+            JsonData o = Object(game, layoutId);
+            float half = MasterFieldObject.GetSizeById((uint)(long)o["master_field_object_id"]) / 2f;
+            TapMap(game, (int)o["x"] + 1 - half, (int)o["y"] + 1 - half);
+        }
+
+        static void TapMap(Game game, float x, float y)
+        {
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            Vector3 p = MapCamera.Instance.camera.WorldToScreenPoint(GridPosition.GridCordinateToPosition(x, y));
+            Player.SetTouch(p.x, p.y, TouchPhase.Began);
+            game.Frames(2);
+            Player.SetTouch(p.x, p.y, TouchPhase.Ended);
+            game.Frames(10);
         }
 
         static JsonData Objects(Game game)
@@ -65,6 +179,64 @@ namespace Susanoo.Tests
             game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
             game.Fire("shop", "ON_SHOW_DETAILWINDOW");
             game.Tap("shop", "btnBuyDetailView");
+        }
+    }
+
+    // Jobs 6 and 7: the rules of building and finishing now, on the server stand-in's player.
+    [Collection("Rules")]
+    public class BuildingRules : EditedMasters
+    {
+        // Job 7: finishing now costs the time left in crystals (TimeToCrystal rows 60 s -> 1, 3600 s -> 20); an
+        // expired timer costs nothing, is not offered and charges nothing.
+        [Fact]
+        public void PriceIsTheTimeLeftInCrystalsAndAnExpiredTimerIsNotOffered()
+        {
+            Data data = GameFixture.NewField(j => {
+                j["player"]["crystal"] = 10;
+                GameFixture.Object(j, 2)["state"] = 2;
+                GameFixture.Object(j, 2)["end_time"] = GameFixture.Now + 1830;
+                GameFixture.Object(j, 3)["state"] = 2;
+                GameFixture.Object(j, 3)["end_time"] = GameFixture.Now;
+            });
+            ServerTime.Instance.Hold = false;
+            ServerTime.Instance.SetTime(GameFixture.Now);
+            ServerTime.Instance.Hold = true;
+            uint shortage, required;
+            // (1830 - 60) / (3540 / 19) + 1 = 10.5, rounded away from zero.
+            Assert.False(data.CanFinishNow(At(data, 2), out shortage, out required));
+            Assert.Equal(new uint[] { 11, 1, 11 }, new uint[] { required, shortage, data.GetFinishNowCrystalAmount(At(data, 2).id) });
+            Assert.Equal(0u, data.GetFinishNowCrystalAmount(At(data, 3).id));
+            Assert.Throws<System.InvalidOperationException>(() => data.CanFinishNow(At(data, 3), out shortage));
+            data.FinishNow(At(data, 3));
+            Assert.Equal(10, data.GetPlayerCrystal());
+        }
+
+        // Job 6: with the only alchemist busy, buildings, defences, fences, resources and nature need one; the
+        // alchemist house itself and decorations do not (palace level 2, so each is under its cap).
+        [Fact]
+        public void ConstructionNeedsAFreeAlchemistExceptForTheHouseAndDecorations()
+        {
+            Data data = GameFixture.NewField(j => {
+                GameFixture.Object(j, 1)["field_object_level"] = 2;
+                GameFixture.Object(j, 3)["state"] = 2;
+                GameFixture.Object(j, 3)["end_time"] = GameFixture.Now + 600;
+                GameFixture.Object(j, 6)["target_field_layout_id"] = 3;
+            });
+            uint shortage;
+            MasterFieldObjectLevelUpgrade.Type type;
+            Assert.Equal(new[] { Data.Error.NoAlchemistAvailable, Data.Error.NoAlchemistAvailable, Data.Error.NoError, Data.Error.NoError },
+                new uint[] { 106000, 304000, 109000, 900000 }.Select(id => data.CanConstructBuilding(id, out shortage, out type)).ToArray());
+        }
+
+        static Map.MapObject At(Data data, ulong layoutId)
+        {
+            return Enumerable.Range(0, 64).Select(i => data.FindById(i)).First(o => o != null && o.field_layout_id == layoutId);
+        }
+
+        public override void Dispose()
+        {
+            ServerTime.Instance.Hold = false;
+            base.Dispose();
         }
     }
 }
