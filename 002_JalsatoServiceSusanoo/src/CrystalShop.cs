@@ -52,7 +52,7 @@ namespace Jalsato.Service.Susanoo
 		private void StateStart()
 		{
 			if (shop == null) {
-				ViewEngine.GetInstance().ChangeUI(SHOP_UI_NAME, delegate(object view) {
+				ViewEngine.GetInstance().AddUI(SHOP_UI_NAME, delegate(object view) {
 					shop = (Ui.Shop)view;
 					shop.initGemOnly(data.GetShopData(), data.GetShopPlayerData());
 				}, Ui.ShopEvent.CLOSE);

@@ -1,0 +1,93 @@
+using System.Linq;
+using LWF.Host;
+using Xunit;
+
+namespace Susanoo.Tests
+{
+    // Jobs 11-13: runes, shop, crystals, driven from the home screen's HUD.
+    public class Jobs10To13Tests
+    {
+        static Jalsato.Service.Susanoo.UserData.Data Data { get { return AnimalMain.Instance.UserData; } }
+
+        static long ServerLong(Game game, string field)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                return long.Parse(game.Host.Server.State.Player["player"][field].ToString());
+            }
+        }
+
+        static void BackHome(Game game)
+        {
+            game.Until(() => LwfHost.Names().Contains("ui") && !LwfHost.Names().Contains("shop") && !LwfHost.Names().Contains("windowBase"), 600);
+        }
+
+        /// <summary>The first card of the showcase: a touch on it, then its details (buy button inside).</summary>
+        static void OpenFirstCardDetails(Game game)
+        {
+            game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
+            game.Frames(30);
+            // The strip rests at x 7, y 70 of the 1136x640 view; y is counted from the bottom of the screen.
+            UnityEngine.Host.Player.SetTouch(7, 570, UnityEngine.TouchPhase.Began);
+            game.Frames(1);
+            UnityEngine.Host.Player.SetTouch(7, 570, UnityEngine.TouchPhase.Ended);
+            game.Frames(1);
+            game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
+            game.Fire("shop", "ON_SHOW_DETAILWINDOW");
+        }
+
+        /// <summary>Buy in the details, then YES in the crystal dialog once the shop's half-second input block has passed.</summary>
+        static void BuyWithCrystals(Game game)
+        {
+            game.Tap("shop", "btnBuyDetailView");
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 60);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+        }
+
+        [Fact]
+        public void ShieldIsBoughtWithCrystalsAfterTheConfirmation()
+        {
+            Game game = Game.AtHome();
+            long crystal = Data.GetPlayerCrystal();
+            long expire = ServerLong(game, "shield_expire_time");
+            game.Tap("ui", "btnPlusUIShield");
+            OpenFirstCardDetails(game);
+            BuyWithCrystals(game);
+            game.Until(() => ServerLong(game, "shield_expire_time") > expire, 300);
+            Assert.Equal(crystal - 100, Data.GetPlayerCrystal());
+            Assert.Equal(crystal - 100, ServerLong(game, "crystal"));
+            Assert.True(Data.IsShielded());
+            game.Fire("PopupWindow", "OkPress");
+            BackHome(game);
+        }
+
+        [Fact]
+        public void RuneCaseIsBoughtFromTheRuneListAndRaisesTheCapacity()
+        {
+            Game game = Game.AtHome();
+            int capacity = Data.GetRuneLimitNum(false);
+            game.Fire("ui", "SHOW_WINDOW_ITEM");
+            game.Tap("runeList", "btnPlusRuneList");
+            OpenFirstCardDetails(game);
+            BuyWithCrystals(game);
+            game.Until(() => ServerLong(game, "rune_expand") == 1, 300);
+            Assert.Equal(capacity + 10, Data.GetRuneLimitNum(false));
+            game.Fire("PopupWindow", "OkPress");
+            BackHome(game);
+        }
+
+        [Fact]
+        public void CrystalShopShowsTheStoreHistoryAndClosesHome()
+        {
+            Game game = Game.AtHome();
+            game.Tap("ui", "btnPlusUIGem");
+            game.Until(() => game.Logged("[StateMachine:CrystalShop] StateShowcase"), 300);
+            game.Tap("shop", "btnHistoryShop");
+            game.Until(() => LwfHost.Names().Contains("crystalPurchaseLog"), 300);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            game.Until(() => !LwfHost.Names().Contains("crystalPurchaseLog"), 300);
+            game.Tap("shop", "btnCloseShopMain");
+            BackHome(game);
+        }
+    }
+}
