@@ -128,6 +128,12 @@ namespace GameServer
 					lord["new_lord"] = false;
 				}
 			};
+			handlers["player/field/rune/expand"] = (req, rep) => {
+				JsonData level = Find(state.MasterTable(2, "master_field_object_level"), "id", Json.Long(req, "master_field_object_level_id"));
+				if (level != null) {
+					state.Player["player"]["rune_expand"] = Json.Long(level, "field_object_level");
+				}
+			};
 			handlers["player/field/rune/sell"] = (req, rep) => {
 				JsonData ids = Json.Get(req, "player_rune_ids");
 				for (int i = 0; ids != null && i < ids.Count; i++) {

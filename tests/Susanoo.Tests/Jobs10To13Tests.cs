@@ -22,8 +22,8 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Names().Contains("ui") && !LwfHost.Names().Contains("shop") && !LwfHost.Names().Contains("windowBase"), 600);
         }
 
-        /// <summary>The first card of the showcase: a touch on it, then its details (buy button inside).</summary>
-        static void OpenFirstCardDetails(Game game)
+        /// <summary>A touch on the first card of the showcase: its info area if it shows one, else its buy button.</summary>
+        static void TouchFirstCard(Game game)
         {
             game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
             game.Frames(30);
@@ -33,13 +33,12 @@ namespace Susanoo.Tests
             UnityEngine.Host.Player.SetTouch(7, 570, UnityEngine.TouchPhase.Ended);
             game.Frames(1);
             game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
-            game.Fire("shop", "ON_SHOW_DETAILWINDOW");
         }
 
-        /// <summary>Buy in the details, then YES in the crystal dialog once the shop's half-second input block has passed.</summary>
-        static void BuyWithCrystals(Game game)
+        /// <summary>YES in the crystal dialog, once the shop's input block has passed.</summary>
+        static void ConfirmCrystals(Game game)
         {
-            game.Tap("shop", "btnBuyDetailView");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog"), 100);
             game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 60);
             game.Fire("crystalConsumptionDialog", "onButtonYes");
         }
@@ -51,11 +50,13 @@ namespace Susanoo.Tests
             long crystal = Data.GetPlayerCrystal();
             long expire = ServerLong(game, "shield_expire_time");
             game.Tap("ui", "btnPlusUIShield");
-            OpenFirstCardDetails(game);
-            BuyWithCrystals(game);
+            TouchFirstCard(game);
+            game.Fire("shop", "ON_SHOW_DETAILWINDOW");
+            game.Tap("shop", "btnBuyDetailView");
+            ConfirmCrystals(game);
             game.Until(() => ServerLong(game, "shield_expire_time") > expire, 300);
-            Assert.Equal(crystal - 100, Data.GetPlayerCrystal());
-            Assert.Equal(crystal - 100, ServerLong(game, "crystal"));
+            Assert.Equal(crystal - 10, Data.GetPlayerCrystal());
+            Assert.Equal(crystal - 10, ServerLong(game, "crystal"));
             Assert.True(Data.IsShielded());
             game.Fire("PopupWindow", "OkPress");
             BackHome(game);
@@ -66,12 +67,14 @@ namespace Susanoo.Tests
         {
             Game game = Game.AtHome();
             int capacity = Data.GetRuneLimitNum(false);
+            long crystal = Data.GetPlayerCrystal();
             game.Fire("ui", "SHOW_WINDOW_ITEM");
             game.Tap("runeList", "btnPlusRuneList");
-            OpenFirstCardDetails(game);
-            BuyWithCrystals(game);
+            TouchFirstCard(game);
+            ConfirmCrystals(game);
             game.Until(() => ServerLong(game, "rune_expand") == 1, 300);
             Assert.Equal(capacity + 10, Data.GetRuneLimitNum(false));
+            Assert.Equal(crystal - 20, ServerLong(game, "crystal"));
             game.Fire("PopupWindow", "OkPress");
             BackHome(game);
         }
