@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Jobs 11-13: runes, shop, crystals, driven from the home screen's HUD.
+    // Jobs 5, 11-13: home screen refresh, runes, shop, crystals, driven from the home screen's HUD.
     public class Jobs10To13Tests
     {
         static Jalsato.Service.Susanoo.UserData.Data Data { get { return AnimalMain.Instance.UserData; } }
@@ -22,15 +22,15 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Names().Contains("ui") && !LwfHost.Names().Contains("shop") && !LwfHost.Names().Contains("windowBase"), 600);
         }
 
-        /// <summary>A touch on the first card of the showcase: its info area if it shows one, else its buy button.</summary>
-        static void TouchFirstCard(Game game)
+        /// <summary>A touch on a card of the showcase (313 wide): its info area if it shows one, else its buy button.</summary>
+        static void TouchCard(Game game, int card)
         {
             game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
             game.Frames(30);
             // The strip rests at x 7, y 70 of the 1136x640 view; y is counted from the bottom of the screen.
-            UnityEngine.Host.Player.SetTouch(7, 570, UnityEngine.TouchPhase.Began);
+            UnityEngine.Host.Player.SetTouch(7 + 313 * card, 570, UnityEngine.TouchPhase.Began);
             game.Frames(1);
-            UnityEngine.Host.Player.SetTouch(7, 570, UnityEngine.TouchPhase.Ended);
+            UnityEngine.Host.Player.SetTouch(7 + 313 * card, 570, UnityEngine.TouchPhase.Ended);
             game.Frames(1);
             game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
         }
@@ -50,7 +50,7 @@ namespace Susanoo.Tests
             long crystal = Data.GetPlayerCrystal();
             long expire = ServerLong(game, "shield_expire_time");
             game.Tap("ui", "btnPlusUIShield");
-            TouchFirstCard(game);
+            TouchCard(game, 0);
             game.Fire("shop", "ON_SHOW_DETAILWINDOW");
             game.Tap("shop", "btnBuyDetailView");
             ConfirmCrystals(game);
@@ -63,6 +63,48 @@ namespace Susanoo.Tests
         }
 
         [Fact]
+        public void ShortOfCrystalsDecliningTheTopUpBuysNothing()
+        {
+            Game game = Game.AtHome();
+            long crystal = Data.GetPlayerCrystal();
+            long expire = ServerLong(game, "shield_expire_time");
+            game.Tap("ui", "btnPlusUIShield");
+            TouchCard(game, 1);
+            game.Fire("shop", "ON_SHOW_DETAILWINDOW");
+            game.Tap("shop", "btnBuyDetailView");
+            ConfirmCrystals(game);
+            // 250 crystals asked: the dialog offers the crystal shop for the shortfall.
+            game.Fire("PopupWindow", "CancelPress");
+            game.Frames(30);
+            Assert.Equal(crystal, Data.GetPlayerCrystal());
+            Assert.Equal(expire, ServerLong(game, "shield_expire_time"));
+            game.Tap("shop", "btnCloseShopMain");
+            BackHome(game);
+        }
+
+        [Fact]
+        public void HomeScreenTakesTheServerCountsAtTheNextFullMinute()
+        {
+            Game game = Game.AtHome();
+            lock (game.Host.Server.State.Lock)
+            {
+                game.Host.Server.State.Player["player"]["mission"]["mission_complete_total"] = 3;
+            }
+            int lord, rune, mission = 0, info, battleLog;
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (mission != 3 && clock.Elapsed.TotalSeconds < 70)
+            {
+                game.Frames(30);
+                Data.GetNewBadgeNum(out lord, out rune, out mission, out info, out battleLog);
+            }
+            lock (game.Host.Server.State.Lock)
+            {
+                game.Host.Server.State.Player["player"]["mission"]["mission_complete_total"] = 0;
+            }
+            Assert.Equal(3, mission);
+        }
+
+        [Fact]
         public void RuneCaseIsBoughtFromTheRuneListAndRaisesTheCapacity()
         {
             Game game = Game.AtHome();
@@ -70,7 +112,7 @@ namespace Susanoo.Tests
             long crystal = Data.GetPlayerCrystal();
             game.Fire("ui", "SHOW_WINDOW_ITEM");
             game.Tap("runeList", "btnPlusRuneList");
-            TouchFirstCard(game);
+            TouchCard(game, 0);
             ConfirmCrystals(game);
             game.Until(() => ServerLong(game, "rune_expand") == 1, 300);
             Assert.Equal(capacity + 10, Data.GetRuneLimitNum(false));
