@@ -17,6 +17,27 @@ namespace Susanoo.Tests
             }
         }
 
+        /// <summary>A popup's OK or cancel: the press, then the end of its closing animation (which runs the callback).</summary>
+        static void Answer(Game game, string press)
+        {
+            game.Until(() => LwfHost.Names().Contains("PopupWindow") && !ViewEngine.GetInstance().IsInteractionBlocked, 100);
+            game.Fire("PopupWindow", press);
+            game.Fire("PopupWindow", "Done");
+        }
+
+        static bool ServerHasLord(Game game, long id)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                var lords = game.Host.Server.State.Player["player"]["lord"];
+                for (int i = 0; i < lords.Count; i++)
+                {
+                    if (long.Parse(lords[i]["master_field_object_id"].ToString()) == id) return true;
+                }
+                return false;
+            }
+        }
+
         static void BackHome(Game game)
         {
             game.Until(() => LwfHost.Names().Contains("ui") && !LwfHost.Names().Contains("shop") && !LwfHost.Names().Contains("windowBase"), 600);
@@ -58,7 +79,30 @@ namespace Susanoo.Tests
             Assert.Equal(crystal - 10, Data.GetPlayerCrystal());
             Assert.Equal(crystal - 10, ServerLong(game, "crystal"));
             Assert.True(Data.IsShielded());
-            game.Fire("PopupWindow", "OkPress");
+            Answer(game, "OkPress");
+            BackHome(game);
+        }
+
+        [Fact]
+        public void LordIsBoughtFromTheShopWithOrbs()
+        {
+            Game game = Game.AtHome();
+            long orb = Data.GetPlayerOrb();
+            game.Tap("ui", "btnShopUIMain");
+            game.Fire("shop", "ON_SHOW_SHOPMAIN");
+            game.Fire("shop", "ON_SHOWbtnLord");
+            game.Press("shop", "_root.windowShop.btnLord.btn");
+            game.Fire("shop", "ON_HIDEbtnLord");
+            game.Fire("shop", "COMPLETE_SHOPMAIN");
+            TouchCard(game, 1);
+            game.Fire("shop", "ON_SHOW_DETAILWINDOW");
+            game.Tap("shop", "btnBuyDetailView");
+            Answer(game, "OkPress");
+            game.Until(() => ServerHasLord(game, 601000), 300);
+            Assert.Equal(orb - 100, Data.GetPlayerOrb());
+            Assert.Equal(orb - 100, ServerLong(game, "orb"));
+            Assert.Equal(Jalsato.Service.Susanoo.Ui.ShopPlayerItem.ItemState.Purchased, Data.GetShopPlayerItemState(601000));
+            game.Tap("lordReleaseDialog", "btnCloseLordReleaseDialog");
             BackHome(game);
         }
 
@@ -74,7 +118,7 @@ namespace Susanoo.Tests
             game.Tap("shop", "btnBuyDetailView");
             ConfirmCrystals(game);
             // 250 crystals asked: the dialog offers the crystal shop for the shortfall.
-            game.Fire("PopupWindow", "CancelPress");
+            Answer(game, "CancelPress");
             game.Frames(30);
             Assert.Equal(crystal, Data.GetPlayerCrystal());
             Assert.Equal(expire, ServerLong(game, "shield_expire_time"));
@@ -117,7 +161,7 @@ namespace Susanoo.Tests
             game.Until(() => ServerLong(game, "rune_expand") == 1, 300);
             Assert.Equal(capacity + 10, Data.GetRuneLimitNum(false));
             Assert.Equal(crystal - 20, ServerLong(game, "crystal"));
-            game.Fire("PopupWindow", "OkPress");
+            Answer(game, "OkPress");
             BackHome(game);
         }
 
