@@ -1,0 +1,182 @@
+using System.Linq;
+using LWF.Host;
+using Xunit;
+
+namespace Susanoo.Tests
+{
+    // Jobs 5, 11-13: home screen refresh, runes, shop, crystals, driven from the home screen's HUD.
+    public class Jobs10To13Tests
+    {
+        static Jalsato.Service.Susanoo.UserData.Data Data { get { return AnimalMain.Instance.UserData; } }
+
+        static long ServerLong(Game game, string field)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                return long.Parse(game.Host.Server.State.Player["player"][field].ToString());
+            }
+        }
+
+        /// <summary>A popup's OK or cancel: the press, then the end of its closing animation (which runs the callback).</summary>
+        static void Answer(Game game, string press)
+        {
+            game.Until(() => LwfHost.Names().Contains("PopupWindow") && !ViewEngine.GetInstance().IsInteractionBlocked, 100);
+            game.Fire("PopupWindow", press);
+            game.Fire("PopupWindow", "Done");
+        }
+
+        static bool ServerHasLord(Game game, long id)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                var lords = game.Host.Server.State.Player["player"]["lord"];
+                for (int i = 0; i < lords.Count; i++)
+                {
+                    if (long.Parse(lords[i]["master_field_object_id"].ToString()) == id) return true;
+                }
+                return false;
+            }
+        }
+
+        static void BackHome(Game game)
+        {
+            game.Until(() => LwfHost.Names().Contains("ui") && !LwfHost.Names().Contains("shop") && !LwfHost.Names().Contains("windowBase"), 600);
+        }
+
+        /// <summary>A touch on a card of the showcase (313 wide): its info area if it shows one, else its buy button.</summary>
+        static void TouchCard(Game game, int card)
+        {
+            game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
+            game.Frames(30);
+            // The strip rests at x 7, y 70 of the 1136x640 view; y is counted from the bottom of the screen.
+            UnityEngine.Host.Player.SetTouch(7 + 313 * card, 570, UnityEngine.TouchPhase.Began);
+            game.Frames(1);
+            UnityEngine.Host.Player.SetTouch(7 + 313 * card, 570, UnityEngine.TouchPhase.Ended);
+            game.Frames(1);
+            game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
+        }
+
+        /// <summary>YES in the crystal dialog, once the shop's input block has passed.</summary>
+        static void ConfirmCrystals(Game game)
+        {
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog"), 100);
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 60);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+        }
+
+        [Fact]
+        public void ShieldIsBoughtWithCrystalsAfterTheConfirmation()
+        {
+            Game game = Game.AtHome();
+            long crystal = Data.GetPlayerCrystal();
+            long expire = ServerLong(game, "shield_expire_time");
+            game.Tap("ui", "btnPlusUIShield");
+            TouchCard(game, 0);
+            game.Fire("shop", "ON_SHOW_DETAILWINDOW");
+            game.Tap("shop", "btnBuyDetailView");
+            ConfirmCrystals(game);
+            game.Until(() => ServerLong(game, "shield_expire_time") > expire, 300);
+            Assert.Equal(crystal - 10, Data.GetPlayerCrystal());
+            Assert.Equal(crystal - 10, ServerLong(game, "crystal"));
+            Assert.True(Data.IsShielded());
+            Answer(game, "OkPress");
+            BackHome(game);
+        }
+
+        [Fact]
+        public void LordIsBoughtFromTheShopWithOrbs()
+        {
+            Game game = Game.AtHome();
+            long orb = Data.GetPlayerOrb();
+            game.Tap("ui", "btnShopUIMain");
+            game.Fire("shop", "ON_SHOW_SHOPMAIN");
+            game.Fire("shop", "ON_SHOWbtnLord");
+            game.Press("shop", "_root.windowShop.btnLord.btn");
+            game.Fire("shop", "ON_HIDEbtnLord");
+            game.Fire("shop", "COMPLETE_SHOPMAIN");
+            TouchCard(game, 1);
+            game.Fire("shop", "ON_SHOW_DETAILWINDOW");
+            game.Tap("shop", "btnBuyDetailView");
+            Answer(game, "OkPress");
+            game.Until(() => ServerHasLord(game, 601000), 300);
+            Assert.Equal(orb - 100, Data.GetPlayerOrb());
+            Assert.Equal(orb - 100, ServerLong(game, "orb"));
+            Assert.Equal(Jalsato.Service.Susanoo.Ui.ShopPlayerItem.ItemState.Purchased, Data.GetShopPlayerItemState(601000));
+            game.Tap("lordReleaseDialog", "btnCloseLordReleaseDialog");
+            BackHome(game);
+        }
+
+        [Fact]
+        public void ShortOfCrystalsDecliningTheTopUpBuysNothing()
+        {
+            Game game = Game.AtHome();
+            long crystal = Data.GetPlayerCrystal();
+            long expire = ServerLong(game, "shield_expire_time");
+            game.Tap("ui", "btnPlusUIShield");
+            TouchCard(game, 1);
+            game.Fire("shop", "ON_SHOW_DETAILWINDOW");
+            game.Tap("shop", "btnBuyDetailView");
+            ConfirmCrystals(game);
+            // 250 crystals asked: the dialog offers the crystal shop for the shortfall.
+            Answer(game, "CancelPress");
+            game.Frames(30);
+            Assert.Equal(crystal, Data.GetPlayerCrystal());
+            Assert.Equal(expire, ServerLong(game, "shield_expire_time"));
+            game.Tap("shop", "btnCloseShopMain");
+            BackHome(game);
+        }
+
+        [Fact]
+        public void HomeScreenTakesTheServerCountsAtTheNextFullMinute()
+        {
+            Game game = Game.AtHome();
+            lock (game.Host.Server.State.Lock)
+            {
+                game.Host.Server.State.Player["player"]["mission"]["mission_complete_total"] = 3;
+            }
+            int lord, rune, mission = 0, info, battleLog;
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (mission != 3 && clock.Elapsed.TotalSeconds < 70)
+            {
+                game.Frames(30);
+                Data.GetNewBadgeNum(out lord, out rune, out mission, out info, out battleLog);
+            }
+            lock (game.Host.Server.State.Lock)
+            {
+                game.Host.Server.State.Player["player"]["mission"]["mission_complete_total"] = 0;
+            }
+            Assert.Equal(3, mission);
+        }
+
+        [Fact]
+        public void RuneCaseIsBoughtFromTheRuneListAndRaisesTheCapacity()
+        {
+            Game game = Game.AtHome();
+            int capacity = Data.GetRuneLimitNum(false);
+            long crystal = Data.GetPlayerCrystal();
+            game.Fire("ui", "SHOW_WINDOW_ITEM");
+            game.Tap("runeList", "btnPlusRuneList");
+            TouchCard(game, 0);
+            ConfirmCrystals(game);
+            game.Until(() => ServerLong(game, "rune_expand") == 1, 300);
+            Assert.Equal(capacity + 10, Data.GetRuneLimitNum(false));
+            Assert.Equal(crystal - 20, ServerLong(game, "crystal"));
+            Answer(game, "OkPress");
+            BackHome(game);
+        }
+
+        [Fact]
+        public void CrystalShopShowsTheStoreHistoryAndClosesHome()
+        {
+            Game game = Game.AtHome();
+            game.Tap("ui", "btnPlusUIGem");
+            game.Until(() => game.Logged("[StateMachine:CrystalShop] StateShowcase"), 300);
+            game.Tap("shop", "btnHistoryShop");
+            game.Until(() => LwfHost.Names().Contains("crystalPurchaseLog"), 300);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            game.Until(() => !LwfHost.Names().Contains("crystalPurchaseLog"), 300);
+            game.Tap("shop", "btnCloseShopMain");
+            BackHome(game);
+        }
+    }
+}
