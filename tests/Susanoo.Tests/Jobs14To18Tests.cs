@@ -38,6 +38,14 @@ namespace Susanoo.Tests
             }, maxFrames);
         }
 
+        static void Touch(Game game, float x, float y)
+        {
+            UnityEngine.Host.Player.SetTouch(x, y, UnityEngine.TouchPhase.Began);
+            game.Frames(1);
+            UnityEngine.Host.Player.SetTouch(x, y, UnityEngine.TouchPhase.Ended);
+            game.Frames(1);
+        }
+
         static void OpenBattleLog(Game game)
         {
             game.Fire("ui", "SHOW_WINDOW_BATTLELOG");
@@ -72,7 +80,7 @@ namespace Susanoo.Tests
         }
 
         [Fact]
-        public void NpcBattleOfTheFirstStage()
+        public void NpcBattleOfTheFirstStageStartsAndSurrenderWithoutUnitsGoesHome()
         {
             Game game = Game.AtHome();
             game.Fire("ui", "SHOW_WINDOW_BATTLE");
@@ -80,7 +88,15 @@ namespace Susanoo.Tests
             game.Fire("battleMap", "onHideAreaPoint");
             game.Fire("battleMap", "goArea_mapUnit");
             Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 1u);
-            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattle"), 1500);
+            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattleStarted") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
+            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattle"), 300);
+            game.Tap("battleAfter", "btnSurrenderBattle");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
         }
 
         /// <summary>The starter player (palace level 1: a search costs 50 materia) with other materia.</summary>
