@@ -99,6 +99,20 @@ namespace Susanoo.Tests
             Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
         }
 
+        [Fact]
+        public void ReplayOfTheOffenceLogPlaysAtFourfoldSpeedToItsResult()
+        {
+            Game game = Game.AtHome();
+            OpenBattleLog(game);
+            Send(game, "battleLog", "REPLAY_BattleLogEvent", 1UL);
+            Until(game, () => game.Logged("[StateMachine:Replay] StateStartReplay") && LwfHost.Shown("battleReplay"), 900);
+            Send(game, "battleReplay", "FORWARD_BattleReplayEvent");
+            Send(game, "battleReplay", "FORWARD_BattleReplayEvent");
+            Until(game, () => LwfHost.Shown("battleReplayResult"), 3000);
+            Send(game, "battleReplayResult", "BACK_HOME_BattleReplayResultEvent");
+            Until(game, () => game.Logged("[StateMachine:Replay] StateDone") && AtHome(), 900);
+        }
+
         /// <summary>The starter player (palace level 1: a search costs 50 materia) with other materia.</summary>
         static Data Player(Game game, int materia)
         {
