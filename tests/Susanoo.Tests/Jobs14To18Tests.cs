@@ -113,6 +113,24 @@ namespace Susanoo.Tests
             Until(game, () => game.Logged("[StateMachine:Replay] StateDone") && AtHome(), 900);
         }
 
+        [Fact]
+        public void PvpSearchFindsTheRivalForFiftyMateriaAndGoesHomeBeforeTheBattle()
+        {
+            Game game = Game.AtHome();
+            long materia = AnimalMain.Instance.UserData.GetPlayerMateria();
+            game.Fire("ui", "SHOW_WINDOW_BATTLE");
+            game.Press("battleMap", "_root.mapView.btnPvPBattleMap.btn");
+            if (LwfHost.Events("battleMap").Contains("onPressbtnPvPBattleMap")) {
+                game.Fire("battleMap", "onPressbtnPvPBattleMap");
+            }
+            Until(game, () => LwfHost.Shown("battle") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
+            lock (game.Host.Server.State.Lock) {
+                Assert.Equal(materia - 50, (long)game.Host.Server.State.Player["player"]["materia"]);
+            }
+            game.Tap("battle", "btnBackHomeBattleBefore");
+            Until(game, () => AtHome() && !LwfHost.Shown("battle"), 900);
+        }
+
         /// <summary>The starter player (palace level 1: a search costs 50 materia) with other materia.</summary>
         static Data Player(Game game, int materia)
         {
