@@ -10,7 +10,7 @@ using Player = UnityEngine.Host.Player;
 namespace Susanoo.Tests
 {
     // Job 30: archives through the native stand-in (ARC0 files written here) and the downloader.
-    [Collection("Game")]
+    [Collection("Rules")]
     public class ArchiveTests
     {
         static readonly string Base;
@@ -49,12 +49,7 @@ namespace Susanoo.Tests
 
         static void RunUntil(Func<bool> done)
         {
-            for (int i = 0; i < 600 && !done(); i++)
-            {
-                Player.RunFrame();
-                System.Threading.Thread.Sleep(2);
-            }
-            Assert.True(done());
+            GameFixture.RunUntil(done);
         }
 
         [Fact]
@@ -102,6 +97,23 @@ namespace Susanoo.Tests
             RunUntil(() => results.Count == 2);
             Assert.NotNull(results[big]);
             Assert.Null(results[small]);
+        }
+
+        [Fact]
+        public void OneLoadResultIsDeliveredPerFrame()
+        {
+            var done = new List<Archive>();
+            for (int i = 0; i < 3; i++)
+            {
+                string path = "t/" + Guid.NewGuid().ToString("N") + ".arc";
+                Write(path, Entry("e", "e"));
+                ArchiveLoader.SharedInstance().Load(path, a => done.Add(a));
+            }
+            System.Threading.Thread.Sleep(1000);
+            Player.RunFrame();
+            Assert.Single(done);
+            Player.RunFrame();
+            Assert.Equal(2, done.Count);
         }
 
         static ArchiveDownloader.STATUS Download(string path, string url, string hash, bool overwrite = false)
