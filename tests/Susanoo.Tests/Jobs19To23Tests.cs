@@ -28,6 +28,14 @@ namespace Susanoo.Tests
             game.Press(lwf, button);
         }
 
+        /// <summary>What a list cell or card sends: the event with its data, on the movie that listens for it.</summary>
+        static void Send(Game game, string lwf, params object[] eventWithData)
+        {
+            game.Until(() => LwfHost.Events(lwf).Contains((string)eventWithData[0]), 3000);
+            LwfHost.Find(lwf).Movies().First(m => m.EventNames.Contains((string)eventWithData[0])).DispatchE(eventWithData);
+            game.Frames(1);
+        }
+
         static void CloseWindow(Game game)
         {
             game.Fire("windowBase", "CLOSE_WINDOWBASE");
@@ -62,6 +70,37 @@ namespace Susanoo.Tests
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
             game.Until(() => game.Logged("[StateMachine:Building] StateUnionRanking"), 300);
             CloseWindow(game);
+        }
+    
+        [Fact]
+        public void PublicLobbyOfTheAbyssGateIsJoinedAndLeft()
+        {
+            Game game = Game.AtHome();
+            game.Fire("ui", "SHOW_WINDOW_BATTLE");
+            game.Press("battleMap", "_root.mapView.targetMap.map1.point2.btn");
+            game.Fire("battleMap", "onHideAreaPoint");
+            game.Fire("battleMap", "goArea_mapUnit");
+            Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 2u);
+            // The first visit to the gate explains the co-op battle.
+            game.Tap("tutorial.GamePlay_Tips_4", "btnOKTutorial");
+            game.Tap("lobbySelectDialog", "btnPublicLobbySelect");
+            game.Until(() => LwfHost.Buttons("lobby").Contains("_root.target.lobby.stageInfo.btnReadyLobby.btn"), 300);
+            game.Until(() => game.Host.Server.State.Lobbies.Count == 1, 300);
+            var lobby = game.Host.Server.State.Lobbies.Values.First();
+            Assert.Equal(1, (int)lobby["type"]);
+            Assert.Equal(2, (int)lobby["field_id"]);
+            Assert.Equal((long)Data.GetPlayerId(), (long)lobby["players"][0]["id"]);
+            game.Tap("windowBase", "btnBackWindowBase");
+            game.Until(() => game.Host.Server.State.Lobbies.Count == 0, 300);
+            game.Tap("lobbySelectDialog", "btnCloseLobbySelect");
+            game.Tap("battleMap", "btnCloseBattleMap");
+            // The black fade's timeline ends with onFadeOut.
+            game.Until(() => {
+                if (LwfHost.Events("blackFadeOut").Contains("onFadeOut")) {
+                    LwfHost.Fire("blackFadeOut", "onFadeOut");
+                }
+                return !LwfHost.Shown("battleMap") && LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn");
+            }, 600);
         }
     }
 }
