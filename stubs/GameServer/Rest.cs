@@ -44,6 +44,8 @@ namespace GameServer
 			handlers["battle/player/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_pvp", Json.Get(req, "client_data") ?? req, PlayerId));
 			handlers["tutorial/battle/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", req, PlayerId));
 			handlers["battle/player/replay"] = BattlePlayerReplay;
+			handlers["player/mission/status"] = MissionStatus;
+			handlers["player/mission/get"] = MissionGet;
 			Field.Register(handlers, state);
 		}
 
@@ -195,6 +197,41 @@ namespace GameServer
 			reply["status"] = 0;
 			reply["error"] = 1;
 			reply["message"] = "no battle " + battleId;
+		}
+
+		/// <summary>The player's missions (player.mission.status), only those asked for when ids are given.</summary>
+		void MissionStatus(JsonData request, JsonData reply)
+		{
+			JsonData ids = Json.Get(request, "master_mission_ids");
+			JsonData missions = Json.Get(state.Player["player"]["mission"], "status");
+			JsonData list = Json.Array();
+			for (int i = 0; missions != null && i < missions.Count; i++) {
+				bool asked = ids == null || ids.Count == 0;
+				for (int j = 0; !asked && j < ids.Count; j++) {
+					asked = Json.Long(missions[i], "master_mission_id") == (long)ids[j];
+				}
+				if (asked) {
+					list.Add(Json.Copy(missions[i]));
+				}
+			}
+			reply["mission"] = list;
+		}
+
+		/// <summary>The reward is collected (status 4); count is the cleared missions still to collect (status 2, 3).</summary>
+		void MissionGet(JsonData request, JsonData reply)
+		{
+			JsonData mission = state.Player["player"]["mission"];
+			JsonData missions = Json.Get(mission, "status");
+			int count = 0;
+			for (int i = 0; missions != null && i < missions.Count; i++) {
+				if (Json.Long(missions[i], "master_mission_id") == Json.Long(request, "master_mission_id")) {
+					missions[i]["status"] = 4;
+				}
+				long status = Json.Long(missions[i], "status");
+				count += status == 2 || status == 3 ? 1 : 0;
+			}
+			mission["mission_complete_total"] = count;
+			reply["count"] = count;
 		}
 
 		void PlayerUpdateAll(JsonData request, JsonData reply)

@@ -27,7 +27,7 @@ namespace Jalsato.Ville.LitJson
 		public static implicit operator JsonData(string value) { return new JsonData(new Lit.JsonData(value)); }
 
 		// Numbers convert between the numeric kinds (the parser keeps small numbers as int, large as long).
-		public static explicit operator string(JsonData data) { return data.GetString(); }
+		public static explicit operator string(JsonData data) { return data == null ? null : data.GetString(); }
 		public static explicit operator bool(JsonData data) { return data.GetBoolean(); }
 		public static explicit operator byte(JsonData data) { return (byte)data.GetInt(); }
 		public static explicit operator ushort(JsonData data) { return (ushort)data.GetInt(); }
