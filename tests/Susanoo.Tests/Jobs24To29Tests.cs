@@ -1,0 +1,99 @@
+using System.Linq;
+using LitJson;
+using LWF.Host;
+using Xunit;
+
+namespace Susanoo.Tests
+{
+    // Jobs 24-29: missions, friends and invitations, options and serial code, shared dialogs.
+    [Collection("Play")]
+    public class Jobs24To29Tests
+    {
+        readonly Game game = Game.AtHome();
+
+        /// <summary>An entry of the HUD's expansion menu: open the menu, pick the entry, the menu closes.</summary>
+        void OpenMenu(string button)
+        {
+            game.Frames(20);
+            game.Tap("ui", "btnArrowUIExpand");
+            game.Fire("ui", "onOpen_ExpantionMenu");
+            game.Frames(20);
+            game.Tap("ui", button);
+            game.Fire("ui", "onClose_ExpantionMenu");
+        }
+
+        JsonData Mission(uint id)
+        {
+            JsonData missions = game.Host.Server.State.Player["player"]["mission"]["status"];
+            return Enumerable.Range(0, missions.Count).Select(i => missions[i]).First(m => (int)m["master_mission_id"] == id);
+        }
+
+        [Fact]
+        public void ClearedMissionRewardIsCollectedFromTheCategoryWindow()
+        {
+            OpenMenu("btnMissionUIExpand");
+            game.Tap("missionCategory", "btnReward");
+            game.Tap("rewardGetDialog", "btnOk");
+            game.Until(() => (int)Mission(1)["status"] == 4, 300);
+            Assert.Equal(0, (int)game.Host.Server.State.Player["player"]["mission"]["mission_complete_total"]);
+            game.Until(() => !LwfHost.Shown("rewardGetDialog"), 100);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            game.Until(() => game.Logged("[StateMachine:Mission] StateDone"), 100);
+        }
+
+        [Fact]
+        public void UnknownInvitationCodeIsRefusedAndTheFriendListReturns()
+        {
+            OpenMenu("btnFriendUIExpand");
+            game.Tap("friendList", "btnInviteFriendList");
+            game.Press("inviteCampaign", "_root.inputInviteCampaign.btnTxtInput");
+            UnityEngine.Host.Player.KeyboardText = "zz99yy88";
+            game.Frames(2);
+            game.Tap("inviteCampaign", "btnInputInviteCampaign");
+            game.Until(() => LwfHost.Names().Any(n => n.StartsWith("serialCodeFailed")), 300);
+            Assert.Null(InviteAccepted());
+            game.Tap("serialCodeFailed", "btnOkSerialCodeFailed");
+            game.Tap("inviteCampaign", "btnCloseInviteCampaign");
+            game.Tap("windowBase", "btnCloseWindowBase");
+            game.Until(() => !LwfHost.Shown("friendList"), 100);
+        }
+
+        static string InviteAccepted()
+        {
+            object player = typeof(Jalsato.Service.Susanoo.UserData.Data).GetField("player", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AnimalMain.Instance.UserData);
+            return ((Jalsato.Service.Susanoo.UserData.Player)player).campaign.invite.accepted_invite_code;
+        }
+
+        [Fact]
+        public void SerialCodeIsSentFromTheOptionsAndARefusalReturnsToThem()
+        {
+            OpenMenu("btnOptionUIExpand");
+            game.Tap("optionMain", "btnSerialCodeOption");
+            game.Press("serialCodeInput", "_root.btnInput2SerialCodeInput");
+            UnityEngine.Host.Player.KeyboardText = "ABC123";
+            game.Frames(2);
+            game.Tap("serialCodeInput", "btnSendSerialCodeInput");
+            game.Tap("serialCodeFailed", "btnOkSerialCodeFailed");
+            game.Until(() => !LwfHost.Shown("serialCodeInput"), 100);
+            game.Tap("optionMain", "btnCloseOption");
+            game.Until(() => !LwfHost.Shown("optionMain"), 100);
+        }
+
+        [Fact]
+        public void OnlyOnePopupAtATimeUntilItIsHidden()
+        {
+            int failures = 0;
+            var view = ViewEngine.GetInstance();
+            view.ShowPopup(message: "first", onFailure: () => failures++);
+            view.ShowPopup(message: "second", onFailure: () => failures++);
+            Assert.Equal(1, failures);
+            game.Until(() => LwfHost.Shown("PopupWindow"), 100);
+            view.HidePopup();
+            game.Frames(30);
+            view.ShowPopup(message: "third", onFailure: () => failures++);
+            Assert.Equal(1, failures);
+            view.HidePopup();
+            game.Frames(30);
+        }
+    }
+}
