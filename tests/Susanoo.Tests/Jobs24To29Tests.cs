@@ -36,7 +36,8 @@ namespace Susanoo.Tests
             game.Tap("rewardGetDialog", "btnOk");
             game.Until(() => (int)Mission(1)["status"] == 4, 300);
             Assert.Equal(0, (int)game.Host.Server.State.Player["player"]["mission"]["mission_complete_total"]);
-            game.Until(() => !LwfHost.Shown("rewardGetDialog"), 100);
+            // The refreshed category unblocks the screen; a person's touch waits for it.
+            game.Until(() => !LwfHost.Shown("rewardGetDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             game.Tap("windowBase", "btnCloseWindowBase");
             game.Until(() => game.Logged("[StateMachine:Mission] StateDone"), 100);
         }
