@@ -32,7 +32,7 @@ namespace GameServer
 			}
 			replies = JsonMapper.ToObject(File.ReadAllText(Path.Combine(server.DataDirectory, "replies.json")));
 			handlers["meta/all"] = MetaAll;
-			handlers["master/maintenance"] = (req, rep) => { rep["is_in_maintenance"] = false; rep["message"] = ""; };
+			handlers["master/maintenance"] = (req, rep) => { rep["is_in_maintenance"] = state.Maintenance != null; rep["message"] = state.Maintenance ?? ""; };
 			handlers["master/all"] = MasterAll;
 			handlers["player/field/all"] = (req, rep) => PlayerData(rep, state.Player, "building");
 			handlers["player/field/get"] = PlayerFieldGet;
@@ -47,6 +47,7 @@ namespace GameServer
 			handlers["player/mission/status"] = MissionStatus;
 			handlers["player/mission/get"] = MissionGet;
 			Field.Register(handlers, state);
+			Social.Register(handlers, state);
 		}
 
 		/// <summary>The signed-in player's id.</summary>
@@ -69,6 +70,12 @@ namespace GameServer
 				reply["status"] = 0;
 				reply["error"] = 1;
 				reply["message"] = "unknown endpoint " + endpoint;
+				return reply;
+			}
+			string maintenance = state.Maintenance;
+			if (maintenance != null && endpoint != "master/maintenance") {
+				reply["status"] = 2;
+				reply["message"] = maintenance;
 				return reply;
 			}
 			JsonData fields = Json.Get(replies, endpoint);
@@ -107,7 +114,9 @@ namespace GameServer
 			meta["master"] = masters;
 			meta["client"] = Json.Array();
 			reply["meta"] = meta;
-			reply["www"] = Url(server.Url + "rest");
+			if (!state.RefuseClient) {
+				reply["www"] = Url(server.Url + "rest");
+			}
 			reply["cdn"] = Url(server.Url + "cdn");
 			JsonData rts = Json.Object();
 			rts["host"] = "127.0.0.1";
@@ -155,6 +164,9 @@ namespace GameServer
 			if (Json.Get(conf, "review") == null) {
 				conf["review"] = false;
 			}
+			if (Json.Get(conf, "current_season") == null) {
+				conf["current_season"] = Social.Season();
+			}
 			reply["conf"] = conf;
 		}
 
@@ -170,9 +182,12 @@ namespace GameServer
 			PlayerData(reply, player, "visit");
 		}
 
+		/// <summary>Length of a logged battle: 180 s at the engine's 30 frames a second.</summary>
+		const int ReplayFrames = 180 * 30;
+
 		/// <summary>
-		/// A battle of the player's log: init_data (the set-up, its map also as
-		/// static_field_object) and an empty trace of recorded updates.
+		/// A battle of the player's log: init_data (the set-up of the battle) and trace, the
+		/// recorded real-time updates (objects with frame and the entries in frames).
 		/// </summary>
 		void BattlePlayerReplay(JsonData request, JsonData reply)
 		{
@@ -187,10 +202,17 @@ namespace GameServer
 					bool offense = side == "offense";
 					JsonData attacker = offense ? state.Player : enemy;
 					JsonData init = RtsCommands.BattleSetup(state, Json.Str(log[i], "mode"), attacker, Json.ULong(attacker["player"], "player_id"), offense ? enemy : state.Player, 0);
-					init["map"]["static_field_object"] = Json.Copy(init["map"]["objects"]);
+					init["battle_id"] = battleId;
+					init["conf"]["battle_id"] = battleId;
 					reply["battle_id"] = battleId;
 					reply["init_data"] = init;
+					// The log keeps no recording: one update at the battle's last frame, without entries.
+					JsonData end = Json.Object();
+					end["frame"] = ReplayFrames;
+					end["last_app_frame"] = ReplayFrames;
+					end["frames"] = Json.Array();
 					reply["trace"] = Json.Array();
+					reply["trace"].Add(end);
 					return;
 				}
 			}
