@@ -11,8 +11,9 @@ namespace GameServer
 	/// <summary>
 	/// Reads the data folder: master_2.json and master_3.json (tables of master categories 2
 	/// and 3), assets.txt (one archive path a line, the rows of master_asset, category 4, with
-	/// the CDN's mesh archives), player.json (the signed-in player), players/*.json (other
-	/// players to visit and fight) and MapEngine/ (the client's mesh tables, for the CDN).
+	/// the CDN's mesh archives and the icons of the master's field objects and leagues),
+	/// player.json (the signed-in player), players/*.json (other players to visit and fight) and
+	/// MapEngine/ (the client's mesh tables, for the CDN).
 	/// Commands change the players here; nothing is written back to the files.
 	/// </summary>
 	public class GameState
@@ -26,14 +27,13 @@ namespace GameServer
 			SessionToken = Guid.NewGuid().ToString("N");
 			masters[2] = File.ReadAllText(Path.Combine(directory, "master_2.json"));
 			masters[3] = File.ReadAllText(Path.Combine(directory, "master_3.json"));
-			List<string> names = new List<string>();
-			JsonData fieldObjects = MasterTable(2, "master_field_object");
-			for (int i = 0; fieldObjects != null && i < fieldObjects.Count; i++) {
-				names.Add(Json.Str(fieldObjects[i], "name_lwf"));
-			}
+			List<string> names = Names(2, "master_field_object");
 			Cdn = new Cdn(directory, names);
 			List<string> assets = new List<string>(File.ReadAllLines(Path.Combine(directory, "assets.txt")));
 			assets.AddRange(Cdn.MeshArchives);
+			assets.AddRange(Icons(names, FieldObjectIcons));
+			assets.AddRange(Icons(Names(3, "master_personal_league"), LeagueIcons));
+			assets.AddRange(Icons(Names(3, "master_union_league"), UnionLeagueIcons));
 			masters[4] = AssetMaster(Cdn, assets);
 			foreach (KeyValuePair<int, string> master in masters) {
 				versions[master.Key] = Hash(Encoding.UTF8.GetBytes(master.Value)).Substring(0, 8);
@@ -76,6 +76,30 @@ namespace GameServer
 				return Player;
 			}
 			return Others.Find(p => Json.ULong(p["player"], "player_id") == playerId);
+		}
+
+		// The screens load an icon as the UI archive "ui/<kind>.<name_lwf>".
+		static readonly string[] FieldObjectIcons = { "icon", "icon_s", "icon_all", "icon_big", "icon_all_shade", "icon_big_shade" };
+		static readonly string[] LeagueIcons = { "iconLeague_s", "iconLeague_m", "iconLeague_l", "iconLeague_xl" };
+		static readonly string[] UnionLeagueIcons = { "iconUnionLeague_m", "iconUnionLeague_l", "iconUnionLeague_xl" };
+
+		List<string> Names(int category, string table)
+		{
+			List<string> names = new List<string>();
+			JsonData rows = MasterTable(category, table);
+			for (int i = 0; rows != null && i < rows.Count; i++) {
+				names.Add(Json.Str(rows[i], "name_lwf"));
+			}
+			return names;
+		}
+
+		static IEnumerable<string> Icons(List<string> names, string[] kinds)
+		{
+			foreach (string kind in kinds) {
+				foreach (string name in names) {
+					yield return "ui/" + kind + "." + name;
+				}
+			}
 		}
 
 		public static string Hash(byte[] bytes)
