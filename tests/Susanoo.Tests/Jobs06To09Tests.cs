@@ -64,6 +64,7 @@ namespace Susanoo.Tests
             Data data = AnimalMain.Instance.UserData;
             long materia = data.GetPlayerMateria();
             TapObject(game, 4);
+            game.Until(() => data.GetPlayerMateria() != materia, 100);
             // The mine is full (stored since long ago): capacity 500 (master_field_resource_level 11).
             Assert.Equal(materia + 500, data.GetPlayerMateria());
             Assert.Equal(materia + 500, (long)game.Host.Server.State.Player["player"]["materia"]);
