@@ -131,6 +131,21 @@ namespace Susanoo.Tests
             Until(game, () => AtHome() && !LwfHost.Shown("battle"), 900);
         }
 
+        [Fact]
+        public void RevengeFromTheDefenceLogIsFree()
+        {
+            Game game = Game.AtHome();
+            long materia = AnimalMain.Instance.UserData.GetPlayerMateria();
+            OpenBattleLog(game);
+            Send(game, "battleLog", "REVENGE_BattleLogEvent", 2002UL, 2UL);
+            Until(game, () => LwfHost.Shown("battle") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
+            lock (game.Host.Server.State.Lock) {
+                Assert.Equal(materia, (long)game.Host.Server.State.Player["player"]["materia"]);
+            }
+            game.Tap("battle", "btnBackHomeBattleBefore");
+            Until(game, () => AtHome() && !LwfHost.Shown("battle"), 900);
+        }
+
         /// <summary>The starter player (palace level 1: a search costs 50 materia) with other materia.</summary>
         static Data Player(Game game, int materia)
         {
