@@ -46,7 +46,33 @@ namespace GameServer
 				rep["ranking"] = ranking;
 				rep["ranking_count"] = ranking.Count;
 			};
+			handlers["union/member/list"] = (req, rep) => {
+				JsonData members = Json.Array();
+				foreach (JsonData p in Players(state).Where(p => Json.ULong(p["player"], "union_id") == Json.ULong(req, "union_id"))) {
+					JsonData member = Json.Object();
+					member["name"] = Json.Str(p["player"], "player_name");
+					member["player_id"] = (long)Json.ULong(p["player"], "player_id");
+					member["level"] = 1;
+					member["status"] = 0;
+					member["role"] = members.Count == 0 ? Leader : Member;
+					member["trophy"] = Json.Long(p["player"], "trophy");
+					member["league_id"] = 1;
+					members.Add(member);
+				}
+				rep["members"] = members;
+			};
+			handlers["union/chat/add"] = (req, rep) => {
+				JsonData record = Json.Object();
+				record["union_id"] = (long)Json.ULong(state.Player["player"], "union_id");
+				record["player_id"] = (long)Json.ULong(state.Player["player"], "player_id");
+				record["comment"] = Json.Str(req, "comment");
+				state.UnionChat.Add(record);
+				rep["union_id"] = record["union_id"];
+			};
 		}
+
+		// Union.Member.Role
+		const int Leader = 2, Member = 0;
 
 		/// <summary>The union league season: active, a day old, a week to go (the client reads "mitme").</summary>
 		public static JsonData Season()
@@ -84,8 +110,8 @@ namespace GameServer
 			JsonData union = Json.Object();
 			ulong unionId = Json.ULong(player, "union_id");
 			union["id"] = (long)unionId;
-			union["master_field_object_id"] = 0;
-			union["name"] = "";
+			union["master_field_object_id"] = unionId == 0 ? 0 : 1;
+			union["name"] = unionId == 0 ? "" : "Union " + unionId;
 			row["union"] = union;
 			return row;
 		}
