@@ -96,5 +96,49 @@ namespace Susanoo.Tests
             view.HidePopup();
             game.Frames(30);
         }
+
+        /// <summary>The server's player gets the given tutorial state and the game starts again to the title and past it.</summary>
+        void RestartWithTutorial(int scene, bool cleared, System.Func<bool> started)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                JsonData tutorial = game.Host.Server.State.Player["player"]["tutorial"];
+                tutorial["scene_id"] = scene;
+                tutorial["cleared"] = cleared;
+            }
+            AnimalMain.Instance.Restart();
+            game.Frames(5);
+            game.Until(() => LwfHost.Buttons("title").Contains("_root.btn"), 3000);
+            game.Press("title", "_root.btn");
+            game.Fire("title", "gameStartTitle");
+            game.Until(started, 3000);
+        }
+
+        [Fact(Skip = "after AnimalMain.Restart the title stays hidden: ViewEngine keeps the view tutorial.GamePlay_Tips_3 reserved and never loaded, so showViewIfLoaded never shows (S/ViewEngine.cs:1224); cause not found yet")]
+        public void NewPlayerTutorialPlaysTheOpeningAndStartsTheFirstScriptedBattle()
+        {
+            RestartWithTutorial(0, false, () => LwfHost.Events("opening_1").Contains("onCompleteOpening_1"));
+            try
+            {
+                game.Fire("opening_1", "onCompleteOpening_1");
+                game.Until(() => (int)game.Host.Server.State.Player["player"]["tutorial"]["scene_id"] >= 1, 300);
+                // The first battle opens with a conversation, then a tip, then an arrow where to deploy.
+                game.Until(() => LwfHost.Shown("tutorialConversation"), 600);
+                game.Until(() =>
+                {
+                    LwfHost.Press("tutorialConversation", "_root.btn");
+                    return LwfHost.Shown("tutorial.Battle_Tips_1");
+                }, 600);
+                Assert.True(Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy);
+                game.Tap("tutorial.Battle_Tips_1", "btnOKTutorial");
+                game.Until(() => LwfHost.Shown("arrow"), 300);
+                Assert.True(game.Logged("[StateMachine:Battle] StateWaitBattle"));
+            }
+            finally
+            {
+                RestartWithTutorial(7, true, () => LwfHost.Shown("ui") && !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy);
+                game.Frames(30);
+            }
+        }
     }
 }
