@@ -25,8 +25,6 @@ namespace UnityPlayer
             // worker and the main thread at the first archive load); the player runs it first.
             new Regex("^(.*):(\\d+)(\\.[a-z]+)$", RegexOptions.IgnoreCase).Match(string.Empty);
             string assets = FindAssets();
-            // A fresh player: the scene loads at the first frame even if frames ran before (tests).
-            UnityEngine.Host.Player.Reset();
             Directory.CreateDirectory(persistentDataPath);
             UnityEngine.Host.Player.PersistentDataPath = persistentDataPath;
             UnityEngine.Host.Player.StreamingAssetsPath = Path.Combine(assets, "StreamingAssets");
