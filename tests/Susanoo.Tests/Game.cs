@@ -9,7 +9,7 @@ using Xunit;
 using Xunit.Abstractions;
 
 // The game runs on the Unity stand-in's static scene: one game per test process, one test at a time,
-// and the tests that play it (collection "Play") after those that call the program's parts directly.
+// and the tests that play it (collections "Play NN", in that order) after those that call the program's parts directly.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 [assembly: TestCollectionOrderer("Susanoo.Tests.PlayLast", "Susanoo.Tests")]
 
@@ -19,7 +19,7 @@ namespace Susanoo.Tests
     {
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
         {
-            return testCollections.OrderBy(c => c.DisplayName == "Play" ? 1 : 0);
+            return testCollections.OrderBy(c => c.DisplayName.StartsWith("Play ") ? c.DisplayName : "");
         }
     }
 
@@ -48,6 +48,9 @@ namespace Susanoo.Tests
                 current = new Game();
                 current.Start();
             }
+            // The test before may have left a window closing: wait for the home screen's state and input.
+            current.Until(() => current.log.Last("[StateMachine:Building] ") == "[StateMachine:Building] StateWait"
+                && !ViewEngine.GetInstance().IsInteractionBlocked, 600);
             return current;
         }
 
@@ -135,6 +138,14 @@ namespace Susanoo.Tests
                 lock (lines)
                 {
                     return lines.Contains(line);
+                }
+            }
+
+            public string Last(string prefix)
+            {
+                lock (lines)
+                {
+                    return lines.LastOrDefault(l => l.StartsWith(prefix));
                 }
             }
 

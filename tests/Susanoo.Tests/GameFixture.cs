@@ -192,7 +192,7 @@ namespace Susanoo.Tests
     }
 
     // The rule tests share one process with the game that Game.cs starts once; they run before the tests
-    // that play it (collection "Play").
+    // that play it (collections "Play NN").
     [CollectionDefinition("Rules")]
     public class RulesCollection : ICollectionFixture<GameFixture>
     {

@@ -11,6 +11,7 @@ namespace Susanoo.Tests
 {
     // Jobs 1-4: error dialog and restart, first-run rules, start-up gates, master and asset update.
     // Each test restarts the game and brings it back to the home screen.
+    [Collection("Play 90")]
     public class Jobs01To04Tests
     {
         const string Home = "[StateMachine:Building] StateWait";

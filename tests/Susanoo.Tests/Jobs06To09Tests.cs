@@ -11,6 +11,7 @@ using Xunit;
 namespace Susanoo.Tests
 {
     // Jobs 6-9: build from the shop, the building menu, moving/removing/collecting on the map, soldiers.
+    [Collection("Play 20")]
     public class Jobs06To09Tests
     {
         const uint TrainingCentre = 106000;

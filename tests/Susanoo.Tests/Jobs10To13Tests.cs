@@ -5,6 +5,7 @@ using Xunit;
 namespace Susanoo.Tests
 {
     // Jobs 5, 11-13: home screen refresh, runes, shop, crystals, driven from the home screen's HUD.
+    [Collection("Play 10")]
     public class Jobs10To13Tests
     {
         static Jalsato.Service.Susanoo.UserData.Data Data { get { return AnimalMain.Instance.UserData; } }

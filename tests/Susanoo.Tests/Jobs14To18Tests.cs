@@ -8,6 +8,7 @@ using Xunit;
 namespace Susanoo.Tests
 {
     // Jobs 14-18: world map, battles, battle log, replay, visit.
+    [Collection("Play 05")]
     public class Jobs14To18Tests
     {
         /// <summary>What a list cell of a screen sends: the event with its data, on the movie that listens for it.</summary>

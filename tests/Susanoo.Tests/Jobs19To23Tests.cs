@@ -9,6 +9,7 @@ using UserDataData = Jalsato.Service.Susanoo.UserData.Data;
 namespace Susanoo.Tests
 {
     // Jobs 19-23: multiplayer lobby, union, union chat and reinforcements, ranking, info window.
+    [Collection("Play 40")]
     public class Jobs19To23Tests
     {
         static UserDataData Data { get { return AnimalMain.Instance.UserData; } }

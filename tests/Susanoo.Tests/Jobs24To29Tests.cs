@@ -6,7 +6,7 @@ using Xunit;
 namespace Susanoo.Tests
 {
     // Jobs 24-29: missions, friends and invitations, options and serial code, shared dialogs.
-    [Collection("Play")]
+    [Collection("Play 30")]
     public class Jobs24To29Tests
     {
         readonly Game game = Game.AtHome();

@@ -5,7 +5,7 @@ namespace Susanoo.Tests
 {
     // Jobs 1-5: first start through install, terms, title, login, meta, real-time login, master
     // data, assets and player data to the playable home screen.
-    [Collection("Play")]
+    [Collection("Play 00")]
     public class StartTests
     {
         [Fact]
