@@ -40,6 +40,12 @@ namespace Susanoo.Tests
             Host = new Host(data, null);
         }
 
+        /// <summary>The game of the test process, wherever it is.</summary>
+        public static Game Current
+        {
+            get { return current; }
+        }
+
         /// <summary>The game at its home screen, started once per test process.</summary>
         public static Game AtHome()
         {
@@ -61,7 +67,7 @@ namespace Susanoo.Tests
             Until(() => LwfHost.Buttons("title").Contains("_root.btn"), 3000);
             Assert.True(LwfHost.Press("title", "_root.btn"));
             Assert.True(LwfHost.Fire("title", "gameStartTitle"));
-            Until(() => log.Has("[StateMachine:Building] StateWait"), 3000);
+            Until(() => log.Has("[StateMachine:Building] StateWait", 0), 3000);
         }
 
         /// <summary>A SubButton press: the press, then the event the press animation ends with.</summary>
@@ -102,7 +108,18 @@ namespace Susanoo.Tests
 
         public bool Logged(string line)
         {
-            return log.Has(line);
+            return log.Has(line, 0);
+        }
+
+        /// <summary>A mark in what the program printed, for LoggedSince.</summary>
+        public int LogMark()
+        {
+            return log.Count;
+        }
+
+        public bool LoggedSince(int mark, string line)
+        {
+            return log.Has(line, mark);
         }
 
         public void Dispose()
@@ -133,11 +150,16 @@ namespace Susanoo.Tests
                 }
             }
 
-            public bool Has(string line)
+            public int Count
+            {
+                get { lock (lines) { return lines.Count; } }
+            }
+
+            public bool Has(string line, int from)
             {
                 lock (lines)
                 {
-                    return lines.Contains(line);
+                    return lines.IndexOf(line, from) >= 0;
                 }
             }
 

@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
 using LWF.Host;
 using UnityEngine;
 using Xunit;
@@ -276,65 +274,25 @@ namespace Susanoo.Tests
         }
 
         /// <summary>Lines the program prints from the moment of Mark on.</summary>
-        sealed class Lines : TextWriter
+        sealed class Lines
         {
-            static Lines current;
-            readonly TextWriter inner;
-            readonly List<string> lines = new List<string>();
-            readonly StringBuilder partial = new StringBuilder();
+            readonly Game game;
+            readonly int mark;
 
-            Lines(TextWriter inner)
+            Lines(Game game)
             {
-                this.inner = inner;
+                this.game = game;
+                mark = game.LogMark();
             }
 
             public static Lines Mark()
             {
-                if (current == null)
-                {
-                    current = new Lines(Console.Out);
-                    Console.SetOut(current);
-                }
-                lock (current.lines)
-                {
-                    current.lines.Clear();
-                }
-                return current;
-            }
-
-            public override Encoding Encoding { get { return Encoding.UTF8; } }
-
-            public override void Write(char value)
-            {
-                inner.Write(value);
-                lock (lines)
-                {
-                    if (value == '\n')
-                    {
-                        lines.Add(partial.ToString());
-                        partial.Clear();
-                    }
-                    else if (value != '\r')
-                    {
-                        partial.Append(value);
-                    }
-                }
+                return new Lines(Game.Current);
             }
 
             public bool Has(string line)
             {
-                lock (lines)
-                {
-                    return lines.Contains(line);
-                }
-            }
-
-            public string Tail()
-            {
-                lock (lines)
-                {
-                    return string.Join("\n", lines.Skip(Math.Max(0, lines.Count - 40)));
-                }
+                return game.LoggedSince(mark, line);
             }
         }
     }
