@@ -147,14 +147,14 @@ namespace LWF
 
 		public void Unfreeze(int count = 1) { mUnfrozenSteps = Math.Max(count, 1); }
 
-		/// <summary>The pointer moves: the button under it (by its hit area) gets the focus.</summary>
+		/// <summary>The pointer moves: the button under it (by its hit area) that a touch would run handlers of gets the focus; the blank art gives no stacking order that would let another one cover it.</summary>
 		public Button InputPoint(int x, int y)
 		{
 			pointX = x;
 			pointY = y;
 			focus = null;
 			if (!interactive) { return null; }
-			foreach (var b in Buttons()) { if (b.CheckHit(x, y)) { focus = b; } }
+			foreach (var b in Buttons()) { if (b.HasHandlers && b.CheckHit(x, y)) { focus = b; } }
 			return focus;
 		}
 

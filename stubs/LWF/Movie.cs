@@ -389,7 +389,8 @@ namespace LWF
 
 	public class Button : Object
 	{
-		public float width, height, hitX, hitY;
+		/// <summary>A blank button's hit area is a unit square at its origin: the movies it sits in, scaled by the callers, give it its size.</summary>
+		public float width = 1, height = 1, hitX, hitY;
 		private readonly Dictionary<string, List<Action>> mEH = new Dictionary<string, List<Action>>();
 
 		public Button(LWF lwf, Movie parent, string name)

@@ -44,7 +44,7 @@ namespace Susanoo.Tests
             UnityEngine.Host.Player.SetTouch(x, y, UnityEngine.TouchPhase.Began);
             game.Frames(1);
             UnityEngine.Host.Player.SetTouch(x, y, UnityEngine.TouchPhase.Ended);
-            game.Frames(1);
+            game.Frames(2);
         }
 
         static void OpenBattleLog(Game game)
@@ -84,12 +84,7 @@ namespace Susanoo.Tests
         public void NpcBattleOfTheFirstStageStartsAndSurrenderWithoutUnitsGoesHome()
         {
             Game game = Game.AtHome();
-            game.Fire("ui", "SHOW_WINDOW_BATTLE");
-            game.Press("battleMap", "_root.mapView.targetMap.map1.point1.btn");
-            game.Fire("battleMap", "onHideAreaPoint");
-            game.Fire("battleMap", "goArea_mapUnit");
-            Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 1u);
-            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattleStarted") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
+            EnterFirstStage(game);
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
@@ -97,6 +92,63 @@ namespace Susanoo.Tests
             game.Tap("battleAfter", "btnSurrenderBattle");
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
+            Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
+        }
+
+        /// <summary>A touch on the screen point that the Interaction maps to the point (x, y) of that LWF.</summary>
+        static void TouchLwf(Game game, string lwf, float x, float y)
+        {
+            LWFObject o = LWFObject.lwfObjects[LwfHost.Find(lwf)];
+            UnityEngine.Camera camera = UnityEngine.GameObject.Find("LWFCamera").camera;
+            System.Func<float, float, UnityEngine.Vector3> toLwf = (sx, sy) => o.transform.worldToLocalMatrix.MultiplyPoint(camera.ScreenToWorldPoint(new UnityEngine.Vector3(sx, sy, 0)));
+            UnityEngine.Vector3 origin = toLwf(0, 0), unit = toLwf(1, 1) - origin;
+            Touch(game, (x - origin.x) / unit.x, (-y - origin.y) / unit.y);
+        }
+
+        /// <summary>Touches the middle of the hit area of a button of the unit selector: the i-th unit (lords first).</summary>
+        static void SelectUnit(Game game, int i)
+        {
+            LWF.Button b = LwfHost.Find("battleCharaSelector").Buttons().First(k => k.GetFullName().EndsWith(".btnChara" + i + ".btnMc.btn"));
+            LWF.Point p = b.parent.LocalToGlobal(new LWF.Point(b.hitX + b.width / 2, b.hitY + b.height / 2));
+            TouchLwf(game, "battleCharaSelector", p.x, p.y);
+        }
+
+        /// <summary>Closes the game-play tips the home screen opened (they show over the next screen too, in its middle).</summary>
+        static void CloseTips(Game game)
+        {
+            foreach (string tip in LwfHost.Names().Where(n => n.StartsWith("tutorial.") && LwfHost.Shown(n)).ToList()) {
+                game.Tap(tip, "btnCloseTutorial");
+            }
+        }
+
+        static void EnterFirstStage(Game game)
+        {
+            game.Fire("ui", "SHOW_WINDOW_BATTLE");
+            game.Press("battleMap", "_root.mapView.targetMap.map1.point1.btn");
+            game.Fire("battleMap", "onHideAreaPoint");
+            game.Fire("battleMap", "goArea_mapUnit");
+            Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 1u);
+            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattleStarted") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
+            CloseTips(game);
+        }
+
+        [Fact]
+        public void NpcBattleDeploysASelectedUnitByTouchAndShowsItsResultThenGoesHome()
+        {
+            Game game = Game.AtHome();
+            EnterFirstStage(game);
+            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattle"), 300);
+            SelectUnit(game, 1);
+            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Frames(30);
+            game.Tap("battleAfter", "btnSurrenderBattle");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            Until(game, () => LwfHost.Shown("battleResultMain"), 900);
+            game.Tap("battleResultMain", "btnBackHomeBattleResult");
             Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
         }
 
