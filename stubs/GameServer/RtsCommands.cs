@@ -42,6 +42,9 @@ namespace GameServer
 					Field.StoreResources(state.Player, request);
 					return BattleInit(state, group == 1001 ? "battle_npc" : "battle_pvp", request, playerId);
 				}
+				if (code == 2) {
+					SpendUnits(state.Player, request, playerId);
+				}
 				if (code == 3) {
 					reply["code"] = 0;
 					reply["battle_id"] = (long)(state.NextId - 1);
@@ -182,6 +185,29 @@ namespace GameServer
 			}
 			map["static_field_object"] = objects;
 			return map;
+		}
+
+		/// <summary>
+		/// The soldiers the player puts in a battle (update entries [frame, event, 1 (add object),
+		/// player, team, master id, level, position]) leave the player's army.
+		/// </summary>
+		static void SpendUnits(JsonData player, JsonData request, ulong playerId)
+		{
+			JsonData frames = Json.Get(request, "frames");
+			JsonData units = Json.Get(player["player"], "player_unit");
+			for (int i = 0; frames != null && units != null && i < frames.Count; i++) {
+				JsonData e = frames[i];
+				if (!e.IsArray || e.Count < 7 || e[2].ToString() != "1" || e[3].ToString() != playerId.ToString()) {
+					continue;
+				}
+				for (int j = 0; j < units.Count; j++) {
+					long quantity = Json.Long(units[j], "quantity");
+					if (Json.Long(units[j], "master_field_object_id").ToString() == e[5].ToString() && quantity > 0) {
+						units[j]["quantity"] = quantity - 1;
+						break;
+					}
+				}
+			}
 		}
 
 		const int OffenseCostLimit = 100;

@@ -132,10 +132,20 @@ namespace Susanoo.Tests
             CloseTips(game);
         }
 
+        static long Soldiers(Game game, long masterId)
+        {
+            lock (game.Host.Server.State.Lock) {
+                JsonData units = game.Host.Server.State.Player["player"]["player_unit"];
+                return Enumerable.Range(0, units.Count).Where(i => (long)units[i]["master_field_object_id"] == masterId).Sum(i => (long)units[i]["quantity"]);
+            }
+        }
+
         [Fact]
         public void NpcBattleDeploysASelectedUnitByTouchAndShowsItsResultThenGoesHome()
         {
             Game game = Game.AtHome();
+            long fighters = Soldiers(game, 500000);
+            Data before = AnimalMain.Instance.UserData;
             EnterFirstStage(game);
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Fire("PopupWindow", "OkPress");
@@ -148,8 +158,14 @@ namespace Susanoo.Tests
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
             Until(game, () => LwfHost.Shown("battleResultMain"), 900);
+            Assert.Equal(fighters - 1, Soldiers(game, 500000));
+            Assert.Contains("lose", LwfHost.Labels("battleResultMain").Select(l => l.Value));
             game.Tap("battleResultMain", "btnBackHomeBattleResult");
             Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
+            Assert.NotSame(before, AnimalMain.Instance.UserData);
+            lock (game.Host.Server.State.Lock) {
+                Assert.Equal((long)game.Host.Server.State.Player["player"]["materia"], AnimalMain.Instance.UserData.GetPlayerMateria());
+            }
         }
 
         [Fact]
