@@ -40,6 +40,10 @@ namespace GameServer
 			case 1002:
 				if (code == 1) {
 					Field.StoreResources(state.Player, request);
+					if (group == 1002) {
+						// The attacker gives up the shield (the client asks before a PvP battle or a revenge).
+						state.Player["player"]["shield_expire_time"] = 0;
+					}
 					return BattleInit(state, group == 1001 ? "battle_npc" : "battle_pvp", request, playerId);
 				}
 				if (code == 2) {

@@ -205,14 +205,21 @@ namespace Susanoo.Tests
         {
             Game game = Game.AtHome();
             long materia = AnimalMain.Instance.UserData.GetPlayerMateria();
+            bool shielded = AnimalMain.Instance.UserData.IsShielded();
             OpenBattleLog(game);
             Send(game, "battleLog", "REVENGE_BattleLogEvent", 2002UL, 2UL);
+            if (shielded) {
+                // The player agrees to lose the shield.
+                game.Fire("PopupWindow", "OkPress");
+                game.Fire("PopupWindow", "Done");
+            }
             Until(game, () => LwfHost.Shown("battle") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
             lock (game.Host.Server.State.Lock) {
                 Assert.Equal(materia, (long)game.Host.Server.State.Player["player"]["materia"]);
             }
             game.Tap("battle", "btnBackHomeBattleBefore");
             Until(game, () => AtHome() && !LwfHost.Shown("battle"), 900);
+            Assert.False(AnimalMain.Instance.UserData.IsShielded());
         }
 
         /// <summary>The starter player (palace level 1: a search costs 50 materia) with other materia.</summary>
