@@ -140,13 +140,9 @@ namespace Susanoo.Tests
             }
         }
 
-        [Fact]
-        public void NpcBattleDeploysASelectedUnitByTouchAndShowsItsResultThenGoesHome()
+        /// <summary>A touch on the field starts the battle; the fighter (after the lord) is put in its middle, then the player gives up: the result shows.</summary>
+        static void DeployAFighterAndSurrender(Game game)
         {
-            Game game = Game.AtHome();
-            long fighters = Soldiers(game, 500000);
-            Data before = AnimalMain.Instance.UserData;
-            EnterFirstStage(game);
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
@@ -158,6 +154,16 @@ namespace Susanoo.Tests
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
             Until(game, () => LwfHost.Shown("battleResultMain"), 900);
+        }
+
+        [Fact]
+        public void NpcBattleDeploysASelectedUnitByTouchAndShowsItsResultThenGoesHome()
+        {
+            Game game = Game.AtHome();
+            long fighters = Soldiers(game, 500000);
+            Data before = AnimalMain.Instance.UserData;
+            EnterFirstStage(game);
+            DeployAFighterAndSurrender(game);
             Assert.Equal(fighters - 1, Soldiers(game, 500000));
             Assert.Contains("lose", LwfHost.Labels("battleResultMain").Select(l => l.Value));
             game.Tap("battleResultMain", "btnBackHomeBattleResult");
@@ -183,10 +189,11 @@ namespace Susanoo.Tests
         }
 
         [Fact]
-        public void PvpSearchFindsTheRivalForFiftyMateriaAndGoesHomeBeforeTheBattle()
+        public void PvpSearchFindsTheRivalForFiftyMateriaAndItsBattleEndsInTheResult()
         {
             Game game = Game.AtHome();
             long materia = AnimalMain.Instance.UserData.GetPlayerMateria();
+            long fighters = Soldiers(game, 500000);
             game.Fire("ui", "SHOW_WINDOW_BATTLE");
             game.Press("battleMap", "_root.mapView.btnPvPBattleMap.btn");
             if (LwfHost.Events("battleMap").Contains("onPressbtnPvPBattleMap")) {
@@ -196,8 +203,12 @@ namespace Susanoo.Tests
             lock (game.Host.Server.State.Lock) {
                 Assert.Equal(materia - 50, (long)game.Host.Server.State.Player["player"]["materia"]);
             }
-            game.Tap("battle", "btnBackHomeBattleBefore");
-            Until(game, () => AtHome() && !LwfHost.Shown("battle"), 900);
+            CloseTips(game);
+            DeployAFighterAndSurrender(game);
+            Assert.Equal(fighters - 1, Soldiers(game, 500000));
+            game.Tap("battleResultMain", "btnBackHomeBattleResult");
+            Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
+            Assert.Equal(materia - 50, AnimalMain.Instance.UserData.GetPlayerMateria());
         }
 
         [Fact]
