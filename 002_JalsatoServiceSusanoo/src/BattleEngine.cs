@@ -197,7 +197,9 @@ namespace Jalsato.Service.Susanoo
 			if (rts == null) {
 				return;
 			}
-			uint state = (uint)(quitted ? Status.State.FinishedUserQuitted : status.state);
+			// The time limit kept here ends the battle while the plugin may still report it running.
+			Status.State ended = status.state == Status.State.InBattle && started && Frame >= endFrame ? Status.State.FinishedTimerExpired : status.state;
+			uint state = (uint)(quitted ? Status.State.FinishedUserQuitted : ended);
 			if (info.IsMultiBattle()) {
 				rts.MultiEnd(Frame, state);
 			} else if (info.IsPvpBattle()) {
