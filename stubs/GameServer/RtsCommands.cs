@@ -60,6 +60,9 @@ namespace GameServer
 					push(1004, 10, WaitTime());
 					return reply;
 				}
+				if (code == 2) {
+					SpendUnits(state.Player, request, playerId);
+				}
 				if (code == 2 && Json.Get(request, "frames") != null && request["frames"].Count > 0) {
 					// The players' frame entries are relayed to the lobby (here: the sender) as 1004/5.
 					JsonData updated = Reply();
@@ -192,7 +195,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// The soldiers the player puts in a battle (update entries [frame, event, 1 (add object),
+		/// The soldiers the player puts in a battle, solo or multi (update entries [frame, event, 1 (add object),
 		/// player, team, master id, level, position]) leave the player's army.
 		/// </summary>
 		static void SpendUnits(JsonData player, JsonData request, ulong playerId)
