@@ -10,12 +10,29 @@ namespace LWF
 		public Movie parent;
 		public string name;
 		protected bool unloaded;
+		/// <summary>The handlers added by AddEH, by event name: a movie's events and a button's touch events.</summary>
+		protected readonly Dictionary<string, List<Action>> mEH = new Dictionary<string, List<Action>>();
 
 		public string GetFullName()
 		{
 			if (parent == null) { return lwf != null && lwf.parent != null ? lwf.parent.GetFullName() + "." + lwf.attachName : name; }
 			return parent.GetFullName() + "." + name;
 		}
+
+		public void AddEH(string type, Action handler)
+		{
+			List<Action> l;
+			if (!mEH.TryGetValue(type, out l)) { mEH[type] = l = new List<Action>(); }
+			l.Add(handler);
+		}
+
+		public void RemoveEH(string type, Action handler)
+		{
+			List<Action> l;
+			if (mEH.TryGetValue(type, out l)) { l.Remove(handler); }
+		}
+
+		public void ClearEH(string type) { mEH.Remove(type); }
 	}
 
 	public class Movie : Object
@@ -38,7 +55,6 @@ namespace LWF
 		private readonly Dictionary<string, Movie> mAttached = new Dictionary<string, Movie>();
 		private readonly Dictionary<string, LWF> mAttachedLWFs = new Dictionary<string, LWF>();
 		private readonly Dictionary<string, string> mTexts = new Dictionary<string, string>();
-		private readonly Dictionary<string, List<Action>> mEH = new Dictionary<string, List<Action>>();
 		private readonly Handlers<Action<Movie>> mCallbacks = new Handlers<Action<Movie>>();
 		private readonly List<Action> mPending = new List<Action>();
 		private bool mIsAttachTarget;
@@ -290,22 +306,7 @@ namespace LWF
 			return new Point(px, py);
 		}
 
-		// Events: AddEH/DispatchE and the life-cycle names of LwfEvent.
-		public void AddEH(string type, Action handler)
-		{
-			List<Action> l;
-			if (!mEH.TryGetValue(type, out l)) { mEH[type] = l = new List<Action>(); }
-			l.Add(handler);
-		}
-
-		public void RemoveEH(string type, Action handler)
-		{
-			List<Action> l;
-			if (mEH.TryGetValue(type, out l)) { l.Remove(handler); }
-		}
-
-		public void ClearEH(string type) { mEH.Remove(type); }
-
+		// Events: AddEH (Object)/DispatchE and the life-cycle names of LwfEvent.
 		public bool HasEH(string type) { List<Action> l; return mEH.TryGetValue(type, out l) && l.Count > 0; }
 
 		public IEnumerable<string> EventNames { get { foreach (var kv in mEH) { if (kv.Value.Count > 0) { yield return kv.Key; } } } }
@@ -390,7 +391,6 @@ namespace LWF
 	public class Button : Object
 	{
 		public float width, height, hitX, hitY;
-		private readonly Dictionary<string, List<Action>> mEH = new Dictionary<string, List<Action>>();
 
 		public Button(LWF lwf, Movie parent, string name)
 		{
@@ -398,21 +398,6 @@ namespace LWF
 			this.parent = parent;
 			this.name = name;
 		}
-
-		public void AddEH(string type, Action handler)
-		{
-			List<Action> l;
-			if (!mEH.TryGetValue(type, out l)) { mEH[type] = l = new List<Action>(); }
-			l.Add(handler);
-		}
-
-		public void RemoveEH(string type, Action handler)
-		{
-			List<Action> l;
-			if (mEH.TryGetValue(type, out l)) { l.Remove(handler); }
-		}
-
-		public void ClearEH(string type) { mEH.Remove(type); }
 
 		/// <summary>Whether the point (in the LWF's coordinates) is in the hit area placed by the parent movies.</summary>
 		public bool CheckHit(float px, float py)
