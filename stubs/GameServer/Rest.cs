@@ -49,6 +49,7 @@ namespace GameServer
 			handlers["player/mission/get"] = MissionGet;
 			Field.Register(handlers, state);
 			Social.Register(handlers, state);
+			Notices.Register(handlers, state);
 		}
 
 		/// <summary>The signed-in player's id.</summary>

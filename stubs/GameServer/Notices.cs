@@ -1,0 +1,35 @@
+// Stands in for the game server's notices: the signed-in player's announcements and union notices.
+using System;
+using System.Collections.Generic;
+using LitJson;
+
+namespace GameServer
+{
+	/// <summary>
+	/// The player's "announce_notifications" and "union_notifications" lists (player.json) are
+	/// what notification/announce/list and notification/union/list answer; a delete or an
+	/// approval removes the notice it names.
+	/// </summary>
+	public static class Notices
+	{
+		public static void Register(Dictionary<string, Action<JsonData, JsonData>> handlers, GameState state)
+		{
+			handlers["notification/announce/list"] = (req, rep) => rep["notifications"] = Json.Copy(Json.Get(state.Player, "announce_notifications")) ?? Json.Array();
+			handlers["notification/announce/delete"] = (req, rep) => Remove(state, "announce_notifications", "player_notification_announce_id", Json.ULong(req, "player_notification_announce_id"));
+			handlers["notification/union/list"] = (req, rep) => rep["notifications"] = Json.Copy(Json.Get(state.Player, "union_notifications")) ?? Json.Array();
+			handlers["union/member/approval"] = (req, rep) => Remove(state, "union_notifications", "player_notification_union_id", Json.ULong(req, "player_notification_union_id"));
+		}
+
+		static void Remove(GameState state, string list, string idKey, ulong id)
+		{
+			JsonData notices = Json.Get(state.Player, list);
+			JsonData kept = Json.Array();
+			for (int i = 0; notices != null && i < notices.Count; i++) {
+				if (Json.ULong(notices[i], idKey) != id) {
+					kept.Add(notices[i]);
+				}
+			}
+			state.Player[list] = kept;
+		}
+	}
+}

@@ -1,0 +1,127 @@
+using System.Collections;
+using System.Linq;
+using Jalsato.Ville;
+using LitJson;
+using LWF.Host;
+using Xunit;
+using UnionNotification = Jalsato.Service.Susanoo.UserData.Player.UnionNotification;
+
+namespace Susanoo.Tests
+{
+    // Jobs 23 and 27: notices and union notices of the info window; the options' switches, help with
+    // the inquiry form (job 32: the store's xuid and unfinished-order queries), credit.
+    [Collection("Play 35")]
+    public class Jobs23To32Tests
+    {
+        readonly Game game = Game.AtHome();
+
+        static Jalsato.Service.Susanoo.UserData.Data Data { get { return AnimalMain.Instance.UserData; } }
+
+        JsonData Server(string list)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                return game.Host.Server.State.Player[list];
+            }
+        }
+
+        /// <summary>What a list unit or roll row sends: the event with its data, on the movie that listens for it.</summary>
+        void Send(string lwf, params object[] eventWithData)
+        {
+            game.Until(() => LwfHost.Events(lwf).Contains((string)eventWithData[0]), 300);
+            LwfHost.Find(lwf).Movies().First(m => m.EventNames.Contains((string)eventWithData[0])).DispatchE(eventWithData);
+            game.Frames(1);
+        }
+
+        void UntilState(int mark, string state)
+        {
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] " + state), 300);
+        }
+
+        void OpenInfo(int mark)
+        {
+            game.Fire("ui", "SHOW_WINDOW_INFO");
+            UntilState(mark, "StateNews");
+        }
+
+        void CloseWindow()
+        {
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("windowBase", "CLOSE_WINDOWBASE");
+            game.Until(() => !LwfHost.Shown("windowBase"), 300);
+        }
+
+        /// <summary>
+        /// The page's close button: its event has no handler method in LwfCommonInformation, so the LWF
+        /// never forwards it (LWFFireEventObject binds handler methods only); fired as the timeline would.
+        /// </summary>
+        void CloseInformation()
+        {
+            int mark = game.LogMark();
+            ViewEngine.GetInstance().GetCommonInformation().FireEvent("ClosePress", null);
+            UntilState(mark, "StateOption");
+            game.Until(() => ViewEngine.GetInstance().GetCommonInformation() == null, 300);
+        }
+
+        [Fact]
+        public void NoticesAreListedAndADeclinedLobbyInvitationIsDeleted()
+        {
+            int mark = game.LogMark();
+            OpenInfo(mark);
+            Assert.Equal(new ulong[] { 14, 114 }, Data.GetNoticeListFromCache().Select(n => n.NoticeId));
+            Send("windowBase", "NO_NoticeEvent", 114UL, 214UL);
+            game.Until(() => Server("announce_notifications").Count == 1, 300);
+            Assert.Equal(new ulong[] { 14 }, Data.GetNoticeListFromCache().Select(n => n.NoticeId));
+            CloseWindow();
+        }
+
+        [Fact]
+        public void UnionJoinRequestIsApprovedFromTheUnionNotices()
+        {
+            int mark = game.LogMark();
+            OpenInfo(mark);
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Press("windowBase", "_root.targetTab.tab.tabDown3.btn");
+            UntilState(mark, "StateUnionNews");
+            Assert.Equal(new ulong[] { 314 }, Data.GetUnionNoticeListFromCache().Select(n => n.UnionNoticeId));
+            Send("windowBase", "YES_UnionNoticeEvent", 314UL, UnionNotification.Type.UnionJoinRequest);
+            game.Until(() => Server("union_notifications").Count == 0 && Data.GetUnionNoticeListFromCache().Length == 0, 300);
+            CloseWindow();
+        }
+
+        [Fact]
+        public void OptionSwitchesAreKeptAndHelpOpensTheInquiryFormWithTheStoresAnswers()
+        {
+            int mark = game.LogMark();
+            game.Fire("ui", "SHOW_WINDOW_OPTION");
+            UntilState(mark, "StateOption");
+            foreach (string name in new[] { "SE", "BGM", "NOTICE" })
+            {
+                Send("optionMain", "OFF_" + name + "_OptionMainEvent");
+            }
+            var settings = Settings.SharedInstance();
+            Assert.False(settings.AllowSE || settings.AllowBGM || settings.AllowNotice);
+            Assert.Equal(0, UnityEngine.PlayerPrefs.GetInt(Jalsato.Service.Susanoo.SusanooConstants.PREFS_CONFIG_BGM, 1));
+            foreach (string name in new[] { "SE", "BGM", "NOTICE" })
+            {
+                Send("optionMain", "ON_" + name + "_OptionMainEvent");
+            }
+            Assert.True(settings.AllowSE && settings.AllowBGM && settings.AllowNotice);
+
+            game.Tap("optionMain", "btnHelpOption");
+            UntilState(mark, "StateHelp");
+            // The help page's contact link: help closes, a blank page waits for the store's answers.
+            WebView.SharedInstance().CallHandler("system.ShowInquiry", new Hashtable());
+            UntilState(mark, "StateInquiry");
+            Assert.Contains("about:blank", WebView.SharedInstance().Url);
+            CloseInformation();
+
+            game.Tap("optionMain", "btnCreditOption");
+            UntilState(mark, "StateCredit");
+            Assert.EndsWith("htdocs/credit/", WebView.SharedInstance().Url);
+            CloseInformation();
+            game.Tap("optionMain", "btnCloseOption");
+            game.Until(() => !LwfHost.Shown("optionMain"), 300);
+        }
+    }
+}
