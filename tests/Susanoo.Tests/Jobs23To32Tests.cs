@@ -51,6 +51,12 @@ namespace Susanoo.Tests
             game.Until(() => !LwfHost.Shown("windowBase"), 300);
         }
 
+        /// <summary>The information page shows the web page (its handlers are set with it).</summary>
+        void Shows(string url)
+        {
+            game.Until(() => ViewEngine.GetInstance().GetCommonInformation() != null && (WebView.SharedInstance().Url ?? "").EndsWith(url), 300);
+        }
+
         /// <summary>
         /// The page's close button: its event has no handler method in LwfCommonInformation, so the LWF
         /// never forwards it (LWFFireEventObject binds handler methods only); fired as the timeline would.
@@ -110,15 +116,16 @@ namespace Susanoo.Tests
 
             game.Tap("optionMain", "btnHelpOption");
             UntilState(mark, "StateHelp");
+            Shows("htdocs/help/");
             // The help page's contact link: help closes, a blank page waits for the store's answers.
             WebView.SharedInstance().CallHandler("system.ShowInquiry", new Hashtable());
             UntilState(mark, "StateInquiry");
-            Assert.Contains("about:blank", WebView.SharedInstance().Url);
+            Shows("about:blank");
             CloseInformation();
 
             game.Tap("optionMain", "btnCreditOption");
             UntilState(mark, "StateCredit");
-            Assert.EndsWith("htdocs/credit/", WebView.SharedInstance().Url);
+            Shows("htdocs/credit/");
             CloseInformation();
             game.Tap("optionMain", "btnCloseOption");
             game.Until(() => !LwfHost.Shown("optionMain"), 300);

@@ -46,6 +46,9 @@ namespace Susanoo.Tests
         public void UnknownInvitationCodeIsRefusedAndTheFriendListReturns()
         {
             OpenMenu("btnFriendUIExpand");
+            // Without Facebook sign-in the list comes with its error popup.
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
             game.Tap("friendList", "btnInviteFriendList");
             game.Press("inviteCampaign", "_root.inputInviteCampaign.btnTxtInput");
             UnityEngine.Host.Player.KeyboardText = "zz99yy88";
