@@ -1,9 +1,13 @@
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Jalsato.Ville;
 using LitJson;
 using LWF.Host;
 using Xunit;
+using Data = Jalsato.Service.Susanoo.UserData.Data;
+using Player = Jalsato.Service.Susanoo.UserData.Player;
 using UnionNotification = Jalsato.Service.Susanoo.UserData.Player.UnionNotification;
 
 namespace Susanoo.Tests
@@ -15,7 +19,7 @@ namespace Susanoo.Tests
     {
         readonly Game game = Game.AtHome();
 
-        static Jalsato.Service.Susanoo.UserData.Data Data { get { return AnimalMain.Instance.UserData; } }
+        static Data UserData { get { return AnimalMain.Instance.UserData; } }
 
         JsonData Server(string list)
         {
@@ -74,10 +78,10 @@ namespace Susanoo.Tests
         {
             int mark = game.LogMark();
             OpenInfo(mark);
-            Assert.Equal(new ulong[] { 14, 114 }, Data.GetNoticeListFromCache().Select(n => n.NoticeId));
+            Assert.Equal(new ulong[] { 14, 114 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId));
             Send("windowBase", "NO_NoticeEvent", 114UL, 214UL);
             game.Until(() => Server("announce_notifications").Count == 1, 300);
-            Assert.Equal(new ulong[] { 14 }, Data.GetNoticeListFromCache().Select(n => n.NoticeId));
+            Assert.Equal(new ulong[] { 14 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId));
             CloseWindow();
         }
 
@@ -89,9 +93,9 @@ namespace Susanoo.Tests
             game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             game.Press("windowBase", "_root.targetTab.tab.tabDown3.btn");
             UntilState(mark, "StateUnionNews");
-            Assert.Equal(new ulong[] { 314 }, Data.GetUnionNoticeListFromCache().Select(n => n.UnionNoticeId));
+            Assert.Equal(new ulong[] { 314 }, UserData.GetUnionNoticeListFromCache().Select(n => n.UnionNoticeId));
             Send("windowBase", "YES_UnionNoticeEvent", 314UL, UnionNotification.Type.UnionJoinRequest);
-            game.Until(() => Server("union_notifications").Count == 0 && Data.GetUnionNoticeListFromCache().Length == 0, 300);
+            game.Until(() => Server("union_notifications").Count == 0 && UserData.GetUnionNoticeListFromCache().Length == 0, 300);
             CloseWindow();
         }
 
@@ -129,6 +133,38 @@ namespace Susanoo.Tests
             CloseInformation();
             game.Tap("optionMain", "btnCloseOption");
             game.Until(() => !LwfHost.Shown("optionMain"), 300);
+        }
+    }
+
+    // Job 23's present rules in Data.ReceiveAllPresent: a present expires at its closed_at; crystals
+    // over 100000 in all are none of them taken.
+    [Collection("Rules")]
+    public class PresentRuleTests
+    {
+        static string Present(int id, int type, int quantity, long closedAt)
+        {
+            return "{\"player_present_id\":" + id + ",\"master_text_id\":200700001,\"type\":" + type + ",\"quantity\":" + quantity
+                + ",\"checked\":false,\"opened_at\":0,\"closed_at\":" + closedAt + "}";
+        }
+
+        [Fact]
+        public void ExpiredPresentIsDroppedAndCrystalsOverTheLimitAllStay()
+        {
+            Data data = GameFixture.NewData();
+            GameFixture.Main(data);
+            var player = (Player)typeof(Data).GetField("player", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(data);
+            long now = data.GetServerTime();
+            // Orb 2, crystal 3.
+            player.present = Player.Present.Load(Jalsato.Ville.LitJson.JsonMapper.ToObject("[" + string.Join(",",
+                Present(1, 2, 100, now), Present(2, 2, 50, now + 3600), Present(3, 3, 60000, 0), Present(4, 3, 40001, 0)) + "]"));
+            long orb = data.GetPlayerOrb();
+            List<string> messages;
+            bool canReceiveCrystal;
+            var left = data.ReceiveAllPresent(out messages, out canReceiveCrystal);
+            Assert.False(canReceiveCrystal);
+            Assert.Equal(new uint[] { 3, 4 }, left.Select(p => p.PresentId));
+            Assert.EndsWith(": expired", Assert.Single(messages));
+            Assert.Equal(orb + 50, data.GetPlayerOrb());
         }
     }
 }

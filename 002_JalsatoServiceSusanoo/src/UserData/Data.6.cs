@@ -277,7 +277,7 @@ namespace Jalsato.Service.Susanoo.UserData
             // of them is tried and all stay in the list, even ones that would pass on their own.
             canReceiveCrystal = !IsAllCrystalQuantityExceedsLimit();
 
-            foreach (var present in player.present)
+            foreach (var present in player.present.ToArray())
             {
                 if (!canReceiveCrystal && present.type == Player.Present.Type.Crystal)
                 {
