@@ -13,7 +13,8 @@ using UnionNotification = Jalsato.Service.Susanoo.UserData.Player.UnionNotificat
 namespace Susanoo.Tests
 {
     // Jobs 23 and 27: notices and union notices of the info window; the options' switches, help with
-    // the inquiry form (job 32: the store's xuid and unfinished-order queries), credit.
+    // the inquiry form (job 32: the store's xuid and unfinished-order queries), credit. Job 31: an
+    // animation from its archive.
     [Collection("Play 35")]
     public class Jobs23To32Tests
     {
@@ -133,6 +134,22 @@ namespace Susanoo.Tests
             CloseInformation();
             game.Tap("optionMain", "btnCloseOption");
             game.Until(() => !LwfHost.Shown("optionMain"), 300);
+        }
+
+        [Fact]
+        public void AnimationIsShownFromItsArchiveAndOneWithoutArchiveNever()
+        {
+            LWF.LWF arrow = null, missing = null;
+            LwfLoader.Load("arrow", "job31", l => arrow = l);
+            LwfLoader.Load("noSuchScreen", "job31", l => missing = l);
+            game.Until(() => arrow != null, 300);
+            game.Frames(30);
+            Assert.Equal("arrow", arrow.name);
+            Assert.Null(missing);
+            Assert.False(LwfHost.Shown("PopupWindow"));
+            UnityEngine.Object.Destroy(UnityEngine.GameObject.Find("job31(arrow)"));
+            UnityEngine.Object.Destroy(UnityEngine.GameObject.Find("job31(noSuchScreen)"));
+            game.Frames(1);
         }
     }
 
