@@ -63,8 +63,8 @@ namespace Susanoo.Tests
         }
 
         /// <summary>
-        /// The page's close button: its event has no handler method in LwfCommonInformation, so the LWF
-        /// never forwards it (LWFFireEventObject binds handler methods only); fired as the timeline would.
+        /// The page's close button: the blank LWF names no events and LWFFireEventObject binds only those
+        /// with a handler method, which ClosePress lacks; so it is fired on the page as its timeline would.
         /// </summary>
         void CloseInformation()
         {
