@@ -217,6 +217,11 @@ namespace Jalsato.Service.Susanoo
 			if (AddUnit(playerId, fieldObjectId, level, position) < 0) {
 				return;
 			}
+			// A solo battle counts the unit off the selected button here (a multiplayer battle's
+			// controller does it when it asks the server).
+			if (charaSelector != null) {
+				charaSelector.putChara();
+			}
 			if (rts == null || info.IsReplay() || info.IsTutorialBattle()) {
 				return;
 			}
@@ -232,6 +237,9 @@ namespace Jalsato.Service.Susanoo
 			Vector3 position = new Vector3(x, y, 0);
 			if (!ReleaseUnion(playerId, position)) {
 				return;
+			}
+			if (charaSelector != null) {
+				charaSelector.putChara();
 			}
 			if (rts == null || info.IsReplay() || info.IsTutorialBattle()) {
 				return;

@@ -148,8 +148,11 @@ namespace Susanoo.Tests
             game.Fire("PopupWindow", "Done");
             Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattle"), 300);
             SelectUnit(game, 1);
+            var selector = ViewEngine.GetInstance().GetUIController<Jalsato.Service.Susanoo.Ui.BattleCharaSelector>("battleCharaSelector");
+            int count = selector.getNowSolderData().getNum();
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Frames(30);
+            Assert.Equal(count - 1, selector.getNowSolderData().getNum());
             game.Tap("battleAfter", "btnSurrenderBattle");
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
