@@ -12,7 +12,7 @@ namespace Susanoo.Tests
     public class Jobs14To18Tests
     {
         /// <summary>What a list cell of a screen sends: the event with its data, on the movie that listens for it.</summary>
-        static void Send(Game game, string lwf, params object[] eventWithData)
+        internal static void Send(Game game, string lwf, params object[] eventWithData)
         {
             game.Until(() => LwfHost.Events(lwf).Contains((string)eventWithData[0]), 3000);
             LwfHost.Find(lwf).Movies().First(m => m.EventNames.Contains((string)eventWithData[0])).DispatchE(eventWithData);
@@ -20,13 +20,13 @@ namespace Susanoo.Tests
         }
 
         /// <summary>The home screen's HUD is back and the own village loaded.</summary>
-        static bool AtHome()
+        internal static bool AtHome()
         {
             return LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn") && AnimalMain.Instance.UserData != null && !LwfHost.Shown("battleMap") && !LwfHost.Shown("anotherField");
         }
 
         /// <summary>Waits as Game.Until does, playing the screen transition's timeline to its end meanwhile.</summary>
-        static void Until(Game game, System.Func<bool> condition, int maxFrames)
+        internal static void Until(Game game, System.Func<bool> condition, int maxFrames)
         {
             game.Until(() => {
                 foreach (string e in new[] { "blackFadeOut onFadeOut", "transitionStage onStartTransitionStage", "transitionStage onLoopTransitionStage", "transitionStage onEndTransitionStage" }) {
@@ -39,7 +39,7 @@ namespace Susanoo.Tests
             }, maxFrames);
         }
 
-        static void Touch(Game game, float x, float y)
+        internal static void Touch(Game game, float x, float y)
         {
             UnityEngine.Host.Player.SetTouch(x, y, UnityEngine.TouchPhase.Began);
             game.Frames(1);
@@ -106,7 +106,7 @@ namespace Susanoo.Tests
         }
 
         /// <summary>Touches the middle of the hit area of a button of the unit selector: the i-th unit (lords first).</summary>
-        static void SelectUnit(Game game, int i)
+        internal static void SelectUnit(Game game, int i)
         {
             LWF.Button b = LwfHost.Find("battleCharaSelector").Buttons().First(k => k.GetFullName().EndsWith(".btnChara" + i + ".btnMc.btn"));
             LWF.Point p = b.parent.LocalToGlobal(new LWF.Point(b.hitX + b.width / 2, b.hitY + b.height / 2));
@@ -132,7 +132,7 @@ namespace Susanoo.Tests
             CloseTips(game);
         }
 
-        static long Soldiers(Game game, long masterId)
+        internal static long Soldiers(Game game, long masterId)
         {
             lock (game.Host.Server.State.Lock) {
                 JsonData units = game.Host.Server.State.Player["player"]["player_unit"];
@@ -270,6 +270,49 @@ namespace Susanoo.Tests
             Assert.False(info.CanGoToNextField());
             info.SetModes(Battle.Info.GetBattleMode("battle_npc"), Battle.Info.PlayMode.NORMAL, Battle.Info.AttackMode.OFFENSE, Battle.Info.RevengeMode.NOT_REVENGE);
             Assert.False(info.CanGoToNextField());
+        }
+    }
+}
+
+namespace Susanoo.Tests
+{
+    // Job 15 in a co-op battle: after the lobby tests, whose first visit to the gate shows its tip.
+    [Collection("Play 45")]
+    public class Job15MultiBattleTests
+    {
+        [Fact]
+        public void CoopBattleFromThePublicLobbyChatsDeploysAndEndsInTheResult()
+        {
+            Game game = Game.AtHome();
+            long fighters = Jobs14To18Tests.Soldiers(game, 500000);
+            game.Fire("ui", "SHOW_WINDOW_BATTLE");
+            game.Press("battleMap", "_root.mapView.targetMap.map1.point2.btn");
+            game.Fire("battleMap", "onHideAreaPoint");
+            game.Fire("battleMap", "goArea_mapUnit");
+            Jobs14To18Tests.Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 2u);
+            game.Frames(30);
+            if (LwfHost.Shown("tutorial.GamePlay_Tips_4")) {
+                game.Tap("tutorial.GamePlay_Tips_4", "btnOKTutorial");
+            }
+            game.Tap("lobbySelectDialog", "btnPublicLobbySelect");
+            game.Tap("lobby", "btnReadyLobby");
+            Jobs14To18Tests.Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattle"), 1500);
+            game.Tap("battleChat", "btnArrowBattleChat");
+            Assert.Contains("_root.targetMain.main.btn1BattleChat.btn", LwfHost.Buttons("battleChat"));
+            game.Tap("battleChat", "btn1BattleChat");
+            game.Tap("battleChat", "btnArrowBattleChat");
+            game.Until(() => !LwfHost.Buttons("battleChat").Contains("_root.targetMain.main.btn1BattleChat.btn"), 60);
+            Jobs14To18Tests.SelectUnit(game, 1);
+            Jobs14To18Tests.Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            // The server sends the unit back before the battle puts it.
+            game.Until(() => Jobs14To18Tests.Soldiers(game, 500000) == fighters - 1, 60);
+            game.Tap("battleAfter", "btnSurrenderBattle");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            Jobs14To18Tests.Until(game, () => LwfHost.Shown("battleResultMain"), 900);
+            Assert.Contains("lose", LwfHost.Labels("battleResultMain").Select(l => l.Value));
+            game.Tap("battleResultMain", "btnBackHomeBattleResult");
+            Jobs14To18Tests.Until(game, Jobs14To18Tests.AtHome, 900);
         }
     }
 }
