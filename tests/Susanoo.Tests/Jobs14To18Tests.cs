@@ -85,10 +85,11 @@ namespace Susanoo.Tests
         {
             Game game = Game.AtHome();
             EnterFirstStage(game);
+            int mark = game.LogMark();
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
-            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattle"), 300);
+            Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle"), 300);
             game.Tap("battleAfter", "btnSurrenderBattle");
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
@@ -143,10 +144,11 @@ namespace Susanoo.Tests
         /// <summary>A touch on the field starts the battle; the fighter (after the lord) is put in its middle, then the player gives up: the result shows.</summary>
         static void DeployAFighterAndSurrender(Game game)
         {
+            int mark = game.LogMark();
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
-            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattle"), 300);
+            Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle"), 300);
             SelectUnit(game, 1);
             var selector = ViewEngine.GetInstance().GetUIController<Jalsato.Service.Susanoo.Ui.BattleCharaSelector>("battleCharaSelector");
             int count = selector.getNowSolderData().getNum();
@@ -295,8 +297,9 @@ namespace Susanoo.Tests
                 game.Tap("tutorial.GamePlay_Tips_4", "btnOKTutorial");
             }
             game.Tap("lobbySelectDialog", "btnPublicLobbySelect");
+            int mark = game.LogMark();
             game.Tap("lobby", "btnReadyLobby");
-            Jobs14To18Tests.Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattle"), 1500);
+            Jobs14To18Tests.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle"), 1500);
             game.Tap("battleChat", "btnArrowBattleChat");
             Assert.Contains("_root.targetMain.main.btn1BattleChat.btn", LwfHost.Buttons("battleChat"));
             game.Tap("battleChat", "btn1BattleChat");
