@@ -141,7 +141,17 @@ namespace Susanoo.Tests
             }
         }
 
-        /// <summary>A touch on the field starts the battle; the fighter (after the lord) is put in its middle, then the player gives up: the result shows.</summary>
+        /// <summary>A touch on the field starts the battle; a fighter is put in its middle, then the player gives up: the result shows.</summary>
+        /// <summary>The selector's button of the fighters: after the lords, among the soldiers the player has.</summary>
+        internal static int FighterButton(Game game)
+        {
+            lock (game.Host.Server.State.Lock) {
+                JsonData player = game.Host.Server.State.Player["player"], units = player["player_unit"];
+                var soldiers = Enumerable.Range(0, units.Count).Where(i => (long)units[i]["quantity"] > 0).Select(i => (long)units[i]["master_field_object_id"]).ToList();
+                return player["lord"].Count + soldiers.IndexOf(500000);
+            }
+        }
+
         static void DeployAFighterAndSurrender(Game game)
         {
             int mark = game.LogMark();
@@ -149,7 +159,7 @@ namespace Susanoo.Tests
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
             Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle"), 300);
-            SelectUnit(game, 1);
+            SelectUnit(game, FighterButton(game));
             var selector = ViewEngine.GetInstance().GetUIController<Jalsato.Service.Susanoo.Ui.BattleCharaSelector>("battleCharaSelector");
             int count = selector.getNowSolderData().getNum();
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
@@ -305,7 +315,7 @@ namespace Susanoo.Tests
             game.Tap("battleChat", "btn1BattleChat");
             game.Tap("battleChat", "btnArrowBattleChat");
             game.Until(() => !LwfHost.Buttons("battleChat").Contains("_root.targetMain.main.btn1BattleChat.btn"), 60);
-            Jobs14To18Tests.SelectUnit(game, 1);
+            Jobs14To18Tests.SelectUnit(game, Jobs14To18Tests.FighterButton(game));
             Jobs14To18Tests.Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             // The server sends the unit back before the battle puts it.
             game.Until(() => Jobs14To18Tests.Soldiers(game, 500000) == fighters - 1, 60);
