@@ -110,6 +110,8 @@ public class AnimalMain : MonoBehaviour {
 		GL.Clear(true,true,Color.black);
 
 		Jalsato.Ville.WebViewEngine.Instance.Destroy();
+		// The tutorial's Update would add its open tip to the ViewEngine made after DestroyInstance below.
+		Jalsato.Service.Susanoo.TutorialEngine.Instance.enabled = false;
 
 		MapCamera.Instance.TerminateCameraModel();
 		LWFObject.ResetStaticVariables();

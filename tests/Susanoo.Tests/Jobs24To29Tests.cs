@@ -114,7 +114,7 @@ namespace Susanoo.Tests
             game.Until(started, 3000);
         }
 
-        [Fact(Skip = "after AnimalMain.Restart the title stays hidden: ViewEngine keeps the view tutorial.GamePlay_Tips_3 reserved and never loaded, so showViewIfLoaded never shows (S/ViewEngine.cs:1224); cause not found yet")]
+        [Fact]
         public void NewPlayerTutorialPlaysTheOpeningAndStartsTheFirstScriptedBattle()
         {
             RestartWithTutorial(0, false, () => LwfHost.Events("opening_1").Contains("onCompleteOpening_1"));
