@@ -140,5 +140,38 @@ namespace Susanoo.Tests
                 game.Frames(30);
             }
         }
+
+        [Fact]
+        public void LastTutorialSceneAsksTheNameAndSendsIt()
+        {
+            RestartWithTutorial(6, false, () => LwfHost.Shown("tutorial.Construction_Tips_6"));
+            try
+            {
+                game.Tap("tutorial.Construction_Tips_6", "btnOKTutorial");
+                game.Until(() =>
+                {
+                    LwfHost.Press("tutorialConversation", "_root.btn");
+                    return LwfHost.Shown("messageInputDialog");
+                }, 600);
+                game.Press("messageInputDialog", "_root.btnBase");
+                UnityEngine.Host.Player.KeyboardText = "Kaito";
+                game.Frames(2);
+                game.Tap("messageInputDialog", "btnOKMessageInputDialog");
+                game.Fire("PopupWindow", "OkPress");
+                game.Fire("PopupWindow", "Done");
+                game.Until(() => LwfHost.Shown("tutorialConversation"), 300);
+                Assert.Equal("Kaito", (string)game.Host.Server.State.Player["player"]["player_name"]);
+                Assert.Equal("Kaito", AnimalMain.Instance.UserData.GetPlayerName());
+            }
+            finally
+            {
+                lock (game.Host.Server.State.Lock)
+                {
+                    game.Host.Server.State.Player["player"]["player_name"] = "Player";
+                }
+                RestartWithTutorial(7, true, () => LwfHost.Shown("ui") && !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy);
+                game.Frames(30);
+            }
+        }
     }
 }
