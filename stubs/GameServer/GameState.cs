@@ -64,6 +64,8 @@ namespace GameServer
 		public bool RefuseClient { get; set; }
 		/// <summary>Tests only: the error the real-time init answers (0: accepted).</summary>
 		public int RtsInitError { get; set; }
+		/// <summary>Tests only: the day (1-7) of the seven-day login campaign the next player/field/all grants (0: none).</summary>
+		public int LoginBonusDay { get; set; }
 
 		public static long Now {
 			get { return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds; }

@@ -34,7 +34,7 @@ namespace GameServer
 			handlers["meta/all"] = MetaAll;
 			handlers["master/maintenance"] = (req, rep) => { rep["is_in_maintenance"] = state.Maintenance != null; rep["message"] = state.Maintenance ?? ""; };
 			handlers["master/all"] = MasterAll;
-			handlers["player/field/all"] = (req, rep) => PlayerData(rep, state.Player, "building");
+			handlers["player/field/all"] = (req, rep) => { PlayerData(rep, state.Player, "building"); LoginBonus(rep["player"]); };
 			handlers["player/field/get"] = PlayerFieldGet;
 			handlers["player/update/all"] = PlayerUpdateAll;
 			handlers["union/chat/add"] = (req, rep) => rep["union_id"] = Json.Long(state.Player["player"], "union_id");
@@ -169,6 +169,39 @@ namespace GameServer
 				conf["current_season"] = Social.Season();
 			}
 			reply["conf"] = conf;
+		}
+
+		/// <summary>
+		/// The login of GameState.LoginBonusDay: the player gets that day's crystals, and the reply
+		/// the seven-day campaign (10 crystals times the day) with that day's reward as progress.
+		/// </summary>
+		void LoginBonus(JsonData reply)
+		{
+			int day = state.LoginBonusDay;
+			if (day <= 0 || Json.Get(reply, "campaign") == null) {
+				return;
+			}
+			state.LoginBonusDay = 0;
+			JsonData rewards = Json.Array();
+			for (int i = 1; i <= 7; i++) {
+				JsonData reward = Json.Object();
+				reward["login_sum"] = i;
+				reward["master_item_id"] = 0;
+				reward["type"] = 3;
+				reward["quantity"] = 10 * i;
+				rewards.Add(reward);
+			}
+			JsonData meta = Json.Object();
+			meta["duration"] = 7;
+			meta["description"] = "";
+			meta["rewards"] = rewards;
+			JsonData login = Json.Object();
+			login["meta"] = meta;
+			login["progress"] = Json.Copy(rewards[day - 1]);
+			reply["campaign"]["login"] = login;
+			long crystal = Json.Long(reply, "crystal") + 10 * day;
+			reply["crystal"] = crystal;
+			state.Player["player"]["crystal"] = crystal;
 		}
 
 		void PlayerFieldGet(JsonData request, JsonData reply)

@@ -114,6 +114,13 @@ namespace Susanoo.Tests
             game.Until(started, 3000);
         }
 
+        /// <summary>The starter player, tutorial cleared, at home again.</summary>
+        void RestartAtHome()
+        {
+            RestartWithTutorial(7, true, () => LwfHost.Shown("ui") && !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy);
+            game.Frames(30);
+        }
+
         [Fact]
         public void NewPlayerTutorialPlaysTheOpeningAndStartsTheFirstScriptedBattle()
         {
@@ -136,8 +143,35 @@ namespace Susanoo.Tests
             }
             finally
             {
-                RestartWithTutorial(7, true, () => LwfHost.Shown("ui") && !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy);
-                game.Frames(30);
+                RestartAtHome();
+            }
+        }
+
+        [Fact]
+        public void LoginBonusOfTheDayIsStampedAtTheHomeStartAndOkLeadsHome()
+        {
+            JsonData player = game.Host.Server.State.Player["player"];
+            int crystal = (int)player["crystal"];
+            game.Host.Server.State.LoginBonusDay = 3;
+            try
+            {
+                RestartWithTutorial(7, true, () => LwfHost.Shown("loginBonusSeven"));
+                int mark = game.LogMark();
+                // Today's stamp, then the navi's note of the reward; OK comes with the note.
+                game.Fire("loginBonusSeven", "onShowNaviView");
+                game.Tap("loginBonusSeven", "btnOKLoginBonusSeven");
+                game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateWait") && !LwfHost.Shown("loginBonusSeven"), 300);
+                Assert.Equal(crystal + 30, AnimalMain.Instance.UserData.Crystal.Value);
+                Assert.False(AnimalMain.Instance.UserData.IsLoginBonusTarget());
+            }
+            finally
+            {
+                game.Host.Server.State.LoginBonusDay = 0;
+                lock (game.Host.Server.State.Lock)
+                {
+                    player["crystal"] = crystal;
+                }
+                RestartAtHome();
             }
         }
 
@@ -169,8 +203,7 @@ namespace Susanoo.Tests
                 {
                     game.Host.Server.State.Player["player"]["player_name"] = "Player";
                 }
-                RestartWithTutorial(7, true, () => LwfHost.Shown("ui") && !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy);
-                game.Frames(30);
+                RestartAtHome();
             }
         }
     }
