@@ -151,7 +151,7 @@ namespace Susanoo.Tests
         public void LoginBonusOfTheDayIsStampedAtTheHomeStartAndOkLeadsHome()
         {
             JsonData player = game.Host.Server.State.Player["player"];
-            int crystal = (int)player["crystal"];
+            long crystal = GameServer.Json.Long(player, "crystal");
             game.Host.Server.State.LoginBonusDay = 3;
             try
             {
