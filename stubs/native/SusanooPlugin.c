@@ -402,6 +402,8 @@ int SU_Init(const char *json, int bufferSize, MapObject *buffer, uint64_t player
     sFrame = 0;
     sBuffer = buffer;
     sBufferSize = bufferSize;
+    /* A new engine: the projectile and stock buffers of the one before (a battle left by a restart) are gone. */
+    sProjectiles = NULL; sProjectileSize = 0; sStock = NULL; sStockSize = 0;
     if (!map) map = json; /* a bare map object works too */
     sWidth = (int)num(map, "width", DEFAULT_MAP_SIZE);
     sHeight = (int)num(map, "height", DEFAULT_MAP_SIZE);
