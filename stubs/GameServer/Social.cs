@@ -61,6 +61,13 @@ namespace GameServer
 				}
 				rep["members"] = members;
 			};
+			handlers["lobby/chat/add"] = (req, rep) => state.LobbyChat.Add(ChatRecord(state, "lobby_id", Json.Str(req, "lobby_id"), Json.Str(req, "comment")));
+			handlers["lobby/chat/range/get"] = (req, rep) => {
+				List<JsonData> records = state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id")).ToList();
+				rep["lobby_id"] = Json.Str(req, "lobby_id");
+				rep["total_record_count"] = records.Count;
+				rep["record"] = Page(records, req);
+			};
 			handlers["union/chat/add"] = (req, rep) => {
 				JsonData record = Json.Object();
 				record["union_id"] = (long)Json.ULong(state.Player["player"], "union_id");
@@ -69,6 +76,33 @@ namespace GameServer
 				state.UnionChat.Add(record);
 				rep["union_id"] = record["union_id"];
 			};
+		}
+
+		/// <summary>A chat record as the client reads it, newest microtime last; key/id name its lobby or union.</summary>
+		static JsonData ChatRecord(GameState state, string key, JsonData id, string comment)
+		{
+			JsonData player = state.Player["player"];
+			JsonData record = Json.Object();
+			record[key] = id;
+			record["microtime"] = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).Ticks / 10;
+			record["type"] = 1;
+			record["player_id"] = (long)Json.ULong(player, "player_id");
+			record["player_league_id"] = Json.Long(player, "personal_league_id");
+			record["name"] = Json.Str(player, "player_name");
+			record["comment"] = comment;
+			record["ctime"] = GameState.Now;
+			return record;
+		}
+
+		/// <summary>Records newest first from the request's offset, at most its limit.</summary>
+		static JsonData Page(List<JsonData> records, JsonData request)
+		{
+			JsonData page = Json.Array();
+			long limit = Json.Long(request, "limit", records.Count);
+			for (int i = records.Count - 1 - (int)Json.Long(request, "offset"); i >= 0 && page.Count < limit; i--) {
+				page.Add(Json.Copy(records[i]));
+			}
+			return page;
 		}
 
 		// Union.Member.Role

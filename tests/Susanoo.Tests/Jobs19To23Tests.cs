@@ -123,10 +123,12 @@ namespace Susanoo.Tests
                 }
                 return !LwfHost.Shown("battleMap") && LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn");
             }, 600);
+            // The lobby chat's first page came without an error.
+            Assert.False(ErrorEngine.IsBusy);
         }
     
         // From the rival's row of the ranking: its union's detail, join; a word in the union chat; then leave.
-        [Fact(Skip = "passes alone; after the lobby test the ranking window stays in StateWaitRankingResp")]
+        [Fact]
         public void RivalsUnionIsJoinedChattedInAndLeft()
         {
             Game game = AtHome();
