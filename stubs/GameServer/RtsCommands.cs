@@ -70,10 +70,17 @@ namespace GameServer
 				if (code == 4) {
 					Field.StoreResources(state.Player, request);
 					ulong unionId = state.NextId++;
+					JsonData union = Union(state, unionId);
+					foreach (string key in new string[] { "union_name", "master_field_object_id", "message", "qualify", "required_trophy", "talk", "style" }) {
+						union[key] = Json.Copy(Json.Get(request, key));
+					}
+					union["union_trophy"] = Json.Long(state.Player["player"], "trophy");
+					union["leader_id"] = (long)playerId;
+					state.Unions[unionId] = union;
 					reply["union_id"] = (long)unionId;
 					state.Player["player"]["union_id"] = (long)unionId;
 				} else if (code == 6) {
-					reply["union"] = Union(Json.ULong(request, "union_id"));
+					reply["union"] = Union(state, Json.ULong(request, "union_id"));
 					reply["next_available_time"] = 0;
 					state.Player["player"]["union_id"] = (long)Json.ULong(request, "union_id");
 				} else if (code == 8) {
@@ -212,8 +219,13 @@ namespace GameServer
 			return side;
 		}
 
-		public static JsonData Union(ulong unionId)
+		/// <summary>A copy of a union made here, else one of the data's players' unions with its defaults.</summary>
+		public static JsonData Union(GameState state, ulong unionId)
 		{
+			JsonData made;
+			if (state.Unions.TryGetValue(unionId, out made)) {
+				return Json.Copy(made);
+			}
 			JsonData union = Json.Object();
 			union["union_id"] = (long)unionId;
 			union["union_name"] = "Union " + unionId;

@@ -48,13 +48,14 @@ namespace GameServer
 			};
 			handlers["union/member/list"] = (req, rep) => {
 				JsonData members = Json.Array();
+				long leader = Json.Long(RtsCommands.Union(state, Json.ULong(req, "union_id")), "leader_id");
 				foreach (JsonData p in Players(state).Where(p => Json.ULong(p["player"], "union_id") == Json.ULong(req, "union_id"))) {
 					JsonData member = Json.Object();
 					member["name"] = Json.Str(p["player"], "player_name");
 					member["player_id"] = (long)Json.ULong(p["player"], "player_id");
 					member["level"] = 1;
 					member["status"] = 0;
-					member["role"] = members.Count == 0 ? Leader : Member;
+					member["role"] = (leader != 0 ? member["player_id"].Equals(leader) : members.Count == 0) ? Leader : Member;
 					member["trophy"] = Json.Long(p["player"], "trophy");
 					member["league_id"] = 1;
 					members.Add(member);
@@ -145,7 +146,7 @@ namespace GameServer
 			ulong unionId = Json.ULong(player, "union_id");
 			union["id"] = (long)unionId;
 			union["master_field_object_id"] = unionId == 0 ? 0 : 1;
-			union["name"] = unionId == 0 ? "" : "Union " + unionId;
+			union["name"] = unionId == 0 ? "" : Json.Str(RtsCommands.Union(state, unionId), "union_name");
 			row["union"] = union;
 			return row;
 		}

@@ -1,7 +1,10 @@
 using System.Linq;
 using System.Reflection;
 using Jalsato.Service.Susanoo;
+using Jalsato.Service.Eden;
 using Jalsato.Ville;
+using UnityEngine;
+using Player = UnityEngine.Host.Player;
 using LWF.Host;
 using Xunit;
 using UserDataData = Jalsato.Service.Susanoo.UserData.Data;
@@ -62,6 +65,72 @@ namespace Susanoo.Tests
         {
             game.Fire("windowBase", "CLOSE_WINDOWBASE");
             game.Until(() => !LwfHost.Shown("windowBase"), 300);
+        }
+
+        static void Dump(string tag)
+        {
+            System.IO.File.AppendAllText("/tmp/union-screens.txt", "== " + tag + " " + Application.persistentDataPath + "\n" + string.Join("\n", LwfHost.Names().Select(n => n + (LwfHost.Shown(n) ? " shown" : "") + "\n  b: " + string.Join(" ", LwfHost.Buttons(n)) + "\n  e: " + string.Join(" ", LwfHost.Events(n)))) + "\n");
+        }
+
+        // A touch on the middle of a village object, at the screen point the map camera shows it.
+        static void TapObject(Game game, long layoutId)
+        {
+            var objects = game.Host.Server.State.Player["map"]["objects"];
+            var o = Enumerable.Range(0, objects.Count).Select(i => objects[i]).First(x => (long)x["field_layout_id"] == layoutId);
+            float half = MasterFieldObject.GetSizeById((uint)(long)o["master_field_object_id"]) / 2f;
+            TapMap(game, (int)o["x"] + 1 - half, (int)o["y"] + 1 - half);
+        }
+
+        static void TapMap(Game game, float x, float y)
+        {
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            Vector3 p = MapCamera.Instance.camera.WorldToScreenPoint(GridPosition.GridCordinateToPosition(x, y));
+            Player.SetTouch(p.x, p.y, TouchPhase.Began);
+            game.Frames(2);
+            Player.SetTouch(p.x, p.y, TouchPhase.Ended);
+            game.Frames(10);
+        }
+
+        const long UnionFlag = 20;
+
+        // The union flag's menu, the create tab: a name typed, the price pressed (orb); then left from the flag's detail tab.
+        [Fact]
+        public void UnionIsCreatedFromTheFlagAndLeft()
+        {
+            Game game = AtHome();
+            var player = game.Host.Server.State.Player["player"];
+            long orb = Data.GetPlayerOrb();
+            OpenFlagMenu(game);
+            game.Tap("buildingMenu", "btnBuildingMenuUnionSearch");
+            PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
+            game.Press("unionCreate", "_root.target.unionCreate.btnUnionName");
+            Player.KeyboardText = "Rivals";
+            game.Frames(2);
+            game.Tap("unionCreate", "btnPriceUnionCreate");
+            game.Until(() => (long)player["union_id"] != 0 && Data.PlayerHasJoinedUnion(), 300);
+            // The union costs 10 orb (master_field_object_level_upgrade 950001).
+            Assert.Equal(orb - 10, Data.GetPlayerOrb());
+            Assert.Equal(orb - 10, (long)player["orb"]);
+            Assert.Equal("Rivals", (string)game.Host.Server.State.Unions[(ulong)(long)player["union_id"]]["union_name"]);
+            // The flag's menu comes back, now with the union's detail.
+            game.Tap("buildingMenu", "btnBuildingMenuUnionDetail");
+            game.Tap("myUnion", "btnExit");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => (long)player["union_id"] == 0 && !Data.PlayerHasJoinedUnion() && !LwfHost.Shown("windowBase"), 300);
+            // Away from the flag's menu.
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        static void OpenFlagMenu(Game game)
+        {
+            TapObject(game, UnionFlag);
+            // The first tap on the flag explains the unions.
+            if (LwfHost.Shown("tutorial.GamePlay_Tips_7"))
+            {
+                game.Tap("tutorial.GamePlay_Tips_7", "btnOKTutorial");
+            }
         }
 
         [Fact]
