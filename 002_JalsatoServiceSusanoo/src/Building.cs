@@ -4789,6 +4789,11 @@ namespace Jalsato.Service.Susanoo {
                     VisitPlayerId = unionState.targetPlayerId;
                     mStateMachine.SwitchTo(StateDone);
                 }
+                else if (ViewEngine.GetInstance().GetUI("windowBase") == null)
+                {
+                    // Leaving the union (or a union changed meanwhile) closes the ranking window too.
+                    mStateMachine.SwitchTo(StateWait);
+                }
                 else
                 {
                     mStateMachine.SwitchTo(StateRanking);

@@ -70,13 +70,59 @@ namespace GameServer
 				rep["record"] = Page(records, req);
 			};
 			handlers["union/chat/add"] = (req, rep) => {
-				JsonData record = Json.Object();
-				record["union_id"] = (long)Json.ULong(state.Player["player"], "union_id");
-				record["player_id"] = (long)Json.ULong(state.Player["player"], "player_id");
-				record["comment"] = Json.Str(req, "comment");
+				JsonData record = ChatRecord(state, "union_id", Json.Long(state.Player["player"], "union_id"), Json.Str(req, "comment"));
 				state.UnionChat.Add(record);
 				rep["union_id"] = record["union_id"];
 			};
+			handlers["union/soldier/request"] = (req, rep) => {
+				JsonData record = ChatRecord(state, "union_id", Json.Long(state.Player["player"], "union_id"), Json.Str(req, "message"));
+				record["type"] = SoldierRequest;
+				JsonData reinforcement = Json.Object();
+				reinforcement["serial"] = (long)state.NextId++;
+				reinforcement["require_count"] = FlagCapacity(state);
+				reinforcement["received_count"] = 0;
+				record["reinforcement"] = reinforcement;
+				state.UnionChat.Add(record);
+			};
+			// The union's chat: a page newest first, or the records after (new) or before (old) the given one.
+			handlers["union/chat/range/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep), req);
+			handlers["union/chat/new/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep).Where(r => Json.Long(r, "microtime") > Json.Long(req, "base_record_microtime")).ToList(), req);
+			handlers["union/chat/old/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep).Where(r => Json.Long(r, "microtime") < Json.Long(req, "base_record_microtime")).ToList(), req);
+		}
+
+		/// <summary>The records of the player's union; the reply gets its union_id and total_record_count.</summary>
+		static List<JsonData> UnionChat(GameState state, JsonData reply)
+		{
+			long union = Json.Long(state.Player["player"], "union_id");
+			List<JsonData> records = union == 0 ? new List<JsonData>() : state.UnionChat.Where(r => Json.Long(r, "union_id") == union).ToList();
+			reply["union_id"] = union;
+			reply["total_record_count"] = records.Count;
+			return records;
+		}
+
+		/// <summary>The soldier capacity of the player's union flag (master_field_resource_level type 2).</summary>
+		static long FlagCapacity(GameState state)
+		{
+			JsonData objects = state.Player["map"]["objects"];
+			long level = 0;
+			for (int i = 0; i < objects.Count; i++) {
+				if (Json.Long(objects[i], "master_field_object_id") == UnionFlag) {
+					level = Json.Long(objects[i], "field_object_level");
+				}
+			}
+			JsonData levels = state.MasterTable(2, "master_field_object_level");
+			JsonData capacities = state.MasterTable(3, "master_field_resource_level");
+			for (int i = 0; i < levels.Count; i++) {
+				if (Json.Long(levels[i], "master_field_object_id") != UnionFlag || Json.Long(levels[i], "field_object_level") != level) {
+					continue;
+				}
+				for (int j = 0; j < capacities.Count; j++) {
+					if (Json.Long(capacities[j], "master_field_object_level_id") == Json.Long(levels[i], "id") && Json.Long(capacities[j], "type") == 2) {
+						return Json.Long(capacities[j], "capacity");
+					}
+				}
+			}
+			return 0;
 		}
 
 		/// <summary>A chat record as the client reads it, newest microtime last; key/id name its lobby or union.</summary>
@@ -108,6 +154,9 @@ namespace GameServer
 
 		// Union.Member.Role
 		const int Leader = 2, Member = 0;
+		// Data.ChatData.Type
+		const int SoldierRequest = 2;
+		const long UnionFlag = 110000;
 
 		/// <summary>The union league season: active, a day old, a week to go (the client reads "mitme").</summary>
 		public static JsonData Season()

@@ -112,7 +112,20 @@ namespace Susanoo.Tests
             Assert.Equal(orb - 10, Data.GetPlayerOrb());
             Assert.Equal(orb - 10, (long)player["orb"]);
             Assert.Equal("Rivals", (string)game.Host.Server.State.Unions[(ulong)(long)player["union_id"]]["union_name"]);
-            // The flag's menu comes back, now with the union's detail.
+            // The flag's menu comes back, now with the union's detail and the soldier request.
+            game.Tap("buildingMenu", "btnBuildingMenuSoldierRequest");
+            game.Press("messageInputDialog", "_root.btnBase");
+            Player.KeyboardText = "Send knights";
+            game.Frames(2);
+            game.Tap("messageInputDialog", "btnYesMessageInputDialog");
+            var chat = game.Host.Server.State.UnionChat;
+            game.Until(() => !LwfHost.Shown("messageInputDialog"), 300);
+            var request = chat.Last();
+            Assert.Equal(new object[] { "Send knights", 2L, player["union_id"].ToString(), 20L }, new object[] { (string)request["comment"], (long)request["type"], request["union_id"].ToString(), (long)request["reinforcement"]["require_count"] });
+            // The next request waits for the cool-down.
+            Assert.False(Data.CanRequestReinforcements());
+            // The menu comes back once the dialog has gone.
+            game.Until(() => LwfHost.Buttons("buildingMenu").Contains("_root.empty2.btnBuildingMenuUnionDetail.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             game.Tap("buildingMenu", "btnBuildingMenuUnionDetail");
             game.Tap("myUnion", "btnExit");
             game.Fire("PopupWindow", "OkPress");
