@@ -1,6 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Jalsato.Service.Susanoo;
+using Jalsato.Service.Susanoo.UserData;
 using Jalsato.Service.Eden;
 using Jalsato.Ville;
 using UnityEngine;
@@ -8,6 +11,7 @@ using Player = UnityEngine.Host.Player;
 using LWF.Host;
 using Xunit;
 using UserDataData = Jalsato.Service.Susanoo.UserData.Data;
+using UnionApi = Jalsato.Service.Susanoo.ServerAPI.Union;
 
 namespace Susanoo.Tests
 {
@@ -124,8 +128,8 @@ namespace Susanoo.Tests
             Assert.Equal(new object[] { "Send knights", 2L, player["union_id"].ToString(), 20L }, new object[] { (string)request["comment"], (long)request["type"], request["union_id"].ToString(), (long)request["reinforcement"]["require_count"] });
             // The next request waits for the cool-down.
             Assert.False(Data.CanRequestReinforcements());
-            // The menu comes back once the dialog has gone.
-            game.Until(() => LwfHost.Buttons("buildingMenu").Contains("_root.empty2.btnBuildingMenuUnionDetail.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            TapMap(game, 2, 2);
+            OpenFlagMenu(game);
             game.Tap("buildingMenu", "btnBuildingMenuUnionDetail");
             game.Tap("myUnion", "btnExit");
             game.Fire("PopupWindow", "OkPress");
@@ -234,6 +238,59 @@ namespace Susanoo.Tests
             if (LwfHost.Shown("windowBase")) {
                 CloseWindow(game);
             }
+        }
+    }
+
+    // Job 20: a union is paid with orb, the shortage with crystal; a refusal refunds what was taken.
+    [Collection("Rules")]
+    public class UnionPaymentTests : EditedMasters
+    {
+        // A union costs 500 orb (master_field_object_level_upgrade 950001).
+        public UnionPaymentTests() : base("master_field_object_level_upgrade", 950001, "resource_quantity", 500)
+        {
+        }
+
+        static UserDataData WithResources(long orb, long crystal)
+        {
+            return GameFixture.NewField(j => { j["player"]["orb"] = orb; j["player"]["crystal"] = crystal; });
+        }
+
+        static List<string> Create(UserDataData data)
+        {
+            var results = new List<string>();
+            data.CreateUnion("Rivals", 1, "", default(UnionApi.QualifyType), default(UnionApi.StyleType), default(UnionApi.TalkType), default(UnionApi.RequiredTrophy), (ok, message) => results.Add(ok + " " + message));
+            return results;
+        }
+
+        static long[] Resources(UserDataData data)
+        {
+            return new[] { data.GetPlayerOrb(), data.GetPlayerCrystal() };
+        }
+
+        [Fact]
+        public void OrbIsSpentFirstTheRestInCrystalAndARefusalRefundsBoth()
+        {
+            int required, shortage;
+            var rich = WithResources(600, 100);
+            Assert.Equal(UserDataData.Error.NoError, rich.CanCreateUnion(out required, out shortage));
+            Create(rich);
+            Assert.Equal(new long[] { 100, 100 }, Resources(rich));
+
+            var poor = WithResources(300, 100);
+            Assert.Equal(UserDataData.Error.NotEnoughOrb, poor.CanCreateUnion(out required, out shortage));
+            Assert.Equal(new[] { 500, 200 }, new[] { required, shortage });
+            List<string> results = Create(poor);
+            Assert.Equal(new long[] { 0, 100 - Converter.OrbToCrystal(200) }, Resources(poor));
+            var queue = (IEnumerable<object>)typeof(SusanooCommunicationEngine).GetField("commandQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SusanooCommunicationEngine.GetInstance());
+            var add = queue.OfType<Jalsato.Service.Susanoo.ServerAPI.RtsUnionAdd>().Last();
+            add.onReceiveUnionAdd(new RtsClient.UnionCreateResponse { code = 5 });
+            Assert.Equal(new long[] { 300, 100 }, Resources(poor));
+            Assert.Equal(new[] { "False " + MasterText.GetText(100000005u) }, results);
+            Assert.False(poor.PlayerHasJoinedUnion());
+
+            var broke = WithResources(300, 0);
+            Assert.Throws<ArgumentException>(() => Create(broke));
+            Assert.Equal(new long[] { 300, 0 }, Resources(broke));
         }
     }
 }
