@@ -110,12 +110,23 @@ namespace Susanoo.Tests
             game.Press("unionCreate", "_root.target.unionCreate.btnUnionName");
             Player.KeyboardText = "Rivals";
             game.Frames(2);
+            // The red flag costs 10 crystals (master_union_flag 20): bought from the flag list, then flown.
+            long crystal = Data.GetPlayerCrystal();
+            game.Tap("unionCreate", "btnFlagSelect");
+            TouchFlag(game, 1);
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => player["union_flags_purchased"].Count == 1 && !LwfHost.Shown("windowBase2"), 300);
+            Assert.Equal(20, (long)player["union_flags_purchased"][0]);
+            Assert.Equal(crystal - 10, Data.GetPlayerCrystal());
+            Assert.Equal(crystal - 10, (long)player["crystal"]);
             game.Tap("unionCreate", "btnPriceUnionCreate");
             game.Until(() => (long)player["union_id"] != 0 && Data.PlayerHasJoinedUnion(), 300);
             // The union costs 10 orb (master_field_object_level_upgrade 950001).
             Assert.Equal(orb - 10, Data.GetPlayerOrb());
             Assert.Equal(orb - 10, (long)player["orb"]);
-            Assert.Equal("Rivals", (string)game.Host.Server.State.Unions[(ulong)(long)player["union_id"]]["union_name"]);
+            var union = game.Host.Server.State.Unions[(ulong)(long)player["union_id"]];
+            Assert.Equal(new object[] { "Rivals", 20L }, new object[] { (string)union["union_name"], (long)union["master_field_object_id"] });
             // The flag's menu comes back, now with the union's detail and the soldier request.
             game.Tap("buildingMenu", "btnBuildingMenuSoldierRequest");
             game.Press("messageInputDialog", "_root.btnBase");
@@ -138,6 +149,35 @@ namespace Susanoo.Tests
             // Away from the flag's menu.
             TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        // A touch on a flag of the flag list, at the point its hit test reads (list offset plus the screen's).
+        static void TouchFlag(Game game, int index)
+        {
+            game.Until(() => LwfHost.Buttons("unionCreateFlagSelect").Any() && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            object window = ViewEngine.GetInstance().GetUIController<object>("windowBase2");
+            object select = Field(window, "view");
+            object unit = ((System.Collections.IList)Field(select, "_unitArr"))[index];
+            object size = unit.GetType().GetMethod("getBtnSize").Invoke(unit, null);
+            Func<string, float> at = m => Convert.ToSingle(size.GetType().GetMethod(m).Invoke(size, null));
+            LWF.Movie target = (LWF.Movie)Field(select, "_targetFlagUnit");
+            float x = (at("getMinX") + at("getMaxX")) / 2 + target.x + Convert.ToSingle(Field(select, "_pointPlusX"));
+            float y = (at("getMinY") + at("getMaxY")) / 2 + target.y + Convert.ToSingle(Field(select, "_pointPlusY"));
+            ((LWF.Movie)Field(select, "mc")).lwf.InputPoint((int)x, (int)y);
+            game.Press("unionCreateFlagSelect", "_root.target.unionCreateFlagSelect.btnSwipe");
+        }
+
+        static object Field(object o, string name)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null)
+                {
+                    return f.GetValue(o);
+                }
+            }
+            return null;
         }
 
         static void OpenFlagMenu(Game game)
