@@ -71,11 +71,6 @@ namespace Susanoo.Tests
             game.Until(() => !LwfHost.Shown("windowBase"), 300);
         }
 
-        static void Dump(string tag)
-        {
-            System.IO.File.AppendAllText("/tmp/union-screens.txt", "== " + tag + " " + Application.persistentDataPath + "\n" + string.Join("\n", LwfHost.Names().Select(n => n + (LwfHost.Shown(n) ? " shown" : "") + "\n  b: " + string.Join(" ", LwfHost.Buttons(n)) + "\n  e: " + string.Join(" ", LwfHost.Events(n)))) + "\n");
-        }
-
         // A touch on the middle of a village object, at the screen point the map camera shows it.
         static void TapObject(Game game, long layoutId)
         {
@@ -269,6 +264,13 @@ namespace Susanoo.Tests
             CloseWindow(game);
             Send(game, "unionChatWindow", "SUBMIT_TXT_UnionChatEvent", "Hello");
             game.Until(() => game.Host.Server.State.UnionChat.Any(r => (string)r["comment"] == "Hello" && (long)r["union_id"] == 3001), 300);
+            // Opened, the window reads the union's chat: the comment comes back as the newest record.
+            game.Tap("unionChatWindow", "btnOpen");
+            object engine = Field(Field(Field(Field(AnimalMain.Instance, "mMain"), "game"), "mBuilding"), "_unionChatEngine");
+            game.Until(() => ((System.Collections.IList)Field(engine, "_chats")).Count > 0, 300);
+            object newest = ((System.Collections.IList)Field(engine, "_chats"))[0];
+            Assert.Equal("Hello", newest.GetType().GetProperty("comment").GetValue(newest, null));
+            game.Tap("unionChatWindow", "btnClose");
             OpenRanking(game);
             Send(game, "ranking", "SHOW_UNION_RankingEvent", 3001UL);
             game.Tap("myUnion", "btnExit");
