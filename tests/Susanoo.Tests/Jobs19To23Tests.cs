@@ -190,9 +190,10 @@ namespace Susanoo.Tests
         {
             Game game = AtHome();
             long orb = Data.GetPlayerOrb();
+            int mark = game.LogMark();
             game.Fire("ui", "SHOW_WINDOW_INFO");
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
-            game.Until(() => game.Logged("[StateMachine:Building] StatePresentBox"), 300);
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StatePresentBox"), 300);
             game.Tap("presentBox", "btnAllGetPresentBox");
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
@@ -206,12 +207,13 @@ namespace Susanoo.Tests
         public void RankingShowsTheOwnPlaceAndTheUnionLeagues()
         {
             Game game = AtHome();
+            int mark = game.LogMark();
             game.Fire("ui", "SHOW_WINDOW_RANKING");
-            game.Until(() => game.Logged("[StateMachine:Building] StateRanking"), 300);
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateRanking"), 300);
             // The rival of the server's players has more trophies.
             Assert.Equal(2, ViewProperty("SelfRankNum"));
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
-            game.Until(() => game.Logged("[StateMachine:Building] StateUnionRanking"), 300);
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateUnionRanking"), 300);
             CloseWindow(game);
         }
     
@@ -248,6 +250,40 @@ namespace Susanoo.Tests
             Assert.False(ErrorEngine.IsBusy);
         }
     
+        // Back from the rival's village with the league dropped since: the ranking first shows the league change.
+        [Fact]
+        public void LeagueDropIsShownBeforeTheRanking()
+        {
+            Game game = AtHome();
+            var player = game.Host.Server.State.Player["player"];
+            OpenRanking(game);
+            Send(game, "ranking", "VISIT_PLAYER_RankingEvent", 2002UL);
+            UntilFaded(game, () => LwfHost.Shown("anotherField"), 600);
+            player["last_personal_league_id"] = 2;
+            Send(game, "anotherField", "BACK_HOME_AnotherFieldEvent");
+            UntilFaded(game, () => LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn") && Data.GetPlayerName() == "Player" && !ViewEngine.GetInstance().IsInteractionBlocked, 900);
+            player["last_personal_league_id"] = 1;
+            int mark = game.LogMark();
+            game.Fire("ui", "SHOW_WINDOW_RANKING");
+            game.Tap("leagueUpDown", "btnOkLeagueUpDown");
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateRanking") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            CloseWindow(game);
+        }
+
+        /// <summary>Waits, playing the screen fades' and transitions' timelines to their end meanwhile.</summary>
+        static void UntilFaded(Game game, Func<bool> condition, int maxFrames)
+        {
+            game.Until(() => {
+                foreach (string e in new[] { "blackFadeOut onFadeOut", "transitionStage onStartTransitionStage", "transitionStage onLoopTransitionStage", "transitionStage onEndTransitionStage" }) {
+                    string[] lwfAndEvent = e.Split(' ');
+                    if (LwfHost.Events(lwfAndEvent[0]).Contains(lwfAndEvent[1])) {
+                        LwfHost.Fire(lwfAndEvent[0], lwfAndEvent[1]);
+                    }
+                }
+                return condition();
+            }, maxFrames);
+        }
+
         // From the rival's row of the ranking: its union's detail, join; a word in the union chat; then leave.
         [Fact]
         public void RivalsUnionIsJoinedChattedInAndLeft()
