@@ -92,9 +92,10 @@ namespace Susanoo.Tests
 
         const long UnionFlag = 20;
 
-        // The union flag's menu, the create tab: a name typed, the price pressed (orb); then left from the flag's detail tab.
+        // The union flag's menu, the create tab: a name typed, a flag bought, the price pressed (orb); soldiers asked for
+        // from the flag's menu; then left from the flag's detail tab.
         [Fact]
-        public void UnionIsCreatedFromTheFlagAndLeft()
+        public void UnionIsFoundedUnderABoughtFlagAsksForSoldiersAndIsLeft()
         {
             Game game = AtHome();
             var player = game.Host.Server.State.Player["player"];
@@ -128,9 +129,8 @@ namespace Susanoo.Tests
             Player.KeyboardText = "Send knights";
             game.Frames(2);
             game.Tap("messageInputDialog", "btnYesMessageInputDialog");
-            var chat = game.Host.Server.State.UnionChat;
             game.Until(() => !LwfHost.Shown("messageInputDialog"), 300);
-            var request = chat.Last();
+            var request = game.Host.Server.State.UnionChat.Last();
             Assert.Equal(new object[] { "Send knights", 2L, player["union_id"].ToString(), 20L }, new object[] { (string)request["comment"], (long)request["type"], request["union_id"].ToString(), (long)request["reinforcement"]["require_count"] });
             // The next request waits for the cool-down.
             Assert.False(Data.CanRequestReinforcements());
