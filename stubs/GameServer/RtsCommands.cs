@@ -89,6 +89,12 @@ namespace GameServer
 				return reply;
 			case 702:
 				reply["code"] = 0;
+				if (code == 3) {
+					JsonData kicked = state.FindPlayer(Json.ULong(request, "target_player_id"));
+					if (kicked != null) {
+						kicked["player"]["union_id"] = 0;
+					}
+				}
 				return reply;
 			}
 			return reply;

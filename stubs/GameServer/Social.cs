@@ -48,19 +48,35 @@ namespace GameServer
 			};
 			handlers["union/member/list"] = (req, rep) => {
 				JsonData members = Json.Array();
-				long leader = Json.Long(RtsCommands.Union(state, Json.ULong(req, "union_id")), "leader_id");
+				JsonData union = RtsCommands.Union(state, Json.ULong(req, "union_id"));
+				long leader = Json.Long(union, "leader_id");
+				JsonData roles = Json.Get(union, "roles");
 				foreach (JsonData p in Players(state).Where(p => Json.ULong(p["player"], "union_id") == Json.ULong(req, "union_id"))) {
 					JsonData member = Json.Object();
 					member["name"] = Json.Str(p["player"], "player_name");
 					member["player_id"] = (long)Json.ULong(p["player"], "player_id");
 					member["level"] = 1;
 					member["status"] = 0;
-					member["role"] = (leader != 0 ? member["player_id"].Equals(leader) : members.Count == 0) ? Leader : Member;
+					member["role"] = (leader != 0 ? Json.Long(member, "player_id") == leader : members.Count == 0) ? Leader : Member;
+					JsonData role = Json.Get(roles, member["player_id"].ToString());
+					if (role != null) {
+						member["role"] = role;
+					}
 					member["trophy"] = Json.Long(p["player"], "trophy");
 					member["league_id"] = 1;
 					members.Add(member);
 				}
 				rep["members"] = members;
+			};
+			// A role given in the player's union (one made here), kept by player id.
+			handlers["union/member/set"] = (req, rep) => {
+				JsonData union;
+				if (state.Unions.TryGetValue(Json.ULong(state.Player["player"], "union_id"), out union)) {
+					if (Json.Get(union, "roles") == null) {
+						union["roles"] = Json.Object();
+					}
+					union["roles"][Json.ULong(req, "target_player_id").ToString()] = Json.Long(req, "new_role");
+				}
 			};
 			handlers["lobby/chat/add"] = (req, rep) => state.LobbyChat.Add(ChatRecord(state, "lobby_id", Json.Str(req, "lobby_id"), Json.Str(req, "comment")));
 			handlers["lobby/chat/range/get"] = (req, rep) => {

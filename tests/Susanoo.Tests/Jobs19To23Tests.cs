@@ -134,9 +134,22 @@ namespace Susanoo.Tests
             Assert.Equal(new object[] { "Send knights", 2L, player["union_id"].ToString(), 20L }, new object[] { (string)request["comment"], (long)request["type"], request["union_id"].ToString(), (long)request["reinforcement"]["require_count"] });
             // The next request waits for the cool-down.
             Assert.False(Data.CanRequestReinforcements());
+            // The rival, let in meanwhile, is made an elder from the member list, then excluded.
+            var rival = game.Host.Server.State.Others[0]["player"];
+            rival["union_id"] = player["union_id"];
             TapMap(game, 2, 2);
             OpenFlagMenu(game);
             game.Tap("buildingMenu", "btnBuildingMenuUnionDetail");
+            game.Until(() => Member(2002) != null && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            Send(game, "myUnion", "PLAYER_APPOINT_TO_ELDER", Member(2002));
+            game.Until(() => union.Keys.Contains("roles") && (long)union["roles"]["2002"] == 1 && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            // A tap on the member's row selects it before its menu's exclude.
+            object myUnion = Field(ViewEngine.GetInstance().GetUIController<object>("windowBase"), "view");
+            myUnion.GetType().GetField("_nowUnit").SetValue(myUnion, MemberUnit(2002));
+            Send(game, "myUnion", "PLAYER_EXCLUDE", Member(2002));
+            game.Tap("messageInputDialog", "btnYesMessageInputDialog");
+            game.Until(() => (long)rival["union_id"] == 0 && Member(2002) == null && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            rival["union_id"] = 3001;
             game.Tap("myUnion", "btnExit");
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
@@ -162,9 +175,35 @@ namespace Susanoo.Tests
             game.Press("unionCreateFlagSelect", "_root.target.unionCreateFlagSelect.btnSwipe");
         }
 
+        // The row of the union window's member list with that player id, or null.
+        static object MemberUnit(ulong playerId)
+        {
+            var units = (System.Collections.IEnumerable)Field(Field(ViewEngine.GetInstance().GetUIController<object>("windowBase"), "view"), "_unitArr");
+            foreach (object unit in units ?? new object[0])
+            {
+                if ((ulong)Info(unit).GetType().GetProperty("id").GetValue(Info(unit), null) == playerId)
+                {
+                    return unit;
+                }
+            }
+            return null;
+        }
+
+        // The row's MyUnion.PlayerInfo, what its menu sends.
+        static object Member(ulong playerId)
+        {
+            object unit = MemberUnit(playerId);
+            return unit == null ? null : Info(unit);
+        }
+
+        static object Info(object unit)
+        {
+            return unit.GetType().GetMethod("getPlayerInfo").Invoke(unit, null);
+        }
+
         static object Field(object o, string name)
         {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            for (Type t = o == null ? null : o.GetType(); t != null; t = t.BaseType)
             {
                 FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
                 if (f != null)
