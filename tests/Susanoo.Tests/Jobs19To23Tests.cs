@@ -93,7 +93,7 @@ namespace Susanoo.Tests
         const long UnionFlag = 20;
 
         // The union flag's menu, the create tab: a name typed, a flag bought, the price pressed (orb); soldiers asked for
-        // from the flag's menu; then left from the flag's detail tab.
+        // from the flag's menu; on the detail tab a member made an elder and excluded; then the union left.
         [Fact]
         public void UnionIsFoundedUnderABoughtFlagAsksForSoldiersAndIsLeft()
         {
