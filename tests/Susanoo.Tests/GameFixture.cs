@@ -23,7 +23,7 @@ namespace Susanoo.Tests
 
         public GameFixture()
         {
-            UnityEngine.Host.Player.PersistentDataPath = Path.Combine(Path.GetTempPath(), "susanoo-tests");
+            UnityEngine.Host.Player.PersistentDataPath = Path.Combine(Path.GetTempPath(), "susanoo-tests-" + System.Diagnostics.Process.GetCurrentProcess().Id);
             DeleteData();
             Jalsato.Ville.FileUtility.persistentDataPath = UnityEngine.Host.Player.PersistentDataPath;
             UnityEngine.Host.Player.Paced = false;
