@@ -48,31 +48,131 @@ namespace GameServer
 			};
 			handlers["union/member/list"] = (req, rep) => {
 				JsonData members = Json.Array();
+				JsonData union = RtsCommands.Union(state, Json.ULong(req, "union_id"));
+				long leader = Json.Long(union, "leader_id");
+				JsonData roles = Json.Get(union, "roles");
 				foreach (JsonData p in Players(state).Where(p => Json.ULong(p["player"], "union_id") == Json.ULong(req, "union_id"))) {
 					JsonData member = Json.Object();
 					member["name"] = Json.Str(p["player"], "player_name");
 					member["player_id"] = (long)Json.ULong(p["player"], "player_id");
 					member["level"] = 1;
 					member["status"] = 0;
-					member["role"] = members.Count == 0 ? Leader : Member;
+					member["role"] = (leader != 0 ? Json.Long(member, "player_id") == leader : members.Count == 0) ? Leader : Member;
+					JsonData role = Json.Get(roles, member["player_id"].ToString());
+					if (role != null) {
+						member["role"] = role;
+					}
 					member["trophy"] = Json.Long(p["player"], "trophy");
 					member["league_id"] = 1;
 					members.Add(member);
 				}
 				rep["members"] = members;
 			};
+			// A role given in the player's union (one made here), kept by player id.
+			handlers["union/member/set"] = (req, rep) => {
+				JsonData union;
+				if (state.Unions.TryGetValue(Json.ULong(state.Player["player"], "union_id"), out union)) {
+					if (Json.Get(union, "roles") == null) {
+						union["roles"] = Json.Object();
+					}
+					union["roles"][Json.ULong(req, "target_player_id").ToString()] = Json.Long(req, "new_role");
+				}
+			};
+			handlers["lobby/chat/add"] = (req, rep) => state.LobbyChat.Add(ChatRecord(state, "lobby_id", Json.Str(req, "lobby_id"), Json.Str(req, "comment")));
+			handlers["lobby/chat/range/get"] = (req, rep) => {
+				List<JsonData> records = state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id")).ToList();
+				rep["lobby_id"] = Json.Str(req, "lobby_id");
+				rep["total_record_count"] = records.Count;
+				rep["record"] = Page(records, req);
+			};
 			handlers["union/chat/add"] = (req, rep) => {
-				JsonData record = Json.Object();
-				record["union_id"] = (long)Json.ULong(state.Player["player"], "union_id");
-				record["player_id"] = (long)Json.ULong(state.Player["player"], "player_id");
-				record["comment"] = Json.Str(req, "comment");
+				JsonData record = ChatRecord(state, "union_id", Json.Long(state.Player["player"], "union_id"), Json.Str(req, "comment"));
 				state.UnionChat.Add(record);
 				rep["union_id"] = record["union_id"];
 			};
+			handlers["union/soldier/request"] = (req, rep) => {
+				JsonData record = ChatRecord(state, "union_id", Json.Long(state.Player["player"], "union_id"), Json.Str(req, "message"));
+				record["type"] = SoldierRequest;
+				JsonData reinforcement = Json.Object();
+				reinforcement["serial"] = (long)state.NextId++;
+				reinforcement["require_count"] = FlagCapacity(state);
+				reinforcement["received_count"] = 0;
+				record["reinforcement"] = reinforcement;
+				state.UnionChat.Add(record);
+			};
+			// The union's chat: a page newest first, or the records after (new) or before (old) the given one.
+			handlers["union/chat/range/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep), req);
+			handlers["union/chat/new/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep).Where(r => Json.Long(r, "microtime") > Json.Long(req, "base_record_microtime")).ToList(), req);
+			handlers["union/chat/old/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep).Where(r => Json.Long(r, "microtime") < Json.Long(req, "base_record_microtime")).ToList(), req);
+		}
+
+		/// <summary>The records of the player's union; the reply gets its union_id and total_record_count.</summary>
+		static List<JsonData> UnionChat(GameState state, JsonData reply)
+		{
+			long union = Json.Long(state.Player["player"], "union_id");
+			List<JsonData> records = union == 0 ? new List<JsonData>() : state.UnionChat.Where(r => Json.Long(r, "union_id") == union).ToList();
+			reply["union_id"] = union;
+			reply["total_record_count"] = records.Count;
+			return records;
+		}
+
+		/// <summary>The soldier capacity of the player's union flag (master_field_resource_level type 2).</summary>
+		static long FlagCapacity(GameState state)
+		{
+			JsonData objects = state.Player["map"]["objects"];
+			long level = 0;
+			for (int i = 0; i < objects.Count; i++) {
+				if (Json.Long(objects[i], "master_field_object_id") == UnionFlag) {
+					level = Json.Long(objects[i], "field_object_level");
+				}
+			}
+			JsonData levels = state.MasterTable(2, "master_field_object_level");
+			JsonData capacities = state.MasterTable(3, "master_field_resource_level");
+			for (int i = 0; i < levels.Count; i++) {
+				if (Json.Long(levels[i], "master_field_object_id") != UnionFlag || Json.Long(levels[i], "field_object_level") != level) {
+					continue;
+				}
+				for (int j = 0; j < capacities.Count; j++) {
+					if (Json.Long(capacities[j], "master_field_object_level_id") == Json.Long(levels[i], "id") && Json.Long(capacities[j], "type") == 2) {
+						return Json.Long(capacities[j], "capacity");
+					}
+				}
+			}
+			return 0;
+		}
+
+		/// <summary>A chat record as the client reads it, newest microtime last; key/id name its lobby or union.</summary>
+		static JsonData ChatRecord(GameState state, string key, JsonData id, string comment)
+		{
+			JsonData player = state.Player["player"];
+			JsonData record = Json.Object();
+			record[key] = id;
+			record["microtime"] = (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).Ticks / 10;
+			record["type"] = 1;
+			record["player_id"] = (long)Json.ULong(player, "player_id");
+			record["player_league_id"] = Json.Long(player, "personal_league_id");
+			record["name"] = Json.Str(player, "player_name");
+			record["comment"] = comment;
+			record["ctime"] = GameState.Now;
+			return record;
+		}
+
+		/// <summary>Records newest first from the request's offset, at most its limit.</summary>
+		static JsonData Page(List<JsonData> records, JsonData request)
+		{
+			JsonData page = Json.Array();
+			long limit = Json.Long(request, "limit", records.Count);
+			for (int i = records.Count - 1 - (int)Json.Long(request, "offset"); i >= 0 && page.Count < limit; i--) {
+				page.Add(Json.Copy(records[i]));
+			}
+			return page;
 		}
 
 		// Union.Member.Role
 		const int Leader = 2, Member = 0;
+		// Data.ChatData.Type
+		const int SoldierRequest = 2;
+		const long UnionFlag = 110000;
 
 		/// <summary>The union league season: active, a day old, a week to go (the client reads "mitme").</summary>
 		public static JsonData Season()
@@ -111,7 +211,7 @@ namespace GameServer
 			ulong unionId = Json.ULong(player, "union_id");
 			union["id"] = (long)unionId;
 			union["master_field_object_id"] = unionId == 0 ? 0 : 1;
-			union["name"] = unionId == 0 ? "" : "Union " + unionId;
+			union["name"] = unionId == 0 ? "" : Json.Str(RtsCommands.Union(state, unionId), "union_name");
 			row["union"] = union;
 			return row;
 		}
