@@ -44,7 +44,7 @@ namespace Susanoo.Tests
             UnityEngine.Host.Player.SetTouch(x, y, UnityEngine.TouchPhase.Began);
             game.Frames(1);
             UnityEngine.Host.Player.SetTouch(x, y, UnityEngine.TouchPhase.Ended);
-            game.Frames(1);
+            game.Frames(2);
         }
 
         static void OpenBattleLog(Game game)
@@ -84,12 +84,7 @@ namespace Susanoo.Tests
         public void NpcBattleOfTheFirstStageStartsAndSurrenderWithoutUnitsGoesHome()
         {
             Game game = Game.AtHome();
-            game.Fire("ui", "SHOW_WINDOW_BATTLE");
-            game.Press("battleMap", "_root.mapView.targetMap.map1.point1.btn");
-            game.Fire("battleMap", "onHideAreaPoint");
-            game.Fire("battleMap", "goArea_mapUnit");
-            Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 1u);
-            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattleStarted") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
+            EnterFirstStage(game);
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
@@ -98,6 +93,85 @@ namespace Susanoo.Tests
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
             Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
+        }
+
+        /// <summary>A touch on the screen point that the Interaction maps to the point (x, y) of that LWF.</summary>
+        static void TouchLwf(Game game, string lwf, float x, float y)
+        {
+            LWFObject o = LWFObject.lwfObjects[LwfHost.Find(lwf)];
+            UnityEngine.Camera camera = UnityEngine.GameObject.Find("LWFCamera").camera;
+            System.Func<float, float, UnityEngine.Vector3> toLwf = (sx, sy) => o.transform.worldToLocalMatrix.MultiplyPoint(camera.ScreenToWorldPoint(new UnityEngine.Vector3(sx, sy, 0)));
+            UnityEngine.Vector3 origin = toLwf(0, 0), unit = toLwf(1, 1) - origin;
+            Touch(game, (x - origin.x) / unit.x, (-y - origin.y) / unit.y);
+        }
+
+        /// <summary>Touches the middle of the hit area of a button of the unit selector: the i-th unit (lords first).</summary>
+        static void SelectUnit(Game game, int i)
+        {
+            LWF.Button b = LwfHost.Find("battleCharaSelector").Buttons().First(k => k.GetFullName().EndsWith(".btnChara" + i + ".btnMc.btn"));
+            LWF.Point p = b.parent.LocalToGlobal(new LWF.Point(b.hitX + b.width / 2, b.hitY + b.height / 2));
+            TouchLwf(game, "battleCharaSelector", p.x, p.y);
+        }
+
+        /// <summary>Closes the game-play tips the home screen opened (they show over the next screen too, in its middle).</summary>
+        static void CloseTips(Game game)
+        {
+            foreach (string tip in LwfHost.Names().Where(n => n.StartsWith("tutorial.") && LwfHost.Shown(n)).ToList()) {
+                game.Tap(tip, "btnCloseTutorial");
+            }
+        }
+
+        static void EnterFirstStage(Game game)
+        {
+            game.Fire("ui", "SHOW_WINDOW_BATTLE");
+            game.Press("battleMap", "_root.mapView.targetMap.map1.point1.btn");
+            game.Fire("battleMap", "onHideAreaPoint");
+            game.Fire("battleMap", "goArea_mapUnit");
+            Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 1u);
+            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattleStarted") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
+            CloseTips(game);
+        }
+
+        static long Soldiers(Game game, long masterId)
+        {
+            lock (game.Host.Server.State.Lock) {
+                JsonData units = game.Host.Server.State.Player["player"]["player_unit"];
+                return Enumerable.Range(0, units.Count).Where(i => (long)units[i]["master_field_object_id"] == masterId).Sum(i => (long)units[i]["quantity"]);
+            }
+        }
+
+        /// <summary>A touch on the field starts the battle; the fighter (after the lord) is put in its middle, then the player gives up: the result shows.</summary>
+        static void DeployAFighterAndSurrender(Game game)
+        {
+            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattle"), 300);
+            SelectUnit(game, 1);
+            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Frames(30);
+            game.Tap("battleAfter", "btnSurrenderBattle");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            Until(game, () => LwfHost.Shown("battleResultMain"), 900);
+        }
+
+        [Fact]
+        public void NpcBattleDeploysASelectedUnitByTouchAndShowsItsResultThenGoesHome()
+        {
+            Game game = Game.AtHome();
+            long fighters = Soldiers(game, 500000);
+            Data before = AnimalMain.Instance.UserData;
+            EnterFirstStage(game);
+            DeployAFighterAndSurrender(game);
+            Assert.Equal(fighters - 1, Soldiers(game, 500000));
+            Assert.Contains("lose", LwfHost.Labels("battleResultMain").Select(l => l.Value));
+            game.Tap("battleResultMain", "btnBackHomeBattleResult");
+            Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
+            Assert.NotSame(before, AnimalMain.Instance.UserData);
+            lock (game.Host.Server.State.Lock) {
+                Assert.Equal((long)game.Host.Server.State.Player["player"]["materia"], AnimalMain.Instance.UserData.GetPlayerMateria());
+            }
         }
 
         [Fact]
@@ -115,10 +189,11 @@ namespace Susanoo.Tests
         }
 
         [Fact]
-        public void PvpSearchFindsTheRivalForFiftyMateriaAndGoesHomeBeforeTheBattle()
+        public void PvpSearchFindsTheRivalForFiftyMateriaAndItsBattleEndsInTheResult()
         {
             Game game = Game.AtHome();
             long materia = AnimalMain.Instance.UserData.GetPlayerMateria();
+            long fighters = Soldiers(game, 500000);
             game.Fire("ui", "SHOW_WINDOW_BATTLE");
             game.Press("battleMap", "_root.mapView.btnPvPBattleMap.btn");
             if (LwfHost.Events("battleMap").Contains("onPressbtnPvPBattleMap")) {
@@ -128,8 +203,12 @@ namespace Susanoo.Tests
             lock (game.Host.Server.State.Lock) {
                 Assert.Equal(materia - 50, (long)game.Host.Server.State.Player["player"]["materia"]);
             }
-            game.Tap("battle", "btnBackHomeBattleBefore");
-            Until(game, () => AtHome() && !LwfHost.Shown("battle"), 900);
+            CloseTips(game);
+            DeployAFighterAndSurrender(game);
+            Assert.Equal(fighters - 1, Soldiers(game, 500000));
+            game.Tap("battleResultMain", "btnBackHomeBattleResult");
+            Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
+            Assert.Equal(materia - 50, AnimalMain.Instance.UserData.GetPlayerMateria());
         }
 
         [Fact]
@@ -137,14 +216,21 @@ namespace Susanoo.Tests
         {
             Game game = Game.AtHome();
             long materia = AnimalMain.Instance.UserData.GetPlayerMateria();
+            bool shielded = AnimalMain.Instance.UserData.IsShielded();
             OpenBattleLog(game);
             Send(game, "battleLog", "REVENGE_BattleLogEvent", 2002UL, 2UL);
+            if (shielded) {
+                // The player agrees to lose the shield.
+                game.Fire("PopupWindow", "OkPress");
+                game.Fire("PopupWindow", "Done");
+            }
             Until(game, () => LwfHost.Shown("battle") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
             lock (game.Host.Server.State.Lock) {
                 Assert.Equal(materia, (long)game.Host.Server.State.Player["player"]["materia"]);
             }
             game.Tap("battle", "btnBackHomeBattleBefore");
             Until(game, () => AtHome() && !LwfHost.Shown("battle"), 900);
+            Assert.False(AnimalMain.Instance.UserData.IsShielded());
         }
 
         /// <summary>The starter player (palace level 1: a search costs 50 materia) with other materia.</summary>
