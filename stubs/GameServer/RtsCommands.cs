@@ -61,6 +61,7 @@ namespace GameServer
 					return reply;
 				}
 				if (code == 2 && Json.Get(request, "frames") != null && request["frames"].Count > 0) {
+					SpendUnits(state.Player, request, playerId);
 					// The players' frame entries are relayed to the lobby (here: the sender) as 1004/5.
 					JsonData updated = Reply();
 					updated["frames"] = request["frames"];
@@ -261,8 +262,8 @@ namespace GameServer
 
 		/// <summary>
 		/// Lobby codes: 1 create private, 2 join private, 7 search-join public, 3 leave, 5 ready,
-		/// 6 unready. Every answer carries the lobby; once all its players are ready the battle
-		/// set-up is pushed as 1004/4.
+		/// 6 unready. Every answer carries the lobby; once all its players are ready its status is
+		/// pushed as 1/4 and the battle set-up as 1004/4.
 		/// </summary>
 		static JsonData Lobby(GameState state, uint code, ulong playerId, JsonData request, Action<ushort, uint, JsonData> push)
 		{
@@ -314,6 +315,9 @@ namespace GameServer
 			}
 			reply["lobby"] = Json.Copy(lobby);
 			if (code == 5 && AllReady(lobby)) {
+				// The lobby's status goes to its players, then the lobby becomes the battle.
+				push(1, 4, Json.Copy(reply));
+				state.Lobbies.Remove(Json.ULong(lobby, "id"));
 				JsonData request1004 = Json.Object();
 				request1004["master_world_field_id"] = Json.Long(lobby, "field_id");
 				push(1004, 4, BattleInit(state, "battle_abyss_gate", request1004, playerId));

@@ -168,6 +168,10 @@ namespace Jalsato.Service.Susanoo.Map
 				return;
 			}
 			foreach (MeshRenderer meshRenderer in meshRenderers) {
+				// A renderer has no material until its mesh is played.
+				if (meshRenderer.material == null) {
+					continue;
+				}
 				Color color = meshRenderer.material.color;
 				meshRenderer.material.color = new Color(color.r, color.g, color.b, alpha);
 			}
