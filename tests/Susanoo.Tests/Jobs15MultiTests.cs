@@ -85,9 +85,14 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Buttons("lobby").Contains("_root.target.lobby.stageInfo.btnReadyLobby.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             string lobbyId = game.Host.Server.State.Lobbies.Keys.Single().ToString();
             // Ready: the lobby's status comes back and its battle set-up follows (the lobby is then the battle's).
+            int mark = game.LogMark();
             game.Tap("lobby", "btnReadyLobby");
-            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattle"), 3000);
+            Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle") && LwfHost.Shown("battleCharaSelector"), 3000);
             Assert.Empty(game.Host.Server.State.Lobbies);
+            // The game-play tips the home screen opened show over the battle too.
+            foreach (string tip in LwfHost.Names().Where(n => n.StartsWith("tutorial.") && LwfHost.Shown(n)).ToList()) {
+                game.Tap(tip, "btnCloseTutorial");
+            }
             SelectUnit(game, 1);
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Until(() => Soldiers(game, 500000) == fighters - 1, 60);
@@ -107,7 +112,7 @@ namespace Susanoo.Tests
                 Assert.Equal(lobbyId, (string)game.Host.Server.State.LobbyChat.Single(r => (string)r["comment"] == "Well fought")["lobby_id"]);
             }
             game.Tap("battleResultMain", "btnBackHomeBattleResult");
-            Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn") && AnimalMain.Instance.UserData != null, 900);
+            Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateDone") && LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn") && AnimalMain.Instance.UserData != null, 900);
         }
     }
 }
