@@ -125,7 +125,8 @@ namespace GameServer
 				if (pair.StartsWith("payload=")) {
 					string json = WebUtility.UrlDecode(pair.Substring("payload=".Length));
 					if (json.Trim().Length > 0) {
-						return JsonMapper.ToObject(json);
+						// LitJson reads no number past long (a chat cursor of ulong.MaxValue): such numbers are read as strings.
+						return JsonMapper.ToObject(System.Text.RegularExpressions.Regex.Replace(json, @"(?<=[:,\[]\s*)\d{19,}(?=\s*[,}\]])", "\"$0\""));
 					}
 				}
 			}

@@ -63,8 +63,8 @@ namespace GameServer
 				rep["members"] = members;
 			};
 			// The lobby's chat after (new) or before (old) the given record, newest first.
-			handlers["lobby/chat/new/get"] = (req, rep) => rep["record"] = Page(state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id") && Json.Long(r, "microtime") > Json.Long(req, "base_record_microtime")).ToList(), req);
-			handlers["lobby/chat/old/get"] = (req, rep) => rep["record"] = Page(state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id") && Json.Long(r, "microtime") < Json.Long(req, "base_record_microtime")).ToList(), req);
+			handlers["lobby/chat/new/get"] = (req, rep) => rep["record"] = Page(state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id") && (ulong)Json.Long(r, "microtime") > Json.ULong(req, "base_record_microtime")).ToList(), req);
+			handlers["lobby/chat/old/get"] = (req, rep) => rep["record"] = Page(state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id") && (ulong)Json.Long(r, "microtime") < Json.ULong(req, "base_record_microtime")).ToList(), req);
 			handlers["lobby/chat/add"] = (req, rep) => state.LobbyChat.Add(ChatRecord(state, "lobby_id", Json.Str(req, "lobby_id"), Json.Str(req, "comment")));
 			handlers["lobby/chat/range/get"] = (req, rep) => {
 				List<JsonData> records = state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id")).ToList();
