@@ -19,7 +19,6 @@ namespace GameServer
 	/// </summary>
 	public class RtsServer
 	{
-		const int LobbyToBattleMilliseconds = 500;
 		readonly GameState state;
 		IzanagiProtocol protocol;
 		TcpListener listener;
@@ -97,10 +96,6 @@ namespace GameServer
 						pushed.Insert(0, reply);
 					}
 					foreach (IzanagiPacket packet in pushed) {
-						if (packet.CommandGroup == 1004 && packet.CommandCode == 4) {
-							// The client takes lobby messages on its next frame but a battle set-up at once: the set-up follows them.
-							Thread.Sleep(LobbyToBattleMilliseconds);
-						}
 						byte[] bytes = Pack(packet);
 						stream.Write(bytes, 0, bytes.Length);
 					}

@@ -41,6 +41,9 @@ namespace Susanoo.Tests
             game.Tap("lobby", "btnReadyLobby");
             Battles.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle") && LwfHost.Shown("battleCharaSelector"), 3000);
             Assert.Empty(game.Host.Server.State.Lobbies);
+            // The ready reply, queued before the set-up but taken after it, reached the left lobby's view and threw.
+            string errors = System.IO.Path.Combine(UnityEngine.Host.Player.PersistentDataPath, "HockeyApp", "log.txt");
+            Assert.False(System.IO.File.Exists(errors) && System.IO.File.ReadAllText(errors).Contains("LobbyInfo"));
             foreach (string tip in LwfHost.Names().Where(n => n.StartsWith("tutorial.") && LwfHost.Shown(n)).ToList()) {
                 game.Tap(tip, "btnCloseTutorial");
             }

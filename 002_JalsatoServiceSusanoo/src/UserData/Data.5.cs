@@ -616,6 +616,8 @@ namespace Jalsato.Service.Susanoo.UserData {
             {
                 rts.ExitLobby();
             }
+            // A lobby message still queued (the ready reply, handled after the battle set-up) no longer reaches the old LobbyInfo.
+            rts.ClearLobbyCallbacks();
             
             goToBattle     = null;
             dismissLobby   = null;
