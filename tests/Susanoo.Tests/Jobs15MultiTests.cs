@@ -1,0 +1,72 @@
+using System.Linq;
+using Jalsato.Service.Susanoo;
+using Jalsato.Service.Susanoo.Ui;
+using LWF.Host;
+using Xunit;
+using Battles = Susanoo.Tests.Jobs14To18Tests;
+
+namespace Susanoo.Tests
+{
+    // Job 15 (multi) from job 19: the abyss gate's co-op battle, from its public lobby to the result chat and home.
+    [Collection("Play 45")]
+    public class Jobs15MultiTests
+    {
+        /// <summary>The messages the result chat lists (its window class is internal).</summary>
+        static string[] ResultChat()
+        {
+            object window = ViewEngine.GetInstance().GetUIController<object>("unionChatWindow");
+            UnionChat chat = window == null ? null : (UnionChat)window.GetType().GetProperty("unionChat").GetValue(window, null);
+            return chat == null || chat._dataList == null ? new string[0] : chat._dataList.Select(d => d.text).ToArray();
+        }
+
+        [Fact]
+        public void CoopBattleOfTheAbyssGateIsPlayedFromItsLobbyToTheResultChatAndHome()
+        {
+            Game game = Game.AtHome();
+            long fighters = Battles.Soldiers(game, 500000);
+            game.Fire("ui", "SHOW_WINDOW_BATTLE");
+            game.Press("battleMap", "_root.mapView.targetMap.map1.point2.btn");
+            game.Fire("battleMap", "onHideAreaPoint");
+            game.Fire("battleMap", "goArea_mapUnit");
+            Battles.Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 2u);
+            game.Frames(30);
+            if (LwfHost.Shown("tutorial.GamePlay_Tips_4")) {
+                game.Tap("tutorial.GamePlay_Tips_4", "btnOKTutorial");
+            }
+            game.Tap("lobbySelectDialog", "btnPublicLobbySelect");
+            game.Until(() => LwfHost.Buttons("lobby").Contains("_root.target.lobby.stageInfo.btnReadyLobby.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            string lobbyId = game.Host.Server.State.Lobbies.Keys.Single().ToString();
+            // Ready: the lobby's status comes back, then its battle set-up (the lobby is then the battle's).
+            int mark = game.LogMark();
+            game.Tap("lobby", "btnReadyLobby");
+            Battles.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle") && LwfHost.Shown("battleCharaSelector"), 3000);
+            Assert.Empty(game.Host.Server.State.Lobbies);
+            // The ready reply, queued before the set-up but taken after it, reached the left lobby's view and threw.
+            string errors = System.IO.Path.Combine(UnityEngine.Host.Player.PersistentDataPath, "HockeyApp", "log.txt");
+            Assert.False(System.IO.File.Exists(errors) && System.IO.File.ReadAllText(errors).Contains("LobbyInfo"));
+            foreach (string tip in LwfHost.Names().Where(n => n.StartsWith("tutorial.") && LwfHost.Shown(n)).ToList()) {
+                game.Tap(tip, "btnCloseTutorial");
+            }
+            Battles.SelectUnit(game, Battles.FighterButton(game));
+            Battles.Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Until(() => Battles.Soldiers(game, 500000) == fighters - 1, 60);
+            game.Tap("battleAfter", "btnSurrenderBattle");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            Battles.Until(game, () => LwfHost.Shown("battleResultMain"), 900);
+            Assert.Contains("lose", LwfHost.Labels("battleResultMain").Select(l => l.Value));
+            // The result chat: opened, a word typed and sent to the lobby's chat, listed from the server's records.
+            game.Tap("unionChatWindow", "btnOpen");
+            game.Press("unionChat", "_root.target.unionChat.btnTxtInput");
+            UnityEngine.Host.Player.KeyboardText = "Well fought";
+            game.Frames(2);
+            game.Tap("unionChat", "btnSubmit");
+            game.Until(() => ResultChat().Contains("Well fought"), 300);
+            lock (game.Host.Server.State.Lock) {
+                Assert.Equal(lobbyId, (string)game.Host.Server.State.LobbyChat.Single(r => (string)r["comment"] == "Well fought")["lobby_id"]);
+            }
+            game.Tap("battleResultMain", "btnBackHomeBattleResult");
+            Battles.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateDone") && Battles.AtHome(), 900);
+        }
+    }
+}
