@@ -7,7 +7,7 @@ using Battles = Susanoo.Tests.Jobs14To18Tests;
 
 namespace Susanoo.Tests
 {
-    // Job 15 (multi) from job 19: the abyss gate's co-op battle, from its public lobby to the result chat and home.
+    // Job 15 (multi) from job 19: the abyss gate's co-op battle, from its public lobby through the battle chat to the result chat and home.
     [Collection("Play 45")]
     public class Jobs15MultiTests
     {
@@ -47,6 +47,12 @@ namespace Susanoo.Tests
             foreach (string tip in LwfHost.Names().Where(n => n.StartsWith("tutorial.") && LwfHost.Shown(n)).ToList()) {
                 game.Tap(tip, "btnCloseTutorial");
             }
+            // The battle chat: opened, a phrase sent, closed.
+            game.Tap("battleChat", "btnArrowBattleChat");
+            Assert.Contains("_root.targetMain.main.btn1BattleChat.btn", LwfHost.Buttons("battleChat"));
+            game.Tap("battleChat", "btn1BattleChat");
+            game.Tap("battleChat", "btnArrowBattleChat");
+            game.Until(() => !LwfHost.Buttons("battleChat").Contains("_root.targetMain.main.btn1BattleChat.btn"), 60);
             Battles.SelectUnit(game, Battles.FighterButton(game));
             Battles.Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Until(() => Battles.Soldiers(game, 500000) == fighters - 1, 60);
