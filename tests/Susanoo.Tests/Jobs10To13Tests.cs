@@ -1,4 +1,6 @@
 using System.Linq;
+using Jalsato.Service.Susanoo;
+using Jalsato.Ville.LitJson;
 using LWF.Host;
 using Xunit;
 
@@ -178,6 +180,107 @@ namespace Susanoo.Tests
             game.Until(() => !LwfHost.Names().Contains("crystalPurchaseLog"), 300);
             game.Tap("shop", "btnCloseShopMain");
             BackHome(game);
+        }
+    }
+
+    // Jobs 9 and 10 after the village has grown (Jobs06To09: a training centre, the palace at level 2).
+    [Collection("Play 25")]
+    public class TrainingCentreAndLordTests
+    {
+        static Jalsato.Service.Susanoo.UserData.Data Data { get { return AnimalMain.Instance.UserData; } }
+
+        [Fact]
+        public void TrainingCentreLevelsUpTheFighterForMateria()
+        {
+            Game game = Game.AtHome();
+            long materia = Data.GetPlayerMateria();
+            TapObject(game, Layout(game, 106000));
+            game.Tap("buildingMenu", "btnBuildingMenuTraining");
+            game.Until(() => LwfHost.Buttons("soldierLevelupScroll").Any(b => b.EndsWith(".btnBase")), 300);
+            game.Frames(30);
+            // A touch on the fighter's card (the first), then the level-up price of its detail.
+            object scroll = Field(WindowView("SoldierLevelup"), "_scroll");
+            object card = ((System.Collections.IEnumerable)Field(scroll, "_btnArr")).Cast<object>().First();
+            object size = card.GetType().GetMethod("getSizeBtnPrice").Invoke(card, null);
+            LWF.Movie target = (LWF.Movie)Field(scroll, "_target");
+            ((LWF.Movie)Field(scroll, "mc")).lwf.InputPoint(
+                (int)((Call(size, "getMinX") + Call(size, "getMaxX")) / 2 + target.x + (float)Field(scroll, "_pointPlusX")),
+                (int)((Call(size, "getMinY") + Call(size, "getMaxY")) / 2 + target.y + (float)Field(scroll, "_pointPlusY")));
+            game.Press("soldierLevelupScroll", LwfHost.Buttons("soldierLevelupScroll").First(b => b.EndsWith(".btnBase")));
+            game.Tap("soldierLevelupDetail", "btnPriceSoldierLevelupDetail");
+            game.Until(() => LwfHost.Names().Contains("soldierLevelupScroll"), 300);
+            // Level 2 costs 200 materia and takes 120 s (master_field_object_level_upgrade 500002).
+            Assert.Equal(materia - 200, Data.GetPlayerMateria());
+            game.Until(() => ServerLong(game, "materia") == materia - 200, 100);
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.UnitUpgrading, MapObject(Layout(game, 106000)).state);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        static long L(JsonData j)
+        {
+            return long.Parse(j.ToString());
+        }
+
+        static long ServerLong(Game game, string field)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                return L(game.Host.Server.State.Player["player"][field]);
+            }
+        }
+
+        // The field_layout_id of the first object of that kind on the server.
+        static long Layout(Game game, long masterId)
+        {
+            JsonData objects = game.Host.Server.State.Player["map"]["objects"];
+            for (int i = 0; i < objects.Count; i++)
+            {
+                if (L(objects[i]["master_field_object_id"]) == masterId) return L(objects[i]["field_layout_id"]);
+            }
+            return 0;
+        }
+
+        static Jalsato.Service.Susanoo.UserData.Map.MapObject MapObject(long layoutId)
+        {
+            return Enumerable.Range(0, 256).Select(i => Data.FindById(i)).First(o => o != null && (long)o.field_layout_id == layoutId);
+        }
+
+        static void TapObject(Game game, long layoutId)
+        {
+            var o = MapObject(layoutId);
+            float half = MasterFieldObject.GetSizeById(o.master_field_object_id) / 2f;
+            TapMap(game, o.x + 1 - half, o.y + 1 - half);
+        }
+
+        static void TapMap(Game game, float x, float y)
+        {
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            UnityEngine.Vector3 p = MapCamera.Instance.camera.WorldToScreenPoint(Jalsato.Service.Eden.GridPosition.GridCordinateToPosition(x, y));
+            UnityEngine.Host.Player.SetTouch(p.x, p.y, UnityEngine.TouchPhase.Began);
+            game.Frames(2);
+            UnityEngine.Host.Player.SetTouch(p.x, p.y, UnityEngine.TouchPhase.Ended);
+            game.Frames(10);
+        }
+
+        // A view of the window (internal to the game) as the controllers reach it.
+        static object WindowView(string name)
+        {
+            System.Reflection.Assembly assembly = typeof(AnimalMain).Assembly;
+            System.Type windowBase = assembly.GetType("Jalsato.Service.Susanoo.Ui.WindowBase");
+            object window = typeof(ViewEngine).GetMethod("GetUIController").MakeGenericMethod(windowBase).Invoke(ViewEngine.GetInstance(), new object[] { "windowBase" });
+            return windowBase.GetMethod("View").MakeGenericMethod(assembly.GetType("Jalsato.Service.Susanoo.Ui." + name)).Invoke(window, null);
+        }
+
+        static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+        }
+
+        static float Call(object o, string method)
+        {
+            return (float)o.GetType().GetMethod(method).Invoke(o, null);
         }
     }
 }

@@ -319,8 +319,11 @@ namespace Jalsato.Service.Susanoo.UserData {
             throw new InvalidOperationException("unsupported type " + type);
         }
       }
-      mapObject.SetState(Map.MapObject.State.Building);
-      buildingEngine.SetState(mapObject.id, SusanooPlugin.State.Building);
+      // An instant build stays as Map.Add made it (Idle): no alchemist will complete it.
+      if (mapObject.end_time > now) {
+        mapObject.SetState(Map.MapObject.State.Building);
+        buildingEngine.SetState(mapObject.id, SusanooPlugin.State.Building);
+      }
       return Error.NoError;
     }
 
