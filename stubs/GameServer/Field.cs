@@ -8,14 +8,14 @@ namespace GameServer
 	/// <summary>
 	/// Handlers that change the signed-in player so that the next player/field/all shows the
 	/// change: objects added, moved, upgraded, cancelled, completed, removed; lords added and
-	/// placed, runes sold, marked and read, flags bought; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
+	/// placed, levelled up, skills acquired and reset; runes sold, marked and read, flags bought; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
 	/// </summary>
 	public static class Field
 	{
 		enum State { Idle, Building, Upgrading, Removing }
 
 		// PlayerFieldComplete.EventType
-		const int BuildingConstructionComplete = 0, BuildingUpgradeComplete = 1;
+		const int BuildingConstructionComplete = 0, BuildingUpgradeComplete = 1, LordUpgradeComplete = 2;
 
 		public static void Register(Dictionary<string, Action<JsonData, JsonData>> handlers, GameState state)
 		{
@@ -58,6 +58,9 @@ namespace GameServer
 				int type = (int)Json.Long(req, "event_type");
 				if (type == BuildingConstructionComplete || type == BuildingUpgradeComplete) {
 					Finish(state, Find(state, Json.ULong(req, "field_layout_id")));
+				} else if (type == LordUpgradeComplete) {
+					JsonData square = Find(state, Json.ULong(req, "field_layout_id"));
+					LordLevelUp(state, square == null ? 0 : Json.Long(square, "lord_master_field_object_id"));
 				}
 				rep["soldier_progress"] = Json.Array();
 			};
@@ -122,6 +125,19 @@ namespace GameServer
 					o["lord_master_field_object_id"] = Json.Long(req, "master_field_object_id");
 				}
 			};
+			handlers["player/field/lord/upgrade/shorten"] = (req, rep) => LordLevelUp(state, Json.Long(req, "master_field_object_id"));
+			handlers["player/field/lord/skill/acquire"] = (req, rep) => {
+				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
+				if (lord != null) {
+					lord["skill_enhanced"].Add(Json.Long(req, "master_field_lord_skill_effect_id"));
+				}
+			};
+			handlers["player/field/lord/skill/reset"] = (req, rep) => {
+				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
+				if (lord != null) {
+					lord["skill_enhanced"] = Json.Array();
+				}
+			};
 			handlers["player/field/lord/read"] = (req, rep) => {
 				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
 				if (lord != null) {
@@ -168,6 +184,14 @@ namespace GameServer
 			handlers["player/profile/shield/add"] = (req, rep) => rep["shield_expire_time"] = AddShield(state, (uint)Json.Long(req, "field_object_id"), Json.Long(req, "event_time", GameState.Now));
 			handlers["player/field/military/barrack/train"] = (req, rep) => Train(state, req);
 			handlers["player/field/object/treasure/layout/collect"] = (req, rep) => rep["treasure_queue"] = Json.Copy(Json.Get(state.Player["player"], "treasure_queue")) ?? Json.Array();
+		}
+
+		static void LordLevelUp(GameState state, long lordId)
+		{
+			JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", lordId);
+			if (lord != null) {
+				lord["field_object_level"] = (int)Json.Long(lord, "field_object_level") + 1;
+			}
 		}
 
 		/// <summary>The barrack's snapshot: the client's materia and crystal, soldiers and that barrack's queue.</summary>

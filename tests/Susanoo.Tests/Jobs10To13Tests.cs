@@ -218,6 +218,61 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
+        [Fact]
+        public void LordLevelsUpForOrbsAndFinishesNowWithCrystals()
+        {
+            Game game = Game.AtHome();
+            long orb = Data.GetPlayerOrb(), crystal = Data.GetPlayerCrystal();
+            TapObject(game, 7);
+            game.Tap("buildingMenu", "btnBuildingMenuLordLevelUp");
+            CloseTip(game, "lordLevelUp");
+            game.Tap("lordLevelUp", "btnPriceLordLevelUp");
+            // Level 2 costs 200 orbs and takes 120 s (master_field_object_level_upgrade 600002).
+            game.Until(() => LwfHost.Buttons("lordLevelUp").Any(b => b.Contains(".btnMakeLordLevelUp.")), 100);
+            Assert.Equal(orb - 200, Data.GetPlayerOrb());
+            game.Tap("lordLevelUp", "btnMakeLordLevelUp");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 100);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => ServerLord(game, 600000, "field_object_level") == 2, 100);
+            // About 120 s left: TimeToCrystal gives 1 (rows 60 s -> 1, 3600 s -> 20).
+            Assert.Equal(crystal - 1, Data.GetPlayerCrystal());
+            Assert.Equal(orb - 200, ServerLong(game, "orb"));
+            Assert.Equal(crystal - 1, ServerLong(game, "crystal"));
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.Idle, MapObject(7).state);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        // A first visit shows a tip before the window: its OK, then the window.
+        static void CloseTip(Game game, string window)
+        {
+            for (int i = 0; i < 3 && !LwfHost.Names().Contains(window); i++)
+            {
+                game.Until(() => LwfHost.Names().Any(n => n == window || n.StartsWith("tutorial.") && LwfHost.Shown(n)), 300);
+                string tip = LwfHost.Names().FirstOrDefault(n => n.StartsWith("tutorial.") && LwfHost.Shown(n));
+                if (tip != null && !LwfHost.Names().Contains(window))
+                {
+                    game.Tap(tip, "btnOKTutorial");
+                    game.Frames(30);
+                }
+            }
+            game.Until(() => LwfHost.Names().Contains(window), 300);
+        }
+
+        static long ServerLord(Game game, long id, string field)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                JsonData lords = game.Host.Server.State.Player["player"]["lord"];
+                for (int i = 0; i < lords.Count; i++)
+                {
+                    if (L(lords[i]["master_field_object_id"]) == id) return L(lords[i][field]);
+                }
+                return -1;
+            }
+        }
+
         static long L(JsonData j)
         {
             return long.Parse(j.ToString());
