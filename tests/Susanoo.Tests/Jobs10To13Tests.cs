@@ -244,6 +244,48 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
+        [Fact]
+        public void LordSkillIsAcquiredWithAPointThenResetForCrystals()
+        {
+            Game game = Game.AtHome();
+            long crystal = Data.GetPlayerCrystal();
+            TapObject(game, 7);
+            game.Tap("buildingMenu", "btnBuildingMenuLordSkill");
+            CloseTip(game, "skillEdit");
+            game.Until(() => LwfHost.Buttons("skillEdit").Any(b => b.EndsWith(".btnBase")), 300);
+            game.Frames(30);
+            // The first effect of tier 1 (master_field_lord_skill_effect 1) costs 1 of the lord's points.
+            object edit = WindowView("SkillEdit");
+            object row = ((System.Collections.IEnumerable)Field(edit, "_btnArr")).Cast<object>().First();
+            object button = ((System.Collections.IEnumerable)row.GetType().GetMethod("getBtnArr").Invoke(row, null)).Cast<object>().First();
+            LWF.Movie slot = ((System.Collections.IEnumerable)row.GetType().GetMethod("getTargetArr").Invoke(row, null)).Cast<LWF.Movie>().First();
+            object size = button.GetType().GetMethod("getSize").Invoke(button, null);
+            LWF.Movie target = (LWF.Movie)Field(edit, "_target");
+            ((LWF.Movie)Field(edit, "mc")).lwf.InputPoint(
+                (int)((Call(size, "getMinX") + Call(size, "getMaxX")) / 2 + target.x + (float)Field(edit, "_pointPlusX") + Call(row, "getX") + slot.x),
+                (int)((Call(size, "getMinY") + Call(size, "getMaxY")) / 2 + target.y + (float)Field(edit, "_pointPlusY") + Call(row, "getY") + slot.y));
+            game.Press("skillEdit", LwfHost.Buttons("skillEdit").First(b => b.EndsWith(".btnBase")));
+            game.Until(() => ServerSkills(game) == "[1]", 100);
+            // Resetting 1 used point costs SkillPointToCrystal(1) = 1 crystal (master_exchange 1413).
+            game.Tap("skillEdit", "btnResetSkillEdit");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 100);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => ServerSkills(game) == "[]", 100);
+            Assert.Equal(crystal - 1, Data.GetPlayerCrystal());
+            Assert.Equal(crystal - 1, ServerLong(game, "crystal"));
+            game.Tap("windowBase", "btnCloseWindowBase");
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        static string ServerSkills(Game game)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                return game.Host.Server.State.Player["player"]["lord"][0]["skill_enhanced"].ToJson();
+            }
+        }
+
         // A first visit shows a tip before the window: its OK, then the window.
         static void CloseTip(Game game, string window)
         {
