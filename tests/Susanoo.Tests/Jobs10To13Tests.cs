@@ -169,6 +169,65 @@ namespace Susanoo.Tests
         }
 
         [Fact]
+        public void RuneIsStarredInTheListThenSoldFromItsDetailForOrbs()
+        {
+            Game game = Game.AtHome();
+            long orb = Data.GetPlayerOrb();
+            game.Fire("ui", "SHOW_WINDOW_ITEM");
+            game.Until(() => LwfHost.Buttons("runeList").Contains("_root.target.runeList.btnSwipe"), 300);
+            game.Frames(30);
+            object list = TrainingCentreAndLordTests.WindowView("RuneList");
+            var units = ((System.Collections.IEnumerable)TrainingCentreAndLordTests.Field(list, "_unitArr")).Cast<object>().ToList();
+            TouchRune(game, list, units[0], "getBtnStarSize");
+            game.Until(() => ServerRune(game, 1, "favorite") == "true", 100);
+            // The blank cards' buttons have no size: the card bodies get one, so that a touch misses the star.
+            foreach (object unit in units)
+            {
+                var body = (LWF.Button)TrainingCentreAndLordTests.Field(unit, "_btn");
+                body.width = body.height = 100;
+            }
+            TouchRune(game, list, units[1], "getBtnSize");
+            game.Tap("runeDetail", "btnSellRuneDetail");
+            Answer(game, "OkPress");
+            game.Until(() => ServerRune(game, 2, "master_rune_id") == null, 100);
+            // Rune 2 has 1 of its 3 uses left: a third of its price of 30 orbs (master_field_lord_rune 2).
+            Assert.Equal(orb + 10, Data.GetPlayerOrb());
+            Assert.Equal(Data.GetPlayerOrb(), ServerLong(game, "orb"));
+            game.Until(() => LwfHost.Names().Contains("runeList"), 100);
+            game.Frames(30);
+            list = TrainingCentreAndLordTests.WindowView("RuneList");
+            TouchRune(game, list, ((System.Collections.IEnumerable)TrainingCentreAndLordTests.Field(list, "_unitArr")).Cast<object>().First(), "getBtnStarSize");
+            game.Until(() => ServerRune(game, 1, "favorite") == "false", 100);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            BackHome(game);
+        }
+
+        // A touch on a card of the rune list (its star or its body), as the list's swipe button takes it.
+        static void TouchRune(Game game, object list, object unit, string area)
+        {
+            object size = unit.GetType().GetMethod(area).Invoke(unit, null);
+            LWF.Movie target = (LWF.Movie)TrainingCentreAndLordTests.Field(list, "_targetRuneUnit");
+            ((LWF.Movie)TrainingCentreAndLordTests.Field(list, "mc")).lwf.InputPoint(
+                (int)((TrainingCentreAndLordTests.Call(size, "getMinX") + TrainingCentreAndLordTests.Call(size, "getMaxX")) / 2 + target.x + (float)TrainingCentreAndLordTests.Field(list, "_pointPlusX")),
+                (int)((TrainingCentreAndLordTests.Call(size, "getMinY") + TrainingCentreAndLordTests.Call(size, "getMaxY")) / 2 + target.y + (float)TrainingCentreAndLordTests.Field(list, "_pointPlusY")));
+            game.Press("runeList", "_root.target.runeList.btnSwipe");
+        }
+
+        // A field of the server's rune with that player_rune_id, null when it is gone.
+        static string ServerRune(Game game, long id, string field)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                var runes = game.Host.Server.State.Player["player"]["rune"];
+                for (int i = 0; i < runes.Count; i++)
+                {
+                    if (long.Parse(runes[i]["player_rune_id"].ToString()) == id) return runes[i][field].ToString().ToLowerInvariant();
+                }
+                return null;
+            }
+        }
+
+        [Fact]
         public void CrystalShopShowsTheStoreHistoryAndClosesHome()
         {
             Game game = Game.AtHome();
@@ -287,7 +346,7 @@ namespace Susanoo.Tests
         }
 
         // A first visit shows a tip before the window: its OK, then the window.
-        static void CloseTip(Game game, string window)
+        internal static void CloseTip(Game game, string window)
         {
             for (int i = 0; i < 3 && !LwfHost.Names().Contains(window); i++)
             {
@@ -339,19 +398,19 @@ namespace Susanoo.Tests
             return 0;
         }
 
-        static Jalsato.Service.Susanoo.UserData.Map.MapObject MapObject(long layoutId)
+        internal static Jalsato.Service.Susanoo.UserData.Map.MapObject MapObject(long layoutId)
         {
             return Enumerable.Range(0, 256).Select(i => Data.FindById(i)).First(o => o != null && (long)o.field_layout_id == layoutId);
         }
 
-        static void TapObject(Game game, long layoutId)
+        internal static void TapObject(Game game, long layoutId)
         {
             var o = MapObject(layoutId);
             float half = MasterFieldObject.GetSizeById(o.master_field_object_id) / 2f;
             TapMap(game, o.x + 1 - half, o.y + 1 - half);
         }
 
-        static void TapMap(Game game, float x, float y)
+        internal static void TapMap(Game game, float x, float y)
         {
             game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             UnityEngine.Vector3 p = MapCamera.Instance.camera.WorldToScreenPoint(Jalsato.Service.Eden.GridPosition.GridCordinateToPosition(x, y));
@@ -362,7 +421,7 @@ namespace Susanoo.Tests
         }
 
         // A view of the window (internal to the game) as the controllers reach it.
-        static object WindowView(string name)
+        internal static object WindowView(string name)
         {
             System.Reflection.Assembly assembly = typeof(AnimalMain).Assembly;
             System.Type windowBase = assembly.GetType("Jalsato.Service.Susanoo.Ui.WindowBase");
@@ -370,12 +429,12 @@ namespace Susanoo.Tests
             return windowBase.GetMethod("View").MakeGenericMethod(assembly.GetType("Jalsato.Service.Susanoo.Ui." + name)).Invoke(window, null);
         }
 
-        static object Field(object o, string name)
+        internal static object Field(object o, string name)
         {
             return o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
         }
 
-        static float Call(object o, string method)
+        internal static float Call(object o, string method)
         {
             return (float)o.GetType().GetMethod(method).Invoke(o, null);
         }
