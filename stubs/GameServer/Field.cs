@@ -8,7 +8,7 @@ namespace GameServer
 	/// <summary>
 	/// Handlers that change the signed-in player so that the next player/field/all shows the
 	/// change: objects added, moved, upgraded, cancelled, completed, removed; lords added and
-	/// placed, levelled up, skills acquired and reset; runes sold, marked and read, flags bought; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
+	/// placed, levelled up, skills acquired and reset, runes put on and taken off; runes sold, marked and read, flags bought; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
 	/// </summary>
 	public static class Field
 	{
@@ -136,6 +136,28 @@ namespace GameServer
 				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
 				if (lord != null) {
 					lord["skill_enhanced"] = Json.Array();
+				}
+			};
+			handlers["player/field/rune/set"] = (req, rep) => {
+				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
+				if (lord != null) {
+					JsonData slots = lord["rune_attached"];
+					int position = (int)Json.Long(req, "position");
+					while (slots.Count <= position) {
+						slots.Add(0L);
+					}
+					slots[position] = Json.Long(req, "player_rune_id");
+				}
+			};
+			handlers["player/field/rune/unset"] = (req, rep) => {
+				long id = Json.Long(req, "player_rune_id");
+				JsonData lords = state.Player["player"]["lord"];
+				for (int i = 0; i < lords.Count; i++) {
+					for (int j = 0; j < lords[i]["rune_attached"].Count; j++) {
+						if (long.Parse(lords[i]["rune_attached"][j].ToString()) == id) {
+							lords[i]["rune_attached"][j] = 0L;
+						}
+					}
 				}
 			};
 			handlers["player/field/lord/read"] = (req, rep) => {

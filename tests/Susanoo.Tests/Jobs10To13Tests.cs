@@ -202,6 +202,55 @@ namespace Susanoo.Tests
             BackHome(game);
         }
 
+        [Fact]
+        public void RuneIsEquippedToTheLordFromItsSquareThenTakenOff()
+        {
+            Game game = Game.AtHome();
+            TrainingCentreAndLordTests.TapObject(game, 7);
+            game.Tap("buildingMenu", "btnBuildingMenuRuneEquip");
+            TrainingCentreAndLordTests.CloseTip(game, "runeEquipMain");
+            game.Until(() => LwfHost.Buttons("runeEquipRuneScroll").Count > 0, 300);
+            game.Frames(30);
+            var main = typeof(AnimalMain).Assembly.GetType("Jalsato.Service.Susanoo.Ui.RuneEquipMain");
+            object scroll = TrainingCentreAndLordTests.Field(typeof(ViewEngine).GetMethod("GetUIController").MakeGenericMethod(main).Invoke(ViewEngine.GetInstance(), new object[] { "runeEquipMain" }), "_runeScroll");
+            // The first rune of the strip goes to the lord's first slot.
+            object unit = ((System.Collections.IEnumerable)TrainingCentreAndLordTests.Field(scroll, "_unitArr")).Cast<object>().First();
+            var rune = (Jalsato.Service.Susanoo.Ui.RuneData)unit.GetType().GetMethod("getRuneData").Invoke(unit, null);
+            int price, leftOver;
+            TouchEquipStrip(game, scroll, unit.GetType().GetMethod("getSize").Invoke(unit, null), true);
+            game.Until(() => ServerRuneSlot(game) == (long)rune.getPlayerRuneId(), 100);
+            // An equipped rune cannot be sold.
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.RuneAttached, Data.CanSellRune(new ListEx<Jalsato.Service.Susanoo.Ui.RuneData> { rune }, out price, out leftOver));
+            // The strip's cancel button takes it off again.
+            TouchEquipStrip(game, scroll, TrainingCentreAndLordTests.Field(scroll, "_btnCancel").GetType().GetMethod("getSize").Invoke(TrainingCentreAndLordTests.Field(scroll, "_btnCancel"), null), false);
+            game.Until(() => ServerRuneSlot(game) == 0, 100);
+            game.Tap("runeEquipMain", "btnCloseRuneEquip");
+            game.Until(() => !LwfHost.Names().Contains("runeEquipMain"), 100);
+            TrainingCentreAndLordTests.TapMap(game, 2, 2);
+            BackHome(game);
+        }
+
+        // A touch on the rune strip of the equip screen: its origin is the screen's centre.
+        static void TouchEquipStrip(Game game, object scroll, object size, bool onStrip)
+        {
+            LWF.Movie target = (LWF.Movie)TrainingCentreAndLordTests.Field(scroll, "_target");
+            float x = (TrainingCentreAndLordTests.Call(size, "getMinX") + TrainingCentreAndLordTests.Call(size, "getMaxX")) / 2 + (onStrip ? target.x : 0) + (float)TrainingCentreAndLordTests.Field(scroll, "_pointPlusX");
+            float y = (TrainingCentreAndLordTests.Call(size, "getMinY") + TrainingCentreAndLordTests.Call(size, "getMaxY")) / 2 + (onStrip ? target.y : 0) + (float)TrainingCentreAndLordTests.Field(scroll, "_pointPlusY");
+            ((LWF.Movie)TrainingCentreAndLordTests.Field(scroll, "mc")).lwf.InputPoint(
+                (int)(x + System.Math.Floor((float)TrainingCentreAndLordTests.Field(scroll, "_width") / 2)),
+                (int)(y + System.Math.Floor((float)TrainingCentreAndLordTests.Field(scroll, "_height") / 2)));
+            game.Press("runeEquipRuneScroll", "_root.targetRuneScroll.runeEquipRuneScroll.btnBase");
+        }
+
+        static long ServerRuneSlot(Game game)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                var slots = game.Host.Server.State.Player["player"]["lord"][0]["rune_attached"];
+                return slots.Count == 0 ? -1 : long.Parse(slots[0].ToString());
+            }
+        }
+
         // A touch on a card of the rune list (its star or its body), as the list's swipe button takes it.
         static void TouchRune(Game game, object list, object unit, string area)
         {
