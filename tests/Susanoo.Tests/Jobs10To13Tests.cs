@@ -488,4 +488,101 @@ namespace Susanoo.Tests
             return (float)o.GetType().GetMethod(method).Invoke(o, null);
         }
     }
+
+    // Jobs 10 and 11: the rules of lord skills, lord orb prices and rune cases in Data, on the server stand-in's
+    // player (layout 7: the lord square of lord 600000; skill effects 1, 10 cost 1 and 11 costs 2 in tier 1;
+    // SkillPointToCrystal 1 -> 1, 10 -> 10).
+    [Collection("Rules")]
+    public class LordAndRuneRules : EditedMasters
+    {
+        static Jalsato.Service.Susanoo.UserData.Data Field(System.Action<JsonData> edit)
+        {
+            return GameFixture.NewField(edit);
+        }
+
+        static Jalsato.Service.Susanoo.UserData.Map.MapObject Square(Jalsato.Service.Susanoo.UserData.Data data)
+        {
+            return Enumerable.Range(0, 256).Select(i => data.FindById(i)).First(o => o != null && o.field_layout_id == 7);
+        }
+
+        static int FreePoints(Jalsato.Service.Susanoo.UserData.Data data)
+        {
+            Jalsato.Service.Susanoo.Ui.SkillData skill;
+            data.GetLordSkillEdit(Square(data), out skill);
+            return skill.NumNowSkillPoint;
+        }
+
+        // Level 2 has 2 points: free is 2 less the costs taken; a skill dearer than what is free gives the
+        // player's text and is not taken; more used than the level has throws.
+        [Fact]
+        public void FreePointsAreTheLevelsLessTheCostsTakenAndOveruseThrows()
+        {
+            var data = Field(j => { j["player"]["lord"][0]["field_object_level"] = 2; j["player"]["lord"][0]["skill_enhanced"].Add(1); });
+            Assert.Equal(1, FreePoints(data));
+            string error;
+            data.AddSkillEffect(Square(data), 11, out error);
+            Assert.Equal("Not enough skill points", error);
+            Assert.Equal(1, FreePoints(data));
+            data.AddSkillEffect(Square(data), 10, out error);
+            Assert.Null(error);
+            Assert.Equal(0, FreePoints(data));
+            var over = Field(j => { j["player"]["lord"][0]["skill_enhanced"].Add(11); });
+            Assert.Throws<System.InvalidOperationException>(() => FreePoints(over));
+        }
+
+        // The reset costs SkillPointToCrystal(used); short of crystals it is refused and throws untouched.
+        [Fact]
+        public void ResetCostsTheUsedPointsInCrystalsAndThrowsWhenShort()
+        {
+            uint shortage, required;
+            long price = Jalsato.Service.Susanoo.UserData.Converter.SkillPointToCrystal(2);
+            var poor = Field(j => { j["player"]["crystal"] = 0; j["player"]["lord"][0]["field_object_level"] = 2; j["player"]["lord"][0]["skill_enhanced"].Add(11); });
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.NotEnoughCrystal, poor.CanResetLordSkills(Square(poor), out shortage, out required));
+            Assert.Equal(new long[] { price, price }, new long[] { required, shortage });
+            Assert.Throws<System.InvalidOperationException>(() => poor.ResetLordSkills(Square(poor)));
+            Assert.Equal(0, FreePoints(poor));
+            var data = Field(j => { j["player"]["lord"][0]["field_object_level"] = 2; j["player"]["lord"][0]["skill_enhanced"].Add(11); });
+            data.ResetLordSkills(Square(data));
+            Assert.Equal(100 - price, data.GetPlayerCrystal());
+            Assert.Equal(2, FreePoints(data));
+        }
+
+        // A lord bought or levelled up with too few orbs takes all the orbs held and the rest in crystals
+        // (OrbToCrystal); with too few crystals too it throws and nothing is taken.
+        [Fact]
+        public void OrbShortageIsPaidInCrystalsOrThrowsUntouched()
+        {
+            var poor = Field(j => { j["player"]["orb"] = 40; j["player"]["crystal"] = 0; });
+            Assert.Throws<System.InvalidOperationException>(() => poor.PurchaseLord(601000));
+            Assert.Equal(new long[] { 40, 0 }, new[] { poor.GetPlayerOrb(), poor.GetPlayerCrystal() });
+            var buyer = Field(j => j["player"]["orb"] = 40);
+            buyer.PurchaseLord(601000);
+            Assert.Equal(new long[] { 0, 100 - Jalsato.Service.Susanoo.UserData.Converter.OrbToCrystal(60) }, new[] { buyer.GetPlayerOrb(), buyer.GetPlayerCrystal() });
+            var upgrader = Field(j => { j["player"]["orb"] = 150; GameFixture.Object(j, 1)["field_object_level"] = 2; });
+            upgrader.UpgradeLord(Square(upgrader));
+            Assert.Equal(new long[] { 0, 100 - Jalsato.Service.Susanoo.UserData.Converter.OrbToCrystal(50) }, new[] { upgrader.GetPlayerOrb(), upgrader.GetPlayerCrystal() });
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.UnitUpgrading, Square(upgrader).state);
+        }
+
+        // A rune case is refused at the last level and with too few crystals, before anything is taken.
+        [Fact]
+        public void RuneCaseThrowsAtTheLastLevelOrShortOfCrystals()
+        {
+            var full = Field(j => j["player"]["rune_expand"] = 2);
+            Assert.Throws<System.InvalidOperationException>(() => full.PurchaseRuneCase());
+            var poor = Field(j => { j["player"]["rune_expand"] = 1; j["player"]["crystal"] = 79; });
+            int shortage, capacity = poor.GetRuneLimitNum(false);
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.NotEnoughCrystal, poor.CanPurchaseRuneCase(out shortage));
+            Assert.Equal(1, shortage);
+            Assert.Throws<System.InvalidOperationException>(() => poor.PurchaseRuneCase());
+            // Level 2 costs 80 crystals (master_field_object_level_upgrade 900802).
+            Assert.Equal(new long[] { 79, capacity }, new long[] { poor.GetPlayerCrystal(), poor.GetRuneLimitNum(false) });
+        }
+
+        public override void Dispose()
+        {
+            SusanooCommunicationEngine.DestroyInstance();
+            base.Dispose();
+        }
+    }
 }
