@@ -564,6 +564,20 @@ namespace Susanoo.Tests
             Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.UnitUpgrading, Square(upgrader).state);
         }
 
+        // Recovering the lord now costs the time left in crystals (1830 s -> 11, rows 60 s -> 1, 3600 s -> 20)
+        // and the square is at once ready.
+        [Fact]
+        public void LordRecoveryFinishedNowCostsTheTimeLeftAndFreesTheSquare()
+        {
+            var data = Field(j => { GameFixture.Object(j, 7)["state"] = 4; GameFixture.Object(j, 7)["end_time"] = GameFixture.Now + 1830; });
+            ServerTime.Instance.Hold = false;
+            ServerTime.Instance.SetTime(GameFixture.Now);
+            ServerTime.Instance.Hold = true;
+            data.FinishNow(Square(data));
+            Assert.Equal(89, data.GetPlayerCrystal());
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.Idle, Square(data).state);
+        }
+
         // A rune case is refused at the last level and with too few crystals, before anything is taken.
         [Fact]
         public void RuneCaseThrowsAtTheLastLevelOrShortOfCrystals()
@@ -581,6 +595,7 @@ namespace Susanoo.Tests
 
         public override void Dispose()
         {
+            ServerTime.Instance.Hold = false;
             SusanooCommunicationEngine.DestroyInstance();
             base.Dispose();
         }
