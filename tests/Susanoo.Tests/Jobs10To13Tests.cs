@@ -230,6 +230,43 @@ namespace Susanoo.Tests
             BackHome(game);
         }
 
+        [Fact]
+        public void FighterQueuedInTheBarrackIsCancelledAndRefunded()
+        {
+            Game game = Game.AtHome();
+            long materia = Data.GetPlayerMateria();
+            TrainingCentreAndLordTests.TapObject(game, 5);
+            game.Tap("buildingMenu", "btnBuildingMenuSoldierMake");
+            game.Until(() => LwfHost.Buttons("barrackMenu").Any(b => b.EndsWith(".selectBtnSwipe")), 300);
+            game.Frames(30);
+            object menu = TrainingCentreAndLordTests.WindowView("BarrackMenu");
+            // The first tile's make button (as Jobs06To09Tests), then the queued fighter's minus in the make strip.
+            object select = TrainingCentreAndLordTests.Field(menu, "_scrollSelect");
+            LWF.Movie tiles = (LWF.Movie)TrainingCentreAndLordTests.Field(select, "_targetUnit");
+            ((LWF.Movie)TrainingCentreAndLordTests.Field(select, "mc")).lwf.InputPoint((int)(100 + tiles.x + (float)TrainingCentreAndLordTests.Field(select, "_pointPlusX")), (int)(20 + tiles.y + (float)TrainingCentreAndLordTests.Field(select, "_pointPlusY")));
+            game.Press("barrackMenu", LwfHost.Buttons("barrackMenu").First(b => b.EndsWith(".selectBtnSwipe")));
+            Assert.Equal(materia - 25, Data.GetPlayerMateria());
+            game.Frames(10);
+            object make = TrainingCentreAndLordTests.Field(menu, "_scrollMake");
+            object queued = ((System.Collections.IEnumerable)TrainingCentreAndLordTests.Field(make, "_unitArr")).Cast<object>().First();
+            object size = queued.GetType().GetMethod("getBtnSize").Invoke(queued, null);
+            LWF.Movie target = (LWF.Movie)TrainingCentreAndLordTests.Field(make, "_target");
+            ((LWF.Movie)TrainingCentreAndLordTests.Field(make, "mc")).lwf.InputPoint(
+                (int)((TrainingCentreAndLordTests.Call(size, "getMinX") + TrainingCentreAndLordTests.Call(size, "getMaxX")) / 2 + target.x + (float)TrainingCentreAndLordTests.Field(make, "_pointPlusX")),
+                (int)((TrainingCentreAndLordTests.Call(size, "getMinY") + TrainingCentreAndLordTests.Call(size, "getMaxY")) / 2 + target.y + (float)TrainingCentreAndLordTests.Field(make, "_pointPlusY")));
+            game.Press("barrackMenu", LwfHost.Buttons("barrackMenu").First(b => b.EndsWith(".makeBtnSwipe")));
+            Assert.Equal(materia, Data.GetPlayerMateria());
+            game.Tap("windowBase", "btnCloseWindowBase");
+            game.Until(() => ServerLong(game, "materia") == materia, 100);
+            lock (game.Host.Server.State.Lock)
+            {
+                var queue = game.Host.Server.State.Player["player"]["produce_queue"];
+                Assert.Equal(0, queue.Count == 0 ? 0 : queue[queue.Count - 1]["soldier"].Count);
+            }
+            TrainingCentreAndLordTests.TapMap(game, 2, 2);
+            BackHome(game);
+        }
+
         // A touch on the rune strip of the equip screen: its origin is the screen's centre.
         static void TouchEquipStrip(Game game, object scroll, object size, bool onStrip)
         {
