@@ -431,6 +431,77 @@ namespace Susanoo.Tests
             }
         }
 
+        [Fact]
+        public void SecondLordSquareFromTheShopTakesTheSecondLordFromTheSelectList()
+        {
+            Game game = Game.AtHome();
+            int objects = ServerObjects(game);
+            // Shop, Army, the third card (lord square, 100 materia), its BUY, then OK where it floats.
+            game.Tap("ui", "btnShopUIMain");
+            game.Fire("shop", "ON_SHOW_SHOPMAIN");
+            game.Fire("shop", "ON_SHOWbtnArmy");
+            game.Press("shop", "_root.windowShop.btnArmy.btn");
+            game.Fire("shop", "ON_HIDEbtnArmy");
+            game.Fire("shop", "COMPLETE_SHOPMAIN");
+            game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
+            LWF.LWF shop = LwfHost.Find("shop");
+            LWF.Movie strip = shop.Movies().First(m => m.GetFullName() == "_root.windowTarget.mc_windowShowcase.target");
+            shop.InputPoint((int)(strip.x + 313 * 2), (int)strip.y);
+            game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
+            game.Fire("shop", "ON_SHOW_DETAILWINDOW");
+            game.Tap("shop", "btnBuyDetailView");
+            game.Fire("fieldOkCancel", "OkPress");
+            game.Until(() => ServerObjects(game) == objects + 1, 300);
+            game.Frames(30);
+            long square = 0;
+            lock (game.Host.Server.State.Lock)
+            {
+                JsonData all = game.Host.Server.State.Player["map"]["objects"];
+                square = L(all[objects]["field_layout_id"]);
+            }
+            // An empty square with a free lord offers the change of lord.
+            TapObject(game, square);
+            game.Tap("buildingMenu", "btnBuildingMenuLordChange");
+            game.Until(() => LwfHost.Buttons("lordSelectScroll").Any(b => b.EndsWith(".btnBase")), 300);
+            game.Frames(30);
+            object scroll = WindowView("LordSelectScroll");
+            object card = ((System.Collections.IEnumerable)Field(scroll, "_btnArr")).Cast<object>().First(c => (string)c.GetType().GetMethod("getName").Invoke(c, null) == "lord_lemlus");
+            // The blank card's button gets a size, so that a touch on it misses its info button.
+            var body = (LWF.Button)Field(card, "_btn");
+            body.width = body.height = 100;
+            object size = card.GetType().GetMethod("getSizeBtn").Invoke(card, null);
+            LWF.Movie target = (LWF.Movie)Field(scroll, "_target");
+            ((LWF.Movie)Field(scroll, "mc")).lwf.InputPoint(
+                (int)((Call(size, "getMinX") + Call(size, "getMaxX")) / 2 + target.x + (float)Field(scroll, "_pointPlusX")),
+                (int)((Call(size, "getMinY") + Call(size, "getMaxY")) / 2 + target.y + (float)Field(scroll, "_pointPlusY")));
+            game.Press("lordSelectScroll", LwfHost.Buttons("lordSelectScroll").First(b => b.EndsWith(".btnBase")));
+            game.Until(() => ServerSquareLord(game, square) == 601000, 100);
+            Assert.Equal(601000u, MapObject(square).lord_master_field_object_id);
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        static int ServerObjects(Game game)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                return game.Host.Server.State.Player["map"]["objects"].Count;
+            }
+        }
+
+        static long ServerSquareLord(Game game, long layoutId)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                JsonData all = game.Host.Server.State.Player["map"]["objects"];
+                for (int i = 0; i < all.Count; i++)
+                {
+                    if (L(all[i]["field_layout_id"]) == layoutId) return L(all[i]["lord_master_field_object_id"]);
+                }
+                return -1;
+            }
+        }
+
         // A first visit shows a tip before the window: its OK, then the window.
         internal static void CloseTip(Game game, string window)
         {
@@ -613,6 +684,35 @@ namespace Susanoo.Tests
             data.FinishNow(Square(data));
             Assert.Equal(89, data.GetPlayerCrystal());
             Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.Idle, Square(data).state);
+        }
+
+        // Rune 2 has used 2 of its 3 uses: its repair costs 2 * 10 / 3 = 6 orbs and takes 2 * 60 / 3 = 40 s at a
+        // blacksmith (layout 12). A cancel refunds RuneRepairCancelToRefund(6) = 6 * 1 / 2 = 3;
+        // finishing now costs TimeToCrystal(40) = 1 and gives the rune all its uses back. A full rune needs none.
+        [Fact]
+        public void RuneRepairIsPaidInOrbsCancelledForARefundOrFinishedNowForCrystals()
+        {
+            GameFixture.LoadMasters("master_field_object", 108000, "name_lwf", "blacksmith", "master_field_object", 108000, "type", 2,
+                "master_field_object", 108000, "size", 3, "master_field_object_level", 108001, "master_field_object_id", 108000,
+                "master_field_object_level", 108001, "field_object_level", 1, "master_field_object_level", 108001, "hp", 400,
+                "master_field_object_level", 108001, "lwf_level", 1);
+            var data = Field(j => GameFixture.Object(j, 12)["master_field_object_id"] = 108000);
+            ServerTime.Instance.Hold = false;
+            ServerTime.Instance.SetTime(GameFixture.Now);
+            ServerTime.Instance.Hold = true;
+            var runes = data.GetRuneData();
+            var full = runes.First(r => r.getRune().player_rune_id == 1);
+            var worn = runes.First(r => r.getRune().player_rune_id == 2);
+            int required, shortage;
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.NotRequired, data.CanStartRuneRepair(full, out required, out shortage));
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.NoError, data.StartRuneRepair(worn));
+            Assert.Equal(494, data.GetPlayerOrb());
+            Assert.Equal(40, data.GetRuneRemainRepairTime(worn));
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.NoError, data.CancelRuneRepair(worn));
+            Assert.Equal(497, data.GetPlayerOrb());
+            data.StartRuneRepair(worn);
+            data.FinishRuneRepairNow(worn);
+            Assert.Equal(new long[] { 491, 99, 3 }, new long[] { data.GetPlayerOrb(), data.GetPlayerCrystal(), worn.getRune().quantity });
         }
 
         // A rune case is refused at the last level and with too few crystals, before anything is taken.
