@@ -178,7 +178,7 @@ namespace Susanoo.Tests
             game.Frames(30);
             object list = TrainingCentreAndLordTests.WindowView("RuneList");
             var units = ((System.Collections.IEnumerable)TrainingCentreAndLordTests.Field(list, "_unitArr")).Cast<object>().ToList();
-            TouchRune(game, list, units[0], "getBtnStarSize");
+            TouchRune(game, list, RuneCard(list, 1), "getBtnStarSize");
             game.Until(() => ServerRune(game, 1, "favorite") == "true", 100);
             // The blank cards' buttons have no size: the card bodies get one, so that a touch misses the star.
             foreach (object unit in units)
@@ -186,7 +186,7 @@ namespace Susanoo.Tests
                 var body = (LWF.Button)TrainingCentreAndLordTests.Field(unit, "_btn");
                 body.width = body.height = 100;
             }
-            TouchRune(game, list, units[1], "getBtnSize");
+            TouchRune(game, list, RuneCard(list, 2), "getBtnSize");
             game.Tap("runeDetail", "btnSellRuneDetail");
             Answer(game, "OkPress");
             game.Until(() => ServerRune(game, 2, "master_rune_id") == null, 100);
@@ -196,7 +196,7 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Names().Contains("runeList"), 100);
             game.Frames(30);
             list = TrainingCentreAndLordTests.WindowView("RuneList");
-            TouchRune(game, list, ((System.Collections.IEnumerable)TrainingCentreAndLordTests.Field(list, "_unitArr")).Cast<object>().First(), "getBtnStarSize");
+            TouchRune(game, list, RuneCard(list, 1), "getBtnStarSize");
             game.Until(() => ServerRune(game, 1, "favorite") == "false", 100);
             game.Tap("windowBase", "btnCloseWindowBase");
             BackHome(game);
@@ -286,6 +286,13 @@ namespace Susanoo.Tests
                 var slots = game.Host.Server.State.Player["player"]["lord"][0]["rune_attached"];
                 return slots.Count == 0 ? -1 : long.Parse(slots[0].ToString());
             }
+        }
+
+        // The card of the rune list that shows that player rune.
+        static object RuneCard(object list, ulong playerRuneId)
+        {
+            return ((System.Collections.IEnumerable)TrainingCentreAndLordTests.Field(list, "_unitArr")).Cast<object>()
+                .First(u => ((Jalsato.Service.Susanoo.Ui.RuneData)u.GetType().GetMethod("getRuneData").Invoke(u, null)).getRune().player_rune_id == playerRuneId);
         }
 
         // A touch on a card of the rune list (its star or its body), as the list's swipe button takes it.
@@ -436,21 +443,8 @@ namespace Susanoo.Tests
         {
             Game game = Game.AtHome();
             int objects = ServerObjects(game);
-            // Shop, Army, the third card (lord square, 100 materia), its BUY, then OK where it floats.
-            game.Tap("ui", "btnShopUIMain");
-            game.Fire("shop", "ON_SHOW_SHOPMAIN");
-            game.Fire("shop", "ON_SHOWbtnArmy");
-            game.Press("shop", "_root.windowShop.btnArmy.btn");
-            game.Fire("shop", "ON_HIDEbtnArmy");
-            game.Fire("shop", "COMPLETE_SHOPMAIN");
-            game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
-            LWF.LWF shop = LwfHost.Find("shop");
-            LWF.Movie strip = shop.Movies().First(m => m.GetFullName() == "_root.windowTarget.mc_windowShowcase.target");
-            shop.InputPoint((int)(strip.x + 313 * 2), (int)strip.y);
-            game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
-            game.Fire("shop", "ON_SHOW_DETAILWINDOW");
-            game.Tap("shop", "btnBuyDetailView");
-            game.Fire("fieldOkCancel", "OkPress");
+            // Shop, Army, the third card (lord square, 100 materia).
+            BuyArmyCard(game, 2);
             game.Until(() => ServerObjects(game) == objects + 1, 300);
             game.Frames(30);
             long square = 0;
@@ -479,6 +473,89 @@ namespace Susanoo.Tests
             Assert.Equal(601000u, MapObject(square).lord_master_field_object_id);
             TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        [Fact]
+        public void BlacksmithFromTheShopRepairsAWornRuneCancelledThenFinishedNow()
+        {
+            Game game = Game.AtHome();
+            int objects = ServerObjects(game);
+            // Shop, Army, the fourth card (blacksmith, 100 materia), its BUY, then OK where it floats.
+            BuyArmyCard(game, 3);
+            game.Until(() => ServerObjects(game) == objects + 1, 300);
+            game.Frames(30);
+            long blacksmith;
+            lock (game.Host.Server.State.Lock)
+            {
+                blacksmith = L(game.Host.Server.State.Player["map"]["objects"][objects]["field_layout_id"]);
+            }
+            long orb = Data.GetPlayerOrb(), crystal = Data.GetPlayerCrystal();
+            TapObject(game, blacksmith);
+            game.Tap("buildingMenu", "btnBuildingMenuRuneRepair");
+            game.Until(() => LwfHost.Buttons("runeRepair").Any(b => b.EndsWith(".btnBase")), 300);
+            game.Frames(30);
+            // Rune 10 has 1 of its 3 uses left: 2 * 10 / 3 = 6 orbs and 40 s (master_field_lord_rune 1).
+            TouchRepairCard(game, 10);
+            game.Until(() => Data.GetPlayerOrb() == orb - 6, 100);
+            // The repair's cancel gives back RuneRepairCancelToRefund(6) = 6 * 1 / 2 = 3 orbs (master_exchange 19).
+            game.Tap("runeRepair", "btnCancelRuneRepair");
+            Answer(game, "OkPress");
+            game.Until(() => Data.GetPlayerOrb() == orb - 3, 100);
+            TouchRepairCard(game, 10);
+            game.Until(() => Data.GetPlayerOrb() == orb - 9, 100);
+            // Finishing now: TimeToCrystal(40) = 1.
+            game.Tap("runeRepair", "btnDoneRuneRepair");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 100);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => Data.GetPlayerCrystal() == crystal - 1, 100);
+            game.Until(() => ServerLong(game, "crystal") == crystal - 1 && ServerLong(game, "orb") == orb - 9, 100);
+            Assert.Equal(3, Data.GetRuneData().First(r => r.getRune().player_rune_id == 10).getRune().quantity);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        static void TouchRepairCard(Game game, ulong playerRuneId)
+        {
+            object repair = WindowView("RuneRepair");
+            object card = ((System.Collections.IEnumerable)Field(repair, "_btnArr")).Cast<object>()
+                .First(c => ((Jalsato.Service.Susanoo.Ui.RuneData)c.GetType().GetMethod("getRuneData").Invoke(c, null)).getRune().player_rune_id == playerRuneId);
+            // The blank card's button gets a size, so that a touch on it misses its info button.
+            var body = (LWF.Button)Field(card, "_btn");
+            body.width = body.height = 100;
+            object size = card.GetType().GetMethod("getSizeBtn").Invoke(card, null);
+            LWF.Movie target = (LWF.Movie)Field(repair, "_target");
+            ((LWF.Movie)Field(repair, "mc")).lwf.InputPoint(
+                (int)((Call(size, "getMinX") + Call(size, "getMaxX")) / 2 + target.x + (float)Field(repair, "_pointPlusX")),
+                (int)((Call(size, "getMinY") + Call(size, "getMaxY")) / 2 + target.y + (float)Field(repair, "_pointPlusY")));
+            game.Press("runeRepair", LwfHost.Buttons("runeRepair").First(b => b.EndsWith(".btnBase")));
+        }
+
+        // Shop, Army, that card, its BUY, then OK where it floats.
+        static void BuyArmyCard(Game game, int card)
+        {
+            game.Tap("ui", "btnShopUIMain");
+            game.Fire("shop", "ON_SHOW_SHOPMAIN");
+            game.Fire("shop", "ON_SHOWbtnArmy");
+            game.Press("shop", "_root.windowShop.btnArmy.btn");
+            game.Fire("shop", "ON_HIDEbtnArmy");
+            game.Fire("shop", "COMPLETE_SHOPMAIN");
+            game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
+            LWF.LWF shop = LwfHost.Find("shop");
+            LWF.Movie strip = shop.Movies().First(m => m.GetFullName() == "_root.windowTarget.mc_windowShowcase.target");
+            shop.InputPoint((int)(strip.x + 313 * card), (int)strip.y);
+            game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
+            game.Fire("shop", "ON_SHOW_DETAILWINDOW");
+            game.Tap("shop", "btnBuyDetailView");
+            game.Fire("fieldOkCancel", "OkPress");
+        }
+
+        // A popup's OK or cancel: the press, then the end of its closing animation.
+        static void Answer(Game game, string press)
+        {
+            game.Until(() => LwfHost.Names().Contains("PopupWindow") && !ViewEngine.GetInstance().IsInteractionBlocked, 100);
+            game.Fire("PopupWindow", press);
+            game.Fire("PopupWindow", "Done");
         }
 
         static int ServerObjects(Game game)
