@@ -7,7 +7,7 @@ namespace GameServer
 {
 	/// <summary>
 	/// Handlers that change the signed-in player so that the next player/field/all shows the
-	/// change: objects added, moved, upgraded, cancelled, completed, removed; lords added and
+	/// change: objects added, moved, upgraded, cancelled, completed, removed; soldiers levelled up in the training centre; lords added and
 	/// placed, levelled up, skills acquired and reset, runes put on and taken off; runes sold, marked and read, flags bought; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
 	/// </summary>
 	public static class Field
@@ -15,7 +15,7 @@ namespace GameServer
 		enum State { Idle, Building, Upgrading, Removing }
 
 		// PlayerFieldComplete.EventType
-		const int BuildingConstructionComplete = 0, BuildingUpgradeComplete = 1, LordUpgradeComplete = 2;
+		const int BuildingConstructionComplete = 0, BuildingUpgradeComplete = 1, LordUpgradeComplete = 2, SoldierUpgradeComplete = 4;
 
 		public static void Register(Dictionary<string, Action<JsonData, JsonData>> handlers, GameState state)
 		{
@@ -61,6 +61,8 @@ namespace GameServer
 				} else if (type == LordUpgradeComplete) {
 					JsonData square = Find(state, Json.ULong(req, "field_layout_id"));
 					LordLevelUp(state, square == null ? 0 : Json.Long(square, "lord_master_field_object_id"));
+				} else if (type == SoldierUpgradeComplete) {
+					SoldierLevelUp(state);
 				}
 				rep["soldier_progress"] = Json.Array();
 			};
@@ -125,6 +127,17 @@ namespace GameServer
 					o["lord_master_field_object_id"] = Json.Long(req, "master_field_object_id");
 				}
 			};
+			handlers["player/field/military/trainingcenter/upgrade"] = (req, rep) => {
+				JsonData player = state.Player["player"], info = Json.Object();
+				long id = Json.Long(req, "master_field_object_id");
+				JsonData unit = Find(player["player_unit"], "master_field_object_id", id);
+				int level = (unit == null ? 1 : (int)Json.Long(unit, "field_object_level")) + 1;
+				info["master_field_object_id"] = id;
+				info["next_field_object_level"] = level;
+				info["end_time"] = Json.Long(req, "event_time", GameState.Now) + UpgradeSeconds(state, (uint)id, level);
+				player["unit_upgrade_info"] = info;
+			};
+			handlers["player/field/military/trainingcenter/upgrade/shorten"] = (req, rep) => SoldierLevelUp(state);
 			handlers["player/field/lord/upgrade/shorten"] = (req, rep) => LordLevelUp(state, Json.Long(req, "master_field_object_id"));
 			handlers["player/field/lord/skill/acquire"] = (req, rep) => {
 				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
@@ -206,6 +219,20 @@ namespace GameServer
 			handlers["player/profile/shield/add"] = (req, rep) => rep["shield_expire_time"] = AddShield(state, (uint)Json.Long(req, "field_object_id"), Json.Long(req, "event_time", GameState.Now));
 			handlers["player/field/military/barrack/train"] = (req, rep) => Train(state, req);
 			handlers["player/field/object/treasure/layout/collect"] = (req, rep) => rep["treasure_queue"] = Json.Copy(Json.Get(state.Player["player"], "treasure_queue")) ?? Json.Array();
+		}
+
+		/// <summary>The training centre's level-up done: the soldier reaches its next level.</summary>
+		static void SoldierLevelUp(GameState state)
+		{
+			JsonData player = state.Player["player"], info = Json.Get(player, "unit_upgrade_info");
+			if (info == null) {
+				return;
+			}
+			JsonData unit = Find(player["player_unit"], "master_field_object_id", Json.Long(info, "master_field_object_id"));
+			if (unit != null) {
+				unit["field_object_level"] = (int)Json.Long(info, "next_field_object_level");
+			}
+			((System.Collections.IDictionary)player).Remove("unit_upgrade_info");
 		}
 
 		static void LordLevelUp(GameState state, long lordId)

@@ -364,6 +364,10 @@ namespace Susanoo.Tests
             // Level 2 costs 200 materia and takes 120 s (master_field_object_level_upgrade 500002).
             Assert.Equal(materia - 200, Data.GetPlayerMateria());
             game.Until(() => ServerLong(game, "materia") == materia - 200, 100);
+            lock (game.Host.Server.State.Lock)
+            {
+                Assert.Equal(2, L(game.Host.Server.State.Player["player"]["unit_upgrade_info"]["next_field_object_level"]));
+            }
             Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.UnitUpgrading, MapObject(Layout(game, 106000)).state);
             game.Tap("windowBase", "btnCloseWindowBase");
             TapMap(game, 2, 2);
