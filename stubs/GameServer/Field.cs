@@ -8,14 +8,14 @@ namespace GameServer
 	/// <summary>
 	/// Handlers that change the signed-in player so that the next player/field/all shows the
 	/// change: objects added, moved, upgraded, cancelled, completed, removed; soldiers levelled up in the training centre; lords added and
-	/// placed, levelled up, skills acquired and reset, runes put on and taken off; runes sold, marked and read, flags bought; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
+	/// placed, levelled up, skills acquired and reset, runes put on and taken off; runes repaired at a blacksmith, sold, marked and read, flags bought; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
 	/// </summary>
 	public static class Field
 	{
 		enum State { Idle, Building, Upgrading, Removing }
 
 		// PlayerFieldComplete.EventType
-		const int BuildingConstructionComplete = 0, BuildingUpgradeComplete = 1, LordUpgradeComplete = 2, SoldierUpgradeComplete = 4;
+		const int BuildingConstructionComplete = 0, BuildingUpgradeComplete = 1, LordUpgradeComplete = 2, RuneRepairComplete = 3, SoldierUpgradeComplete = 4;
 
 		public static void Register(Dictionary<string, Action<JsonData, JsonData>> handlers, GameState state)
 		{
@@ -63,6 +63,8 @@ namespace GameServer
 					LordLevelUp(state, square == null ? 0 : Json.Long(square, "lord_master_field_object_id"));
 				} else if (type == SoldierUpgradeComplete) {
 					SoldierLevelUp(state);
+				} else if (type == RuneRepairComplete) {
+					RuneRepaired(state, Find(state, Json.ULong(req, "field_layout_id")), true);
 				}
 				rep["soldier_progress"] = Json.Array();
 			};
@@ -138,6 +140,18 @@ namespace GameServer
 				player["unit_upgrade_info"] = info;
 			};
 			handlers["player/field/military/trainingcenter/upgrade/shorten"] = (req, rep) => SoldierLevelUp(state);
+			handlers["player/field/rune/repair"] = (req, rep) => {
+				JsonData o = Find(state, Json.ULong(req, "field_layout_id"));
+				JsonData rune = Find(state.Player["player"]["rune"], "player_rune_id", Json.Long(req, "player_rune_id"));
+				if (o != null && rune != null) {
+					JsonData master = Find(state.MasterTable(2, "master_field_lord_rune"), "id", Json.Long(rune, "master_rune_id"));
+					long usage = Json.Long(master, "usage_count", 1), used = usage - Json.Long(rune, "quantity");
+					o["player_rune_id"] = Json.Long(rune, "player_rune_id");
+					o["end_time"] = Json.Long(req, "event_time", GameState.Now) + used * Json.Long(master, "repair_time") / usage;
+				}
+			};
+			handlers["player/field/rune/repair/cancel"] = (req, rep) => RuneRepaired(state, Find(state, Json.ULong(req, "field_layout_id")), false);
+			handlers["player/field/rune/repair/shorten"] = (req, rep) => RuneRepaired(state, Find(state, Json.ULong(req, "field_layout_id")), true);
 			handlers["player/field/lord/upgrade/shorten"] = (req, rep) => LordLevelUp(state, Json.Long(req, "master_field_object_id"));
 			handlers["player/field/lord/skill/acquire"] = (req, rep) => {
 				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
@@ -219,6 +233,21 @@ namespace GameServer
 			handlers["player/profile/shield/add"] = (req, rep) => rep["shield_expire_time"] = AddShield(state, (uint)Json.Long(req, "field_object_id"), Json.Long(req, "event_time", GameState.Now));
 			handlers["player/field/military/barrack/train"] = (req, rep) => Train(state, req);
 			handlers["player/field/object/treasure/layout/collect"] = (req, rep) => rep["treasure_queue"] = Json.Copy(Json.Get(state.Player["player"], "treasure_queue")) ?? Json.Array();
+		}
+
+		/// <summary>The blacksmith's repair ended: done gives the rune all its uses back; the blacksmith is free.</summary>
+		static void RuneRepaired(GameState state, JsonData blacksmith, bool done)
+		{
+			if (blacksmith == null) {
+				return;
+			}
+			JsonData rune = Find(state.Player["player"]["rune"], "player_rune_id", Json.Long(blacksmith, "player_rune_id"));
+			if (done && rune != null) {
+				JsonData master = Find(state.MasterTable(2, "master_field_lord_rune"), "id", Json.Long(rune, "master_rune_id"));
+				rune["quantity"] = (int)Json.Long(master, "usage_count", Json.Long(rune, "quantity"));
+			}
+			blacksmith["player_rune_id"] = 0;
+			blacksmith["end_time"] = 0;
 		}
 
 		/// <summary>The training centre's level-up done: the soldier reaches its next level.</summary>

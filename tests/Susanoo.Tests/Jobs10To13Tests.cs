@@ -307,7 +307,7 @@ namespace Susanoo.Tests
         }
 
         // A field of the server's rune with that player_rune_id, null when it is gone.
-        static string ServerRune(Game game, long id, string field)
+        internal static string ServerRune(Game game, long id, string field)
         {
             lock (game.Host.Server.State.Lock)
             {
@@ -514,6 +514,7 @@ namespace Susanoo.Tests
             game.Until(() => Data.GetPlayerCrystal() == crystal - 1, 100);
             game.Until(() => ServerLong(game, "crystal") == crystal - 1 && ServerLong(game, "orb") == orb - 9, 100);
             Assert.Equal(3, Data.GetRuneData().First(r => r.getRune().player_rune_id == 10).getRune().quantity);
+            game.Until(() => Jobs10To13Tests.ServerRune(game, 10, "quantity") == "3", 100);
             game.Tap("windowBase", "btnCloseWindowBase");
             TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
