@@ -117,7 +117,14 @@ namespace Susanoo.Tests
             game.Until(started, 3000);
         }
 
-        [Fact(Skip = "after AnimalMain.Restart the title stays hidden: ViewEngine keeps the view tutorial.GamePlay_Tips_3 reserved and never loaded, so showViewIfLoaded never shows (S/ViewEngine.cs:1224); cause not found yet")]
+        /// <summary>The starter player, tutorial cleared, at home again.</summary>
+        void RestartAtHome()
+        {
+            RestartWithTutorial(7, true, () => LwfHost.Shown("ui") && !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy);
+            game.Frames(30);
+        }
+
+        [Fact]
         public void NewPlayerTutorialPlaysTheOpeningAndStartsTheFirstScriptedBattle()
         {
             RestartWithTutorial(0, false, () => LwfHost.Events("opening_1").Contains("onCompleteOpening_1"));
@@ -139,8 +146,67 @@ namespace Susanoo.Tests
             }
             finally
             {
-                RestartWithTutorial(7, true, () => LwfHost.Shown("ui") && !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy);
-                game.Frames(30);
+                RestartAtHome();
+            }
+        }
+
+        [Fact]
+        public void LoginBonusOfTheDayIsStampedAtTheHomeStartAndOkLeadsHome()
+        {
+            JsonData player = game.Host.Server.State.Player["player"];
+            long crystal = GameServer.Json.Long(player, "crystal");
+            game.Host.Server.State.LoginBonusDay = 3;
+            try
+            {
+                RestartWithTutorial(7, true, () => LwfHost.Shown("loginBonusSeven"));
+                int mark = game.LogMark();
+                // Today's stamp, then the navi's note of the reward; OK comes with the note.
+                game.Fire("loginBonusSeven", "onShowNaviView");
+                game.Tap("loginBonusSeven", "btnOKLoginBonusSeven");
+                game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateWait") && !LwfHost.Shown("loginBonusSeven"), 300);
+                Assert.Equal(crystal + 30, AnimalMain.Instance.UserData.Crystal.Value);
+                Assert.False(AnimalMain.Instance.UserData.IsLoginBonusTarget());
+            }
+            finally
+            {
+                game.Host.Server.State.LoginBonusDay = 0;
+                lock (game.Host.Server.State.Lock)
+                {
+                    player["crystal"] = crystal;
+                }
+                RestartAtHome();
+            }
+        }
+
+        [Fact]
+        public void LastTutorialSceneAsksTheNameAndSendsIt()
+        {
+            RestartWithTutorial(6, false, () => LwfHost.Shown("tutorial.Construction_Tips_6"));
+            try
+            {
+                game.Tap("tutorial.Construction_Tips_6", "btnOKTutorial");
+                game.Until(() =>
+                {
+                    LwfHost.Press("tutorialConversation", "_root.btn");
+                    return LwfHost.Shown("messageInputDialog");
+                }, 600);
+                game.Press("messageInputDialog", "_root.btnBase");
+                UnityEngine.Host.Player.KeyboardText = "Kaito";
+                game.Frames(2);
+                game.Tap("messageInputDialog", "btnOKMessageInputDialog");
+                game.Fire("PopupWindow", "OkPress");
+                game.Fire("PopupWindow", "Done");
+                game.Until(() => LwfHost.Shown("tutorialConversation"), 300);
+                Assert.Equal("Kaito", (string)game.Host.Server.State.Player["player"]["player_name"]);
+                Assert.Equal("Kaito", AnimalMain.Instance.UserData.GetPlayerName());
+            }
+            finally
+            {
+                lock (game.Host.Server.State.Lock)
+                {
+                    game.Host.Server.State.Player["player"]["player_name"] = "Player";
+                }
+                RestartAtHome();
             }
         }
     }
