@@ -177,16 +177,15 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Buttons("runeList").Contains("_root.target.runeList.btnSwipe"), 300);
             game.Frames(30);
             object list = TrainingCentreAndLordTests.WindowView("RuneList");
-            var units = ((System.Collections.IEnumerable)TrainingCentreAndLordTests.Field(list, "_unitArr")).Cast<object>().ToList();
-            TouchRune(game, list, RuneCard(list, 1), "getBtnStarSize");
+            TouchRune(game, list, 1, "getBtnStarSize");
             game.Until(() => ServerRune(game, 1, "favorite") == "true", 100);
             // The blank cards' buttons have no size: the card bodies get one, so that a touch misses the star.
-            foreach (object unit in units)
+            foreach (object unit in TrainingCentreAndLordTests.Cards(list, "_unitArr"))
             {
                 var body = (LWF.Button)TrainingCentreAndLordTests.Field(unit, "_btn");
                 body.width = body.height = 100;
             }
-            TouchRune(game, list, RuneCard(list, 2), "getBtnSize");
+            TouchRune(game, list, 2, "getBtnSize");
             game.Tap("runeDetail", "btnSellRuneDetail");
             Answer(game, "OkPress");
             game.Until(() => ServerRune(game, 2, "master_rune_id") == null, 100);
@@ -196,7 +195,7 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Names().Contains("runeList"), 100);
             game.Frames(30);
             list = TrainingCentreAndLordTests.WindowView("RuneList");
-            TouchRune(game, list, RuneCard(list, 1), "getBtnStarSize");
+            TouchRune(game, list, 1, "getBtnStarSize");
             game.Until(() => ServerRune(game, 1, "favorite") == "false", 100);
             game.Tap("windowBase", "btnCloseWindowBase");
             BackHome(game);
@@ -214,15 +213,15 @@ namespace Susanoo.Tests
             var main = typeof(AnimalMain).Assembly.GetType("Jalsato.Service.Susanoo.Ui.RuneEquipMain");
             object scroll = TrainingCentreAndLordTests.Field(typeof(ViewEngine).GetMethod("GetUIController").MakeGenericMethod(main).Invoke(ViewEngine.GetInstance(), new object[] { "runeEquipMain" }), "_runeScroll");
             // The first rune of the strip goes to the lord's first slot.
-            object unit = ((System.Collections.IEnumerable)TrainingCentreAndLordTests.Field(scroll, "_unitArr")).Cast<object>().First();
-            var rune = (Jalsato.Service.Susanoo.Ui.RuneData)unit.GetType().GetMethod("getRuneData").Invoke(unit, null);
+            object unit = TrainingCentreAndLordTests.Cards(scroll, "_unitArr").First();
+            var rune = (Jalsato.Service.Susanoo.Ui.RuneData)TrainingCentreAndLordTests.Get(unit, "getRuneData");
             int price, leftOver;
-            TouchEquipStrip(game, scroll, unit.GetType().GetMethod("getSize").Invoke(unit, null), true);
+            TouchEquipStrip(game, scroll, TrainingCentreAndLordTests.Get(unit, "getSize"), "_target");
             game.Until(() => ServerRuneSlot(game) == (long)rune.getPlayerRuneId(), 100);
             // An equipped rune cannot be sold.
             Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.RuneAttached, Data.CanSellRune(new ListEx<Jalsato.Service.Susanoo.Ui.RuneData> { rune }, out price, out leftOver));
             // The strip's cancel button takes it off again.
-            TouchEquipStrip(game, scroll, TrainingCentreAndLordTests.Field(scroll, "_btnCancel").GetType().GetMethod("getSize").Invoke(TrainingCentreAndLordTests.Field(scroll, "_btnCancel"), null), false);
+            TouchEquipStrip(game, scroll, TrainingCentreAndLordTests.Get(TrainingCentreAndLordTests.Field(scroll, "_btnCancel"), "getSize"), null);
             game.Until(() => ServerRuneSlot(game) == 0, 100);
             game.Tap("runeEquipMain", "btnCloseRuneEquip");
             game.Until(() => !LwfHost.Names().Contains("runeEquipMain"), 100);
@@ -248,13 +247,8 @@ namespace Susanoo.Tests
             Assert.Equal(materia - 25, Data.GetPlayerMateria());
             game.Frames(10);
             object make = TrainingCentreAndLordTests.Field(menu, "_scrollMake");
-            object queued = ((System.Collections.IEnumerable)TrainingCentreAndLordTests.Field(make, "_unitArr")).Cast<object>().First();
-            object size = queued.GetType().GetMethod("getBtnSize").Invoke(queued, null);
-            LWF.Movie target = (LWF.Movie)TrainingCentreAndLordTests.Field(make, "_target");
-            ((LWF.Movie)TrainingCentreAndLordTests.Field(make, "mc")).lwf.InputPoint(
-                (int)((TrainingCentreAndLordTests.Call(size, "getMinX") + TrainingCentreAndLordTests.Call(size, "getMaxX")) / 2 + target.x + (float)TrainingCentreAndLordTests.Field(make, "_pointPlusX")),
-                (int)((TrainingCentreAndLordTests.Call(size, "getMinY") + TrainingCentreAndLordTests.Call(size, "getMaxY")) / 2 + target.y + (float)TrainingCentreAndLordTests.Field(make, "_pointPlusY")));
-            game.Press("barrackMenu", LwfHost.Buttons("barrackMenu").First(b => b.EndsWith(".makeBtnSwipe")));
+            object queued = TrainingCentreAndLordTests.Cards(make, "_unitArr").First();
+            TrainingCentreAndLordTests.TouchCard(game, make, TrainingCentreAndLordTests.Get(queued, "getBtnSize"), "_target", "barrackMenu", ".makeBtnSwipe");
             Assert.Equal(materia, Data.GetPlayerMateria());
             game.Tap("windowBase", "btnCloseWindowBase");
             game.Until(() => ServerLong(game, "materia") == materia, 100);
@@ -267,16 +261,11 @@ namespace Susanoo.Tests
             BackHome(game);
         }
 
-        // A touch on the rune strip of the equip screen: its origin is the screen's centre.
-        static void TouchEquipStrip(Game game, object scroll, object size, bool onStrip)
+        // A touch on the rune strip of the equip screen: its touches count from the screen's centre.
+        static void TouchEquipStrip(Game game, object scroll, object area, string target)
         {
-            LWF.Movie target = (LWF.Movie)TrainingCentreAndLordTests.Field(scroll, "_target");
-            float x = (TrainingCentreAndLordTests.Call(size, "getMinX") + TrainingCentreAndLordTests.Call(size, "getMaxX")) / 2 + (onStrip ? target.x : 0) + (float)TrainingCentreAndLordTests.Field(scroll, "_pointPlusX");
-            float y = (TrainingCentreAndLordTests.Call(size, "getMinY") + TrainingCentreAndLordTests.Call(size, "getMaxY")) / 2 + (onStrip ? target.y : 0) + (float)TrainingCentreAndLordTests.Field(scroll, "_pointPlusY");
-            ((LWF.Movie)TrainingCentreAndLordTests.Field(scroll, "mc")).lwf.InputPoint(
-                (int)(x + System.Math.Floor((float)TrainingCentreAndLordTests.Field(scroll, "_width") / 2)),
-                (int)(y + System.Math.Floor((float)TrainingCentreAndLordTests.Field(scroll, "_height") / 2)));
-            game.Press("runeEquipRuneScroll", "_root.targetRuneScroll.runeEquipRuneScroll.btnBase");
+            TrainingCentreAndLordTests.TouchCard(game, scroll, area, target, "runeEquipRuneScroll", ".btnBase",
+                (float)System.Math.Floor((float)TrainingCentreAndLordTests.Field(scroll, "_width") / 2), (float)System.Math.Floor((float)TrainingCentreAndLordTests.Field(scroll, "_height") / 2));
         }
 
         static long ServerRuneSlot(Game game)
@@ -288,22 +277,11 @@ namespace Susanoo.Tests
             }
         }
 
-        // The card of the rune list that shows that player rune.
-        static object RuneCard(object list, ulong playerRuneId)
+        // A touch on the card of the rune list that shows that player rune (its star or its body).
+        static void TouchRune(Game game, object list, ulong playerRuneId, string area)
         {
-            return ((System.Collections.IEnumerable)TrainingCentreAndLordTests.Field(list, "_unitArr")).Cast<object>()
-                .First(u => ((Jalsato.Service.Susanoo.Ui.RuneData)u.GetType().GetMethod("getRuneData").Invoke(u, null)).getRune().player_rune_id == playerRuneId);
-        }
-
-        // A touch on a card of the rune list (its star or its body), as the list's swipe button takes it.
-        static void TouchRune(Game game, object list, object unit, string area)
-        {
-            object size = unit.GetType().GetMethod(area).Invoke(unit, null);
-            LWF.Movie target = (LWF.Movie)TrainingCentreAndLordTests.Field(list, "_targetRuneUnit");
-            ((LWF.Movie)TrainingCentreAndLordTests.Field(list, "mc")).lwf.InputPoint(
-                (int)((TrainingCentreAndLordTests.Call(size, "getMinX") + TrainingCentreAndLordTests.Call(size, "getMaxX")) / 2 + target.x + (float)TrainingCentreAndLordTests.Field(list, "_pointPlusX")),
-                (int)((TrainingCentreAndLordTests.Call(size, "getMinY") + TrainingCentreAndLordTests.Call(size, "getMaxY")) / 2 + target.y + (float)TrainingCentreAndLordTests.Field(list, "_pointPlusY")));
-            game.Press("runeList", "_root.target.runeList.btnSwipe");
+            object card = TrainingCentreAndLordTests.Cards(list, "_unitArr").First(u => ((Jalsato.Service.Susanoo.Ui.RuneData)TrainingCentreAndLordTests.Get(u, "getRuneData")).getRune().player_rune_id == playerRuneId);
+            TrainingCentreAndLordTests.TouchCard(game, list, TrainingCentreAndLordTests.Get(card, area), "_targetRuneUnit", "runeList", ".btnSwipe");
         }
 
         // A field of the server's rune with that player_rune_id, null when it is gone.
@@ -352,13 +330,7 @@ namespace Susanoo.Tests
             game.Frames(30);
             // A touch on the fighter's card (the first), then the level-up price of its detail.
             object scroll = Field(WindowView("SoldierLevelup"), "_scroll");
-            object card = ((System.Collections.IEnumerable)Field(scroll, "_btnArr")).Cast<object>().First();
-            object size = card.GetType().GetMethod("getSizeBtnPrice").Invoke(card, null);
-            LWF.Movie target = (LWF.Movie)Field(scroll, "_target");
-            ((LWF.Movie)Field(scroll, "mc")).lwf.InputPoint(
-                (int)((Call(size, "getMinX") + Call(size, "getMaxX")) / 2 + target.x + (float)Field(scroll, "_pointPlusX")),
-                (int)((Call(size, "getMinY") + Call(size, "getMaxY")) / 2 + target.y + (float)Field(scroll, "_pointPlusY")));
-            game.Press("soldierLevelupScroll", LwfHost.Buttons("soldierLevelupScroll").First(b => b.EndsWith(".btnBase")));
+            TouchCard(game, scroll, Get(Cards(scroll, "_btnArr").First(), "getSizeBtnPrice"), "_target", "soldierLevelupScroll", ".btnBase");
             game.Tap("soldierLevelupDetail", "btnPriceSoldierLevelupDetail");
             game.Until(() => LwfHost.Names().Contains("soldierLevelupScroll"), 300);
             // Level 2 costs 200 materia and takes 120 s (master_field_object_level_upgrade 500002).
@@ -412,15 +384,10 @@ namespace Susanoo.Tests
             game.Frames(30);
             // The first effect of tier 1 (master_field_lord_skill_effect 1) costs 1 of the lord's points.
             object edit = WindowView("SkillEdit");
-            object row = ((System.Collections.IEnumerable)Field(edit, "_btnArr")).Cast<object>().First();
-            object button = ((System.Collections.IEnumerable)row.GetType().GetMethod("getBtnArr").Invoke(row, null)).Cast<object>().First();
-            LWF.Movie slot = ((System.Collections.IEnumerable)row.GetType().GetMethod("getTargetArr").Invoke(row, null)).Cast<LWF.Movie>().First();
-            object size = button.GetType().GetMethod("getSize").Invoke(button, null);
-            LWF.Movie target = (LWF.Movie)Field(edit, "_target");
-            ((LWF.Movie)Field(edit, "mc")).lwf.InputPoint(
-                (int)((Call(size, "getMinX") + Call(size, "getMaxX")) / 2 + target.x + (float)Field(edit, "_pointPlusX") + Call(row, "getX") + slot.x),
-                (int)((Call(size, "getMinY") + Call(size, "getMaxY")) / 2 + target.y + (float)Field(edit, "_pointPlusY") + Call(row, "getY") + slot.y));
-            game.Press("skillEdit", LwfHost.Buttons("skillEdit").First(b => b.EndsWith(".btnBase")));
+            object row = Cards(edit, "_btnArr").First();
+            LWF.Movie slot = ((System.Collections.IEnumerable)Get(row, "getTargetArr")).Cast<LWF.Movie>().First();
+            TouchCard(game, edit, Get(((System.Collections.IEnumerable)Get(row, "getBtnArr")).Cast<object>().First(), "getSize"), "_target", "skillEdit", ".btnBase",
+                Call(row, "getX") + slot.x, Call(row, "getY") + slot.y);
             game.Until(() => ServerSkills(game) == "[1]", 100);
             // Resetting 1 used point costs SkillPointToCrystal(1) = 1 crystal (master_exchange 1413).
             game.Tap("skillEdit", "btnResetSkillEdit");
@@ -463,16 +430,11 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Buttons("lordSelectScroll").Any(b => b.EndsWith(".btnBase")), 300);
             game.Frames(30);
             object scroll = WindowView("LordSelectScroll");
-            object card = ((System.Collections.IEnumerable)Field(scroll, "_btnArr")).Cast<object>().First(c => (string)c.GetType().GetMethod("getName").Invoke(c, null) == "lord_lemlus");
+            object card = Cards(scroll, "_btnArr").First(c => (string)Get(c, "getName") == "lord_lemlus");
             // The blank card's button gets a size, so that a touch on it misses its info button.
             var body = (LWF.Button)Field(card, "_btn");
             body.width = body.height = 100;
-            object size = card.GetType().GetMethod("getSizeBtn").Invoke(card, null);
-            LWF.Movie target = (LWF.Movie)Field(scroll, "_target");
-            ((LWF.Movie)Field(scroll, "mc")).lwf.InputPoint(
-                (int)((Call(size, "getMinX") + Call(size, "getMaxX")) / 2 + target.x + (float)Field(scroll, "_pointPlusX")),
-                (int)((Call(size, "getMinY") + Call(size, "getMaxY")) / 2 + target.y + (float)Field(scroll, "_pointPlusY")));
-            game.Press("lordSelectScroll", LwfHost.Buttons("lordSelectScroll").First(b => b.EndsWith(".btnBase")));
+            TouchCard(game, scroll, Get(card, "getSizeBtn"), "_target", "lordSelectScroll", ".btnBase");
             game.Until(() => ServerSquareLord(game, square) == 601000, 100);
             Assert.Equal(601000u, MapObject(square).lord_master_field_object_id);
             TapMap(game, 2, 2);
@@ -523,17 +485,11 @@ namespace Susanoo.Tests
         static void TouchRepairCard(Game game, ulong playerRuneId)
         {
             object repair = WindowView("RuneRepair");
-            object card = ((System.Collections.IEnumerable)Field(repair, "_btnArr")).Cast<object>()
-                .First(c => ((Jalsato.Service.Susanoo.Ui.RuneData)c.GetType().GetMethod("getRuneData").Invoke(c, null)).getRune().player_rune_id == playerRuneId);
+            object card = Cards(repair, "_btnArr").First(c => ((Jalsato.Service.Susanoo.Ui.RuneData)Get(c, "getRuneData")).getRune().player_rune_id == playerRuneId);
             // The blank card's button gets a size, so that a touch on it misses its info button.
             var body = (LWF.Button)Field(card, "_btn");
             body.width = body.height = 100;
-            object size = card.GetType().GetMethod("getSizeBtn").Invoke(card, null);
-            LWF.Movie target = (LWF.Movie)Field(repair, "_target");
-            ((LWF.Movie)Field(repair, "mc")).lwf.InputPoint(
-                (int)((Call(size, "getMinX") + Call(size, "getMaxX")) / 2 + target.x + (float)Field(repair, "_pointPlusX")),
-                (int)((Call(size, "getMinY") + Call(size, "getMaxY")) / 2 + target.y + (float)Field(repair, "_pointPlusY")));
-            game.Press("runeRepair", LwfHost.Buttons("runeRepair").First(b => b.EndsWith(".btnBase")));
+            TouchCard(game, repair, Get(card, "getSizeBtn"), "_target", "runeRepair", ".btnBase");
         }
 
         // Shop, Army, that card, its BUY, then OK where it floats.
@@ -676,6 +632,28 @@ namespace Susanoo.Tests
         internal static float Call(object o, string method)
         {
             return (float)o.GetType().GetMethod(method).Invoke(o, null);
+        }
+
+        internal static object Get(object o, string method)
+        {
+            return o.GetType().GetMethod(method).Invoke(o, null);
+        }
+
+        // The cards of a scroll list (a list field of its view).
+        internal static System.Collections.Generic.IEnumerable<object> Cards(object view, string field)
+        {
+            return ((System.Collections.IEnumerable)Field(view, field)).Cast<object>();
+        }
+
+        // A touch at the middle of a card's area (a SizeData) as the list's swipe button takes it: the list
+        // adds its target movie's position and its offset to the screen (_pointPlusX/Y, and dx, dy).
+        internal static void TouchCard(Game game, object view, object area, string target, string lwf, string button, float dx = 0, float dy = 0)
+        {
+            LWF.Movie moved = target == null ? null : (LWF.Movie)Field(view, target);
+            ((LWF.Movie)Field(view, "mc")).lwf.InputPoint(
+                (int)((Call(area, "getMinX") + Call(area, "getMaxX")) / 2 + (moved == null ? 0 : moved.x) + (float)Field(view, "_pointPlusX") + dx),
+                (int)((Call(area, "getMinY") + Call(area, "getMaxY")) / 2 + (moved == null ? 0 : moved.y) + (float)Field(view, "_pointPlusY") + dy));
+            game.Press(lwf, LwfHost.Buttons(lwf).First(b => b.EndsWith(button)));
         }
     }
 
