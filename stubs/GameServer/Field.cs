@@ -7,15 +7,15 @@ namespace GameServer
 {
 	/// <summary>
 	/// Handlers that change the signed-in player so that the next player/field/all shows the
-	/// change: objects added, moved, upgraded, cancelled, completed, removed; lords added and
-	/// placed, runes sold, marked and read, flags bought; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
+	/// change: objects added, moved, upgraded, cancelled, completed, removed; soldiers levelled up in the training centre; lords added and
+	/// placed, levelled up, skills acquired and reset, runes put on and taken off; runes repaired at a blacksmith, sold, marked and read, flags bought; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
 	/// </summary>
 	public static class Field
 	{
 		enum State { Idle, Building, Upgrading, Removing }
 
 		// PlayerFieldComplete.EventType
-		const int BuildingConstructionComplete = 0, BuildingUpgradeComplete = 1;
+		const int BuildingConstructionComplete = 0, BuildingUpgradeComplete = 1, LordUpgradeComplete = 2, RuneRepairComplete = 3, SoldierUpgradeComplete = 4;
 
 		public static void Register(Dictionary<string, Action<JsonData, JsonData>> handlers, GameState state)
 		{
@@ -58,6 +58,13 @@ namespace GameServer
 				int type = (int)Json.Long(req, "event_type");
 				if (type == BuildingConstructionComplete || type == BuildingUpgradeComplete) {
 					Finish(state, Find(state, Json.ULong(req, "field_layout_id")));
+				} else if (type == LordUpgradeComplete) {
+					JsonData square = Find(state, Json.ULong(req, "field_layout_id"));
+					LordLevelUp(state, square == null ? 0 : Json.Long(square, "lord_master_field_object_id"));
+				} else if (type == SoldierUpgradeComplete) {
+					SoldierLevelUp(state);
+				} else if (type == RuneRepairComplete) {
+					RuneRepaired(state, Find(state, Json.ULong(req, "field_layout_id")), true);
 				}
 				rep["soldier_progress"] = Json.Array();
 			};
@@ -122,6 +129,64 @@ namespace GameServer
 					o["lord_master_field_object_id"] = Json.Long(req, "master_field_object_id");
 				}
 			};
+			handlers["player/field/military/trainingcenter/upgrade"] = (req, rep) => {
+				JsonData player = state.Player["player"], info = Json.Object();
+				long id = Json.Long(req, "master_field_object_id");
+				JsonData unit = Find(player["player_unit"], "master_field_object_id", id);
+				int level = (unit == null ? 1 : (int)Json.Long(unit, "field_object_level")) + 1;
+				info["master_field_object_id"] = id;
+				info["next_field_object_level"] = level;
+				info["end_time"] = Json.Long(req, "event_time", GameState.Now) + UpgradeSeconds(state, (uint)id, level);
+				player["unit_upgrade_info"] = info;
+			};
+			handlers["player/field/military/trainingcenter/upgrade/shorten"] = (req, rep) => SoldierLevelUp(state);
+			handlers["player/field/rune/repair"] = (req, rep) => {
+				JsonData o = Find(state, Json.ULong(req, "field_layout_id"));
+				JsonData rune = Find(state.Player["player"]["rune"], "player_rune_id", Json.Long(req, "player_rune_id"));
+				if (o != null && rune != null) {
+					JsonData master = Find(state.MasterTable(2, "master_field_lord_rune"), "id", Json.Long(rune, "master_rune_id"));
+					long usage = Json.Long(master, "usage_count", 1), used = usage - Json.Long(rune, "quantity");
+					o["player_rune_id"] = Json.Long(rune, "player_rune_id");
+					o["end_time"] = Json.Long(req, "event_time", GameState.Now) + used * Json.Long(master, "repair_time") / usage;
+				}
+			};
+			handlers["player/field/rune/repair/cancel"] = (req, rep) => RuneRepaired(state, Find(state, Json.ULong(req, "field_layout_id")), false);
+			handlers["player/field/rune/repair/shorten"] = (req, rep) => RuneRepaired(state, Find(state, Json.ULong(req, "field_layout_id")), true);
+			handlers["player/field/lord/upgrade/shorten"] = (req, rep) => LordLevelUp(state, Json.Long(req, "master_field_object_id"));
+			handlers["player/field/lord/skill/acquire"] = (req, rep) => {
+				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
+				if (lord != null) {
+					lord["skill_enhanced"].Add(Json.Long(req, "master_field_lord_skill_effect_id"));
+				}
+			};
+			handlers["player/field/lord/skill/reset"] = (req, rep) => {
+				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
+				if (lord != null) {
+					lord["skill_enhanced"] = Json.Array();
+				}
+			};
+			handlers["player/field/rune/set"] = (req, rep) => {
+				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
+				if (lord != null) {
+					JsonData slots = lord["rune_attached"];
+					int position = (int)Json.Long(req, "position");
+					while (slots.Count <= position) {
+						slots.Add(0L);
+					}
+					slots[position] = Json.Long(req, "player_rune_id");
+				}
+			};
+			handlers["player/field/rune/unset"] = (req, rep) => {
+				long id = Json.Long(req, "player_rune_id");
+				JsonData lords = state.Player["player"]["lord"];
+				for (int i = 0; i < lords.Count; i++) {
+					for (int j = 0; j < lords[i]["rune_attached"].Count; j++) {
+						if (long.Parse(lords[i]["rune_attached"][j].ToString()) == id) {
+							lords[i]["rune_attached"][j] = 0L;
+						}
+					}
+				}
+			};
 			handlers["player/field/lord/read"] = (req, rep) => {
 				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
 				if (lord != null) {
@@ -168,6 +233,43 @@ namespace GameServer
 			handlers["player/profile/shield/add"] = (req, rep) => rep["shield_expire_time"] = AddShield(state, (uint)Json.Long(req, "field_object_id"), Json.Long(req, "event_time", GameState.Now));
 			handlers["player/field/military/barrack/train"] = (req, rep) => Train(state, req);
 			handlers["player/field/object/treasure/layout/collect"] = (req, rep) => rep["treasure_queue"] = Json.Copy(Json.Get(state.Player["player"], "treasure_queue")) ?? Json.Array();
+		}
+
+		/// <summary>The blacksmith's repair ended: done gives the rune all its uses back; the blacksmith is free.</summary>
+		static void RuneRepaired(GameState state, JsonData blacksmith, bool done)
+		{
+			if (blacksmith == null) {
+				return;
+			}
+			JsonData rune = Find(state.Player["player"]["rune"], "player_rune_id", Json.Long(blacksmith, "player_rune_id"));
+			if (done && rune != null) {
+				JsonData master = Find(state.MasterTable(2, "master_field_lord_rune"), "id", Json.Long(rune, "master_rune_id"));
+				rune["quantity"] = (int)Json.Long(master, "usage_count", Json.Long(rune, "quantity"));
+			}
+			blacksmith["player_rune_id"] = 0;
+			blacksmith["end_time"] = 0;
+		}
+
+		/// <summary>The training centre's level-up done: the soldier reaches its next level.</summary>
+		static void SoldierLevelUp(GameState state)
+		{
+			JsonData player = state.Player["player"], info = Json.Get(player, "unit_upgrade_info");
+			if (info == null) {
+				return;
+			}
+			JsonData unit = Find(player["player_unit"], "master_field_object_id", Json.Long(info, "master_field_object_id"));
+			if (unit != null) {
+				unit["field_object_level"] = (int)Json.Long(info, "next_field_object_level");
+			}
+			((System.Collections.IDictionary)player).Remove("unit_upgrade_info");
+		}
+
+		static void LordLevelUp(GameState state, long lordId)
+		{
+			JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", lordId);
+			if (lord != null) {
+				lord["field_object_level"] = (int)Json.Long(lord, "field_object_level") + 1;
+			}
 		}
 
 		/// <summary>The barrack's snapshot: the client's materia and crystal, soldiers and that barrack's queue.</summary>

@@ -1,4 +1,6 @@
 using System.Linq;
+using Jalsato.Service.Susanoo;
+using Jalsato.Ville.LitJson;
 using LWF.Host;
 using Xunit;
 
@@ -167,6 +169,136 @@ namespace Susanoo.Tests
         }
 
         [Fact]
+        public void RuneIsStarredInTheListThenSoldFromItsDetailForOrbs()
+        {
+            Game game = Game.AtHome();
+            long orb = Data.GetPlayerOrb();
+            game.Fire("ui", "SHOW_WINDOW_ITEM");
+            game.Until(() => LwfHost.Buttons("runeList").Contains("_root.target.runeList.btnSwipe"), 300);
+            game.Frames(30);
+            object list = TrainingCentreAndLordTests.WindowView("RuneList");
+            TouchRune(game, list, 1, "getBtnStarSize");
+            game.Until(() => ServerRune(game, 1, "favorite") == "true", 100);
+            // The blank cards' buttons have no size: the card bodies get one, so that a touch misses the star.
+            foreach (object unit in TrainingCentreAndLordTests.Cards(list, "_unitArr"))
+            {
+                var body = (LWF.Button)TrainingCentreAndLordTests.Field(unit, "_btn");
+                body.width = body.height = 100;
+            }
+            TouchRune(game, list, 2, "getBtnSize");
+            game.Tap("runeDetail", "btnSellRuneDetail");
+            Answer(game, "OkPress");
+            game.Until(() => ServerRune(game, 2, "master_rune_id") == null, 100);
+            // Rune 2 has 1 of its 3 uses left: a third of its price of 30 orbs (master_field_lord_rune 2).
+            Assert.Equal(orb + 10, Data.GetPlayerOrb());
+            Assert.Equal(Data.GetPlayerOrb(), ServerLong(game, "orb"));
+            game.Until(() => LwfHost.Names().Contains("runeList"), 100);
+            game.Frames(30);
+            list = TrainingCentreAndLordTests.WindowView("RuneList");
+            TouchRune(game, list, 1, "getBtnStarSize");
+            game.Until(() => ServerRune(game, 1, "favorite") == "false", 100);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            BackHome(game);
+        }
+
+        [Fact]
+        public void RuneIsEquippedToTheLordFromItsSquareThenTakenOff()
+        {
+            Game game = Game.AtHome();
+            TrainingCentreAndLordTests.TapObject(game, 7);
+            game.Tap("buildingMenu", "btnBuildingMenuRuneEquip");
+            TrainingCentreAndLordTests.CloseTip(game, "runeEquipMain");
+            game.Until(() => LwfHost.Buttons("runeEquipRuneScroll").Count > 0, 300);
+            game.Frames(30);
+            var main = typeof(AnimalMain).Assembly.GetType("Jalsato.Service.Susanoo.Ui.RuneEquipMain");
+            object scroll = TrainingCentreAndLordTests.Field(typeof(ViewEngine).GetMethod("GetUIController").MakeGenericMethod(main).Invoke(ViewEngine.GetInstance(), new object[] { "runeEquipMain" }), "_runeScroll");
+            // The first rune of the strip goes to the lord's first slot.
+            object unit = TrainingCentreAndLordTests.Cards(scroll, "_unitArr").First();
+            var rune = (Jalsato.Service.Susanoo.Ui.RuneData)TrainingCentreAndLordTests.Get(unit, "getRuneData");
+            int price, leftOver;
+            TouchEquipStrip(game, scroll, TrainingCentreAndLordTests.Get(unit, "getSize"), "_target");
+            game.Until(() => ServerRuneSlot(game) == (long)rune.getPlayerRuneId(), 100);
+            // An equipped rune cannot be sold.
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.RuneAttached, Data.CanSellRune(new ListEx<Jalsato.Service.Susanoo.Ui.RuneData> { rune }, out price, out leftOver));
+            // The strip's cancel button takes it off again.
+            TouchEquipStrip(game, scroll, TrainingCentreAndLordTests.Get(TrainingCentreAndLordTests.Field(scroll, "_btnCancel"), "getSize"), null);
+            game.Until(() => ServerRuneSlot(game) == 0, 100);
+            game.Tap("runeEquipMain", "btnCloseRuneEquip");
+            game.Until(() => !LwfHost.Names().Contains("runeEquipMain"), 100);
+            TrainingCentreAndLordTests.TapMap(game, 2, 2);
+            BackHome(game);
+        }
+
+        [Fact]
+        public void FighterQueuedInTheBarrackIsCancelledAndRefunded()
+        {
+            Game game = Game.AtHome();
+            long materia = Data.GetPlayerMateria();
+            TrainingCentreAndLordTests.TapObject(game, 5);
+            game.Tap("buildingMenu", "btnBuildingMenuSoldierMake");
+            game.Until(() => LwfHost.Buttons("barrackMenu").Any(b => b.EndsWith(".selectBtnSwipe")), 300);
+            game.Frames(30);
+            object menu = TrainingCentreAndLordTests.WindowView("BarrackMenu");
+            // The first tile's make button (as Jobs06To09Tests), then the queued fighter's minus in the make strip.
+            object select = TrainingCentreAndLordTests.Field(menu, "_scrollSelect");
+            LWF.Movie tiles = (LWF.Movie)TrainingCentreAndLordTests.Field(select, "_targetUnit");
+            ((LWF.Movie)TrainingCentreAndLordTests.Field(select, "mc")).lwf.InputPoint((int)(100 + tiles.x + (float)TrainingCentreAndLordTests.Field(select, "_pointPlusX")), (int)(20 + tiles.y + (float)TrainingCentreAndLordTests.Field(select, "_pointPlusY")));
+            game.Press("barrackMenu", LwfHost.Buttons("barrackMenu").First(b => b.EndsWith(".selectBtnSwipe")));
+            Assert.Equal(materia - 25, Data.GetPlayerMateria());
+            game.Frames(10);
+            object make = TrainingCentreAndLordTests.Field(menu, "_scrollMake");
+            object queued = TrainingCentreAndLordTests.Cards(make, "_unitArr").First();
+            TrainingCentreAndLordTests.TouchCard(game, make, TrainingCentreAndLordTests.Get(queued, "getBtnSize"), "_target", "barrackMenu", ".makeBtnSwipe");
+            Assert.Equal(materia, Data.GetPlayerMateria());
+            game.Tap("windowBase", "btnCloseWindowBase");
+            game.Until(() => ServerLong(game, "materia") == materia, 100);
+            lock (game.Host.Server.State.Lock)
+            {
+                var queue = game.Host.Server.State.Player["player"]["produce_queue"];
+                Assert.Equal(0, queue.Count == 0 ? 0 : queue[queue.Count - 1]["soldier"].Count);
+            }
+            TrainingCentreAndLordTests.TapMap(game, 2, 2);
+            BackHome(game);
+        }
+
+        // A touch on the rune strip of the equip screen: its touches count from the screen's centre.
+        static void TouchEquipStrip(Game game, object scroll, object area, string target)
+        {
+            TrainingCentreAndLordTests.TouchCard(game, scroll, area, target, "runeEquipRuneScroll", ".btnBase",
+                (float)System.Math.Floor((float)TrainingCentreAndLordTests.Field(scroll, "_width") / 2), (float)System.Math.Floor((float)TrainingCentreAndLordTests.Field(scroll, "_height") / 2));
+        }
+
+        static long ServerRuneSlot(Game game)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                var slots = game.Host.Server.State.Player["player"]["lord"][0]["rune_attached"];
+                return slots.Count == 0 ? -1 : long.Parse(slots[0].ToString());
+            }
+        }
+
+        // A touch on the card of the rune list that shows that player rune (its star or its body).
+        static void TouchRune(Game game, object list, ulong playerRuneId, string area)
+        {
+            object card = TrainingCentreAndLordTests.Cards(list, "_unitArr").First(u => ((Jalsato.Service.Susanoo.Ui.RuneData)TrainingCentreAndLordTests.Get(u, "getRuneData")).getRune().player_rune_id == playerRuneId);
+            TrainingCentreAndLordTests.TouchCard(game, list, TrainingCentreAndLordTests.Get(card, area), "_targetRuneUnit", "runeList", ".btnSwipe");
+        }
+
+        // A field of the server's rune with that player_rune_id, null when it is gone.
+        internal static string ServerRune(Game game, long id, string field)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                var runes = game.Host.Server.State.Player["player"]["rune"];
+                for (int i = 0; i < runes.Count; i++)
+                {
+                    if (long.Parse(runes[i]["player_rune_id"].ToString()) == id) return runes[i][field].ToString().ToLowerInvariant();
+                }
+                return null;
+            }
+        }
+
+        [Fact]
         public void CrystalShopShowsTheStoreHistoryAndClosesHome()
         {
             Game game = Game.AtHome();
@@ -178,6 +310,491 @@ namespace Susanoo.Tests
             game.Until(() => !LwfHost.Names().Contains("crystalPurchaseLog"), 300);
             game.Tap("shop", "btnCloseShopMain");
             BackHome(game);
+        }
+    }
+
+    // Jobs 9 and 10 after the village has grown (Jobs06To09: a training centre, the palace at level 2).
+    [Collection("Play 25")]
+    public class TrainingCentreAndLordTests
+    {
+        static Jalsato.Service.Susanoo.UserData.Data Data { get { return AnimalMain.Instance.UserData; } }
+
+        [Fact]
+        public void TrainingCentreLevelsUpTheFighterForMateria()
+        {
+            Game game = Game.AtHome();
+            long materia = Data.GetPlayerMateria();
+            TapObject(game, Layout(game, 106000));
+            game.Tap("buildingMenu", "btnBuildingMenuTraining");
+            game.Until(() => LwfHost.Buttons("soldierLevelupScroll").Any(b => b.EndsWith(".btnBase")), 300);
+            game.Frames(30);
+            // A touch on the fighter's card (the first), then the level-up price of its detail.
+            object scroll = Field(WindowView("SoldierLevelup"), "_scroll");
+            TouchCard(game, scroll, Get(Cards(scroll, "_btnArr").First(), "getSizeBtnPrice"), "_target", "soldierLevelupScroll", ".btnBase");
+            game.Tap("soldierLevelupDetail", "btnPriceSoldierLevelupDetail");
+            game.Until(() => LwfHost.Names().Contains("soldierLevelupScroll"), 300);
+            // Level 2 costs 200 materia and takes 120 s (master_field_object_level_upgrade 500002).
+            Assert.Equal(materia - 200, Data.GetPlayerMateria());
+            game.Until(() => ServerLong(game, "materia") == materia - 200, 100);
+            lock (game.Host.Server.State.Lock)
+            {
+                Assert.Equal(2, L(game.Host.Server.State.Player["player"]["unit_upgrade_info"]["next_field_object_level"]));
+            }
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.UnitUpgrading, MapObject(Layout(game, 106000)).state);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        [Fact]
+        public void LordLevelsUpForOrbsAndFinishesNowWithCrystals()
+        {
+            Game game = Game.AtHome();
+            long orb = Data.GetPlayerOrb(), crystal = Data.GetPlayerCrystal();
+            TapObject(game, 7);
+            game.Tap("buildingMenu", "btnBuildingMenuLordLevelUp");
+            CloseTip(game, "lordLevelUp");
+            game.Tap("lordLevelUp", "btnPriceLordLevelUp");
+            // Level 2 costs 200 orbs and takes 120 s (master_field_object_level_upgrade 600002).
+            game.Until(() => LwfHost.Buttons("lordLevelUp").Any(b => b.Contains(".btnMakeLordLevelUp.")), 100);
+            Assert.Equal(orb - 200, Data.GetPlayerOrb());
+            game.Tap("lordLevelUp", "btnMakeLordLevelUp");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 100);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => ServerLord(game, 600000, "field_object_level") == 2, 100);
+            // About 120 s left: TimeToCrystal gives 1 (rows 60 s -> 1, 3600 s -> 20).
+            Assert.Equal(crystal - 1, Data.GetPlayerCrystal());
+            Assert.Equal(orb - 200, ServerLong(game, "orb"));
+            Assert.Equal(crystal - 1, ServerLong(game, "crystal"));
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.Idle, MapObject(7).state);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        [Fact]
+        public void LordSkillIsAcquiredWithAPointThenResetForCrystals()
+        {
+            Game game = Game.AtHome();
+            long crystal = Data.GetPlayerCrystal();
+            TapObject(game, 7);
+            game.Tap("buildingMenu", "btnBuildingMenuLordSkill");
+            CloseTip(game, "skillEdit");
+            game.Until(() => LwfHost.Buttons("skillEdit").Any(b => b.EndsWith(".btnBase")), 300);
+            game.Frames(30);
+            // The first effect of tier 1 (master_field_lord_skill_effect 1) costs 1 of the lord's points.
+            object edit = WindowView("SkillEdit");
+            object row = Cards(edit, "_btnArr").First();
+            LWF.Movie slot = ((System.Collections.IEnumerable)Get(row, "getTargetArr")).Cast<LWF.Movie>().First();
+            TouchCard(game, edit, Get(((System.Collections.IEnumerable)Get(row, "getBtnArr")).Cast<object>().First(), "getSize"), "_target", "skillEdit", ".btnBase",
+                Call(row, "getX") + slot.x, Call(row, "getY") + slot.y);
+            game.Until(() => ServerSkills(game) == "[1]", 100);
+            // Resetting 1 used point costs SkillPointToCrystal(1) = 1 crystal (master_exchange 1413).
+            game.Tap("skillEdit", "btnResetSkillEdit");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 100);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => ServerSkills(game) == "[]", 100);
+            Assert.Equal(crystal - 1, Data.GetPlayerCrystal());
+            Assert.Equal(crystal - 1, ServerLong(game, "crystal"));
+            game.Tap("windowBase", "btnCloseWindowBase");
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        static string ServerSkills(Game game)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                return game.Host.Server.State.Player["player"]["lord"][0]["skill_enhanced"].ToJson();
+            }
+        }
+
+        [Fact]
+        public void SecondLordSquareFromTheShopTakesTheSecondLordFromTheSelectList()
+        {
+            Game game = Game.AtHome();
+            int objects = ServerObjects(game);
+            // Shop, Army, the third card (lord square, 100 materia).
+            BuyArmyCard(game, 2);
+            game.Until(() => ServerObjects(game) == objects + 1, 300);
+            game.Frames(30);
+            long square = 0;
+            lock (game.Host.Server.State.Lock)
+            {
+                JsonData all = game.Host.Server.State.Player["map"]["objects"];
+                square = L(all[objects]["field_layout_id"]);
+            }
+            // An empty square with a free lord offers the change of lord.
+            TapObject(game, square);
+            game.Tap("buildingMenu", "btnBuildingMenuLordChange");
+            game.Until(() => LwfHost.Buttons("lordSelectScroll").Any(b => b.EndsWith(".btnBase")), 300);
+            game.Frames(30);
+            object scroll = WindowView("LordSelectScroll");
+            object card = Cards(scroll, "_btnArr").First(c => (string)Get(c, "getName") == "lord_lemlus");
+            // The blank card's button gets a size, so that a touch on it misses its info button.
+            var body = (LWF.Button)Field(card, "_btn");
+            body.width = body.height = 100;
+            TouchCard(game, scroll, Get(card, "getSizeBtn"), "_target", "lordSelectScroll", ".btnBase");
+            game.Until(() => ServerSquareLord(game, square) == 601000, 100);
+            Assert.Equal(601000u, MapObject(square).lord_master_field_object_id);
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        [Fact]
+        public void BlacksmithFromTheShopRepairsAWornRuneCancelledThenFinishedNow()
+        {
+            Game game = Game.AtHome();
+            int objects = ServerObjects(game);
+            // Shop, Army, the fourth card (blacksmith, 100 materia), its BUY, then OK where it floats.
+            BuyArmyCard(game, 3);
+            game.Until(() => ServerObjects(game) == objects + 1, 300);
+            game.Frames(30);
+            long blacksmith;
+            lock (game.Host.Server.State.Lock)
+            {
+                blacksmith = L(game.Host.Server.State.Player["map"]["objects"][objects]["field_layout_id"]);
+            }
+            long orb = Data.GetPlayerOrb(), crystal = Data.GetPlayerCrystal();
+            TapObject(game, blacksmith);
+            game.Tap("buildingMenu", "btnBuildingMenuRuneRepair");
+            game.Until(() => LwfHost.Buttons("runeRepair").Any(b => b.EndsWith(".btnBase")), 300);
+            game.Frames(30);
+            // Rune 10 has 1 of its 3 uses left: 2 * 10 / 3 = 6 orbs and 40 s (master_field_lord_rune 1).
+            TouchRepairCard(game, 10);
+            game.Until(() => Data.GetPlayerOrb() == orb - 6, 100);
+            // The repair's cancel gives back RuneRepairCancelToRefund(6) = 6 * 1 / 2 = 3 orbs (master_exchange 19).
+            game.Tap("runeRepair", "btnCancelRuneRepair");
+            Answer(game, "OkPress");
+            game.Until(() => Data.GetPlayerOrb() == orb - 3, 100);
+            TouchRepairCard(game, 10);
+            game.Until(() => Data.GetPlayerOrb() == orb - 9, 100);
+            // Finishing now: TimeToCrystal(40) = 1.
+            game.Tap("runeRepair", "btnDoneRuneRepair");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 100);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => Data.GetPlayerCrystal() == crystal - 1, 100);
+            game.Until(() => ServerLong(game, "crystal") == crystal - 1 && ServerLong(game, "orb") == orb - 9, 100);
+            Assert.Equal(3, Data.GetRuneData().First(r => r.getRune().player_rune_id == 10).getRune().quantity);
+            game.Until(() => Jobs10To13Tests.ServerRune(game, 10, "quantity") == "3", 100);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        static void TouchRepairCard(Game game, ulong playerRuneId)
+        {
+            object repair = WindowView("RuneRepair");
+            object card = Cards(repair, "_btnArr").First(c => ((Jalsato.Service.Susanoo.Ui.RuneData)Get(c, "getRuneData")).getRune().player_rune_id == playerRuneId);
+            // The blank card's button gets a size, so that a touch on it misses its info button.
+            var body = (LWF.Button)Field(card, "_btn");
+            body.width = body.height = 100;
+            TouchCard(game, repair, Get(card, "getSizeBtn"), "_target", "runeRepair", ".btnBase");
+        }
+
+        // Shop, Army, that card, its BUY, then OK where it floats.
+        static void BuyArmyCard(Game game, int card)
+        {
+            game.Tap("ui", "btnShopUIMain");
+            game.Fire("shop", "ON_SHOW_SHOPMAIN");
+            game.Fire("shop", "ON_SHOWbtnArmy");
+            game.Press("shop", "_root.windowShop.btnArmy.btn");
+            game.Fire("shop", "ON_HIDEbtnArmy");
+            game.Fire("shop", "COMPLETE_SHOPMAIN");
+            game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
+            LWF.LWF shop = LwfHost.Find("shop");
+            LWF.Movie strip = shop.Movies().First(m => m.GetFullName() == "_root.windowTarget.mc_windowShowcase.target");
+            shop.InputPoint((int)(strip.x + 313 * card), (int)strip.y);
+            game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
+            game.Fire("shop", "ON_SHOW_DETAILWINDOW");
+            game.Tap("shop", "btnBuyDetailView");
+            game.Fire("fieldOkCancel", "OkPress");
+        }
+
+        // A popup's OK or cancel: the press, then the end of its closing animation.
+        static void Answer(Game game, string press)
+        {
+            game.Until(() => LwfHost.Names().Contains("PopupWindow") && !ViewEngine.GetInstance().IsInteractionBlocked, 100);
+            game.Fire("PopupWindow", press);
+            game.Fire("PopupWindow", "Done");
+        }
+
+        static int ServerObjects(Game game)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                return game.Host.Server.State.Player["map"]["objects"].Count;
+            }
+        }
+
+        static long ServerSquareLord(Game game, long layoutId)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                JsonData all = game.Host.Server.State.Player["map"]["objects"];
+                for (int i = 0; i < all.Count; i++)
+                {
+                    if (L(all[i]["field_layout_id"]) == layoutId) return L(all[i]["lord_master_field_object_id"]);
+                }
+                return -1;
+            }
+        }
+
+        // A first visit shows a tip before the window: its OK, then the window.
+        internal static void CloseTip(Game game, string window)
+        {
+            for (int i = 0; i < 3 && !LwfHost.Names().Contains(window); i++)
+            {
+                game.Until(() => LwfHost.Names().Any(n => n == window || n.StartsWith("tutorial.") && LwfHost.Shown(n)), 300);
+                string tip = LwfHost.Names().FirstOrDefault(n => n.StartsWith("tutorial.") && LwfHost.Shown(n));
+                if (tip != null && !LwfHost.Names().Contains(window))
+                {
+                    game.Tap(tip, "btnOKTutorial");
+                    game.Frames(30);
+                }
+            }
+            game.Until(() => LwfHost.Names().Contains(window), 300);
+        }
+
+        static long ServerLord(Game game, long id, string field)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                JsonData lords = game.Host.Server.State.Player["player"]["lord"];
+                for (int i = 0; i < lords.Count; i++)
+                {
+                    if (L(lords[i]["master_field_object_id"]) == id) return L(lords[i][field]);
+                }
+                return -1;
+            }
+        }
+
+        static long L(JsonData j)
+        {
+            return long.Parse(j.ToString());
+        }
+
+        static long ServerLong(Game game, string field)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                return L(game.Host.Server.State.Player["player"][field]);
+            }
+        }
+
+        // The field_layout_id of the first object of that kind on the server.
+        static long Layout(Game game, long masterId)
+        {
+            JsonData objects = game.Host.Server.State.Player["map"]["objects"];
+            for (int i = 0; i < objects.Count; i++)
+            {
+                if (L(objects[i]["master_field_object_id"]) == masterId) return L(objects[i]["field_layout_id"]);
+            }
+            return 0;
+        }
+
+        internal static Jalsato.Service.Susanoo.UserData.Map.MapObject MapObject(long layoutId)
+        {
+            return Enumerable.Range(0, 256).Select(i => Data.FindById(i)).First(o => o != null && (long)o.field_layout_id == layoutId);
+        }
+
+        internal static void TapObject(Game game, long layoutId)
+        {
+            var o = MapObject(layoutId);
+            float half = MasterFieldObject.GetSizeById(o.master_field_object_id) / 2f;
+            TapMap(game, o.x + 1 - half, o.y + 1 - half);
+        }
+
+        internal static void TapMap(Game game, float x, float y)
+        {
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            UnityEngine.Vector3 p = MapCamera.Instance.camera.WorldToScreenPoint(Jalsato.Service.Eden.GridPosition.GridCordinateToPosition(x, y));
+            UnityEngine.Host.Player.SetTouch(p.x, p.y, UnityEngine.TouchPhase.Began);
+            game.Frames(2);
+            UnityEngine.Host.Player.SetTouch(p.x, p.y, UnityEngine.TouchPhase.Ended);
+            game.Frames(10);
+        }
+
+        // A view of the window (internal to the game) as the controllers reach it.
+        internal static object WindowView(string name)
+        {
+            System.Reflection.Assembly assembly = typeof(AnimalMain).Assembly;
+            System.Type windowBase = assembly.GetType("Jalsato.Service.Susanoo.Ui.WindowBase");
+            object window = typeof(ViewEngine).GetMethod("GetUIController").MakeGenericMethod(windowBase).Invoke(ViewEngine.GetInstance(), new object[] { "windowBase" });
+            return windowBase.GetMethod("View").MakeGenericMethod(assembly.GetType("Jalsato.Service.Susanoo.Ui." + name)).Invoke(window, null);
+        }
+
+        internal static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+        }
+
+        internal static float Call(object o, string method)
+        {
+            return (float)o.GetType().GetMethod(method).Invoke(o, null);
+        }
+
+        internal static object Get(object o, string method)
+        {
+            return o.GetType().GetMethod(method).Invoke(o, null);
+        }
+
+        // The cards of a scroll list (a list field of its view).
+        internal static System.Collections.Generic.IEnumerable<object> Cards(object view, string field)
+        {
+            return ((System.Collections.IEnumerable)Field(view, field)).Cast<object>();
+        }
+
+        // A touch at the middle of a card's area (a SizeData) as the list's swipe button takes it: the list
+        // adds its target movie's position and its offset to the screen (_pointPlusX/Y, and dx, dy).
+        internal static void TouchCard(Game game, object view, object area, string target, string lwf, string button, float dx = 0, float dy = 0)
+        {
+            LWF.Movie moved = target == null ? null : (LWF.Movie)Field(view, target);
+            ((LWF.Movie)Field(view, "mc")).lwf.InputPoint(
+                (int)((Call(area, "getMinX") + Call(area, "getMaxX")) / 2 + (moved == null ? 0 : moved.x) + (float)Field(view, "_pointPlusX") + dx),
+                (int)((Call(area, "getMinY") + Call(area, "getMaxY")) / 2 + (moved == null ? 0 : moved.y) + (float)Field(view, "_pointPlusY") + dy));
+            game.Press(lwf, LwfHost.Buttons(lwf).First(b => b.EndsWith(button)));
+        }
+    }
+
+    // Jobs 10 and 11: the rules of lord skills, lord orb prices and rune cases in Data, on the server stand-in's
+    // player (layout 7: the lord square of lord 600000; skill effects 1, 10 cost 1 and 11 costs 2 in tier 1;
+    // SkillPointToCrystal 1 -> 1, 10 -> 10).
+    [Collection("Rules")]
+    public class LordAndRuneRules : EditedMasters
+    {
+        static Jalsato.Service.Susanoo.UserData.Data Field(System.Action<JsonData> edit)
+        {
+            return GameFixture.NewField(edit);
+        }
+
+        static Jalsato.Service.Susanoo.UserData.Map.MapObject Square(Jalsato.Service.Susanoo.UserData.Data data)
+        {
+            return Enumerable.Range(0, 256).Select(i => data.FindById(i)).First(o => o != null && o.field_layout_id == 7);
+        }
+
+        static int FreePoints(Jalsato.Service.Susanoo.UserData.Data data)
+        {
+            Jalsato.Service.Susanoo.Ui.SkillData skill;
+            data.GetLordSkillEdit(Square(data), out skill);
+            return skill.NumNowSkillPoint;
+        }
+
+        // Level 2 has 2 points: free is 2 less the costs taken; a skill dearer than what is free gives the
+        // player's text and is not taken; more used than the level has throws.
+        [Fact]
+        public void FreePointsAreTheLevelsLessTheCostsTakenAndOveruseThrows()
+        {
+            var data = Field(j => { j["player"]["lord"][0]["field_object_level"] = 2; j["player"]["lord"][0]["skill_enhanced"].Add(1); });
+            Assert.Equal(1, FreePoints(data));
+            string error;
+            data.AddSkillEffect(Square(data), 11, out error);
+            Assert.Equal("Not enough skill points", error);
+            Assert.Equal(1, FreePoints(data));
+            data.AddSkillEffect(Square(data), 10, out error);
+            Assert.Null(error);
+            Assert.Equal(0, FreePoints(data));
+            var over = Field(j => { j["player"]["lord"][0]["skill_enhanced"].Add(11); });
+            Assert.Throws<System.InvalidOperationException>(() => FreePoints(over));
+        }
+
+        // The reset costs SkillPointToCrystal(used); short of crystals it is refused and throws untouched.
+        [Fact]
+        public void ResetCostsTheUsedPointsInCrystalsAndThrowsWhenShort()
+        {
+            uint shortage, required;
+            long price = Jalsato.Service.Susanoo.UserData.Converter.SkillPointToCrystal(2);
+            var poor = Field(j => { j["player"]["crystal"] = 0; j["player"]["lord"][0]["field_object_level"] = 2; j["player"]["lord"][0]["skill_enhanced"].Add(11); });
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.NotEnoughCrystal, poor.CanResetLordSkills(Square(poor), out shortage, out required));
+            Assert.Equal(new long[] { price, price }, new long[] { required, shortage });
+            Assert.Throws<System.InvalidOperationException>(() => poor.ResetLordSkills(Square(poor)));
+            Assert.Equal(0, FreePoints(poor));
+            var data = Field(j => { j["player"]["lord"][0]["field_object_level"] = 2; j["player"]["lord"][0]["skill_enhanced"].Add(11); });
+            data.ResetLordSkills(Square(data));
+            Assert.Equal(100 - price, data.GetPlayerCrystal());
+            Assert.Equal(2, FreePoints(data));
+        }
+
+        // A lord bought or levelled up with too few orbs takes all the orbs held and the rest in crystals
+        // (OrbToCrystal); with too few crystals too it throws and nothing is taken.
+        [Fact]
+        public void OrbShortageIsPaidInCrystalsOrThrowsUntouched()
+        {
+            var poor = Field(j => { j["player"]["orb"] = 40; j["player"]["crystal"] = 0; });
+            Assert.Throws<System.InvalidOperationException>(() => poor.PurchaseLord(601000));
+            Assert.Equal(new long[] { 40, 0 }, new[] { poor.GetPlayerOrb(), poor.GetPlayerCrystal() });
+            var buyer = Field(j => j["player"]["orb"] = 40);
+            buyer.PurchaseLord(601000);
+            Assert.Equal(new long[] { 0, 100 - Jalsato.Service.Susanoo.UserData.Converter.OrbToCrystal(60) }, new[] { buyer.GetPlayerOrb(), buyer.GetPlayerCrystal() });
+            var upgrader = Field(j => { j["player"]["orb"] = 150; GameFixture.Object(j, 1)["field_object_level"] = 2; });
+            upgrader.UpgradeLord(Square(upgrader));
+            Assert.Equal(new long[] { 0, 100 - Jalsato.Service.Susanoo.UserData.Converter.OrbToCrystal(50) }, new[] { upgrader.GetPlayerOrb(), upgrader.GetPlayerCrystal() });
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.UnitUpgrading, Square(upgrader).state);
+        }
+
+        // Recovering the lord now costs the time left in crystals (1830 s -> 11, rows 60 s -> 1, 3600 s -> 20)
+        // and the square is at once ready.
+        [Fact]
+        public void LordRecoveryFinishedNowCostsTheTimeLeftAndFreesTheSquare()
+        {
+            var data = Field(j => { GameFixture.Object(j, 7)["state"] = 4; GameFixture.Object(j, 7)["end_time"] = GameFixture.Now + 1830; });
+            ServerTime.Instance.Hold = false;
+            ServerTime.Instance.SetTime(GameFixture.Now);
+            ServerTime.Instance.Hold = true;
+            data.FinishNow(Square(data));
+            Assert.Equal(89, data.GetPlayerCrystal());
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.Idle, Square(data).state);
+        }
+
+        // Rune 2 has used 2 of its 3 uses: its repair costs 2 * 10 / 3 = 6 orbs and takes 2 * 60 / 3 = 40 s at a
+        // blacksmith (layout 12). A cancel refunds RuneRepairCancelToRefund(6) = 6 * 1 / 2 = 3;
+        // finishing now costs TimeToCrystal(40) = 1 and gives the rune all its uses back. A full rune needs none.
+        [Fact]
+        public void RuneRepairIsPaidInOrbsCancelledForARefundOrFinishedNowForCrystals()
+        {
+            GameFixture.LoadMasters("master_field_object", 108000, "name_lwf", "blacksmith", "master_field_object", 108000, "type", 2,
+                "master_field_object", 108000, "size", 3, "master_field_object_level", 108001, "master_field_object_id", 108000,
+                "master_field_object_level", 108001, "field_object_level", 1, "master_field_object_level", 108001, "hp", 400,
+                "master_field_object_level", 108001, "lwf_level", 1);
+            var data = Field(j => GameFixture.Object(j, 12)["master_field_object_id"] = 108000);
+            ServerTime.Instance.Hold = false;
+            ServerTime.Instance.SetTime(GameFixture.Now);
+            ServerTime.Instance.Hold = true;
+            var runes = data.GetRuneData();
+            var full = runes.First(r => r.getRune().player_rune_id == 1);
+            var worn = runes.First(r => r.getRune().player_rune_id == 2);
+            int required, shortage;
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.NotRequired, data.CanStartRuneRepair(full, out required, out shortage));
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.NoError, data.StartRuneRepair(worn));
+            Assert.Equal(494, data.GetPlayerOrb());
+            Assert.Equal(40, data.GetRuneRemainRepairTime(worn));
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.NoError, data.CancelRuneRepair(worn));
+            Assert.Equal(497, data.GetPlayerOrb());
+            data.StartRuneRepair(worn);
+            data.FinishRuneRepairNow(worn);
+            Assert.Equal(new long[] { 491, 99, 3 }, new long[] { data.GetPlayerOrb(), data.GetPlayerCrystal(), worn.getRune().quantity });
+        }
+
+        // A rune case is refused at the last level and with too few crystals, before anything is taken.
+        [Fact]
+        public void RuneCaseThrowsAtTheLastLevelOrShortOfCrystals()
+        {
+            var full = Field(j => j["player"]["rune_expand"] = 2);
+            Assert.Throws<System.InvalidOperationException>(() => full.PurchaseRuneCase());
+            var poor = Field(j => { j["player"]["rune_expand"] = 1; j["player"]["crystal"] = 79; });
+            int shortage, capacity = poor.GetRuneLimitNum(false);
+            Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.NotEnoughCrystal, poor.CanPurchaseRuneCase(out shortage));
+            Assert.Equal(1, shortage);
+            Assert.Throws<System.InvalidOperationException>(() => poor.PurchaseRuneCase());
+            // Level 2 costs 80 crystals (master_field_object_level_upgrade 900802).
+            Assert.Equal(new long[] { 79, capacity }, new long[] { poor.GetPlayerCrystal(), poor.GetRuneLimitNum(false) });
+        }
+
+        public override void Dispose()
+        {
+            ServerTime.Instance.Hold = false;
+            SusanooCommunicationEngine.DestroyInstance();
+            base.Dispose();
         }
     }
 }
