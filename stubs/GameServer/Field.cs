@@ -167,7 +167,61 @@ namespace GameServer
 			handlers["union/flag/add"] = (req, rep) => state.Player["player"]["union_flags_purchased"].Add(Json.Long(req, "master_field_object_id"));
 			handlers["player/profile/shield/add"] = (req, rep) => rep["shield_expire_time"] = AddShield(state, (uint)Json.Long(req, "field_object_id"), Json.Long(req, "event_time", GameState.Now));
 			handlers["player/field/military/barrack/train"] = (req, rep) => Train(state, req);
-			handlers["player/field/object/treasure/layout/collect"] = (req, rep) => rep["treasure_queue"] = Json.Copy(Json.Get(state.Player["player"], "treasure_queue")) ?? Json.Array();
+			handlers["player/field/object/treasure/layout/collect"] = (req, rep) => rep["treasure_queue"] = CollectTreasure(state);
+			handlers["player/treasure/open"] = (req, rep) => {
+				JsonData box = Find(state.Player["player"]["treasure_queue"], "id", Json.Long(req, "treasure_queue_id"));
+				if (box != null) {
+					box["status"] = 1;
+				}
+			};
+		}
+
+		/// <summary>
+		/// The boxes on the map are taken off it; the queue gets the boxes' contents the data file
+		/// keeps for them (player.json "treasure_boxes", drawn beforehand: this stand-in draws nothing).
+		/// </summary>
+		static JsonData CollectTreasure(GameState state)
+		{
+			JsonData objects = Objects(state);
+			for (int i = objects.Count - 1; i >= 0; i--) {
+				if (Json.Long(objects[i], "master_field_object_id") == 162000) {
+					Remove(state, objects[i]);
+				}
+			}
+			JsonData boxes = Json.Get(state.Player, "treasure_boxes"), queue = state.Player["player"]["treasure_queue"];
+			for (int i = 0; boxes != null && i < boxes.Count; i++) {
+				queue.Add(boxes[i]);
+			}
+			state.Player["treasure_boxes"] = Json.Array();
+			return Json.Copy(queue);
+		}
+
+		/// <summary>Closing a box takes it off the queue and gives the player the rune of its stock prize.</summary>
+		public static long CloseTreasure(GameState state, long queueId)
+		{
+			JsonData player = state.Player["player"], queue = player["treasure_queue"], kept = Json.Array();
+			long id = (long)state.NextId++, stock = 0;
+			for (int i = 0; i < queue.Count; i++) {
+				if (Json.Long(queue[i], "id") == queueId) {
+					stock = Json.Long(queue[i], "stock_prize_id");
+				} else {
+					kept.Add(queue[i]);
+				}
+			}
+			player["treasure_queue"] = kept;
+			JsonData prize = Find(state.MasterTable(3, "master_treasure_prize"), "id", stock);
+			if (prize != null) {
+				JsonData rune = Json.Object();
+				rune["player_rune_id"] = id;
+				rune["master_rune_id"] = Json.Long(prize, "master_field_lord_rune_id");
+				rune["quantity"] = Json.Long(Find(state.MasterTable(2, "master_field_lord_rune"), "id", Json.Long(prize, "master_field_lord_rune_id")), "usage_count");
+				rune["favorite"] = false;
+				rune["new_rune"] = true;
+				rune["player_present_id"] = 0;
+				rune["present_index"] = 0;
+				player["rune"].Add(rune);
+			}
+			return id;
 		}
 
 		/// <summary>The barrack's snapshot: the client's materia and crystal, soldiers and that barrack's queue.</summary>

@@ -39,7 +39,7 @@ namespace GameServer
 			handlers["player/update/all"] = PlayerUpdateAll;
 			handlers["union/chat/add"] = (req, rep) => rep["union_id"] = Json.Long(state.Player["player"], "union_id");
 			handlers["union/search"] = (req, rep) => rep["union"] = RtsCommands.Union(Json.ULong(req, "union_id"));
-			handlers["player/treasure/close"] = (req, rep) => rep["player_rune_id"] = (long)state.NextId++;
+			handlers["player/treasure/close"] = (req, rep) => rep["player_rune_id"] = Field.CloseTreasure(state, Json.Long(req, "treasure_queue_id"));
 			handlers["player/treasure/relottery"] = (req, rep) => rep["treasure_queue"] = Json.Copy(Json.Get(state.Player["player"], "treasure_queue")) ?? Json.Array();
 			handlers["battle/npc/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", Json.Get(req, "client_data") ?? req, PlayerId));
 			handlers["battle/player/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_pvp", Json.Get(req, "client_data") ?? req, PlayerId));

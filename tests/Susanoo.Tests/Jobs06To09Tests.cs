@@ -100,6 +100,39 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
+        // Job 26: the box on the map (server data: layout 26, its queue entry 26 holding prize 26, rune 2).
+        [Fact]
+        public void TappingTheTreasureBoxOpensItAndTakingTheRuneAddsIt()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            JsonData server = game.Host.Server.State.Player["player"];
+            int newRunes = data.GetNumberOfNewRune();
+            TapObject(game, 26);
+            OpenTreasureBox(game);
+            game.Until(() => (int)server["treasure_queue"][0]["status"] == 1, 100);
+            Assert.Null(Object(game, 26));
+            game.Tap("treasureLottery", "btnGetTreasure");
+            game.Tap("tutorial.GamePlay_Tips_2", "btnOKTutorial");
+            game.Until(() => !LwfHost.Names().Contains("treasureLottery"), 300);
+            Assert.Equal(0, data.GetRemainTreasureBox());
+            Assert.Equal(newRunes + 1, data.GetNumberOfNewRune());
+            game.Until(() => server["treasure_queue"].Count == 0, 100);
+            JsonData rune = server["rune"][server["rune"].Count - 1];
+            Assert.Equal(2, (int)rune["master_rune_id"]);
+            game.Until(() => ((System.Collections.Generic.List<Jalsato.Service.Susanoo.UserData.Player.Rune>)Field(Field(data, "player"), "rune")).Last().player_rune_id == (ulong)(long)rune["player_rune_id"], 100);
+            Game.AtHome();
+        }
+
+        // The lottery screen after a box tap: the box shows, is tapped and opens onto the result.
+        static void OpenTreasureBox(Game game)
+        {
+            game.Fire("treasureLottery", "ON_SHOW_TREASUREBOX");
+            game.Press("treasureLottery", "_root.target.treasureBox.btn");
+            game.Fire("treasureLottery", "ON_OPEN_TREASUREBOX");
+            game.Until(() => LwfHost.Buttons("treasureLottery").Contains("_root.target.result.btnGetTreasure.btn"), 300);
+        }
+
         // The barrack window's controller (Ui.BarrackMenu, internal to the game) as MapTap reaches it.
         static object BarrackMenu()
         {
