@@ -12,8 +12,9 @@ namespace Susanoo.Tests
         public void FirstStartReachesTheHomeScreenWithTheStarterVillage()
         {
             Game game = Game.AtHome();
-            int villageObjects = game.Host.Server.State.Player["map"]["objects"].Count;
-            // The map engine gives each field object of the village a sheet under it.
+            var objects = game.Host.Server.State.Player["map"]["objects"];
+            int villageObjects = Enumerable.Range(0, objects.Count).Count(i => (long)objects[i]["master_field_object_id"] != 162000);
+            // The map engine gives each field object of the village but the treasure box a sheet under it.
             Assert.Equal(villageObjects, UnityEngine.Host.Player.Objects().Count(o => o.name == "SHEET"));
             int max, current;
             AnimalMain.Instance.UserData.CountMaxAndCurrentNumberOfBuildings(104000, out max, out current);
