@@ -112,6 +112,17 @@ namespace Susanoo.Tests
             OpenTreasureBox(game);
             game.Until(() => (int)server["treasure_queue"][0]["status"] == 1, 100);
             Assert.Null(Object(game, 26));
+            // A draw again for crystals: one prize opened prices it at level 1, 10 crystals (master_field_object_level_upgrade 162001).
+            long crystal = data.GetPlayerCrystal();
+            game.Tap("treasureLottery", "btnLotteryCrystal");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => (long)server["crystal"] == crystal - 10, 300);
+            Assert.Equal(crystal - 10, data.GetPlayerCrystal());
+            game.Press("treasureLottery", "_root.target.treasureBox.btn");
+            game.Fire("treasureLottery", "ON_OPEN_TREASUREBOX");
             game.Tap("treasureLottery", "btnGetTreasure");
             game.Tap("tutorial.GamePlay_Tips_2", "btnOKTutorial");
             game.Until(() => !LwfHost.Names().Contains("treasureLottery"), 300);
