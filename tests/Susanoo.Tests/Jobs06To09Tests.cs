@@ -59,6 +59,38 @@ namespace Susanoo.Tests
         }
 
         [Fact]
+        public void UpgradeCancelledFromTheBuildingMenuRefundsItAndFreesTheAlchemist()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            JsonData server = game.Host.Server.State.Player["player"];
+            long materia = data.GetPlayerMateria();
+            int level = (int)Object(game, 1)["field_object_level"];
+            uint crystals;
+            Map.MapObject busy;
+            TapObject(game, 1);
+            game.Tap("buildingMenu", "btnBuildingMenuUpdate");
+            game.Tap("buildingDetail", "btnPriceBuildingDetail");
+            game.Until(() => (int)Object(game, 1)["state"] == 2, 100);
+            game.Frames(30);
+            // Level 2 or 3 of the palace: 200 or 300 materia (master_field_object_level_upgrade 100002, 100003).
+            long price = materia - data.GetPlayerMateria();
+            Assert.Equal(100 + 100 * level, price);
+            Assert.Equal(Data.Error.NoAlchemistAvailable, data.HasFreeAlchemist(out crystals, out busy));
+            game.Tap("buildingMenu", "btnBuildingMenuCancelUpdate");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => (int)Object(game, 1)["state"] == 0, 100);
+            // The whole price comes back (master_exchange 20, upgrade cancel 1 -> 1).
+            Assert.Equal(materia, data.GetPlayerMateria());
+            game.Until(() => (long)server["materia"] == materia, 100);
+            Assert.Equal(level, (int)Object(game, 1)["field_object_level"]);
+            Assert.Equal(Data.Error.NoError, data.HasFreeAlchemist(out crystals, out busy));
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        [Fact]
         public void TappingTheMineCollectsItsMateria()
         {
             Game game = Game.AtHome();
