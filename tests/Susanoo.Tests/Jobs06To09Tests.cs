@@ -90,6 +90,24 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
+        // Job 8: the tree (layout 9) costs 100 materia and takes 5 s to remove (master_field_object_level_upgrade 800001).
+        [Fact]
+        public void TreeRemovedFromItsMenuIsPaidForAndGoneWhenItsTimeIsUp()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria();
+            TapObject(game, 9);
+            game.Tap("buildingMenu", "btnBuildingMenuRemove");
+            game.Until(() => (int)Object(game, 9)["state"] == 3, 100);
+            Assert.Equal(materia - 100, data.GetPlayerMateria());
+            Assert.Equal(materia - 100, (long)game.Host.Server.State.Player["player"]["materia"]);
+            game.Until(() => Object(game, 9) == null, 600);
+            Assert.DoesNotContain(Enumerable.Range(0, 64).Select(i => data.FindById(i)), o => o != null && o.field_layout_id == 9);
+            TapMap(game, 2, 2);
+            Game.AtHome();
+        }
+
         [Fact]
         public void TappingTheMineCollectsItsMateria()
         {
