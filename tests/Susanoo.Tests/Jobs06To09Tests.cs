@@ -108,6 +108,37 @@ namespace Susanoo.Tests
             Game.AtHome();
         }
 
+        // Job 8: the orb storage (layout 3), once selected, dragged from (26, 20) to the free spot (32, 8).
+        [Fact]
+        public void SelectedStorageDraggedToAFreeSpotMovesThere()
+        {
+            Game game = Game.AtHome();
+            TapObject(game, 3);
+            JsonData storage = Object(game, 3);
+            float half = MasterFieldObject.GetSizeById(102000) / 2f;
+            Vector3 from = Screen(storage["x"], storage["y"], half), to = Screen(32, 8, half);
+            Player.SetTouch(from.x, from.y, TouchPhase.Began);
+            game.Frames(2);
+            for (int i = 1; i <= 10; i++)
+            {
+                Player.SetTouch(from.x + (to.x - from.x) * i / 10, from.y + (to.y - from.y) * i / 10, TouchPhase.Moved);
+                game.Frames(1);
+            }
+            Player.SetTouch(to.x, to.y, TouchPhase.Ended);
+            game.Frames(10);
+            game.Until(() => (int)storage["x"] == 32, 100);
+            Assert.Equal(8, (int)storage["y"]);
+            Map.MapObject moved = Enumerable.Range(0, 64).Select(i => AnimalMain.Instance.UserData.FindById(i)).First(o => o != null && o.field_layout_id == 3);
+            Assert.Equal(new[] { 32, 8 }, new[] { (int)moved.x, (int)moved.y });
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        static Vector3 Screen(JsonData x, JsonData y, float half)
+        {
+            return MapCamera.Instance.camera.WorldToScreenPoint(GridPosition.GridCordinateToPosition((int)x + 1 - half, (int)y + 1 - half));
+        }
+
         [Fact]
         public void TappingTheMineCollectsItsMateria()
         {
