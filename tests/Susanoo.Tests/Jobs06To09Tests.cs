@@ -139,6 +139,31 @@ namespace Susanoo.Tests
             return MapCamera.Instance.camera.WorldToScreenPoint(GridPosition.GridCordinateToPosition((int)x + 1 - half, (int)y + 1 - half));
         }
 
+        // Jobs 8 and 6: the statue (layout 10) removed from its menu, then one bought again from the shop's Others (the
+        // fifth card, after the alchemist house, the two shields and the rune case) for 100 materia (900001) and placed.
+        [Fact]
+        public void StatueRemovedThenBoughtAgainFromTheShopAndPlaced()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            TapObject(game, 10);
+            game.Tap("buildingMenu", "btnBuildingMenuRemoveNoMoney");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => Object(game, 10) == null, 100);
+            Game.AtHome();
+            long materia = data.GetPlayerMateria();
+            int objects = Objects(game).Count;
+            OpenShowcase(game, "Others");
+            Buy(game, 4);
+            game.Fire("fieldOkCancel", "OkPress");
+            game.Until(() => Objects(game).Count == objects + 1, 300);
+            game.Frames(30);
+            Assert.Equal(900000, (long)Objects(game)[objects]["master_field_object_id"]);
+            Assert.Equal(materia - 100, data.GetPlayerMateria());
+            Assert.Equal(materia - 100, (long)game.Host.Server.State.Player["player"]["materia"]);
+        }
+
         [Fact]
         public void TappingTheMineCollectsItsMateria()
         {
