@@ -164,6 +164,26 @@ namespace Susanoo.Tests
             Assert.Equal(materia - 100, (long)game.Host.Server.State.Player["player"]["materia"]);
         }
 
+        // Job 6: the Fennel statue (900006, the sixth card of Others) costs 3000 materia, more than held and within the
+        // 4000 limit: the shortage is offered in crystals, and declining it buys and places nothing.
+        [Fact]
+        public void ShortageOfferedInCrystalsAndDeclinedBuysNothing()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria(), crystal = data.GetPlayerCrystal();
+            int objects = Objects(game).Count;
+            OpenShowcase(game, "Others");
+            Buy(game, 5);
+            game.Fire("fieldOkCancel", "OkPress");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonNo");
+            Game.AtHome();
+            Assert.Equal(new[] { materia, crystal }, new[] { data.GetPlayerMateria(), data.GetPlayerCrystal() });
+            Assert.Equal(objects, Objects(game).Count);
+            Assert.DoesNotContain(Enumerable.Range(0, 64).Select(i => data.FindById(i)), o => o != null && o.master_field_object_id == 900006);
+        }
+
         [Fact]
         public void TappingTheMineCollectsItsMateria()
         {
