@@ -184,6 +184,35 @@ namespace Susanoo.Tests
             Assert.DoesNotContain(Enumerable.Range(0, 64).Select(i => data.FindById(i)), o => o != null && o.master_field_object_id == 900006);
         }
 
+        // Job 7: with the only alchemist removing the rock (layout 106, 100 materia, 600 s), the palace upgrade first
+        // offers to free him; nature work is cancelled rather than finished, then the upgrade starts. Cancelled after.
+        [Fact]
+        public void BusyAlchemistIsFreedByCancellingTheRockRemovalForThePalaceUpgrade()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria();
+            TapObject(game, 106);
+            game.Tap("buildingMenu", "btnBuildingMenuRemove");
+            game.Until(() => (int)Object(game, 106)["state"] == 3, 100);
+            Assert.Equal(materia - 100, data.GetPlayerMateria());
+            TapMap(game, 2, 2);
+            TapObject(game, 1);
+            game.Tap("buildingMenu", "btnBuildingMenuUpdate");
+            game.Tap("buildingDetail", "btnPriceBuildingDetail");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => (int)Object(game, 1)["state"] == 2 && (int)Object(game, 106)["state"] == 0, 100);
+            game.Frames(30);
+            game.Tap("buildingMenu", "btnBuildingMenuCancelUpdate");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => (int)Object(game, 1)["state"] == 0, 100);
+            Assert.Equal(materia, data.GetPlayerMateria());
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
         [Fact]
         public void TappingTheMineCollectsItsMateria()
         {

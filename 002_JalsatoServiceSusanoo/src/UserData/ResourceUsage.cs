@@ -7,7 +7,7 @@ namespace Jalsato.Service.Susanoo.UserData
 	/// <summary>
 	/// The pay-for-an-action step. Update once per frame until IsDone. The price is checked first;
 	/// a resource shortage is offered in crystal (CrystalConsumptionAndPurchase, with the shop when
-	/// crystal is short too), and some actions ask for confirmation even when affordable. When paid,
+	/// crystal is short too), a busy alchemist is freed first, and some actions ask for confirmation even when affordable. When paid,
 	/// the matching Data action runs and PurchaseCompletion is set; new buildings, traps and
 	/// decorations are only paid for here, their caller places them. A refusal, a cost above the
 	/// storage capacity or any other error ends canceled. IsDone is set in every case.
@@ -42,6 +42,7 @@ namespace Jalsato.Service.Susanoo.UserData
 		private CrystalConsumptionAndPurchase crystalConsumption;
 		private bool popupClosed;
 		private bool popupOk;
+		private bool freed;
 
 		/// <summary>
 		/// id is the master field object id, except for LordLevelUp (map object id) and
@@ -108,6 +109,27 @@ namespace Jalsato.Service.Susanoo.UserData
 				return;
 			}
 
+			if (error == Data.Error.NoAlchemistAvailable) {
+				// An alchemist is freed first (Data.FreeAlchemist): a nature removal is cancelled, other
+				// work finished now for crystal; then the action is checked again.
+				uint crystalToFree;
+				MapObject target;
+				data.HasFreeAlchemist(out crystalToFree, out target);
+				if (target.IsNatureObject()) {
+					showPopup(text(MasterText.CONFIRM_CANCEL_ALCHEMIST), LwfPopupWindow.Label.SHOW_OK_CANCEL);
+					mStateMachine.SwitchTo(StateWaitFreeAlchemist);
+					return;
+				}
+				long held = data.GetPlayerCrystal();
+				crystalConsumption = new CrystalConsumptionAndPurchase();
+				crystalConsumption.Init(crystalToFree, crystalToFree > held ? crystalToFree - held : 0L,
+					delegate(object _) { data.FreeAlchemist(); freed = true; },
+					text(MasterText.CONFIRM_FINISH_ALCHEMIST), text(MasterText.UPGRADE_BUILDING_BY_CRYSTAL_SHORTAGE), null,
+					delegate(object _) { mStateMachine.SwitchTo(StateCancel); });
+				mStateMachine.SwitchTo(StateWaitCrystalConsumption);
+				return;
+			}
+
 			ErrorEngine.LogWarning("[ResourceUsage] {0} {1}: {2}", type, id, error);
 			mStateMachine.YieldTo(StateCancel);
 		}
@@ -124,6 +146,19 @@ namespace Jalsato.Service.Susanoo.UserData
 			}
 		}
 
+		private void StateWaitFreeAlchemist()
+		{
+			if (!popupClosed) {
+				return;
+			}
+			if (popupOk) {
+				data.FreeAlchemist();
+				mStateMachine.SwitchTo(StateStart);
+			} else {
+				mStateMachine.SwitchTo(StateCancel);
+			}
+		}
+
 		private void StateWaitCapacityNotice()
 		{
 			if (popupClosed) {
@@ -134,7 +169,10 @@ namespace Jalsato.Service.Susanoo.UserData
 		private void StateWaitCrystalConsumption()
 		{
 			crystalConsumption.Update();
-			if (crystalConsumption.Done && !IsDone) {
+			if (freed) {
+				freed = false;
+				mStateMachine.SwitchTo(StateStart);
+			} else if (crystalConsumption.Done && !IsDone) {
 				// The action or the cancel action ends the usage; reaching here with neither means
 				// the flow stopped on its own.
 				mStateMachine.SwitchTo(StateCancel);
