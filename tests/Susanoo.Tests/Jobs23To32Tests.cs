@@ -1,0 +1,187 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Jalsato.Ville;
+using LitJson;
+using LWF.Host;
+using Xunit;
+using Data = Jalsato.Service.Susanoo.UserData.Data;
+using Player = Jalsato.Service.Susanoo.UserData.Player;
+using UnionNotification = Jalsato.Service.Susanoo.UserData.Player.UnionNotification;
+
+namespace Susanoo.Tests
+{
+    // Jobs 23 and 27: notices and union notices of the info window; the options' switches, help with
+    // the inquiry form (job 32: the store's xuid and unfinished-order queries), credit. Job 31: an
+    // animation from its archive.
+    [Collection("Play 35")]
+    public class Jobs23To32Tests
+    {
+        readonly Game game = Game.AtHome();
+
+        static Data UserData { get { return AnimalMain.Instance.UserData; } }
+
+        JsonData Server(string list)
+        {
+            lock (game.Host.Server.State.Lock)
+            {
+                return game.Host.Server.State.Player[list];
+            }
+        }
+
+        /// <summary>What a list unit or roll row sends: the event with its data, on the movie that listens for it.</summary>
+        void Send(string lwf, params object[] eventWithData)
+        {
+            game.Until(() => LwfHost.Events(lwf).Contains((string)eventWithData[0]), 300);
+            LwfHost.Find(lwf).Movies().First(m => m.EventNames.Contains((string)eventWithData[0])).DispatchE(eventWithData);
+            game.Frames(1);
+        }
+
+        void UntilState(int mark, string state)
+        {
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] " + state), 300);
+        }
+
+        void OpenInfo(int mark)
+        {
+            game.Fire("ui", "SHOW_WINDOW_INFO");
+            UntilState(mark, "StateNews");
+        }
+
+        void CloseWindow()
+        {
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("windowBase", "CLOSE_WINDOWBASE");
+            game.Until(() => !LwfHost.Shown("windowBase"), 300);
+        }
+
+        /// <summary>The information page shows the web page (its handlers are set with it).</summary>
+        void Shows(string url)
+        {
+            game.Until(() => ViewEngine.GetInstance().GetCommonInformation() != null && (WebView.SharedInstance().Url ?? "").EndsWith(url), 300);
+        }
+
+        /// <summary>
+        /// The page's close button: the blank LWF names no events and LWFFireEventObject binds only those
+        /// with a handler method, which ClosePress lacks; so it is fired on the page as its timeline would.
+        /// </summary>
+        void CloseInformation()
+        {
+            int mark = game.LogMark();
+            ViewEngine.GetInstance().GetCommonInformation().FireEvent("ClosePress", null);
+            UntilState(mark, "StateOption");
+            game.Until(() => ViewEngine.GetInstance().GetCommonInformation() == null, 300);
+        }
+
+        [Fact]
+        public void NoticesAreListedAndADeclinedLobbyInvitationIsDeleted()
+        {
+            int mark = game.LogMark();
+            OpenInfo(mark);
+            Assert.Equal(new ulong[] { 14, 114 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId));
+            Send("windowBase", "NO_NoticeEvent", 114UL, 214UL);
+            game.Until(() => Server("announce_notifications").Count == 1, 300);
+            Assert.Equal(new ulong[] { 14 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId));
+            CloseWindow();
+        }
+
+        [Fact]
+        public void UnionJoinRequestIsApprovedFromTheUnionNotices()
+        {
+            int mark = game.LogMark();
+            OpenInfo(mark);
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Press("windowBase", "_root.targetTab.tab.tabDown3.btn");
+            UntilState(mark, "StateUnionNews");
+            Assert.Equal(new ulong[] { 314 }, UserData.GetUnionNoticeListFromCache().Select(n => n.UnionNoticeId));
+            Send("windowBase", "YES_UnionNoticeEvent", 314UL, UnionNotification.Type.UnionJoinRequest);
+            game.Until(() => Server("union_notifications").Count == 0 && UserData.GetUnionNoticeListFromCache().Length == 0, 300);
+            CloseWindow();
+        }
+
+        [Fact]
+        public void OptionSwitchesAreKeptAndHelpOpensTheInquiryFormWithTheStoresAnswers()
+        {
+            int mark = game.LogMark();
+            game.Fire("ui", "SHOW_WINDOW_OPTION");
+            UntilState(mark, "StateOption");
+            foreach (string name in new[] { "SE", "BGM", "NOTICE" })
+            {
+                Send("optionMain", "OFF_" + name + "_OptionMainEvent");
+            }
+            var settings = Settings.SharedInstance();
+            Assert.False(settings.AllowSE || settings.AllowBGM || settings.AllowNotice);
+            Assert.Equal(0, UnityEngine.PlayerPrefs.GetInt(Jalsato.Service.Susanoo.SusanooConstants.PREFS_CONFIG_BGM, 1));
+            foreach (string name in new[] { "SE", "BGM", "NOTICE" })
+            {
+                Send("optionMain", "ON_" + name + "_OptionMainEvent");
+            }
+            Assert.True(settings.AllowSE && settings.AllowBGM && settings.AllowNotice);
+
+            game.Tap("optionMain", "btnHelpOption");
+            UntilState(mark, "StateHelp");
+            Shows("htdocs/help/");
+            // The help page's contact link: help closes, a blank page waits for the store's answers.
+            WebView.SharedInstance().CallHandler("system.ShowInquiry", new Hashtable());
+            UntilState(mark, "StateInquiry");
+            Shows("about:blank");
+            CloseInformation();
+
+            game.Tap("optionMain", "btnCreditOption");
+            UntilState(mark, "StateCredit");
+            Shows("htdocs/credit/");
+            CloseInformation();
+            game.Tap("optionMain", "btnCloseOption");
+            game.Until(() => !LwfHost.Shown("optionMain"), 300);
+        }
+
+        [Fact]
+        public void AnimationIsShownFromItsArchiveAndOneWithoutArchiveNever()
+        {
+            LWF.LWF arrow = null, missing = null;
+            LwfLoader.Load("arrow", "job31", l => arrow = l);
+            LwfLoader.Load("noSuchScreen", "job31", l => missing = l);
+            game.Until(() => arrow != null, 300);
+            game.Frames(30);
+            Assert.Equal("arrow", arrow.name);
+            Assert.Null(missing);
+            Assert.False(LwfHost.Shown("PopupWindow"));
+            UnityEngine.Object.Destroy(UnityEngine.GameObject.Find("job31(arrow)"));
+            UnityEngine.Object.Destroy(UnityEngine.GameObject.Find("job31(noSuchScreen)"));
+            game.Frames(1);
+        }
+    }
+
+    // Job 23's present rules in Data.ReceiveAllPresent: a present expires at its closed_at; crystals
+    // over 100000 in all are none of them taken.
+    [Collection("Rules")]
+    public class PresentRuleTests
+    {
+        static string Present(int id, int type, int quantity, long closedAt)
+        {
+            return "{\"player_present_id\":" + id + ",\"master_text_id\":200700001,\"type\":" + type + ",\"quantity\":" + quantity
+                + ",\"checked\":false,\"opened_at\":0,\"closed_at\":" + closedAt + "}";
+        }
+
+        [Fact]
+        public void ExpiredPresentIsDroppedAndCrystalsOverTheLimitAllStay()
+        {
+            Data data = GameFixture.NewData();
+            GameFixture.Main(data);
+            var player = (Player)typeof(Data).GetField("player", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(data);
+            long now = data.GetServerTime();
+            // Orb 2, crystal 3.
+            player.present = Player.Present.Load(Jalsato.Ville.LitJson.JsonMapper.ToObject("[" + string.Join(",",
+                Present(1, 2, 100, now), Present(2, 2, 50, now + 3600), Present(3, 3, 60000, 0), Present(4, 3, 40001, 0)) + "]"));
+            long orb = data.GetPlayerOrb();
+            List<string> messages;
+            bool canReceiveCrystal;
+            var left = data.ReceiveAllPresent(out messages, out canReceiveCrystal);
+            Assert.False(canReceiveCrystal);
+            Assert.Equal(new uint[] { 3, 4 }, left.Select(p => p.PresentId));
+            Assert.EndsWith(": expired", Assert.Single(messages));
+            Assert.Equal(orb + 50, data.GetPlayerOrb());
+        }
+    }
+}
