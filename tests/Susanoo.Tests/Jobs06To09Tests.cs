@@ -440,4 +440,38 @@ namespace Susanoo.Tests
             base.Dispose();
         }
     }
+
+    // Job 26: the price of a draw again, on a box with two prizes opened (levels 2 of 162000 and 910000: 20 crystals,
+    // 200 orbs) and no orb draws left.
+    [Collection("Rules")]
+    public class TreasureRules : EditedMasters
+    {
+        public TreasureRules() : base("master_field_object_level", 162002, "master_field_object_id", 162000, "master_field_object_level", 162002, "field_object_level", 2,
+            "master_field_object_level", 910002, "master_field_object_id", 910000, "master_field_object_level", 910002, "field_object_level", 2,
+            "master_field_object_level_upgrade", 162002, "master_field_object_level_id", 162002, "master_field_object_level_upgrade", 162002, "resource_type", 2,
+            "master_field_object_level_upgrade", 162002, "resource_quantity", 20,
+            "master_field_object_level_upgrade", 910002, "master_field_object_level_id", 910002, "master_field_object_level_upgrade", 910002, "resource_type", 0,
+            "master_field_object_level_upgrade", 910002, "resource_quantity", 200)
+        {
+        }
+
+        // The price level is the opened count; a draw the crystals cannot pay, an orb draw with none left and a price in
+        // another currency (910002 charges materia) are refused before the box leaves the queue or anything is charged.
+        [Fact]
+        public void RetryIsPricedByTheOpenedCountAndRefusedUntouched()
+        {
+            Data data = GameFixture.NewData(j => {
+                j["player"]["crystal"] = 5;
+                j["player"]["treasure_queue"] = JsonMapper.ToObject("[{\"id\":1,\"box_rarity\":0,\"available_orb_relottery_count\":0,"
+                    + "\"contain_prize_ids\":\"1,26\",\"opened_prize_ids\":\"1,26\",\"status\":1,\"stock_prize_id\":26}]");
+            });
+            int shortage;
+            Assert.Equal(20, data.GetTreasureLotteryCostByCrystal(out shortage));
+            Assert.Equal(15, shortage);
+            Assert.Throws<System.InvalidOperationException>(() => data.RetryTreasureLotteryWithCrystal((t, r) => { }));
+            Assert.Throws<System.InvalidOperationException>(() => data.RetryTreasureLotteryWithOrb((t, r) => { }));
+            Assert.Throws<System.InvalidOperationException>(() => data.GetTreasureLotteryCostByOrb(out shortage));
+            Assert.Equal(new long[] { 1, 5, 500 }, new long[] { data.GetRemainTreasureBox(), data.GetPlayerCrystal(), data.GetPlayerOrb() });
+        }
+    }
 }
