@@ -213,6 +213,26 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
+        // Job 6: the bomb trap (400006), the second card of Defense, costs 50 materia (400026) and needs no alchemist.
+        [Fact]
+        public void TrapBoughtFromTheShopIsPlacedWithOk()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria();
+            int objects = Objects(game).Count;
+            OpenShowcase(game, "Defense");
+            Buy(game, 1);
+            game.Fire("fieldOkCancel", "OkPress");
+            game.Until(() => Objects(game).Count == objects + 1, 300);
+            game.Frames(30);
+            JsonData trap = Objects(game)[objects];
+            Assert.Equal(400006, (long)trap["master_field_object_id"]);
+            Assert.Equal(1, (int)trap["field_object_level"]);
+            Assert.Equal(materia - 50, data.GetPlayerMateria());
+            Assert.Equal(materia - 50, (long)game.Host.Server.State.Player["player"]["materia"]);
+        }
+
         [Fact]
         public void TappingTheMineCollectsItsMateria()
         {
