@@ -8,7 +8,7 @@ namespace GameServer
 	/// <summary>
 	/// Handlers that change the signed-in player so that the next player/field/all shows the
 	/// change: objects added, moved, upgraded, cancelled, completed, removed; lords added and
-	/// placed, runes sold, marked and read, flags bought; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
+	/// placed, runes sold, marked and read, flags bought; treasure boxes collected, opened and closed; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
 	/// </summary>
 	public static class Field
 	{

@@ -7,10 +7,11 @@ namespace Jalsato.Service.Susanoo.UserData
 	/// <summary>
 	/// The pay-for-an-action step. Update once per frame until IsDone. The price is checked first;
 	/// a resource shortage is offered in crystal (CrystalConsumptionAndPurchase, with the shop when
-	/// crystal is short too), a busy alchemist is freed first, and some actions ask for confirmation even when affordable. When paid,
-	/// the matching Data action runs and PurchaseCompletion is set; new buildings, traps and
-	/// decorations are only paid for here, their caller places them. A refusal, a cost above the
-	/// storage capacity or any other error ends canceled. IsDone is set in every case.
+	/// crystal is short too), a busy alchemist is freed first, and some actions ask for confirmation
+	/// even when affordable. When paid, the matching Data action runs and PurchaseCompletion is set;
+	/// new buildings, traps and decorations are only paid for here, their caller places them. A
+	/// refusal, a cost above the storage capacity or any other error ends canceled. IsDone is set in
+	/// every case.
 	/// </summary>
 	public class ResourceUsage
 	{
