@@ -233,6 +233,41 @@ namespace Susanoo.Tests
             Assert.Equal(materia - 50, (long)game.Host.Server.State.Player["player"]["materia"]);
         }
 
+        // Job 7: with the only alchemist building a frost tower (306006, third card of Defense, 100 materia, 600 s), the
+        // rock's removal first offers to finish the tower now for crystals (TimeToCrystal of the time left). Cancelled after.
+        [Fact]
+        public void BusyAlchemistIsFreedByFinishingTheTowerNowForTheRockRemoval()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            int objects = Objects(game).Count;
+            OpenShowcase(game, "Defense");
+            Buy(game, 2);
+            game.Fire("fieldOkCancel", "OkPress");
+            game.Until(() => Objects(game).Count == objects + 1, 300);
+            Game.AtHome();
+            JsonData tower = Objects(game)[objects];
+            Assert.Equal(1, (int)tower["state"]);
+            long materia = data.GetPlayerMateria(), crystal = data.GetPlayerCrystal();
+            uint price;
+            Map.MapObject target;
+            data.HasFreeAlchemist(out price, out target);
+            TapObject(game, 106);
+            game.Tap("buildingMenu", "btnBuildingMenuRemove");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => (int)tower["state"] == 0 && (int)Object(game, 106)["state"] == 3, 100);
+            Assert.Equal(new long[] { 1, crystal - price, materia - 100 }, new long[] { (int)tower["field_object_level"], data.GetPlayerCrystal(), data.GetPlayerMateria() });
+            game.Frames(30);
+            game.Tap("buildingMenu", "btnBuildingMenuCancelUpdate");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => (int)Object(game, 106)["state"] == 0, 100);
+            Assert.Equal(materia, data.GetPlayerMateria());
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
         [Fact]
         public void TappingTheMineCollectsItsMateria()
         {
