@@ -213,7 +213,7 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
-        // Job 6: the bomb trap (400006), the second card of Defense, costs 50 materia (400026) and needs no alchemist.
+        // Job 6: the bomb trap (400006), the second card of Defense, costs 10 materia (400026) and needs no alchemist.
         [Fact]
         public void TrapBoughtFromTheShopIsPlacedWithOk()
         {
@@ -229,11 +229,11 @@ namespace Susanoo.Tests
             JsonData trap = Objects(game)[objects];
             Assert.Equal(400006, (long)trap["master_field_object_id"]);
             Assert.Equal(1, (int)trap["field_object_level"]);
-            Assert.Equal(materia - 50, data.GetPlayerMateria());
-            Assert.Equal(materia - 50, (long)game.Host.Server.State.Player["player"]["materia"]);
+            Assert.Equal(materia - 10, data.GetPlayerMateria());
+            Assert.Equal(materia - 10, (long)game.Host.Server.State.Player["player"]["materia"]);
         }
 
-        // Job 7: with the only alchemist building a frost tower (306006, third card of Defense, 100 materia, 600 s), the
+        // Job 7: with the only alchemist building a frost tower (306006, third card of Defense, 20 materia, 600 s), the
         // rock's removal first offers to finish the tower now for crystals (TimeToCrystal of the time left). Cancelled after.
         [Fact]
         public void BusyAlchemistIsFreedByFinishingTheTowerNowForTheRockRemoval()
