@@ -56,14 +56,20 @@ namespace GameServer
 		/// <summary>Ids of new objects, battles, lobbies and unions.</summary>
 		public ulong NextId { get; set; }
 		public readonly Dictionary<ulong, JsonData> Lobbies = new Dictionary<ulong, JsonData>();
+		/// <summary>Unions made by the real-time create command, by id.</summary>
+		public readonly Dictionary<ulong, JsonData> Unions = new Dictionary<ulong, JsonData>();
 		/// <summary>Union chat records, each with its union_id, player_id and comment.</summary>
 		public readonly List<JsonData> UnionChat = new List<JsonData>();
+		/// <summary>Lobby chat records, each with its lobby_id.</summary>
+		public readonly List<JsonData> LobbyChat = new List<JsonData>();
 		/// <summary>Tests only: the maintenance message; while set, calls but master/maintenance answer status 2.</summary>
 		public string Maintenance { get; set; }
 		/// <summary>Tests only: meta/all leaves out www, as for a client version no longer accepted.</summary>
 		public bool RefuseClient { get; set; }
 		/// <summary>Tests only: the error the real-time init answers (0: accepted).</summary>
 		public int RtsInitError { get; set; }
+		/// <summary>Tests only: the day (1-7) of the seven-day login campaign the next player/field/all grants (0: none).</summary>
+		public int LoginBonusDay { get; set; }
 
 		public static long Now {
 			get { return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds; }

@@ -1,10 +1,17 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Jalsato.Service.Susanoo;
+using Jalsato.Service.Susanoo.UserData;
+using Jalsato.Service.Eden;
 using Jalsato.Ville;
+using UnityEngine;
+using Player = UnityEngine.Host.Player;
 using LWF.Host;
 using Xunit;
 using UserDataData = Jalsato.Service.Susanoo.UserData.Data;
+using UnionApi = Jalsato.Service.Susanoo.ServerAPI.Union;
 
 namespace Susanoo.Tests
 {
@@ -64,14 +71,168 @@ namespace Susanoo.Tests
             game.Until(() => !LwfHost.Shown("windowBase"), 300);
         }
 
+        // A touch on the middle of a village object, at the screen point the map camera shows it.
+        static void TapObject(Game game, long layoutId)
+        {
+            var objects = game.Host.Server.State.Player["map"]["objects"];
+            var o = Enumerable.Range(0, objects.Count).Select(i => objects[i]).First(x => (long)x["field_layout_id"] == layoutId);
+            float half = MasterFieldObject.GetSizeById((uint)(long)o["master_field_object_id"]) / 2f;
+            TapMap(game, (int)o["x"] + 1 - half, (int)o["y"] + 1 - half);
+        }
+
+        static void TapMap(Game game, float x, float y)
+        {
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            Vector3 p = MapCamera.Instance.camera.WorldToScreenPoint(GridPosition.GridCordinateToPosition(x, y));
+            Player.SetTouch(p.x, p.y, TouchPhase.Began);
+            game.Frames(2);
+            Player.SetTouch(p.x, p.y, TouchPhase.Ended);
+            game.Frames(10);
+        }
+
+        const long UnionFlag = 20;
+
+        // The union flag's menu, the create tab: a name typed, a flag bought, the price pressed (orb); soldiers asked for
+        // from the flag's menu; on the detail tab a member made an elder and excluded; then the union left.
+        [Fact]
+        public void UnionIsFoundedUnderABoughtFlagAsksForSoldiersAndIsLeft()
+        {
+            Game game = AtHome();
+            var player = game.Host.Server.State.Player["player"];
+            long orb = Data.GetPlayerOrb();
+            OpenFlagMenu(game);
+            game.Tap("buildingMenu", "btnBuildingMenuUnionSearch");
+            PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
+            game.Press("unionCreate", "_root.target.unionCreate.btnUnionName");
+            Player.KeyboardText = "Rivals";
+            game.Frames(2);
+            // The red flag costs 10 crystals (master_union_flag 20): bought from the flag list, then flown.
+            long crystal = Data.GetPlayerCrystal();
+            game.Tap("unionCreate", "btnFlagSelect");
+            TouchFlag(game, 1);
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => player["union_flags_purchased"].Count == 1 && !LwfHost.Shown("windowBase2"), 300);
+            Assert.Equal(20, (long)player["union_flags_purchased"][0]);
+            Assert.Equal(crystal - 10, Data.GetPlayerCrystal());
+            Assert.Equal(crystal - 10, (long)player["crystal"]);
+            game.Tap("unionCreate", "btnPriceUnionCreate");
+            game.Until(() => (long)player["union_id"] != 0 && Data.PlayerHasJoinedUnion(), 300);
+            // The union costs 10 orb (master_field_object_level_upgrade 950001).
+            Assert.Equal(orb - 10, Data.GetPlayerOrb());
+            Assert.Equal(orb - 10, (long)player["orb"]);
+            var union = game.Host.Server.State.Unions[(ulong)(long)player["union_id"]];
+            Assert.Equal(new object[] { "Rivals", 20L }, new object[] { (string)union["union_name"], (long)union["master_field_object_id"] });
+            // The flag's menu comes back, now with the union's detail and the soldier request.
+            game.Tap("buildingMenu", "btnBuildingMenuSoldierRequest");
+            game.Press("messageInputDialog", "_root.btnBase");
+            Player.KeyboardText = "Send knights";
+            game.Frames(2);
+            game.Tap("messageInputDialog", "btnYesMessageInputDialog");
+            game.Until(() => !LwfHost.Shown("messageInputDialog"), 300);
+            var request = game.Host.Server.State.UnionChat.Last();
+            Assert.Equal(new object[] { "Send knights", 2L, player["union_id"].ToString(), 20L }, new object[] { (string)request["comment"], (long)request["type"], request["union_id"].ToString(), (long)request["reinforcement"]["require_count"] });
+            // The next request waits for the cool-down.
+            Assert.False(Data.CanRequestReinforcements());
+            // The rival, let in meanwhile, is made an elder from the member list, then excluded.
+            var rival = game.Host.Server.State.Others[0]["player"];
+            rival["union_id"] = player["union_id"];
+            TapMap(game, 2, 2);
+            OpenFlagMenu(game);
+            game.Tap("buildingMenu", "btnBuildingMenuUnionDetail");
+            game.Until(() => Member(2002) != null && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            Send(game, "myUnion", "PLAYER_APPOINT_TO_ELDER", Member(2002));
+            game.Until(() => union.Keys.Contains("roles") && (long)union["roles"]["2002"] == 1 && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            // A tap on the member's row selects it before its menu's exclude.
+            object myUnion = Field(ViewEngine.GetInstance().GetUIController<object>("windowBase"), "view");
+            myUnion.GetType().GetField("_nowUnit").SetValue(myUnion, MemberUnit(2002));
+            Send(game, "myUnion", "PLAYER_EXCLUDE", Member(2002));
+            game.Tap("messageInputDialog", "btnYesMessageInputDialog");
+            game.Until(() => (long)rival["union_id"] == 0 && Member(2002) == null && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            rival["union_id"] = 3001;
+            game.Tap("myUnion", "btnExit");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => (long)player["union_id"] == 0 && !Data.PlayerHasJoinedUnion() && !LwfHost.Shown("windowBase"), 300);
+            // Away from the flag's menu.
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        // A touch on a flag of the flag list, at the point its hit test reads (list offset plus the screen's).
+        static void TouchFlag(Game game, int index)
+        {
+            game.Until(() => LwfHost.Buttons("unionCreateFlagSelect").Any() && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            object window = ViewEngine.GetInstance().GetUIController<object>("windowBase2");
+            object select = Field(window, "view");
+            object unit = ((System.Collections.IList)Field(select, "_unitArr"))[index];
+            object size = unit.GetType().GetMethod("getBtnSize").Invoke(unit, null);
+            Func<string, float> at = m => Convert.ToSingle(size.GetType().GetMethod(m).Invoke(size, null));
+            LWF.Movie target = (LWF.Movie)Field(select, "_targetFlagUnit");
+            float x = (at("getMinX") + at("getMaxX")) / 2 + target.x + Convert.ToSingle(Field(select, "_pointPlusX"));
+            float y = (at("getMinY") + at("getMaxY")) / 2 + target.y + Convert.ToSingle(Field(select, "_pointPlusY"));
+            ((LWF.Movie)Field(select, "mc")).lwf.InputPoint((int)x, (int)y);
+            game.Press("unionCreateFlagSelect", "_root.target.unionCreateFlagSelect.btnSwipe");
+        }
+
+        // The row of the union window's member list with that player id, or null.
+        static object MemberUnit(ulong playerId)
+        {
+            var units = (System.Collections.IEnumerable)Field(Field(ViewEngine.GetInstance().GetUIController<object>("windowBase"), "view"), "_unitArr");
+            foreach (object unit in units ?? new object[0])
+            {
+                if ((ulong)Info(unit).GetType().GetProperty("id").GetValue(Info(unit), null) == playerId)
+                {
+                    return unit;
+                }
+            }
+            return null;
+        }
+
+        // The row's MyUnion.PlayerInfo, what its menu sends.
+        static object Member(ulong playerId)
+        {
+            object unit = MemberUnit(playerId);
+            return unit == null ? null : Info(unit);
+        }
+
+        static object Info(object unit)
+        {
+            return unit.GetType().GetMethod("getPlayerInfo").Invoke(unit, null);
+        }
+
+        static object Field(object o, string name)
+        {
+            for (Type t = o == null ? null : o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null)
+                {
+                    return f.GetValue(o);
+                }
+            }
+            return null;
+        }
+
+        static void OpenFlagMenu(Game game)
+        {
+            TapObject(game, UnionFlag);
+            // The first tap on the flag explains the unions.
+            if (LwfHost.Shown("tutorial.GamePlay_Tips_7"))
+            {
+                game.Tap("tutorial.GamePlay_Tips_7", "btnOKTutorial");
+            }
+        }
+
         [Fact]
         public void PresentBoxReceivesAllPresents()
         {
             Game game = AtHome();
             long orb = Data.GetPlayerOrb();
+            int mark = game.LogMark();
             game.Fire("ui", "SHOW_WINDOW_INFO");
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
-            game.Until(() => game.Logged("[StateMachine:Building] StatePresentBox"), 300);
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StatePresentBox"), 300);
             game.Tap("presentBox", "btnAllGetPresentBox");
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
@@ -85,12 +246,13 @@ namespace Susanoo.Tests
         public void RankingShowsTheOwnPlaceAndTheUnionLeagues()
         {
             Game game = AtHome();
+            int mark = game.LogMark();
             game.Fire("ui", "SHOW_WINDOW_RANKING");
-            game.Until(() => game.Logged("[StateMachine:Building] StateRanking"), 300);
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateRanking"), 300);
             // The rival of the server's players has more trophies.
             Assert.Equal(2, ViewProperty("SelfRankNum"));
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
-            game.Until(() => game.Logged("[StateMachine:Building] StateUnionRanking"), 300);
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateUnionRanking"), 300);
             CloseWindow(game);
         }
     
@@ -123,10 +285,46 @@ namespace Susanoo.Tests
                 }
                 return !LwfHost.Shown("battleMap") && LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn");
             }, 600);
+            // The lobby chat's first page came without an error.
+            Assert.False(ErrorEngine.IsBusy);
         }
     
+        // Back from the rival's village with the league dropped since: the ranking first shows the league change.
+        [Fact]
+        public void LeagueDropIsShownBeforeTheRanking()
+        {
+            Game game = AtHome();
+            var player = game.Host.Server.State.Player["player"];
+            OpenRanking(game);
+            Send(game, "ranking", "VISIT_PLAYER_RankingEvent", 2002UL);
+            UntilFaded(game, () => LwfHost.Shown("anotherField"), 600);
+            player["last_personal_league_id"] = 2;
+            Send(game, "anotherField", "BACK_HOME_AnotherFieldEvent");
+            UntilFaded(game, () => LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn") && Data.GetPlayerName() == "Player" && !ViewEngine.GetInstance().IsInteractionBlocked, 900);
+            player["last_personal_league_id"] = 1;
+            int mark = game.LogMark();
+            game.Fire("ui", "SHOW_WINDOW_RANKING");
+            game.Tap("leagueUpDown", "btnOkLeagueUpDown");
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateRanking") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            CloseWindow(game);
+        }
+
+        /// <summary>Waits, playing the screen fades' and transitions' timelines to their end meanwhile.</summary>
+        static void UntilFaded(Game game, Func<bool> condition, int maxFrames)
+        {
+            game.Until(() => {
+                foreach (string e in new[] { "blackFadeOut onFadeOut", "transitionStage onStartTransitionStage", "transitionStage onLoopTransitionStage", "transitionStage onEndTransitionStage" }) {
+                    string[] lwfAndEvent = e.Split(' ');
+                    if (LwfHost.Events(lwfAndEvent[0]).Contains(lwfAndEvent[1])) {
+                        LwfHost.Fire(lwfAndEvent[0], lwfAndEvent[1]);
+                    }
+                }
+                return condition();
+            }, maxFrames);
+        }
+
         // From the rival's row of the ranking: its union's detail, join; a word in the union chat; then leave.
-        [Fact(Skip = "passes alone; after the lobby test the ranking window stays in StateWaitRankingResp")]
+        [Fact]
         public void RivalsUnionIsJoinedChattedInAndLeft()
         {
             Game game = AtHome();
@@ -141,6 +339,13 @@ namespace Susanoo.Tests
             CloseWindow(game);
             Send(game, "unionChatWindow", "SUBMIT_TXT_UnionChatEvent", "Hello");
             game.Until(() => game.Host.Server.State.UnionChat.Any(r => (string)r["comment"] == "Hello" && (long)r["union_id"] == 3001), 300);
+            // Opened, the window reads the union's chat: the comment comes back as the newest record.
+            game.Tap("unionChatWindow", "btnOpen");
+            object engine = Field(Field(Field(Field(AnimalMain.Instance, "mMain"), "game"), "mBuilding"), "_unionChatEngine");
+            game.Until(() => ((System.Collections.IList)Field(engine, "_chats")).Count > 0, 300);
+            object newest = ((System.Collections.IList)Field(engine, "_chats"))[0];
+            Assert.Equal("Hello", newest.GetType().GetProperty("comment").GetValue(newest, null));
+            game.Tap("unionChatWindow", "btnClose");
             OpenRanking(game);
             Send(game, "ranking", "SHOW_UNION_RankingEvent", 3001UL);
             game.Tap("myUnion", "btnExit");
@@ -150,6 +355,59 @@ namespace Susanoo.Tests
             if (LwfHost.Shown("windowBase")) {
                 CloseWindow(game);
             }
+        }
+    }
+
+    // Job 20: a union is paid with orb, the shortage with crystal; a refusal refunds what was taken.
+    [Collection("Rules")]
+    public class UnionPaymentTests : EditedMasters
+    {
+        // A union costs 500 orb (master_field_object_level_upgrade 950001).
+        public UnionPaymentTests() : base("master_field_object_level_upgrade", 950001, "resource_quantity", 500)
+        {
+        }
+
+        static UserDataData WithResources(long orb, long crystal)
+        {
+            return GameFixture.NewField(j => { j["player"]["orb"] = orb; j["player"]["crystal"] = crystal; });
+        }
+
+        static List<string> Create(UserDataData data)
+        {
+            var results = new List<string>();
+            data.CreateUnion("Rivals", 1, "", default(UnionApi.QualifyType), default(UnionApi.StyleType), default(UnionApi.TalkType), default(UnionApi.RequiredTrophy), (ok, message) => results.Add(ok + " " + message));
+            return results;
+        }
+
+        static long[] Resources(UserDataData data)
+        {
+            return new[] { data.GetPlayerOrb(), data.GetPlayerCrystal() };
+        }
+
+        [Fact]
+        public void OrbIsSpentFirstTheRestInCrystalAndARefusalRefundsBoth()
+        {
+            int required, shortage;
+            var rich = WithResources(600, 100);
+            Assert.Equal(UserDataData.Error.NoError, rich.CanCreateUnion(out required, out shortage));
+            Create(rich);
+            Assert.Equal(new long[] { 100, 100 }, Resources(rich));
+
+            var poor = WithResources(300, 100);
+            Assert.Equal(UserDataData.Error.NotEnoughOrb, poor.CanCreateUnion(out required, out shortage));
+            Assert.Equal(new[] { 500, 200 }, new[] { required, shortage });
+            List<string> results = Create(poor);
+            Assert.Equal(new long[] { 0, 100 - Converter.OrbToCrystal(200) }, Resources(poor));
+            var queue = (IEnumerable<object>)typeof(SusanooCommunicationEngine).GetField("commandQueue", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(SusanooCommunicationEngine.GetInstance());
+            var add = queue.OfType<Jalsato.Service.Susanoo.ServerAPI.RtsUnionAdd>().Last();
+            add.onReceiveUnionAdd(new RtsClient.UnionCreateResponse { code = 5 });
+            Assert.Equal(new long[] { 300, 100 }, Resources(poor));
+            Assert.Equal(new[] { "False " + MasterText.GetText(100000005u) }, results);
+            Assert.False(poor.PlayerHasJoinedUnion());
+
+            var broke = WithResources(300, 0);
+            Assert.Throws<ArgumentException>(() => Create(broke));
+            Assert.Equal(new long[] { 300, 0 }, Resources(broke));
         }
     }
 }
