@@ -59,6 +59,216 @@ namespace Susanoo.Tests
         }
 
         [Fact]
+        public void UpgradeCancelledFromTheBuildingMenuRefundsItAndFreesTheAlchemist()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            JsonData server = game.Host.Server.State.Player["player"];
+            long materia = data.GetPlayerMateria();
+            int level = (int)Object(game, 1)["field_object_level"];
+            uint crystals;
+            Map.MapObject busy;
+            TapObject(game, 1);
+            game.Tap("buildingMenu", "btnBuildingMenuUpdate");
+            game.Tap("buildingDetail", "btnPriceBuildingDetail");
+            game.Until(() => (int)Object(game, 1)["state"] == 2, 100);
+            game.Frames(30);
+            // Level 2 or 3 of the palace: 200 or 300 materia (master_field_object_level_upgrade 100002, 100003).
+            long price = materia - data.GetPlayerMateria();
+            Assert.Equal(100 + 100 * level, price);
+            Assert.Equal(Data.Error.NoAlchemistAvailable, data.HasFreeAlchemist(out crystals, out busy));
+            game.Tap("buildingMenu", "btnBuildingMenuCancelUpdate");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => (int)Object(game, 1)["state"] == 0, 100);
+            // The whole price comes back (master_exchange 20, upgrade cancel 1 -> 1).
+            Assert.Equal(materia, data.GetPlayerMateria());
+            game.Until(() => (long)server["materia"] == materia, 100);
+            Assert.Equal(level, (int)Object(game, 1)["field_object_level"]);
+            Assert.Equal(Data.Error.NoError, data.HasFreeAlchemist(out crystals, out busy));
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        // Job 8: the tree (layout 9) costs 100 materia and takes 5 s to remove (master_field_object_level_upgrade 800001).
+        [Fact]
+        public void TreeRemovedFromItsMenuIsPaidForAndGoneWhenItsTimeIsUp()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria();
+            TapObject(game, 9);
+            game.Tap("buildingMenu", "btnBuildingMenuRemove");
+            game.Until(() => (int)Object(game, 9)["state"] == 3, 100);
+            Assert.Equal(materia - 100, data.GetPlayerMateria());
+            Assert.Equal(materia - 100, (long)game.Host.Server.State.Player["player"]["materia"]);
+            game.Until(() => Object(game, 9) == null, 600);
+            Assert.DoesNotContain(Enumerable.Range(0, 64).Select(i => data.FindById(i)), o => o != null && o.field_layout_id == 9);
+            TapMap(game, 2, 2);
+            Game.AtHome();
+        }
+
+        // Job 8: the orb storage (layout 3), once selected, dragged from (26, 20) to the free spot (32, 8).
+        [Fact]
+        public void SelectedStorageDraggedToAFreeSpotMovesThere()
+        {
+            Game game = Game.AtHome();
+            TapObject(game, 3);
+            JsonData storage = Object(game, 3);
+            float half = MasterFieldObject.GetSizeById(102000) / 2f;
+            Vector3 from = Screen(storage["x"], storage["y"], half), to = Screen(32, 8, half);
+            Player.SetTouch(from.x, from.y, TouchPhase.Began);
+            game.Frames(2);
+            for (int i = 1; i <= 10; i++)
+            {
+                Player.SetTouch(from.x + (to.x - from.x) * i / 10, from.y + (to.y - from.y) * i / 10, TouchPhase.Moved);
+                game.Frames(1);
+            }
+            Player.SetTouch(to.x, to.y, TouchPhase.Ended);
+            game.Frames(10);
+            game.Until(() => (int)storage["x"] == 32, 100);
+            Assert.Equal(8, (int)storage["y"]);
+            Map.MapObject moved = Enumerable.Range(0, 64).Select(i => AnimalMain.Instance.UserData.FindById(i)).First(o => o != null && o.field_layout_id == 3);
+            Assert.Equal(new[] { 32, 8 }, new[] { (int)moved.x, (int)moved.y });
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        static Vector3 Screen(JsonData x, JsonData y, float half)
+        {
+            return MapCamera.Instance.camera.WorldToScreenPoint(GridPosition.GridCordinateToPosition((int)x + 1 - half, (int)y + 1 - half));
+        }
+
+        // Jobs 8 and 6: the statue (layout 10) removed from its menu, then one bought again from the shop's Others (the
+        // fifth card, after the alchemist house, the two shields and the rune case) for 100 materia (900001) and placed.
+        [Fact]
+        public void StatueRemovedThenBoughtAgainFromTheShopAndPlaced()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            TapObject(game, 10);
+            game.Tap("buildingMenu", "btnBuildingMenuRemoveNoMoney");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => Object(game, 10) == null, 100);
+            Game.AtHome();
+            long materia = data.GetPlayerMateria();
+            int objects = Objects(game).Count;
+            OpenShowcase(game, "Others");
+            Buy(game, 4);
+            game.Fire("fieldOkCancel", "OkPress");
+            game.Until(() => Objects(game).Count == objects + 1, 300);
+            game.Frames(30);
+            Assert.Equal(900000, (long)Objects(game)[objects]["master_field_object_id"]);
+            Assert.Equal(materia - 100, data.GetPlayerMateria());
+            Assert.Equal(materia - 100, (long)game.Host.Server.State.Player["player"]["materia"]);
+        }
+
+        // Job 6: the Fennel statue (900006, the sixth card of Others) costs 3000 materia, more than held and within the
+        // 4000 limit: the shortage is offered in crystals, and declining it buys and places nothing.
+        [Fact]
+        public void ShortageOfferedInCrystalsAndDeclinedBuysNothing()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria(), crystal = data.GetPlayerCrystal();
+            int objects = Objects(game).Count;
+            OpenShowcase(game, "Others");
+            Buy(game, 5);
+            game.Fire("fieldOkCancel", "OkPress");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonNo");
+            Game.AtHome();
+            Assert.Equal(new[] { materia, crystal }, new[] { data.GetPlayerMateria(), data.GetPlayerCrystal() });
+            Assert.Equal(objects, Objects(game).Count);
+            Assert.DoesNotContain(Enumerable.Range(0, 64).Select(i => data.FindById(i)), o => o != null && o.master_field_object_id == 900006);
+        }
+
+        // Job 7: with the only alchemist removing the rock (layout 106, 100 materia, 600 s), the palace upgrade first
+        // offers to free him; nature work is cancelled rather than finished, then the upgrade starts. Cancelled after.
+        [Fact]
+        public void BusyAlchemistIsFreedByCancellingTheRockRemovalForThePalaceUpgrade()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria();
+            TapObject(game, 106);
+            game.Tap("buildingMenu", "btnBuildingMenuRemove");
+            game.Until(() => (int)Object(game, 106)["state"] == 3, 100);
+            Assert.Equal(materia - 100, data.GetPlayerMateria());
+            TapMap(game, 2, 2);
+            TapObject(game, 1);
+            game.Tap("buildingMenu", "btnBuildingMenuUpdate");
+            game.Tap("buildingDetail", "btnPriceBuildingDetail");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => (int)Object(game, 1)["state"] == 2 && (int)Object(game, 106)["state"] == 0, 100);
+            game.Frames(30);
+            game.Tap("buildingMenu", "btnBuildingMenuCancelUpdate");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => (int)Object(game, 1)["state"] == 0, 100);
+            Assert.Equal(materia, data.GetPlayerMateria());
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        // Job 6: the bomb trap (400006), the second card of Defense, costs 10 materia (400026) and needs no alchemist.
+        [Fact]
+        public void TrapBoughtFromTheShopIsPlacedWithOk()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            long materia = data.GetPlayerMateria();
+            int objects = Objects(game).Count;
+            OpenShowcase(game, "Defense");
+            Buy(game, 1);
+            game.Fire("fieldOkCancel", "OkPress");
+            game.Until(() => Objects(game).Count == objects + 1, 300);
+            game.Frames(30);
+            JsonData trap = Objects(game)[objects];
+            Assert.Equal(400006, (long)trap["master_field_object_id"]);
+            Assert.Equal(1, (int)trap["field_object_level"]);
+            Assert.Equal(materia - 10, data.GetPlayerMateria());
+            Assert.Equal(materia - 10, (long)game.Host.Server.State.Player["player"]["materia"]);
+        }
+
+        // Job 7: with the only alchemist building a frost tower (306006, third card of Defense, 20 materia, 600 s), the
+        // rock's removal first offers to finish the tower now for crystals (TimeToCrystal of the time left). Cancelled after.
+        [Fact]
+        public void BusyAlchemistIsFreedByFinishingTheTowerNowForTheRockRemoval()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            int objects = Objects(game).Count;
+            OpenShowcase(game, "Defense");
+            Buy(game, 2);
+            game.Fire("fieldOkCancel", "OkPress");
+            game.Until(() => Objects(game).Count == objects + 1, 300);
+            Game.AtHome();
+            JsonData tower = Objects(game)[objects];
+            Assert.Equal(1, (int)tower["state"]);
+            long materia = data.GetPlayerMateria(), crystal = data.GetPlayerCrystal();
+            uint price;
+            Map.MapObject target;
+            data.HasFreeAlchemist(out price, out target);
+            TapObject(game, 106);
+            game.Tap("buildingMenu", "btnBuildingMenuRemove");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => (int)tower["state"] == 0 && (int)Object(game, 106)["state"] == 3, 100);
+            Assert.Equal(new long[] { 1, crystal - price, materia - 100 }, new long[] { (int)tower["field_object_level"], data.GetPlayerCrystal(), data.GetPlayerMateria() });
+            game.Frames(30);
+            game.Tap("buildingMenu", "btnBuildingMenuCancelUpdate");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => (int)Object(game, 106)["state"] == 0, 100);
+            Assert.Equal(materia, data.GetPlayerMateria());
+            TapMap(game, 2, 2);
+            Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        [Fact]
         public void TappingTheMineCollectsItsMateria()
         {
             Game game = Game.AtHome();
@@ -98,6 +308,50 @@ namespace Susanoo.Tests
             Assert.Equal(1, (int)queue["soldier"][0]["quantity"]);
             TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
+        }
+
+        // Job 26: the box on the map (server data: layout 26, its queue entry 26 holding prize 26, rune 2).
+        [Fact]
+        public void TappingTheTreasureBoxOpensItAndTakingTheRuneAddsIt()
+        {
+            Game game = Game.AtHome();
+            Data data = AnimalMain.Instance.UserData;
+            JsonData server = game.Host.Server.State.Player["player"];
+            int newRunes = data.GetNumberOfNewRune();
+            TapObject(game, 26);
+            OpenTreasureBox(game);
+            game.Until(() => (int)server["treasure_queue"][0]["status"] == 1, 100);
+            Assert.Null(Object(game, 26));
+            // A draw again for crystals: one prize opened prices it at level 1, 10 crystals (master_field_object_level_upgrade 162001).
+            long crystal = data.GetPlayerCrystal();
+            game.Tap("treasureLottery", "btnLotteryCrystal");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => (long)server["crystal"] == crystal - 10, 300);
+            Assert.Equal(crystal - 10, data.GetPlayerCrystal());
+            game.Press("treasureLottery", "_root.target.treasureBox.btn");
+            game.Fire("treasureLottery", "ON_OPEN_TREASUREBOX");
+            game.Tap("treasureLottery", "btnGetTreasure");
+            game.Tap("tutorial.GamePlay_Tips_2", "btnOKTutorial");
+            game.Until(() => !LwfHost.Names().Contains("treasureLottery"), 300);
+            Assert.Equal(0, data.GetRemainTreasureBox());
+            Assert.Equal(newRunes + 1, data.GetNumberOfNewRune());
+            game.Until(() => server["treasure_queue"].Count == 0, 100);
+            JsonData rune = server["rune"][server["rune"].Count - 1];
+            Assert.Equal(2, (int)rune["master_rune_id"]);
+            game.Until(() => ((System.Collections.Generic.List<Jalsato.Service.Susanoo.UserData.Player.Rune>)Field(Field(data, "player"), "rune")).Last().player_rune_id == (ulong)(long)rune["player_rune_id"], 100);
+            Game.AtHome();
+        }
+
+        // The lottery screen after a box tap: the box shows, is tapped and opens onto the result.
+        static void OpenTreasureBox(Game game)
+        {
+            game.Fire("treasureLottery", "ON_SHOW_TREASUREBOX");
+            game.Press("treasureLottery", "_root.target.treasureBox.btn");
+            game.Fire("treasureLottery", "ON_OPEN_TREASUREBOX");
+            game.Until(() => LwfHost.Buttons("treasureLottery").Contains("_root.target.result.btnGetTreasure.btn"), 300);
         }
 
         // The barrack window's controller (Ui.BarrackMenu, internal to the game) as MapTap reaches it.
@@ -239,6 +493,40 @@ namespace Susanoo.Tests
         {
             ServerTime.Instance.Hold = false;
             base.Dispose();
+        }
+    }
+
+    // Job 26: the price of a draw again, on a box with two prizes opened (levels 2 of 162000 and 910000: 20 crystals,
+    // 200 orbs) and no orb draws left.
+    [Collection("Rules")]
+    public class TreasureRules : EditedMasters
+    {
+        public TreasureRules() : base("master_field_object_level", 162002, "master_field_object_id", 162000, "master_field_object_level", 162002, "field_object_level", 2,
+            "master_field_object_level", 910002, "master_field_object_id", 910000, "master_field_object_level", 910002, "field_object_level", 2,
+            "master_field_object_level_upgrade", 162002, "master_field_object_level_id", 162002, "master_field_object_level_upgrade", 162002, "resource_type", 2,
+            "master_field_object_level_upgrade", 162002, "resource_quantity", 20,
+            "master_field_object_level_upgrade", 910002, "master_field_object_level_id", 910002, "master_field_object_level_upgrade", 910002, "resource_type", 0,
+            "master_field_object_level_upgrade", 910002, "resource_quantity", 200)
+        {
+        }
+
+        // The price level is the opened count; a draw the crystals cannot pay, an orb draw with none left and a price in
+        // another currency (910002 charges materia) are refused before the box leaves the queue or anything is charged.
+        [Fact]
+        public void RetryIsPricedByTheOpenedCountAndRefusedUntouched()
+        {
+            Data data = GameFixture.NewData(j => {
+                j["player"]["crystal"] = 5;
+                j["player"]["treasure_queue"] = JsonMapper.ToObject("[{\"id\":1,\"box_rarity\":0,\"available_orb_relottery_count\":0,"
+                    + "\"contain_prize_ids\":\"1,26\",\"opened_prize_ids\":\"1,26\",\"status\":1,\"stock_prize_id\":26}]");
+            });
+            int shortage;
+            Assert.Equal(20, data.GetTreasureLotteryCostByCrystal(out shortage));
+            Assert.Equal(15, shortage);
+            Assert.Throws<System.InvalidOperationException>(() => data.RetryTreasureLotteryWithCrystal((t, r) => { }));
+            Assert.Throws<System.InvalidOperationException>(() => data.RetryTreasureLotteryWithOrb((t, r) => { }));
+            Assert.Throws<System.InvalidOperationException>(() => data.GetTreasureLotteryCostByOrb(out shortage));
+            Assert.Equal(new long[] { 1, 5, 500 }, new long[] { data.GetRemainTreasureBox(), data.GetPlayerCrystal(), data.GetPlayerOrb() });
         }
     }
 }
