@@ -301,7 +301,7 @@ namespace Susanoo.Tests
             Assert.Equal(materia - 25, data.GetPlayerMateria());
             game.Tap("windowBase", "btnCloseWindowBase");
             JsonData player = game.Host.Server.State.Player["player"];
-            game.Until(() => (long)player["materia"] == materia - 25, 100);
+            game.Until(() => (long)player["materia"] == materia - 25 && player["produce_queue"].Count > 0, 100);
             JsonData queue = player["produce_queue"][0];
             Assert.Equal(5, (long)queue["barrack_id"]);
             Assert.Equal(500000, (long)queue["soldier"][0]["master_field_object_id"]);
