@@ -333,9 +333,9 @@ namespace Susanoo.Tests
             TouchCard(game, scroll, Get(Cards(scroll, "_btnArr").First(), "getSizeBtnPrice"), "_target", "soldierLevelupScroll", ".btnBase");
             game.Tap("soldierLevelupDetail", "btnPriceSoldierLevelupDetail");
             game.Until(() => LwfHost.Names().Contains("soldierLevelupScroll"), 300);
-            // Level 2 costs 200 materia and takes 120 s (master_field_object_level_upgrade 500002).
-            Assert.Equal(materia - 200, Data.GetPlayerMateria());
-            game.Until(() => ServerLong(game, "materia") == materia - 200, 100);
+            // Level 2 costs 20 materia and takes 120 s (master_field_object_level_upgrade 500002).
+            Assert.Equal(materia - 20, Data.GetPlayerMateria());
+            game.Until(() => ServerLong(game, "materia") == materia - 20, 100);
             lock (game.Host.Server.State.Lock)
             {
                 Assert.Equal(2, L(game.Host.Server.State.Player["player"]["unit_upgrade_info"]["next_field_object_level"]));
