@@ -381,14 +381,14 @@ namespace Susanoo.Tests
         }
 
         // A touch on the middle of a village object, at the screen point the map camera shows it.
-        static void TapObject(Game game, long layoutId)
+        internal static void TapObject(Game game, long layoutId)
         {
             JsonData o = Object(game, layoutId);
             float half = MasterFieldObject.GetSizeById((uint)(long)o["master_field_object_id"]) / 2f;
             TapMap(game, (int)o["x"] + 1 - half, (int)o["y"] + 1 - half);
         }
 
-        static void TapMap(Game game, float x, float y)
+        internal static void TapMap(Game game, float x, float y)
         {
             game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             Vector3 p = MapCamera.Instance.camera.WorldToScreenPoint(GridPosition.GridCordinateToPosition(x, y));

@@ -225,7 +225,7 @@ namespace Susanoo.Tests
             game.Until(() => ServerRuneSlot(game) == 0, 100);
             game.Tap("runeEquipMain", "btnCloseRuneEquip");
             game.Until(() => !LwfHost.Names().Contains("runeEquipMain"), 100);
-            TrainingCentreAndLordTests.TapMap(game, 2, 2);
+            Jobs06To09Tests.TapMap(game, 2, 2);
             BackHome(game);
         }
 
@@ -257,7 +257,7 @@ namespace Susanoo.Tests
                 var queue = game.Host.Server.State.Player["player"]["produce_queue"];
                 Assert.Equal(0, queue.Count == 0 ? 0 : queue[queue.Count - 1]["soldier"].Count);
             }
-            TrainingCentreAndLordTests.TapMap(game, 2, 2);
+            Jobs06To09Tests.TapMap(game, 2, 2);
             BackHome(game);
         }
 
@@ -342,7 +342,7 @@ namespace Susanoo.Tests
             }
             Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.UnitUpgrading, MapObject(Layout(game, 106000)).state);
             game.Tap("windowBase", "btnCloseWindowBase");
-            TapMap(game, 2, 2);
+            Jobs06To09Tests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
@@ -368,7 +368,7 @@ namespace Susanoo.Tests
             Assert.Equal(crystal - 1, ServerLong(game, "crystal"));
             Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.Idle, MapObject(7).state);
             game.Tap("windowBase", "btnCloseWindowBase");
-            TapMap(game, 2, 2);
+            Jobs06To09Tests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
@@ -397,7 +397,7 @@ namespace Susanoo.Tests
             Assert.Equal(crystal - 1, Data.GetPlayerCrystal());
             Assert.Equal(crystal - 1, ServerLong(game, "crystal"));
             game.Tap("windowBase", "btnCloseWindowBase");
-            TapMap(game, 2, 2);
+            Jobs06To09Tests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
@@ -437,7 +437,7 @@ namespace Susanoo.Tests
             TouchCard(game, scroll, Get(card, "getSizeBtn"), "_target", "lordSelectScroll", ".btnBase");
             game.Until(() => ServerSquareLord(game, square) == 601000, 100);
             Assert.Equal(601000u, MapObject(square).lord_master_field_object_id);
-            TapMap(game, 2, 2);
+            Jobs06To09Tests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
@@ -478,7 +478,7 @@ namespace Susanoo.Tests
             Assert.Equal(3, Data.GetRuneData().First(r => r.getRune().player_rune_id == 10).getRune().quantity);
             game.Until(() => Jobs10To13Tests.ServerRune(game, 10, "quantity") == "3", 100);
             game.Tap("windowBase", "btnCloseWindowBase");
-            TapMap(game, 2, 2);
+            Jobs06To09Tests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
@@ -602,17 +602,7 @@ namespace Susanoo.Tests
         {
             var o = MapObject(layoutId);
             float half = MasterFieldObject.GetSizeById(o.master_field_object_id) / 2f;
-            TapMap(game, o.x + 1 - half, o.y + 1 - half);
-        }
-
-        internal static void TapMap(Game game, float x, float y)
-        {
-            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
-            UnityEngine.Vector3 p = MapCamera.Instance.camera.WorldToScreenPoint(Jalsato.Service.Eden.GridPosition.GridCordinateToPosition(x, y));
-            UnityEngine.Host.Player.SetTouch(p.x, p.y, UnityEngine.TouchPhase.Began);
-            game.Frames(2);
-            UnityEngine.Host.Player.SetTouch(p.x, p.y, UnityEngine.TouchPhase.Ended);
-            game.Frames(10);
+            Jobs06To09Tests.TapMap(game, o.x + 1 - half, o.y + 1 - half);
         }
 
         // A view of the window (internal to the game) as the controllers reach it.

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Jalsato.Service.Susanoo;
 using Jalsato.Service.Susanoo.UserData;
-using Jalsato.Service.Eden;
 using Jalsato.Ville;
-using UnityEngine;
 using Player = UnityEngine.Host.Player;
 using LWF.Host;
 using Xunit;
@@ -71,25 +69,6 @@ namespace Susanoo.Tests
             game.Until(() => !LwfHost.Shown("windowBase"), 300);
         }
 
-        // A touch on the middle of a village object, at the screen point the map camera shows it.
-        static void TapObject(Game game, long layoutId)
-        {
-            var objects = game.Host.Server.State.Player["map"]["objects"];
-            var o = Enumerable.Range(0, objects.Count).Select(i => objects[i]).First(x => (long)x["field_layout_id"] == layoutId);
-            float half = MasterFieldObject.GetSizeById((uint)(long)o["master_field_object_id"]) / 2f;
-            TapMap(game, (int)o["x"] + 1 - half, (int)o["y"] + 1 - half);
-        }
-
-        static void TapMap(Game game, float x, float y)
-        {
-            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
-            Vector3 p = MapCamera.Instance.camera.WorldToScreenPoint(GridPosition.GridCordinateToPosition(x, y));
-            Player.SetTouch(p.x, p.y, TouchPhase.Began);
-            game.Frames(2);
-            Player.SetTouch(p.x, p.y, TouchPhase.Ended);
-            game.Frames(10);
-        }
-
         const long UnionFlag = 20;
 
         // The union flag's menu, the create tab: a name typed, a flag bought, the price pressed (orb); soldiers asked for
@@ -137,7 +116,7 @@ namespace Susanoo.Tests
             // The rival, let in meanwhile, is made an elder from the member list, then excluded.
             var rival = game.Host.Server.State.Others[0]["player"];
             rival["union_id"] = player["union_id"];
-            TapMap(game, 2, 2);
+            Jobs06To09Tests.TapMap(game, 2, 2);
             OpenFlagMenu(game);
             game.Tap("buildingMenu", "btnBuildingMenuUnionDetail");
             game.Until(() => Member(2002) != null && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
@@ -155,7 +134,7 @@ namespace Susanoo.Tests
             game.Fire("PopupWindow", "Done");
             game.Until(() => (long)player["union_id"] == 0 && !Data.PlayerHasJoinedUnion() && !LwfHost.Shown("windowBase"), 300);
             // Away from the flag's menu.
-            TapMap(game, 2, 2);
+            Jobs06To09Tests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
@@ -216,7 +195,7 @@ namespace Susanoo.Tests
 
         static void OpenFlagMenu(Game game)
         {
-            TapObject(game, UnionFlag);
+            Jobs06To09Tests.TapObject(game, UnionFlag);
             // The first tap on the flag explains the unions.
             if (LwfHost.Shown("tutorial.GamePlay_Tips_7"))
             {
@@ -297,30 +276,16 @@ namespace Susanoo.Tests
             var player = game.Host.Server.State.Player["player"];
             OpenRanking(game);
             Send(game, "ranking", "VISIT_PLAYER_RankingEvent", 2002UL);
-            UntilFaded(game, () => LwfHost.Shown("anotherField"), 600);
+            Jobs14To18Tests.Until(game, () => LwfHost.Shown("anotherField"), 600);
             player["last_personal_league_id"] = 2;
             Send(game, "anotherField", "BACK_HOME_AnotherFieldEvent");
-            UntilFaded(game, () => LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn") && Data.GetPlayerName() == "Player" && !ViewEngine.GetInstance().IsInteractionBlocked, 900);
+            Jobs14To18Tests.Until(game, () => LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn") && Data.GetPlayerName() == "Player" && !ViewEngine.GetInstance().IsInteractionBlocked, 900);
             player["last_personal_league_id"] = 1;
             int mark = game.LogMark();
             game.Fire("ui", "SHOW_WINDOW_RANKING");
             game.Tap("leagueUpDown", "btnOkLeagueUpDown");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateRanking") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             CloseWindow(game);
-        }
-
-        /// <summary>Waits, playing the screen fades' and transitions' timelines to their end meanwhile.</summary>
-        static void UntilFaded(Game game, Func<bool> condition, int maxFrames)
-        {
-            game.Until(() => {
-                foreach (string e in new[] { "blackFadeOut onFadeOut", "transitionStage onStartTransitionStage", "transitionStage onLoopTransitionStage", "transitionStage onEndTransitionStage" }) {
-                    string[] lwfAndEvent = e.Split(' ');
-                    if (LwfHost.Events(lwfAndEvent[0]).Contains(lwfAndEvent[1])) {
-                        LwfHost.Fire(lwfAndEvent[0], lwfAndEvent[1]);
-                    }
-                }
-                return condition();
-            }, maxFrames);
         }
 
         // From the rival's row of the ranking: its union's detail, join; a word in the union chat; then leave.
