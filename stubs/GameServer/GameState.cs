@@ -56,6 +56,8 @@ namespace GameServer
 		/// <summary>Ids of new objects, battles, lobbies and unions.</summary>
 		public ulong NextId { get; set; }
 		public readonly Dictionary<ulong, JsonData> Lobbies = new Dictionary<ulong, JsonData>();
+		/// <summary>The real-time server's push (group, code, json) to a player's connection; dropped for a player with none.</summary>
+		public Action<ulong, ushort, uint, JsonData> Push { get; set; }
 		/// <summary>Unions made by the real-time create command, by id.</summary>
 		public readonly Dictionary<ulong, JsonData> Unions = new Dictionary<ulong, JsonData>();
 		/// <summary>Union chat records, each with its union_id, player_id and comment.</summary>

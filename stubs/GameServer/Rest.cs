@@ -34,7 +34,7 @@ namespace GameServer
 			handlers["meta/all"] = MetaAll;
 			handlers["master/maintenance"] = (req, rep) => { rep["is_in_maintenance"] = state.Maintenance != null; rep["message"] = state.Maintenance ?? ""; };
 			handlers["master/all"] = MasterAll;
-			handlers["player/field/all"] = (req, rep) => { PlayerData(rep, state.Player, "building"); LoginBonus(rep["player"]); };
+			handlers["player/field/all"] = (req, rep) => { PlayerData(rep, state.Player, "building"); LoginBonus(rep["player"]); RtsCommands.PlayerUnion(state, rep["player"]); };
 			handlers["player/field/get"] = PlayerFieldGet;
 			handlers["player/update/all"] = PlayerUpdateAll;
 			handlers["union/chat/add"] = (req, rep) => rep["union_id"] = Json.Long(state.Player["player"], "union_id");

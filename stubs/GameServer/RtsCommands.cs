@@ -280,10 +280,26 @@ namespace GameServer
 			return union;
 		}
 
+		/// <summary>The player data's "union": the player's union with the player's role in it, none when in no union.</summary>
+		public static void PlayerUnion(GameState state, JsonData player)
+		{
+			ulong unionId = Json.ULong(player, "union_id");
+			if (unionId == 0) {
+				return;
+			}
+			JsonData union = Union(state, unionId);
+			JsonData role = Json.Get(Json.Get(union, "roles"), Json.ULong(player, "player_id").ToString());
+			union["role"] = role != null ? int.Parse(role.ToString()) : Json.Long(union, "leader_id") == Json.Long(player, "player_id") ? 2 : 0;
+			union["master_union_flag_id"] = Json.Long(union, "master_field_object_id");
+			union["last_master_union_league_id"] = Json.Long(union, "master_union_league_id");
+			union["next_reinforcement_available_time"] = 0;
+			player["union"] = union;
+		}
+
 		/// <summary>
 		/// Lobby codes: 1 create private, 2 join private, 7 search-join public, 3 leave, 5 ready,
-		/// 6 unready. Every answer carries the lobby; once all its players are ready its status is
-		/// pushed as 1/4 and the battle set-up as 1004/4.
+		/// 6 unready. Every answer carries the lobby, its other players get it pushed as 1/4; once
+		/// all its players are ready every player gets its status (1/4) and the battle set-up (1004/4).
 		/// </summary>
 		static JsonData Lobby(GameState state, uint code, ulong playerId, JsonData request, Action<ushort, uint, JsonData> push)
 		{
@@ -334,15 +350,74 @@ namespace GameServer
 				return reply;
 			}
 			reply["lobby"] = Json.Copy(lobby);
-			if (code == 5 && AllReady(lobby)) {
-				// The lobby's status goes to its players, then the lobby becomes the battle.
-				push(1, 4, Json.Copy(reply));
+			bool battle = code == 5 && AllReady(lobby);
+			JsonData setup = battle ? CoopBattle(state, lobby) : null;
+			if (battle) {
+				// The lobby becomes the battle.
 				state.Lobbies.Remove(Json.ULong(lobby, "id"));
-				JsonData request1004 = Json.Object();
-				request1004["master_world_field_id"] = Json.Long(lobby, "field_id");
-				push(1004, 4, BattleInit(state, "battle_abyss_gate", request1004, playerId));
+			}
+			JsonData players = lobby["players"];
+			for (int i = 0; i < players.Count; i++) {
+				ulong id = Json.ULong(players[i], "id");
+				Action<ushort, uint, JsonData> send = id == playerId ? push : (g, c, json) => {
+					if (state.Push != null) {
+						state.Push(id, g, c, json);
+					}
+				};
+				if (id != playerId || battle) {
+					send(1, 4, Json.Copy(reply));
+				}
+				if (battle) {
+					send(1004, 4, Json.Copy(setup));
+				}
 			}
 			return reply;
+		}
+
+		/// <summary>A player of the data (no connection) does in a lobby what a lobby code does.</summary>
+		public static void Guest(GameState state, ulong lobbyId, ulong playerId, uint code)
+		{
+			JsonData request = Json.Object();
+			request["id"] = (long)lobbyId;
+			Lobby(state, code, playerId, request, (group, c, json) => { });
+		}
+
+		/// <summary>The abyss gate's battle: the signed-in player's set-up with the lobby's players of the data added to the offense.</summary>
+		static JsonData CoopBattle(GameState state, JsonData lobby)
+		{
+			JsonData request = Json.Object();
+			request["master_world_field_id"] = Json.Long(lobby, "field_id");
+			JsonData battle = null;
+			List<JsonData> guests = new List<JsonData>();
+			JsonData players = lobby["players"];
+			for (int i = 0; i < players.Count; i++) {
+				ulong id = Json.ULong(players[i], "id");
+				JsonData guest = state.Others.Find(p => Json.ULong(p["player"], "player_id") == id);
+				if (guest == null) {
+					battle = BattleInit(state, "battle_abyss_gate", request, id);
+				} else {
+					guests.Add(Side(guest, id));
+				}
+			}
+			foreach (JsonData side in guests) {
+				battle["players"]["offense"].Add(side);
+			}
+			return battle;
+		}
+
+		/// <summary>A lobby's player as lobby/player/get gives it: name, trophies, league, union and its flag, units.</summary>
+		public static JsonData LobbyPlayer(GameState state, ulong playerId)
+		{
+			JsonData data = state.FindPlayer(playerId) ?? state.Player;
+			JsonData side = Side(data, playerId);
+			JsonData player = Json.Object();
+			foreach (string key in new string[] { "player_name", "trophy", "personal_league_id", "unit", "union_unit" }) {
+				player[key] = side[key];
+			}
+			ulong union = Json.ULong(data["player"], "union_id");
+			player["union_id"] = (long)union;
+			player["master_field_object_id"] = union == 0 ? 0 : Json.Long(Union(state, union), "master_field_object_id");
+			return player;
 		}
 
 		static void Join(JsonData lobby, ulong playerId)

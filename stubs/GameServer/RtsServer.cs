@@ -23,6 +23,8 @@ namespace GameServer
 		IzanagiProtocol protocol;
 		TcpListener listener;
 		readonly List<TcpClient> clients = new List<TcpClient>();
+		/// <summary>Each player's connection: the last one a request of the player came on.</summary>
+		readonly Dictionary<ulong, NetworkStream> players = new Dictionary<ulong, NetworkStream>();
 
 		public RtsServer(GameState state)
 		{
@@ -38,6 +40,7 @@ namespace GameServer
 			listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+			state.Push = Push;
 			Thread thread = new Thread(Accept);
 			thread.IsBackground = true;
 			thread.Name = "GameServer rts";
@@ -90,14 +93,16 @@ namespace GameServer
 					if (request == null) {
 						continue;
 					}
+					lock (players) {
+						players[request.PlayerID] = stream;
+					}
 					List<IzanagiPacket> pushed = new List<IzanagiPacket>();
 					IzanagiPacket reply = Answer(request, pushed);
 					if (reply != null) {
 						pushed.Insert(0, reply);
 					}
 					foreach (IzanagiPacket packet in pushed) {
-						byte[] bytes = Pack(packet);
-						stream.Write(bytes, 0, bytes.Length);
+						Write(stream, Pack(packet));
 					}
 				}
 			} catch (Exception e) {
@@ -108,7 +113,47 @@ namespace GameServer
 				lock (clients) {
 					clients.Remove(client);
 				}
+				lock (players) {
+					foreach (ulong id in new List<ulong>(players.Keys)) {
+						if (players[id] == stream) {
+							players.Remove(id);
+						}
+					}
+				}
 				client.Close();
+			}
+		}
+
+		static void Write(NetworkStream stream, byte[] bytes)
+		{
+			lock (stream) {
+				stream.Write(bytes, 0, bytes.Length);
+			}
+		}
+
+		/// <summary>A packet of the server's own (not a reply) to the player's connection, if it has one.</summary>
+		void Push(ulong playerId, ushort group, uint code, JsonData json)
+		{
+			NetworkStream stream;
+			lock (players) {
+				if (!players.TryGetValue(playerId, out stream)) {
+					return;
+				}
+			}
+			IzanagiPacket p = new IzanagiPacket();
+			p.Init();
+			p.CommandType = 1;
+			p.CommandGroup = group;
+			p.CommandCode = code;
+			p.PlayerID = playerId;
+			p.DataType = IzanagiPacket.kDataTypeJsonEncrypted;
+			p.Data = Encoding.UTF8.GetBytes(json.ToJson());
+			try {
+				Write(stream, Pack(p));
+			} catch (Exception e) {
+				if (!(e is IOException || e is ObjectDisposedException)) {
+					throw;
+				}
 			}
 		}
 
@@ -131,11 +176,15 @@ namespace GameServer
 		{
 			IzanagiPacket p = new IzanagiPacket();
 			p.Init();
-			if (!protocol.UnPack(buffer, p, new byte[IzanagiProtocol.GetPayloadLength(buffer)])) {
-				throw new IOException("bad packet");
+			byte[] signed;
+			// The protocol's hash buffer is shared by the connections and the pushes.
+			lock (protocol) {
+				if (!protocol.UnPack(buffer, p, new byte[IzanagiProtocol.GetPayloadLength(buffer)])) {
+					throw new IOException("bad packet");
+				}
+				signed = new byte[p.PacketLength];
+				protocol.Pack(signed, p);
 			}
-			byte[] signed = new byte[p.PacketLength];
-			protocol.Pack(signed, p);
 			for (int i = IzanagiProtocol.IzanagiOffsetHash; i < IzanagiProtocol.IzanagiHeaderSize; i++) {
 				if (signed[i] != buffer[i]) {
 					Console.Error.WriteLine("GameServer rts: hash mismatch, packet " + p.CommandGroup + "/" + p.CommandCode + " dropped");
@@ -155,7 +204,9 @@ namespace GameServer
 			}
 			p.DataLength = p.Data.Length;
 			byte[] buffer = new byte[p.PacketLength];
-			protocol.Pack(buffer, p);
+			lock (protocol) {
+				protocol.Pack(buffer, p);
+			}
 			return buffer;
 		}
 

@@ -82,6 +82,21 @@ namespace GameServer
 			handlers["lobby/chat/new/get"] = (req, rep) => rep["record"] = Page(state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id") && (ulong)Json.Long(r, "microtime") > Json.ULong(req, "base_record_microtime")).ToList(), req);
 			handlers["lobby/chat/old/get"] = (req, rep) => rep["record"] = Page(state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id") && (ulong)Json.Long(r, "microtime") < Json.ULong(req, "base_record_microtime")).ToList(), req);
 			handlers["lobby/chat/add"] = (req, rep) => state.LobbyChat.Add(ChatRecord(state, "lobby_id", Json.Str(req, "lobby_id"), Json.Str(req, "comment")));
+			// The union's other players invited to a lobby come in, greet it in its chat and get ready.
+			handlers["lobby/union/invite"] = (req, rep) => {
+				long union = Json.Long(state.Player["player"], "union_id");
+				foreach (JsonData p in state.Others.Where(p => union != 0 && Json.Long(p["player"], "union_id") == union)) {
+					ulong id = Json.ULong(p["player"], "player_id");
+					RtsCommands.Guest(state, Json.ULong(req, "lobby_id"), id, 2);
+					JsonData record = ChatRecord(state, "lobby_id", Json.Str(req, "lobby_id"), Greeting);
+					record["player_id"] = (long)id;
+					record["player_league_id"] = Json.Long(p["player"], "personal_league_id");
+					record["name"] = Json.Str(p["player"], "player_name");
+					state.LobbyChat.Add(record);
+					RtsCommands.Guest(state, Json.ULong(req, "lobby_id"), id, 5);
+				}
+			};
+			handlers["lobby/player/get"] = (req, rep) => rep["player"] = RtsCommands.LobbyPlayer(state, Json.ULong(req, "target_player_id"));
 			handlers["lobby/chat/range/get"] = (req, rep) => {
 				List<JsonData> records = state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id")).ToList();
 				rep["lobby_id"] = Json.Str(req, "lobby_id");
@@ -171,6 +186,7 @@ namespace GameServer
 			return page;
 		}
 
+		const string Greeting = "Hi, ready when you are";
 		// Union.Member.Role
 		const int Leader = 2, Member = 0;
 		// Data.ChatData.Type

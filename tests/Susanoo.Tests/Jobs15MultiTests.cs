@@ -19,11 +19,38 @@ namespace Susanoo.Tests
             return chat == null || chat._dataList == null ? new string[0] : chat._dataList.Select(d => d.text).ToArray();
         }
 
-        [Fact]
-        public void CoopBattleOfTheAbyssGateIsPlayedFromItsLobbyToTheResultChatAndHome()
+        /// <summary>The rival's union (3001) joined or left from his row of the ranking.</summary>
+        static void RivalsUnion(Game game, bool join)
         {
-            Game game = Game.AtHome();
-            long fighters = Battles.Soldiers(game, 500000);
+            game.Fire("ui", "SHOW_WINDOW_RANKING");
+            game.Until(() => ViewEngine.GetInstance().IsInteractionBlockedBy("Ranking"), 30);
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            Battles.Send(game, "ranking", "SHOW_UNION_RankingEvent", 3001UL);
+            if (join) {
+                game.Tap("unionJoinDetail", "btnJoin");
+            } else {
+                game.Tap("myUnion", "btnExit");
+                game.Fire("PopupWindow", "OkPress");
+                game.Fire("PopupWindow", "Done");
+            }
+            game.Until(() => AnimalMain.Instance.UserData.PlayerHasJoinedUnion() == join, 300);
+            foreach (string window in new[] { "windowBase2", "windowBase" }) {
+                if (LwfHost.Shown(window)) {
+                    game.Fire(window, window == "windowBase" ? "CLOSE_WINDOWBASE" : "CLOSE_WindowBase2Event");
+                    game.Until(() => !LwfHost.Shown(window), 300);
+                }
+            }
+        }
+
+        /// <summary>A text field of the screen's movies that reads the value.</summary>
+        static bool Shows(string lwf, string text, string value)
+        {
+            return LwfHost.Find(lwf).Movies().Any(m => m.GetText(text) == value);
+        }
+
+        /// <summary>The multi stage of the first area, from the home screen.</summary>
+        static void OpenAbyssGate(Game game)
+        {
             game.Fire("ui", "SHOW_WINDOW_BATTLE");
             game.Press("battleMap", "_root.mapView.targetMap.map1.point2.btn");
             game.Fire("battleMap", "onHideAreaPoint");
@@ -33,6 +60,44 @@ namespace Susanoo.Tests
             if (LwfHost.Shown("tutorial.GamePlay_Tips_4")) {
                 game.Tap("tutorial.GamePlay_Tips_4", "btnOKTutorial");
             }
+        }
+
+        // The player's private lobby: his union invited, the rival comes in, greets and is ready; the player's ready starts their battle.
+        [Fact]
+        public void PrivateLobbyHoldsTheInvitedUnionMemberAndBothGoToBattle()
+        {
+            Game game = Game.AtHome();
+            RivalsUnion(game, true);
+            OpenAbyssGate(game);
+            game.Tap("lobbySelectDialog", "btnPrivateLobbySelect");
+            game.Until(() => LwfHost.Buttons("lobby").Contains("_root.target.lobby.stageInfo.btnReadyLobby.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            Assert.Equal(2, (int)game.Host.Server.State.Lobbies.Values.Single()["type"]);
+            game.Tap("lobby", "btnInviteUnionLobby");
+            string name;
+            bool mine;
+            game.Until(() => AnimalMain.Instance.UserData.TryGetPlayerNameAndCheckMyself(2002, out name, out mine) && name == "Rival", 300);
+            game.Until(() => Shows("lobby", "txtName", "Rival") && Shows("lobby", "txtMessage", "Hi, ready when you are"), 600);
+            int mark = game.LogMark();
+            game.Tap("lobby", "btnReadyLobby");
+            Battles.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle") && LwfHost.Shown("battleCharaSelector"), 3000);
+            Assert.Empty(game.Host.Server.State.Lobbies);
+            foreach (string tip in LwfHost.Names().Where(n => n.StartsWith("tutorial.") && LwfHost.Shown(n)).ToList()) {
+                game.Tap(tip, "btnCloseTutorial");
+            }
+            // With no unit put, the surrender ends the battle without a result.
+            game.Tap("battleAfter", "btnSurrenderBattle");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            Battles.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateDone") && Battles.AtHome(), 900);
+            RivalsUnion(game, false);
+        }
+
+        [Fact]
+        public void CoopBattleOfTheAbyssGateIsPlayedFromItsLobbyToTheResultChatAndHome()
+        {
+            Game game = Game.AtHome();
+            long fighters = Battles.Soldiers(game, 500000);
+            OpenAbyssGate(game);
             game.Tap("lobbySelectDialog", "btnPublicLobbySelect");
             game.Until(() => LwfHost.Buttons("lobby").Contains("_root.target.lobby.stageInfo.btnReadyLobby.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             string lobbyId = game.Host.Server.State.Lobbies.Keys.Single().ToString();
