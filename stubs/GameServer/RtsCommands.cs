@@ -298,8 +298,9 @@ namespace GameServer
 
 		/// <summary>
 		/// Lobby codes: 1 create private, 2 join private, 7 search-join public, 3 leave, 5 ready,
-		/// 6 unready. Every answer carries the lobby, its other players get it pushed as 1/4; once
-		/// all its players are ready every player gets its status (1/4) and the battle set-up (1004/4).
+		/// 6 unready; a lobby keeps the type its request sent (1 public, 2 private). Every answer
+		/// carries the lobby, its other players get it pushed as 1/4; once all its players are
+		/// ready every player gets its status (1/4) and the battle set-up (1004/4).
 		/// </summary>
 		static JsonData Lobby(GameState state, uint code, ulong playerId, JsonData request, Action<ushort, uint, JsonData> push)
 		{
@@ -317,7 +318,7 @@ namespace GameServer
 				ulong id = state.NextId++;
 				lobby["id"] = (long)id;
 				lobby["field_id"] = Json.Long(request, "field_id");
-				lobby["type"] = code == 1 ? 2 : 1;
+				lobby["type"] = (int)Json.Long(request, "type");
 				lobby["players"] = Json.Array();
 				state.Lobbies[id] = lobby;
 				Join(lobby, playerId);

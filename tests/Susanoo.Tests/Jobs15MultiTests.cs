@@ -81,6 +81,8 @@ namespace Susanoo.Tests
             game.Tap("lobby", "btnReadyLobby");
             Battles.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle") && LwfHost.Shown("battleCharaSelector"), 3000);
             Assert.Empty(game.Host.Server.State.Lobbies);
+            // The battle chat lists the fellow attacker.
+            Assert.True(Shows("battleChat", "txtName", "Rival"));
             foreach (string tip in LwfHost.Names().Where(n => n.StartsWith("tutorial.") && LwfHost.Shown(n)).ToList()) {
                 game.Tap(tip, "btnCloseTutorial");
             }
