@@ -103,8 +103,33 @@ namespace GameServer
 				record["reinforcement"] = reinforcement;
 				state.UnionChat.Add(record);
 			};
+			// A donation: the units are reserved under a serial, then sent: they leave the player's
+			// soldiers for the target's union units and its newest request's received count.
+			var reserved = new Dictionary<long, JsonData>();
+			var donated = new Dictionary<long, long>();
+			handlers["union/soldier/donate/reserve"] = (req, rep) => {
+				rep["serial"] = (long)state.NextId++;
+				reserved[Json.Long(rep, "serial")] = Json.Get(req, "union_units");
+			};
+			handlers["union/soldier/donate/send"] = (req, rep) => {
+				JsonData units;
+				long target = Json.Long(req, "target_player_id");
+				if (reserved.TryGetValue(Json.Long(req, "serial"), out units) && reserved.Remove(Json.Long(req, "serial"))) {
+					JsonData request = state.UnionChat.LastOrDefault(r => Json.Long(r, "player_id") == target && Json.Get(r, "reinforcement") != null);
+					for (int i = 0; i < units.Count; i++) {
+						long id = Json.Long(units[i], "master_field_object_id"), quantity = Json.Long(units[i], "quantity");
+						Move(state.Player["player"]["player_unit"], id, Json.Long(units[i], "soldier_level"), -quantity);
+						Move(state.FindPlayer((ulong)target)["player"]["union_unit"], id, Json.Long(units[i], "soldier_level"), quantity);
+						if (request != null) {
+							request["reinforcement"]["received_count"] = Json.Long(request["reinforcement"], "received_count") + quantity;
+						}
+						donated[target] = (donated.ContainsKey(target) ? donated[target] : 0) + quantity;
+					}
+				}
+				rep["donations"] = Donations(donated);
+			};
 			// The union's chat: a page newest first, or the records after (new) or before (old) the given one.
-			handlers["union/chat/range/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep), req);
+			handlers["union/chat/range/get"] = (req, rep) => { rep["record"] = Page(UnionChat(state, rep), req); rep["donations"] = Donations(donated); };
 			handlers["union/chat/new/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep).Where(r => Json.Long(r, "microtime") > Json.Long(req, "base_record_microtime")).ToList(), req);
 			handlers["union/chat/old/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep).Where(r => Json.Long(r, "microtime") < Json.Long(req, "base_record_microtime")).ToList(), req);
 		}
@@ -117,6 +142,35 @@ namespace GameServer
 			reply["union_id"] = union;
 			reply["total_record_count"] = records.Count;
 			return records;
+		}
+
+		/// <summary>What the player gave each target, as the client reads it.</summary>
+		static JsonData Donations(Dictionary<long, long> donated)
+		{
+			JsonData donations = Json.Array();
+			foreach (KeyValuePair<long, long> d in donated) {
+				JsonData donation = Json.Object();
+				donation["target_player_id"] = d.Key;
+				donation["quantity"] = d.Value;
+				donations.Add(donation);
+			}
+			return donations;
+		}
+
+		/// <summary>Adds quantity (or takes it away) to the units row of that soldier, a new row if none.</summary>
+		static void Move(JsonData units, long soldier, long level, long quantity)
+		{
+			for (int i = 0; i < units.Count; i++) {
+				if (Json.Long(units[i], "master_field_object_id") == soldier) {
+					units[i]["quantity"] = Json.Long(units[i], "quantity") + quantity;
+					return;
+				}
+			}
+			JsonData unit = Json.Object();
+			unit["master_field_object_id"] = soldier;
+			unit["field_object_level"] = level;
+			unit["quantity"] = quantity;
+			units.Add(unit);
 		}
 
 		/// <summary>The soldier capacity of the player's union flag (master_field_resource_level type 2).</summary>

@@ -87,7 +87,7 @@ typedef void (*StringCallback)(const char *);
 typedef void (*UIntCallback)(uint32_t);
 typedef void (*KeyValueCallback)(int32_t, const char *);
 
-/* target: the object an alchemist house works on (-1 none); lord: the lord standing on a lord square (-1 none). */
+/* target: the object an alchemist house works on (-1 none); lord: the lord standing on a lord square (-1 none); buildingSoldier: 1 + the gate a soldier stands at (0 none). */
 typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; int size, type; int target, lord; uint64_t targetLayout; ResourceStatus resources; } Slot;
 typedef struct { uint32_t id; int size, type; } MasterRow;
 /* A union unit an offense player brings (battle JSON players.offense[].union_unit), until it is released. */
@@ -774,16 +774,15 @@ int SU_UnsetLord(int lordSquareId)
 int SU_AddBuildingSoldier(uint32_t fieldObjectId, int level, Vector3 *position, int gateId)
 {
     int id = add(0, TEAM_DEFENSE, fieldObjectId, level, *position, ST_IDLE, 0);
-    (void)gateId;
-    if (id >= 0) sSlots[id].buildingSoldier = 1;
+    if (id >= 0) sSlots[id].buildingSoldier = gateId + 1;
     return id;
 }
 
-/* Sends away the newest soldier of that kind standing in the base. */
+/* Sends away the newest soldier of that kind standing in the base; returns its gate. */
 int SU_SendBuildingSoldier(uint32_t fieldObjectId)
 {
     int i;
     for (i = sSlotCount - 1; i >= 0; i--)
-        if (sSlots[i].used && sSlots[i].buildingSoldier && sSlots[i].o.fieldObjectId == fieldObjectId) return SU_RemoveObject(i);
+        if (sSlots[i].used && sSlots[i].buildingSoldier && sSlots[i].o.fieldObjectId == fieldObjectId) return SU_RemoveObject(i) < 0 ? -1 : sSlots[i].buildingSoldier - 1;
     return -1;
 }

@@ -293,6 +293,87 @@ namespace Susanoo.Tests
         public void RivalsUnionIsJoinedChattedInAndLeft()
         {
             Game game = AtHome();
+            JoinRivalsUnion(game);
+            Send(game, "unionChatWindow", "SUBMIT_TXT_UnionChatEvent", "Hello");
+            game.Until(() => game.Host.Server.State.UnionChat.Any(r => (string)r["comment"] == "Hello" && (long)r["union_id"] == 3001), 300);
+            // Opened, the window reads the union's chat: the comment comes back as the newest record.
+            game.Tap("unionChatWindow", "btnOpen");
+            game.Until(() => Chats().Count > 0, 300);
+            Assert.Equal("Hello", Chats()[0].comment);
+            game.Tap("unionChatWindow", "btnClose");
+            LeaveRivalsUnion(game);
+        }
+
+        // The rival asks its union for soldiers; in the union chat the player gives a fighter from the gate through the dialog.
+        [Fact]
+        public void MembersSoldierRequestIsAnsweredWithAFighterFromTheGate()
+        {
+            Game game = AtHome();
+            var state = game.Host.Server.State;
+            JoinRivalsUnion(game);
+            var request = LitJson.JsonMapper.ToObject("{\"union_id\": 3001, \"type\": 2, \"player_id\": 2002, \"player_league_id\": 1, \"name\": \"Rival\", \"comment\": \"Help\", \"reinforcement\": {\"serial\": 9300, \"require_count\": 5, \"received_count\": 0}}");
+            request["microtime"] = (DateTime.UtcNow - new DateTime(1970, 1, 1)).Ticks / 10;
+            request["ctime"] = GameServer.GameState.Now;
+            lock (state.Lock) {
+                state.UnionChat.Add(request);
+            }
+            long fighters = Jobs14To18Tests.Soldiers(game, 500000);
+            int room = Gate().AvailableValue;
+            game.Tap("unionChatWindow", "btnOpen");
+            game.Until(() => Chats().Any(c => c.reinforcement != null), 300);
+            Send(game, "unionChatWindow", "SHOW_DIALOG_UnionChatEvent", request["microtime"] + "/2002");
+            TouchDialogUnit(game, 0);
+            game.Tap("unionChatDialog", "btnSubmit");
+            game.Until(() => Data.donations.ContainsKey(2002) && Fighters() == fighters - 1, 300);
+            // The fighter left the gate; the server has it with the rival, off the player's soldiers, counted in the request.
+            Assert.Equal(room + 1, Gate().AvailableValue);
+            Assert.Equal(1u, Data.donations[2002]);
+            Assert.Equal(fighters - 1, Jobs14To18Tests.Soldiers(game, 500000));
+            var given = state.Others[0]["player"]["union_unit"];
+            Assert.Equal(new long[] { 1, 500000, 1 }, new long[] { given.Count, (long)given[0]["master_field_object_id"], (long)given[0]["quantity"] });
+            Assert.Equal(1, (long)request["reinforcement"]["received_count"]);
+            game.Tap("unionChatDialog", "btnOk");
+            game.Until(() => !LwfHost.Shown("unionChatDialog"), 300);
+            game.Tap("unionChatWindow", "btnClose");
+            given.Clear();
+            LeaveRivalsUnion(game);
+        }
+
+        static List<UserDataData.ChatData> Chats()
+        {
+            object engine = Field(Field(Field(Field(AnimalMain.Instance, "mMain"), "game"), "mBuilding"), "_unionChatEngine");
+            return (List<UserDataData.ChatData>)Field(engine, "_chats");
+        }
+
+        static long Fighters()
+        {
+            return Data.GetGateUnitsInfo().Where(u => u.getMasterFieldObjectId() == 500000).Sum(u => (long)u.getNum());
+        }
+
+        static Map.Gate Gate()
+        {
+            return ((Map)Field(Data, "map")).GetGateList().Single();
+        }
+
+        // A tap on a soldier of the donation dialog, at the point its hit test reads (the unit's middle in the scroll area, scaled to the screen).
+        static void TouchDialogUnit(Game game, int index)
+        {
+            game.Until(() => LwfHost.Buttons("unionChatDialog").Any() && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            object dialog = ViewEngine.GetInstance().GetUIController<object>("unionChatDialog");
+            object unit = ((System.Collections.IList)Field(dialog, "_unitArr"))[index];
+            object size = unit.GetType().GetMethod("getBtnSize").Invoke(unit, null);
+            Func<string, float> at = m => Convert.ToSingle(size.GetType().GetMethod(m).Invoke(size, null));
+            dialog.GetType().GetMethod("initTouchScale").Invoke(dialog, null);
+            LWF.Movie target = (LWF.Movie)Field(dialog, "_targetUnit");
+            LWF.Point origin = ((LWF.Movie)Field(dialog, "_scrollMaskSet")).LocalToGlobal(new LWF.Point(0, 0));
+            LWF.LWF lwf = ((LWF.Movie)Field(dialog, "mc")).lwf;
+            lwf.pointX = ((at("getMinX") + at("getMaxX")) / 2 + target.x) * (float)Field(dialog, "scaleToPointX") + origin.x;
+            lwf.pointY = ((at("getMinY") + at("getMaxY")) / 2 + target.y) * (float)Field(dialog, "scaleToPointY") + origin.y;
+            game.Press("unionChatDialog", "_root.btnSwipe");
+        }
+
+        static void JoinRivalsUnion(Game game)
+        {
             var player = game.Host.Server.State.Player["player"];
             OpenRanking(game);
             Send(game, "ranking", "SHOW_UNION_RankingEvent", 3001UL);
@@ -302,15 +383,11 @@ namespace Susanoo.Tests
                 game.Fire("windowBase2", "CLOSE_WindowBase2Event");
             }
             CloseWindow(game);
-            Send(game, "unionChatWindow", "SUBMIT_TXT_UnionChatEvent", "Hello");
-            game.Until(() => game.Host.Server.State.UnionChat.Any(r => (string)r["comment"] == "Hello" && (long)r["union_id"] == 3001), 300);
-            // Opened, the window reads the union's chat: the comment comes back as the newest record.
-            game.Tap("unionChatWindow", "btnOpen");
-            object engine = Field(Field(Field(Field(AnimalMain.Instance, "mMain"), "game"), "mBuilding"), "_unionChatEngine");
-            game.Until(() => ((System.Collections.IList)Field(engine, "_chats")).Count > 0, 300);
-            object newest = ((System.Collections.IList)Field(engine, "_chats"))[0];
-            Assert.Equal("Hello", newest.GetType().GetProperty("comment").GetValue(newest, null));
-            game.Tap("unionChatWindow", "btnClose");
+        }
+
+        static void LeaveRivalsUnion(Game game)
+        {
+            var player = game.Host.Server.State.Player["player"];
             OpenRanking(game);
             Send(game, "ranking", "SHOW_UNION_RankingEvent", 3001UL);
             game.Tap("myUnion", "btnExit");
