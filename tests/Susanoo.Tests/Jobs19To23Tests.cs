@@ -339,10 +339,14 @@ namespace Susanoo.Tests
             LeaveRivalsUnion(game);
         }
 
+        static object ChatEngine()
+        {
+            return Field(Field(Field(Field(AnimalMain.Instance, "mMain"), "game"), "mBuilding"), "_unionChatEngine");
+        }
+
         static List<UserDataData.ChatData> Chats()
         {
-            object engine = Field(Field(Field(Field(AnimalMain.Instance, "mMain"), "game"), "mBuilding"), "_unionChatEngine");
-            return (List<UserDataData.ChatData>)Field(engine, "_chats");
+            return (List<UserDataData.ChatData>)Field(ChatEngine(), "_chats");
         }
 
         static long Fighters()
@@ -383,6 +387,8 @@ namespace Susanoo.Tests
                 game.Fire("windowBase2", "CLOSE_WindowBase2Event");
             }
             CloseWindow(game);
+            // The chat window shows the union (it looks every 1.5 s).
+            game.Until(() => Field(ChatEngine(), "_info") != null, 300);
         }
 
         static void LeaveRivalsUnion(Game game)
