@@ -1,4 +1,6 @@
-/* Stand-in for libSusanooPlugin.so (the game's native base/battle engine, S/SusanooPlugin.cs): holds the objects it is given and reports them; computes no battle. */
+/* Stand-in for libSusanooPlugin.so (the game's native base/battle engine, S/SusanooPlugin.cs): holds the objects it is given and reports them;
+   its battle is plain: each offense unit knocks down the nearest standing defense building every KNOCK_FRAMES, a placed lord's skill
+   charges in CHARGE_FRAMES and, used once, knocks one down too; the destruction rate is the share knocked down. */
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -13,8 +15,22 @@
 #define TEAM_OFFENSE 1
 #define TEAM_DEFENSE 2
 #define MAX_UNION_UNITS 64
+#define KNOCK_FRAMES 60
+#define CHARGE_FRAMES 90
+#define SKILL_PHASE_FRAMES 30 /* prologue, action and epilogue each */
+/* SusanooPlugin.Animation */
+#define AN_IDLE 0
+#define AN_DEAD 1
+#define AN_SKILL_PROLOGUE 10
+/* SusanooPlugin.Status.State */
+#define BS_DESTROYED_ALL 3
+/* SusanooPlugin.LordStatus */
+#define LS_HEALTHY 0
+#define LS_NOT_INITIALIZED 3
 /* SusanooPlugin.State */
 #define ST_IDLE 0
+#define ST_DEAD 1
+#define ST_SKILL_PROLOGUE 7
 #define ST_SELECTED 15
 #define ST_FLOATING_CAN_PLACE 16
 #define ST_FLOATING_CANNOT_PLACE 17
@@ -35,6 +51,10 @@
 #define VS_CURSOR_WITH_BUTTON 3
 /* MasterFieldObject.ObjectType values the grid cares about */
 #define OT_FENCE 1
+#define OT_GENERAL 2
+#define OT_RESOURCE 3
+#define OT_ARTILLERY 4
+#define OT_GENERAL_RESOURCE 13
 #define OT_SOLDIER 6
 #define OT_LORD 7
 #define OT_NATURE 8
@@ -87,8 +107,9 @@ typedef void (*StringCallback)(const char *);
 typedef void (*UIntCallback)(uint32_t);
 typedef void (*KeyValueCallback)(int32_t, const char *);
 
-/* target: the object an alchemist house works on (-1 none); lord: the lord standing on a lord square (-1 none). */
-typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; int size, type; int target, lord; uint64_t targetLayout; ResourceStatus resources; } Slot;
+/* target: the object an alchemist house works on (-1 none); lord: the lord standing on a lord square (-1 none);
+   born: the frame it was added; skillFrame: the frame its lord skill went (-1 not yet). */
+typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; int size, type; int target, lord; uint64_t targetLayout; ResourceStatus resources; int born, skillFrame; } Slot;
 typedef struct { uint32_t id; int size, type; } MasterRow;
 /* A union unit an offense player brings (battle JSON players.offense[].union_unit), until it is released. */
 typedef struct { uint64_t playerId; uint32_t fieldObjectId; int level, quantity; } UnionUnit;
@@ -324,9 +345,74 @@ static int add(uint64_t playerId, int team, uint32_t fieldObjectId, int level, V
     s->o.fieldLayoutId = layoutId;
     s->target = -1;
     s->lord = -1;
+    s->born = sFrame;
+    s->skillFrame = -1;
     classify(s);
     put(sSlotCount);
     return sSlotCount++;
+}
+
+/* ---- the plain battle ---- */
+
+static int side(const Slot *s)
+{
+    return s->o.team & 0xff;
+}
+
+/* A defense building: what the destruction rate counts (fences, traps, nature and units do not). */
+static int is_building(const Slot *s)
+{
+    return s->used && side(s) == TEAM_DEFENSE && !floating(s)
+        && (s->type == OT_GENERAL || s->type == OT_RESOURCE || s->type == OT_ARTILLERY || s->type == OT_GENERAL_RESOURCE);
+}
+
+/* Knocks down the standing building nearest to slot i: hp 0, dead, its materia and orb taken. */
+static void knock_down_nearest(int i)
+{
+    int j, best = -1;
+    float bestDistance = 0;
+    for (j = 0; j < sSlotCount; j++) {
+        float dx = sSlots[j].o.position.x - sSlots[i].o.position.x, dy = sSlots[j].o.position.y - sSlots[i].o.position.y;
+        if (!is_building(&sSlots[j]) || sSlots[j].o.state == ST_DEAD) continue;
+        if (best < 0 || dx * dx + dy * dy < bestDistance) {
+            best = j;
+            bestDistance = dx * dx + dy * dy;
+        }
+    }
+    if (best < 0) return;
+    sSlots[best].o.hp = 0;
+    sSlots[best].o.state = ST_DEAD;
+    sSlots[best].o.animation = AN_DEAD;
+    memset(&sSlots[best].resources, 0, sizeof(ResourceStatus));
+    sSlots[i].o.targetId = best;
+    sSlots[i].o.target = sSlots[best].o.position;
+}
+
+/* One frame: every offense unit knocks down a building each KNOCK_FRAMES of its life; a lord's skill goes through
+   prologue, action and epilogue (its action knocks one down), then the lord idles. */
+static void battle_step(void)
+{
+    int i;
+    for (i = 0; i < sSlotCount; i++) {
+        Slot *s = &sSlots[i];
+        int age = sFrame - s->born, skillAge = sFrame - s->skillFrame;
+        if (!s->used || side(s) != TEAM_OFFENSE || !is_unit(s)) continue;
+        if (age > 0 && age % KNOCK_FRAMES == 0) knock_down_nearest(i);
+        if (s->skillFrame < 0) continue;
+        if (skillAge == SKILL_PHASE_FRAMES) knock_down_nearest(i);
+        s->o.state = skillAge < 3 * SKILL_PHASE_FRAMES ? ST_SKILL_PROLOGUE + skillAge / SKILL_PHASE_FRAMES : ST_IDLE;
+        s->o.animation = skillAge < 3 * SKILL_PHASE_FRAMES ? AN_SKILL_PROLOGUE + skillAge / SKILL_PHASE_FRAMES : AN_IDLE;
+    }
+}
+
+/* The newest lord of that kind the player put in the battle, -1 when none. */
+static int lord_of(uint64_t playerId, uint32_t fieldObjectId)
+{
+    int i;
+    for (i = sSlotCount - 1; i >= 0; i--)
+        if (sSlots[i].used && side(&sSlots[i]) == TEAM_OFFENSE && sSlots[i].type == OT_LORD
+            && sSlots[i].playerId == playerId && sSlots[i].o.fieldObjectId == fieldObjectId) return i;
+    return -1;
 }
 
 /* Map.MapObject.State (JSON "state") to SusanooPlugin.State. */
@@ -461,23 +547,35 @@ void SU_Update(void)
 {
     int i;
     sFrame++;
+    battle_step();
     for (i = 0; i < sSlotCount; i++) put(i);
     for (i = 0; sProjectiles && i < sProjectileSize; i++) sProjectiles[i].id = -1;
 }
 
 void SU_GetStatus(Status *status)
 {
-    int i;
+    int i, buildings = 0, down = 0;
     memset(status, 0, sizeof(*status));
     status->frame = sFrame;
     status->numObjects = sSlotCount;
     for (i = 0; i < sSlotCount; i++) {
         if (!sSlots[i].used) continue;
         if (occupies(&sSlots[i])) status->numStaticObjects++;
+        if (is_building(&sSlots[i])) {
+            buildings++;
+            down += sSlots[i].o.state == ST_DEAD;
+        }
+        if (side(&sSlots[i]) == TEAM_DEFENSE) {
+            status->numMaterias += sSlots[i].resources.materia;
+            status->numOrbs += sSlots[i].resources.orb;
+        }
+        if (side(&sSlots[i]) == TEAM_OFFENSE && is_unit(&sSlots[i])) status->numOffenseUnitsCommitted++;
         if (!is_house(&sSlots[i])) continue;
         status->numAlchemists++;
         if (sSlots[i].target < 0) status->numIdleAlchemists++;
     }
+    status->destructionRate = buildings > 0 ? down * 100 / buildings : 0;
+    if (buildings > 0 && down == buildings) status->state = BS_DESTROYED_ALL;
 }
 
 int SU_AddObject(uint64_t playerId, int team, uint32_t fieldObjectId, int level, Vector3 *position)
@@ -615,7 +713,7 @@ int SU_FindClosestAvailablePosition(int size, Vector3 *position)
     return 0;
 }
 
-/* The materia and orb the object was given in the map JSON (no battle takes any). */
+/* The materia and orb the object was given in the map JSON (none once it is knocked down). */
 int SU_GetResourceStatus(int id, ResourceStatus *status)
 {
     Slot *s = slot(id);
@@ -641,7 +739,7 @@ int SU_SetStockUnitBuffer(uint64_t playerId, int bufferSize, StockUnit *buffer)
     return 0;
 }
 
-/* ---- battle, skills and decorations: this stand-in runs no battle, so there is nothing to report ---- */
+/* ---- battle, skills and decorations: what the plain battle does not model reports nothing ---- */
 
 void SU_QuitBattle(void) {}
 
@@ -681,21 +779,42 @@ int SU_ReleaseUnionUnits(uint64_t playerId, Vector3 *position)
     return 0;
 }
 
-int SU_ActivateLordSkill2(uint64_t playerId, uint32_t fieldObjectId) { (void)playerId; (void)fieldObjectId; return -1; }
-
-int SU_GetLordCharge(uint64_t playerId, uint32_t fieldObjectId, int level, int *charge, int *used)
+/* The player's lord uses its skill once, when charged: 0, else -1. */
+int SU_ActivateLordSkill2(uint64_t playerId, uint32_t fieldObjectId)
 {
-    (void)playerId; (void)fieldObjectId; (void)level;
-    *charge = 0;
-    *used = 0;
-    return 3; /* LordStatus.NotInitialized */
+    int i = lord_of(playerId, fieldObjectId);
+    if (i < 0 || sSlots[i].skillFrame >= 0 || sFrame - sSlots[i].born < CHARGE_FRAMES) return -1;
+    sSlots[i].skillFrame = sFrame;
+    sSlots[i].o.state = ST_SKILL_PROLOGUE;
+    sSlots[i].o.animation = AN_SKILL_PROLOGUE;
+    put(i);
+    return 0;
 }
 
+/* charge 0-100 from the frames since the lord was put; used 1 once its skill went. Not put yet: NotInitialized. */
+int SU_GetLordCharge(uint64_t playerId, uint32_t fieldObjectId, int level, int *charge, int *used)
+{
+    int i = lord_of(playerId, fieldObjectId), age;
+    (void)level;
+    *charge = 0;
+    *used = 0;
+    if (i < 0) return LS_NOT_INITIALIZED;
+    age = sFrame - sSlots[i].born;
+    *charge = age >= CHARGE_FRAMES ? 100 : age * 100 / CHARGE_FRAMES;
+    *used = sSlots[i].skillFrame >= 0;
+    return LS_HEALTHY;
+}
+
+/* A lord's skill: active during its three phases, around the lord; -1 for what is no lord. */
 int SU_GetActiveSkillStatus(int id, ActiveSkillStatus *status)
 {
-    (void)id;
+    Slot *s = slot(id);
     memset(status, 0, sizeof(*status));
-    return -1;
+    if (!s || s->type != OT_LORD) return -1;
+    status->active = s->skillFrame >= 0 && sFrame - s->skillFrame < 3 * SKILL_PHASE_FRAMES;
+    status->radius = 3;
+    status->position = s->o.position;
+    return 0;
 }
 
 int SU_GetPassiveSkillRadius(int id, float *radius) { (void)id; *radius = 0; return -1; }
