@@ -496,6 +496,7 @@ int SU_Init(const char *json, int bufferSize, MapObject *buffer, uint64_t player
     list = member(map, "objects");
     if (!list) list = member(map, "static_field_object");
     for (o = element(list, 1); o; o = element(o, 0)) {
+        const char *u;
         int id;
         Vector3 pos;
         pos.x = (float)num(o, "x", 0);
@@ -505,6 +506,13 @@ int SU_Init(const char *json, int bufferSize, MapObject *buffer, uint64_t player
                  (int)num(o, "field_object_level", 1), pos, engine_state(num(o, "state", 0)),
                  (uint64_t)num(o, "field_layout_id", 0));
         if (id < 0) break;
+        /* A battle map names the units kept in an object ("unit": the lord on a lord square); they stand on it. */
+        for (u = element(member(o, "unit"), 1); u; u = element(u, 0)) {
+            int n, lord = -1;
+            for (n = (int)num(u, "quantity", 1); n > 0 && sSlotCount < MAX_SLOTS; n--)
+                lord = add(playerId, TEAM_DEFENSE, (uint32_t)num(u, "master_field_object_id", 0), (int)num(u, "field_object_level", 1), pos, ST_IDLE, 0);
+            if (lord >= 0) sSlots[id].lord = lord;
+        }
         sSlots[id].targetLayout = is_house(&sSlots[id]) ? (uint64_t)num(o, "target_field_layout_id", 0) : 0;
         sSlots[id].resources.materia = (int32_t)num(o, "materia", 0);
         sSlots[id].resources.orb = (int32_t)num(o, "orb", 0);
