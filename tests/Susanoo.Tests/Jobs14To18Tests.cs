@@ -189,6 +189,45 @@ namespace Susanoo.Tests
             }
         }
 
+        static bool MovieShown(string lwf, string instance)
+        {
+            return LwfHost.Find(lwf).Movies().Any(m => m.name == instance && m.IsShown);
+        }
+
+        /// <summary>
+        /// The lord and a fighter are put; the lord's charged skill shows its cut-in and is used up; the two knock the
+        /// stage's buildings down: the battle ends at 100 % with three stars, the fighter is spent.
+        /// </summary>
+        [Fact]
+        public void NpcBattleWithTheLordsSkillIsWonWithThreeStars()
+        {
+            Game game = Game.AtHome();
+            long fighters = Soldiers(game, 500000);
+            EnterFirstStage(game);
+            int mark = game.LogMark();
+            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle"), 300);
+            SelectUnit(game, 0);
+            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            SelectUnit(game, FighterButton(game));
+            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Until(() => MovieShown("battleCharaSelector", "btnSkill"), 600);
+            SelectUnit(game, 0);
+            game.Until(() => LwfHost.Shown("battleCutIn.lord"), 300);
+            game.Fire("battleCutIn.lord", "EndCutIn");
+            game.Frames(2);
+            Assert.False(LwfHost.Shown("battleCutIn.lord"));
+            game.Until(() => MovieShown("battleCharaSelector", "skillEnd"), 120);
+            Until(game, () => LwfHost.Shown("battleResultMain"), 1500);
+            Assert.Contains("win", LwfHost.Labels("battleResultMain").Select(l => l.Value));
+            Assert.Equal(4, LwfHost.Find("battleResultMain").Movies().First(m => m.name == "damageImage").currentFrame);
+            game.Tap("battleResultMain", "btnBackHomeBattleResult");
+            Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
+            Assert.Equal(fighters - 1, Soldiers(game, 500000));
+        }
+
         [Fact]
         public void ReplayOfTheOffenceLogPlaysAtFourfoldSpeedToItsResult()
         {
