@@ -289,6 +289,7 @@ namespace GameServer
 			}
 			JsonData union = Union(state, unionId);
 			JsonData role = Json.Get(Json.Get(union, "roles"), Json.ULong(player, "player_id").ToString());
+			// Union.Member.Role: 2 leader, 0 member.
 			union["role"] = role != null ? int.Parse(role.ToString()) : Json.Long(union, "leader_id") == Json.Long(player, "player_id") ? 2 : 0;
 			union["master_union_flag_id"] = Json.Long(union, "master_field_object_id");
 			union["last_master_union_league_id"] = Json.Long(union, "master_union_league_id");
