@@ -7,7 +7,7 @@ using Battles = Susanoo.Tests.Jobs14To18Tests;
 
 namespace Susanoo.Tests
 {
-    // Job 15 (multi) from job 19: the abyss gate's co-op battle, from its public lobby through the battle chat to the result chat and home.
+    // Jobs 19 and 15 (multi): the abyss gate's lobbies (public; private with an invited union member) and their co-op battles, chats and results, to home.
     [Collection("Play 45")]
     public class Jobs15MultiTests
     {
