@@ -64,6 +64,8 @@ namespace GameServer
 		public readonly List<JsonData> UnionChat = new List<JsonData>();
 		/// <summary>Lobby chat records, each with its lobby_id.</summary>
 		public readonly List<JsonData> LobbyChat = new List<JsonData>();
+		/// <summary>lobby/player/invite requests: the lobby_id, host, field and player_ids invited.</summary>
+		public readonly List<JsonData> LobbyInvites = new List<JsonData>();
 		/// <summary>Tests only: the maintenance message; while set, calls but master/maintenance answer status 2.</summary>
 		public string Maintenance { get; set; }
 		/// <summary>Tests only: meta/all leaves out www, as for a client version no longer accepted.</summary>

@@ -97,6 +97,11 @@ namespace GameServer
 				}
 			};
 			handlers["lobby/player/get"] = (req, rep) => rep["player"] = RtsCommands.LobbyPlayer(state, Json.ULong(req, "target_player_id"));
+			// The Facebook id the player links is kept in its data; the list gives the players linked to the asked ids.
+			handlers["player/profile/social/facebook/set"] = (req, rep) => state.Player["player"]["facebook_uid"] = (long)Json.ULong(req, "facebook_uid");
+			handlers["player/profile/social/facebook/list"] = handlers["lobby/player/list"] = (req, rep) => rep["friends"] = Friends(state, Json.Get(req, "facebook_uids"));
+			// Invited friends are kept by lobby; none is left out as not found.
+			handlers["lobby/player/invite"] = (req, rep) => state.LobbyInvites.Add(Json.Copy(req));
 			handlers["lobby/chat/range/get"] = (req, rep) => {
 				List<JsonData> records = state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id")).ToList();
 				rep["lobby_id"] = Json.Str(req, "lobby_id");
@@ -147,6 +152,36 @@ namespace GameServer
 			handlers["union/chat/range/get"] = (req, rep) => { rep["record"] = Page(UnionChat(state, rep), req); rep["donations"] = Donations(donated); };
 			handlers["union/chat/new/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep).Where(r => Json.Long(r, "microtime") > Json.Long(req, "base_record_microtime")).ToList(), req);
 			handlers["union/chat/old/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep).Where(r => Json.Long(r, "microtime") < Json.Long(req, "base_record_microtime")).ToList(), req);
+		}
+
+		/// <summary>The players whose facebook_uid is one of the ids, as the friend list reads them.</summary>
+		static JsonData Friends(GameState state, JsonData ids)
+		{
+			JsonData friends = Json.Array();
+			foreach (JsonData p in Players(state).Where(p => ids != null && Json.Get(p["player"], "facebook_uid") != null)) {
+				JsonData player = p["player"];
+				ulong facebookId = Json.ULong(player, "facebook_uid");
+				bool asked = false;
+				for (int i = 0; i < ids.Count; i++) {
+					asked |= (ulong)(long)ids[i] == facebookId;
+				}
+				if (!asked) {
+					continue;
+				}
+				JsonData friend = Json.Object();
+				ulong union = Json.ULong(player, "union_id");
+				friend["player_id"] = (long)Json.ULong(player, "player_id");
+				friend["facebook_uid"] = (long)facebookId;
+				friend["name"] = Json.Str(player, "player_name");
+				friend["union_id"] = (long)union;
+				friend["union_name"] = union == 0 ? "" : Json.Str(RtsCommands.Union(state, union), "union_name");
+				friend["master_field_object_id"] = union == 0 ? 0 : Json.Long(RtsCommands.Union(state, union), "master_field_object_id");
+				friend["trophy"] = Json.Long(player, "trophy");
+				friend["master_personal_league_id"] = Json.Long(player, "personal_league_id");
+				friend["enabled"] = true;
+				friends.Add(friend);
+			}
+			return friends;
 		}
 
 		/// <summary>The records of the player's union; the reply gets its union_id and total_record_count.</summary>
