@@ -80,7 +80,8 @@ public static class FB
 		}
 		else if (parts[0] == "me/friends")
 		{
-			JsonData friends = Data().ContainsKey("friends") ? Data()["friends"] : new JsonData();
+			JsonData data = Data();
+			JsonData friends = data.ContainsKey("friends") ? data["friends"] : new JsonData();
 			for (int i = 0; friends.IsArray && i < friends.Count; i++)
 			{
 				JsonData friend = new JsonData();
