@@ -48,6 +48,7 @@ namespace GameServer
 			handlers["player/mission/status"] = MissionStatus;
 			handlers["player/mission/get"] = MissionGet;
 			Field.Register(handlers, state);
+			World.Register(handlers, state);
 			Social.Register(handlers, state);
 			Notices.Register(handlers, state);
 		}

@@ -49,6 +49,9 @@ namespace GameServer
 				if (code == 2) {
 					SpendUnits(state.Player, request, playerId);
 				}
+				if (code == 3 || code == 4) {
+					EndBattle(state, group == 1001 ? "battle_npc" : "battle_pvp", code == 3 ? request : null);
+				}
 				if (code == 3) {
 					reply["code"] = 0;
 					reply["battle_id"] = (long)(state.NextId - 1);
@@ -134,7 +137,54 @@ namespace GameServer
 		{
 			ulong target = Json.ULong(request, "target_player_id");
 			JsonData defender = (target != 0 ? state.FindPlayer(target) : null) ?? (state.Others.Count > 0 ? state.Others[0] : state.Player);
+			JsonData battle = Json.Object();
+			battle["mode"] = mode;
+			battle["field"] = Json.Long(request, "master_world_field_id");
+			battle["defender"] = (long)Json.ULong(defender["player"], "player_id");
+			JsonData objects = defender["map"]["objects"];
+			foreach (string resource in new string[] { "materia", "orb" }) {
+				long sum = 0;
+				for (int i = 0; i < objects.Count; i++) {
+					sum += Json.Long(objects[i], resource);
+				}
+				battle[resource] = sum;
+			}
+			state.Battle = battle;
 			return BattleSetup(state, mode, state.Player, playerId, defender, Json.Long(request, "master_world_field_id"));
+		}
+
+		const int FinishedDestroyedAll = 3;
+
+		/// <summary>
+		/// The end (last_frame, state) or cancel (end null) of the solo battle begun. Only the end with all
+		/// buildings down tells what the battle took: all the materia and orb of the defender's map go to the
+		/// attacker; an NPC battle clears its stage, a PvP defender's buildings are left empty. Other ends
+		/// carry no result.
+		/// </summary>
+		static void EndBattle(GameState state, string mode, JsonData end)
+		{
+			JsonData battle = state.Battle;
+			if (battle == null || Json.Str(battle, "mode") != mode) {
+				return;
+			}
+			state.Battle = null;
+			if (end == null || Json.Long(end, "state") != FinishedDestroyedAll) {
+				return;
+			}
+			JsonData defender = state.FindPlayer(Json.ULong(battle, "defender"));
+			foreach (string resource in new string[] { "materia", "orb" }) {
+				state.Player["player"][resource] = Json.Long(state.Player["player"], resource) + Json.Long(battle, resource);
+				if (mode == "battle_pvp" && defender != null) {
+					defender["player"][resource] = Math.Max(0, Json.Long(defender["player"], resource) - Json.Long(battle, resource));
+					JsonData objects = defender["map"]["objects"];
+					for (int i = 0; i < objects.Count; i++) {
+						objects[i][resource] = 0;
+					}
+				}
+			}
+			if (mode == "battle_npc") {
+				World.Clear(state, Json.Long(battle, "field"), Json.Long(battle, "materia"), Json.Long(battle, "orb"));
+			}
 		}
 
 		/// <summary>The set-up of a battle of attacker against defender; "map" is the defender's map.</summary>

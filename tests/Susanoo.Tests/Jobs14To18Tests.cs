@@ -194,15 +194,43 @@ namespace Susanoo.Tests
             return LwfHost.Find(lwf).Movies().Any(m => m.name == instance && m.IsShown);
         }
 
+        /// <summary>The number a row of digit movies (num1, num10, ...: frame = digit + 1, leading zeros hidden) under that movie of the LWF shows.</summary>
+        static long Number(string lwf, string movie)
+        {
+            return LwfHost.Find(lwf).Movies().Where(m => m.visible && System.Text.RegularExpressions.Regex.IsMatch(m.GetFullName(), "\\." + movie + "\\.num\\d+$"))
+                .Sum(m => (m.currentFrame - 1) * long.Parse(m.name.Substring(3)));
+        }
+
+        /// <summary>The server's record of the player's world area or field (list "area" or "field") of that id.</summary>
+        static JsonData WorldStage(Game game, string list, long id)
+        {
+            JsonData maps = game.Host.Server.State.Player["player"]["world"]["map"];
+            for (int i = 0; i < maps.Count; i++) {
+                for (int j = 0; j < maps[i]["area"].Count; j++) {
+                    JsonData area = maps[i]["area"][j];
+                    for (int k = -1; k < area["field"].Count; k++) {
+                        JsonData stage = k < 0 ? area : area["field"][k];
+                        if ((k < 0) == (list == "area") && (int)stage["master_world_" + list + "_id"] == id) {
+                            return stage;
+                        }
+                    }
+                }
+            }
+            return null;
+        }
+
         /// <summary>
         /// The lord and a fighter are put; the lord's charged skill shows its cut-in and is used up; the two knock the
-        /// stage's buildings down: the battle ends at 100 % with three stars, the fighter is spent.
+        /// stage's buildings down: the battle ends at 100 % with three stars, the fighter is spent. The defender's materia
+        /// and orb (the rival's storages: 300, 200) are the reward shown, on the server and in the player's data; the stage
+        /// and its area are cleared, the stage's clear effect shows once on the world map.
         /// </summary>
         [Fact]
         public void NpcBattleWithTheLordsSkillIsWonWithThreeStars()
         {
             Game game = Game.AtHome();
             long fighters = Soldiers(game, 500000);
+            long materia = AnimalMain.Instance.UserData.GetPlayerMateria(), orb = AnimalMain.Instance.UserData.GetPlayerOrb();
             EnterFirstStage(game);
             int mark = game.LogMark();
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
@@ -223,9 +251,27 @@ namespace Susanoo.Tests
             Until(game, () => LwfHost.Shown("battleResultMain"), 1500);
             Assert.Contains("win", LwfHost.Labels("battleResultMain").Select(l => l.Value));
             Assert.Equal(4, LwfHost.Find("battleResultMain").Movies().First(m => m.name == "damageImage").currentFrame);
+            Assert.Equal(new long[] { 300, 200 }, new[] { Number("battleResultMain", "rewardView.numMateria"), Number("battleResultMain", "rewardView.numOrb") });
             game.Tap("battleResultMain", "btnBackHomeBattleResult");
             Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
             Assert.Equal(fighters - 1, Soldiers(game, 500000));
+            Data data = AnimalMain.Instance.UserData;
+            Assert.Equal(new[] { materia + 300, orb + 200 }, new[] { data.GetPlayerMateria(), data.GetPlayerOrb() });
+            lock (game.Host.Server.State.Lock) {
+                JsonData server = game.Host.Server.State.Player["player"];
+                Assert.Equal(new[] { materia + 300, orb + 200 }, new[] { (long)server["materia"], (long)server["orb"] });
+                Assert.Equal(new[] { 2, 100, 2 }, new[] { (int)WorldStage(game, "field", 1)["status"], (int)WorldStage(game, "field", 1)["destruction_rate"], (int)WorldStage(game, "area", 1)["status"] });
+            }
+            Assert.True(data.IsFieldCleared(1) && data.IsAreaCleared(1));
+            game.Fire("ui", "SHOW_WINDOW_BATTLE");
+            game.Press("battleMap", "_root.mapView.targetMap.map1.point1.btn");
+            game.Fire("battleMap", "onHideAreaPoint");
+            game.Fire("battleMap", "goArea_mapUnit");
+            game.Until(() => LwfHost.Find("battleMap").Movies().Any(m => m.name == "effect"), 300);
+            game.Until(() => { lock (game.Host.Server.State.Lock) { return (int)WorldStage(game, "field", 1)["status"] == 3; } }, 300);
+            game.Until(() => LwfHost.Buttons("battleMap").Contains("_root.header.btnBackBattleMap.btn"), 300);
+            game.Tap("battleMap", "btnCloseBattleMap");
+            Until(game, AtHome, 600);
         }
 
         [Fact]
