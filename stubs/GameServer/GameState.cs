@@ -62,7 +62,7 @@ namespace GameServer
 		public readonly List<JsonData> UnionChat = new List<JsonData>();
 		/// <summary>Lobby chat records, each with its lobby_id.</summary>
 		public readonly List<JsonData> LobbyChat = new List<JsonData>();
-		/// <summary>The solo battle begun and not yet ended or cancelled: mode, field, defender id and the materia and orb of its map.</summary>
+		/// <summary>The solo battle begun and not yet ended: mode, field, defender id and the materia and orb of its map.</summary>
 		public JsonData Battle { get; set; }
 		/// <summary>Tests only: the maintenance message; while set, calls but master/maintenance answer status 2.</summary>
 		public string Maintenance { get; set; }

@@ -49,10 +49,8 @@ namespace GameServer
 				if (code == 2) {
 					SpendUnits(state.Player, request, playerId);
 				}
-				if (code == 3 || code == 4) {
-					EndBattle(state, group == 1001 ? "battle_npc" : "battle_pvp", code == 3 ? request : null);
-				}
 				if (code == 3) {
+					EndBattle(state, group == 1001 ? "battle_npc" : "battle_pvp", request);
 					reply["code"] = 0;
 					reply["battle_id"] = (long)(state.NextId - 1);
 					return reply;
@@ -156,10 +154,10 @@ namespace GameServer
 		const int FinishedDestroyedAll = 3;
 
 		/// <summary>
-		/// The end (last_frame, state) or cancel (end null) of the solo battle begun. Only the end with all
-		/// buildings down tells what the battle took: all the materia and orb of the defender's map go to the
-		/// attacker; an NPC battle clears its stage, a PvP defender's buildings are left empty. Other ends
-		/// carry no result.
+		/// The end (last_frame, state) of the solo battle begun. Only the end with all buildings down tells
+		/// what the battle took: all the materia and orb of the defender's map go to the attacker (with its
+		/// league's bonus in PvP); an NPC battle clears its stage, a PvP defender's buildings are left empty.
+		/// Other ends carry no result.
 		/// </summary>
 		static void EndBattle(GameState state, string mode, JsonData end)
 		{
@@ -168,12 +166,20 @@ namespace GameServer
 				return;
 			}
 			state.Battle = null;
-			if (end == null || Json.Long(end, "state") != FinishedDestroyedAll) {
+			if (Json.Long(end, "state") != FinishedDestroyedAll) {
 				return;
 			}
 			JsonData defender = state.FindPlayer(Json.ULong(battle, "defender"));
+			JsonData leagues = state.MasterTable(3, "master_personal_league"), league = null;
+			for (int i = 0; leagues != null && i < leagues.Count; i++) {
+				if (Json.Long(leagues[i], "id") == Json.Long(state.Player["player"], "personal_league_id")) {
+					league = leagues[i];
+				}
+			}
 			foreach (string resource in new string[] { "materia", "orb" }) {
-				state.Player["player"][resource] = Json.Long(state.Player["player"], resource) + Json.Long(battle, resource);
+				// A PvP win adds the bonus of the attacker's league, as the result screen shows it.
+				long bonus = mode == "battle_pvp" ? Json.Long(league, "bonus_" + resource) : 0;
+				state.Player["player"][resource] = Json.Long(state.Player["player"], resource) + Json.Long(battle, resource) + bonus;
 				if (mode == "battle_pvp" && defender != null) {
 					defender["player"][resource] = Math.Max(0, Json.Long(defender["player"], resource) - Json.Long(battle, resource));
 					JsonData objects = defender["map"]["objects"];
