@@ -8,13 +8,20 @@ namespace GameServer
 	/// <summary>
 	/// The player's "announce_notifications" and "union_notifications" lists (player.json) are
 	/// what notification/announce/list and notification/union/list answer; a delete or an
-	/// approval removes the notice it names.
+	/// approval removes the notice it names. A listed lobby invitation naming its sender
+	/// (player_id) has his lobby open.
 	/// </summary>
 	public static class Notices
 	{
 		public static void Register(Dictionary<string, Action<JsonData, JsonData>> handlers, GameState state)
 		{
-			handlers["notification/announce/list"] = (req, rep) => rep["notifications"] = Json.Copy(Json.Get(state.Player, "announce_notifications")) ?? Json.Array();
+			handlers["notification/announce/list"] = (req, rep) => {
+				JsonData notices = Json.Get(state.Player, "announce_notifications");
+				for (int i = 0; notices != null && i < notices.Count; i++) {
+					RtsCommands.InvitingLobby(state, notices[i]);
+				}
+				rep["notifications"] = Json.Copy(notices) ?? Json.Array();
+			};
 			handlers["notification/announce/delete"] = (req, rep) => Remove(state, "announce_notifications", "player_notification_announce_id", Json.ULong(req, "player_notification_announce_id"));
 			handlers["notification/union/list"] = (req, rep) => rep["notifications"] = Json.Copy(Json.Get(state.Player, "union_notifications")) ?? Json.Array();
 			handlers["union/member/approval"] = (req, rep) => Remove(state, "union_notifications", "player_notification_union_id", Json.ULong(req, "player_notification_union_id"));

@@ -298,10 +298,11 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Lobby codes: 1 create private, 2 join private, 7 search-join public, 3 leave, 5 ready,
-		/// 6 unready; a lobby keeps the type its request sent (1 public, 2 private). Every answer
-		/// carries the lobby, its other players get it pushed as 1/4; once all its players are
-		/// ready every player gets its status (1/4) and the battle set-up (1004/4).
+		/// Lobby codes: 1 create private, 2 join private, 7 search-join public, 3 leave (the owner's
+		/// leave ends the lobby), 5 ready, 6 unready; a lobby keeps the type its request sent (1
+		/// public, 2 private). Every answer carries the lobby, its other players (and a joiner) get
+		/// it pushed as 1/4; once all its players are ready every player gets its status (1/4) and
+		/// the battle set-up (1004/4).
 		/// </summary>
 		static JsonData Lobby(GameState state, uint code, ulong playerId, JsonData request, Action<ushort, uint, JsonData> push)
 		{
@@ -334,6 +335,11 @@ namespace GameServer
 				Join(lobby, playerId);
 				break;
 			case 3:
+				if (lobby != null && Json.ULong(lobby["players"][0], "id") != playerId) {
+					// A member leaves; the owner's (first player's) lobby stays.
+					Leave(lobby, playerId);
+					break;
+				}
 				if (lobby != null) {
 					state.Lobbies.Remove(Json.ULong(lobby, "id"));
 				}
@@ -366,7 +372,7 @@ namespace GameServer
 						state.Push(id, g, c, json);
 					}
 				};
-				if (id != playerId || battle) {
+				if (id != playerId || battle || code == 2) {
 					send(1, 4, Json.Copy(reply));
 				}
 				if (battle) {
@@ -382,6 +388,23 @@ namespace GameServer
 			JsonData request = Json.Object();
 			request["id"] = (long)lobbyId;
 			Lobby(state, code, playerId, request, (group, c, json) => { });
+		}
+
+		/// <summary>The lobby a lobby invitation notice names, held by its sender (a player of the data), made once.</summary>
+		public static void InvitingLobby(GameState state, JsonData notice)
+		{
+			ulong id = Json.ULong(notice, "lobby_id");
+			ulong owner = Json.ULong(notice, "player_id");
+			if (owner == 0 || state.Lobbies.ContainsKey(id)) {
+				return;
+			}
+			JsonData lobby = Json.Object();
+			lobby["id"] = (long)id;
+			lobby["field_id"] = Json.Long(notice, "master_world_field_id");
+			lobby["type"] = 2;
+			lobby["players"] = Json.Array();
+			state.Lobbies[id] = lobby;
+			Join(lobby, owner);
 		}
 
 		/// <summary>The abyss gate's battle: the signed-in player's set-up with the lobby's players of the data added to the offense.</summary>
@@ -430,6 +453,17 @@ namespace GameServer
 				member["ready"] = 0;
 				lobby["players"].Add(member);
 			}
+		}
+
+		static void Leave(JsonData lobby, ulong playerId)
+		{
+			JsonData players = Json.Array();
+			for (int i = 0; i < lobby["players"].Count; i++) {
+				if (Json.ULong(lobby["players"][i], "id") != playerId) {
+					players.Add(lobby["players"][i]);
+				}
+			}
+			lobby["players"] = players;
 		}
 
 		static JsonData Member(JsonData lobby, ulong playerId)

@@ -79,11 +79,38 @@ namespace Susanoo.Tests
         {
             int mark = game.LogMark();
             OpenInfo(mark);
-            Assert.Equal(new ulong[] { 14, 114 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId));
+            Assert.Equal(new ulong[] { 14, 114 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId).Take(2));
+            int listed = Server("announce_notifications").Count;
             Send("windowBase", "NO_NoticeEvent", 114UL, 214UL);
-            game.Until(() => Server("announce_notifications").Count == 1, 300);
-            Assert.Equal(new ulong[] { 14 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId));
+            game.Until(() => Server("announce_notifications").Count == listed - 1, 300);
+            Assert.DoesNotContain(114UL, UserData.GetNoticeListFromCache().Select(n => n.NoticeId));
             CloseWindow();
+        }
+
+        // Job 19 from a notice: the rival's lobby invitation accepted joins his lobby; the player's leave keeps it his.
+        [Fact]
+        public void AcceptedLobbyInvitationJoinsTheRivalsLobbyAndLeavingKeepsItHis()
+        {
+            int mark = game.LogMark();
+            OpenInfo(mark);
+            Send("windowBase", "YES_NoticeEvent", 9550UL, 9551UL, 2u, "127.0.0.1");
+            game.Until(() => LwfHost.Buttons("lobby").Contains("_root.target.lobby.stageInfo.btnReadyLobby.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            string name;
+            bool mine;
+            game.Until(() => UserData.TryGetPlayerNameAndCheckMyself(2002, out name, out mine) && name == "Rival", 300);
+            System.Func<string, string, bool> shows = (text, value) => LwfHost.Find("lobby").Movies().Any(m => m.GetText(text) == value);
+            game.Until(() => shows("txtNameSelf", "Player") && shows("txtName", "Rival"), 300);
+            mark = game.LogMark();
+            game.Fire("windowBase", "CLOSE_WINDOWBASE");
+            UntilState(mark, "StateWait");
+            var server = game.Host.Server.State;
+            game.Until(() => { lock (server.Lock) { return server.Lobbies[9551]["players"].Count == 1; } }, 300);
+            lock (server.Lock)
+            {
+                Assert.Equal("2002", server.Lobbies[9551]["players"][0]["id"].ToString());
+                // The rival's leave ends his lobby.
+                GameServer.RtsCommands.Guest(server, 9551, 2002, 3);
+            }
         }
 
         [Fact]
