@@ -12,7 +12,7 @@ using UnionNotification = Jalsato.Service.Susanoo.UserData.Player.UnionNotificat
 
 namespace Susanoo.Tests
 {
-    // Jobs 23 and 27: notices and union notices of the info window; the options' switches, help with
+    // Jobs 23 and 27: notices (a lobby invitation accepted: job 19) and union notices of the info window; the options' switches, help with
     // the inquiry form (job 32: the store's xuid and unfinished-order queries), credit. Job 31: an
     // animation from its archive.
     [Collection("Play 35")]
@@ -111,6 +111,22 @@ namespace Susanoo.Tests
                 // The rival's leave ends his lobby.
                 GameServer.RtsCommands.Guest(server, 9551, 2002, 3);
             }
+        }
+
+        // An invitation to a lobby no longer held: the join is refused with its toast, the player is back home.
+        [Fact]
+        public void InvitationToALobbyGoneIsRefusedAndLeavesThePlayerAtHome()
+        {
+            int mark = game.LogMark();
+            OpenInfo(mark);
+            Toast.SharedInstance().ClearMessages();
+            Send("windowBase", "YES_NoticeEvent", 9552UL, 9553UL, 2u, "127.0.0.1");
+            UntilState(mark, "StateMultiplayLobby");
+            mark = game.LogMark();
+            UntilState(mark, "StateWait");
+            var toasts = (IList)typeof(Toast).GetField("mMessages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Toast.SharedInstance());
+            Assert.Equal("The lobby could not be joined.", toasts[toasts.Count - 1].GetType().GetField("content").GetValue(toasts[toasts.Count - 1]));
+            Assert.False(LwfHost.Shown("lobby"));
         }
 
         [Fact]
