@@ -345,6 +345,26 @@ namespace GameServer
 			player["produce_queue"] = queues;
 		}
 
+		/// <summary>
+		/// The barracks' queues at that time, as the snapshot's first_finish_time schedules them (the client's
+		/// ProduceQueue.Pop): a due head joins the player's soldiers and the next soldier starts then.
+		/// </summary>
+		public static void Produce(GameState state, long now)
+		{
+			JsonData queues = Json.Get(state.Player["player"], "produce_queue");
+			for (int i = 0; queues != null && i < queues.Count; i++) {
+				JsonData queue = queues[i], soldiers = queue["soldier"];
+				while (soldiers.Count > 0 && Json.Long(queue, "first_finish_time") <= now) {
+					Social.Move(state.Player["player"]["player_unit"], Json.Long(soldiers[0], "master_field_object_id"), 1, 1);
+					soldiers[0]["quantity"] = Json.Long(soldiers[0], "quantity") - 1;
+					if (Json.Long(soldiers[0], "quantity") <= 0) {
+						((System.Collections.IList)soldiers).RemoveAt(0);
+					}
+					queue["first_finish_time"] = soldiers.Count == 0 ? long.MaxValue : Json.Long(queue, "first_finish_time") + UpgradeSeconds(state, (uint)Json.Long(soldiers[0], "master_field_object_id"), 1, "master_field_soldier_construction_level");
+				}
+			}
+		}
+
 		/// <summary>Shield expiry: the later of now and the current expiry, plus the shield's available_time.</summary>
 		public static long AddShield(GameState state, uint shieldId, long eventTime)
 		{
@@ -469,13 +489,13 @@ namespace GameServer
 			o["end_time"] = endTime;
 		}
 
-		static long UpgradeSeconds(GameState state, uint masterFieldObjectId, int level)
+		static long UpgradeSeconds(GameState state, uint masterFieldObjectId, int level, string table = "master_field_object_level_upgrade")
 		{
 			JsonData levels = state.MasterTable(2, "master_field_object_level");
 			for (int i = 0; levels != null && i < levels.Count; i++) {
 				JsonData row = levels[i];
 				if (Json.Long(row, "master_field_object_id") == masterFieldObjectId && Json.Long(row, "field_object_level") == level) {
-					JsonData upgrade = Find(state.MasterTable(3, "master_field_object_level_upgrade"), "id", Json.Long(row, "id"));
+					JsonData upgrade = Find(state.MasterTable(3, table), "id", Json.Long(row, "id"));
 					return Json.Long(upgrade, "time_to_complete");
 				}
 			}

@@ -87,6 +87,7 @@ namespace GameServer
 				}
 			}
 			lock (state.Lock) {
+				Field.Produce(state, GameState.Now);
 				Action<JsonData, JsonData> handler;
 				if (handlers.TryGetValue(endpoint, out handler)) {
 					handler(request, reply);

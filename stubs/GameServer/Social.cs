@@ -173,7 +173,7 @@ namespace GameServer
 		}
 
 		/// <summary>Adds quantity (or takes it away) to the units row of that soldier, a new row if none.</summary>
-		static void Move(JsonData units, long soldier, long level, long quantity)
+		internal static void Move(JsonData units, long soldier, long level, long quantity)
 		{
 			for (int i = 0; i < units.Count; i++) {
 				if (Json.Long(units[i], "master_field_object_id") == soldier) {
