@@ -50,6 +50,7 @@ namespace GameServer
 					SpendUnits(state.Player, request, playerId);
 				}
 				if (code == 3) {
+					EndBattle(state, group == 1001 ? "battle_npc" : "battle_pvp", request);
 					reply["code"] = 0;
 					reply["battle_id"] = (long)(state.NextId - 1);
 					return reply;
@@ -134,7 +135,62 @@ namespace GameServer
 		{
 			ulong target = Json.ULong(request, "target_player_id");
 			JsonData defender = (target != 0 ? state.FindPlayer(target) : null) ?? (state.Others.Count > 0 ? state.Others[0] : state.Player);
+			JsonData battle = Json.Object();
+			battle["mode"] = mode;
+			battle["field"] = Json.Long(request, "master_world_field_id");
+			battle["defender"] = (long)Json.ULong(defender["player"], "player_id");
+			JsonData objects = defender["map"]["objects"];
+			foreach (string resource in new string[] { "materia", "orb" }) {
+				long sum = 0;
+				for (int i = 0; i < objects.Count; i++) {
+					sum += Json.Long(objects[i], resource);
+				}
+				battle[resource] = sum;
+			}
+			state.Battle = battle;
 			return BattleSetup(state, mode, state.Player, playerId, defender, Json.Long(request, "master_world_field_id"));
+		}
+
+		const int FinishedDestroyedAll = 3;
+
+		/// <summary>
+		/// The end (last_frame, state) of the solo battle begun. Only the end with all buildings down tells
+		/// what the battle took: all the materia and orb of the defender's map go to the attacker (with its
+		/// league's bonus in PvP); an NPC battle clears its stage, a PvP defender's buildings are left empty.
+		/// Other ends carry no result.
+		/// </summary>
+		static void EndBattle(GameState state, string mode, JsonData end)
+		{
+			JsonData battle = state.Battle;
+			if (battle == null || Json.Str(battle, "mode") != mode) {
+				return;
+			}
+			state.Battle = null;
+			if (Json.Long(end, "state") != FinishedDestroyedAll) {
+				return;
+			}
+			JsonData defender = state.FindPlayer(Json.ULong(battle, "defender"));
+			JsonData leagues = state.MasterTable(3, "master_personal_league"), league = null;
+			for (int i = 0; leagues != null && i < leagues.Count; i++) {
+				if (Json.Long(leagues[i], "id") == Json.Long(state.Player["player"], "personal_league_id")) {
+					league = leagues[i];
+				}
+			}
+			foreach (string resource in new string[] { "materia", "orb" }) {
+				// A PvP win adds the bonus of the attacker's league, as the result screen shows it.
+				long bonus = mode == "battle_pvp" ? Json.Long(league, "bonus_" + resource) : 0;
+				state.Player["player"][resource] = Json.Long(state.Player["player"], resource) + Json.Long(battle, resource) + bonus;
+				if (mode == "battle_pvp" && defender != null) {
+					defender["player"][resource] = Math.Max(0, Json.Long(defender["player"], resource) - Json.Long(battle, resource));
+					JsonData objects = defender["map"]["objects"];
+					for (int i = 0; i < objects.Count; i++) {
+						objects[i][resource] = 0;
+					}
+				}
+			}
+			if (mode == "battle_npc") {
+				World.Clear(state, Json.Long(battle, "field"), Json.Long(battle, "materia"), Json.Long(battle, "orb"));
+			}
 		}
 
 		/// <summary>The set-up of a battle of attacker against defender; "map" is the defender's map.</summary>
@@ -298,10 +354,11 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Lobby codes: 1 create private, 2 join private, 7 search-join public, 3 leave, 5 ready,
-		/// 6 unready; a lobby keeps the type its request sent (1 public, 2 private). Every answer
-		/// carries the lobby, its other players get it pushed as 1/4; once all its players are
-		/// ready every player gets its status (1/4) and the battle set-up (1004/4).
+		/// Lobby codes: 1 create private, 2 join private, 7 search-join public, 3 leave (the owner's
+		/// leave ends the lobby), 5 ready, 6 unready; a lobby keeps the type its request sent (1
+		/// public, 2 private). Every answer carries the lobby, its other players (and a joiner) get
+		/// it pushed as 1/4; once all its players are ready every player gets its status (1/4) and
+		/// the battle set-up (1004/4).
 		/// </summary>
 		static JsonData Lobby(GameState state, uint code, ulong playerId, JsonData request, Action<ushort, uint, JsonData> push)
 		{
@@ -334,6 +391,11 @@ namespace GameServer
 				Join(lobby, playerId);
 				break;
 			case 3:
+				if (lobby != null && Json.ULong(lobby["players"][0], "id") != playerId) {
+					// A member leaves; the owner's (first player's) lobby stays.
+					Leave(lobby, playerId);
+					break;
+				}
 				if (lobby != null) {
 					state.Lobbies.Remove(Json.ULong(lobby, "id"));
 				}
@@ -366,7 +428,7 @@ namespace GameServer
 						state.Push(id, g, c, json);
 					}
 				};
-				if (id != playerId || battle) {
+				if (id != playerId || battle || code == 2) {
 					send(1, 4, Json.Copy(reply));
 				}
 				if (battle) {
@@ -382,6 +444,23 @@ namespace GameServer
 			JsonData request = Json.Object();
 			request["id"] = (long)lobbyId;
 			Lobby(state, code, playerId, request, (group, c, json) => { });
+		}
+
+		/// <summary>The lobby a lobby invitation notice names, held by its sender (a player of the data), made once.</summary>
+		public static void InvitingLobby(GameState state, JsonData notice)
+		{
+			ulong id = Json.ULong(notice, "lobby_id");
+			ulong owner = Json.ULong(notice, "player_id");
+			if (owner == 0 || state.Lobbies.ContainsKey(id)) {
+				return;
+			}
+			JsonData lobby = Json.Object();
+			lobby["id"] = (long)id;
+			lobby["field_id"] = Json.Long(notice, "master_world_field_id");
+			lobby["type"] = 2;
+			lobby["players"] = Json.Array();
+			state.Lobbies[id] = lobby;
+			Join(lobby, owner);
 		}
 
 		/// <summary>The abyss gate's battle: the signed-in player's set-up with the lobby's players of the data added to the offense.</summary>
@@ -430,6 +509,17 @@ namespace GameServer
 				member["ready"] = 0;
 				lobby["players"].Add(member);
 			}
+		}
+
+		static void Leave(JsonData lobby, ulong playerId)
+		{
+			JsonData players = Json.Array();
+			for (int i = 0; i < lobby["players"].Count; i++) {
+				if (Json.ULong(lobby["players"][i], "id") != playerId) {
+					players.Add(lobby["players"][i]);
+				}
+			}
+			lobby["players"] = players;
 		}
 
 		static JsonData Member(JsonData lobby, ulong playerId)
