@@ -317,7 +317,7 @@ namespace Susanoo.Tests
             lock (state.Lock) {
                 state.UnionChat.Add(request);
             }
-            long fighters = Fighters(), kept = Jobs14To18Tests.Soldiers(game, 500000);
+            long fighters = Fighters();
             int room = Gate().AvailableValue;
             game.Tap("unionChatWindow", "btnOpen");
             game.Until(() => Chats().Any(c => c.reinforcement != null), 300);
@@ -328,7 +328,7 @@ namespace Susanoo.Tests
             // The fighter left the gate; the server has it with the rival, off the player's soldiers, counted in the request.
             Assert.Equal(room + 1, Gate().AvailableValue);
             Assert.Equal(1u, Data.donations[2002]);
-            Assert.Equal(kept - 1, Jobs14To18Tests.Soldiers(game, 500000));
+            Assert.Equal(fighters - 1, Jobs14To18Tests.Soldiers(game, 500000));
             var given = state.Others[0]["player"]["union_unit"];
             Assert.Equal(new long[] { 1, 500000, 1 }, new long[] { given.Count, (long)given[0]["master_field_object_id"], (long)given[0]["quantity"] });
             Assert.Equal(1, (long)request["reinforcement"]["received_count"]);
