@@ -1,4 +1,5 @@
 using System.Linq;
+using Jalsato.Service.Susanoo;
 using LitJson;
 using LWF.Host;
 using Xunit;
@@ -146,6 +147,126 @@ namespace Susanoo.Tests
             }
             finally
             {
+                RestartAtHome();
+            }
+        }
+
+        static bool Waits(Jalsato.Service.Susanoo.Tutorial.Event e, object o = null)
+        {
+            return !Jalsato.Service.Susanoo.TutorialEngine.Instance.ShouldSkip(e, o);
+        }
+
+        /// <summary>The conversation is read on (a tap a row) until the tutorial waits for the given event.</summary>
+        void TalkUntil(System.Func<bool> next)
+        {
+            game.Until(() =>
+            {
+                LwfHost.Press("tutorialConversation", "_root.btn");
+                return next();
+            }, 900);
+        }
+
+        /// <summary>A category of the shop's main screen, as its timeline plays.</summary>
+        void ShopCategory(string category)
+        {
+            game.Fire("shop", "ON_SHOW_SHOPMAIN");
+            game.Fire("shop", "ON_SHOWbtn" + category);
+            game.Press("shop", "_root.windowShop.btn" + category + ".btn");
+            game.Fire("shop", "ON_HIDEbtn" + category);
+            game.Fire("shop", "COMPLETE_SHOPMAIN");
+        }
+
+        /// <summary>A touch on the BUY button of a showcase card (the tutorial skips the card's info area).</summary>
+        void BuyCard(int card)
+        {
+            game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
+            game.Frames(30);
+            object main = TrainingCentreAndLordTests.Field(ViewEngine.GetInstance().GetUIController<Jalsato.Service.Susanoo.Ui.Shop>("Shop"), "_showcaseMain");
+            object area = TrainingCentreAndLordTests.Get(((System.Collections.IList)TrainingCentreAndLordTests.Field(main, "_btnShowcaseArr"))[card], "getBtnBuySize");
+            LWF.Movie strip = (LWF.Movie)TrainingCentreAndLordTests.Field(main, "_target");
+            LwfHost.Find("shop").InputPoint((int)System.Math.Ceiling(TrainingCentreAndLordTests.Call(area, "getMinX") + strip.x), (int)System.Math.Ceiling(TrainingCentreAndLordTests.Call(area, "getMinY") + strip.y));
+            game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
+        }
+
+        /// <summary>A tap on the field object the tutorial points at.</summary>
+        void TapTutorialObject()
+        {
+            Jalsato.Service.Susanoo.UserData.Map.MapObject o = AnimalMain.Instance.UserData.FindFieldObject(Jalsato.Service.Susanoo.TutorialEngine.Instance.CurrentFieldObjectId);
+            float half = MasterFieldObject.GetSizeById(o.master_field_object_id) / 2f;
+            Jobs06To09Tests.TapMap(game, o.x + 1 - half, o.y + 1 - half);
+        }
+
+        // Building2: a lord square built from the shop and finished now with crystals, the lord Susanoo (kyzer) bought
+        // and put on it. The client keeps what the scene does (the server takes only the tutorial's own commands then).
+        [Fact]
+        public void SecondBuildingTutorialBuildsTheLordSquareAndSetsSusanooOnIt()
+        {
+            JsonData server = game.Host.Server.State.Player;
+            JsonData objects = server["map"]["objects"], village = new JsonData(), player = server["player"];
+            long orb = GameServer.Json.Long(player, "orb"), crystal = GameServer.Json.Long(player, "crystal");
+            try
+            {
+                // A new player has no lord square yet; the lord costs 100 orb, the finishing 1 crystal.
+                lock (game.Host.Server.State.Lock)
+                {
+                    village.SetJsonType(JsonType.Array);
+                    foreach (JsonData o in objects)
+                    {
+                        if ((long)o["master_field_object_id"] != 107000)
+                        {
+                            village.Add(o);
+                        }
+                    }
+                    server["map"]["objects"] = village;
+                    player["orb"] = 500;
+                    player["crystal"] = 100;
+                }
+                RestartWithTutorial(4, false, () => LwfHost.Shown("tutorialConversation"));
+                // The scene finishes the square's construction now; the server stand-in's square is built at once (time 0,
+                // which the lord square test of the shop relies on), so the client's master gives it a minute here.
+                typeof(MasterFieldObjectLevelUpgrade.Element).GetProperty("TimeToComplete").SetValue(MasterFieldObjectLevelUpgrade.Get(107001), 60u);
+                TalkUntil(() => LwfHost.Shown("tutorial.Construction_Tips_5"));
+                game.Tap("tutorial.Construction_Tips_5", "btnOKTutorial");
+                TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop));
+                game.Tap("ui", "btnShopUIMain");
+                ShopCategory("Army");
+                BuyCard(2);
+                game.Fire("fieldOkCancel", "OkPress");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
+                TapTutorialObject();
+                game.Tap("buildingMenu", "btnBuildingMenuUseGem");
+                game.Until(() => LwfHost.Shown("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+                game.Fire("crystalConsumptionDialog", "onButtonYes");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
+                game.Tap("ui", "btnShopUIMain");
+                ShopCategory("Lord");
+                BuyCard(2);
+                game.Fire("PopupWindow", "OkPress");
+                game.Fire("PopupWindow", "Done");
+                game.Tap("lordReleaseDialog", "btnCloseLordReleaseDialog");
+                game.Tap("buildingMenu", "btnBuildingMenuLordChange");
+                game.Until(() => LwfHost.Buttons("lordSelectScroll").Any(b => b.EndsWith(".btnBase")), 300);
+                game.Frames(30);
+                object scroll = TrainingCentreAndLordTests.WindowView("LordSelectScroll");
+                object card = TrainingCentreAndLordTests.Cards(scroll, "_btnArr").First(c => (string)TrainingCentreAndLordTests.Get(c, "getName") == "lord_kyzer");
+                var body = (LWF.Button)TrainingCentreAndLordTests.Field(card, "_btn");
+                body.width = body.height = 100;
+                TrainingCentreAndLordTests.TouchCard(game, scroll, TrainingCentreAndLordTests.Get(card, "getSizeBtn"), "_target", "lordSelectScroll", ".btnBase");
+                TalkUntil(() => (int)player["tutorial"]["scene_id"] == 5);
+                Jalsato.Service.Susanoo.UserData.Map.MapObject square = AnimalMain.Instance.UserData.FindFieldObject(Jalsato.Service.Susanoo.TutorialEngine.Instance.CurrentFieldObjectId);
+                Assert.Equal(new uint[] { 107000, 605000 }, new[] { square.master_field_object_id, square.lord_master_field_object_id });
+                Assert.Equal(0, (int)square.state);
+                Assert.False((bool)player["tutorial"]["cleared"]);
+            }
+            finally
+            {
+                typeof(MasterFieldObjectLevelUpgrade.Element).GetProperty("TimeToComplete").SetValue(MasterFieldObjectLevelUpgrade.Get(107001), 0u);
+                lock (game.Host.Server.State.Lock)
+                {
+                    server["map"]["objects"] = objects;
+                    player["orb"] = orb;
+                    player["crystal"] = crystal;
+                }
                 RestartAtHome();
             }
         }

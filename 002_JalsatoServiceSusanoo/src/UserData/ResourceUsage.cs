@@ -141,6 +141,8 @@ namespace Jalsato.Service.Susanoo.UserData
 				return;
 			}
 			if (popupOk) {
+				// The tutorial's purchase step waits for this confirmation.
+				TutorialEngine.Instance.Event(Jalsato.Service.Susanoo.Tutorial.Event.PopupOk);
 				mStateMachine.SwitchTo(StateExecute);
 			} else {
 				mStateMachine.SwitchTo(StateCancel);
