@@ -97,6 +97,7 @@ namespace GameServer
 				bool cleared = Json.Long(req, "scene_id") >= 7;
 				if (tutorial != null) {
 					tutorial["scene_id"] = (int)Json.Long(req, "scene_id");
+					tutorial["progress"] = (int)Json.Long(req, "progress");
 					tutorial["cleared"] = cleared;
 				}
 				rep["cleared"] = cleared ? 1 : 0;

@@ -271,6 +271,77 @@ namespace Susanoo.Tests
             }
         }
 
+        /// <summary>The unit button the tutorial's arrow points at (none: already selected), then touches on the marker, each putting one.</summary>
+        void PlaceUnits(int unit, float x, float y, int count)
+        {
+            if (unit >= 0)
+            {
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.SelectUnit, unit), 600);
+                Jobs14To18Tests.SelectUnit(game, unit);
+            }
+            game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.PlaceUnit, new UnityEngine.Vector3(x, y, 0)), 300);
+            int committed = TutorialEngine.Instance.BattleEngine.NumOffenseUnitsCommitted;
+            for (int i = 0; i < count; i++)
+            {
+                Jobs06To09Tests.TapMap(game, x, y);
+            }
+            Assert.Equal(committed + count, TutorialEngine.Instance.BattleEngine.NumOffenseUnitsCommitted);
+        }
+
+        // Battle1 after the opening: fighters, elves and the lord each where the marker shows; a touch more than 3 cells
+        // off the marker puts nothing. The scene's progress reaches the server (Save3-Save5).
+        [Fact]
+        public void FirstScriptedBattlePutsTheUnitsOnlyWhereTheMarkerShows()
+        {
+            RestartWithTutorial(1, false, () => LwfHost.Shown("tutorialConversation"));
+            try
+            {
+                TalkUntil(() => LwfHost.Shown("tutorial.Battle_Tips_1"));
+                game.Tap("tutorial.Battle_Tips_1", "btnOKTutorial");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.SelectUnit, 3), 600);
+                Jobs14To18Tests.SelectUnit(game, 3);
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.PlaceUnit, new UnityEngine.Vector3(30, 39, 0)), 300);
+                Jobs06To09Tests.TapMap(game, 30, 34);
+                Assert.Equal(0, TutorialEngine.Instance.BattleEngine.NumOffenseUnitsCommitted);
+                PlaceUnits(-1, 30, 39, 10);
+                game.Tap("tutorial.Battle_Tips_2", "btnOKTutorial");
+                PlaceUnits(4, 30, 39, 10);
+                game.Tap("tutorial.Battle_Tips_3", "btnOKTutorial");
+                PlaceUnits(0, 34, 39, 1);
+                game.Until(() => (int)game.Host.Server.State.Player["player"]["tutorial"]["progress"] == 5, 300);
+                Assert.Equal(1, (int)game.Host.Server.State.Player["player"]["tutorial"]["scene_id"]);
+                Assert.True(TutorialEngine.Instance.IsBusy);
+            }
+            finally
+            {
+                RestartAtHome();
+            }
+        }
+
+        // Battle2 after the first building scene: the battle started with a touch, the units put where the player likes;
+        // the battle won ends the scene (server scene 4, progress Save15) and the next building scene starts at home.
+        [Fact]
+        public void SecondScriptedBattleEndsTheSceneAndTheNextStartsAtHome()
+        {
+            RestartWithTutorial(3, false, () => LwfHost.Shown("tutorialConversation"));
+            try
+            {
+                TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartBattle));
+                Jobs14To18Tests.Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+                game.Fire("PopupWindow", "OkPress");
+                game.Fire("PopupWindow", "Done");
+                PlaceUnits(1, 21, 38, 10);
+                JsonData tutorial = game.Host.Server.State.Player["player"]["tutorial"];
+                Jobs14To18Tests.Until(game, () => (int)tutorial["scene_id"] == 4 && LwfHost.Shown("tutorialConversation") && LwfHost.Shown("ui"), 3000);
+                Assert.Equal(15, (int)tutorial["progress"]);
+                Assert.Equal("scene=Battle2(4)", AnimalMain.Instance.UserData.Tutorial.ToString());
+            }
+            finally
+            {
+                RestartAtHome();
+            }
+        }
+
         [Fact]
         public void LoginBonusOfTheDayIsStampedAtTheHomeStartAndOkLeadsHome()
         {
