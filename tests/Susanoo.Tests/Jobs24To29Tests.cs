@@ -196,6 +196,81 @@ namespace Susanoo.Tests
             Jobs06To09Tests.TapMap(game, o.x + 1 - half, o.y + 1 - half);
         }
 
+        /// <summary>The building menu's finish-now, then YES in the crystal dialog once the input block has passed.</summary>
+        void FinishNow()
+        {
+            game.Tap("buildingMenu", "btnBuildingMenuUseGem");
+            game.Until(() => LwfHost.Shown("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+        }
+
+        static void ConstructionTime(uint levelId, uint seconds)
+        {
+            typeof(MasterFieldObjectLevelUpgrade.Element).GetProperty("TimeToComplete").SetValue(MasterFieldObjectLevelUpgrade.Get(levelId), seconds);
+        }
+
+        // Building1, its first half: the mine tapped, a second one bought, placed and finished now, the palace upgraded and
+        // finished now; Save11 reaches the server. (Its second half asks for the defense shop's iced magic battery and castle
+        // wall in the first two slots, which the server stand-in's shop does not have.)
+        [Fact]
+        public void FirstBuildingTutorialBuildsAMineAndUpgradesThePalaceFinishingBothNow()
+        {
+            JsonData server = game.Host.Server.State.Player, player = server["player"];
+            JsonData palace = Enumerable.Range(0, server["map"]["objects"].Count).Select(i => server["map"]["objects"][i]).First(o => (long)o["field_layout_id"] == 1);
+            long materia = GameServer.Json.Long(player, "materia"), crystal = GameServer.Json.Long(player, "crystal");
+            int level = (int)palace["field_object_level"];
+            try
+            {
+                // A new player's palace (level 1) allows a second mine; the mine costs 100 materia, the palace's level 2 200.
+                lock (game.Host.Server.State.Lock)
+                {
+                    player["materia"] = 500;
+                    player["crystal"] = 100;
+                    palace["field_object_level"] = 1;
+                }
+                RestartWithTutorial(2, false, () => LwfHost.Shown("tutorialConversation"));
+                // As for the lord square: the server stand-in's mine is built at once; the scene finishes it now.
+                ConstructionTime(103001, 60);
+                TalkUntil(() => LwfHost.Shown("tutorial.Construction_Tips_1"));
+                game.Tap("tutorial.Construction_Tips_1", "btnOKTutorial");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
+                TapTutorialObject();
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
+                game.Tap("ui", "btnShopUIMain");
+                ShopCategory("Resource");
+                BuyCard(2);
+                game.Fire("fieldOkCancel", "OkPress");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
+                TapTutorialObject();
+                FinishNow();
+                TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.CancelMapTap));
+                Jobs06To09Tests.TapMap(game, 2, 2);
+                game.Tap("tutorial.Construction_Tips_2", "btnOKTutorial");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
+                Jobs06To09Tests.TapObject(game, 1);
+                game.Tap("buildingMenu", "btnBuildingMenuUpdate");
+                game.Tap("buildingDetail", "btnPriceBuildingDetail");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.FieldObjectMenu, "ON_PRESS_USE_GEM_BUILDINGMENU"), 300);
+                FinishNow();
+                TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.CancelMapTap));
+                Assert.Equal(11, (int)player["tutorial"]["progress"]);
+                Jalsato.Service.Susanoo.UserData.Data data = AnimalMain.Instance.UserData;
+                Assert.Equal(2, (int)data.Palace.field_object_level);
+                Assert.Equal(2, Enumerable.Range(0, 256).Select(i => data.FindById(i)).Count(o => o != null && o.master_field_object_id == 103000 && o.state == 0));
+            }
+            finally
+            {
+                ConstructionTime(103001, 0);
+                lock (game.Host.Server.State.Lock)
+                {
+                    player["materia"] = materia;
+                    player["crystal"] = crystal;
+                    palace["field_object_level"] = level;
+                }
+                RestartAtHome();
+            }
+        }
+
         // Building2: a lord square built from the shop and finished now with crystals, the lord Susanoo (kyzer) bought
         // and put on it. The client keeps what the scene does (the server takes only the tutorial's own commands then).
         [Fact]
@@ -224,7 +299,7 @@ namespace Susanoo.Tests
                 RestartWithTutorial(4, false, () => LwfHost.Shown("tutorialConversation"));
                 // The scene finishes the square's construction now; the server stand-in's square is built at once (time 0,
                 // which the lord square test of the shop relies on), so the client's master gives it a minute here.
-                typeof(MasterFieldObjectLevelUpgrade.Element).GetProperty("TimeToComplete").SetValue(MasterFieldObjectLevelUpgrade.Get(107001), 60u);
+                ConstructionTime(107001, 60);
                 TalkUntil(() => LwfHost.Shown("tutorial.Construction_Tips_5"));
                 game.Tap("tutorial.Construction_Tips_5", "btnOKTutorial");
                 TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop));
@@ -234,9 +309,7 @@ namespace Susanoo.Tests
                 game.Fire("fieldOkCancel", "OkPress");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
-                game.Tap("buildingMenu", "btnBuildingMenuUseGem");
-                game.Until(() => LwfHost.Shown("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
-                game.Fire("crystalConsumptionDialog", "onButtonYes");
+                FinishNow();
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Lord");
@@ -260,7 +333,7 @@ namespace Susanoo.Tests
             }
             finally
             {
-                typeof(MasterFieldObjectLevelUpgrade.Element).GetProperty("TimeToComplete").SetValue(MasterFieldObjectLevelUpgrade.Get(107001), 0u);
+                ConstructionTime(107001, 0);
                 lock (game.Host.Server.State.Lock)
                 {
                     server["map"]["objects"] = objects;
