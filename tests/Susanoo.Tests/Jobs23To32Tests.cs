@@ -12,7 +12,7 @@ using UnionNotification = Jalsato.Service.Susanoo.UserData.Player.UnionNotificat
 
 namespace Susanoo.Tests
 {
-    // Jobs 23 and 27: notices and union notices of the info window; the options' switches, help with
+    // Jobs 23 and 27: notices (a lobby invitation accepted: job 19) and union notices of the info window; the options' switches, help with
     // the inquiry form (job 32: the store's xuid and unfinished-order queries), credit. Job 31: an
     // animation from its archive.
     [Collection("Play 35")]
@@ -79,11 +79,54 @@ namespace Susanoo.Tests
         {
             int mark = game.LogMark();
             OpenInfo(mark);
-            Assert.Equal(new ulong[] { 14, 114 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId));
+            Assert.Equal(new ulong[] { 14, 114 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId).Take(2));
+            int listed = Server("announce_notifications").Count;
             Send("windowBase", "NO_NoticeEvent", 114UL, 214UL);
-            game.Until(() => Server("announce_notifications").Count == 1, 300);
-            Assert.Equal(new ulong[] { 14 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId));
+            game.Until(() => Server("announce_notifications").Count == listed - 1, 300);
+            Assert.DoesNotContain(114UL, UserData.GetNoticeListFromCache().Select(n => n.NoticeId));
             CloseWindow();
+        }
+
+        // Job 19 from a notice: the rival's lobby invitation accepted joins his lobby; the player's leave keeps it his.
+        [Fact]
+        public void AcceptedLobbyInvitationJoinsTheRivalsLobbyAndLeavingKeepsItHis()
+        {
+            int mark = game.LogMark();
+            OpenInfo(mark);
+            Send("windowBase", "YES_NoticeEvent", 9550UL, 9551UL, 2u, "127.0.0.1");
+            game.Until(() => LwfHost.Buttons("lobby").Contains("_root.target.lobby.stageInfo.btnReadyLobby.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            string name;
+            bool mine;
+            game.Until(() => UserData.TryGetPlayerNameAndCheckMyself(2002, out name, out mine) && name == "Rival", 300);
+            System.Func<string, string, bool> shows = (text, value) => LwfHost.Find("lobby").Movies().Any(m => m.GetText(text) == value);
+            game.Until(() => shows("txtNameSelf", "Player") && shows("txtName", "Rival"), 300);
+            mark = game.LogMark();
+            game.Fire("windowBase", "CLOSE_WINDOWBASE");
+            UntilState(mark, "StateWait");
+            var server = game.Host.Server.State;
+            game.Until(() => { lock (server.Lock) { return server.Lobbies[9551]["players"].Count == 1; } }, 300);
+            lock (server.Lock)
+            {
+                Assert.Equal("2002", server.Lobbies[9551]["players"][0]["id"].ToString());
+                // The rival's leave ends his lobby.
+                GameServer.RtsCommands.Guest(server, 9551, 2002, 3);
+            }
+        }
+
+        // An invitation to a lobby no longer held: the join is refused with its toast, the player is back home.
+        [Fact]
+        public void InvitationToALobbyGoneIsRefusedAndLeavesThePlayerAtHome()
+        {
+            int mark = game.LogMark();
+            OpenInfo(mark);
+            Toast.SharedInstance().ClearMessages();
+            Send("windowBase", "YES_NoticeEvent", 9552UL, 9553UL, 2u, "127.0.0.1");
+            UntilState(mark, "StateMultiplayLobby");
+            mark = game.LogMark();
+            UntilState(mark, "StateWait");
+            var toasts = (IList)typeof(Toast).GetField("mMessages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Toast.SharedInstance());
+            Assert.Equal("The lobby could not be joined.", toasts[toasts.Count - 1].GetType().GetField("content").GetValue(toasts[toasts.Count - 1]));
+            Assert.False(LwfHost.Shown("lobby"));
         }
 
         [Fact]
