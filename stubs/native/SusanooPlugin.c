@@ -1,6 +1,7 @@
 /* Stand-in for libSusanooPlugin.so (the game's native base/battle engine, S/SusanooPlugin.cs): holds the objects it is given and reports them;
-   its battle is plain: each offense unit knocks down the nearest standing defense building every KNOCK_FRAMES, a placed lord's skill
-   charges in CHARGE_FRAMES and, used once, knocks one down too; the destruction rate is the share knocked down. */
+   its battle is plain: every attack_speed frames of its life each offense unit takes its attack_point (master_field_military_level)
+   off the hp of the nearest standing defense building (master_field_object_level hp, or the map object's "hp"), which falls at 0;
+   a placed lord's skill charges in CHARGE_FRAMES and, used once, knocks one down; the destruction rate is the share knocked down. */
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -15,7 +16,7 @@
 #define TEAM_OFFENSE 1
 #define TEAM_DEFENSE 2
 #define MAX_UNION_UNITS 64
-#define KNOCK_FRAMES 60
+#define KNOCK_DOWN 0x7fffffff /* a lord skill's blow: all the hp there is */
 #define CHARGE_FRAMES 90
 #define SKILL_PHASE_FRAMES 30 /* prologue, action and epilogue each */
 /* SusanooPlugin.Animation */
@@ -111,6 +112,8 @@ typedef void (*KeyValueCallback)(int32_t, const char *);
    born: the frame it was added; skillFrame: the frame its lord skill went (-1 not yet); buildingSoldier: 1 + the gate a soldier stands at (0 none). */
 typedef struct { int used; MapObject o; uint64_t playerId; int viewState; int buildingSoldier; int size, type; int target, lord; uint64_t targetLayout; ResourceStatus resources; int born, skillFrame; } Slot;
 typedef struct { uint32_t id; int size, type; } MasterRow;
+/* A master_field_object_level row with its master_field_military_level's attack_point and attack_speed (frames per attack, 0: none). */
+typedef struct { uint32_t id, fieldObjectId; int level, hp, attack, speed; } LevelRow;
 /* A union unit an offense player brings (battle JSON players.offense[].union_unit), until it is released. */
 typedef struct { uint64_t playerId; uint32_t fieldObjectId; int level, quantity; } UnionUnit;
 
@@ -122,6 +125,8 @@ static KeyValueCallback sKeyValue;
 
 static MasterRow *sMaster;
 static int sMasterCount;
+static LevelRow *sLevels;
+static int sLevelCount;
 
 static Slot sSlots[MAX_SLOTS];
 static int sSlotCount;           /* slots handed out so far; ids are slot indices, never reused */
@@ -230,6 +235,14 @@ static const MasterRow *master_row(uint32_t id)
     int i;
     for (i = 0; i < sMasterCount; i++)
         if (sMaster[i].id == id) return &sMaster[i];
+    return NULL;
+}
+
+static const LevelRow *level_row(uint32_t fieldObjectId, int level)
+{
+    int i;
+    for (i = 0; i < sLevelCount; i++)
+        if (sLevels[i].fieldObjectId == fieldObjectId && sLevels[i].level == level) return &sLevels[i];
     return NULL;
 }
 
@@ -347,6 +360,7 @@ static int add(uint64_t playerId, int team, uint32_t fieldObjectId, int level, V
     s->lord = -1;
     s->born = sFrame;
     s->skillFrame = -1;
+    s->o.hp = s->o.maxHp = level_row(fieldObjectId, level) ? level_row(fieldObjectId, level)->hp : 0;
     classify(s);
     put(sSlotCount);
     return sSlotCount++;
@@ -366,8 +380,8 @@ static int is_building(const Slot *s)
         && (s->type == OT_GENERAL || s->type == OT_RESOURCE || s->type == OT_ARTILLERY || s->type == OT_GENERAL_RESOURCE);
 }
 
-/* Knocks down the standing building nearest to slot i: hp 0, dead, its materia and orb taken. */
-static void knock_down_nearest(int i)
+/* Takes damage off the hp of the standing building nearest to slot i; at 0 it is down: dead, its materia and orb taken. */
+static void hit_nearest(int i, int damage)
 {
     int j, best = -1;
     float bestDistance = 0;
@@ -380,15 +394,16 @@ static void knock_down_nearest(int i)
         }
     }
     if (best < 0) return;
-    sSlots[best].o.hp = 0;
+    sSlots[i].o.targetId = best;
+    sSlots[i].o.target = sSlots[best].o.position;
+    sSlots[best].o.hp = sSlots[best].o.hp > damage ? sSlots[best].o.hp - damage : 0;
+    if (sSlots[best].o.hp > 0) return;
     sSlots[best].o.state = ST_DEAD;
     sSlots[best].o.animation = AN_DEAD;
     memset(&sSlots[best].resources, 0, sizeof(ResourceStatus));
-    sSlots[i].o.targetId = best;
-    sSlots[i].o.target = sSlots[best].o.position;
 }
 
-/* One frame: every offense unit knocks down a building each KNOCK_FRAMES of its life; a lord's skill goes through
+/* One frame: every offense unit hits a building each attack_speed frames of its life; a lord's skill goes through
    prologue, action and epilogue (its action knocks one down), then the lord idles. */
 static void battle_step(void)
 {
@@ -396,10 +411,12 @@ static void battle_step(void)
     for (i = 0; i < sSlotCount; i++) {
         Slot *s = &sSlots[i];
         int age = sFrame - s->born, skillAge = sFrame - s->skillFrame;
+        const LevelRow *l;
         if (!s->used || side(s) != TEAM_OFFENSE || !is_unit(s)) continue;
-        if (age > 0 && age % KNOCK_FRAMES == 0) knock_down_nearest(i);
+        l = level_row(s->o.fieldObjectId, s->o.level);
+        if (age > 0 && l && l->speed > 0 && age % l->speed == 0) hit_nearest(i, l->attack);
         if (s->skillFrame < 0) continue;
-        if (skillAge == SKILL_PHASE_FRAMES) knock_down_nearest(i);
+        if (skillAge == SKILL_PHASE_FRAMES) hit_nearest(i, KNOCK_DOWN);
         s->o.state = skillAge < 3 * SKILL_PHASE_FRAMES ? ST_SKILL_PROLOGUE + skillAge / SKILL_PHASE_FRAMES : ST_IDLE;
         s->o.animation = skillAge < 3 * SKILL_PHASE_FRAMES ? AN_SKILL_PROLOGUE + skillAge / SKILL_PHASE_FRAMES : AN_IDLE;
     }
@@ -457,7 +474,8 @@ void SU_GetHash(uint8_t *buffer, int bufferSize)
     for (i = 0; i < 16 && i < bufferSize - 1; i++) buffer[i] = (uint8_t)hex[(h >> (60 - 4 * i)) & 0xf];
 }
 
-/* Category-2 master: keeps id, size and type of each master_field_object row. 0 on success. */
+/* Category-2 master: keeps id, size and type of each master_field_object row, hp of each level row and its
+   military row's attack. 0 on success. */
 int SU_LoadMaster(const char *master)
 {
     const char *rows, *r;
@@ -466,6 +484,25 @@ int SU_LoadMaster(const char *master)
     free(sMaster);
     sMaster = NULL;
     sMasterCount = 0;
+    free(sLevels);
+    sLevels = NULL;
+    sLevelCount = 0;
+    for (r = element(member(master, "master_field_object_level"), 1); r; r = element(r, 0)) n++;
+    if (n > 0 && !(sLevels = calloc((size_t)n, sizeof(LevelRow)))) return -1;
+    for (r = element(member(master, "master_field_object_level"), 1); r && n > 0; r = element(r, 0)) {
+        LevelRow *l = &sLevels[sLevelCount++];
+        l->id = (uint32_t)num(r, "id", 0);
+        l->fieldObjectId = (uint32_t)num(r, "master_field_object_id", 0);
+        l->level = (int)num(r, "field_object_level", 1);
+        l->hp = (int)num(r, "hp", 0);
+    }
+    for (r = element(member(master, "master_field_military_level"), 1); r; r = element(r, 0))
+        for (n = 0; n < sLevelCount; n++)
+            if (sLevels[n].id == (uint32_t)num(r, "master_field_object_level_id", 0)) {
+                sLevels[n].attack = (int)num(r, "attack_point", 0);
+                sLevels[n].speed = (int)num(r, "attack_speed", 0);
+            }
+    n = 0;
     rows = member(master, "master_field_object");
     for (r = element(rows, 1); r; r = element(r, 0)) n++;
     if (n > 0 && !(sMaster = calloc((size_t)n, sizeof(MasterRow)))) return -1;
@@ -506,6 +543,7 @@ int SU_Init(const char *json, int bufferSize, MapObject *buffer, uint64_t player
                  (int)num(o, "field_object_level", 1), pos, engine_state(num(o, "state", 0)),
                  (uint64_t)num(o, "field_layout_id", 0));
         if (id < 0) break;
+        sSlots[id].o.hp = sSlots[id].o.maxHp = (int32_t)num(o, "hp", sSlots[id].o.hp);
         /* A battle map names the units kept in an object ("unit": the lord on a lord square); they stand on it. */
         for (u = element(member(o, "unit"), 1); u; u = element(u, 0)) {
             int n, lord = -1;

@@ -362,7 +362,8 @@ namespace Susanoo.Tests
         }
 
         // Battle1 after the opening: fighters, elves and the lord each where the marker shows; a touch more than 3 cells
-        // off the marker puts nothing. The scene's progress reaches the server (Save3-Save5).
+        // off the marker puts nothing. The battle lasts until the lord's skill, the chat and the closing talk are through
+        // and ends the scene (server scene 2, progress Save9); each step's progress reaches the server (Save3-Save8).
         [Fact]
         public void FirstScriptedBattlePutsTheUnitsOnlyWhereTheMarkerShows()
         {
@@ -381,9 +382,35 @@ namespace Susanoo.Tests
                 PlaceUnits(4, 30, 39, 10);
                 game.Tap("tutorial.Battle_Tips_3", "btnOKTutorial");
                 PlaceUnits(0, 34, 39, 1);
-                game.Until(() => (int)game.Host.Server.State.Player["player"]["tutorial"]["progress"] == 5, 300);
-                Assert.Equal(1, (int)game.Host.Server.State.Player["player"]["tutorial"]["scene_id"]);
+                JsonData tutorial = game.Host.Server.State.Player["player"]["tutorial"];
+                game.Until(() => (int)tutorial["progress"] == 5, 300);
+                Assert.Equal(1, (int)tutorial["scene_id"]);
                 Assert.True(TutorialEngine.Instance.IsBusy);
+                // The battle runs on: the lord's skill once charged, a word in the chat, the closing talk (Save6-Save8), the scene's end.
+                game.Until(() => LwfHost.Shown("tutorial.Battle_Tips_4"), 900);
+                game.Tap("tutorial.Battle_Tips_4", "btnOKTutorial");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.SelectUnit, 0), 600);
+                Jobs14To18Tests.SelectUnit(game, 0);
+                game.Until(() =>
+                {
+                    if (LwfHost.Shown("battleCutIn.lord")) LwfHost.Fire("battleCutIn.lord", "EndCutIn");
+                    return LwfHost.Shown("tutorial.Battle_Tips_5");
+                }, 1500);
+                Assert.Equal(6, (int)tutorial["progress"]);
+                game.Tap("tutorial.Battle_Tips_5", "btnOKTutorial");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.OpenChat), 300);
+                game.Tap("battleChat", "btnArrowBattleChat");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.SendChat, 1), 300);
+                game.Tap("battleChat", "btn2BattleChat");
+                game.Until(() => LwfHost.Shown("tutorial.Battle_Tips_6"), 600);
+                Assert.Equal(7, (int)tutorial["progress"]);
+                game.Tap("tutorial.Battle_Tips_6", "btnOKTutorial");
+                Jobs14To18Tests.Until(game, () =>
+                {
+                    LwfHost.Press("tutorialConversation", "_root.btn");
+                    return (int)tutorial["scene_id"] == 2;
+                }, 3000);
+                Assert.Equal(9, (int)tutorial["progress"]);
             }
             finally
             {
