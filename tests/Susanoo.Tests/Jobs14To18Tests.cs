@@ -154,6 +154,12 @@ namespace Susanoo.Tests
 
         static void DeployAFighterAndSurrender(Game game)
         {
+            DeployAFighter(game, true);
+        }
+
+        /// <summary>As DeployAFighterAndSurrender; without the surrender the fighter knocks the buildings down until the result shows.</summary>
+        static void DeployAFighter(Game game, bool surrender)
+        {
             int mark = game.LogMark();
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Fire("PopupWindow", "OkPress");
@@ -165,10 +171,12 @@ namespace Susanoo.Tests
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Frames(30);
             Assert.Equal(count - 1, selector.getNowSolderData().getNum());
-            game.Tap("battleAfter", "btnSurrenderBattle");
-            game.Fire("PopupWindow", "OkPress");
-            game.Fire("PopupWindow", "Done");
-            Until(game, () => LwfHost.Shown("battleResultMain"), 900);
+            if (surrender) {
+                game.Tap("battleAfter", "btnSurrenderBattle");
+                game.Fire("PopupWindow", "OkPress");
+                game.Fire("PopupWindow", "Done");
+            }
+            Until(game, () => LwfHost.Shown("battleResultMain"), 1800);
         }
 
         [Fact]
@@ -288,27 +296,52 @@ namespace Susanoo.Tests
             Until(game, () => game.Logged("[StateMachine:Replay] StateDone") && AtHome(), 900);
         }
 
+        /// <summary>
+        /// The search charges 50 materia; the fighter knocks the rival's buildings down: a win, and with the player in
+        /// the silver league its bonus (100, 100) shows beside the reward (his storages: 300, 200). The server moves
+        /// them from the rival's emptied storages to the player, whose data has them once home.
+        /// </summary>
         [Fact]
-        public void PvpSearchFindsTheRivalForFiftyMateriaAndItsBattleEndsInTheResult()
+        public void PvpSearchFindsTheRivalForFiftyMateriaAndItsBattleIsWonWithTheLeagueBonus()
         {
             Game game = Game.AtHome();
-            long materia = AnimalMain.Instance.UserData.GetPlayerMateria();
+            long materia = AnimalMain.Instance.UserData.GetPlayerMateria(), orb = AnimalMain.Instance.UserData.GetPlayerOrb();
             long fighters = Soldiers(game, 500000);
-            game.Fire("ui", "SHOW_WINDOW_BATTLE");
-            game.Press("battleMap", "_root.mapView.btnPvPBattleMap.btn");
-            if (LwfHost.Events("battleMap").Contains("onPressbtnPvPBattleMap")) {
-                game.Fire("battleMap", "onPressbtnPvPBattleMap");
+            JsonData rival = game.Host.Server.State.FindPlayer(2002), server = game.Host.Server.State.Player["player"];
+            string rivalPlayer = rival["player"].ToJson(), rivalObjects = rival["map"]["objects"].ToJson();
+            try {
+                lock (game.Host.Server.State.Lock) {
+                    server["personal_league_id"] = 2;
+                }
+                game.Fire("ui", "SHOW_WINDOW_BATTLE");
+                game.Press("battleMap", "_root.mapView.btnPvPBattleMap.btn");
+                if (LwfHost.Events("battleMap").Contains("onPressbtnPvPBattleMap")) {
+                    game.Fire("battleMap", "onPressbtnPvPBattleMap");
+                }
+                Until(game, () => LwfHost.Shown("battle") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
+                lock (game.Host.Server.State.Lock) {
+                    Assert.Equal(materia - 50, (long)server["materia"]);
+                }
+                CloseTips(game);
+                DeployAFighter(game, false);
+                Assert.Equal(fighters - 1, Soldiers(game, 500000));
+                Assert.Contains("win", LwfHost.Labels("battleResultMain").Select(l => l.Value));
+                Assert.Equal(new long[] { 300, 200, 100, 100 }, new[] { "rewardView.numMateria", "rewardView.numOrb", "bonusView.numMateria", "bonusView.numOrb" }.Select(n => Number("battleResultMain", n)));
+                lock (game.Host.Server.State.Lock) {
+                    server["personal_league_id"] = 1;
+                    Assert.Equal(new[] { materia - 50 + 400, orb + 300 }, new[] { (long)server["materia"], (long)server["orb"] });
+                    Assert.Equal(new long[] { 500, 600, 0 }, new[] { (long)rival["player"]["materia"], (long)rival["player"]["orb"], Enumerable.Range(0, rival["map"]["objects"].Count).Sum(i => (long)rival["map"]["objects"][i]["materia"] + (long)rival["map"]["objects"][i]["orb"]) });
+                }
+                game.Tap("battleResultMain", "btnBackHomeBattleResult");
+                Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
+                Assert.Equal(new[] { materia - 50 + 400, orb + 300 }, new[] { AnimalMain.Instance.UserData.GetPlayerMateria(), AnimalMain.Instance.UserData.GetPlayerOrb() });
+            } finally {
+                lock (game.Host.Server.State.Lock) {
+                    server["personal_league_id"] = 1;
+                    rival["player"] = JsonMapper.ToObject(rivalPlayer);
+                    rival["map"]["objects"] = JsonMapper.ToObject(rivalObjects);
+                }
             }
-            Until(game, () => LwfHost.Shown("battle") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
-            lock (game.Host.Server.State.Lock) {
-                Assert.Equal(materia - 50, (long)game.Host.Server.State.Player["player"]["materia"]);
-            }
-            CloseTips(game);
-            DeployAFighterAndSurrender(game);
-            Assert.Equal(fighters - 1, Soldiers(game, 500000));
-            game.Tap("battleResultMain", "btnBackHomeBattleResult");
-            Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
-            Assert.Equal(materia - 50, AnimalMain.Instance.UserData.GetPlayerMateria());
         }
 
         [Fact]
