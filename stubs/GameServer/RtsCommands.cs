@@ -71,6 +71,7 @@ namespace GameServer
 					push(1004, 5, updated);
 				}
 				if (code == 3) {
+					EndBattle(state, "battle_abyss_gate", request);
 					push(1004, 6, Reply());
 				}
 				return null;
@@ -154,7 +155,7 @@ namespace GameServer
 		const int FinishedDestroyedAll = 3;
 
 		/// <summary>
-		/// The end (last_frame, state) of the solo battle begun. Only the end with all buildings down tells
+		/// The end (last_frame, state) of the battle begun, solo or co-op. Only the end with all buildings down tells
 		/// what the battle took: all the materia and orb of the defender's map go to the attacker (with its
 		/// league's bonus in PvP); an NPC battle clears its stage, a PvP defender's buildings are left empty.
 		/// Other ends carry no result.

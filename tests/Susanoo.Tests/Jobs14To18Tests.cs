@@ -203,7 +203,7 @@ namespace Susanoo.Tests
         }
 
         /// <summary>The number a row of digit movies (num1, num10, ...: frame = digit + 1, leading zeros hidden) under that movie of the LWF shows.</summary>
-        static long Number(string lwf, string movie)
+        internal static long Number(string lwf, string movie)
         {
             return LwfHost.Find(lwf).Movies().Where(m => m.visible && System.Text.RegularExpressions.Regex.IsMatch(m.GetFullName(), "\\." + movie + "\\.num\\d+$"))
                 .Sum(m => (m.currentFrame - 1) * long.Parse(m.name.Substring(3)));

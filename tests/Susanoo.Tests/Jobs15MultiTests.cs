@@ -94,10 +94,12 @@ namespace Susanoo.Tests
             RivalsUnion(game, false);
         }
 
+        // The fighter knocks the stage's buildings down: at 100 % the win pays their full materia and orb (300, 200), on the server too.
         [Fact]
         public void CoopBattleOfTheAbyssGateIsPlayedFromItsLobbyToTheResultChatAndHome()
         {
             Game game = Game.AtHome();
+            long materia = AnimalMain.Instance.UserData.GetPlayerMateria(), orb = AnimalMain.Instance.UserData.GetPlayerOrb();
             long fighters = Battles.Soldiers(game, 500000);
             OpenAbyssGate(game);
             game.Tap("lobbySelectDialog", "btnPublicLobbySelect");
@@ -123,11 +125,12 @@ namespace Susanoo.Tests
             Battles.SelectUnit(game, Battles.FighterButton(game));
             Battles.Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Until(() => Battles.Soldiers(game, 500000) == fighters - 1, 60);
-            game.Tap("battleAfter", "btnSurrenderBattle");
-            game.Fire("PopupWindow", "OkPress");
-            game.Fire("PopupWindow", "Done");
-            Battles.Until(game, () => LwfHost.Shown("battleResultMain"), 900);
-            Assert.Contains("lose", LwfHost.Labels("battleResultMain").Select(l => l.Value));
+            Battles.Until(game, () => LwfHost.Shown("battleResultMain"), 1800);
+            Assert.Contains("win", LwfHost.Labels("battleResultMain").Select(l => l.Value));
+            Assert.Equal(new long[] { 300, 200 }, new[] { Battles.Number("battleResultMain", "rewardView.numMateria"), Battles.Number("battleResultMain", "rewardView.numOrb") });
+            lock (game.Host.Server.State.Lock) {
+                Assert.Equal(new[] { materia + 300, orb + 200 }, new[] { (long)game.Host.Server.State.Player["player"]["materia"], (long)game.Host.Server.State.Player["player"]["orb"] });
+            }
             // The result chat: opened, a word typed and sent to the lobby's chat, listed from the server's records.
             game.Tap("unionChatWindow", "btnOpen");
             game.Press("unionChat", "_root.target.unionChat.btnTxtInput");
@@ -140,6 +143,7 @@ namespace Susanoo.Tests
             }
             game.Tap("battleResultMain", "btnBackHomeBattleResult");
             Battles.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateDone") && Battles.AtHome(), 900);
+            Assert.Equal(new[] { materia + 300, orb + 200 }, new[] { AnimalMain.Instance.UserData.GetPlayerMateria(), AnimalMain.Instance.UserData.GetPlayerOrb() });
         }
     }
 }
