@@ -1,4 +1,5 @@
 using System.Linq;
+using Jalsato.Service.Susanoo;
 using LitJson;
 using LWF.Host;
 using Xunit;
@@ -143,6 +144,270 @@ namespace Susanoo.Tests
                 game.Tap("tutorial.Battle_Tips_1", "btnOKTutorial");
                 game.Until(() => LwfHost.Shown("arrow"), 300);
                 Assert.True(game.Logged("[StateMachine:Battle] StateWaitBattle"));
+            }
+            finally
+            {
+                RestartAtHome();
+            }
+        }
+
+        static bool Waits(Jalsato.Service.Susanoo.Tutorial.Event e, object o = null)
+        {
+            return !Jalsato.Service.Susanoo.TutorialEngine.Instance.ShouldSkip(e, o);
+        }
+
+        /// <summary>The conversation is read on (a tap a row) until the tutorial waits for the given event.</summary>
+        void TalkUntil(System.Func<bool> next)
+        {
+            game.Until(() =>
+            {
+                LwfHost.Press("tutorialConversation", "_root.btn");
+                return next();
+            }, 900);
+        }
+
+        /// <summary>A category of the shop's main screen, as its timeline plays.</summary>
+        void ShopCategory(string category)
+        {
+            game.Fire("shop", "ON_SHOW_SHOPMAIN");
+            game.Fire("shop", "ON_SHOWbtn" + category);
+            game.Press("shop", "_root.windowShop.btn" + category + ".btn");
+            game.Fire("shop", "ON_HIDEbtn" + category);
+            game.Fire("shop", "COMPLETE_SHOPMAIN");
+        }
+
+        /// <summary>A touch on the BUY button of a showcase card (the tutorial skips the card's info area).</summary>
+        void BuyCard(int card)
+        {
+            game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
+            game.Frames(30);
+            object main = TrainingCentreAndLordTests.Field(ViewEngine.GetInstance().GetUIController<Jalsato.Service.Susanoo.Ui.Shop>("Shop"), "_showcaseMain");
+            object area = TrainingCentreAndLordTests.Get(((System.Collections.IList)TrainingCentreAndLordTests.Field(main, "_btnShowcaseArr"))[card], "getBtnBuySize");
+            LWF.Movie strip = (LWF.Movie)TrainingCentreAndLordTests.Field(main, "_target");
+            LwfHost.Find("shop").InputPoint((int)System.Math.Ceiling(TrainingCentreAndLordTests.Call(area, "getMinX") + strip.x), (int)System.Math.Ceiling(TrainingCentreAndLordTests.Call(area, "getMinY") + strip.y));
+            game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
+        }
+
+        /// <summary>A tap on the field object the tutorial points at.</summary>
+        void TapTutorialObject()
+        {
+            Jalsato.Service.Susanoo.UserData.Map.MapObject o = AnimalMain.Instance.UserData.FindFieldObject(Jalsato.Service.Susanoo.TutorialEngine.Instance.CurrentFieldObjectId);
+            float half = MasterFieldObject.GetSizeById(o.master_field_object_id) / 2f;
+            Jobs06To09Tests.TapMap(game, o.x + 1 - half, o.y + 1 - half);
+        }
+
+        /// <summary>The building menu's finish-now, then YES in the crystal dialog once the input block has passed.</summary>
+        void FinishNow()
+        {
+            game.Tap("buildingMenu", "btnBuildingMenuUseGem");
+            game.Until(() => LwfHost.Shown("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+        }
+
+        static void ConstructionTime(uint levelId, uint seconds)
+        {
+            typeof(MasterFieldObjectLevelUpgrade.Element).GetProperty("TimeToComplete").SetValue(MasterFieldObjectLevelUpgrade.Get(levelId), seconds);
+        }
+
+        // Building1, its first half: the mine tapped, a second one bought, placed and finished now, the palace upgraded and
+        // finished now; Save11 reaches the server. (Its second half asks for the defense shop's iced magic battery and castle
+        // wall in the first two slots, which the server stand-in's shop does not have.)
+        [Fact]
+        public void FirstBuildingTutorialBuildsAMineAndUpgradesThePalaceFinishingBothNow()
+        {
+            JsonData server = game.Host.Server.State.Player, player = server["player"];
+            JsonData palace = Enumerable.Range(0, server["map"]["objects"].Count).Select(i => server["map"]["objects"][i]).First(o => (long)o["field_layout_id"] == 1);
+            long materia = GameServer.Json.Long(player, "materia"), crystal = GameServer.Json.Long(player, "crystal");
+            int level = (int)palace["field_object_level"];
+            try
+            {
+                // A new player's palace (level 1) allows a second mine; the mine costs 100 materia, the palace's level 2 200.
+                lock (game.Host.Server.State.Lock)
+                {
+                    player["materia"] = 500;
+                    player["crystal"] = 100;
+                    palace["field_object_level"] = 1;
+                }
+                RestartWithTutorial(2, false, () => LwfHost.Shown("tutorialConversation"));
+                // As for the lord square: the server stand-in's mine is built at once; the scene finishes it now.
+                ConstructionTime(103001, 60);
+                TalkUntil(() => LwfHost.Shown("tutorial.Construction_Tips_1"));
+                game.Tap("tutorial.Construction_Tips_1", "btnOKTutorial");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
+                TapTutorialObject();
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
+                game.Tap("ui", "btnShopUIMain");
+                ShopCategory("Resource");
+                BuyCard(2);
+                game.Fire("fieldOkCancel", "OkPress");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
+                TapTutorialObject();
+                FinishNow();
+                TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.CancelMapTap));
+                Jobs06To09Tests.TapMap(game, 2, 2);
+                game.Tap("tutorial.Construction_Tips_2", "btnOKTutorial");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
+                Jobs06To09Tests.TapObject(game, 1);
+                game.Tap("buildingMenu", "btnBuildingMenuUpdate");
+                game.Tap("buildingDetail", "btnPriceBuildingDetail");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.FieldObjectMenu, "ON_PRESS_USE_GEM_BUILDINGMENU"), 300);
+                FinishNow();
+                TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.CancelMapTap));
+                Assert.Equal(11, (int)player["tutorial"]["progress"]);
+                Jalsato.Service.Susanoo.UserData.Data data = AnimalMain.Instance.UserData;
+                Assert.Equal(2, (int)data.Palace.field_object_level);
+                Assert.Equal(2, Enumerable.Range(0, 256).Select(i => data.FindById(i)).Count(o => o != null && o.master_field_object_id == 103000 && o.state == 0));
+            }
+            finally
+            {
+                ConstructionTime(103001, 0);
+                lock (game.Host.Server.State.Lock)
+                {
+                    player["materia"] = materia;
+                    player["crystal"] = crystal;
+                    palace["field_object_level"] = level;
+                }
+                RestartAtHome();
+            }
+        }
+
+        // Building2: a lord square built from the shop and finished now with crystals, the lord Susanoo (kyzer) bought
+        // and put on it. The client keeps what the scene does (the server takes only the tutorial's own commands then).
+        [Fact]
+        public void SecondBuildingTutorialBuildsTheLordSquareAndSetsSusanooOnIt()
+        {
+            JsonData server = game.Host.Server.State.Player;
+            JsonData objects = server["map"]["objects"], village = new JsonData(), player = server["player"];
+            long orb = GameServer.Json.Long(player, "orb"), crystal = GameServer.Json.Long(player, "crystal");
+            try
+            {
+                // A new player has no lord square yet; the lord costs 100 orb, the finishing 1 crystal.
+                lock (game.Host.Server.State.Lock)
+                {
+                    village.SetJsonType(JsonType.Array);
+                    foreach (JsonData o in objects)
+                    {
+                        if ((long)o["master_field_object_id"] != 107000)
+                        {
+                            village.Add(o);
+                        }
+                    }
+                    server["map"]["objects"] = village;
+                    player["orb"] = 500;
+                    player["crystal"] = 100;
+                }
+                RestartWithTutorial(4, false, () => LwfHost.Shown("tutorialConversation"));
+                // The scene finishes the square's construction now; the server stand-in's square is built at once (time 0,
+                // which the lord square test of the shop relies on), so the client's master gives it a minute here.
+                ConstructionTime(107001, 60);
+                TalkUntil(() => LwfHost.Shown("tutorial.Construction_Tips_5"));
+                game.Tap("tutorial.Construction_Tips_5", "btnOKTutorial");
+                TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop));
+                game.Tap("ui", "btnShopUIMain");
+                ShopCategory("Army");
+                BuyCard(2);
+                game.Fire("fieldOkCancel", "OkPress");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
+                TapTutorialObject();
+                FinishNow();
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
+                game.Tap("ui", "btnShopUIMain");
+                ShopCategory("Lord");
+                BuyCard(2);
+                game.Fire("PopupWindow", "OkPress");
+                game.Fire("PopupWindow", "Done");
+                game.Tap("lordReleaseDialog", "btnCloseLordReleaseDialog");
+                game.Tap("buildingMenu", "btnBuildingMenuLordChange");
+                game.Until(() => LwfHost.Buttons("lordSelectScroll").Any(b => b.EndsWith(".btnBase")), 300);
+                game.Frames(30);
+                object scroll = TrainingCentreAndLordTests.WindowView("LordSelectScroll");
+                object card = TrainingCentreAndLordTests.Cards(scroll, "_btnArr").First(c => (string)TrainingCentreAndLordTests.Get(c, "getName") == "lord_kyzer");
+                var body = (LWF.Button)TrainingCentreAndLordTests.Field(card, "_btn");
+                body.width = body.height = 100;
+                TrainingCentreAndLordTests.TouchCard(game, scroll, TrainingCentreAndLordTests.Get(card, "getSizeBtn"), "_target", "lordSelectScroll", ".btnBase");
+                TalkUntil(() => (int)player["tutorial"]["scene_id"] == 5);
+                Jalsato.Service.Susanoo.UserData.Map.MapObject square = AnimalMain.Instance.UserData.FindFieldObject(Jalsato.Service.Susanoo.TutorialEngine.Instance.CurrentFieldObjectId);
+                Assert.Equal(new uint[] { 107000, 605000 }, new[] { square.master_field_object_id, square.lord_master_field_object_id });
+                Assert.Equal(0, (int)square.state);
+                Assert.False((bool)player["tutorial"]["cleared"]);
+            }
+            finally
+            {
+                ConstructionTime(107001, 0);
+                lock (game.Host.Server.State.Lock)
+                {
+                    server["map"]["objects"] = objects;
+                    player["orb"] = orb;
+                    player["crystal"] = crystal;
+                }
+                RestartAtHome();
+            }
+        }
+
+        /// <summary>The unit button the tutorial's arrow points at (none: already selected), then touches on the marker, each putting one.</summary>
+        void PlaceUnits(int unit, float x, float y, int count)
+        {
+            if (unit >= 0)
+            {
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.SelectUnit, unit), 600);
+                Jobs14To18Tests.SelectUnit(game, unit);
+            }
+            game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.PlaceUnit, new UnityEngine.Vector3(x, y, 0)), 300);
+            int committed = TutorialEngine.Instance.BattleEngine.NumOffenseUnitsCommitted;
+            for (int i = 0; i < count; i++)
+            {
+                Jobs06To09Tests.TapMap(game, x, y);
+            }
+            Assert.Equal(committed + count, TutorialEngine.Instance.BattleEngine.NumOffenseUnitsCommitted);
+        }
+
+        // Battle1 after the opening: fighters, elves and the lord each where the marker shows; a touch more than 3 cells
+        // off the marker puts nothing. The scene's progress reaches the server (Save3-Save5).
+        [Fact]
+        public void FirstScriptedBattlePutsTheUnitsOnlyWhereTheMarkerShows()
+        {
+            RestartWithTutorial(1, false, () => LwfHost.Shown("tutorialConversation"));
+            try
+            {
+                TalkUntil(() => LwfHost.Shown("tutorial.Battle_Tips_1"));
+                game.Tap("tutorial.Battle_Tips_1", "btnOKTutorial");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.SelectUnit, 3), 600);
+                Jobs14To18Tests.SelectUnit(game, 3);
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.PlaceUnit, new UnityEngine.Vector3(30, 39, 0)), 300);
+                Jobs06To09Tests.TapMap(game, 30, 34);
+                Assert.Equal(0, TutorialEngine.Instance.BattleEngine.NumOffenseUnitsCommitted);
+                PlaceUnits(-1, 30, 39, 10);
+                game.Tap("tutorial.Battle_Tips_2", "btnOKTutorial");
+                PlaceUnits(4, 30, 39, 10);
+                game.Tap("tutorial.Battle_Tips_3", "btnOKTutorial");
+                PlaceUnits(0, 34, 39, 1);
+                game.Until(() => (int)game.Host.Server.State.Player["player"]["tutorial"]["progress"] == 5, 300);
+                Assert.Equal(1, (int)game.Host.Server.State.Player["player"]["tutorial"]["scene_id"]);
+                Assert.True(TutorialEngine.Instance.IsBusy);
+            }
+            finally
+            {
+                RestartAtHome();
+            }
+        }
+
+        // Battle2 after the first building scene: the battle started with a touch, the units put where the player likes;
+        // the battle won ends the scene (server scene 4, progress Save15) and the next building scene starts at home.
+        [Fact]
+        public void SecondScriptedBattleEndsTheSceneAndTheNextStartsAtHome()
+        {
+            RestartWithTutorial(3, false, () => LwfHost.Shown("tutorialConversation"));
+            try
+            {
+                TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartBattle));
+                Jobs14To18Tests.Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+                game.Fire("PopupWindow", "OkPress");
+                game.Fire("PopupWindow", "Done");
+                PlaceUnits(1, 21, 38, 10);
+                JsonData tutorial = game.Host.Server.State.Player["player"]["tutorial"];
+                Jobs14To18Tests.Until(game, () => (int)tutorial["scene_id"] == 4 && LwfHost.Shown("tutorialConversation") && LwfHost.Shown("ui"), 3000);
+                Assert.Equal(15, (int)tutorial["progress"]);
+                Assert.Equal("scene=Battle2(4)", AnimalMain.Instance.UserData.Tutorial.ToString());
             }
             finally
             {
