@@ -213,7 +213,7 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
-        // Job 6: the bomb trap (400006), the second card of Defense, costs 10 materia (400026) and needs no alchemist.
+        // Job 6: the bomb trap (400006), the fourth card of Defense, costs 10 materia (400026) and needs no alchemist.
         [Fact]
         public void TrapBoughtFromTheShopIsPlacedWithOk()
         {
@@ -222,7 +222,7 @@ namespace Susanoo.Tests
             long materia = data.GetPlayerMateria();
             int objects = Objects(game).Count;
             OpenShowcase(game, "Defense");
-            Buy(game, 1);
+            Buy(game, 3);
             game.Fire("fieldOkCancel", "OkPress");
             game.Until(() => Objects(game).Count == objects + 1, 300);
             game.Frames(30);
@@ -233,7 +233,7 @@ namespace Susanoo.Tests
             Assert.Equal(materia - 10, (long)game.Host.Server.State.Player["player"]["materia"]);
         }
 
-        // Job 7: with the only alchemist building a frost tower (306006, third card of Defense, 20 materia, 600 s), the
+        // Job 7: with the only alchemist building a frost tower (306006, second card of Defense, 20 materia, 600 s), the
         // rock's removal first offers to finish the tower now for crystals (TimeToCrystal of the time left). Cancelled after.
         [Fact]
         public void BusyAlchemistIsFreedByFinishingTheTowerNowForTheRockRemoval()
@@ -242,7 +242,7 @@ namespace Susanoo.Tests
             Data data = AnimalMain.Instance.UserData;
             int objects = Objects(game).Count;
             OpenShowcase(game, "Defense");
-            Buy(game, 2);
+            Buy(game, 1);
             game.Fire("fieldOkCancel", "OkPress");
             game.Until(() => Objects(game).Count == objects + 1, 300);
             Game.AtHome();

@@ -209,14 +209,16 @@ namespace Susanoo.Tests
             typeof(MasterFieldObjectLevelUpgrade.Element).GetProperty("TimeToComplete").SetValue(MasterFieldObjectLevelUpgrade.Get(levelId), seconds);
         }
 
-        // Building1, its first half: the mine tapped, a second one bought, placed and finished now, the palace upgraded and
-        // finished now; Save11 reaches the server. (Its second half asks for the defense shop's iced magic battery and castle
-        // wall in the first two slots, which the server stand-in's shop does not have.)
+        // Building1: the mine tapped, a second one bought, placed and finished now, the palace upgraded and finished now
+        // (Save11); the iced magic battery (306006, Defense slot 1) bought, placed and finished now, six castle wall pieces
+        // (9650, Defense slot 0, six allowed so the chain ends) in a row (Save12). (Its last part, ten fighters made at the
+        // barrack and finished now, is not played yet.)
         [Fact]
         public void FirstBuildingTutorialBuildsAMineAndUpgradesThePalaceFinishingBothNow()
         {
             JsonData server = game.Host.Server.State.Player, player = server["player"];
             JsonData palace = Enumerable.Range(0, server["map"]["objects"].Count).Select(i => server["map"]["objects"][i]).First(o => (long)o["field_layout_id"] == 1);
+            JsonData objects = server["map"]["objects"], units = player["player_unit"], queue = player["produce_queue"], village = new JsonData();
             long materia = GameServer.Json.Long(player, "materia"), crystal = GameServer.Json.Long(player, "crystal");
             int level = (int)palace["field_object_level"];
             try
@@ -224,9 +226,21 @@ namespace Susanoo.Tests
                 // A new player's palace (level 1) allows a second mine; the mine costs 100 materia, the palace's level 2 200.
                 lock (game.Host.Server.State.Lock)
                 {
-                    player["materia"] = 500;
+                    player["materia"] = 1000;
                     player["crystal"] = 100;
                     palace["field_object_level"] = 1;
+                    // Without a frost tower (one allowed) and with the units and queue restored after.
+                    village.SetJsonType(JsonType.Array);
+                    foreach (JsonData o in objects)
+                    {
+                        if ((long)o["master_field_object_id"] != 306006)
+                        {
+                            village.Add(o);
+                        }
+                    }
+                    server["map"]["objects"] = village;
+                    player["player_unit"] = JsonMapper.ToObject(units.ToJson());
+                    player["produce_queue"] = JsonMapper.ToObject(queue.ToJson());
                 }
                 RestartWithTutorial(2, false, () => LwfHost.Shown("tutorialConversation"));
                 // As for the lord square: the server stand-in's mine is built at once; the scene finishes it now.
@@ -257,12 +271,45 @@ namespace Susanoo.Tests
                 Jalsato.Service.Susanoo.UserData.Data data = AnimalMain.Instance.UserData;
                 Assert.Equal(2, (int)data.Palace.field_object_level);
                 Assert.Equal(2, Enumerable.Range(0, 256).Select(i => data.FindById(i)).Count(o => o != null && o.master_field_object_id == 103000 && o.state == 0));
+                Jobs06To09Tests.TapMap(game, 2, 2);
+                game.Tap("tutorial.Construction_Tips_3", "btnOKTutorial");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
+                game.Tap("ui", "btnShopUIMain");
+                ShopCategory("Defense");
+                BuyCard(1);
+                game.Fire("fieldOkCancel", "OkPress");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
+                TapTutorialObject();
+                FinishNow();
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.CancelMapTap), 300);
+                Jobs06To09Tests.TapMap(game, 2, 2);
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
+                game.Tap("ui", "btnShopUIMain");
+                ShopCategory("Defense");
+                BuyCard(0);
+                System.Func<int> walls = () => Enumerable.Range(0, 256).Select(i => AnimalMain.Instance.UserData.FindById(i)).Count(o => o != null && o.master_field_object_id == 9650);
+                for (int i = 0; i < 6; i++)
+                {
+                    // Each OK places a piece, and the next piece floats at the next cell once that has gone through.
+                    game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.PressOk) && LwfHost.Shown("fieldOkCancel"), 300);
+                    game.Frames(30);
+                    game.Fire("fieldOkCancel", "OkPress");
+                    game.Until(() => walls() == i + 1, 300);
+                }
+                TalkUntil(() => LwfHost.Shown("tutorial.Construction_Tips_4"));
+                Assert.Equal(12, (int)player["tutorial"]["progress"]);
+                game.Tap("tutorial.Construction_Tips_4", "btnOKTutorial");
+                Assert.Equal(new uint[] { 306006, 9650, 9650, 9650, 9650, 9650, 9650 }, Enumerable.Range(0, 256).Select(i => data.FindById(i)).Where(o => o != null && (o.master_field_object_id == 306006 || o.master_field_object_id == 9650) && o.state == 0).Select(o => o.master_field_object_id).ToArray());
+                Assert.False((bool)player["tutorial"]["cleared"]);
             }
             finally
             {
                 ConstructionTime(103001, 0);
                 lock (game.Host.Server.State.Lock)
                 {
+                    server["map"]["objects"] = objects;
+                    player["player_unit"] = units;
+                    player["produce_queue"] = queue;
                     player["materia"] = materia;
                     player["crystal"] = crystal;
                     palace["field_object_level"] = level;
