@@ -292,11 +292,7 @@ namespace Susanoo.Tests
             TapObject(game, 5);
             game.Tap("buildingMenu", "btnBuildingMenuSoldierMake");
             game.Until(() => LwfHost.Buttons("barrackMenu").Any(b => b.EndsWith(".selectBtnSwipe")), 300);
-            // A touch on the first tile's make button (193 x 54 at the tile's corner; the 54-wide info button is left of x 54).
-            object scroll = Field(BarrackMenu(), "_scrollSelect");
-            LWF.Movie units = (LWF.Movie)Field(scroll, "_targetUnit"), mc = (LWF.Movie)Field(scroll, "mc");
-            mc.lwf.InputPoint((int)(100 + units.x + (float)Field(scroll, "_pointPlusX")), (int)(20 + units.y + (float)Field(scroll, "_pointPlusY")));
-            game.Press("barrackMenu", LwfHost.Buttons("barrackMenu").First(b => b.EndsWith(".selectBtnSwipe")));
+            MakeFirstTile(game);
             // Fighter: 25 materia (master_field_soldier_construction_level 500001).
             Assert.Equal(materia - 25, data.GetPlayerMateria());
             game.Tap("windowBase", "btnCloseWindowBase");
@@ -355,6 +351,15 @@ namespace Susanoo.Tests
         }
 
         // The barrack window's controller (Ui.BarrackMenu, internal to the game) as MapTap reaches it.
+        /// <summary>A touch on the first tile's make button (193 x 54 at the tile's corner; the 54-wide info button is left of x 54).</summary>
+        internal static void MakeFirstTile(Game game)
+        {
+            object scroll = Field(BarrackMenu(), "_scrollSelect");
+            LWF.Movie units = (LWF.Movie)Field(scroll, "_targetUnit"), mc = (LWF.Movie)Field(scroll, "mc");
+            mc.lwf.InputPoint((int)(100 + units.x + (float)Field(scroll, "_pointPlusX")), (int)(20 + units.y + (float)Field(scroll, "_pointPlusY")));
+            game.Press("barrackMenu", LwfHost.Buttons("barrackMenu").First(b => b.EndsWith(".selectBtnSwipe")));
+        }
+
         static object BarrackMenu()
         {
             System.Reflection.Assembly assembly = typeof(AnimalMain).Assembly;

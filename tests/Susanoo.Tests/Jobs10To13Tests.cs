@@ -239,11 +239,8 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Buttons("barrackMenu").Any(b => b.EndsWith(".selectBtnSwipe")), 300);
             game.Frames(30);
             object menu = TrainingCentreAndLordTests.WindowView("BarrackMenu");
-            // The first tile's make button (as Jobs06To09Tests), then the queued fighter's minus in the make strip.
-            object select = TrainingCentreAndLordTests.Field(menu, "_scrollSelect");
-            LWF.Movie tiles = (LWF.Movie)TrainingCentreAndLordTests.Field(select, "_targetUnit");
-            ((LWF.Movie)TrainingCentreAndLordTests.Field(select, "mc")).lwf.InputPoint((int)(100 + tiles.x + (float)TrainingCentreAndLordTests.Field(select, "_pointPlusX")), (int)(20 + tiles.y + (float)TrainingCentreAndLordTests.Field(select, "_pointPlusY")));
-            game.Press("barrackMenu", LwfHost.Buttons("barrackMenu").First(b => b.EndsWith(".selectBtnSwipe")));
+            // The first tile's make button, then the queued fighter's minus in the make strip.
+            Jobs06To09Tests.MakeFirstTile(game);
             Assert.Equal(materia - 25, Data.GetPlayerMateria());
             game.Frames(10);
             object make = TrainingCentreAndLordTests.Field(menu, "_scrollMake");

@@ -211,8 +211,8 @@ namespace Susanoo.Tests
 
         // Building1: the mine tapped, a second one bought, placed and finished now, the palace upgraded and finished now
         // (Save11); the iced magic battery (306006, Defense slot 1) bought, placed and finished now, six castle wall pieces
-        // (9650, Defense slot 0, six allowed so the chain ends) in a row (Save12). (Its last part, ten fighters made at the
-        // barrack and finished now, is not played yet.)
+        // (9650, Defense slot 0, six allowed so the chain ends) in a row (Save12); ten fighters made at the barrack and
+        // finished now (Save13), and "let's go" ends the scene (scene 3, Save14).
         [Fact]
         public void FirstBuildingTutorialBuildsAMineAndUpgradesThePalaceFinishingBothNow()
         {
@@ -229,7 +229,7 @@ namespace Susanoo.Tests
                     player["materia"] = 1000;
                     player["crystal"] = 100;
                     palace["field_object_level"] = 1;
-                    // Without a frost tower (one allowed) and with the units and queue restored after.
+                    // Without a frost tower (one allowed); the map, units and queue are restored after.
                     village.SetJsonType(JsonType.Array);
                     foreach (JsonData o in objects)
                     {
@@ -239,8 +239,9 @@ namespace Susanoo.Tests
                         }
                     }
                     server["map"]["objects"] = village;
-                    player["player_unit"] = JsonMapper.ToObject(units.ToJson());
-                    player["produce_queue"] = JsonMapper.ToObject(queue.ToJson());
+                    // A new player's gates are empty (the scene's ten fighters fit) and the barrack idle.
+                    player["player_unit"] = JsonMapper.ToObject("[]");
+                    player["produce_queue"] = JsonMapper.ToObject("[]");
                 }
                 RestartWithTutorial(2, false, () => LwfHost.Shown("tutorialConversation"));
                 // As for the lord square: the server stand-in's mine is built at once; the scene finishes it now.
@@ -300,6 +301,33 @@ namespace Susanoo.Tests
                 Assert.Equal(12, (int)player["tutorial"]["progress"]);
                 game.Tap("tutorial.Construction_Tips_4", "btnOKTutorial");
                 Assert.Equal(new uint[] { 306006, 9650, 9650, 9650, 9650, 9650, 9650 }, Enumerable.Range(0, 256).Select(i => data.FindById(i)).Where(o => o != null && (o.master_field_object_id == 306006 || o.master_field_object_id == 9650) && o.state == 0).Select(o => o.master_field_object_id).ToArray());
+                // The barrack: ten fighters made (250 materia), all finished now with crystals, then "let's go".
+                long left = AnimalMain.Instance.UserData.GetPlayerMateria();
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
+                TapTutorialObject();
+                game.Tap("buildingMenu", "btnBuildingMenuSoldierMake");
+                game.Until(() => LwfHost.Buttons("barrackMenu").Any(b => b.EndsWith(".selectBtnSwipe")), 300);
+                game.Frames(30);
+                for (int i = 0; i < 10; i++)
+                {
+                    Jobs06To09Tests.MakeFirstTile(game);
+                }
+                Assert.Equal(left - 250, AnimalMain.Instance.UserData.GetPlayerMateria());
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.TapShorten), 300);
+                game.Tap("barrackMenu", "btnMake");
+                game.Until(() => LwfHost.Shown("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+                game.Fire("crystalConsumptionDialog", "onButtonYes");
+                game.Tap("windowBase", "btnCloseWindowBase");
+                TalkUntil(() => LwfHost.Shown("PopupWindow"));
+                Assert.Equal(13, (int)player["tutorial"]["progress"]);
+                game.Fire("PopupWindow", "OkPress");
+                game.Fire("PopupWindow", "Done");
+                TalkUntil(() => (int)player["tutorial"]["scene_id"] == 3);
+                Assert.Equal(14, (int)player["tutorial"]["progress"]);
+                // The client keeps them (the server takes only the tutorial's own commands meanwhile).
+                object own = TrainingCentreAndLordTests.Field(data, "player");
+                object fighter = own.GetType().GetMethod("FindPlayerSoldier").Invoke(own, new object[] { 500000u });
+                Assert.Equal(10, (int)fighter.GetType().GetProperty("quantity").GetValue(fighter));
                 Assert.False((bool)player["tutorial"]["cleared"]);
             }
             finally
