@@ -49,7 +49,7 @@ namespace Susanoo.Tests
         }
 
         /// <summary>The multi stage of the first area, from the home screen.</summary>
-        static void OpenAbyssGate(Game game)
+        internal static void OpenAbyssGate(Game game)
         {
             game.Fire("ui", "SHOW_WINDOW_BATTLE");
             game.Press("battleMap", "_root.mapView.targetMap.map1.point2.btn");

@@ -13,7 +13,8 @@ namespace Susanoo.Tests
         readonly Game game = Game.AtHome();
 
         /// <summary>An entry of the HUD's expansion menu: open the menu, pick the entry, the menu closes.</summary>
-        void OpenMenu(string button)
+        /// <summary>A button of the home screen's expansion menu, with the menu's open and close timelines.</summary>
+        internal static void OpenMenu(Game game, string button)
         {
             game.Frames(20);
             game.Tap("ui", "btnArrowUIExpand");
@@ -32,7 +33,7 @@ namespace Susanoo.Tests
         [Fact]
         public void ClearedMissionRewardIsCollectedFromTheCategoryWindow()
         {
-            OpenMenu("btnMissionUIExpand");
+            OpenMenu(game, "btnMissionUIExpand");
             game.Tap("missionCategory", "btnReward");
             game.Tap("rewardGetDialog", "btnOk");
             game.Until(() => (int)Mission(1)["status"] == 4, 300);
@@ -46,7 +47,7 @@ namespace Susanoo.Tests
         [Fact]
         public void UnknownInvitationCodeIsRefusedAndTheFriendListReturns()
         {
-            OpenMenu("btnFriendUIExpand");
+            OpenMenu(game, "btnFriendUIExpand");
             // Without Facebook sign-in the list comes with its error popup.
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
@@ -72,7 +73,7 @@ namespace Susanoo.Tests
         [Fact]
         public void SerialCodeIsSentFromTheOptionsAndARefusalReturnsToThem()
         {
-            OpenMenu("btnOptionUIExpand");
+            OpenMenu(game, "btnOptionUIExpand");
             game.Tap("optionMain", "btnSerialCodeOption");
             game.Press("serialCodeInput", "_root.btnInput2SerialCodeInput");
             UnityEngine.Host.Player.KeyboardText = "ABC123";
@@ -545,18 +546,19 @@ namespace Susanoo.Tests
             }
         }
 
+        // Direction and Building3: the ending movie, then the name asked and sent, twenty fighters for the first battle,
+        // the mission window from the expansion menu, and the first stage chosen from the battle map clears the tutorial.
         [Fact]
-        public void LastTutorialSceneAsksTheNameAndSendsIt()
+        public void LastTutorialScenesAskTheNameAndLeadToTheFirstStage()
         {
-            RestartWithTutorial(6, false, () => LwfHost.Shown("tutorial.Construction_Tips_6"));
+            RestartWithTutorial(5, false, () => LwfHost.Events("tutorialEnd").Contains("onCompleteTutorialEnd"));
             try
             {
+                game.Fire("tutorialEnd", "onCompleteTutorialEnd");
+                game.Until(() => LwfHost.Shown("tutorial.Construction_Tips_6"), 600);
+                Assert.Equal(6, (int)game.Host.Server.State.Player["player"]["tutorial"]["scene_id"]);
                 game.Tap("tutorial.Construction_Tips_6", "btnOKTutorial");
-                game.Until(() =>
-                {
-                    LwfHost.Press("tutorialConversation", "_root.btn");
-                    return LwfHost.Shown("messageInputDialog");
-                }, 600);
+                TalkUntil(() => LwfHost.Shown("messageInputDialog"));
                 game.Press("messageInputDialog", "_root.btnBase");
                 UnityEngine.Host.Player.KeyboardText = "Kaito";
                 game.Frames(2);
@@ -566,6 +568,33 @@ namespace Susanoo.Tests
                 game.Until(() => LwfHost.Shown("tutorialConversation"), 300);
                 Assert.Equal("Kaito", (string)game.Host.Server.State.Player["player"]["player_name"]);
                 Assert.Equal("Kaito", AnimalMain.Instance.UserData.GetPlayerName());
+                TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.SubMenu));
+                OpenMenu(game, "btnMissionUIExpand");
+                game.Until(() => LwfHost.Shown("tutorial.Construction_Tips_7"), 300);
+                game.Tap("tutorial.Construction_Tips_7", "btnOKTutorial");
+                game.Tap("windowBase", "btnCloseWindowBase");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.GoBattle), 300);
+                game.Tap("ui", "btnAttackUIMain");
+                game.Fire("ui", "SHOW_WINDOW_BATTLE");
+                game.Press("battleMap", "_root.mapView.targetMap.map1.point1.btn");
+                game.Fire("battleMap", "onHideAreaPoint");
+                game.Fire("battleMap", "goArea_mapUnit");
+                game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.NpcStage), 300);
+                game.Frames(30);
+                // A touch on the first stage card, off its info button: the view's touches count from its target, 640 high centred.
+                Jalsato.Service.Susanoo.Ui.StageViewBattleMap stages = ViewEngine.GetInstance().GetUIController<Jalsato.Service.Susanoo.Ui.BattleMap>("battleMap")._stageView;
+                object card = ((System.Collections.IList)TrainingCentreAndLordTests.Field(stages, "_btnArr"))[0];
+                var body = (LWF.Button)TrainingCentreAndLordTests.Field(card, "_btn");
+                body.width = body.height = 100;
+                object area = TrainingCentreAndLordTests.Get(card, "getSizeBtn");
+                LWF.Movie strip = (LWF.Movie)TrainingCentreAndLordTests.Field(stages, "_target");
+                stages.mc.lwf.InputPoint((int)((TrainingCentreAndLordTests.Call(area, "getMinX") + TrainingCentreAndLordTests.Call(area, "getMaxX")) / 2 + strip.x),
+                    (int)((TrainingCentreAndLordTests.Call(area, "getMinY") + TrainingCentreAndLordTests.Call(area, "getMaxY")) / 2 + strip.y + (float)TrainingCentreAndLordTests.Field(stages, "_addY")));
+                int mark = game.LogMark();
+                game.Press("battleMap", LwfHost.Buttons("battleMap").First(b => b.EndsWith(".btnMc.btn")));
+                Jobs14To18Tests.Until(game, () => !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy && game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattleStarted"), 1500);
+                Assert.True((bool)game.Host.Server.State.Player["player"]["tutorial"]["cleared"]);
+                Assert.Equal(19, (int)game.Host.Server.State.Player["player"]["tutorial"]["progress"]);
             }
             finally
             {

@@ -12,20 +12,10 @@ namespace Susanoo.Tests
     {
         readonly Game game = Game.AtHome();
 
-        void OpenMenu(string button)
-        {
-            game.Frames(20);
-            game.Tap("ui", "btnArrowUIExpand");
-            game.Fire("ui", "onOpen_ExpantionMenu");
-            game.Frames(20);
-            game.Tap("ui", button);
-            game.Fire("ui", "onClose_ExpantionMenu");
-        }
-
         /// <summary>The Facebook button of the options (signs in, or out when signed in), then the options close.</summary>
         void ToggleFacebook()
         {
-            OpenMenu("btnOptionUIExpand");
+            Jobs24To29Tests.OpenMenu(game, "btnOptionUIExpand");
             int mark = game.LogMark();
             Jobs14To18Tests.Send(game, "optionMain", "FACEBOOK_OptionMainEvent");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateOption") || !AnimalMain.Instance.UserData.IsFacebookLoggedIn(), 100);
@@ -57,7 +47,7 @@ namespace Susanoo.Tests
             }
             ToggleFacebook();
             game.Until(() => (long)game.Host.Server.State.Player["player"]["facebook_uid"] == 100000000001001, 100);
-            OpenMenu("btnFriendUIExpand");
+            Jobs24To29Tests.OpenMenu(game, "btnFriendUIExpand");
             game.Until(() => LwfHost.Buttons("friendList").Any(b => b.EndsWith(".btnBase")), 300);
             game.Frames(30);
             object scroll = TrainingCentreAndLordTests.Field(TrainingCentreAndLordTests.WindowView("FriendList"), "_scroll");
@@ -78,16 +68,7 @@ namespace Susanoo.Tests
         {
             WriteFriends();
             ToggleFacebook();
-            game.Fire("ui", "SHOW_WINDOW_BATTLE");
-            game.Press("battleMap", "_root.mapView.targetMap.map1.point2.btn");
-            game.Fire("battleMap", "onHideAreaPoint");
-            game.Fire("battleMap", "goArea_mapUnit");
-            Jobs14To18Tests.Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 2u);
-            game.Frames(30);
-            if (LwfHost.Shown("tutorial.GamePlay_Tips_4"))
-            {
-                game.Tap("tutorial.GamePlay_Tips_4", "btnOKTutorial");
-            }
+            Jobs15MultiTests.OpenAbyssGate(game);
             game.Tap("lobbySelectDialog", "btnPrivateLobbySelect");
             game.Until(() => LwfHost.Buttons("lobby").Contains("_root.target.lobby.stageInfo.btnReadyLobby.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             ulong lobbyId = game.Host.Server.State.Lobbies.Keys.Single();
