@@ -325,10 +325,14 @@ namespace Susanoo.Tests
                 game.Fire("PopupWindow", "Done");
                 TalkUntil(() => (int)player["tutorial"]["scene_id"] == 3);
                 Assert.Equal(14, (int)player["tutorial"]["progress"]);
-                // The client keeps them (the server takes only the tutorial's own commands meanwhile).
+                // The client keeps them; the server takes only the tutorial's own commands meanwhile.
                 object own = TrainingCentreAndLordTests.Field(data, "player");
                 object fighter = own.GetType().GetMethod("FindPlayerSoldier").Invoke(own, new object[] { 500000u });
                 Assert.Equal(10, (int)fighter.GetType().GetProperty("quantity").GetValue(fighter));
+                lock (game.Host.Server.State.Lock)
+                {
+                    Assert.Equal(0, player["player_unit"].Count + player["produce_queue"].Count);
+                }
                 Assert.False((bool)player["tutorial"]["cleared"]);
             }
             finally
