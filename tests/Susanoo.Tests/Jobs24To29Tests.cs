@@ -215,7 +215,7 @@ namespace Susanoo.Tests
         // (9650, Defense slot 0, six allowed so the chain ends) in a row (Save12); ten fighters made at the barrack and
         // finished now (Save13), and "let's go" ends the scene (scene 3, Save14).
         [Fact]
-        public void FirstBuildingTutorialBuildsAMineAndUpgradesThePalaceFinishingBothNow()
+        public void FirstBuildingTutorialBuildsTheVillageAndTrainsFightersToTheNextBattle()
         {
             JsonData server = game.Host.Server.State.Player, player = server["player"];
             JsonData palace = Enumerable.Range(0, server["map"]["objects"].Count).Select(i => server["map"]["objects"][i]).First(o => (long)o["field_layout_id"] == 1);
