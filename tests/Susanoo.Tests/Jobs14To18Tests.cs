@@ -85,11 +85,7 @@ namespace Susanoo.Tests
         {
             Game game = Game.AtHome();
             EnterFirstStage(game);
-            int mark = game.LogMark();
-            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
-            game.Fire("PopupWindow", "OkPress");
-            game.Fire("PopupWindow", "Done");
-            Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle"), 300);
+            StartBattle(game);
             game.Tap("battleAfter", "btnSurrenderBattle");
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
@@ -152,6 +148,16 @@ namespace Susanoo.Tests
             }
         }
 
+        /// <summary>A touch on the field starts the battle once its popup is confirmed.</summary>
+        static void StartBattle(Game game)
+        {
+            int mark = game.LogMark();
+            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle"), 300);
+        }
+
         static void DeployAFighterAndSurrender(Game game)
         {
             DeployAFighter(game, true);
@@ -160,11 +166,7 @@ namespace Susanoo.Tests
         /// <summary>As DeployAFighterAndSurrender; without the surrender the fighter knocks the buildings down until the result shows.</summary>
         static void DeployAFighter(Game game, bool surrender)
         {
-            int mark = game.LogMark();
-            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
-            game.Fire("PopupWindow", "OkPress");
-            game.Fire("PopupWindow", "Done");
-            Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle"), 300);
+            StartBattle(game);
             SelectUnit(game, FighterButton(game));
             var selector = ViewEngine.GetInstance().GetUIController<Jalsato.Service.Susanoo.Ui.BattleCharaSelector>("battleCharaSelector");
             int count = selector.getNowSolderData().getNum();
@@ -240,11 +242,7 @@ namespace Susanoo.Tests
             long fighters = Soldiers(game, 500000);
             long materia = AnimalMain.Instance.UserData.GetPlayerMateria(), orb = AnimalMain.Instance.UserData.GetPlayerOrb();
             EnterFirstStage(game);
-            int mark = game.LogMark();
-            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
-            game.Fire("PopupWindow", "OkPress");
-            game.Fire("PopupWindow", "Done");
-            Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle"), 300);
+            StartBattle(game);
             SelectUnit(game, 0);
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             SelectUnit(game, FighterButton(game));
