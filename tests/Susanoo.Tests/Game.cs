@@ -122,6 +122,11 @@ namespace Susanoo.Tests
             return log.Has(line, mark);
         }
 
+        public int CountSince(int mark, string line)
+        {
+            return log.CountOf(line, mark);
+        }
+
         public void Dispose()
         {
         }
@@ -160,6 +165,14 @@ namespace Susanoo.Tests
                 lock (lines)
                 {
                     return lines.IndexOf(line, from) >= 0;
+                }
+            }
+
+            public int CountOf(string line, int from)
+            {
+                lock (lines)
+                {
+                    return lines.Skip(from).Count(l => l == line);
                 }
             }
 

@@ -303,6 +303,16 @@ namespace Susanoo.Tests
             game.Until(() => game.Logged("[StateMachine:CrystalShop] StateShowcase"), 300);
             game.Tap("shop", "btnHistoryShop");
             game.Until(() => LwfHost.Names().Contains("crystalPurchaseLog"), 300);
+            // A reload, then one Info press: one inquiry (one store xuid query).
+            int mark = game.LogMark();
+            game.Tap("crystalPurchaseLog", "btnReload");
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:CrystalHistory] StateWaitHistory"), 300);
+            mark = game.LogMark();
+            game.Tap("crystalPurchaseLog", "btnInfo");
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:CrystalHistory] StateInquiry"), 300);
+            Assert.Equal(1, game.CountSince(mark, "[GGL] message={\"x_uid\":\"1001\",\"x_app_id\":\"PAYMENT_CUSTOM_KEY\"}"));
+            ViewEngine.GetInstance().GetCommonInformation().FireEvent("ClosePress", null);
+            game.Until(() => ViewEngine.GetInstance().GetCommonInformation() == null, 300);
             game.Tap("windowBase", "btnCloseWindowBase");
             game.Until(() => !LwfHost.Names().Contains("crystalPurchaseLog"), 300);
             game.Tap("shop", "btnCloseShopMain");

@@ -97,10 +97,12 @@ internal class CrystalPurchaseLog : ViewBase {
         _crystalPurchaseLimit.setNum(crystalNum.purchaseLimit);
         _crystalPresent.setNum(crystalNum.present);
         _crystalPresentLimit.setNum(crystalNum.presentLimit);
+        _btnInfoStart.ClearEH(SubButton.PRESS);
         _btnInfoStart.AddEH(SubButton.PRESS, ()=>{
             DispatchE(CrystalPurchaseLogEvent.START_INFO);
         });
         _btnInfoStart.init();
+        _btnReloadStart.ClearEH(SubButton.PRESS);
         _btnReloadStart.AddEH(SubButton.PRESS, ()=>{
             DispatchE(CrystalPurchaseLogEvent.START_RELOAD);
         });
