@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: assets, rendering, audio and GUI types; they hold their data and draw nothing.
+// Stand-in for the Unity engine: assets, rendering, audio and GUI types; they hold their data and draw nothing (GUI records what OnGUI draws).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -418,34 +418,68 @@ namespace UnityEngine
         public GUIStyle button { get; set; } = new GUIStyle();
     }
 
-    // OnGUI is never called by the frame loop; these only keep what they are given.
+    // The frame loop's OnGUI pass (one Repaint pass a frame) records what is drawn for UnityEngine.Host.Player.Gui;
+    // a button pressed through Player.PressGui returns true in the next pass.
     public sealed class GUI
     {
         public delegate void WindowFunction(int id);
 
         public static GUISkin skin { get; set; } = new GUISkin();
 
+        internal static List<GuiItem> drawn = new List<GuiItem>();
+        internal static List<GuiItem> pass = new List<GuiItem>();
+        internal static string owner;
+        internal static int pressed = -1;
+        private static Vector2 origin;
+
         public static void Label(Rect position, string text)
         {
+            Draw("label", position, text);
         }
 
         public static void Label(Rect position, string text, GUIStyle style)
         {
+            Draw("label", position, text);
         }
 
         public static bool Button(Rect position, string text)
         {
-            return false;
+            return Draw("button", position, text);
         }
 
         public static bool Button(Rect position, string text, GUIStyle style)
         {
-            return false;
+            return Draw("button", position, text);
         }
 
+        // The window's function draws at once, its rects relative to the window.
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text)
         {
+            Draw("window", clientRect, text);
+            Vector2 outer = origin;
+            origin = new Vector2(outer.x + clientRect.x, outer.y + clientRect.y);
+            func(id);
+            origin = outer;
             return clientRect;
+        }
+
+        internal static void BeginPass()
+        {
+            pass = new List<GuiItem>();
+            origin = Vector2.zero;
+        }
+
+        internal static void EndPass()
+        {
+            drawn = pass;
+            pressed = -1;
+        }
+
+        private static bool Draw(string kind, Rect r, string text)
+        {
+            text = System.Text.RegularExpressions.Regex.Replace(text ?? string.Empty, "</?(b|i|size|color|material|quad)(=[^>]*)?>", string.Empty);
+            pass.Add(new GuiItem { Owner = owner, Kind = kind, Text = text, Rect = new Rect(r.x + origin.x, r.y + origin.y, r.width, r.height) });
+            return kind == "button" && pass.Count - 1 == pressed && drawn.Count > pressed && drawn[pressed].Text == text;
         }
     }
 

@@ -473,6 +473,16 @@ namespace UnityEngine
                     Lifecycle.Send(b, "LateUpdate");
                 }
             }
+            GUI.BeginPass();
+            foreach (MonoBehaviour b in list)
+            {
+                if (b.started && Runs(b))
+                {
+                    GUI.owner = b.name;
+                    Lifecycle.Send(b, "OnGUI");
+                }
+            }
+            GUI.EndPass();
             ProcessDestroys();
             if (loadRequested)
             {

@@ -1,5 +1,6 @@
-// Stand-in for the Unity player: the typed lines that stand for the touches, the timeline and the keyboard.
+// Stand-in for the Unity player: the typed lines that stand for the touches, the timeline, the keys and the IMGUI buttons.
 using System;
+using System.Collections.Generic;
 using LWF.Host;
 using UnityEngine;
 
@@ -24,6 +25,7 @@ namespace UnityPlayer
                         Console.WriteLine("  buttons: " + string.Join(" ", LwfHost.Buttons(name)));
                         Console.WriteLine("  events: " + string.Join(" ", LwfHost.Events(name)));
                     }
+                    PrintGui();
                     break;
                 case "press":
                     Report(words.Length > 2 && LwfHost.Press(words[1], words[2]), words);
@@ -34,7 +36,7 @@ namespace UnityPlayer
                     host.RunFrames(1);
                     break;
                 case "type":
-                    UnityEngine.Host.Player.KeyboardText = words.Length > 1 ? string.Join(" ", words, 1, words.Length - 1) : string.Empty;
+                    UnityEngine.Host.Player.KeyboardText = Rest(words);
                     host.RunFrames(1);
                     break;
                 case "touch":
@@ -45,11 +47,65 @@ namespace UnityPlayer
                     UnityEngine.Host.Player.SetTouch(x, y, TouchPhase.Ended);
                     host.RunFrames(1);
                     break;
+                case "drag":
+                    float[] p = Array.ConvertAll(Rest(words).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), float.Parse);
+                    UnityEngine.Host.Player.SetTouch(p[0], p[1], TouchPhase.Began);
+                    host.RunFrames(1);
+                    for (int i = 1; i <= DragFrames; i++)
+                    {
+                        UnityEngine.Host.Player.SetTouch(p[0] + (p[2] - p[0]) * i / DragFrames, p[1] + (p[3] - p[1]) * i / DragFrames, TouchPhase.Moved);
+                        host.RunFrames(1);
+                    }
+                    UnityEngine.Host.Player.SetTouch(p[2], p[3], TouchPhase.Ended);
+                    host.RunFrames(1);
+                    break;
+                case "key":
+                    KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), Rest(words), true);
+                    UnityEngine.Host.Player.SetKey(key, true);
+                    host.RunFrames(1);
+                    UnityEngine.Host.Player.SetKey(key, false);
+                    host.RunFrames(1);
+                    break;
+                case "gui":
+                    Report(UnityEngine.Host.Player.PressGui(Rest(words)), words);
+                    host.RunFrames(1);
+                    break;
                 default:
                     Console.WriteLine("player: unknown command " + words[0]);
                     break;
             }
             return true;
+        }
+
+        // A drag moves over this many frames, a third of a second: past BaseInput's drag threshold before it counts as a press.
+        const int DragFrames = 10;
+
+        static string Rest(string[] words)
+        {
+            return words.Length > 1 ? string.Join(" ", words, 1, words.Length - 1) : string.Empty;
+        }
+
+        // What the last OnGUI pass drew, by drawing object; a label drawn again at once (a shadow) is listed once.
+        static void PrintGui()
+        {
+            string owner = null;
+            string last = null;
+            List<UnityEngine.Host.GuiItem> items = UnityEngine.Host.Player.Gui;
+            for (int i = 0; i < items.Count; i++)
+            {
+                UnityEngine.Host.GuiItem g = items[i];
+                if (g.Owner != owner)
+                {
+                    owner = g.Owner;
+                    Console.WriteLine("gui " + owner);
+                }
+                string line = "  " + g.Kind + (g.Kind == "button" ? " #" + i + " at " + g.Rect.x + "," + g.Rect.y + " " + g.Rect.width + "x" + g.Rect.height : "") + ": " + g.Text;
+                if (line != last)
+                {
+                    Console.WriteLine(line);
+                }
+                last = line;
+            }
         }
 
         static void Report(bool done, string[] words)

@@ -9,11 +9,14 @@ namespace UnityPlayer
     /// Usage: UnityPlayer [--data DIR] [--server URL] [--frames N]
     /// Lines on standard input:
     ///   frames N              run N frames (default 1)
-    ///   screens               list the open LWF screens with their buttons and events
+    ///   screens               list the open LWF screens with their buttons and events, then what OnGUI drew
     ///   press LWF BUTTON      press a button of an open screen
     ///   fire LWF EVENT        fire an event of an open screen
     ///   type TEXT             type TEXT into the open keyboard and close it
     ///   touch X Y             touch the screen at X,Y for one frame
+    ///   drag X1 Y1 X2 Y2      touch at X1,Y1, move to X2,Y2 over 10 frames, lift
+    ///   key NAME              hold a key (escape: the back key) for one frame, then release it
+    ///   gui TEXT|#N           press the OnGUI button drawn with TEXT, or number N of screens, in the next pass
     ///   quit
     /// </summary>
     public static class Program

@@ -33,6 +33,23 @@ namespace Susanoo.Tests
             Assert.False(log.Has("[StateMachine:Main] StateStartAgreementDialog"));
         }
 
+        // Job 33: an error while the start-up assets install shows the IMGUI alert; its OK restarts the game.
+        [Fact]
+        public void AnErrorBeforeTheUiIsReadyShowsAnAlertWhoseOkRestarts()
+        {
+            Game game = AtHome();
+            PlayerPrefs.SetString("ApplicationVersion", "");
+            Lines log = Restart();
+            game.Until(() => log.Has("[StateMachine:Main] StateInstallFirstPrioriryAssets"), 300);
+            Debug.LogException(new InvalidOperationException("Broken"));
+            game.Until(() => UnityEngine.Host.Player.Gui.Any(g => g.Owner == "Alert" && g.Text == "System.InvalidOperationException: Broken"), 30);
+            log = Lines.Mark();
+            UnityPlayer.Commands.Run(game.Host, new[] { "gui", "OK" });
+            Assert.False(Alert.SharedInstance().visible);
+            game.Until(() => log.Has("[StateMachine:Main] StateStart"), 30);
+            BackHome(game, log);
+        }
+
         [Fact]
         public void TenMinutesWithoutATouchAtHomeEndInTheErrorPopupAndARestart()
         {

@@ -124,8 +124,7 @@ namespace Susanoo.Tests
             UntilState(mark, "StateMultiplayLobby");
             mark = game.LogMark();
             UntilState(mark, "StateWait");
-            var toasts = (IList)typeof(Toast).GetField("mMessages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Toast.SharedInstance());
-            Assert.Equal("The lobby could not be joined.", toasts[toasts.Count - 1].GetType().GetField("content").GetValue(toasts[toasts.Count - 1]));
+            Assert.Equal("The lobby could not be joined.", AlertToastTests.Toasts()[0]);
             Assert.False(LwfHost.Shown("lobby"));
         }
 

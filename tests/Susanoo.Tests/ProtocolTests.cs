@@ -191,11 +191,6 @@ namespace Susanoo.Tests
             }
         }
 
-        static int ToastCount()
-        {
-            return ((System.Collections.IList)typeof(Toast).GetField("mMessages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Toast.SharedInstance())).Count;
-        }
-
         [Fact]
         public void EachServerMessageIsToastedOnce()
         {
@@ -207,7 +202,7 @@ namespace Susanoo.Tests
             RunFrames(40);
             data.UpdateAll();
             RunFrames(40);
-            Assert.Equal(1, ToastCount());
+            Assert.Equal(new[] { "a" }, AlertToastTests.Toasts());
         }
     }
 }

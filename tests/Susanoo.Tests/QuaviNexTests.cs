@@ -1,7 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
+using System.Linq;
 using QuaviNex;
 using Xunit;
 using Player = UnityEngine.Host.Player;
@@ -117,9 +116,10 @@ namespace Susanoo.Tests
             Assert.Equal(new[] { "first" }, closed);
         }
 
-        static int ToastCount()
+        /// <summary>The toasts the last GUI pass showed, newest first: each is drawn as its shadow, then its text.</summary>
+        internal static List<string> Toasts()
         {
-            return ((IList)typeof(Toast).GetField("mMessages", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Toast.SharedInstance())).Count;
+            return Player.Gui.Where(g => g.Owner == "Toast").Where((g, i) => i % 2 == 1).Select(g => g.Text).ToList();
         }
 
         [Fact]
@@ -130,13 +130,14 @@ namespace Susanoo.Tests
             toast.PopupMessage("a");
             Player.RunFrames(Seconds(2f));
             toast.PopupMessage("b");
-            Assert.Equal(2, ToastCount());
+            Player.RunFrame();
+            Assert.Equal(new[] { "b", "a" }, Toasts());
             Player.RunFrames(Seconds(3.2f));
-            Assert.Equal(1, ToastCount());
+            Assert.Equal(new[] { "b" }, Toasts());
             toast.PopupMessage("c");
             toast.ClearMessages();
             Player.RunFrame();
-            Assert.Equal(0, ToastCount());
+            Assert.Empty(Toasts());
             Assert.False(toast.gameObject.activeSelf);
         }
     }

@@ -70,6 +70,25 @@ namespace UnityEngine.Host
             }
         }
 
+        // What the last frame's OnGUI pass drew, in drawing order (a window's contents follow it).
+        public static List<GuiItem> Gui
+        {
+            get { return new List<GuiItem>(GUI.drawn); }
+        }
+
+        // Makes the button of the last pass with that text, or "#N" the item N of Gui, return true in the next pass; false if there is none.
+        public static bool PressGui(string text)
+        {
+            int i = GUI.drawn.FindIndex(g => g.Kind == "button" && g.Text == text);
+            int n;
+            if (i < 0 && text.StartsWith("#") && int.TryParse(text.Substring(1), out n) && n >= 0 && n < GUI.drawn.Count && GUI.drawn[n].Kind == "button")
+            {
+                i = n;
+            }
+            GUI.pressed = i;
+            return i >= 0;
+        }
+
         // Thread-safe: the action runs on the main thread at the start of the next frame.
         public static void Post(Action action)
         {
@@ -193,7 +212,7 @@ namespace UnityEngine.Host
         }
 
         // One frame: time advances by FrameTime, input is latched, posted actions run, then Start, Update,
-        // coroutines, LateUpdate, pending destroys and a requested level load. The first frame loads the scene first.
+        // coroutines, LateUpdate, OnGUI, pending destroys and a requested level load. The first frame loads the scene first.
         public static void RunFrame()
         {
             mainThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
@@ -328,8 +347,20 @@ namespace UnityEngine.Host
             }
             PlayerPrefs.Forget();
             Keyboard = null;
+            GUI.BeginPass();
+            GUI.EndPass();
             QuitRequested = false;
             sceneLoaded = false;
         }
+    }
+
+    // One thing an OnGUI pass drew: Kind "label", "button" or "window", its Text without rich-text tags,
+    // its Rect on the screen (GUI coordinates, y down) and the Owner, the name of the drawing object.
+    public sealed class GuiItem
+    {
+        public string Owner;
+        public string Kind;
+        public string Text;
+        public Rect Rect;
     }
 }
