@@ -5,8 +5,9 @@ using LWF;
 
 /// <summary>
 /// Game layer over LWFTypeScriptCompatibleObject. An event of the LWF (timeline or button) whose
-/// name is a handler of the subclass, a method taking one object, calls that handler through
-/// FireEvent. Views driven by Interaction advance with ExecLWF and draw with RenderLWF.
+/// name is a handler of the subclass, a method taking one object, or that the LWF's data declares,
+/// goes through FireEvent, which calls that handler if there is one. Views driven by Interaction
+/// advance with ExecLWF and draw with RenderLWF.
 /// </summary>
 public class LWFFireEventObject : LWFTypeScriptCompatibleObject
 {
@@ -19,8 +20,10 @@ public class LWFFireEventObject : LWFTypeScriptCompatibleObject
 	}
 
 	/// <summary>
-	/// Registers every handler of the subclass with the LWF under its method name. Overrides of
-	/// framework methods are not handlers. Each name is bound once, however often this is called.
+	/// Registers every handler of the subclass with the LWF under its method name, and every event
+	/// the LWF's data declares (events the timeline raises, which the views read from their queue).
+	/// Overrides of framework methods are not handlers. Each name is bound once, however often this
+	/// is called.
 	/// </summary>
 	protected void bindEventHandler()
 	{
@@ -28,14 +31,23 @@ public class LWFFireEventObject : LWFTypeScriptCompatibleObject
 			return;
 		}
 		foreach (MethodInfo method in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
-			if (!isHandler(method) || !mBoundEvents.Add(method.Name)) {
-				continue;
+			if (isHandler(method)) {
+				bindEvent(method.Name);
 			}
-			string eventName = method.Name;
-			lwf.AddEventHandler(eventName, (movie, button) => {
-				FireEvent(eventName, movie);
-			});
 		}
+		foreach (LWF.Format.Event ev in lwf.data.events) {
+			bindEvent(lwf.data.strings[ev.stringId]);
+		}
+	}
+
+	private void bindEvent(string eventName)
+	{
+		if (!mBoundEvents.Add(eventName)) {
+			return;
+		}
+		lwf.AddEventHandler(eventName, (movie, button) => {
+			FireEvent(eventName, movie);
+		});
 	}
 
 	private static bool isHandler(MethodInfo method)

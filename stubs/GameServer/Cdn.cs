@@ -13,8 +13,9 @@ namespace GameServer
 	/// effect_mesh_sources_info.json, arc "Susanoo/&lt;path&gt;.arc"): each of their mesh entries is a
 	/// blank mesh (frame rate 30, every table and the sequence list empty), except the ground
 	/// meshes "sheet" and "shadow", which MeshGround reads directly: they hold one empty frame in
-	/// a sequence "_root@:&lt;name_lwf&gt;" per field object. Any other path holds one empty entry
-	/// "&lt;basename&gt;.lwf", which the LWF stand-in loads as a blank movie.
+	/// a sequence "_root@:&lt;name_lwf&gt;" per field object. Any other path holds one entry
+	/// "&lt;basename&gt;.lwf": the placeholder art Data/art/&lt;basename&gt;.txt (the LWF stand-in's Data
+	/// reads it), or empty, a blank movie.
 	/// </summary>
 	public class Cdn
 	{
@@ -24,11 +25,13 @@ namespace GameServer
 
 		readonly Dictionary<string, List<string>> entries = new Dictionary<string, List<string>>();
 		readonly List<string> fieldObjectNames;
+		readonly string artDirectory;
 
 		/// <summary>fieldObjectNames: name_lwf of every master field object.</summary>
 		public Cdn(string directory, List<string> fieldObjectNames)
 		{
 			this.fieldObjectNames = fieldObjectNames;
+			artDirectory = Path.Combine(directory, "art");
 			ReadMeshTable(Path.Combine(directory, "MapEngine/mesh_sources_info.json"), "arc", "mesh");
 			ReadMeshTable(Path.Combine(directory, "MapEngine/effect_mesh_sources_info.json"), "arc", "mesh");
 			ReadMeshTable(Path.Combine(directory, "MapEngine/effect_mesh_sources_info.json"), "add_arc", "add_mesh");
@@ -86,8 +89,10 @@ namespace GameServer
 					Entry(writer, name, System.Array.IndexOf(GroundMeshes, name) >= 0 ? ground : blank);
 				}
 			} else {
+				string name = path.Substring(path.LastIndexOf('/') + 1);
+				string art = Path.Combine(artDirectory, name + ".txt");
 				writer.Write((uint)1);
-				Entry(writer, path.Substring(path.LastIndexOf('/') + 1) + ".lwf", new byte[0]);
+				Entry(writer, name + ".lwf", File.Exists(art) ? File.ReadAllBytes(art) : new byte[0]);
 			}
 			writer.Flush();
 			return stream.ToArray();

@@ -1,4 +1,4 @@
-// Stand-in for the LWF runtime: movies and buttons as plain objects; timeline children appear on demand by name.
+// Stand-in for the LWF runtime: movies and buttons as plain objects; timeline children appear on demand by name, placed and sized by the placeholder art (Data).
 using System;
 using System.Collections.Generic;
 
@@ -144,6 +144,7 @@ namespace LWF
 			if (make == Make.No || (make == Make.Timeline && mIsAttachTarget)) { return null; }
 			m = new Movie(lwf, this, path, null);
 			mChildren[path] = m;
+			lwf.data.Place(m);
 			m.Loaded();
 			return m;
 		}
@@ -192,6 +193,7 @@ namespace LWF
 			if (b != null) { return b; }
 			b = new Button(lwf, this, instanceName);
 			mButtons[instanceName] = b;
+			lwf.data.Size(b);
 			b.Run("load");
 			return b;
 		}
@@ -216,6 +218,7 @@ namespace LWF
 			var m = new Movie(lwf, this, attachName, linkageName);
 			m.depth = depth >= 0 ? depth : mAttached.Count;
 			mAttached[attachName] = m;
+			lwf.data.Place(m);
 			m.mCallbacks.Add("load", onAttachCallBack);
 			m.mCallbacks.Add("postLoad", onEnterFrameCallBack);
 			m.mCallbacks.Add("unload", onUnloadCallBack);
@@ -390,7 +393,7 @@ namespace LWF
 
 	public class Button : Object
 	{
-		/// <summary>A blank button's hit area is a unit square at its origin: the movies it sits in, scaled by the callers, give it its size.</summary>
+		/// <summary>A button the art gives no size has a unit square at its origin: the movies it sits in, scaled by the callers, give it its size.</summary>
 		public float width = 1, height = 1, hitX, hitY;
 
 		public Button(LWF lwf, Movie parent, string name)

@@ -1,4 +1,9 @@
 // Stand-in for the LWF runtime: data, geometry, event names and renderer base types.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+
 namespace LWF
 {
 	public class Point
@@ -61,7 +66,12 @@ namespace LWF
 		public virtual void Destruct() { }
 	}
 
-	/// <summary>The data of one .lwf file. The art is blank, so any bytes make one root movie of one frame.</summary>
+	/// <summary>
+	/// The data of one .lwf file. The art is blank: no bytes make one root movie of one frame. Placeholder art is
+	/// text lines: "event NAME" (an event the timeline raises), "button PATH W H [X Y]" (the hit area of the buttons
+	/// at PATH), "movie PATH X Y" (where the movies at PATH sit). PATH is the end of a dotted instance path, whose
+	/// steps may name a linkage instead; the last line that matches wins.
+	/// </summary>
 	public class Data
 	{
 		public Format.Header header = new Format.Header();
@@ -70,15 +80,61 @@ namespace LWF
 		public Format.Movie[] movies = { new Format.Movie() };
 		public Format.ProgramObject[] programObjects = new Format.ProgramObject[0];
 		public Translate[] translates = new Translate[0];
+		public Format.Event[] events;
+		public Format.Button[] buttons;
+		public Format.Place[] places;
 
 		public Data(byte[] bytes)
 		{
 			header.lwfLength = bytes == null ? 0 : bytes.Length;
+			var names = new List<string>(strings);
+			var ev = new List<Format.Event>();
+			var bt = new List<Format.Button>();
+			var pl = new List<Format.Place>();
+			foreach (string line in bytes == null ? new string[0] : Encoding.UTF8.GetString(bytes).Split('\n'))
+			{
+				string[] w = line.Split(new[] { ' ', '\t', '\r' }, StringSplitOptions.RemoveEmptyEntries);
+				if (w.Length < 2) { continue; }
+				int id = names.Count;
+				if (w[0] == "event") { ev.Add(new Format.Event { stringId = id }); }
+				else if (w[0] == "button") { bt.Add(new Format.Button { stringId = id, width = F(w, 2), height = F(w, 3), x = F(w, 4), y = F(w, 5) }); }
+				else if (w[0] == "movie") { pl.Add(new Format.Place { stringId = id, x = F(w, 2), y = F(w, 3) }); }
+				else { continue; }
+				names.Add(w[1]);
+			}
+			strings = names.ToArray();
+			events = ev.ToArray();
+			buttons = bt.ToArray();
+			places = pl.ToArray();
 		}
+
+		private static float F(string[] w, int i) { return i < w.Length ? float.Parse(w[i], CultureInfo.InvariantCulture) : 0; }
 
 		public string name { get { return strings[header.nameStringId]; } }
 
 		public bool Check() { return true; }
+
+		// The art of a movie or button as it is made.
+		internal void Place(Movie m)
+		{
+			foreach (var p in places) { if (At(m, strings[p.stringId])) { m.x = p.x; m.y = p.y; } }
+		}
+
+		internal void Size(Button b)
+		{
+			foreach (var p in buttons) { if (At(b, strings[p.stringId])) { b.width = p.width; b.height = p.height; b.hitX = p.x; b.hitY = p.y; } }
+		}
+
+		private static bool At(Object o, string path)
+		{
+			string[] steps = path.Split('.');
+			for (int i = steps.Length - 1; i >= 0; i--, o = o.parent)
+			{
+				Movie m = o as Movie;
+				if (o == null || (o.name != steps[i] && (m == null || m.linkageName != steps[i]))) { return false; }
+			}
+			return true;
+		}
 	}
 }
 
@@ -105,5 +161,24 @@ namespace LWF.Format
 	public class ProgramObject
 	{
 		public int stringId, width, height, matrixId;
+	}
+
+	public class Event
+	{
+		public int stringId;
+	}
+
+	/// <summary>A placeholder button: its path (stringId) and hit area.</summary>
+	public class Button
+	{
+		public int stringId;
+		public float width, height, x, y;
+	}
+
+	/// <summary>A placeholder place: the path (stringId) of the movies and where they sit.</summary>
+	public class Place
+	{
+		public int stringId;
+		public float x, y;
 	}
 }
