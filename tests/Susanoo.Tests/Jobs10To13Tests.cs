@@ -179,12 +179,6 @@ namespace Susanoo.Tests
             object list = TrainingCentreAndLordTests.WindowView("RuneList");
             TouchRune(game, list, 1, "getBtnStarSize");
             game.Until(() => ServerRune(game, 1, "favorite") == "true", 100);
-            // The blank cards' buttons have no size: the card bodies get one, so that a touch misses the star.
-            foreach (object unit in TrainingCentreAndLordTests.Cards(list, "_unitArr"))
-            {
-                var body = (LWF.Button)TrainingCentreAndLordTests.Field(unit, "_btn");
-                body.width = body.height = 100;
-            }
             TouchRune(game, list, 2, "getBtnSize");
             game.Tap("runeDetail", "btnSellRuneDetail");
             Answer(game, "OkPress");
@@ -428,9 +422,6 @@ namespace Susanoo.Tests
             game.Frames(30);
             object scroll = WindowView("LordSelectScroll");
             object card = Cards(scroll, "_btnArr").First(c => (string)Get(c, "getName") == "lord_lemlus");
-            // The blank card's button gets a size, so that a touch on it misses its info button.
-            var body = (LWF.Button)Field(card, "_btn");
-            body.width = body.height = 100;
             TouchCard(game, scroll, Get(card, "getSizeBtn"), "_target", "lordSelectScroll", ".btnBase");
             game.Until(() => ServerSquareLord(game, square) == 601000, 100);
             Assert.Equal(601000u, MapObject(square).lord_master_field_object_id);
@@ -483,9 +474,6 @@ namespace Susanoo.Tests
         {
             object repair = WindowView("RuneRepair");
             object card = Cards(repair, "_btnArr").First(c => ((Jalsato.Service.Susanoo.Ui.RuneData)Get(c, "getRuneData")).getRune().player_rune_id == playerRuneId);
-            // The blank card's button gets a size, so that a touch on it misses its info button.
-            var body = (LWF.Button)Field(card, "_btn");
-            body.width = body.height = 100;
             TouchCard(game, repair, Get(card, "getSizeBtn"), "_target", "runeRepair", ".btnBase");
         }
 

@@ -62,14 +62,11 @@ namespace Susanoo.Tests
             game.Until(() => ViewEngine.GetInstance().GetCommonInformation() != null && (WebView.SharedInstance().Url ?? "").EndsWith(url), 300);
         }
 
-        /// <summary>
-        /// The page's close button: the blank LWF names no events and LWFFireEventObject binds only those
-        /// with a handler method, which ClosePress lacks; so it is fired on the page as its timeline would.
-        /// </summary>
+        /// <summary>The page's close button: the event its art declares, as its timeline raises it.</summary>
         void CloseInformation()
         {
             int mark = game.LogMark();
-            ViewEngine.GetInstance().GetCommonInformation().FireEvent("ClosePress", null);
+            game.Fire("CommonInformation", "ClosePress");
             UntilState(mark, "StateOption");
             game.Until(() => ViewEngine.GetInstance().GetCommonInformation() == null, 300);
         }

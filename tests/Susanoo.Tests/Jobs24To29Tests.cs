@@ -402,8 +402,6 @@ namespace Susanoo.Tests
                 game.Frames(30);
                 object scroll = TrainingCentreAndLordTests.WindowView("LordSelectScroll");
                 object card = TrainingCentreAndLordTests.Cards(scroll, "_btnArr").First(c => (string)TrainingCentreAndLordTests.Get(c, "getName") == "lord_kyzer");
-                var body = (LWF.Button)TrainingCentreAndLordTests.Field(card, "_btn");
-                body.width = body.height = 100;
                 TrainingCentreAndLordTests.TouchCard(game, scroll, TrainingCentreAndLordTests.Get(card, "getSizeBtn"), "_target", "lordSelectScroll", ".btnBase");
                 TalkUntil(() => (int)player["tutorial"]["scene_id"] == 5);
                 Jalsato.Service.Susanoo.UserData.Map.MapObject square = AnimalMain.Instance.UserData.FindFieldObject(Jalsato.Service.Susanoo.TutorialEngine.Instance.CurrentFieldObjectId);
@@ -588,8 +586,6 @@ namespace Susanoo.Tests
                 // A touch on the first stage card, off its info button: the view's touches count from its target, 640 high centred.
                 Jalsato.Service.Susanoo.Ui.StageViewBattleMap stages = ViewEngine.GetInstance().GetUIController<Jalsato.Service.Susanoo.Ui.BattleMap>("battleMap")._stageView;
                 object card = ((System.Collections.IList)TrainingCentreAndLordTests.Field(stages, "_btnArr"))[0];
-                var body = (LWF.Button)TrainingCentreAndLordTests.Field(card, "_btn");
-                body.width = body.height = 100;
                 object area = TrainingCentreAndLordTests.Get(card, "getSizeBtn");
                 LWF.Movie strip = (LWF.Movie)TrainingCentreAndLordTests.Field(stages, "_target");
                 stages.mc.lwf.InputPoint((int)((TrainingCentreAndLordTests.Call(area, "getMinX") + TrainingCentreAndLordTests.Call(area, "getMaxX")) / 2 + strip.x),
