@@ -67,7 +67,7 @@ namespace LWF
 	}
 
 	/// <summary>
-	/// The data of one .lwf file. The art is blank: no bytes make one root movie of one frame. Placeholder art is
+	/// The data of one .lwf file. The art is blank: empty bytes make one root movie of one frame. Placeholder art is
 	/// text lines: "event NAME" (an event the timeline raises), "button PATH W H [X Y]" (the hit area of the buttons
 	/// at PATH), "movie PATH X Y" (where the movies at PATH sit). PATH is the end of a dotted instance path, whose
 	/// steps may name a linkage instead; the last line that matches wins.
