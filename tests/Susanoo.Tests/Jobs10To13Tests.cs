@@ -305,7 +305,7 @@ namespace Susanoo.Tests
             game.Tap("crystalPurchaseLog", "btnInfo");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:CrystalHistory] StateInquiry"), 300);
             Assert.Equal(1, game.CountSince(mark, "[GGL] message={\"x_uid\":\"1001\",\"x_app_id\":\"PAYMENT_CUSTOM_KEY\"}"));
-            ViewEngine.GetInstance().GetCommonInformation().FireEvent("ClosePress", null);
+            game.Fire("CommonInformation", "ClosePress");
             game.Until(() => ViewEngine.GetInstance().GetCommonInformation() == null, 300);
             game.Tap("windowBase", "btnCloseWindowBase");
             game.Until(() => !LwfHost.Names().Contains("crystalPurchaseLog"), 300);
