@@ -63,12 +63,76 @@ namespace LWF.Host
 		public static bool Press(string lwfName, string buttonName)
 		{
 			LWF l = Find(lwfName);
-			if (l == null) { return false; }
-			var shown = l.Buttons().Where(k => k.HasHandlers && k.parent.IsShown).ToList();
-			Button b = shown.FirstOrDefault(k => k.GetFullName() == buttonName) ?? shown.FirstOrDefault(k => k.name == buttonName);
+			Button b = l == null ? null : ShownButton(l, buttonName);
 			if (b == null) { return false; }
 			b.Press();
 			return true;
+		}
+
+		static Button ShownButton(LWF l, string name)
+		{
+			var shown = l.Buttons().Where(k => k.HasHandlers && k.parent.IsShown).ToList();
+			return shown.FirstOrDefault(k => k.GetFullName() == name) ?? shown.FirstOrDefault(k => k.name == name);
+		}
+
+		/// <summary>Texts the program set (Movie.SetText) on the shown movies of that LWF: the movie's full name, the text's name, the text (empty ones left out).</summary>
+		public static List<(string movie, string name, string text)> Texts(string lwfName)
+		{
+			LWF l = Find(lwfName);
+			var texts = new List<(string movie, string name, string text)>();
+			if (l == null) { return texts; }
+			foreach (var m in l.Movies().Where(k => k.IsShown))
+			{
+				foreach (var t in m.Texts) { if (!string.IsNullOrEmpty(t.Value)) { texts.Add((m.GetFullName(), t.Key, t.Value)); } }
+			}
+			return texts;
+		}
+
+		/// <summary>
+		/// The screen point (Unity's pixels, y up) a touch must use to reach a shown button of that LWF (full or instance name, as Press
+		/// takes it) in the middle of its hit area, or else a movie of it (full name) at its origin. Null when there is neither, or no view
+		/// under the LWF camera holds the LWF.
+		/// </summary>
+		public static UnityEngine.Vector2? ScreenPoint(string lwfName, string name)
+		{
+			LWF l = Find(lwfName);
+			if (l == null) { return null; }
+			Button b = ShownButton(l, name);
+			if (b != null)
+			{
+				Point o = b.parent.LocalToGlobal(new Point(b.hitX, b.hitY));
+				Point e = b.parent.LocalToGlobal(new Point(b.hitX + b.width, b.hitY + b.height));
+				return ScreenPoint(l, Whole(o.x, e.x), Whole(o.y, e.y));
+			}
+			Movie m = l.Movies().FirstOrDefault(k => k.GetFullName() == name);
+			if (m == null) { return null; }
+			Point p = m.LocalToGlobal(new Point());
+			return ScreenPoint(l, p.x, p.y);
+		}
+
+		/// <summary>
+		/// The screen point (Unity's pixels, y up) at which a touch gives the LWF the pointer (floor(x), floor(y)) of its coordinates (an
+		/// attached LWF shares those of the view that holds it): the inverse of what Interaction does (LWF camera's ScreenToWorldPoint,
+		/// the view's transform, y flipped, truncated). Null when no view under the LWF camera holds the LWF.
+		/// </summary>
+		public static UnityEngine.Vector2? ScreenPoint(LWF l, float x, float y)
+		{
+			while (l.parent != null) { l = l.parent.lwf; }
+			UnityEngine.GameObject camera = UnityEngine.GameObject.Find("LWFCamera");
+			LWFObject view;
+			if (camera == null || !LWFObject.lwfObjects.TryGetValue(l, out view) || view == null || view.transform.parent != camera.transform) { return null; }
+			// Interaction truncates towards 0: aim at the middle of the unit that truncates to the whole number.
+			System.Func<float, float> middle = n => n >= 0 ? n + 0.5f : n - 0.5f;
+			var local = new UnityEngine.Vector3(middle((float)System.Math.Floor(x)), -middle((float)System.Math.Floor(y)), 0);
+			UnityEngine.Vector3 s = camera.camera.WorldToScreenPoint(view.transform.TransformPoint(local));
+			return new UnityEngine.Vector2(s.x, s.y);
+		}
+
+		// The whole number in [a, b) (either order) nearest its middle, as a hit test of whole numbers takes it.
+		static float Whole(float a, float b)
+		{
+			float n = (float)System.Math.Floor((a + b) / 2);
+			return n < System.Math.Min(a, b) ? n + 1 : n;
 		}
 
 		/// <summary>What the timeline does on an event or on reaching a label: runs the LWF's handlers and its movies' handlers of that name. False when none was registered.</summary>

@@ -147,14 +147,24 @@ namespace LWF
 
 		public void Unfreeze(int count = 1) { mUnfrozenSteps = Math.Max(count, 1); }
 
-		/// <summary>The pointer moves: the button under it (by its hit area) that a touch would run handlers of gets the focus; the blank art gives no stacking order that would let another one cover it.</summary>
+		/// <summary>
+		/// The pointer moves: the shown button under it (by its hit area) that a touch would run handlers of gets the focus; the blank
+		/// art gives no stacking order that would let another one cover it. The LWFs attached under shown movies lie over them: they
+		/// get the same point (their hit areas are placed through the movies they are attached to), and a button of theirs that takes
+		/// the focus takes it here too, so that this LWF's press and release reach it.
+		/// </summary>
 		public Button InputPoint(int x, int y)
 		{
 			pointX = x;
 			pointY = y;
 			focus = null;
 			if (!interactive) { return null; }
-			foreach (var b in Buttons()) { if (b.HasHandlers && b.CheckHit(x, y)) { focus = b; } }
+			foreach (var b in Buttons()) { if (b.HasHandlers && b.parent.IsShown && b.CheckHit(x, y)) { focus = b; } }
+			foreach (var m in Movies())
+			{
+				if (!m.IsShown) { continue; }
+				foreach (var l in m.AttachedLWFs) { focus = l.InputPoint(x, y) ?? focus; }
+			}
 			return focus;
 		}
 

@@ -107,6 +107,7 @@ namespace LWF
 		}
 
 		public void SetText(string textName, string text) { mTexts[textName] = text; }
+		internal IEnumerable<KeyValuePair<string, string>> Texts { get { return mTexts; } }
 		public string GetText(string textName) { string t; return mTexts.TryGetValue(textName, out t) ? t : string.Empty; }
 
 		/// <summary>Measures the text as the renderer would on its next pass (20 px a character, 24 px a line).</summary>
@@ -266,6 +267,8 @@ namespace LWF
 			child.attachName = attachName;
 			child.detachHandler = detachHandler;
 		}
+
+		internal IEnumerable<LWF> AttachedLWFs { get { return mAttachedLWFs.Values; } }
 
 		public LWF SearchAttachedLWF(string attachName)
 		{

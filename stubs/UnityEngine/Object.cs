@@ -477,7 +477,7 @@ namespace UnityEngine
             }
         }
 
-        internal Vector3 TransformPoint(Vector3 p)
+        public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = localRotation * Vector3.Scale(localScale, p) + localPosition;
             return mParent == null ? local : mParent.TransformPoint(local);

@@ -1,5 +1,6 @@
 // Stand-in for the Unity player: the typed lines that stand for the touches, the timeline and the keyboard.
 using System;
+using System.Globalization;
 using LWF.Host;
 using UnityEngine;
 
@@ -21,7 +22,14 @@ namespace UnityPlayer
                     foreach (string name in LwfHost.Names())
                     {
                         Console.WriteLine("screen " + name);
-                        Console.WriteLine("  buttons: " + string.Join(" ", LwfHost.Buttons(name)));
+                        foreach (string button in LwfHost.Buttons(name))
+                        {
+                            Console.WriteLine("  button " + button + " at " + At(LwfHost.ScreenPoint(name, button)));
+                        }
+                        foreach (var t in LwfHost.Texts(name))
+                        {
+                            Console.WriteLine("  text " + t.movie + " " + t.name + " at " + At(LwfHost.ScreenPoint(name, t.movie)) + ": " + t.text.Replace("\n", "\\n"));
+                        }
                         Console.WriteLine("  events: " + string.Join(" ", LwfHost.Events(name)));
                     }
                     break;
@@ -38,11 +46,19 @@ namespace UnityPlayer
                     host.RunFrames(1);
                     break;
                 case "touch":
-                    float x = float.Parse(words[1]);
-                    float y = float.Parse(words.Length > 2 ? words[2].Split(' ')[0] : "0");
-                    UnityEngine.Host.Player.SetTouch(x, y, TouchPhase.Began);
+                    // touch X Y, or touch LWF NAME: at the screen point screens shows for that button or movie.
+                    float x;
+                    Vector2? at = float.TryParse(words[1], out x)
+                        ? new Vector2(x, float.Parse(words.Length > 2 ? words[2].Split(' ')[0] : "0"))
+                        : words.Length > 2 ? LwfHost.ScreenPoint(words[1], words[2]) : null;
+                    if (at == null)
+                    {
+                        Report(false, words);
+                        break;
+                    }
+                    UnityEngine.Host.Player.SetTouch(at.Value.x, at.Value.y, TouchPhase.Began);
                     host.RunFrames(1);
-                    UnityEngine.Host.Player.SetTouch(x, y, TouchPhase.Ended);
+                    UnityEngine.Host.Player.SetTouch(at.Value.x, at.Value.y, TouchPhase.Ended);
                     host.RunFrames(1);
                     break;
                 default:
@@ -50,6 +66,11 @@ namespace UnityPlayer
                     break;
             }
             return true;
+        }
+
+        static string At(Vector2? p)
+        {
+            return p == null ? "-" : p.Value.x.ToString("0.##", CultureInfo.InvariantCulture) + " " + p.Value.y.ToString("0.##", CultureInfo.InvariantCulture);
         }
 
         static void Report(bool done, string[] words)

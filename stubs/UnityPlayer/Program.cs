@@ -9,11 +9,12 @@ namespace UnityPlayer
     /// Usage: UnityPlayer [--data DIR] [--server URL] [--frames N]
     /// Lines on standard input:
     ///   frames N              run N frames (default 1)
-    ///   screens               list the open LWF screens with their buttons and events
+    ///   screens               list the open LWF screens: buttons and texts with the screen points a touch takes, events
     ///   press LWF BUTTON      press a button of an open screen
     ///   fire LWF EVENT        fire an event of an open screen
     ///   type TEXT             type TEXT into the open keyboard and close it
     ///   touch X Y             touch the screen at X,Y for one frame
+    ///   touch LWF NAME        touch the screen at the point screens shows for that button or movie
     ///   quit
     /// </summary>
     public static class Program
