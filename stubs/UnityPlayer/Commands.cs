@@ -1,6 +1,7 @@
 // Stand-in for the Unity player: the typed lines that stand for the touches, the timeline, the keys and the IMGUI buttons.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using LWF.Host;
 using UnityEngine;
 
@@ -22,7 +23,14 @@ namespace UnityPlayer
                     foreach (string name in LwfHost.Names())
                     {
                         Console.WriteLine("screen " + name);
-                        Console.WriteLine("  buttons: " + string.Join(" ", LwfHost.Buttons(name)));
+                        foreach (string button in LwfHost.Buttons(name))
+                        {
+                            Console.WriteLine("  button " + button + " at " + At(LwfHost.ScreenPoint(name, button)));
+                        }
+                        foreach (var t in LwfHost.Texts(name))
+                        {
+                            Console.WriteLine("  text " + t.movie + " " + t.name + " at " + At(LwfHost.ScreenPoint(name, t.movie)) + ": " + t.text.Replace("\n", "\\n"));
+                        }
                         Console.WriteLine("  events: " + string.Join(" ", LwfHost.Events(name)));
                     }
                     PrintGui();
@@ -40,11 +48,19 @@ namespace UnityPlayer
                     host.RunFrames(1);
                     break;
                 case "touch":
-                    float x = float.Parse(words[1]);
-                    float y = float.Parse(words.Length > 2 ? words[2].Split(' ')[0] : "0");
-                    UnityEngine.Host.Player.SetTouch(x, y, TouchPhase.Began);
+                    // touch X Y, or touch LWF NAME: at the screen point screens shows for that button or movie.
+                    float x;
+                    Vector2? at = float.TryParse(words[1], out x)
+                        ? new Vector2(x, float.Parse(words.Length > 2 ? words[2].Split(' ')[0] : "0"))
+                        : words.Length > 2 ? LwfHost.ScreenPoint(words[1], words[2]) : null;
+                    if (at == null)
+                    {
+                        Report(false, words);
+                        break;
+                    }
+                    UnityEngine.Host.Player.SetTouch(at.Value.x, at.Value.y, TouchPhase.Began);
                     host.RunFrames(1);
-                    UnityEngine.Host.Player.SetTouch(x, y, TouchPhase.Ended);
+                    UnityEngine.Host.Player.SetTouch(at.Value.x, at.Value.y, TouchPhase.Ended);
                     host.RunFrames(1);
                     break;
                 case "drag":
@@ -75,6 +91,11 @@ namespace UnityPlayer
                     break;
             }
             return true;
+        }
+
+        static string At(Vector2? p)
+        {
+            return p == null ? "-" : p.Value.x.ToString("0.##", CultureInfo.InvariantCulture) + " " + p.Value.y.ToString("0.##", CultureInfo.InvariantCulture);
         }
 
         // A drag moves over this many frames, a third of a second: past BaseInput's drag threshold before it counts as a press.
