@@ -12,8 +12,9 @@ namespace GameServer
 	/// Reads the data folder: master_2.json and master_3.json (tables of master categories 2
 	/// and 3), assets.txt (one archive path a line, the rows of master_asset, category 4, with
 	/// the CDN's mesh archives and the icons of the master's field objects and leagues),
-	/// player.json (the signed-in player), players/*.json (other players to visit and fight) and
-	/// MapEngine/ (the client's mesh tables, for the CDN).
+	/// player.json (the signed-in player; new_player.json for a new one), players/*.json (other
+	/// players to visit and fight), union_chat.json (union chat records), campaigns.json (serial
+	/// codes and the invitation reward) and MapEngine/ (the client's mesh tables, for the CDN).
 	/// Commands change the players here; nothing is written back to the files.
 	/// </summary>
 	public class GameState
@@ -21,9 +22,11 @@ namespace GameServer
 		public readonly object Lock = new object();
 		readonly Dictionary<int, string> masters = new Dictionary<int, string>();
 		readonly Dictionary<int, string> versions = new Dictionary<int, string>();
+		readonly string directory;
 
 		public GameState(string directory)
 		{
+			this.directory = directory;
 			SessionToken = Guid.NewGuid().ToString("N");
 			masters[2] = File.ReadAllText(Path.Combine(directory, "master_2.json"));
 			masters[3] = File.ReadAllText(Path.Combine(directory, "master_3.json"));
@@ -43,6 +46,11 @@ namespace GameServer
 			foreach (string file in Directory.GetFiles(Path.Combine(directory, "players"), "*.json")) {
 				Others.Add(JsonMapper.ToObject(File.ReadAllText(file)));
 			}
+			JsonData chat = JsonMapper.ToObject(File.ReadAllText(Path.Combine(directory, "union_chat.json")));
+			for (int i = 0; i < chat.Count; i++) {
+				UnionChat.Add(chat[i]);
+			}
+			Campaigns = JsonMapper.ToObject(File.ReadAllText(Path.Combine(directory, "campaigns.json")));
 			LastLoginTime = Now - 3600;
 			NextId = 1000;
 		}
@@ -52,6 +60,8 @@ namespace GameServer
 		/// <summary>The signed-in player: the player/field/all reply without status and times.</summary>
 		public JsonData Player { get; private set; }
 		public List<JsonData> Others { get; private set; }
+		/// <summary>Serial codes (prefix_code, serialcode, reward, used) and the invitation's reward.</summary>
+		public JsonData Campaigns { get; private set; }
 		public long LastLoginTime { get; set; }
 		/// <summary>Ids of new objects, battles, lobbies and unions.</summary>
 		public ulong NextId { get; set; }
@@ -68,14 +78,50 @@ namespace GameServer
 		public readonly List<JsonData> LobbyInvites = new List<JsonData>();
 		/// <summary>The solo battle begun and not yet ended: mode, field, defender id and the materia and orb of its map.</summary>
 		public JsonData Battle { get; set; }
-		/// <summary>Tests only: the maintenance message; while set, calls but master/maintenance answer status 2.</summary>
+		/// <summary>The maintenance message; while set, calls but master/maintenance answer status 2.</summary>
 		public string Maintenance { get; set; }
-		/// <summary>Tests only: meta/all leaves out www, as for a client version no longer accepted.</summary>
+		/// <summary>meta/all leaves out www, as for a client version no longer accepted.</summary>
 		public bool RefuseClient { get; set; }
-		/// <summary>Tests only: the error the real-time init answers (0: accepted).</summary>
+		/// <summary>The error the real-time init answers (0: accepted).</summary>
 		public int RtsInitError { get; set; }
-		/// <summary>Tests only: the day (1-7) of the seven-day login campaign the next player/field/all grants (0: none).</summary>
+		/// <summary>The day (1-7) of the seven-day login campaign the next player/field/all grants (0: none).</summary>
 		public int LoginBonusDay { get; set; }
+
+		/// <summary>
+		/// The player's typed line "server NAME [VALUE]" (off clears): maintenance MESSAGE, refuse on,
+		/// rtserror CODE, loginbonus DAY, review on, popup URL (conf.review, conf.popup_url), tutorial
+		/// SCENE (7: cleared), player new (new_player.json). The next answer shows it.
+		/// </summary>
+		public string Set(string name, string value)
+		{
+			bool on = value != null && value != "off";
+			lock (Lock) {
+				switch (name) {
+				case "maintenance": Maintenance = on ? value : null; break;
+				case "refuse": RefuseClient = on; break;
+				case "rtserror": RtsInitError = on ? int.Parse(value) : 0; break;
+				case "loginbonus": LoginBonusDay = on ? int.Parse(value) : 0; break;
+				case "review": Player["conf"]["review"] = on; break;
+				case "popup":
+					Player["conf"]["popup_url"] = Json.Array();
+					if (on) {
+						Player["conf"]["popup_url"].Add(value);
+					}
+					break;
+				case "tutorial":
+					JsonData tutorial = Player["player"]["tutorial"];
+					tutorial["scene_id"] = int.Parse(value);
+					tutorial["cleared"] = (int)tutorial["scene_id"] >= 7;
+					break;
+				case "player":
+					Player = JsonMapper.ToObject(File.ReadAllText(Path.Combine(directory, value + "_player.json")));
+					break;
+				default:
+					return "unknown server state " + name;
+				}
+			}
+			return "server " + name + " " + (value ?? "off");
+		}
 
 		public static long Now {
 			get { return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds; }

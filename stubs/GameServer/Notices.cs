@@ -8,8 +8,8 @@ namespace GameServer
 	/// <summary>
 	/// The player's "announce_notifications" and "union_notifications" lists (player.json) are
 	/// what notification/announce/list and notification/union/list answer; a delete or an
-	/// approval removes the notice it names. A listed lobby invitation naming its sender
-	/// (player_id) has his lobby open.
+	/// approval removes the notice it names; an approved join request's player (player_id) joins the
+	/// player's union. A listed lobby invitation naming its sender (player_id) has his lobby open.
 	/// </summary>
 	public static class Notices
 	{
@@ -24,7 +24,30 @@ namespace GameServer
 			};
 			handlers["notification/announce/delete"] = (req, rep) => Remove(state, "announce_notifications", "player_notification_announce_id", Json.ULong(req, "player_notification_announce_id"));
 			handlers["notification/union/list"] = (req, rep) => rep["notifications"] = Json.Copy(Json.Get(state.Player, "union_notifications")) ?? Json.Array();
-			handlers["union/member/approval"] = (req, rep) => Remove(state, "union_notifications", "player_notification_union_id", Json.ULong(req, "player_notification_union_id"));
+			handlers["union/member/approval"] = (req, rep) => {
+				JsonData notices = state.Player["union_notifications"];
+				for (int i = 0; i < notices.Count; i++) {
+					JsonData asking = state.FindPlayer(Json.ULong(notices[i], "player_id"));
+					if (asking != null && Json.ULong(notices[i], "player_notification_union_id") == Json.ULong(req, "player_notification_union_id") && Json.Long(req, "approval") == 1) {
+						asking["player"]["union_id"] = state.Player["player"]["union_id"];
+					}
+				}
+				Remove(state, "union_notifications", "player_notification_union_id", Json.ULong(req, "player_notification_union_id"));
+			};
+		}
+
+		/// <summary>That player asks to join the player's union (a union notice of type 1).</summary>
+		public static void JoinRequest(GameState state, JsonData player)
+		{
+			JsonData notice = Json.Object();
+			notice["player_notification_union_id"] = (long)state.NextId++;
+			notice["type"] = 1;
+			notice["checked"] = false;
+			notice["opened_at"] = GameState.Now;
+			notice["player_id"] = (long)Json.ULong(player, "player_id");
+			notice["player_name"] = Json.Str(player, "player_name");
+			notice["master_personal_league_id"] = Json.Long(player, "personal_league_id");
+			state.Player["union_notifications"].Add(notice);
 		}
 
 		static void Remove(GameState state, string list, string idKey, ulong id)

@@ -258,7 +258,7 @@ namespace GameServer
 			reply["message"] = "no battle " + battleId;
 		}
 
-		/// <summary>The player's missions (player.mission.status), only those asked for when ids are given.</summary>
+		/// <summary>The player's missions (player.mission.status) but those collected, only those asked for when ids are given.</summary>
 		void MissionStatus(JsonData request, JsonData reply)
 		{
 			JsonData ids = Json.Get(request, "master_mission_ids");
@@ -269,7 +269,7 @@ namespace GameServer
 				for (int j = 0; !asked && j < ids.Count; j++) {
 					asked = Json.Long(missions[i], "master_mission_id") == (long)ids[j];
 				}
-				if (asked) {
+				if (asked && Json.Long(missions[i], "status") != 4) {
 					list.Add(Json.Copy(missions[i]));
 				}
 			}

@@ -91,6 +91,10 @@ namespace GameServer
 					state.Unions[unionId] = union;
 					reply["union_id"] = (long)unionId;
 					state.Player["player"]["union_id"] = (long)unionId;
+					// The players of the data ask to join it.
+					foreach (JsonData other in state.Others) {
+						Notices.JoinRequest(state, other["player"]);
+					}
 				} else if (code == 6) {
 					reply["union"] = Union(state, Json.ULong(request, "union_id"));
 					reply["next_available_time"] = 0;

@@ -8,7 +8,8 @@ namespace GameServer
 {
 	/// <summary>
 	/// Presents are the signed-in player's "presents" list (player.json); presentbox/get removes the
-	/// ids it names. Rankings list the players of a league by trophies. Unions made by the
+	/// ids it names; a code of the campaigns (a serial code of the data once, another player's
+	/// invitation code) puts its reward there. Rankings list the players of a league by trophies. Unions made by the
 	/// real-time create command are kept in GameState.Unions with their members and chat.
 	/// </summary>
 	public static class Social
@@ -31,6 +32,28 @@ namespace GameServer
 					}
 				}
 				state.Player["presents"] = kept;
+			};
+			handlers["campaign/serialcode/set"] = (req, rep) => {
+				JsonData codes = state.Campaigns["serial"];
+				for (int i = 0; i < codes.Count; i++) {
+					if (Json.Str(codes[i], "prefix_code") == Json.Str(req, "prefix_code") && Json.Str(codes[i], "serialcode") == Json.Str(req, "serialcode")) {
+						if (Json.Get(codes[i], "used") != null) {
+							rep["code"] = SerialCodeAlreadyUsed;
+							return;
+						}
+						codes[i]["used"] = true;
+						Reward(state, rep, codes[i]["reward"]);
+					}
+				}
+			};
+			handlers["campaign/invite/set"] = (req, rep) => {
+				JsonData owner = state.Others.FirstOrDefault(p => Json.Str(Json.Get(Json.Get(p["player"], "campaign"), "invite"), "invite_code") == Json.Str(req, "invite_code"));
+				if (owner != null) {
+					JsonData invite = state.Player["player"]["campaign"]["invite"];
+					invite["accepted_invite_code"] = Json.Str(req, "invite_code");
+					invite["accepted_invite_code_owner"] = (long)Json.ULong(owner["player"], "player_id");
+					Reward(state, rep, state.Campaigns["invite_reward"]);
+				}
 			};
 			handlers["ranking/personal/player/get"] = (req, rep) => {
 				JsonData ranking = Json.Array();
@@ -152,6 +175,24 @@ namespace GameServer
 			handlers["union/chat/range/get"] = (req, rep) => { rep["record"] = Page(UnionChat(state, rep), req); rep["donations"] = Donations(donated); };
 			handlers["union/chat/new/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep).Where(r => Json.Long(r, "microtime") > Json.Long(req, "base_record_microtime")).ToList(), req);
 			handlers["union/chat/old/get"] = (req, rep) => rep["record"] = Page(UnionChat(state, rep).Where(r => Json.Long(r, "microtime") < Json.Long(req, "base_record_microtime")).ToList(), req);
+		}
+
+		/// <summary>An accepted code: its reward (type, master_item_id, quantity, master_text_id) is a new present and the reply's result.</summary>
+		static void Reward(GameState state, JsonData reply, JsonData reward)
+		{
+			JsonData present = Json.Copy(reward);
+			present["player_present_id"] = (long)state.NextId++;
+			present["checked"] = false;
+			present["opened_at"] = GameState.Now;
+			present["closed_at"] = 0;
+			state.Player["presents"].Add(present);
+			JsonData result = Json.Object();
+			foreach (string key in new string[] { "master_item_id", "type", "quantity" }) {
+				result[key] = reward[key];
+			}
+			reply["code"] = 0;
+			reply["result"] = Json.Array();
+			reply["result"].Add(result);
 		}
 
 		/// <summary>The players whose facebook_uid is one of the ids, as the friend list reads them.</summary>
@@ -281,6 +322,8 @@ namespace GameServer
 		// Data.ChatData.Type
 		const int SoldierRequest = 2;
 		const long UnionFlag = 110000;
+		// CampaignSerialcodeSet.Response.Code
+		const int SerialCodeAlreadyUsed = 902002;
 
 		/// <summary>The union league season: active, a day old, a week to go (the client reads "mitme").</summary>
 		public static JsonData Season()

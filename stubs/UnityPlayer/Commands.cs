@@ -45,6 +45,9 @@ namespace UnityPlayer
                     UnityEngine.Host.Player.SetTouch(x, y, TouchPhase.Ended);
                     host.RunFrames(1);
                     break;
+                case "server":
+                    Console.WriteLine("player: " + (host.Server == null ? "no server stand-in" : host.Server.State.Set(words.Length > 1 ? words[1] : "", words.Length > 2 ? words[2] : null)));
+                    break;
                 default:
                     Console.WriteLine("player: unknown command " + words[0]);
                     break;

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 namespace UnityPlayer
 {
     /// <summary>
-    /// Usage: UnityPlayer [--data DIR] [--server URL] [--frames N]
+    /// Usage: UnityPlayer [--data DIR] [--server URL] [--frames N] [--player new]
     /// Lines on standard input:
     ///   frames N              run N frames (default 1)
     ///   screens               list the open LWF screens with their buttons and events
@@ -14,6 +14,7 @@ namespace UnityPlayer
     ///   fire LWF EVENT        fire an event of an open screen
     ///   type TEXT             type TEXT into the open keyboard and close it
     ///   touch X Y             touch the screen at X,Y for one frame
+    ///   server NAME [VALUE]   set a state of the server stand-in (GameServer.GameState.Set)
     ///   quit
     /// </summary>
     public static class Program
@@ -26,6 +27,7 @@ namespace UnityPlayer
             string data = Path.Combine(Path.GetTempPath(), "susanoo-player");
             string server = null;
             int frames = 0;
+            string player = null;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 switch (args[i])
@@ -33,11 +35,16 @@ namespace UnityPlayer
                     case "--data": data = args[i + 1]; break;
                     case "--server": server = args[i + 1]; break;
                     case "--frames": frames = int.Parse(args[i + 1]); break;
+                    case "--player": player = args[i + 1]; break;
                     default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
                 }
             }
             Host host = new Host(data, server);
             Console.WriteLine("player: data " + data + ", server " + host.ServerUrl);
+            if (player != null)
+            {
+                Commands.Run(host, new[] { "server", "player", player });
+            }
             host.RunFrames(frames);
             string line;
             while ((line = Console.ReadLine()) != null)

@@ -18,6 +18,8 @@ namespace Sdk.Java
 		const string CODE_NO_UNFINISHED_ORDER = "17000";
 		const string CODE_UNSUPPORTED = "2";
 		const int AGE_GROUP = 3;
+		// The store's products: one for each of the game's purchase products (master_purchase_product).
+		static readonly string[] PRODUCT_IDS = { "crystal_100" };
 
 		static UnityPluginPayment sInstance;
 		static bool sPaid;
@@ -140,7 +142,14 @@ namespace Sdk.Java
 		public void queryProductList()
 		{
 			Hashtable data = new Hashtable();
-			data["products"] = new ArrayList();
+			ArrayList products = new ArrayList();
+			foreach (string id in PRODUCT_IDS)
+			{
+				Hashtable product = new Hashtable();
+				product["product_id"] = id;
+				products.Add(product);
+			}
+			data["products"] = products;
 			Answer("queryForProductList", data);
 		}
 
