@@ -96,6 +96,12 @@ namespace Susanoo.Tests
             Frames(1);
         }
 
+        /// <summary>A line typed in the player, e.g. "server maintenance off".</summary>
+        public void Line(string line)
+        {
+            Commands.Run(Host, line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries));
+        }
+
         public void Frames(int n)
         {
             UnityEngine.Host.Player.RunFrames(n);

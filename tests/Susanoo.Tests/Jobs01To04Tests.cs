@@ -20,11 +20,11 @@ namespace Susanoo.Tests
             Game game = AtHome();
             Lines log = Lines.Mark();
             // Back from the background, player/update/all finds the server in maintenance.
-            game.Host.Server.State.Maintenance = "Back at noon";
+            game.Line("server maintenance Back at noon");
             UnityEngine.Host.Player.Pause(true);
             UnityEngine.Host.Player.Pause(false);
             game.Fire("PopupWindow", "ShowEnd");
-            game.Host.Server.State.Maintenance = null;
+            game.Line("server maintenance off");
             game.Fire("PopupWindow", "Done");
             game.Until(() => log.Has("[StateMachine:Main] StateAppInit"), 300);
             // The maintenance seen before the restart is checked first; its end restarts once more.
@@ -132,8 +132,7 @@ namespace Susanoo.Tests
         public void MaintenanceWaitsPollingEveryMinuteAndItsEndRestarts()
         {
             Game game = AtHome();
-            GameServer.GameState server = game.Host.Server.State;
-            server.Maintenance = "Back at noon";
+            game.Line("server maintenance Back at noon");
             Lines log = Restart();
             game.Until(() => log.Has("[StateMachine:Initialize] StateShowMaintenanceDialog"), 600);
             game.Frames(10);
@@ -141,11 +140,11 @@ namespace Susanoo.Tests
             Assert.Equal("maintenance", Label("alertWaiting", "header"));
             // A changed message reaches the dialog with the next poll, a minute later.
             log = Lines.Mark();
-            server.Maintenance = "Back at one";
+            game.Line("server maintenance Back at one");
             Assert.False(Unpaced(() => log.Has("[StateMachine:Initialize] StateShowMaintenanceDialog"), 900));
             Assert.True(Unpaced(() => log.Has("[StateMachine:Initialize] StateShowMaintenanceDialog"), 1500));
             log = Lines.Mark();
-            server.Maintenance = null;
+            game.Line("server maintenance off");
             Assert.True(Unpaced(() => log.Has("[StateMachine:Main] StateAppInit"), 2100));
             BackHome(game, log);
         }
@@ -154,14 +153,14 @@ namespace Susanoo.Tests
         public void AClientTheServerNoLongerAcceptsWaitsOnTheUpdateScreen()
         {
             Game game = AtHome();
-            game.Host.Server.State.RefuseClient = true;
+            game.Line("server refuse on");
             Lines log = Restart();
             game.Tap("alertWaiting", "btnLinkAndroid");
             Assert.Equal("update", Label("alertWaiting", "header"));
             Assert.Contains(game.Host.Server.Url + "install", UnityEngine.Host.Player.OpenedUrls);
             game.Frames(100);
             Assert.False(log.Has("[StateMachine:Initialize] StateRtsConnect"));
-            game.Host.Server.State.RefuseClient = false;
+            game.Line("server refuse off");
             log = Restart();
             BackHome(game, log);
         }
@@ -170,12 +169,12 @@ namespace Susanoo.Tests
         public void APreviousBattleStillRunningIsWaitedForAndRetried()
         {
             Game game = AtHome();
-            game.Host.Server.State.RtsInitError = Jalsato.Service.Susanoo.SusanooConstants.CONNECT_ERROR_PREVIOUS_BATTLE;
+            game.Line("server rtserror " + Jalsato.Service.Susanoo.SusanooConstants.CONNECT_ERROR_PREVIOUS_BATTLE);
             Lines log = Restart();
             game.Until(() => log.Has("[StateMachine:Initialize] StateWaitPreviousBattle"), 600);
             game.Frames(10);
             Assert.Equal("battle", Label("alertWaiting", "header"));
-            game.Host.Server.State.RtsInitError = 0;
+            game.Line("server rtserror off");
             Assert.True(Unpaced(() => log.Has("[StateMachine:Initialize] StateCheckMeta"), 600));
             BackHome(game, log);
             Assert.False(LwfHost.Shown("alertWaiting"));
@@ -185,10 +184,10 @@ namespace Susanoo.Tests
         public void AnOutdatedClientVersionOnTheRealTimeServerIsFatal()
         {
             Game game = AtHome();
-            game.Host.Server.State.RtsInitError = Jalsato.Service.Susanoo.SusanooConstants.CONNECT_ERROR_BAD_CLIENT_VERSION;
+            game.Line("server rtserror " + Jalsato.Service.Susanoo.SusanooConstants.CONNECT_ERROR_BAD_CLIENT_VERSION);
             Lines log = Restart();
             game.Fire("PopupWindow", "OkPress");
-            game.Host.Server.State.RtsInitError = 0;
+            game.Line("server rtserror off");
             game.Fire("PopupWindow", "Done");
             Assert.False(log.Has("[StateMachine:Initialize] StateCheckMeta"));
             log = Lines.Mark();

@@ -301,6 +301,12 @@ namespace Susanoo.Tests
             Game game = Game.AtHome();
             game.Tap("ui", "btnPlusUIGem");
             game.Until(() => game.Logged("[StateMachine:CrystalShop] StateShowcase"), 300);
+            // The store's pack is shown; its order is refused (unpaid): the program's error, back at the showcase.
+            int mark = game.LogMark();
+            Jobs24To29Tests.BuyCard(game, 0);
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:CrystalShop] StateShowcase"), 300);
+            Assert.True(game.LoggedSince(mark, "[StateMachine:CrystalShop] StatePurchaseEnded"));
+            Assert.False(game.LoggedSince(mark, "[StateMachine:CrystalShop] StateSubmit"));
             game.Tap("shop", "btnHistoryShop");
             game.Until(() => LwfHost.Names().Contains("crystalPurchaseLog"), 300);
             game.Tap("windowBase", "btnCloseWindowBase");
@@ -421,6 +427,13 @@ namespace Susanoo.Tests
                 JsonData all = game.Host.Server.State.Player["map"]["objects"];
                 square = L(all[objects]["field_layout_id"]);
             }
+            // The square takes a minute: finished now with crystals.
+            TapObject(game, square);
+            game.Tap("buildingMenu", "btnBuildingMenuUseGem");
+            game.Until(() => LwfHost.Shown("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Fire("crystalConsumptionDialog", "onButtonYes");
+            game.Until(() => MapObject(square).state == Jalsato.Service.Susanoo.UserData.Map.MapObject.State.Idle, 300);
+            Jobs06To09Tests.TapMap(game, 2, 2);
             // An empty square with a free lord offers the change of lord.
             TapObject(game, square);
             game.Tap("buildingMenu", "btnBuildingMenuLordChange");

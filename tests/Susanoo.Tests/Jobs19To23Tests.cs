@@ -113,10 +113,18 @@ namespace Susanoo.Tests
             Assert.Equal(new object[] { "Send knights", 2L, player["union_id"].ToString(), 20L }, new object[] { (string)request["comment"], (long)request["type"], request["union_id"].ToString(), (long)request["reinforcement"]["require_count"] });
             // The next request waits for the cool-down.
             Assert.False(Data.CanRequestReinforcements());
-            // The rival, let in meanwhile, is made an elder from the member list, then excluded.
+            // The rival asked to join the new union: let in from the info window's union notices.
             var rival = game.Host.Server.State.Others[0]["player"];
-            rival["union_id"] = player["union_id"];
             Jobs06To09Tests.TapMap(game, 2, 2);
+            int mark = game.LogMark();
+            game.Fire("ui", "SHOW_WINDOW_INFO");
+            PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown3.btn");
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateUnionNews"), 300);
+            var notice = Data.GetUnionNoticeListFromCache().Single();
+            Send(game, "windowBase", "YES_UnionNoticeEvent", notice.UnionNoticeId, Jalsato.Service.Susanoo.UserData.Player.UnionNotification.Type.UnionJoinRequest);
+            game.Until(() => (long)rival["union_id"] == (long)player["union_id"] && Data.GetUnionNoticeListFromCache().Length == 0, 300);
+            CloseWindow(game);
+            // He is made an elder from the member list, then excluded.
             OpenFlagMenu(game);
             game.Tap("buildingMenu", "btnBuildingMenuUnionDetail");
             game.Until(() => Member(2002) != null && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
@@ -304,19 +312,15 @@ namespace Susanoo.Tests
             LeaveRivalsUnion(game);
         }
 
-        // The rival asks its union for soldiers; in the union chat the player gives a fighter from the gate through the dialog.
+        // The rival has asked its union for soldiers; in the union chat the player gives a fighter from the gate through the dialog.
         [Fact]
         public void MembersSoldierRequestIsAnsweredWithAFighterFromTheGate()
         {
             Game game = AtHome();
             var state = game.Host.Server.State;
             JoinRivalsUnion(game);
-            var request = LitJson.JsonMapper.ToObject("{\"union_id\": 3001, \"type\": 2, \"player_id\": 2002, \"player_league_id\": 1, \"name\": \"Rival\", \"comment\": \"Help\", \"reinforcement\": {\"serial\": 9300, \"require_count\": 5, \"received_count\": 0}}");
-            request["microtime"] = (DateTime.UtcNow - new DateTime(1970, 1, 1)).Ticks / 10;
-            request["ctime"] = GameServer.GameState.Now;
-            lock (state.Lock) {
-                state.UnionChat.Add(request);
-            }
+            // Union 3001's chat holds the rival's request (server data).
+            var request = state.UnionChat.First(r => (long)r["union_id"] == 3001 && r.Keys.Contains("reinforcement"));
             long fighters = Fighters();
             int room = Gate().AvailableValue;
             game.Tap("unionChatWindow", "btnOpen");

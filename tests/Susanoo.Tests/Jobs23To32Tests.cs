@@ -130,20 +130,6 @@ namespace Susanoo.Tests
         }
 
         [Fact]
-        public void UnionJoinRequestIsApprovedFromTheUnionNotices()
-        {
-            int mark = game.LogMark();
-            OpenInfo(mark);
-            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
-            game.Press("windowBase", "_root.targetTab.tab.tabDown3.btn");
-            UntilState(mark, "StateUnionNews");
-            Assert.Equal(new ulong[] { 314 }, UserData.GetUnionNoticeListFromCache().Select(n => n.UnionNoticeId));
-            Send("windowBase", "YES_UnionNoticeEvent", 314UL, UnionNotification.Type.UnionJoinRequest);
-            game.Until(() => Server("union_notifications").Count == 0 && UserData.GetUnionNoticeListFromCache().Length == 0, 300);
-            CloseWindow();
-        }
-
-        [Fact]
         public void OptionSwitchesAreKeptAndHelpOpensTheInquiryFormWithTheStoresAnswers()
         {
             int mark = game.LogMark();

@@ -38,27 +38,31 @@ namespace Susanoo.Tests
             game.Tap("rewardGetDialog", "btnOk");
             game.Until(() => (int)Mission(1)["status"] == 4, 300);
             Assert.Equal(0, (int)game.Host.Server.State.Player["player"]["mission"]["mission_complete_total"]);
-            // The refreshed category unblocks the screen; a person's touch waits for it.
+            // The refreshed category unblocks the screen; a person's touch waits for it. It shows the next mission, not yet cleared.
             game.Until(() => !LwfHost.Shown("rewardGetDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            Assert.Equal(new[] { "_root.target.missionCategory.building.btnInfo.btn" }, LwfHost.Buttons("missionCategory").Where(b => b.Contains(".building.")));
             game.Tap("windowBase", "btnCloseWindowBase");
             game.Until(() => game.Logged("[StateMachine:Mission] StateDone"), 100);
         }
 
         [Fact]
-        public void UnknownInvitationCodeIsRefusedAndTheFriendListReturns()
+        public void UnknownInvitationCodeIsRefusedTheRivalsIsAcceptedAndTheFriendListReturns()
         {
             OpenMenu(game, "btnFriendUIExpand");
             // Without Facebook sign-in the list comes with its error popup.
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
             game.Tap("friendList", "btnInviteFriendList");
-            game.Press("inviteCampaign", "_root.inputInviteCampaign.btnTxtInput");
-            UnityEngine.Host.Player.KeyboardText = "zz99yy88";
-            game.Frames(2);
-            game.Tap("inviteCampaign", "btnInputInviteCampaign");
-            game.Until(() => LwfHost.Names().Any(n => n.StartsWith("serialCodeFailed")), 300);
-            Assert.Null(InviteAccepted());
-            game.Tap("serialCodeFailed", "btnOkSerialCodeFailed");
+            foreach (string code in new[] { "zz99yy88", "rv2002ab" })
+            {
+                string result = code == "rv2002ab" ? "SerialCodeComplete" : "SerialCodeFailed";
+                game.Press("inviteCampaign", "_root.inputInviteCampaign.btnTxtInput");
+                UnityEngine.Host.Player.KeyboardText = code;
+                game.Frames(2);
+                game.Tap("inviteCampaign", "btnInputInviteCampaign");
+                game.Tap("s" + result.Substring(1), "btnOk" + result);
+            }
+            Assert.Equal("rv2002ab", InviteAccepted());
             game.Tap("inviteCampaign", "btnCloseInviteCampaign");
             game.Tap("windowBase", "btnCloseWindowBase");
             game.Until(() => !LwfHost.Shown("friendList"), 100);
@@ -70,17 +74,24 @@ namespace Susanoo.Tests
             return ((Jalsato.Service.Susanoo.UserData.Player)player).campaign.invite.accepted_invite_code;
         }
 
+        // An unknown code is refused, the campaign's code accepted once (its reward a present), then refused as used.
         [Fact]
         public void SerialCodeIsSentFromTheOptionsAndARefusalReturnsToThem()
         {
             OpenMenu(game, "btnOptionUIExpand");
-            game.Tap("optionMain", "btnSerialCodeOption");
-            game.Press("serialCodeInput", "_root.btnInput2SerialCodeInput");
-            UnityEngine.Host.Player.KeyboardText = "ABC123";
-            game.Frames(2);
-            game.Tap("serialCodeInput", "btnSendSerialCodeInput");
-            game.Tap("serialCodeFailed", "btnOkSerialCodeFailed");
-            game.Until(() => !LwfHost.Shown("serialCodeInput"), 100);
+            foreach (string code in new[] { "ABC123", "GIFT2014", "gift2014" })
+            {
+                int presents = game.Host.Server.State.Player["presents"].Count;
+                string result = code == "GIFT2014" ? "SerialCodeComplete" : "SerialCodeFailed";
+                game.Tap("optionMain", "btnSerialCodeOption");
+                game.Press("serialCodeInput", "_root.btnInput2SerialCodeInput");
+                UnityEngine.Host.Player.KeyboardText = code;
+                game.Frames(2);
+                game.Tap("serialCodeInput", "btnSendSerialCodeInput");
+                game.Tap("s" + result.Substring(1), "btnOk" + result);
+                game.Until(() => !LwfHost.Shown("serialCodeInput"), 100);
+                Assert.Equal(presents + (code == "GIFT2014" ? 1 : 0), game.Host.Server.State.Player["presents"].Count);
+            }
             game.Tap("optionMain", "btnCloseOption");
             game.Until(() => !LwfHost.Shown("optionMain"), 100);
         }
@@ -102,15 +113,10 @@ namespace Susanoo.Tests
             game.Frames(30);
         }
 
-        /// <summary>The server's player gets the given tutorial state and the game starts again to the title and past it.</summary>
-        void RestartWithTutorial(int scene, bool cleared, System.Func<bool> started)
+        /// <summary>The server's player gets the given tutorial scene (7: cleared), typed in the player, and the game starts again to the title and past it.</summary>
+        void RestartWithTutorial(int scene, System.Func<bool> started)
         {
-            lock (game.Host.Server.State.Lock)
-            {
-                JsonData tutorial = game.Host.Server.State.Player["player"]["tutorial"];
-                tutorial["scene_id"] = scene;
-                tutorial["cleared"] = cleared;
-            }
+            game.Line("server tutorial " + scene);
             AnimalMain.Instance.Restart();
             game.Frames(5);
             game.Until(() => LwfHost.Buttons("title").Contains("_root.btn"), 3000);
@@ -122,14 +128,14 @@ namespace Susanoo.Tests
         /// <summary>The starter player, tutorial cleared, at home again.</summary>
         void RestartAtHome()
         {
-            RestartWithTutorial(7, true, () => LwfHost.Shown("ui") && !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy);
+            RestartWithTutorial(7, () => LwfHost.Shown("ui") && !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy);
             game.Frames(30);
         }
 
         [Fact]
         public void NewPlayerTutorialPlaysTheOpeningAndStartsTheFirstScriptedBattle()
         {
-            RestartWithTutorial(0, false, () => LwfHost.Events("opening_1").Contains("onCompleteOpening_1"));
+            RestartWithTutorial(0, () => LwfHost.Events("opening_1").Contains("onCompleteOpening_1"));
             try
             {
                 game.Fire("opening_1", "onCompleteOpening_1");
@@ -178,7 +184,7 @@ namespace Susanoo.Tests
         }
 
         /// <summary>A touch on the BUY button of a showcase card (the tutorial skips the card's info area).</summary>
-        void BuyCard(int card)
+        internal static void BuyCard(Game game, int card)
         {
             game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
             game.Frames(30);
@@ -203,11 +209,6 @@ namespace Susanoo.Tests
             game.Tap("buildingMenu", "btnBuildingMenuUseGem");
             game.Until(() => LwfHost.Shown("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             game.Fire("crystalConsumptionDialog", "onButtonYes");
-        }
-
-        static void ConstructionTime(uint levelId, uint seconds)
-        {
-            typeof(MasterFieldObjectLevelUpgrade.Element).GetProperty("TimeToComplete").SetValue(MasterFieldObjectLevelUpgrade.Get(levelId), seconds);
         }
 
         // Building1: the mine tapped, a second one bought, placed and finished now, the palace upgraded and finished now
@@ -244,9 +245,7 @@ namespace Susanoo.Tests
                     player["player_unit"] = JsonMapper.ToObject("[]");
                     player["produce_queue"] = JsonMapper.ToObject("[]");
                 }
-                RestartWithTutorial(2, false, () => LwfHost.Shown("tutorialConversation"));
-                // As for the lord square: the server stand-in's mine is built at once; the scene finishes it now.
-                ConstructionTime(103001, 60);
+                RestartWithTutorial(2, () => LwfHost.Shown("tutorialConversation"));
                 TalkUntil(() => LwfHost.Shown("tutorial.Construction_Tips_1"));
                 game.Tap("tutorial.Construction_Tips_1", "btnOKTutorial");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
@@ -254,7 +253,7 @@ namespace Susanoo.Tests
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Resource");
-                BuyCard(2);
+                BuyCard(game, 2);
                 game.Fire("fieldOkCancel", "OkPress");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
@@ -278,7 +277,7 @@ namespace Susanoo.Tests
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Defense");
-                BuyCard(1);
+                BuyCard(game, 1);
                 game.Fire("fieldOkCancel", "OkPress");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
@@ -288,7 +287,7 @@ namespace Susanoo.Tests
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Defense");
-                BuyCard(0);
+                BuyCard(game, 0);
                 System.Func<int> walls = () => Enumerable.Range(0, 256).Select(i => AnimalMain.Instance.UserData.FindById(i)).Count(o => o != null && o.master_field_object_id == 9650);
                 for (int i = 0; i < 6; i++)
                 {
@@ -337,7 +336,6 @@ namespace Susanoo.Tests
             }
             finally
             {
-                ConstructionTime(103001, 0);
                 lock (game.Host.Server.State.Lock)
                 {
                     server["map"]["objects"] = objects;
@@ -376,16 +374,13 @@ namespace Susanoo.Tests
                     player["orb"] = 500;
                     player["crystal"] = 100;
                 }
-                RestartWithTutorial(4, false, () => LwfHost.Shown("tutorialConversation"));
-                // The scene finishes the square's construction now; the server stand-in's square is built at once (time 0,
-                // which the lord square test of the shop relies on), so the client's master gives it a minute here.
-                ConstructionTime(107001, 60);
+                RestartWithTutorial(4, () => LwfHost.Shown("tutorialConversation"));
                 TalkUntil(() => LwfHost.Shown("tutorial.Construction_Tips_5"));
                 game.Tap("tutorial.Construction_Tips_5", "btnOKTutorial");
                 TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop));
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Army");
-                BuyCard(2);
+                BuyCard(game, 2);
                 game.Fire("fieldOkCancel", "OkPress");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
@@ -393,7 +388,7 @@ namespace Susanoo.Tests
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Lord");
-                BuyCard(2);
+                BuyCard(game, 2);
                 game.Fire("PopupWindow", "OkPress");
                 game.Fire("PopupWindow", "Done");
                 game.Tap("lordReleaseDialog", "btnCloseLordReleaseDialog");
@@ -413,7 +408,6 @@ namespace Susanoo.Tests
             }
             finally
             {
-                ConstructionTime(107001, 0);
                 lock (game.Host.Server.State.Lock)
                 {
                     server["map"]["objects"] = objects;
@@ -447,7 +441,7 @@ namespace Susanoo.Tests
         [Fact]
         public void FirstScriptedBattlePutsTheUnitsOnlyWhereTheMarkerShows()
         {
-            RestartWithTutorial(1, false, () => LwfHost.Shown("tutorialConversation"));
+            RestartWithTutorial(1, () => LwfHost.Shown("tutorialConversation"));
             try
             {
                 TalkUntil(() => LwfHost.Shown("tutorial.Battle_Tips_1"));
@@ -503,7 +497,7 @@ namespace Susanoo.Tests
         [Fact]
         public void SecondScriptedBattleEndsTheSceneAndTheNextStartsAtHome()
         {
-            RestartWithTutorial(3, false, () => LwfHost.Shown("tutorialConversation"));
+            RestartWithTutorial(3, () => LwfHost.Shown("tutorialConversation"));
             try
             {
                 TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartBattle));
@@ -527,10 +521,10 @@ namespace Susanoo.Tests
         {
             JsonData player = game.Host.Server.State.Player["player"];
             long crystal = GameServer.Json.Long(player, "crystal");
-            game.Host.Server.State.LoginBonusDay = 3;
+            game.Line("server loginbonus 3");
             try
             {
-                RestartWithTutorial(7, true, () => LwfHost.Shown("loginBonusSeven"));
+                RestartWithTutorial(7, () => LwfHost.Shown("loginBonusSeven"));
                 int mark = game.LogMark();
                 // Today's stamp, then the navi's note of the reward; OK comes with the note.
                 game.Fire("loginBonusSeven", "onShowNaviView");
@@ -541,7 +535,7 @@ namespace Susanoo.Tests
             }
             finally
             {
-                game.Host.Server.State.LoginBonusDay = 0;
+                game.Line("server loginbonus off");
                 lock (game.Host.Server.State.Lock)
                 {
                     player["crystal"] = crystal;
@@ -555,7 +549,7 @@ namespace Susanoo.Tests
         [Fact]
         public void LastTutorialScenesAskTheNameAndLeadToTheFirstStage()
         {
-            RestartWithTutorial(5, false, () => LwfHost.Events("tutorialEnd").Contains("onCompleteTutorialEnd"));
+            RestartWithTutorial(5, () => LwfHost.Events("tutorialEnd").Contains("onCompleteTutorialEnd"));
             try
             {
                 game.Fire("tutorialEnd", "onCompleteTutorialEnd");
