@@ -9,8 +9,9 @@ namespace GameServer
 	/// <summary>
 	/// Presents are the signed-in player's "presents" list (player.json); presentbox/get removes the
 	/// ids it names; a code of the campaigns (a serial code of the data once, another player's
-	/// invitation code) puts its reward there. Rankings list the players of a league by trophies. Unions made by the
-	/// real-time create command are kept in GameState.Unions with their members and chat.
+	/// invitation code) puts its reward there. Rankings list the players of a league by trophies.
+	/// Unions made by the real-time create command are kept in GameState.Unions with their members
+	/// and chat.
 	/// </summary>
 	public static class Social
 	{

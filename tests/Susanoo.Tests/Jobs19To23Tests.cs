@@ -211,15 +211,19 @@ namespace Susanoo.Tests
             }
         }
 
+        // The crystal present's row, then all the others.
         [Fact]
-        public void PresentBoxReceivesAllPresents()
+        public void PresentBoxReceivesOnePresentThenAll()
         {
             Game game = AtHome();
-            long orb = Data.GetPlayerOrb();
+            long orb = Data.GetPlayerOrb(), crystal = Data.GetPlayerCrystal();
             int mark = game.LogMark();
             game.Fire("ui", "SHOW_WINDOW_INFO");
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StatePresentBox"), 300);
+            Send(game, "presentBox", "GET_PRESENT_PresentBoxEvent", Data.GetPresentListFromCache().First(p => p.PresentId == 2));
+            game.Until(() => Data.GetPlayerCrystal() == crystal + 10 && Data.GetPresentListFromCache().All(p => p.PresentId != 2), 300);
+            Assert.Equal(orb, Data.GetPlayerOrb());
             game.Tap("presentBox", "btnAllGetPresentBox");
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
@@ -256,13 +260,14 @@ namespace Susanoo.Tests
             game.Tap("tutorial.GamePlay_Tips_4", "btnOKTutorial");
             game.Tap("lobbySelectDialog", "btnPublicLobbySelect");
             game.Until(() => LwfHost.Buttons("lobby").Contains("_root.target.lobby.stageInfo.btnReadyLobby.btn"), 300);
-            game.Until(() => game.Host.Server.State.Lobbies.Count == 1, 300);
-            var lobby = game.Host.Server.State.Lobbies.Values.First();
+            // The player's lobby (the rival's invitation keeps his own open once the notices were read).
+            Func<LitJson.JsonData> mine = () => game.Host.Server.State.Lobbies.Values.FirstOrDefault(l => (long)l["players"][0]["id"] == (long)Data.GetPlayerId());
+            game.Until(() => mine() != null, 300);
+            var lobby = mine();
             Assert.Equal(1, (int)lobby["type"]);
             Assert.Equal(2, (int)lobby["field_id"]);
-            Assert.Equal((long)Data.GetPlayerId(), (long)lobby["players"][0]["id"]);
             game.Tap("windowBase", "btnBackWindowBase");
-            game.Until(() => game.Host.Server.State.Lobbies.Count == 0, 300);
+            game.Until(() => mine() == null, 300);
             game.Tap("lobbySelectDialog", "btnCloseLobbySelect");
             game.Tap("battleMap", "btnCloseBattleMap");
             // The black fade's timeline ends with onFadeOut.
