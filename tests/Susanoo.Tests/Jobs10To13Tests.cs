@@ -304,7 +304,7 @@ namespace Susanoo.Tests
             game.Tap("shop", "btnHistoryShop");
             game.Until(() => LwfHost.Names().Contains("crystalPurchaseLog"), 300);
             // A reload, then one Info press: one inquiry (one store xuid query).
-            int mark = game.LogMark();
+            mark = game.LogMark();
             game.Tap("crystalPurchaseLog", "btnReload");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:CrystalHistory] StateWaitHistory"), 300);
             mark = game.LogMark();
