@@ -90,14 +90,15 @@ namespace LWF.Host
 
 		/// <summary>
 		/// The screen point (Unity's pixels, y up) a touch must use to reach a shown button of that LWF (full or instance name, as Press
-		/// takes it) in the middle of its hit area, or else a movie of it (full name) at its origin. Null when there is neither, or no view
+		/// takes it; a button without handlers, such as a list row's, by full name) in the middle of its hit area, or else a movie of it
+		/// (full name) at its origin. Null when there is neither, or no view
 		/// under the LWF camera holds the LWF.
 		/// </summary>
 		public static UnityEngine.Vector2? ScreenPoint(string lwfName, string name)
 		{
 			LWF l = Find(lwfName);
 			if (l == null) { return null; }
-			Button b = ShownButton(l, name);
+			Button b = ShownButton(l, name) ?? l.Buttons().FirstOrDefault(k => k.parent.IsShown && k.GetFullName() == name);
 			if (b != null)
 			{
 				Point o = b.parent.LocalToGlobal(new Point(b.hitX, b.hitY));

@@ -102,6 +102,19 @@ namespace Susanoo.Tests
             Commands.Run(Host, line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries));
         }
 
+        /// <summary>A typed touch on a button or movie of a screen (full name, as screens lists it), once the screen shows it.</summary>
+        public void Touch(string lwf, string name)
+        {
+            Until(() => LwfHost.ScreenPoint(lwf, name) != null, 3000);
+            Line("touch " + lwf + " " + name);
+        }
+
+        /// <summary>A typed touch at a screen point (Unity's pixels, y up).</summary>
+        public void Touch(float x, float y)
+        {
+            Line(string.Format(System.Globalization.CultureInfo.InvariantCulture, "touch {0} {1}", x, y));
+        }
+
         public void Frames(int n)
         {
             UnityEngine.Host.Player.RunFrames(n);
