@@ -82,7 +82,7 @@ namespace LWF
 		public Movie SearchMovieInstance(string instanceName)
 		{
 			if (instanceName == "_root") { return rootMovie; }
-			if (instanceName.StartsWith("_root.")) { return rootMovie.Path(instanceName.Substring(6)); }
+			if (instanceName.StartsWith("_root.")) { return rootMovie[instanceName.Substring(6)]; }
 			return rootMovie.SearchMovieInstance(instanceName, true);
 		}
 

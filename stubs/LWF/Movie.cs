@@ -57,7 +57,7 @@ namespace LWF
 		private readonly Dictionary<string, string> mTexts = new Dictionary<string, string>();
 		private readonly Handlers<Action<Movie>> mCallbacks = new Handlers<Action<Movie>>();
 		private readonly List<Action> mPending = new List<Action>();
-		private bool mIsAttachTarget;
+		internal bool mIsAttachTarget;
 
 		public Movie(LWF lwf, Movie parent, string name, string linkageName)
 		{
@@ -159,9 +159,6 @@ namespace LWF
 			}
 			return Child(instanceName, true);
 		}
-
-		/// <summary>The path from the root, as LWF["_root.a.b"] takes it: made on demand.</summary>
-		internal Movie Path(string path) { return Child(path, true); }
 
 		// Breadth first, so the shallowest movie or button of that name wins.
 		private Movie Find(string instanceName)

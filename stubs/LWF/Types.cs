@@ -69,7 +69,8 @@ namespace LWF
 	/// <summary>
 	/// The data of one .lwf file. The art is blank: empty bytes make one root movie of one frame. Placeholder art is
 	/// text lines: "event NAME" (an event the timeline raises), "button PATH W H [X Y]" (the hit area of the buttons
-	/// at PATH), "movie PATH X Y" (where the movies at PATH sit). PATH is the end of a dotted instance path, whose
+	/// at PATH), "movie PATH X Y" (where the movies at PATH sit), "attach PATH" (the movies at PATH hold only what the
+	/// program attaches into them, no timeline children). PATH is the end of a dotted instance path, whose
 	/// steps may name a linkage instead; the last line that matches wins.
 	/// </summary>
 	public class Data
@@ -98,7 +99,7 @@ namespace LWF
 				int id = names.Count;
 				if (w[0] == "event") { ev.Add(new Format.Event { stringId = id }); }
 				else if (w[0] == "button") { bt.Add(new Format.Button { stringId = id, width = F(w, 2), height = F(w, 3), x = F(w, 4), y = F(w, 5) }); }
-				else if (w[0] == "movie") { pl.Add(new Format.Place { stringId = id, x = F(w, 2), y = F(w, 3) }); }
+				else if (w[0] == "movie" || w[0] == "attach") { pl.Add(new Format.Place { stringId = id, x = F(w, 2), y = F(w, 3), container = w[0] == "attach" }); }
 				else { continue; }
 				names.Add(w[1]);
 			}
@@ -117,7 +118,11 @@ namespace LWF
 		// The art of a movie or button as it is made.
 		internal void Place(Movie m)
 		{
-			foreach (var p in places) { if (At(m, strings[p.stringId])) { m.x = p.x; m.y = p.y; } }
+			foreach (var p in places)
+			{
+				if (!At(m, strings[p.stringId])) { continue; }
+				if (p.container) { m.mIsAttachTarget = true; } else { m.x = p.x; m.y = p.y; }
+			}
 		}
 
 		internal void Size(Button b)
@@ -175,10 +180,11 @@ namespace LWF.Format
 		public float width, height, x, y;
 	}
 
-	/// <summary>A placeholder place: the path (stringId) of the movies and where they sit.</summary>
+	/// <summary>A placeholder place: the path (stringId) of the movies and where they sit, or that they are containers.</summary>
 	public class Place
 	{
 		public int stringId;
 		public float x, y;
+		public bool container;
 	}
 }

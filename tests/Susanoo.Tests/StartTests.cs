@@ -1,4 +1,5 @@
 using System.Linq;
+using LWF.Host;
 using Xunit;
 
 namespace Susanoo.Tests
@@ -19,6 +20,24 @@ namespace Susanoo.Tests
             int max, current;
             AnimalMain.Instance.UserData.CountMaxAndCurrentNumberOfBuildings(104000, out max, out current);
             Assert.Equal(1, current);
+        }
+
+        // Job 5: the back key, once the fade-in has ended. The first home screen's tip takes it first (its close button); then it asks to quit, and Cancel keeps the game.
+        [Fact]
+        public void TheBackKeyClosesTheTipThenAsksToQuit()
+        {
+            Game game = Game.AtHome();
+            game.Fire("blackFadeOut", "onFadeOut");
+            game.Until(() => LwfHost.Shown("tutorial.GamePlay_Tips_3"), 300);
+            game.Line("key escape");
+            game.Fire("tutorial.GamePlay_Tips_3", "onPressbtnCloseTutorial");
+            game.Until(() => !LwfHost.Shown("tutorial.GamePlay_Tips_3"), 100);
+            game.Line("key escape");
+            game.Until(() => LwfHost.Shown("PopupWindow"), 100);
+            Assert.Contains(LwfHost.Texts("PopupWindow"), t => t.text == Jalsato.Service.Susanoo.MasterText.GetText(110000010));
+            game.Fire("PopupWindow", "CancelPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => !LwfHost.Names().Contains("PopupWindow") && LwfHost.Shown("ui"), 100);
         }
     }
 }
