@@ -61,7 +61,8 @@ namespace UnityPlayer
                     UnityEngine.Host.Player.SetTouch(at.Value.x, at.Value.y, TouchPhase.Began);
                     host.RunFrames(1);
                     UnityEngine.Host.Player.SetTouch(at.Value.x, at.Value.y, TouchPhase.Ended);
-                    host.RunFrames(1);
+                    // The game's input sees the release in the frame after the Ended one (no touch left): a next touch would continue this one.
+                    host.RunFrames(2);
                     break;
                 case "drag":
                     float[] p = Array.ConvertAll(Rest(words).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), float.Parse);
@@ -73,7 +74,7 @@ namespace UnityPlayer
                         host.RunFrames(1);
                     }
                     UnityEngine.Host.Player.SetTouch(p[2], p[3], TouchPhase.Ended);
-                    host.RunFrames(1);
+                    host.RunFrames(2);
                     break;
                 case "key":
                     KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), Rest(words), true);

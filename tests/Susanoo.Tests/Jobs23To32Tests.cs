@@ -30,12 +30,12 @@ namespace Susanoo.Tests
             }
         }
 
-        /// <summary>What a list unit or roll row sends: the event with its data, on the movie that listens for it.</summary>
-        void Send(string lwf, params object[] eventWithData)
+        /// <summary>A touch on a button (btnMcYes, btnMcNo) of the notice's row in the list (rows named by their place).</summary>
+        void TouchNotice(ulong noticeId, string button)
         {
-            game.Until(() => LwfHost.Events(lwf).Contains((string)eventWithData[0]), 300);
-            LwfHost.Find(lwf).Movies().First(m => m.EventNames.Contains((string)eventWithData[0])).DispatchE(eventWithData);
-            game.Frames(1);
+            int row = UserData.GetNoticeListFromCache().Select(n => n.NoticeId).ToList().IndexOf(noticeId);
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Touch("notice", "_root.target.notice.scrollMaskSet.target.unit" + row + "." + button + ".btn");
         }
 
         void UntilState(int mark, string state)
@@ -45,14 +45,14 @@ namespace Susanoo.Tests
 
         void OpenInfo(int mark)
         {
-            game.Fire("ui", "SHOW_WINDOW_INFO");
+            Jobs24To29Tests.OpenMenu(game, "btnInfoUIExpand");
             UntilState(mark, "StateNews");
         }
 
         void CloseWindow()
         {
             game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
-            game.Fire("windowBase", "CLOSE_WINDOWBASE");
+            game.Tap("windowBase", "btnCloseWindowBase");
             game.Until(() => !LwfHost.Shown("windowBase"), 300);
         }
 
@@ -78,7 +78,7 @@ namespace Susanoo.Tests
             OpenInfo(mark);
             Assert.Equal(new ulong[] { 14, 114 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId).Take(2));
             int listed = Server("announce_notifications").Count;
-            Send("windowBase", "NO_NoticeEvent", 114UL, 214UL);
+            TouchNotice(114, "btnMcNo");
             game.Until(() => Server("announce_notifications").Count == listed - 1, 300);
             Assert.DoesNotContain(114UL, UserData.GetNoticeListFromCache().Select(n => n.NoticeId));
             CloseWindow();
@@ -90,15 +90,15 @@ namespace Susanoo.Tests
         {
             int mark = game.LogMark();
             OpenInfo(mark);
-            Send("windowBase", "YES_NoticeEvent", 9550UL, 9551UL, 2u, "127.0.0.1");
+            TouchNotice(9550, "btnMcYes");
             game.Until(() => LwfHost.Buttons("lobby").Contains("_root.target.lobby.stageInfo.btnReadyLobby.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             string name;
             bool mine;
             game.Until(() => UserData.TryGetPlayerNameAndCheckMyself(2002, out name, out mine) && name == "Rival", 300);
-            System.Func<string, string, bool> shows = (text, value) => LwfHost.Find("lobby").Movies().Any(m => m.GetText(text) == value);
+            System.Func<string, string, bool> shows = (text, value) => LwfHost.Texts("lobby").Any(t => t.name == text && t.text == value);
             game.Until(() => shows("txtNameSelf", "Player") && shows("txtName", "Rival"), 300);
             mark = game.LogMark();
-            game.Fire("windowBase", "CLOSE_WINDOWBASE");
+            game.Tap("windowBase", "btnCloseWindowBase");
             UntilState(mark, "StateWait");
             var server = game.Host.Server.State;
             game.Until(() => { lock (server.Lock) { return server.Lobbies[9551]["players"].Count == 1; } }, 300);
@@ -117,7 +117,7 @@ namespace Susanoo.Tests
             int mark = game.LogMark();
             OpenInfo(mark);
             Toast.SharedInstance().ClearMessages();
-            Send("windowBase", "YES_NoticeEvent", 9552UL, 9553UL, 2u, "127.0.0.1");
+            TouchNotice(9552, "btnMcYes");
             UntilState(mark, "StateMultiplayLobby");
             mark = game.LogMark();
             UntilState(mark, "StateWait");
@@ -129,20 +129,17 @@ namespace Susanoo.Tests
         public void OptionSwitchesAreKeptAndHelpOpensTheInquiryFormWithTheStoresAnswers()
         {
             int mark = game.LogMark();
-            game.Fire("ui", "SHOW_WINDOW_OPTION");
+            Jobs24To29Tests.OpenMenu(game, "btnOptionUIExpand");
             UntilState(mark, "StateOption");
-            foreach (string name in new[] { "SE", "BGM", "NOTICE" })
-            {
-                Send("optionMain", "OFF_" + name + "_OptionMainEvent");
-            }
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            // The switches of SE, BGM and notices: a touch on each row (y 250, 330, 410 of the screen the roll is on) turns it off, another on.
+            System.Action touchSwitches = () => { foreach (int y in new[] { 250, 330, 410 }) { game.Touch(790, 640 - y); } };
             var settings = Settings.SharedInstance();
-            Assert.False(settings.AllowSE || settings.AllowBGM || settings.AllowNotice);
+            touchSwitches();
+            game.Until(() => !(settings.AllowSE || settings.AllowBGM || settings.AllowNotice), 100);
             Assert.Equal(0, UnityEngine.PlayerPrefs.GetInt(Jalsato.Service.Susanoo.SusanooConstants.PREFS_CONFIG_BGM, 1));
-            foreach (string name in new[] { "SE", "BGM", "NOTICE" })
-            {
-                Send("optionMain", "ON_" + name + "_OptionMainEvent");
-            }
-            Assert.True(settings.AllowSE && settings.AllowBGM && settings.AllowNotice);
+            touchSwitches();
+            game.Until(() => settings.AllowSE && settings.AllowBGM && settings.AllowNotice, 100);
 
             game.Tap("optionMain", "btnHelpOption");
             UntilState(mark, "StateHelp");
