@@ -12,7 +12,6 @@ namespace Susanoo.Tests
     {
         readonly Game game = Game.AtHome();
 
-        /// <summary>An entry of the HUD's expansion menu: open the menu, pick the entry, the menu closes.</summary>
         /// <summary>A button of the home screen's expansion menu, with the menu's open and close timelines.</summary>
         internal static void OpenMenu(Game game, string button)
         {
@@ -57,21 +56,14 @@ namespace Susanoo.Tests
             {
                 string result = code == "rv2002ab" ? "SerialCodeComplete" : "SerialCodeFailed";
                 game.Press("inviteCampaign", "_root.inputInviteCampaign.btnTxtInput");
-                UnityEngine.Host.Player.KeyboardText = code;
-                game.Frames(2);
+                game.Line("type " + code);
                 game.Tap("inviteCampaign", "btnInputInviteCampaign");
                 game.Tap("s" + result.Substring(1), "btnOk" + result);
             }
-            Assert.Equal("rv2002ab", InviteAccepted());
+            Assert.Equal("rv2002ab", (string)game.Host.Server.State.Player["player"]["campaign"]["invite"]["accepted_invite_code"]);
             game.Tap("inviteCampaign", "btnCloseInviteCampaign");
             game.Tap("windowBase", "btnCloseWindowBase");
             game.Until(() => !LwfHost.Shown("friendList"), 100);
-        }
-
-        static string InviteAccepted()
-        {
-            object player = typeof(Jalsato.Service.Susanoo.UserData.Data).GetField("player", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(AnimalMain.Instance.UserData);
-            return ((Jalsato.Service.Susanoo.UserData.Player)player).campaign.invite.accepted_invite_code;
         }
 
         // An unknown code is refused, the campaign's code accepted once (its reward a present), then refused as used.
@@ -85,8 +77,7 @@ namespace Susanoo.Tests
                 string result = code == "GIFT2014" ? "SerialCodeComplete" : "SerialCodeFailed";
                 game.Tap("optionMain", "btnSerialCodeOption");
                 game.Press("serialCodeInput", "_root.btnInput2SerialCodeInput");
-                UnityEngine.Host.Player.KeyboardText = code;
-                game.Frames(2);
+                game.Line("type " + code);
                 game.Tap("serialCodeInput", "btnSendSerialCodeInput");
                 game.Tap("s" + result.Substring(1), "btnOk" + result);
                 game.Until(() => !LwfHost.Shown("serialCodeInput"), 100);
@@ -183,16 +174,19 @@ namespace Susanoo.Tests
             game.Fire("shop", "COMPLETE_SHOPMAIN");
         }
 
-        /// <summary>A touch on the BUY button of a showcase card (the tutorial skips the card's info area).</summary>
+        /// <summary>A touch on the BUY button of a showcase card, once the strip has slid in (the tutorial skips the card's info area).</summary>
         internal static void BuyCard(Game game, int card)
         {
             game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
             game.Frames(30);
-            object main = TrainingCentreAndLordTests.Field(ViewEngine.GetInstance().GetUIController<Jalsato.Service.Susanoo.Ui.Shop>("Shop"), "_showcaseMain");
-            object area = TrainingCentreAndLordTests.Get(((System.Collections.IList)TrainingCentreAndLordTests.Field(main, "_btnShowcaseArr"))[card], "getBtnBuySize");
-            LWF.Movie strip = (LWF.Movie)TrainingCentreAndLordTests.Field(main, "_target");
-            LwfHost.Find("shop").InputPoint((int)System.Math.Ceiling(TrainingCentreAndLordTests.Call(area, "getMinX") + strip.x), (int)System.Math.Ceiling(TrainingCentreAndLordTests.Call(area, "getMinY") + strip.y));
-            game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
+            game.Touch("shop", "_root.windowTarget.mc_windowShowcase.target.mc_btnShowcase" + card + ".btnBuy.btnMc.btn");
+        }
+
+        /// <summary>OK on the building bought, once the shop has closed and it floats.</summary>
+        void PlaceBought()
+        {
+            game.Until(() => !LwfHost.Shown("shop"), 300);
+            game.Fire("fieldOkCancel", "OkPress");
         }
 
         /// <summary>A tap on the field object the tutorial points at.</summary>
@@ -254,7 +248,7 @@ namespace Susanoo.Tests
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Resource");
                 BuyCard(game, 2);
-                game.Fire("fieldOkCancel", "OkPress");
+                PlaceBought();
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
                 FinishNow();
@@ -278,7 +272,7 @@ namespace Susanoo.Tests
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Defense");
                 BuyCard(game, 1);
-                game.Fire("fieldOkCancel", "OkPress");
+                PlaceBought();
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
                 FinishNow();
@@ -325,9 +319,7 @@ namespace Susanoo.Tests
                 TalkUntil(() => (int)player["tutorial"]["scene_id"] == 3);
                 Assert.Equal(14, (int)player["tutorial"]["progress"]);
                 // The client keeps them; the server takes only the tutorial's own commands meanwhile.
-                object own = TrainingCentreAndLordTests.Field(data, "player");
-                object fighter = own.GetType().GetMethod("FindPlayerSoldier").Invoke(own, new object[] { 500000u });
-                Assert.Equal(10, (int)fighter.GetType().GetProperty("quantity").GetValue(fighter));
+                Assert.Equal(10, data.GetGateUnitsInfo().Single(u => u.getMasterFieldObjectId() == 500000).getNum());
                 lock (game.Host.Server.State.Lock)
                 {
                     Assert.Equal(0, player["player_unit"].Count + player["produce_queue"].Count);
@@ -381,7 +373,7 @@ namespace Susanoo.Tests
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Army");
                 BuyCard(game, 2);
-                game.Fire("fieldOkCancel", "OkPress");
+                PlaceBought();
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
                 FinishNow();
@@ -395,9 +387,9 @@ namespace Susanoo.Tests
                 game.Tap("buildingMenu", "btnBuildingMenuLordChange");
                 game.Until(() => LwfHost.Buttons("lordSelectScroll").Any(b => b.EndsWith(".btnBase")), 300);
                 game.Frames(30);
-                object scroll = TrainingCentreAndLordTests.WindowView("LordSelectScroll");
-                object card = TrainingCentreAndLordTests.Cards(scroll, "_btnArr").First(c => (string)TrainingCentreAndLordTests.Get(c, "getName") == "lord_kyzer");
-                TrainingCentreAndLordTests.TouchCard(game, scroll, TrainingCentreAndLordTests.Get(card, "getSizeBtn"), "_target", "lordSelectScroll", ".btnBase");
+                // The card that shows Susanoo's name.
+                string name = MasterText.GetText(MasterFieldObject.Get(605000).Name);
+                game.Touch("lordSelectScroll", LwfHost.Texts("lordSelectScroll").First(t => t.name == "txtName" && t.text == name).movie + ".btnMc.btn");
                 TalkUntil(() => (int)player["tutorial"]["scene_id"] == 5);
                 Jalsato.Service.Susanoo.UserData.Map.MapObject square = AnimalMain.Instance.UserData.FindFieldObject(Jalsato.Service.Susanoo.TutorialEngine.Instance.CurrentFieldObjectId);
                 Assert.Equal(new uint[] { 107000, 605000 }, new[] { square.master_field_object_id, square.lord_master_field_object_id });
@@ -499,7 +491,7 @@ namespace Susanoo.Tests
             try
             {
                 TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartBattle));
-                Jobs14To18Tests.Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+                game.Touch(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
                 game.Fire("PopupWindow", "OkPress");
                 game.Fire("PopupWindow", "Done");
                 PlaceUnits(1, 21, 38, 10);
@@ -556,8 +548,7 @@ namespace Susanoo.Tests
                 game.Tap("tutorial.Construction_Tips_6", "btnOKTutorial");
                 TalkUntil(() => LwfHost.Shown("messageInputDialog"));
                 game.Press("messageInputDialog", "_root.btnBase");
-                UnityEngine.Host.Player.KeyboardText = "Kaito";
-                game.Frames(2);
+                game.Line("type Kaito");
                 game.Tap("messageInputDialog", "btnOKMessageInputDialog");
                 game.Fire("PopupWindow", "OkPress");
                 game.Fire("PopupWindow", "Done");
@@ -568,6 +559,8 @@ namespace Susanoo.Tests
                 OpenMenu(game, "btnMissionUIExpand");
                 game.Until(() => LwfHost.Shown("tutorial.Construction_Tips_7"), 300);
                 game.Tap("tutorial.Construction_Tips_7", "btnOKTutorial");
+                // The category's data unblocks the screen; a person's touch waits for it.
+                game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
                 game.Tap("windowBase", "btnCloseWindowBase");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.GoBattle), 300);
                 game.Tap("ui", "btnAttackUIMain");
@@ -577,15 +570,10 @@ namespace Susanoo.Tests
                 game.Fire("battleMap", "goArea_mapUnit");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.NpcStage), 300);
                 game.Frames(30);
-                // A touch on the first stage card, off its info button: the view's touches count from its target, 640 high centred.
-                Jalsato.Service.Susanoo.Ui.StageViewBattleMap stages = ViewEngine.GetInstance().GetUIController<Jalsato.Service.Susanoo.Ui.BattleMap>("battleMap")._stageView;
-                object card = ((System.Collections.IList)TrainingCentreAndLordTests.Field(stages, "_btnArr"))[0];
-                object area = TrainingCentreAndLordTests.Get(card, "getSizeBtn");
-                LWF.Movie strip = (LWF.Movie)TrainingCentreAndLordTests.Field(stages, "_target");
-                stages.mc.lwf.InputPoint((int)((TrainingCentreAndLordTests.Call(area, "getMinX") + TrainingCentreAndLordTests.Call(area, "getMaxX")) / 2 + strip.x),
-                    (int)((TrainingCentreAndLordTests.Call(area, "getMinY") + TrainingCentreAndLordTests.Call(area, "getMaxY")) / 2 + strip.y + (float)TrainingCentreAndLordTests.Field(stages, "_addY")));
+                // A touch on the first stage card, off its info button.
+                game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
                 int mark = game.LogMark();
-                game.Press("battleMap", LwfHost.Buttons("battleMap").First(b => b.EndsWith(".btnMc.btn")));
+                game.Touch("battleMap", "_root.targetStage.stageView.target.xunit0.btnMc.btn");
                 Jobs14To18Tests.Until(game, () => !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy && game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattleStarted"), 1500);
                 Assert.True((bool)game.Host.Server.State.Player["player"]["tutorial"]["cleared"]);
                 Assert.Equal(19, (int)game.Host.Server.State.Player["player"]["tutorial"]["progress"]);
