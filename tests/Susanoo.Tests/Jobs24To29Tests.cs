@@ -564,7 +564,6 @@ namespace Susanoo.Tests
                 game.Tap("windowBase", "btnCloseWindowBase");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.GoBattle), 300);
                 game.Tap("ui", "btnAttackUIMain");
-                game.Fire("ui", "SHOW_WINDOW_BATTLE");
                 game.Press("battleMap", "_root.mapView.targetMap.map1.point1.btn");
                 game.Fire("battleMap", "onHideAreaPoint");
                 game.Fire("battleMap", "goArea_mapUnit");
