@@ -132,7 +132,8 @@ namespace Susanoo.Tests
             Jobs24To29Tests.OpenMenu(game, "btnOptionUIExpand");
             UntilState(mark, "StateOption");
             game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
-            // The switches of SE, BGM and notices: a touch on each row (y 250, 330, 410 of the screen the roll is on) turns it off, another on.
+            // The switches of SE, BGM and notices (rows at y 250, 330, 410 of the 640-high option screen; a touch's y counts from the
+            // bottom): a touch on each turns it off, a second on.
             System.Action touchSwitches = () => { foreach (int y in new[] { 250, 330, 410 }) { game.Touch(790, 640 - y); } };
             var settings = Settings.SharedInstance();
             touchSwitches();
