@@ -61,19 +61,21 @@ namespace UnityPlayer
                     UnityEngine.Host.Player.SetTouch(at.Value.x, at.Value.y, TouchPhase.Began);
                     host.RunFrames(1);
                     UnityEngine.Host.Player.SetTouch(at.Value.x, at.Value.y, TouchPhase.Ended);
-                    host.RunFrames(1);
+                    // The game's input sees the release in the frame after the Ended one (no touch left): a next touch would continue this one.
+                    host.RunFrames(2);
                     break;
                 case "drag":
                     float[] p = Array.ConvertAll(Rest(words).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), float.Parse);
                     UnityEngine.Host.Player.SetTouch(p[0], p[1], TouchPhase.Began);
                     host.RunFrames(1);
-                    for (int i = 1; i <= DragFrames; i++)
+                    // The finger lifts as it reaches the end: a touch held still before it lifts has the game's LWFs see the press point again.
+                    for (int i = 1; i < DragFrames; i++)
                     {
                         UnityEngine.Host.Player.SetTouch(p[0] + (p[2] - p[0]) * i / DragFrames, p[1] + (p[3] - p[1]) * i / DragFrames, TouchPhase.Moved);
                         host.RunFrames(1);
                     }
                     UnityEngine.Host.Player.SetTouch(p[2], p[3], TouchPhase.Ended);
-                    host.RunFrames(1);
+                    host.RunFrames(2);
                     break;
                 case "key":
                     KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), Rest(words), true);
