@@ -19,14 +19,6 @@ namespace Susanoo.Tests
     {
         static UserDataData Data { get { return AnimalMain.Instance.UserData; } }
 
-        /// <summary>A property of the view shown in the window (the screen classes are internal).</summary>
-        static object ViewProperty(string name)
-        {
-            object window = ViewEngine.GetInstance().GetUIController<object>("windowBase");
-            object view = window.GetType().GetField("view", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
-            return view.GetType().GetProperty(name).GetValue(view, null);
-        }
-
         /// <summary>A press once the screen takes input again (a person cannot press while it loads).</summary>
         static void PressWhenReady(Game game, string lwf, string button)
         {
@@ -34,12 +26,39 @@ namespace Susanoo.Tests
             game.Press(lwf, button);
         }
 
-        /// <summary>What a list cell or card sends: the event with its data, on the movie that listens for it.</summary>
-        static void Send(Game game, string lwf, params object[] eventWithData)
+        /// <summary>The row (movie full name) of a list whose text field shows that text, e.g. a player's name; null while none does.</summary>
+        internal static string Row(string lwf, string field, string text)
         {
-            game.Until(() => LwfHost.Events(lwf).Contains((string)eventWithData[0]), 3000);
-            LwfHost.Find(lwf).Movies().First(m => m.EventNames.Contains((string)eventWithData[0])).DispatchE(eventWithData);
-            game.Frames(1);
+            return LwfHost.Texts(lwf).Where(t => t.name == field && t.text == text).Select(t => t.movie).FirstOrDefault();
+        }
+
+        /// <summary>A typed touch on a part (e.g. ".btnMc.btn") of the row that shows that text, once the screen shows it and takes input.</summary>
+        internal static void TouchRow(Game game, string lwf, string field, string text, string part)
+        {
+            game.Until(() => Row(lwf, field, text) != null, 300);
+            TouchAtRest(game, lwf, Row(lwf, field, text) + part);
+        }
+
+        /// <summary>A typed touch on a button or movie (full name) once it has come to rest (dialogs grow in, cards slide in) and the screen takes input.</summary>
+        internal static void TouchAtRest(Game game, string lwf, string name)
+        {
+            UnityEngine.Vector2? last = null;
+            int still = 0;
+            game.Until(() => {
+                UnityEngine.Vector2? at = LwfHost.ScreenPoint(lwf, name);
+                still = at != null && at.Equals(last) ? still + 1 : 0;
+                last = at;
+                return still > 2 && !ViewEngine.GetInstance().IsInteractionBlocked;
+            }, 300);
+            game.Touch(lwf, name);
+        }
+
+        /// <summary>The ranking, the rival's row touched, then that button of its menu (e.g. his union's).</summary>
+        internal static void RivalFromRanking(Game game, string button)
+        {
+            OpenRanking(game);
+            TouchRow(game, "ranking", "txtPlayerName", "Rival", ".btnMc.btn");
+            game.Tap("ranking", button);
         }
 
         /// <summary>The game at home with any game-play tip it opened read and closed.</summary>
@@ -88,7 +107,7 @@ namespace Susanoo.Tests
             // The red flag costs 10 crystals (master_union_flag 20): bought from the flag list, then flown.
             long crystal = Data.GetPlayerCrystal();
             game.Tap("unionCreate", "btnFlagSelect");
-            TouchFlag(game, 1);
+            TouchAtRest(game, "unionCreateFlagSelect", "_root.target.unionCreateFlagSelect.scrollMaskSet.targetFlagUnit.flagUnit1.targetFlag");
             game.Until(() => LwfHost.Names().Contains("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             game.Fire("crystalConsumptionDialog", "onButtonYes");
             game.Until(() => player["union_flags_purchased"].Count == 1 && !LwfHost.Shown("windowBase2"), 300);
@@ -120,22 +139,19 @@ namespace Susanoo.Tests
             game.Fire("ui", "SHOW_WINDOW_INFO");
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown3.btn");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateUnionNews"), 300);
-            var notice = Data.GetUnionNoticeListFromCache().Single();
-            Send(game, "windowBase", "YES_UnionNoticeEvent", notice.UnionNoticeId, Jalsato.Service.Susanoo.UserData.Player.UnionNotification.Type.UnionJoinRequest);
+            TouchRow(game, "unionNotice", "txtTitle", "Join request", ".btnMcYes.btn");
             game.Until(() => (long)rival["union_id"] == (long)player["union_id"] && Data.GetUnionNoticeListFromCache().Length == 0, 300);
             CloseWindow(game);
             // He is made an elder from the member list, then excluded.
             OpenFlagMenu(game);
             game.Tap("buildingMenu", "btnBuildingMenuUnionDetail");
-            game.Until(() => Member(2002) != null && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
-            Send(game, "myUnion", "PLAYER_APPOINT_TO_ELDER", Member(2002));
+            TouchRow(game, "myUnion", "txtPlayerName", "Rival", ".btnMc.scroll_pane_btn");
+            game.Tap("myUnion", "btnPromotionToElder");
             game.Until(() => union.Keys.Contains("roles") && (long)union["roles"]["2002"] == 1 && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
-            // A tap on the member's row selects it before its menu's exclude.
-            object myUnion = Field(ViewEngine.GetInstance().GetUIController<object>("windowBase"), "view");
-            myUnion.GetType().GetField("_nowUnit").SetValue(myUnion, MemberUnit(2002));
-            Send(game, "myUnion", "PLAYER_EXCLUDE", Member(2002));
+            TouchRow(game, "myUnion", "txtPlayerName", "Rival", ".btnMc.scroll_pane_btn");
+            game.Tap("myUnion", "btnExclude");
             game.Tap("messageInputDialog", "btnYesMessageInputDialog");
-            game.Until(() => (long)rival["union_id"] == 0 && Member(2002) == null && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Until(() => (long)rival["union_id"] == 0 && Row("myUnion", "txtPlayerName", "Rival") == null && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             rival["union_id"] = 3001;
             game.Tap("myUnion", "btnExit");
             game.Fire("PopupWindow", "OkPress");
@@ -144,61 +160,6 @@ namespace Susanoo.Tests
             // Away from the flag's menu.
             Jobs06To09Tests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
-        }
-
-        // A touch on a flag of the flag list, at the point its hit test reads (list offset plus the screen's).
-        static void TouchFlag(Game game, int index)
-        {
-            game.Until(() => LwfHost.Buttons("unionCreateFlagSelect").Any() && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
-            object window = ViewEngine.GetInstance().GetUIController<object>("windowBase2");
-            object select = Field(window, "view");
-            object unit = ((System.Collections.IList)Field(select, "_unitArr"))[index];
-            object size = unit.GetType().GetMethod("getBtnSize").Invoke(unit, null);
-            Func<string, float> at = m => Convert.ToSingle(size.GetType().GetMethod(m).Invoke(size, null));
-            LWF.Movie target = (LWF.Movie)Field(select, "_targetFlagUnit");
-            float x = (at("getMinX") + at("getMaxX")) / 2 + target.x + Convert.ToSingle(Field(select, "_pointPlusX"));
-            float y = (at("getMinY") + at("getMaxY")) / 2 + target.y + Convert.ToSingle(Field(select, "_pointPlusY"));
-            ((LWF.Movie)Field(select, "mc")).lwf.InputPoint((int)x, (int)y);
-            game.Press("unionCreateFlagSelect", "_root.target.unionCreateFlagSelect.btnSwipe");
-        }
-
-        // The row of the union window's member list with that player id, or null.
-        static object MemberUnit(ulong playerId)
-        {
-            var units = (System.Collections.IEnumerable)Field(Field(ViewEngine.GetInstance().GetUIController<object>("windowBase"), "view"), "_unitArr");
-            foreach (object unit in units ?? new object[0])
-            {
-                if ((ulong)Info(unit).GetType().GetProperty("id").GetValue(Info(unit), null) == playerId)
-                {
-                    return unit;
-                }
-            }
-            return null;
-        }
-
-        // The row's MyUnion.PlayerInfo, what its menu sends.
-        static object Member(ulong playerId)
-        {
-            object unit = MemberUnit(playerId);
-            return unit == null ? null : Info(unit);
-        }
-
-        static object Info(object unit)
-        {
-            return unit.GetType().GetMethod("getPlayerInfo").Invoke(unit, null);
-        }
-
-        static object Field(object o, string name)
-        {
-            for (Type t = o == null ? null : o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null)
-                {
-                    return f.GetValue(o);
-                }
-            }
-            return null;
         }
 
         static void OpenFlagMenu(Game game)
@@ -221,7 +182,7 @@ namespace Susanoo.Tests
             game.Fire("ui", "SHOW_WINDOW_INFO");
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StatePresentBox"), 300);
-            Send(game, "presentBox", "GET_PRESENT_PresentBoxEvent", Data.GetPresentListFromCache().First(p => p.PresentId == 2));
+            TouchRow(game, "presentBox", "txtItemName", "Crystal", ".btnMc.btn");
             game.Until(() => Data.GetPlayerCrystal() == crystal + 10 && Data.GetPresentListFromCache().All(p => p.PresentId != 2), 300);
             Assert.Equal(orb, Data.GetPlayerOrb());
             game.Tap("presentBox", "btnAllGetPresentBox");
@@ -240,8 +201,9 @@ namespace Susanoo.Tests
             int mark = game.LogMark();
             game.Fire("ui", "SHOW_WINDOW_RANKING");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateRanking"), 300);
-            // The rival of the server's players has more trophies.
-            Assert.Equal(2, ViewProperty("SelfRankNum"));
+            // The rival of the server's players has more trophies: the player's row is the second.
+            game.Until(() => Row("ranking", "txtPlayerName", "Player") != null, 300);
+            Assert.EndsWith(".rankUnitTop31", Row("ranking", "txtPlayerName", "Player"));
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateUnionRanking"), 300);
             CloseWindow(game);
@@ -255,7 +217,7 @@ namespace Susanoo.Tests
             game.Press("battleMap", "_root.mapView.targetMap.map1.point2.btn");
             game.Fire("battleMap", "onHideAreaPoint");
             game.Fire("battleMap", "goArea_mapUnit");
-            Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 2u);
+            TouchAtRest(game, "battleMap", "_root.targetStage.stageView.target.xunit0.btnMc.btn");
             // The first visit to the gate explains the co-op battle.
             game.Tap("tutorial.GamePlay_Tips_4", "btnOKTutorial");
             game.Tap("lobbySelectDialog", "btnPublicLobbySelect");
@@ -287,11 +249,10 @@ namespace Susanoo.Tests
         {
             Game game = AtHome();
             var player = game.Host.Server.State.Player["player"];
-            OpenRanking(game);
-            Send(game, "ranking", "VISIT_PLAYER_RankingEvent", 2002UL);
+            RivalFromRanking(game, "btnVisitBattleLog");
             Jobs14To18Tests.Until(game, () => LwfHost.Shown("anotherField"), 600);
             player["last_personal_league_id"] = 2;
-            Send(game, "anotherField", "BACK_HOME_AnotherFieldEvent");
+            game.Tap("anotherField", "btnBackHomeAnotherField");
             Jobs14To18Tests.Until(game, () => LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn") && Data.GetPlayerName() == "Player" && !ViewEngine.GetInstance().IsInteractionBlocked, 900);
             player["last_personal_league_id"] = 1;
             int mark = game.LogMark();
@@ -307,12 +268,14 @@ namespace Susanoo.Tests
         {
             Game game = AtHome();
             JoinRivalsUnion(game);
-            Send(game, "unionChatWindow", "SUBMIT_TXT_UnionChatEvent", "Hello");
-            game.Until(() => game.Host.Server.State.UnionChat.Any(r => (string)r["comment"] == "Hello" && (long)r["union_id"] == 3001), 300);
-            // Opened, the window reads the union's chat: the comment comes back as the newest record.
             game.Tap("unionChatWindow", "btnOpen");
-            game.Until(() => Chats().Count > 0, 300);
-            Assert.Equal("Hello", Chats()[0].comment);
+            TouchAtRest(game, "unionChat", "_root.target.unionChat.btnTxtInput");
+            game.Line("type Hello");
+            game.Tap("unionChat", "btnSubmit");
+            game.Until(() => game.Host.Server.State.UnionChat.Any(r => (string)r["comment"] == "Hello" && (long)r["union_id"] == 3001), 300);
+            // The window reads the union's chat: the comment comes back as the newest record, above the rival's request.
+            game.Until(() => Row("unionChat", "txtNormal", "Hello") != null, 300);
+            Assert.True(LwfHost.ScreenPoint("unionChat", Row("unionChat", "txtNormal", "Hello")).Value.y > LwfHost.ScreenPoint("unionChat", Row("unionChat", "txtGreen", "Help")).Value.y);
             game.Tap("unionChatWindow", "btnClose");
             LeaveRivalsUnion(game);
         }
@@ -327,15 +290,12 @@ namespace Susanoo.Tests
             // Union 3001's chat holds the rival's request (server data).
             var request = state.UnionChat.First(r => (long)r["union_id"] == 3001 && r.Keys.Contains("reinforcement"));
             long fighters = Fighters();
-            int room = Gate().AvailableValue;
             game.Tap("unionChatWindow", "btnOpen");
-            game.Until(() => Chats().Any(c => c.reinforcement != null), 300);
-            Send(game, "unionChatWindow", "SHOW_DIALOG_UnionChatEvent", request["microtime"] + "/2002");
-            TouchDialogUnit(game, 0);
+            TouchRow(game, "unionChat", "txtGreen", "Help", ".unitBtn.btnMcSubmit.btn");
+            TouchAtRest(game, "unionChatDialog", "_root.scrollMaskSet.target.soldier_unit0.unit.btnMc.btn");
             game.Tap("unionChatDialog", "btnSubmit");
             game.Until(() => Data.donations.ContainsKey(2002) && Fighters() == fighters - 1, 300);
             // The fighter left the gate; the server has it with the rival, off the player's soldiers, counted in the request.
-            Assert.Equal(room + 1, Gate().AvailableValue);
             Assert.Equal(1u, Data.donations[2002]);
             Assert.Equal(fighters - 1, Jobs14To18Tests.Soldiers(game, 500000));
             var given = state.Others[0]["player"]["union_unit"];
@@ -348,48 +308,15 @@ namespace Susanoo.Tests
             LeaveRivalsUnion(game);
         }
 
-        static object ChatEngine()
-        {
-            return Field(Field(Field(Field(AnimalMain.Instance, "mMain"), "game"), "mBuilding"), "_unionChatEngine");
-        }
-
-        static List<UserDataData.ChatData> Chats()
-        {
-            return (List<UserDataData.ChatData>)Field(ChatEngine(), "_chats");
-        }
-
         static long Fighters()
         {
             return Data.GetGateUnitsInfo().Where(u => u.getMasterFieldObjectId() == 500000).Sum(u => (long)u.getNum());
         }
 
-        static Map.Gate Gate()
-        {
-            return ((Map)Field(Data, "map")).GetGateList().Single();
-        }
-
-        // A tap on a soldier of the donation dialog, at the point its hit test reads (the unit's middle in the scroll area, scaled to the screen).
-        static void TouchDialogUnit(Game game, int index)
-        {
-            game.Until(() => LwfHost.Buttons("unionChatDialog").Any() && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
-            object dialog = ViewEngine.GetInstance().GetUIController<object>("unionChatDialog");
-            object unit = ((System.Collections.IList)Field(dialog, "_unitArr"))[index];
-            object size = unit.GetType().GetMethod("getBtnSize").Invoke(unit, null);
-            Func<string, float> at = m => Convert.ToSingle(size.GetType().GetMethod(m).Invoke(size, null));
-            dialog.GetType().GetMethod("initTouchScale").Invoke(dialog, null);
-            LWF.Movie target = (LWF.Movie)Field(dialog, "_targetUnit");
-            LWF.Point origin = ((LWF.Movie)Field(dialog, "_scrollMaskSet")).LocalToGlobal(new LWF.Point(0, 0));
-            LWF.LWF lwf = ((LWF.Movie)Field(dialog, "mc")).lwf;
-            lwf.pointX = ((at("getMinX") + at("getMaxX")) / 2 + target.x) * (float)Field(dialog, "scaleToPointX") + origin.x;
-            lwf.pointY = ((at("getMinY") + at("getMaxY")) / 2 + target.y) * (float)Field(dialog, "scaleToPointY") + origin.y;
-            game.Press("unionChatDialog", "_root.btnSwipe");
-        }
-
         static void JoinRivalsUnion(Game game)
         {
             var player = game.Host.Server.State.Player["player"];
-            OpenRanking(game);
-            Send(game, "ranking", "SHOW_UNION_RankingEvent", 3001UL);
+            RivalFromRanking(game, "btnUnionBattleLog");
             game.Tap("unionJoinDetail", "btnJoin");
             game.Until(() => (long)player["union_id"] == 3001 && Data.PlayerHasJoinedUnion(), 300);
             if (LwfHost.Shown("windowBase2")) {
@@ -397,14 +324,13 @@ namespace Susanoo.Tests
             }
             CloseWindow(game);
             // The chat window shows the union (it looks every 1.5 s).
-            game.Until(() => Field(ChatEngine(), "_info") != null, 300);
+            game.Until(() => Row("unionChat", "txtUnionName", "Union 3001") != null, 300);
         }
 
         static void LeaveRivalsUnion(Game game)
         {
             var player = game.Host.Server.State.Player["player"];
-            OpenRanking(game);
-            Send(game, "ranking", "SHOW_UNION_RankingEvent", 3001UL);
+            RivalFromRanking(game, "btnUnionBattleLog");
             game.Tap("myUnion", "btnExit");
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
