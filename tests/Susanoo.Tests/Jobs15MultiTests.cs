@@ -1,6 +1,5 @@
 using System.Linq;
 using Jalsato.Service.Susanoo;
-using Jalsato.Service.Susanoo.Ui;
 using LWF.Host;
 using Xunit;
 using Battles = Susanoo.Tests.Jobs14To18Tests;
@@ -11,21 +10,10 @@ namespace Susanoo.Tests
     [Collection("Play 45")]
     public class Jobs15MultiTests
     {
-        /// <summary>The messages the result chat lists (its window class is internal).</summary>
-        static string[] ResultChat()
-        {
-            object window = ViewEngine.GetInstance().GetUIController<object>("unionChatWindow");
-            UnionChat chat = window == null ? null : (UnionChat)window.GetType().GetProperty("unionChat").GetValue(window, null);
-            return chat == null || chat._dataList == null ? new string[0] : chat._dataList.Select(d => d.text).ToArray();
-        }
-
         /// <summary>The rival's union (3001) joined or left from his row of the ranking.</summary>
         static void RivalsUnion(Game game, bool join)
         {
-            game.Fire("ui", "SHOW_WINDOW_RANKING");
-            game.Until(() => ViewEngine.GetInstance().IsInteractionBlockedBy("Ranking"), 30);
-            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
-            Battles.Send(game, "ranking", "SHOW_UNION_RankingEvent", 3001UL);
+            Jobs19To23Tests.RivalFromRanking(game, "btnUnionBattleLog");
             if (join) {
                 game.Tap("unionJoinDetail", "btnJoin");
             } else {
@@ -42,10 +30,10 @@ namespace Susanoo.Tests
             }
         }
 
-        /// <summary>A text field of the screen's movies that reads the value.</summary>
+        /// <summary>A text field of the screen that shows the value.</summary>
         static bool Shows(string lwf, string text, string value)
         {
-            return LwfHost.Find(lwf).Movies().Any(m => m.GetText(text) == value);
+            return Jobs19To23Tests.Row(lwf, text, value) != null;
         }
 
         /// <summary>The multi stage of the first area, from the home screen.</summary>
@@ -55,7 +43,7 @@ namespace Susanoo.Tests
             game.Press("battleMap", "_root.mapView.targetMap.map1.point2.btn");
             game.Fire("battleMap", "onHideAreaPoint");
             game.Fire("battleMap", "goArea_mapUnit");
-            Battles.Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 2u);
+            Jobs19To23Tests.TouchAtRest(game, "battleMap", "_root.targetStage.stageView.target.xunit0.btnMc.btn");
             game.Frames(30);
             if (LwfHost.Shown("tutorial.GamePlay_Tips_4")) {
                 game.Tap("tutorial.GamePlay_Tips_4", "btnOKTutorial");
@@ -81,11 +69,13 @@ namespace Susanoo.Tests
             game.Tap("lobby", "btnReadyLobby");
             Battles.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle") && LwfHost.Shown("battleCharaSelector"), 3000);
             Assert.Empty(game.Host.Server.State.Lobbies);
-            // The battle chat lists the fellow attacker.
-            Assert.True(Shows("battleChat", "txtName", "Rival"));
             foreach (string tip in LwfHost.Names().Where(n => n.StartsWith("tutorial.") && LwfHost.Shown(n)).ToList()) {
                 game.Tap(tip, "btnCloseTutorial");
             }
+            // The battle chat, opened, lists the fellow attacker.
+            game.Tap("battleChat", "btnArrowBattleChat");
+            Assert.True(Shows("battleChat", "txtName", "Rival"));
+            game.Tap("battleChat", "btnArrowBattleChat");
             // With no unit put, the surrender ends the battle without a result.
             game.Tap("battleAfter", "btnSurrenderBattle");
             game.Fire("PopupWindow", "OkPress");
@@ -137,7 +127,7 @@ namespace Susanoo.Tests
             UnityEngine.Host.Player.KeyboardText = "Well fought";
             game.Frames(2);
             game.Tap("unionChat", "btnSubmit");
-            game.Until(() => ResultChat().Contains("Well fought"), 300);
+            game.Until(() => LwfHost.Texts("unionChat").Any(t => t.text == "Well fought"), 300);
             lock (game.Host.Server.State.Lock) {
                 Assert.Equal(lobbyId, (string)game.Host.Server.State.LobbyChat.Single(r => (string)r["comment"] == "Well fought")["lobby_id"]);
             }

@@ -39,8 +39,8 @@ namespace Susanoo.Tests
             TouchAtRest(game, lwf, Row(lwf, field, text) + part);
         }
 
-        /// <summary>A typed touch on a button or movie (full name) once it has come to rest (dialogs grow in, cards slide in) and the screen takes input.</summary>
-        internal static void TouchAtRest(Game game, string lwf, string name)
+        /// <summary>The screen point of a button or movie (full name) once it has come to rest (dialogs grow in, cards slide in) and the screen takes input.</summary>
+        internal static UnityEngine.Vector2 AtRest(Game game, string lwf, string name)
         {
             UnityEngine.Vector2? last = null;
             int still = 0;
@@ -50,7 +50,15 @@ namespace Susanoo.Tests
                 last = at;
                 return still > 2 && !ViewEngine.GetInstance().IsInteractionBlocked;
             }, 300);
+            return last.Value;
+        }
+
+        /// <summary>A typed touch on a button or movie (full name) once it has come to rest, and the frame its release is read in (an ended touch still counts in its own frame).</summary>
+        internal static void TouchAtRest(Game game, string lwf, string name)
+        {
+            AtRest(game, lwf, name);
             game.Touch(lwf, name);
+            game.Frames(1);
         }
 
         /// <summary>The ranking, the rival's row touched, then that button of its menu (e.g. his union's).</summary>

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using Jalsato.Service.Susanoo.Ui;
 using LWF.Host;
 using Xunit;
 
@@ -16,9 +15,11 @@ namespace Susanoo.Tests
         void ToggleFacebook()
         {
             Jobs24To29Tests.OpenMenu(game, "btnOptionUIExpand");
-            int mark = game.LogMark();
-            Jobs14To18Tests.Send(game, "optionMain", "FACEBOOK_OptionMainEvent");
-            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateOption") || !AnimalMain.Instance.UserData.IsFacebookLoggedIn(), 100);
+            bool signedIn = AnimalMain.Instance.UserData.IsFacebookLoggedIn();
+            // The switch (80 x 90) shows its top below the roll's last row.
+            UnityEngine.Vector2 facebook = Jobs19To23Tests.AtRest(game, "optionMain", "_root.scroll.scrollMaskSet.inRoll.btnFacebookOption");
+            game.Touch(facebook.x + 40, facebook.y - 5);
+            game.Until(() => AnimalMain.Instance.UserData.IsFacebookLoggedIn() != signedIn, 100);
             game.Tap("optionMain", "btnCloseOption");
             game.Until(() => !LwfHost.Shown("optionMain"), 100);
         }
@@ -27,14 +28,6 @@ namespace Susanoo.Tests
         {
             File.WriteAllText(Path.Combine(UnityEngine.Application.persistentDataPath, "facebook.json"),
                 "{\"id\": \"100000000001001\", \"friends\": [{\"id\": \"100000000002002\", \"installed\": true}, {\"id\": \"100000000003003\"}]}");
-        }
-
-        /// <summary>A touch on the middle of the first row of a friend list, whose touches are shifted by (diffX, 320) less half the screen.</summary>
-        void TouchFirstRow(object scroll, string rows, string lwf, float diffX)
-        {
-            object row = TrainingCentreAndLordTests.Cards(scroll, rows).First();
-            TrainingCentreAndLordTests.TouchCard(game, scroll, TrainingCentreAndLordTests.Get(row, "getBtnSize"), "_target", lwf, ".btnBase",
-                (float)System.Math.Floor((float)TrainingCentreAndLordTests.Field(scroll, "_width") / 2) - diffX, (float)System.Math.Floor((float)TrainingCentreAndLordTests.Field(scroll, "_height") / 2) - 320);
         }
 
         [Fact]
@@ -48,16 +41,13 @@ namespace Susanoo.Tests
             ToggleFacebook();
             game.Until(() => (long)game.Host.Server.State.Player["player"]["facebook_uid"] == 100000000001001, 100);
             Jobs24To29Tests.OpenMenu(game, "btnFriendUIExpand");
-            game.Until(() => LwfHost.Buttons("friendList").Any(b => b.EndsWith(".btnBase")), 300);
-            game.Frames(30);
-            object scroll = TrainingCentreAndLordTests.Field(TrainingCentreAndLordTests.WindowView("FriendList"), "_scroll");
-            object row = TrainingCentreAndLordTests.Cards(scroll, "_visibleUnitList").Single();
-            Assert.Equal(2002UL, TrainingCentreAndLordTests.Get(row, "getPlayerId"));
-            TouchFirstRow(scroll, "_visibleUnitList", "friendList", 513);
+            Jobs19To23Tests.TouchRow(game, "friendList", "txtUserName", "Rival", ".btnMc.btn");
+            // The one friend who plays is listed.
+            Assert.Equal(new[] { "Rival" }, LwfHost.Texts("friendList").Where(t => t.name == "txtUserName").Select(t => t.text));
             game.Tap("friendList", "btnVisitFriendList");
             Jobs14To18Tests.Until(game, () => LwfHost.Shown("anotherField"), 600);
             Assert.Equal("Rival", AnimalMain.Instance.UserData.GetPlayerName());
-            Jobs14To18Tests.Send(game, "anotherField", "BACK_HOME_AnotherFieldEvent");
+            game.Tap("anotherField", "btnBackHomeAnotherField");
             Jobs14To18Tests.Until(game, () => Jobs14To18Tests.AtHome() && AnimalMain.Instance.UserData.GetPlayerName() == "Player", 900);
             ToggleFacebook();
             Assert.False(AnimalMain.Instance.UserData.IsFacebookLoggedIn());
@@ -73,10 +63,7 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Buttons("lobby").Contains("_root.target.lobby.stageInfo.btnReadyLobby.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             ulong lobbyId = game.Host.Server.State.Lobbies.Keys.Single();
             game.Tap("lobby", "btnInviteFriendLobby");
-            game.Until(() => LwfHost.Buttons("inviteFriendToMulti").Any(b => b.EndsWith(".btnBase")), 300);
-            game.Frames(30);
-            object scroll = TrainingCentreAndLordTests.Field(TrainingCentreAndLordTests.Field(ViewEngine.GetInstance().GetUIController<object>("windowBase2"), "view"), "_scroll");
-            TouchFirstRow(scroll, "_visibleUnitList", "inviteFriendToMulti", 569);
+            Jobs19To23Tests.TouchRow(game, "inviteFriendToMulti", "txtUserName", "Rival", ".btnMc.btn");
             game.Tap("inviteFriendToMulti", "btnInviteInviteFriendToMulti");
             game.Until(() => !LwfHost.Shown("inviteFriendToMulti"), 300);
             lock (game.Host.Server.State.Lock)
