@@ -98,7 +98,7 @@ namespace Susanoo.Tests
 
         const long UnionFlag = 20;
 
-        // The union flag's menu, the create tab: a name typed, a flag bought, the price pressed (orb); soldiers asked for
+        // The union flag's menu: on the search tab the rival's union found by its id, its row opening its detail; the create tab: a name typed, a flag bought, the price pressed (orb); soldiers asked for
         // from the flag's menu; on the detail tab a member made an elder and excluded; then the union left.
         [Fact]
         public void UnionIsFoundedUnderABoughtFlagAsksForSoldiersAndIsLeft()
@@ -108,6 +108,12 @@ namespace Susanoo.Tests
             long orb = Data.GetPlayerOrb();
             OpenFlagMenu(game);
             game.Tap("buildingMenu", "btnBuildingMenuUnionSearch");
+            game.Press("unionJoin", "_root.target.unionJoin.btnTxtInput");
+            game.Line("type 3001");
+            game.Tap("unionJoin", "btnSearch");
+            TouchRow(game, "unionJoin", "txtUnionName", "Union 3001", ".btnMc.btn");
+            game.Until(() => Row("unionJoinDetail", "txtUnionId", "3001") != null && Row("unionJoinDetail", "txtPlayerName", "Rival") != null && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Tap("windowBase", "btnBackWindowBase");
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
             game.Press("unionCreate", "_root.target.unionCreate.btnUnionName");
             Player.KeyboardText = "Rivals";
