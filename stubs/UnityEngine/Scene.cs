@@ -438,6 +438,8 @@ namespace UnityEngine
 
         internal static void RunFrame()
         {
+            // What the player's lines destroyed between frames is gone before this frame starts, as at a frame's end.
+            ProcessDestroys();
             List<MonoBehaviour> list = Behaviours();
             foreach (MonoBehaviour b in list)
             {

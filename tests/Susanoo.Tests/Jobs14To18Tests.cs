@@ -39,28 +39,48 @@ namespace Susanoo.Tests
             }, maxFrames);
         }
 
+        /// <summary>A typed touch at a screen point, and a frame more.</summary>
         internal static void Touch(Game game, float x, float y)
         {
-            UnityEngine.Host.Player.SetTouch(x, y, UnityEngine.TouchPhase.Began);
+            game.Touch(x, y);
             game.Frames(1);
-            UnityEngine.Host.Player.SetTouch(x, y, UnityEngine.TouchPhase.Ended);
-            game.Frames(2);
         }
 
-        static void OpenBattleLog(Game game)
+        /// <summary>The battle log at that tab (1 defence, 2 offence); its first row's full name.</summary>
+        static string OpenBattleLog(Game game, int tab)
         {
             game.Fire("ui", "SHOW_WINDOW_BATTLELOG");
             game.Until(() => game.Logged("[StateMachine:Building] StateBattleLog"), 300);
+            if (tab == 2) {
+                game.Press("windowBase", "_root.targetTab.tab.tabDown2.btn");
+            }
+            return "_root.target.battleLog_" + (tab == 1 ? "defense" : "attack") + ".scrollMaskSet.target.unit0";
         }
 
-        [Fact]
-        public void WorldMapEntersTheFirstAreaAndCloses()
+        /// <summary>The world map's first area: its stage cards.</summary>
+        static void EnterFirstArea(Game game)
         {
-            Game game = Game.AtHome();
             game.Fire("ui", "SHOW_WINDOW_BATTLE");
             game.Press("battleMap", "_root.mapView.targetMap.map1.point1.btn");
             game.Fire("battleMap", "onHideAreaPoint");
             game.Fire("battleMap", "goArea_mapUnit");
+            game.Until(() => LwfHost.Buttons("battleMap").Contains("_root.header.btnBackBattleMap.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+        }
+
+        const string FirstStage = "_root.targetStage.stageView.target.xunit0";
+
+        /// <summary>The first stage's info shows its detail; the rune got there (prize 1 of the starter player), touched in its scroll, shows its own.</summary>
+        [Fact]
+        public void WorldMapShowsTheRuneOfTheFirstStagesDetailAndCloses()
+        {
+            Game game = Game.AtHome();
+            EnterFirstArea(game);
+            game.Touch("battleMap", FirstStage + ".infoMc.btnMcInfo.btn");
+            game.Touch("battleMapDetailRuneScroll", "_root.target.battleMapDetail.targetRuneScroll.battleMapDetailRuneScroll.scrollMaskSet.target.unit0.btnMc.btn");
+            game.Until(() => LwfHost.Texts("runeDetail").Any(t => t.name == "txtRuneName" && t.text == "Rune of fire"), 300);
+            game.Tap("windowBase2", "btnCloseWindowBase");
+            game.Until(() => LwfHost.Shown("battleMapDetail") && !LwfHost.Names().Contains("runeDetail"), 300);
+            game.Tap("windowBase", "btnCloseWindowBase");
             game.Until(() => LwfHost.Buttons("battleMap").Contains("_root.header.btnBackBattleMap.btn"), 300);
             game.Tap("battleMap", "btnCloseBattleMap");
             game.Until(() => game.Logged("[StateMachine:BattleMap] StateDone"), 300);
@@ -72,11 +92,11 @@ namespace Susanoo.Tests
         {
             Game game = Game.AtHome();
             ulong own = AnimalMain.Instance.UserData.GetPlayerId();
-            OpenBattleLog(game);
-            Send(game, "battleLog", "VISIT_PLAYER_BattleLogEvent", 2002UL);
+            game.Touch("battleLog", OpenBattleLog(game, 1) + ".btnMcPlayer.btn");
+            game.Tap("battleLog", "btnVisitBattleLog");
             Until(game, () => LwfHost.Shown("anotherField"), 600);
             Assert.Equal("Rival", AnimalMain.Instance.UserData.GetPlayerName());
-            Send(game, "anotherField", "BACK_HOME_AnotherFieldEvent");
+            game.Tap("anotherField", "btnBackHomeAnotherField");
             Until(game, () => AtHome() && AnimalMain.Instance.UserData.GetPlayerId() == own, 900);
         }
 
@@ -92,22 +112,11 @@ namespace Susanoo.Tests
             Until(game, () => game.Logged("[StateMachine:Battle] StateDone") && AtHome(), 900);
         }
 
-        /// <summary>A touch on the screen point that the Interaction maps to the point (x, y) of that LWF.</summary>
-        static void TouchLwf(Game game, string lwf, float x, float y)
-        {
-            LWFObject o = LWFObject.lwfObjects[LwfHost.Find(lwf)];
-            UnityEngine.Camera camera = UnityEngine.GameObject.Find("LWFCamera").camera;
-            System.Func<float, float, UnityEngine.Vector3> toLwf = (sx, sy) => o.transform.worldToLocalMatrix.MultiplyPoint(camera.ScreenToWorldPoint(new UnityEngine.Vector3(sx, sy, 0)));
-            UnityEngine.Vector3 origin = toLwf(0, 0), unit = toLwf(1, 1) - origin;
-            Touch(game, (x - origin.x) / unit.x, (-y - origin.y) / unit.y);
-        }
-
-        /// <summary>Touches the middle of the hit area of a button of the unit selector: the i-th unit (lords first).</summary>
+        /// <summary>Touches a button of the unit selector: the i-th unit (lords first).</summary>
         internal static void SelectUnit(Game game, int i)
         {
-            LWF.Button b = LwfHost.Find("battleCharaSelector").Buttons().First(k => k.GetFullName().EndsWith(".btnChara" + i + ".btnMc.btn"));
-            LWF.Point p = b.parent.LocalToGlobal(new LWF.Point(b.hitX + b.width / 2, b.hitY + b.height / 2));
-            TouchLwf(game, "battleCharaSelector", p.x, p.y);
+            game.Touch("battleCharaSelector", "_root.target.btnChara" + i + ".btnMc.btn");
+            game.Frames(1);
         }
 
         /// <summary>Closes the game-play tips the home screen opened (they show over the next screen too, in its middle).</summary>
@@ -120,12 +129,10 @@ namespace Susanoo.Tests
 
         static void EnterFirstStage(Game game)
         {
-            game.Fire("ui", "SHOW_WINDOW_BATTLE");
-            game.Press("battleMap", "_root.mapView.targetMap.map1.point1.btn");
-            game.Fire("battleMap", "onHideAreaPoint");
-            game.Fire("battleMap", "goArea_mapUnit");
-            Send(game, "battleMap", "GO_STAGE_StageViewBattleMap", 1u);
-            Until(game, () => game.Logged("[StateMachine:Battle] StateWaitBattleStarted") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
+            EnterFirstArea(game);
+            int mark = game.LogMark();
+            game.Touch("battleMap", FirstStage + ".btnMc.btn");
+            Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattleStarted") && !ViewEngine.GetInstance().IsInteractionBlocked, 1500);
             CloseTips(game);
         }
 
@@ -137,7 +144,6 @@ namespace Susanoo.Tests
             }
         }
 
-        /// <summary>A touch on the field starts the battle; a fighter is put in its middle, then the player gives up: the result shows.</summary>
         /// <summary>The selector's button of the fighters: after the lords, among the soldiers the player has.</summary>
         internal static int FighterButton(Game game)
         {
@@ -167,12 +173,12 @@ namespace Susanoo.Tests
         static void DeployAFighter(Game game, bool surrender)
         {
             StartBattle(game);
-            SelectUnit(game, FighterButton(game));
-            var selector = ViewEngine.GetInstance().GetUIController<Jalsato.Service.Susanoo.Ui.BattleCharaSelector>("battleCharaSelector");
-            int count = selector.getNowSolderData().getNum();
+            int button = FighterButton(game);
+            SelectUnit(game, button);
+            long count = Number("battleCharaSelector", "btnChara" + button + ".numChara");
             Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Frames(30);
-            Assert.Equal(count - 1, selector.getNowSolderData().getNum());
+            Assert.Equal(count - 1, Number("battleCharaSelector", "btnChara" + button + ".numChara"));
             if (surrender) {
                 game.Tap("battleAfter", "btnSurrenderBattle");
                 game.Fire("PopupWindow", "OkPress");
@@ -269,10 +275,7 @@ namespace Susanoo.Tests
                 Assert.Equal(new[] { 2, 100, 2 }, new[] { (int)WorldStage(game, "field", 1)["status"], (int)WorldStage(game, "field", 1)["destruction_rate"], (int)WorldStage(game, "area", 1)["status"] });
             }
             Assert.True(data.IsFieldCleared(1) && data.IsAreaCleared(1));
-            game.Fire("ui", "SHOW_WINDOW_BATTLE");
-            game.Press("battleMap", "_root.mapView.targetMap.map1.point1.btn");
-            game.Fire("battleMap", "onHideAreaPoint");
-            game.Fire("battleMap", "goArea_mapUnit");
+            EnterFirstArea(game);
             game.Until(() => LwfHost.Find("battleMap").Movies().Any(m => m.name == "effect"), 300);
             game.Until(() => { lock (game.Host.Server.State.Lock) { return (int)WorldStage(game, "field", 1)["status"] == 3; } }, 300);
             game.Until(() => LwfHost.Buttons("battleMap").Contains("_root.header.btnBackBattleMap.btn"), 300);
@@ -284,13 +287,12 @@ namespace Susanoo.Tests
         public void ReplayOfTheOffenceLogPlaysAtFourfoldSpeedToItsResult()
         {
             Game game = Game.AtHome();
-            OpenBattleLog(game);
-            Send(game, "battleLog", "REPLAY_BattleLogEvent", 1UL);
+            game.Touch("battleLog", OpenBattleLog(game, 2) + ".btnReplayMc.btnMc.btn");
             Until(game, () => game.Logged("[StateMachine:Replay] StateStartReplay") && LwfHost.Shown("battleReplay"), 900);
-            Send(game, "battleReplay", "FORWARD_BattleReplayEvent");
-            Send(game, "battleReplay", "FORWARD_BattleReplayEvent");
+            game.Tap("battleReplay", "btnForwardBattleReplay");
+            game.Tap("battleReplay", "btnForwardBattleReplay");
             Until(game, () => LwfHost.Shown("battleReplayResult"), 3000);
-            Send(game, "battleReplayResult", "BACK_HOME_BattleReplayResultEvent");
+            game.Tap("battleReplayResult", "btnBackHomeBattleReplayResult");
             Until(game, () => game.Logged("[StateMachine:Replay] StateDone") && AtHome(), 900);
         }
 
@@ -348,8 +350,7 @@ namespace Susanoo.Tests
             Game game = Game.AtHome();
             long materia = AnimalMain.Instance.UserData.GetPlayerMateria();
             bool shielded = AnimalMain.Instance.UserData.IsShielded();
-            OpenBattleLog(game);
-            Send(game, "battleLog", "REVENGE_BattleLogEvent", 2002UL, 2UL);
+            game.Touch("battleLog", OpenBattleLog(game, 1) + ".btnRevenge.btnMc.btn");
             if (shielded) {
                 // The player agrees to lose the shield.
                 game.Fire("PopupWindow", "OkPress");
