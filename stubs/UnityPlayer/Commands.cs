@@ -67,7 +67,8 @@ namespace UnityPlayer
                     float[] p = Array.ConvertAll(Rest(words).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), float.Parse);
                     UnityEngine.Host.Player.SetTouch(p[0], p[1], TouchPhase.Began);
                     host.RunFrames(1);
-                    for (int i = 1; i <= DragFrames; i++)
+                    // The last step lifts: the finger leaves where it stops, no frame held still there.
+                    for (int i = 1; i < DragFrames; i++)
                     {
                         UnityEngine.Host.Player.SetTouch(p[0] + (p[2] - p[0]) * i / DragFrames, p[1] + (p[3] - p[1]) * i / DragFrames, TouchPhase.Moved);
                         host.RunFrames(1);

@@ -108,7 +108,7 @@ namespace Susanoo.Tests
             Game.AtHome();
         }
 
-        // Job 8: the orb storage (layout 3), once selected, dragged from (26, 20) to the free spot (32, 8).
+        // Job 8: the orb storage (layout 3), once selected, dragged from (26, 20) to the free spot (32, 20), both on the screen.
         [Fact]
         public void SelectedStorageDraggedToAFreeSpotMovesThere()
         {
@@ -116,20 +116,13 @@ namespace Susanoo.Tests
             TapObject(game, 3);
             JsonData storage = Object(game, 3);
             float half = MasterFieldObject.GetSizeById(102000) / 2f;
-            Vector3 from = Screen(storage["x"], storage["y"], half), to = Screen(32, 8, half);
-            Player.SetTouch(from.x, from.y, TouchPhase.Began);
-            game.Frames(2);
-            for (int i = 1; i <= 10; i++)
-            {
-                Player.SetTouch(from.x + (to.x - from.x) * i / 10, from.y + (to.y - from.y) * i / 10, TouchPhase.Moved);
-                game.Frames(1);
-            }
-            Player.SetTouch(to.x, to.y, TouchPhase.Ended);
+            Vector3 from = Screen(storage["x"], storage["y"], half), to = Screen(32, 20, half);
+            game.Line(string.Format(System.Globalization.CultureInfo.InvariantCulture, "drag {0} {1} {2} {3}", from.x, from.y, to.x, to.y));
             game.Frames(10);
             game.Until(() => (int)storage["x"] == 32, 100);
-            Assert.Equal(8, (int)storage["y"]);
+            Assert.Equal(20, (int)storage["y"]);
             Map.MapObject moved = Enumerable.Range(0, 64).Select(i => AnimalMain.Instance.UserData.FindById(i)).First(o => o != null && o.field_layout_id == 3);
-            Assert.Equal(new[] { 32, 8 }, new[] { (int)moved.x, (int)moved.y });
+            Assert.Equal(new[] { 32, 20 }, new[] { (int)moved.x, (int)moved.y });
             TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
@@ -337,7 +330,7 @@ namespace Susanoo.Tests
             game.Until(() => server["treasure_queue"].Count == 0, 100);
             JsonData rune = server["rune"][server["rune"].Count - 1];
             Assert.Equal(2, (int)rune["master_rune_id"]);
-            game.Until(() => ((System.Collections.Generic.List<Jalsato.Service.Susanoo.UserData.Player.Rune>)Field(Field(data, "player"), "rune")).Last().player_rune_id == (ulong)(long)rune["player_rune_id"], 100);
+            game.Until(() => data.GetRuneData().Last().getRune().player_rune_id == (ulong)(long)rune["player_rune_id"], 100);
             Game.AtHome();
         }
 
@@ -350,27 +343,13 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Buttons("treasureLottery").Contains("_root.target.result.btnGetTreasure.btn"), 300);
         }
 
-        // The barrack window's controller (Ui.BarrackMenu, internal to the game) as MapTap reaches it.
-        /// <summary>A touch on the first tile's make button (193 x 54 at the tile's corner; the 54-wide info button is left of x 54).</summary>
+        const string Barrack = "_root.target.barrackMenu.";
+
+        /// <summary>A touch on the first soldier tile's make button, once the window takes touches.</summary>
         internal static void MakeFirstTile(Game game)
         {
-            object scroll = Field(BarrackMenu(), "_scrollSelect");
-            LWF.Movie units = (LWF.Movie)Field(scroll, "_targetUnit"), mc = (LWF.Movie)Field(scroll, "mc");
-            mc.lwf.InputPoint((int)(100 + units.x + (float)Field(scroll, "_pointPlusX")), (int)(20 + units.y + (float)Field(scroll, "_pointPlusY")));
-            game.Press("barrackMenu", LwfHost.Buttons("barrackMenu").First(b => b.EndsWith(".selectBtnSwipe")));
-        }
-
-        static object BarrackMenu()
-        {
-            System.Reflection.Assembly assembly = typeof(AnimalMain).Assembly;
-            System.Type windowBase = assembly.GetType("Jalsato.Service.Susanoo.Ui.WindowBase");
-            object window = typeof(ViewEngine).GetMethod("GetUIController").MakeGenericMethod(windowBase).Invoke(ViewEngine.GetInstance(), new object[] { "windowBase" });
-            return windowBase.GetMethod("View").MakeGenericMethod(assembly.GetType("Jalsato.Service.Susanoo.Ui.BarrackMenu")).Invoke(window, null);
-        }
-
-        static object Field(object o, string name)
-        {
-            return o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Touch("barrackMenu", Barrack + "selectScrollMaskSet.targetUnit.unit0.btnMake.btn");
         }
 
         static JsonData Object(Game game, long layoutId)
@@ -397,9 +376,7 @@ namespace Susanoo.Tests
         {
             game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             Vector3 p = MapCamera.Instance.camera.WorldToScreenPoint(GridPosition.GridCordinateToPosition(x, y));
-            Player.SetTouch(p.x, p.y, TouchPhase.Began);
-            game.Frames(2);
-            Player.SetTouch(p.x, p.y, TouchPhase.Ended);
+            game.Touch(p.x, p.y);
             game.Frames(10);
         }
 
@@ -430,14 +407,18 @@ namespace Susanoo.Tests
             game.Fire("shop", "COMPLETE_SHOPMAIN");
         }
 
-        // A tap on a card of the showcase strip (cards 313 apart from the strip's origin) opens its detail; BUY there.
+        // A touch on the info button of a card of the showcase strip (four fit on the screen: the strip is swiped left
+        // for the others) opens its detail; BUY there.
         static void Buy(Game game, int card)
         {
-            LWF.LWF shop = LwfHost.Find("shop");
             game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
-            LWF.Movie strip = shop.Movies().First(m => m.GetFullName() == "_root.windowTarget.mc_windowShowcase.target");
-            shop.InputPoint((int)(strip.x + 313 * card), (int)strip.y);
-            game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
+            game.Frames(30);
+            if (card > 3)
+            {
+                game.Line("drag 1000 350 100 350");
+                game.Frames(30);
+            }
+            game.Touch("shop", "_root.windowTarget.mc_windowShowcase.target.mc_btnShowcase" + card + ".btnInfo.btnMc.btn");
             game.Fire("shop", "ON_SHOW_DETAILWINDOW");
             game.Tap("shop", "btnBuyDetailView");
         }
