@@ -61,7 +61,7 @@ namespace UnityPlayer
                     UnityEngine.Host.Player.SetTouch(at.Value.x, at.Value.y, TouchPhase.Began);
                     host.RunFrames(1);
                     UnityEngine.Host.Player.SetTouch(at.Value.x, at.Value.y, TouchPhase.Ended);
-                    host.RunFrames(1);
+                    host.RunFrames(LiftFrames);
                     break;
                 case "drag":
                     float[] p = Array.ConvertAll(Rest(words).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), float.Parse);
@@ -74,7 +74,7 @@ namespace UnityPlayer
                         host.RunFrames(1);
                     }
                     UnityEngine.Host.Player.SetTouch(p[2], p[3], TouchPhase.Ended);
-                    host.RunFrames(1);
+                    host.RunFrames(LiftFrames);
                     break;
                 case "key":
                     KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), Rest(words), true);
@@ -104,6 +104,9 @@ namespace UnityPlayer
 
         // A drag moves over this many frames, a third of a second: past BaseInput's drag threshold before it counts as a press.
         const int DragFrames = 10;
+
+        // The frame a touch ends, then one without it: the input sees the finger lifted before a next line touches again.
+        const int LiftFrames = 2;
 
         static string Rest(string[] words)
         {

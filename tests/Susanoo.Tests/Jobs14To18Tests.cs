@@ -39,11 +39,10 @@ namespace Susanoo.Tests
             }, maxFrames);
         }
 
-        /// <summary>A typed touch at a screen point, and a frame more.</summary>
+        /// <summary>A typed touch at a screen point.</summary>
         internal static void Touch(Game game, float x, float y)
         {
             game.Touch(x, y);
-            game.Frames(1);
         }
 
         /// <summary>The battle log at that tab (1 defence, 2 offence); its first row's full name.</summary>
@@ -116,7 +115,6 @@ namespace Susanoo.Tests
         internal static void SelectUnit(Game game, int i)
         {
             game.Touch("battleCharaSelector", "_root.target.btnChara" + i + ".btnMc.btn");
-            game.Frames(1);
         }
 
         /// <summary>Closes the game-play tips the home screen opened (they show over the next screen too, in its middle).</summary>
@@ -158,7 +156,7 @@ namespace Susanoo.Tests
         static void StartBattle(Game game)
         {
             int mark = game.LogMark();
-            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Touch(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
             Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle"), 300);
@@ -176,7 +174,7 @@ namespace Susanoo.Tests
             int button = FighterButton(game);
             SelectUnit(game, button);
             long count = Number("battleCharaSelector", "btnChara" + button + ".numChara");
-            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Touch(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Frames(30);
             Assert.Equal(count - 1, Number("battleCharaSelector", "btnChara" + button + ".numChara"));
             if (surrender) {
@@ -250,9 +248,9 @@ namespace Susanoo.Tests
             EnterFirstStage(game);
             StartBattle(game);
             SelectUnit(game, 0);
-            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Touch(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             SelectUnit(game, FighterButton(game));
-            Touch(game, UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Touch(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
             game.Until(() => MovieShown("battleCharaSelector", "btnSkill"), 600);
             SelectUnit(game, 0);
             game.Until(() => LwfHost.Shown("battleCutIn.lord"), 300);
