@@ -61,21 +61,20 @@ namespace UnityPlayer
                     UnityEngine.Host.Player.SetTouch(at.Value.x, at.Value.y, TouchPhase.Began);
                     host.RunFrames(1);
                     UnityEngine.Host.Player.SetTouch(at.Value.x, at.Value.y, TouchPhase.Ended);
-                    // The game's input sees the release in the frame after the Ended one (no touch left): a next touch would continue this one.
-                    host.RunFrames(2);
+                    host.RunFrames(LiftFrames);
                     break;
                 case "drag":
                     float[] p = Array.ConvertAll(Rest(words).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries), float.Parse);
                     UnityEngine.Host.Player.SetTouch(p[0], p[1], TouchPhase.Began);
                     host.RunFrames(1);
-                    // The finger lifts as it reaches the end: a touch held still before it lifts has the game's LWFs see the press point again.
+                    // The last step lifts: the finger leaves where it stops, no frame held still there.
                     for (int i = 1; i < DragFrames; i++)
                     {
                         UnityEngine.Host.Player.SetTouch(p[0] + (p[2] - p[0]) * i / DragFrames, p[1] + (p[3] - p[1]) * i / DragFrames, TouchPhase.Moved);
                         host.RunFrames(1);
                     }
                     UnityEngine.Host.Player.SetTouch(p[2], p[3], TouchPhase.Ended);
-                    host.RunFrames(2);
+                    host.RunFrames(LiftFrames);
                     break;
                 case "key":
                     KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), Rest(words), true);
@@ -105,6 +104,9 @@ namespace UnityPlayer
 
         // A drag moves over this many frames, a third of a second: past BaseInput's drag threshold before it counts as a press.
         const int DragFrames = 10;
+
+        // The frame a touch ends, then one without it: the input sees the finger lifted before a next line touches again.
+        const int LiftFrames = 2;
 
         static string Rest(string[] words)
         {
