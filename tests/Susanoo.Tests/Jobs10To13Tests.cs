@@ -46,17 +46,12 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Names().Contains("ui") && !LwfHost.Names().Contains("shop") && !LwfHost.Names().Contains("windowBase"), 600);
         }
 
-        /// <summary>A touch on a card of the showcase (313 wide): its info area if it shows one, else its buy button.</summary>
-        static void TouchCard(Game game, int card)
+        /// <summary>A touch on a part of a showcase card (btnInfo, btnBuy), once the strip has slid in.</summary>
+        internal static void TouchCard(Game game, int card, string part)
         {
             game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
             game.Frames(30);
-            // The strip rests at x 7, y 70 of the 1136x640 view; y is counted from the bottom of the screen.
-            UnityEngine.Host.Player.SetTouch(7 + 313 * card, 570, UnityEngine.TouchPhase.Began);
-            game.Frames(1);
-            UnityEngine.Host.Player.SetTouch(7 + 313 * card, 570, UnityEngine.TouchPhase.Ended);
-            game.Frames(1);
-            game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
+            game.Touch("shop", "_root.windowTarget.mc_windowShowcase.target.mc_btnShowcase" + card + "." + part + ".btnMc.btn");
         }
 
         /// <summary>YES in the crystal dialog, once the shop's input block has passed.</summary>
@@ -74,7 +69,7 @@ namespace Susanoo.Tests
             long crystal = Data.GetPlayerCrystal();
             long expire = ServerLong(game, "shield_expire_time");
             game.Tap("ui", "btnPlusUIShield");
-            TouchCard(game, 0);
+            TouchCard(game, 0, "btnInfo");
             game.Fire("shop", "ON_SHOW_DETAILWINDOW");
             game.Tap("shop", "btnBuyDetailView");
             ConfirmCrystals(game);
@@ -97,7 +92,7 @@ namespace Susanoo.Tests
             game.Press("shop", "_root.windowShop.btnLord.btn");
             game.Fire("shop", "ON_HIDEbtnLord");
             game.Fire("shop", "COMPLETE_SHOPMAIN");
-            TouchCard(game, 1);
+            TouchCard(game, 1, "btnInfo");
             game.Fire("shop", "ON_SHOW_DETAILWINDOW");
             game.Tap("shop", "btnBuyDetailView");
             Answer(game, "OkPress");
@@ -116,7 +111,7 @@ namespace Susanoo.Tests
             long crystal = Data.GetPlayerCrystal();
             long expire = ServerLong(game, "shield_expire_time");
             game.Tap("ui", "btnPlusUIShield");
-            TouchCard(game, 1);
+            TouchCard(game, 1, "btnInfo");
             game.Fire("shop", "ON_SHOW_DETAILWINDOW");
             game.Tap("shop", "btnBuyDetailView");
             ConfirmCrystals(game);
@@ -159,7 +154,7 @@ namespace Susanoo.Tests
             long crystal = Data.GetPlayerCrystal();
             game.Fire("ui", "SHOW_WINDOW_ITEM");
             game.Tap("runeList", "btnPlusRuneList");
-            TouchCard(game, 0);
+            TouchCard(game, 0, "btnBuy");
             ConfirmCrystals(game);
             game.Until(() => ServerLong(game, "rune_expand") == 1, 300);
             Assert.Equal(capacity + 10, Data.GetRuneLimitNum(false));
@@ -174,12 +169,10 @@ namespace Susanoo.Tests
             Game game = Game.AtHome();
             long orb = Data.GetPlayerOrb();
             game.Fire("ui", "SHOW_WINDOW_ITEM");
-            game.Until(() => LwfHost.Buttons("runeList").Contains("_root.target.runeList.btnSwipe"), 300);
-            game.Frames(30);
-            object list = TrainingCentreAndLordTests.WindowView("RuneList");
-            TouchRune(game, list, 1, "getBtnStarSize");
+            // The cards show runes 1, 2 and 10 in that order.
+            TouchRune(game, 0, "btnMcStar");
             game.Until(() => ServerRune(game, 1, "favorite") == "true", 100);
-            TouchRune(game, list, 2, "getBtnSize");
+            TouchRune(game, 1, "btnMc");
             game.Tap("runeDetail", "btnSellRuneDetail");
             Answer(game, "OkPress");
             game.Until(() => ServerRune(game, 2, "master_rune_id") == null, 100);
@@ -187,9 +180,7 @@ namespace Susanoo.Tests
             Assert.Equal(orb + 10, Data.GetPlayerOrb());
             Assert.Equal(Data.GetPlayerOrb(), ServerLong(game, "orb"));
             game.Until(() => LwfHost.Names().Contains("runeList"), 100);
-            game.Frames(30);
-            list = TrainingCentreAndLordTests.WindowView("RuneList");
-            TouchRune(game, list, 1, "getBtnStarSize");
+            TouchRune(game, 0, "btnMcStar");
             game.Until(() => ServerRune(game, 1, "favorite") == "false", 100);
             game.Tap("windowBase", "btnCloseWindowBase");
             BackHome(game);
@@ -204,18 +195,15 @@ namespace Susanoo.Tests
             TrainingCentreAndLordTests.CloseTip(game, "runeEquipMain");
             game.Until(() => LwfHost.Buttons("runeEquipRuneScroll").Count > 0, 300);
             game.Frames(30);
-            var main = typeof(AnimalMain).Assembly.GetType("Jalsato.Service.Susanoo.Ui.RuneEquipMain");
-            object scroll = TrainingCentreAndLordTests.Field(typeof(ViewEngine).GetMethod("GetUIController").MakeGenericMethod(main).Invoke(ViewEngine.GetInstance(), new object[] { "runeEquipMain" }), "_runeScroll");
             // The first rune of the strip goes to the lord's first slot.
-            object unit = TrainingCentreAndLordTests.Cards(scroll, "_unitArr").First();
-            var rune = (Jalsato.Service.Susanoo.Ui.RuneData)TrainingCentreAndLordTests.Get(unit, "getRuneData");
+            game.Touch("runeEquipRuneScroll", Strip + "scrollMaskSet.target.unit0.btnMc.btn");
+            game.Until(() => ServerRuneSlot(game) > 0, 100);
+            var rune = Data.GetRuneData().First(r => (long)r.getPlayerRuneId() == ServerRuneSlot(game));
             int price, leftOver;
-            TouchEquipStrip(game, scroll, TrainingCentreAndLordTests.Get(unit, "getSize"), "_target");
-            game.Until(() => ServerRuneSlot(game) == (long)rune.getPlayerRuneId(), 100);
             // An equipped rune cannot be sold.
             Assert.Equal(Jalsato.Service.Susanoo.UserData.Data.Error.RuneAttached, Data.CanSellRune(new ListEx<Jalsato.Service.Susanoo.Ui.RuneData> { rune }, out price, out leftOver));
             // The strip's cancel button takes it off again.
-            TouchEquipStrip(game, scroll, TrainingCentreAndLordTests.Get(TrainingCentreAndLordTests.Field(scroll, "_btnCancel"), "getSize"), null);
+            game.Touch("runeEquipRuneScroll", Strip + "btnCancel.btnMc.btn");
             game.Until(() => ServerRuneSlot(game) == 0, 100);
             game.Tap("runeEquipMain", "btnCloseRuneEquip");
             game.Until(() => !LwfHost.Names().Contains("runeEquipMain"), 100);
@@ -232,14 +220,11 @@ namespace Susanoo.Tests
             game.Tap("buildingMenu", "btnBuildingMenuSoldierMake");
             game.Until(() => LwfHost.Buttons("barrackMenu").Any(b => b.EndsWith(".selectBtnSwipe")), 300);
             game.Frames(30);
-            object menu = TrainingCentreAndLordTests.WindowView("BarrackMenu");
             // The first tile's make button, then the queued fighter's minus in the make strip.
             Jobs06To09Tests.MakeFirstTile(game);
             Assert.Equal(materia - 25, Data.GetPlayerMateria());
             game.Frames(10);
-            object make = TrainingCentreAndLordTests.Field(menu, "_scrollMake");
-            object queued = TrainingCentreAndLordTests.Cards(make, "_unitArr").First();
-            TrainingCentreAndLordTests.TouchCard(game, make, TrainingCentreAndLordTests.Get(queued, "getBtnSize"), "_target", "barrackMenu", ".makeBtnSwipe");
+            game.Touch("barrackMenu", "_root.target.barrackMenu.makeScrollMaskSet.target.soldier_fighter.btn.btn");
             Assert.Equal(materia, Data.GetPlayerMateria());
             game.Tap("windowBase", "btnCloseWindowBase");
             game.Until(() => ServerLong(game, "materia") == materia, 100);
@@ -252,12 +237,7 @@ namespace Susanoo.Tests
             BackHome(game);
         }
 
-        // A touch on the rune strip of the equip screen: its touches count from the screen's centre.
-        static void TouchEquipStrip(Game game, object scroll, object area, string target)
-        {
-            TrainingCentreAndLordTests.TouchCard(game, scroll, area, target, "runeEquipRuneScroll", ".btnBase",
-                (float)System.Math.Floor((float)TrainingCentreAndLordTests.Field(scroll, "_width") / 2), (float)System.Math.Floor((float)TrainingCentreAndLordTests.Field(scroll, "_height") / 2));
-        }
+        const string Strip = "_root.targetRuneScroll.runeEquipRuneScroll.";
 
         static long ServerRuneSlot(Game game)
         {
@@ -268,11 +248,12 @@ namespace Susanoo.Tests
             }
         }
 
-        // A touch on the card of the rune list that shows that player rune (its star or its body).
-        static void TouchRune(Game game, object list, ulong playerRuneId, string area)
+        // A touch on a part (btnMc, btnMcStar) of the card in that place of the rune list.
+        static void TouchRune(Game game, int card, string part)
         {
-            object card = TrainingCentreAndLordTests.Cards(list, "_unitArr").First(u => ((Jalsato.Service.Susanoo.Ui.RuneData)TrainingCentreAndLordTests.Get(u, "getRuneData")).getRune().player_rune_id == playerRuneId);
-            TrainingCentreAndLordTests.TouchCard(game, list, TrainingCentreAndLordTests.Get(card, area), "_targetRuneUnit", "runeList", ".btnSwipe");
+            game.Until(() => LwfHost.Buttons("runeList").Contains("_root.target.runeList.btnSwipe"), 300);
+            game.Frames(30);
+            game.Touch("runeList", "_root.target.runeList.scrollMaskSet.targetRuneUnit.runeUnit" + card + "." + part + ".btn");
         }
 
         // A field of the server's rune with that player_rune_id, null when it is gone.
@@ -297,7 +278,7 @@ namespace Susanoo.Tests
             game.Until(() => game.Logged("[StateMachine:CrystalShop] StateShowcase"), 300);
             // The store's pack is shown; its order is refused (unpaid): the program's error, back at the showcase.
             int mark = game.LogMark();
-            Jobs24To29Tests.BuyCard(game, 0);
+            TouchCard(game, 0, "btnBuy");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:CrystalShop] StateShowcase"), 300);
             Assert.True(game.LoggedSince(mark, "[StateMachine:CrystalShop] StatePurchaseEnded"));
             Assert.False(game.LoggedSince(mark, "[StateMachine:CrystalShop] StateSubmit"));
@@ -336,8 +317,7 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Buttons("soldierLevelupScroll").Any(b => b.EndsWith(".btnBase")), 300);
             game.Frames(30);
             // A touch on the fighter's card (the first), then the level-up price of its detail.
-            object scroll = Field(WindowView("SoldierLevelup"), "_scroll");
-            TouchCard(game, scroll, Get(Cards(scroll, "_btnArr").First(), "getSizeBtnPrice"), "_target", "soldierLevelupScroll", ".btnBase");
+            game.Touch("soldierLevelupScroll", "_root.target.soldierLevelup.targetScroll.soldierLevelupScroll.scrollMaskSet.target.unit0.btnMcPrice.btn");
             game.Tap("soldierLevelupDetail", "btnPriceSoldierLevelupDetail");
             game.Until(() => LwfHost.Names().Contains("soldierLevelupScroll"), 300);
             // Level 2 costs 20 materia and takes 120 s (master_field_object_level_upgrade 500002).
@@ -390,11 +370,7 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Buttons("skillEdit").Any(b => b.EndsWith(".btnBase")), 300);
             game.Frames(30);
             // The first effect of tier 1 (master_field_lord_skill_effect 1) costs 1 of the lord's points.
-            object edit = WindowView("SkillEdit");
-            object row = Cards(edit, "_btnArr").First();
-            LWF.Movie slot = ((System.Collections.IEnumerable)Get(row, "getTargetArr")).Cast<LWF.Movie>().First();
-            TouchCard(game, edit, Get(((System.Collections.IEnumerable)Get(row, "getBtnArr")).Cast<object>().First(), "getSize"), "_target", "skillEdit", ".btnBase",
-                Call(row, "getX") + slot.x, Call(row, "getY") + slot.y);
+            game.Touch("skillEdit", "_root.target.skillEdit.scrollMaskSet.target.unit0.target1.btn0.btnMc.btn");
             game.Until(() => ServerSkills(game) == "[1]", 100);
             // Resetting 1 used point costs SkillPointToCrystal(1) = 1 crystal (master_exchange 1413).
             game.Tap("skillEdit", "btnResetSkillEdit");
@@ -443,9 +419,8 @@ namespace Susanoo.Tests
             game.Tap("buildingMenu", "btnBuildingMenuLordChange");
             game.Until(() => LwfHost.Buttons("lordSelectScroll").Any(b => b.EndsWith(".btnBase")), 300);
             game.Frames(30);
-            object scroll = WindowView("LordSelectScroll");
-            object card = Cards(scroll, "_btnArr").First(c => (string)Get(c, "getName") == "lord_lemlus");
-            TouchCard(game, scroll, Get(card, "getSizeBtn"), "_target", "lordSelectScroll", ".btnBase");
+            // The second card: Sage (lord_lemlus).
+            game.Touch("lordSelectScroll", "_root.target.lordSelectScroll.scrollMaskSet.target.unit1.btnMc.btn");
             game.Until(() => ServerSquareLord(game, square) == 601000, 100);
             Assert.Equal(601000u, MapObject(square).lord_master_field_object_id);
             Jobs06To09Tests.TapMap(game, 2, 2);
@@ -471,14 +446,15 @@ namespace Susanoo.Tests
             game.Tap("buildingMenu", "btnBuildingMenuRuneRepair");
             game.Until(() => LwfHost.Buttons("runeRepair").Any(b => b.EndsWith(".btnBase")), 300);
             game.Frames(30);
-            // Rune 10 has 1 of its 3 uses left: 2 * 10 / 3 = 6 orbs and 40 s (master_field_lord_rune 1).
-            TouchRepairCard(game, 10);
+            // Rune 10, the second card, has 1 of its 3 uses left: 2 * 10 / 3 = 6 orbs and 40 s (master_field_lord_rune 1).
+            string card = "_root.target.runeRepair.scrollMaskSet.target.unit1.btnMc.btn";
+            game.Touch("runeRepair", card);
             game.Until(() => Data.GetPlayerOrb() == orb - 6, 100);
             // The repair's cancel gives back RuneRepairCancelToRefund(6) = 6 * 1 / 2 = 3 orbs (master_exchange 19).
             game.Tap("runeRepair", "btnCancelRuneRepair");
             Answer(game, "OkPress");
             game.Until(() => Data.GetPlayerOrb() == orb - 3, 100);
-            TouchRepairCard(game, 10);
+            game.Touch("runeRepair", card);
             game.Until(() => Data.GetPlayerOrb() == orb - 9, 100);
             // Finishing now: TimeToCrystal(40) = 1.
             game.Tap("runeRepair", "btnDoneRuneRepair");
@@ -493,13 +469,6 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
-        static void TouchRepairCard(Game game, ulong playerRuneId)
-        {
-            object repair = WindowView("RuneRepair");
-            object card = Cards(repair, "_btnArr").First(c => ((Jalsato.Service.Susanoo.Ui.RuneData)Get(c, "getRuneData")).getRune().player_rune_id == playerRuneId);
-            TouchCard(game, repair, Get(card, "getSizeBtn"), "_target", "runeRepair", ".btnBase");
-        }
-
         // Shop, Army, that card, its BUY, then OK where it floats.
         static void BuyArmyCard(Game game, int card)
         {
@@ -509,11 +478,7 @@ namespace Susanoo.Tests
             game.Press("shop", "_root.windowShop.btnArmy.btn");
             game.Fire("shop", "ON_HIDEbtnArmy");
             game.Fire("shop", "COMPLETE_SHOPMAIN");
-            game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
-            LWF.LWF shop = LwfHost.Find("shop");
-            LWF.Movie strip = shop.Movies().First(m => m.GetFullName() == "_root.windowTarget.mc_windowShowcase.target");
-            shop.InputPoint((int)(strip.x + 313 * card), (int)strip.y);
-            game.Press("shop", "_root.windowTarget.mc_windowShowcase.btnMc.btn");
+            Jobs10To13Tests.TouchCard(game, card, "btnInfo");
             game.Fire("shop", "ON_SHOW_DETAILWINDOW");
             game.Tap("shop", "btnBuyDetailView");
             game.Fire("fieldOkCancel", "OkPress");
