@@ -375,6 +375,8 @@ namespace Susanoo.Tests
         internal static void TapMap(Game game, float x, float y)
         {
             game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            // A typed line comes later than the frame the windows let go: the map takes the tap a frame after.
+            game.Frames(2);
             Vector3 p = MapCamera.Instance.camera.WorldToScreenPoint(GridPosition.GridCordinateToPosition(x, y));
             game.Touch(p.x, p.y);
             game.Frames(10);

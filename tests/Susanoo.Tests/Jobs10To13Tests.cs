@@ -577,47 +577,6 @@ namespace Susanoo.Tests
             float half = MasterFieldObject.GetSizeById(o.master_field_object_id) / 2f;
             Jobs06To09Tests.TapMap(game, o.x + 1 - half, o.y + 1 - half);
         }
-
-        // A view of the window (internal to the game) as the controllers reach it.
-        internal static object WindowView(string name)
-        {
-            System.Reflection.Assembly assembly = typeof(AnimalMain).Assembly;
-            System.Type windowBase = assembly.GetType("Jalsato.Service.Susanoo.Ui.WindowBase");
-            object window = typeof(ViewEngine).GetMethod("GetUIController").MakeGenericMethod(windowBase).Invoke(ViewEngine.GetInstance(), new object[] { "windowBase" });
-            return windowBase.GetMethod("View").MakeGenericMethod(assembly.GetType("Jalsato.Service.Susanoo.Ui." + name)).Invoke(window, null);
-        }
-
-        internal static object Field(object o, string name)
-        {
-            return o.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(o);
-        }
-
-        internal static float Call(object o, string method)
-        {
-            return (float)o.GetType().GetMethod(method).Invoke(o, null);
-        }
-
-        internal static object Get(object o, string method)
-        {
-            return o.GetType().GetMethod(method).Invoke(o, null);
-        }
-
-        // The cards of a scroll list (a list field of its view).
-        internal static System.Collections.Generic.IEnumerable<object> Cards(object view, string field)
-        {
-            return ((System.Collections.IEnumerable)Field(view, field)).Cast<object>();
-        }
-
-        // A touch at the middle of a card's area (a SizeData) as the list's swipe button takes it: the list
-        // adds its target movie's position and its offset to the screen (_pointPlusX/Y, and dx, dy).
-        internal static void TouchCard(Game game, object view, object area, string target, string lwf, string button, float dx = 0, float dy = 0)
-        {
-            LWF.Movie moved = target == null ? null : (LWF.Movie)Field(view, target);
-            ((LWF.Movie)Field(view, "mc")).lwf.InputPoint(
-                (int)((Call(area, "getMinX") + Call(area, "getMaxX")) / 2 + (moved == null ? 0 : moved.x) + (float)Field(view, "_pointPlusX") + dx),
-                (int)((Call(area, "getMinY") + Call(area, "getMaxY")) / 2 + (moved == null ? 0 : moved.y) + (float)Field(view, "_pointPlusY") + dy));
-            game.Press(lwf, LwfHost.Buttons(lwf).First(b => b.EndsWith(button)));
-        }
     }
 
     // Jobs 10 and 11: the rules of lord skills, lord orb prices and rune cases in Data, on the server stand-in's

@@ -11,14 +11,6 @@ namespace Susanoo.Tests
     [Collection("Play 05")]
     public class Jobs14To18Tests
     {
-        /// <summary>What a list cell of a screen sends: the event with its data, on the movie that listens for it.</summary>
-        internal static void Send(Game game, string lwf, params object[] eventWithData)
-        {
-            game.Until(() => LwfHost.Events(lwf).Contains((string)eventWithData[0]), 3000);
-            LwfHost.Find(lwf).Movies().First(m => m.EventNames.Contains((string)eventWithData[0])).DispatchE(eventWithData);
-            game.Frames(1);
-        }
-
         /// <summary>The home screen's HUD is back and the own village loaded.</summary>
         internal static bool AtHome()
         {

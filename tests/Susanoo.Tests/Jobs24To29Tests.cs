@@ -174,14 +174,6 @@ namespace Susanoo.Tests
             game.Fire("shop", "COMPLETE_SHOPMAIN");
         }
 
-        /// <summary>A touch on the BUY button of a showcase card, once the strip has slid in (the tutorial skips the card's info area).</summary>
-        internal static void BuyCard(Game game, int card)
-        {
-            game.Until(() => LwfHost.Buttons("shop").Contains("_root.windowTarget.mc_windowShowcase.btnMc.btn"), 300);
-            game.Frames(30);
-            game.Touch("shop", "_root.windowTarget.mc_windowShowcase.target.mc_btnShowcase" + card + ".btnBuy.btnMc.btn");
-        }
-
         /// <summary>OK on the building bought, once the shop has closed and it floats.</summary>
         void PlaceBought()
         {
@@ -247,7 +239,7 @@ namespace Susanoo.Tests
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Resource");
-                BuyCard(game, 2);
+                Jobs10To13Tests.TouchCard(game, 2, "btnBuy");
                 PlaceBought();
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
@@ -271,7 +263,7 @@ namespace Susanoo.Tests
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Defense");
-                BuyCard(game, 1);
+                Jobs10To13Tests.TouchCard(game, 1, "btnBuy");
                 PlaceBought();
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
@@ -281,7 +273,7 @@ namespace Susanoo.Tests
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Defense");
-                BuyCard(game, 0);
+                Jobs10To13Tests.TouchCard(game, 0, "btnBuy");
                 System.Func<int> walls = () => Enumerable.Range(0, 256).Select(i => AnimalMain.Instance.UserData.FindById(i)).Count(o => o != null && o.master_field_object_id == 9650);
                 for (int i = 0; i < 6; i++)
                 {
@@ -372,7 +364,7 @@ namespace Susanoo.Tests
                 TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop));
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Army");
-                BuyCard(game, 2);
+                Jobs10To13Tests.TouchCard(game, 2, "btnBuy");
                 PlaceBought();
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
@@ -380,7 +372,7 @@ namespace Susanoo.Tests
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Lord");
-                BuyCard(game, 2);
+                Jobs10To13Tests.TouchCard(game, 2, "btnBuy");
                 game.Fire("PopupWindow", "OkPress");
                 game.Fire("PopupWindow", "Done");
                 game.Tap("lordReleaseDialog", "btnCloseLordReleaseDialog");
