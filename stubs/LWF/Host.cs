@@ -30,12 +30,12 @@ namespace LWF.Host
 			return l != null && l.rootMovie.IsShown;
 		}
 
-		/// <summary>Full names ("_root.a.btn") of the shown buttons of that LWF that have handlers a touch would run.</summary>
+		/// <summary>Full names ("_root.a.btn") of the shown buttons of that LWF that have handlers a touch would run, or a hit area from the art.</summary>
 		public static List<string> Buttons(string lwfName)
 		{
 			LWF l = Find(lwfName);
 			if (l == null) { return new List<string>(); }
-			return l.Buttons().Where(b => b.HasHandlers && b.parent.IsShown).Select(b => b.GetFullName()).Distinct().ToList();
+			return l.Buttons().Where(b => (b.HasHandlers || b.lwf.data.Sizes(b)) && b.parent.IsShown).Select(b => b.GetFullName()).Distinct().ToList();
 		}
 
 		/// <summary>Event names registered on that LWF: its own handlers and those of its movies (enter-frame and life-cycle names excluded).</summary>

@@ -115,7 +115,7 @@ namespace LWF
 
 		public bool Check() { return true; }
 
-		// The art of a movie or button as it is made.
+		// The art of a movie or button as it is made: a movie holds from the start the buttons the art gives it.
 		internal void Place(Movie m)
 		{
 			foreach (var p in places)
@@ -123,11 +123,23 @@ namespace LWF
 				if (!At(m, strings[p.stringId])) { continue; }
 				if (p.container) { m.mIsAttachTarget = true; } else { m.x = p.x; m.y = p.y; }
 			}
+			foreach (var p in buttons)
+			{
+				string path = strings[p.stringId];
+				int dot = path.LastIndexOf('.');
+				if (dot > 0 && At(m, path.Substring(0, dot))) { m.SearchButtonInstance(path.Substring(dot + 1), false); }
+			}
 		}
 
 		internal void Size(Button b)
 		{
 			foreach (var p in buttons) { if (At(b, strings[p.stringId])) { b.width = p.width; b.height = p.height; b.hitX = p.x; b.hitY = p.y; } }
+		}
+
+		internal bool Sizes(Button b)
+		{
+			foreach (var p in buttons) { if (At(b, strings[p.stringId])) { return true; } }
+			return false;
 		}
 
 		private static bool At(Object o, string path)

@@ -242,6 +242,12 @@ namespace Susanoo.Tests
             var lobby = mine();
             Assert.Equal(1, (int)lobby["type"]);
             Assert.Equal(2, (int)lobby["field_id"]);
+            // A chat line: the text field opens the keyboard, the line typed is sent and listed.
+            game.Touch("lobby", "_root.target.lobby.chatInput.btn");
+            game.Line("type Hello all");
+            game.Tap("lobby", "btnSendLobby");
+            game.Until(() => LwfHost.Texts("lobby").Any(t => t.text == "Hello all"), 300);
+            Assert.Contains(game.Host.Server.State.LobbyChat, r => (string)r["comment"] == "Hello all");
             game.Tap("windowBase", "btnBackWindowBase");
             game.Until(() => mine() == null, 300);
             game.Tap("lobbySelectDialog", "btnCloseLobbySelect");
