@@ -35,7 +35,7 @@ namespace LWF.Host
 		{
 			LWF l = Find(lwfName);
 			if (l == null) { return new List<string>(); }
-			return l.Buttons().Where(b => (b.HasHandlers || b.lwf.data.Sizes(b)) && b.parent.IsShown).Select(b => b.GetFullName()).Distinct().ToList();
+			return l.Buttons().Where(b => (b.HasHandlers || b.mSized) && b.parent.IsShown).Select(b => b.GetFullName()).Distinct().ToList();
 		}
 
 		/// <summary>Event names registered on that LWF: its own handlers and those of its movies (enter-frame and life-cycle names excluded).</summary>

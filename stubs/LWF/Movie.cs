@@ -395,6 +395,8 @@ namespace LWF
 	{
 		/// <summary>A button the art gives no size has a unit square at its origin: the movies it sits in, scaled by the callers, give it its size.</summary>
 		public float width = 1, height = 1, hitX, hitY;
+		/// <summary>Whether the art gave it its hit area.</summary>
+		internal bool mSized;
 
 		public Button(LWF lwf, Movie parent, string name)
 		{

@@ -133,13 +133,7 @@ namespace LWF
 
 		internal void Size(Button b)
 		{
-			foreach (var p in buttons) { if (At(b, strings[p.stringId])) { b.width = p.width; b.height = p.height; b.hitX = p.x; b.hitY = p.y; } }
-		}
-
-		internal bool Sizes(Button b)
-		{
-			foreach (var p in buttons) { if (At(b, strings[p.stringId])) { return true; } }
-			return false;
+			foreach (var p in buttons) { if (At(b, strings[p.stringId])) { b.width = p.width; b.height = p.height; b.hitX = p.x; b.hitY = p.y; b.mSized = true; } }
 		}
 
 		private static bool At(Object o, string path)
