@@ -15,8 +15,13 @@ namespace Jalsato.Service.Susanoo
 	/// </summary>
 	public class CrystalHistory
 	{
-		public CrystalHistory()
+		/// <summary>
+		/// With inquiryOnly (the shop's inquiry button) only the inquiry form opens, and Done
+		/// follows its close.
+		/// </summary>
+		public CrystalHistory(bool inquiryOnly = false)
 		{
+			this.inquiryOnly = inquiryOnly;
 			initState();
 		}
 		
@@ -147,6 +152,14 @@ namespace Jalsato.Service.Susanoo
 		{
 			_statePhase = 0;
 			_stateNext = null;
+			if (inquiryOnly)
+			{
+				// The inquiry returns to StateWaitHistory, whose hand-off then ends in StateDone.
+				_statePhase = 3;
+				_stateNext = CRYSTALHISTORY_DONE;
+				StartInquiry();
+				return;
+			}
 			mStateMachine.SwitchTo(StateStartHistory);
 		}
 		
@@ -308,6 +321,18 @@ namespace Jalsato.Service.Susanoo
 			}
 		}
 		
+		void StartInquiry()
+		{
+			// The page starts blank; StateStartInquiry posts the inquiry form into it once both
+			// payment queries return.
+			Hashtable param = new Hashtable();
+			param["open_url"] = "about:blank";
+			ViewEngine.GetInstance().AddView("Common.Information", param);
+			BlockInteraction();
+			QueryDataForInquiryForm();
+			mStateMachine.SwitchTo(() => StateStartInquiry());
+		}
+
 		void QueryDataForInquiryForm()
 		{
 			// Both flags are cleared before the queries start, since either callback may set its
@@ -591,14 +616,7 @@ namespace Jalsato.Service.Susanoo
 						ViewEngine.GetInstance().RemoveWindowUI("windowBase");
 						break;
 					case "START_INFO_CRYSTAL_PURCHASE_LOG":
-							// The page starts blank; StateStartInquiry posts the inquiry form into
-							// it once both payment queries return.
-							Hashtable param = new Hashtable();
-							param["open_url"] = "about:blank";
-							ViewEngine.GetInstance().AddView("Common.Information", param);
-							BlockInteraction();
-							QueryDataForInquiryForm();
-							mStateMachine.SwitchTo(() => StateStartInquiry());
+						StartInquiry();
 						break;
 					case "START_RELOAD_CRYSTAL_PURCHASE_LOG":
 						// Phase 3 has no branch of its own; the _stateNext branch below picks it
@@ -649,6 +667,7 @@ namespace Jalsato.Service.Susanoo
 
 		StateMachine			mStateMachine;
 		bool					done;
+		bool					inquiryOnly;
 		
 		int						_statePhase;
 		int?					_stateNext;

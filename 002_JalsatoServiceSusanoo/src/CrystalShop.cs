@@ -20,6 +20,7 @@ namespace Jalsato.Service.Susanoo
 	{
 		private const string SHOP_UI_NAME = "Shop";
 		private const string COMMON_INFORMATION_UI_NAME = "Common.Information";
+		private const string AGE_DIALOG_UI_NAME = "crystalPurchaseAgeDialog";
 
 		public bool Done { get; private set; }
 		public bool IsBack { get; private set; }
@@ -105,8 +106,12 @@ namespace Jalsato.Service.Susanoo
 					mStateMachine.SwitchTo(StateClose);
 					return;
 				case Ui.ShopEvent.HISTORY:
-					crystalHistory = new CrystalHistory();
+				case Ui.ShopEvent.INQUIRY:
+					crystalHistory = new CrystalHistory(ev.Name == Ui.ShopEvent.INQUIRY);
 					mStateMachine.SwitchTo(StateHistory);
+					return;
+				case Ui.ShopEvent.AGE:
+					openAgeDialog();
 					return;
 				case Ui.ShopEvent.CURRENCY:
 					openPage(SusanooConstants.OBTEBEX_URL_CURRENCY);
@@ -125,6 +130,56 @@ namespace Jalsato.Service.Susanoo
 				crystalHistory = null;
 				mStateMachine.SwitchTo(StateShowcase);
 			}
+		}
+
+		/// <summary>
+		/// The age check asks whether the player is over 19: Yes registers an adult, No asks the
+		/// birth date and registers a minor by it, close goes back to the showcase.
+		/// </summary>
+		private void openAgeDialog()
+		{
+			ViewEngine.GetInstance().AddUI(AGE_DIALOG_UI_NAME, delegate(object view) {
+				Ui.CrystalPurchaseAgeDialog dialog = (Ui.CrystalPurchaseAgeDialog)view;
+				dialog.init("YesNo", closeAgeDialog, delegate() { registerAge(false, 0, 0, 0); },
+					delegate() { dialog.init("OK", closeAgeDialog, null, null, delegate(int y, int m, int d) { registerAge(true, y, m, d); }); },
+					null, "WHETHER_OVER_19");
+			});
+			mStateMachine.SwitchTo(StateAgeDialog);
+		}
+
+		private void StateAgeDialog()
+		{
+		}
+
+		private void closeAgeDialog()
+		{
+			ViewEngine.GetInstance().RemoveUI(AGE_DIALOG_UI_NAME);
+			mStateMachine.SwitchTo(StateShowcase);
+		}
+
+		private void registerAge(bool isMinor, int year, int month, int day)
+		{
+			ViewEngine.GetInstance().RemoveUI(AGE_DIALOG_UI_NAME);
+			data.GGLRegisterAge(isMinor, year, month, day);
+			mStateMachine.SwitchTo(StateWaitRegisterAge);
+		}
+
+		/// <summary>
+		/// Registered or not, the age is read again from the store and the balance shown anew.
+		/// </summary>
+		private void StateWaitRegisterAge()
+		{
+			if (data.GetGGLRegisterAgePhase() != 0) {
+				return;
+			}
+			int code;
+			string error;
+			data.GetGGLRegisterAgeStatus(out code, out error);
+			if (code != 0) {
+				storeError("registerAge", code, error);
+			}
+			data.GGLVerifyAge();
+			mStateMachine.SwitchTo(StateWaitStore);
 		}
 
 		/// <summary>

@@ -7,12 +7,19 @@ using UnityEngine;
 public class WebView : MonoBehaviour
 {
 	static WebView current;
+	static readonly List<WebView> views = new List<WebView>();
 
 	readonly Dictionary<string, Action<Hashtable>> handlers = new Dictionary<string, Action<Hashtable>>();
 
 	// What the view shows (host side: the player lists it).
 	public string Url { get; private set; }
 	public bool Visible { get; private set; }
+
+	// Host side: the view shown on top (the last created of those visible), or null.
+	public static WebView Shown
+	{
+		get { return views.FindLast(v => v != null && v.Visible); }
+	}
 
 	// The view created last, or a new one.
 	public static WebView SharedInstance()
@@ -24,6 +31,7 @@ public class WebView : MonoBehaviour
 	void Awake()
 	{
 		current = this;
+		views.Add(this);
 	}
 
 	public void AddHandler(string name, Action<Hashtable> handler)
@@ -31,10 +39,13 @@ public class WebView : MonoBehaviour
 		handlers[name] = handler;
 	}
 
-	// Host side: what a page's script does when it calls a handler by name.
-	public void CallHandler(string name, Hashtable args)
+	// Host side: what a page's script does when it calls a handler by name; false if the page has none by that name.
+	public bool CallHandler(string name, Hashtable args)
 	{
-		handlers[name](args);
+		Action<Hashtable> handler;
+		if (!handlers.TryGetValue(name, out handler)) return false;
+		handler(args);
+		return true;
 	}
 
 	public void LoadURL(string url)
@@ -64,6 +75,7 @@ public class WebView : MonoBehaviour
 	{
 		Visible = false;
 		handlers.Clear();
+		views.Remove(this);
 		if (current == this) current = null;
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity player: the typed lines that stand for the touches, the timeline, the keys and the IMGUI buttons.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using LWF.Host;
@@ -32,6 +33,10 @@ namespace UnityPlayer
                             Console.WriteLine("  text " + t.movie + " " + t.name + " at " + At(LwfHost.ScreenPoint(name, t.movie)) + ": " + t.text.Replace("\n", "\\n"));
                         }
                         Console.WriteLine("  events: " + string.Join(" ", LwfHost.Events(name)));
+                    }
+                    if (WebView.Shown != null)
+                    {
+                        Console.WriteLine("webview " + WebView.Shown.Url);
                     }
                     PrintGui();
                     break;
@@ -85,6 +90,17 @@ namespace UnityPlayer
                     break;
                 case "gui":
                     Report(UnityEngine.Host.Player.PressGui(Rest(words)), words);
+                    host.RunFrames(1);
+                    break;
+                case "page":
+                    // page HANDLER KEY=VALUE ...: the shown web view's page script calls its handler with those values.
+                    Hashtable args = new Hashtable();
+                    foreach (string pair in (words.Length > 2 ? string.Join(" ", words, 2, words.Length - 2) : "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        string[] kv = pair.Split(new[] { '=' }, 2);
+                        args[kv[0]] = kv.Length > 1 ? kv[1] : string.Empty;
+                    }
+                    Report(words.Length > 1 && WebView.Shown != null && WebView.Shown.CallHandler(words[1], args), words);
                     host.RunFrames(1);
                     break;
                 case "server":

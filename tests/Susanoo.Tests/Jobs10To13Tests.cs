@@ -276,12 +276,33 @@ namespace Susanoo.Tests
             Game game = Game.AtHome();
             game.Tap("ui", "btnPlusUIGem");
             game.Until(() => game.Logged("[StateMachine:CrystalShop] StateShowcase"), 300);
-            // The store's pack is shown; its order is refused (unpaid): the program's error, back at the showcase.
+            // No age registered at the store: a buy asks for it. The age check's No takes a birth date typed into
+            // its page (ten years ago: a minor, group 1), registered and read again.
             int mark = game.LogMark();
+            TouchCard(game, 0, "btnBuy");
+            Answer(game, "OkPress");
+            Assert.False(game.LoggedSince(mark, "[StateMachine:CrystalShop] StateWaitOrder"));
+            game.Tap("shop", "btnAgeVerificationShop");
+            game.Fire("crystalPurchaseAgeDialog", "onButtonNo");
+            int year = System.DateTime.Today.Year - 10, group, y, m, d;
+            game.Line("page system.Change y=" + year + " m=1 d=1");
+            mark = game.LogMark();
+            game.Fire("crystalPurchaseAgeDialog", "onButtonOK");
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:CrystalShop] StateShowcase"), 300);
+            Data.GetAge(out group, out y, out m, out d);
+            Assert.Equal(new[] { 1, year }, new[] { group, y });
+            // The store's pack is shown; its order is refused (unpaid): the program's error, back at the showcase.
+            mark = game.LogMark();
             TouchCard(game, 0, "btnBuy");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:CrystalShop] StateShowcase"), 300);
             Assert.True(game.LoggedSince(mark, "[StateMachine:CrystalShop] StatePurchaseEnded"));
             Assert.False(game.LoggedSince(mark, "[StateMachine:CrystalShop] StateSubmit"));
+            // The shop's inquiry opens the history's inquiry form alone; its close is back at the showcase.
+            game.Tap("shop", "btnInquiryShop");
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:CrystalHistory] StateInquiry"), 300);
+            mark = game.LogMark();
+            game.Fire("CommonInformation", "ClosePress");
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:CrystalShop] StateShowcase"), 300);
             game.Tap("shop", "btnHistoryShop");
             game.Until(() => LwfHost.Names().Contains("crystalPurchaseLog"), 300);
             // A reload, then one Info press: one inquiry (one store xuid query).

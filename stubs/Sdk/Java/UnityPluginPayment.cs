@@ -1,6 +1,7 @@
 // Stand-in for the payment plug-in's Java side (net.jalsato.gamelib.ggllibraryunity.UnityPluginPayment): an app store that answers unpaid, replying to GGLReceiver.
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
 using GGLVendor;
@@ -17,7 +18,7 @@ namespace Sdk.Java
 		const string CODE_CANCELLED = "1";
 		const string CODE_NO_UNFINISHED_ORDER = "17000";
 		const string CODE_UNSUPPORTED = "2";
-		const int AGE_GROUP = 3;
+		const int AGE_GROUP_ADULT = 3;
 		// The store's products: one for each of the game's purchase products (master_purchase_product).
 		static readonly string[] PRODUCT_IDS = { "crystal_100" };
 
@@ -30,6 +31,8 @@ namespace Sdk.Java
 		string mUuid;
 		bool mAuthorized;
 		string mBirthday = string.Empty;
+		// The registered age group: 0 until the user registers his age.
+		int mAgeGroup;
 		Hashtable mSubmittedOrder;
 
 		public static UnityPluginPayment instance()
@@ -104,14 +107,28 @@ namespace Sdk.Java
 
 		public void registerAge(bool isMinor, string birthday)
 		{
-			if (mAuthorized) mBirthday = birthday;
+			if (mAuthorized)
+			{
+				mBirthday = birthday;
+				mAgeGroup = isMinor ? MinorAgeGroup(birthday) : AGE_GROUP_ADULT;
+			}
 			Answer("registerAge", new Hashtable());
+		}
+
+		// A minor's group by his age today (birthday yyyy-MM-dd): up to 15 is 1, older 2.
+		static int MinorAgeGroup(string birthday)
+		{
+			DateTime born = DateTime.ParseExact(birthday, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+			DateTime today = DateTime.Today;
+			int age = today.Year - born.Year;
+			if (today < born.AddYears(age)) age--;
+			return age <= 15 ? 1 : 2;
 		}
 
 		public void verifyAge()
 		{
 			Hashtable data = new Hashtable();
-			data["group"] = AGE_GROUP;
+			data["group"] = mAgeGroup;
 			data["birthday"] = mBirthday;
 			Answer("verifyAge", data);
 		}
