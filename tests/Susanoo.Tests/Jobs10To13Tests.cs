@@ -423,6 +423,13 @@ namespace Susanoo.Tests
             game.Touch("lordSelectScroll", "_root.target.lordSelectScroll.scrollMaskSet.target.unit1.btnMc.btn");
             game.Until(() => ServerSquareLord(game, square) == 601000, 100);
             Assert.Equal(601000u, MapObject(square).lord_master_field_object_id);
+            // The square's Info: Sage's detail (master_field_military 601000), closed.
+            Jobs06To09Tests.TapMap(game, 2, 2);
+            TapObject(game, square);
+            game.Tap("buildingMenu", "btnBuildingMenuInfo");
+            game.Until(() => LwfHost.Texts("lordDetail").Any(t => t.name == "txtExp" && t.text == "Sage description"), 300);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            game.Until(() => !LwfHost.Names().Contains("lordDetail"), 300);
             Jobs06To09Tests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }

@@ -273,17 +273,23 @@ namespace Susanoo.Tests
             Until(game, AtHome, 600);
         }
 
+        /// <summary>The offence row's replay (the rival's village), then the defence row's (the own one).</summary>
         [Fact]
-        public void ReplayOfTheOffenceLogPlaysAtFourfoldSpeedToItsResult()
+        public void ReplaysOfTheOffenceAndDefenceLogsPlayAtFourfoldSpeedToTheirResults()
         {
             Game game = Game.AtHome();
-            game.Touch("battleLog", OpenBattleLog(game, 2) + ".btnReplayMc.btnMc.btn");
-            Until(game, () => game.Logged("[StateMachine:Replay] StateStartReplay") && LwfHost.Shown("battleReplay"), 900);
-            game.Tap("battleReplay", "btnForwardBattleReplay");
-            game.Tap("battleReplay", "btnForwardBattleReplay");
-            Until(game, () => LwfHost.Shown("battleReplayResult"), 3000);
-            game.Tap("battleReplayResult", "btnBackHomeBattleReplayResult");
-            Until(game, () => game.Logged("[StateMachine:Replay] StateDone") && AtHome(), 900);
+            foreach (int tab in new[] { 2, 1 }) {
+                int mark = game.LogMark();
+                game.Touch("battleLog", OpenBattleLog(game, tab) + ".btnReplayMc.btnMc.btn");
+                Until(game, () => game.LoggedSince(mark, "[StateMachine:Replay] StateStartReplay") && LwfHost.Shown("battleReplay"), 900);
+                // The player's treasure box (162000) is not put in a replay of his defence.
+                Assert.DoesNotContain(UnityEngine.Host.Player.Objects(), o => o.name == "TREASURE_162000");
+                game.Tap("battleReplay", "btnForwardBattleReplay");
+                game.Tap("battleReplay", "btnForwardBattleReplay");
+                Until(game, () => LwfHost.Shown("battleReplayResult"), 3000);
+                game.Tap("battleReplayResult", "btnBackHomeBattleReplayResult");
+                Until(game, () => game.LoggedSince(mark, "[StateMachine:Replay] StateDone") && AtHome(), 900);
+            }
         }
 
         /// <summary>

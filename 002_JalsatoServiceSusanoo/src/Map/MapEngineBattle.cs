@@ -33,6 +33,7 @@ namespace Jalsato.Service.Susanoo.Map
             , SusanooPlugin.ProjectileObject[] projectileObject, int projectileObjectSize) : base(maxNumObjects, worldFieldId)
         {
             MapRootObject.Instance.IsBattle = true;
+            MapRootObject.Instance.IsReplayOfDefense = isReplayOfDefense;
 			
 			IsReplayOfDefense = isReplayOfDefense;
 			SetMapGround(ref mapObject, mapObjectSize);
