@@ -70,8 +70,8 @@ namespace LWF
 		{
 			data = lwfData;
 			rendererFactory = factory;
+			// The root movie post-loads at its first exec (Movie.Exec), as in the runtime.
 			rootMovie = new Movie(this, null, "_root", null);
-			rootMovie.postLoaded = true;
 			instances.Add(this);
 		}
 

@@ -388,6 +388,7 @@ namespace LWF
 			foreach (var m in new List<Movie>(mChildren.Values)) { m.Exec(tick); }
 			foreach (var m in new List<Movie>(mAttached.Values)) { m.Exec(tick); }
 			foreach (var l in new List<LWF>(mAttachedLWFs.Values)) { l.ExecAttached(tick); }
+			if (!postLoaded) { postLoaded = true; Run("postLoad", false); }
 		}
 	}
 
