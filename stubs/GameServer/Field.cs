@@ -8,11 +8,13 @@ namespace GameServer
 	/// <summary>
 	/// Handlers that change the signed-in player so that the next player/field/all shows the
 	/// change: objects added, moved, upgraded, cancelled, completed, removed; soldiers levelled up in the training centre; lords added and
-	/// placed, levelled up, skills acquired and reset, runes put on and taken off; runes repaired at a blacksmith, sold, marked and read, flags bought; treasure boxes collected, opened and closed; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
+	/// placed, levelled up, skills acquired, read and reset, runes put on and taken off; runes repaired at a blacksmith, sold, marked and read, flags bought; treasure boxes collected, opened and closed; traps re-armed, the destroyed union flag repaired; name, tutorial, shield; the barrack's queue. Timers come from the master tables (time_to_complete of the level reached).
 	/// </summary>
 	public static class Field
 	{
 		enum State { Idle, Building, Upgrading, Removing }
+
+		const long UnionFlag = 110000, DestroyedUnionFlag = 164000;
 
 		// PlayerFieldComplete.EventType
 		const int BuildingConstructionComplete = 0, BuildingUpgradeComplete = 1, LordUpgradeComplete = 2, RuneRepairComplete = 3, SoldierUpgradeComplete = 4;
@@ -160,6 +162,12 @@ namespace GameServer
 					lord["skill_enhanced"].Add(Json.Long(req, "master_field_lord_skill_effect_id"));
 				}
 			};
+			handlers["player/field/lord/skill/read"] = (req, rep) => {
+				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
+				if (lord != null) {
+					lord["opened_skill_tier"] = (int)Json.Long(req, "opened_skill_tier");
+				}
+			};
 			handlers["player/field/lord/skill/reset"] = (req, rep) => {
 				JsonData lord = Find(state.Player["player"]["lord"], "master_field_object_id", Json.Long(req, "master_field_object_id"));
 				if (lord != null) {
@@ -228,6 +236,24 @@ namespace GameServer
 				JsonData rune = Find(state.Player["player"]["rune"], "player_rune_id", Json.Long(req, "player_rune_id"));
 				if (rune != null) {
 					rune["new_rune"] = false;
+				}
+			};
+			handlers["player/field/object/trap/restore"] = (req, rep) => {
+				JsonData ids = Json.Get(req, "field_layout_id_list");
+				for (int i = 0; ids != null && i < ids.Count; i++) {
+					JsonData trap = Find(state, ulong.Parse(ids[i].ToString()));
+					if (trap != null) {
+						trap["devastation"] = false;
+					}
+				}
+			};
+			// The destroyed flag is built again as the union flag, at level 1.
+			handlers["player/field/unionflag/repair"] = (req, rep) => {
+				JsonData flag = Find(Objects(state), "master_field_object_id", DestroyedUnionFlag);
+				if (flag != null) {
+					flag["master_field_object_id"] = UnionFlag;
+					flag["field_object_level"] = 0;
+					Start(state, flag, State.Building, Json.Long(req, "event_time", GameState.Now), 1);
 				}
 			};
 			handlers["union/flag/add"] = (req, rep) => state.Player["player"]["union_flags_purchased"].Add(Json.Long(req, "master_field_object_id"));
@@ -366,6 +392,9 @@ namespace GameServer
 			}
 		}
 
+		// MasterFieldObjectLevelUnlock.RequiredType.Shield
+		const int ShieldUnlock = 6;
+
 		/// <summary>Shield expiry: the later of now and the current expiry, plus the shield's available_time.</summary>
 		public static long AddShield(GameState state, uint shieldId, long eventTime)
 		{
@@ -377,6 +406,31 @@ namespace GameServer
 			}
 			long expire = Math.Max(eventTime, Json.Long(player, "shield_expire_time")) + seconds;
 			player["shield_expire_time"] = expire;
+			// The purchase, kept as the client's cool-down reads it: sold again at unlock_time, the
+			// event time plus the shield's Shield (type 6) unlock rows of level 1.
+			JsonData kept = Json.Array(), purchase = Json.Object();
+			JsonData shields = Json.Get(player, "shield");
+			for (int i = 0; shields != null && i < shields.Count; i++) {
+				if (Json.Long(shields[i], "master_field_object_id") != shieldId) {
+					kept.Add(shields[i]);
+				}
+			}
+			long unlock = eventTime;
+			JsonData level = null, levels = state.MasterTable(2, "master_field_object_level"), unlocks = state.MasterTable(3, "master_field_object_level_unlock");
+			for (int i = 0; levels != null && i < levels.Count; i++) {
+				if (Json.Long(levels[i], "master_field_object_id") == shieldId && Json.Long(levels[i], "field_object_level") == 1) {
+					level = levels[i];
+				}
+			}
+			for (int i = 0; level != null && unlocks != null && i < unlocks.Count; i++) {
+				if (Json.Long(unlocks[i], "master_field_object_level_id") == Json.Long(level, "id") && Json.Long(unlocks[i], "type") == ShieldUnlock) {
+					unlock += Json.Long(unlocks[i], "required");
+				}
+			}
+			purchase["master_field_object_id"] = (long)shieldId;
+			purchase["unlock_time"] = unlock;
+			kept.Add(purchase);
+			player["shield"] = kept;
 			return expire;
 		}
 

@@ -62,13 +62,15 @@ namespace GameServer
 		public List<JsonData> Others { get; private set; }
 		/// <summary>Serial codes (prefix_code, serialcode, reward, used) and the invitation's reward.</summary>
 		public JsonData Campaigns { get; private set; }
+		/// <summary>The login before the current one (a login is the real-time init): battles since are new to the player.</summary>
 		public long LastLoginTime { get; set; }
+		long loginTime;
 		/// <summary>Ids of new objects, battles, lobbies and unions.</summary>
 		public ulong NextId { get; set; }
 		public readonly Dictionary<ulong, JsonData> Lobbies = new Dictionary<ulong, JsonData>();
 		/// <summary>The real-time server's push (group, code, json) to a player's connection; dropped for a player with none.</summary>
 		public Action<ulong, ushort, uint, JsonData> Push { get; set; }
-		/// <summary>Unions made by the real-time create command, by id.</summary>
+		/// <summary>Unions made by the real-time create command or edited by union/set, by id.</summary>
 		public readonly Dictionary<ulong, JsonData> Unions = new Dictionary<ulong, JsonData>();
 		/// <summary>Union chat records, each with its union_id, player_id and comment.</summary>
 		public readonly List<JsonData> UnionChat = new List<JsonData>();
@@ -90,7 +92,8 @@ namespace GameServer
 		/// <summary>
 		/// The player's typed line "server NAME [VALUE]" (off clears): maintenance MESSAGE, refuse on,
 		/// rtserror CODE, loginbonus DAY, review on, popup URL (conf.review, conf.popup_url), tutorial
-		/// SCENE (7: cleared), player new (new_player.json). The next answer shows it.
+		/// SCENE (7: cleared), player new (new_player.json), attack (the rival attacks the player's
+		/// village now, RtsCommands.Attack). The next answer shows it.
 		/// </summary>
 		public string Set(string name, string value)
 		{
@@ -116,11 +119,22 @@ namespace GameServer
 				case "player":
 					Player = JsonMapper.ToObject(File.ReadAllText(Path.Combine(directory, value + "_player.json")));
 					break;
+				case "attack":
+					return "server attack: battle " + RtsCommands.Attack(this, Others[0]);
 				default:
 					return "unknown server state " + name;
 				}
 			}
 			return "server " + name + " " + (value ?? "off");
+		}
+
+		/// <summary>A login: the one before it becomes the last login.</summary>
+		public void Login()
+		{
+			if (loginTime != 0) {
+				LastLoginTime = loginTime;
+			}
+			loginTime = Now;
 		}
 
 		public static long Now {

@@ -19,11 +19,13 @@ namespace GameServer
 			JsonData reply = Reply();
 			if (type == 0 && group == 0 && (code == 0 || code == 2)) {
 				reply["frame"] = 0;
-				reply["last_login_time"] = state.LastLoginTime;
 				if (state.RtsInitError != 0) {
 					reply["status"] = 0;
 					reply["error"] = state.RtsInitError;
+				} else {
+					state.Login();
 				}
+				reply["last_login_time"] = state.LastLoginTime;
 				return reply;
 			}
 			if (type != 1) {
@@ -196,6 +198,76 @@ namespace GameServer
 			if (mode == "battle_npc") {
 				World.Clear(state, Json.Long(battle, "field"), Json.Long(battle, "materia"), Json.Long(battle, "orb"));
 			}
+		}
+
+		// Map object types (MasterFieldObject.ObjectType) and ids the attack changes.
+		const int TrapType = 5;
+		const long UnionFlag = 110000, DestroyedUnionFlag = 164000;
+
+		/// <summary>
+		/// The attacker (a player of the data) has attacked the signed-in player's village now, every
+		/// building down, as EndBattle records the player's own win: the materia and orb the player's
+		/// map objects hold go to the attacker, the player's traps are devastated, the union flag is
+		/// the destroyed flag, and the player's defence log gets the battle. Answers the battle's id.
+		/// </summary>
+		public static long Attack(GameState state, JsonData attacker)
+		{
+			JsonData objects = state.Player["map"]["objects"];
+			JsonData row = Json.Object();
+			row["battle_id"] = (long)state.NextId++;
+			row["mode"] = "battle_pvp";
+			row["start_time"] = GameState.Now;
+			row["destruction_rate"] = 100;
+			foreach (string resource in new string[] { "materia", "orb" }) {
+				long taken = 0;
+				for (int i = 0; i < objects.Count; i++) {
+					taken += Json.Long(objects[i], resource);
+					objects[i][resource] = 0;
+				}
+				row[resource] = taken;
+				attacker["player"][resource] = Json.Long(attacker["player"], resource) + taken;
+			}
+			JsonData types = state.MasterTable(2, "master_field_object");
+			for (int i = 0; i < objects.Count; i++) {
+				long id = Json.Long(objects[i], "master_field_object_id");
+				for (int j = 0; j < types.Count; j++) {
+					if (Json.Long(types[j], "id") == id && Json.Long(types[j], "type") == TrapType) {
+						objects[i]["devastation"] = true;
+					}
+				}
+				if (id == UnionFlag) {
+					objects[i]["master_field_object_id"] = DestroyedUnionFlag;
+					objects[i]["field_object_level"] = 1;
+				}
+			}
+			row["trophy_obtained"] = 0;
+			row["replay_available"] = true;
+			row["can_revenge"] = true;
+			row["union_unit"] = false;
+			// The attacker's lords and soldiers, as his battle set-up (Side) lists them.
+			foreach (string list in new string[] { "lord", "unit" }) {
+				JsonData from = Json.Get(attacker["player"], list == "lord" ? "lord" : "player_unit");
+				row[list] = Json.Array();
+				for (int i = 0; from != null && i < from.Count; i++) {
+					JsonData unit = Json.Object();
+					unit["master_field_object_id"] = Json.Long(from[i], "master_field_object_id");
+					unit["field_object_level"] = Json.Long(from[i], "field_object_level");
+					unit["quantity"] = Json.Long(from[i], "quantity", 1);
+					row[list].Add(unit);
+				}
+			}
+			ulong unionId = Json.ULong(attacker["player"], "union_id");
+			JsonData union = unionId == 0 ? null : Union(state, unionId);
+			JsonData enemy = Json.Object();
+			enemy["player_id"] = (long)Json.ULong(attacker["player"], "player_id");
+			enemy["player_name"] = Json.Str(attacker["player"], "player_name");
+			enemy["union_name"] = union == null ? "" : Json.Str(union, "union_name");
+			enemy["union_master_field_object_id"] = union == null ? 0 : Json.Long(union, "master_field_object_id");
+			enemy["personal_league_id"] = Json.Long(attacker["player"], "personal_league_id");
+			enemy["player_trophy"] = Json.Long(attacker["player"], "trophy");
+			row["enemy"] = enemy;
+			state.Player["battle_log"]["defense"].Add(row);
+			return Json.Long(row, "battle_id");
 		}
 
 		/// <summary>The set-up of a battle of attacker against defender; "map" is the defender's map.</summary>

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using LitJson;
 
 namespace GameServer
@@ -9,9 +10,9 @@ namespace GameServer
 	/// <summary>
 	/// Presents are the signed-in player's "presents" list (player.json); presentbox/get removes the
 	/// ids it names; a code of the campaigns (a serial code of the data once, another player's
-	/// invitation code) puts its reward there. Rankings list the players of a league by trophies.
-	/// Unions made by the real-time create command are kept in GameState.Unions with their members
-	/// and chat.
+	/// invitation code) puts its reward there. Rankings list the players (the unions) of a league by
+	/// (union) trophies. Unions made by the real-time create command or edited by union/set are kept
+	/// in GameState.Unions with their members and chat.
 	/// </summary>
 	public static class Social
 	{
@@ -70,6 +71,34 @@ namespace GameServer
 				rep["ranking"] = ranking;
 				rep["ranking_count"] = ranking.Count;
 			};
+			handlers["ranking/union/union/get"] = (req, rep) => {
+				JsonData ranking = Json.Array();
+				ulong union = Json.ULong(state.Player["player"], "union_id");
+				if (union != 0) {
+					ranking.Add(UnionRank(state, union));
+				}
+				rep["ranking"] = ranking;
+			};
+			handlers["ranking/union/range/get"] = (req, rep) => {
+				long league = Json.Long(req, "master_union_league_id");
+				JsonData ranking = Json.Array();
+				foreach (ulong union in Unions(state).Where(u => Json.Long(RtsCommands.Union(state, u), "master_union_league_id") == league)) {
+					ranking.Add(UnionRank(state, union));
+				}
+				rep["ranking"] = ranking;
+				rep["ranking_count"] = ranking.Count;
+			};
+			// The union's edited fields, kept in its state (a union of the data's players gets one).
+			handlers["union/set"] = (req, rep) => {
+				ulong id = Json.ULong(req, "union_id");
+				JsonData union;
+				if (!state.Unions.TryGetValue(id, out union)) {
+					union = state.Unions[id] = RtsCommands.Union(state, id);
+				}
+				foreach (string key in new string[] { "union_name", "master_field_object_id", "message", "qualify", "required_trophy", "talk", "style" }) {
+					union[key] = Json.Copy(Json.Get(req, key));
+				}
+			};
 			handlers["union/member/list"] = (req, rep) => {
 				JsonData members = Json.Array();
 				JsonData union = RtsCommands.Union(state, Json.ULong(req, "union_id"));
@@ -106,18 +135,24 @@ namespace GameServer
 			handlers["lobby/chat/new/get"] = (req, rep) => rep["record"] = Page(state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id") && (ulong)Json.Long(r, "microtime") > Json.ULong(req, "base_record_microtime")).ToList(), req);
 			handlers["lobby/chat/old/get"] = (req, rep) => rep["record"] = Page(state.LobbyChat.Where(r => (string)r["lobby_id"] == Json.Str(req, "lobby_id") && (ulong)Json.Long(r, "microtime") < Json.ULong(req, "base_record_microtime")).ToList(), req);
 			handlers["lobby/chat/add"] = (req, rep) => state.LobbyChat.Add(ChatRecord(state, "lobby_id", Json.Str(req, "lobby_id"), Json.Str(req, "comment")));
-			// The union's other players invited to a lobby come in, greet it in its chat and get ready.
+			// The union's other players invited to a lobby come in and greet it in its chat; each gets
+			// ready a moment later, as a member does once in (the lobby has his details by then).
 			handlers["lobby/union/invite"] = (req, rep) => {
 				long union = Json.Long(state.Player["player"], "union_id");
+				ulong lobby = Json.ULong(req, "lobby_id");
 				foreach (JsonData p in state.Others.Where(p => union != 0 && Json.Long(p["player"], "union_id") == union)) {
 					ulong id = Json.ULong(p["player"], "player_id");
-					RtsCommands.Guest(state, Json.ULong(req, "lobby_id"), id, 2);
+					RtsCommands.Guest(state, lobby, id, 2);
 					JsonData record = ChatRecord(state, "lobby_id", Json.Str(req, "lobby_id"), Greeting);
 					record["player_id"] = (long)id;
 					record["player_league_id"] = Json.Long(p["player"], "personal_league_id");
 					record["name"] = Json.Str(p["player"], "player_name");
 					state.LobbyChat.Add(record);
-					RtsCommands.Guest(state, Json.ULong(req, "lobby_id"), id, 5);
+					Task.Delay(GuestReadyMilliseconds).ContinueWith(t => {
+						lock (state.Lock) {
+							RtsCommands.Guest(state, lobby, id, 5);
+						}
+					});
 				}
 			};
 			handlers["lobby/player/get"] = (req, rep) => rep["player"] = RtsCommands.LobbyPlayer(state, Json.ULong(req, "target_player_id"));
@@ -318,6 +353,7 @@ namespace GameServer
 		}
 
 		const string Greeting = "Hi, ready when you are";
+		const int GuestReadyMilliseconds = 2000;
 		// Union.Member.Role
 		const int Leader = 2, Member = 0;
 		// Data.ChatData.Type
@@ -342,6 +378,34 @@ namespace GameServer
 		static IEnumerable<JsonData> Players(GameState state)
 		{
 			return new JsonData[] { state.Player }.Concat(state.Others).OrderByDescending(p => Json.Long(p["player"], "trophy"));
+		}
+
+		/// <summary>The unions held: those made or edited here and those of the players, by union trophies.</summary>
+		static IEnumerable<ulong> Unions(GameState state)
+		{
+			return state.Unions.Keys.Concat(Players(state).Select(p => Json.ULong(p["player"], "union_id")).Where(u => u != 0)).Distinct()
+				.OrderByDescending(u => Json.Long(RtsCommands.Union(state, u), "union_trophy"));
+		}
+
+		/// <summary>A union ranking row: the union's place among the unions by union trophies, its leader (as union/member/list names him) and members.</summary>
+		static JsonData UnionRank(GameState state, ulong unionId)
+		{
+			JsonData union = RtsCommands.Union(state, unionId);
+			List<JsonData> members = Players(state).Where(p => Json.ULong(p["player"], "union_id") == unionId).ToList();
+			JsonData leader = Json.Long(union, "leader_id") != 0 ? state.FindPlayer((ulong)Json.Long(union, "leader_id")) : members.FirstOrDefault();
+			JsonData row = Json.Object();
+			row["rank"] = Unions(state).ToList().IndexOf(unionId) + 1;
+			row["mark"] = 0;
+			row["diff"] = 0;
+			JsonData u = Json.Object();
+			u["id"] = (long)unionId;
+			u["master_field_object_id"] = Json.Long(union, "master_field_object_id");
+			u["name"] = Json.Str(union, "union_name");
+			u["leader_name"] = leader == null ? "" : Json.Str(leader["player"], "player_name");
+			u["union_members"] = members.Count;
+			u["union_trophy"] = Json.Long(union, "union_trophy");
+			row["union"] = u;
+			return row;
 		}
 
 		/// <summary>A ranking row: the player's place among all players by trophies.</summary>

@@ -224,6 +224,36 @@ namespace Susanoo.Tests
             Assert.Equal(1, (int)trap["field_object_level"]);
             Assert.Equal(materia - 10, data.GetPlayerMateria());
             Assert.Equal(materia - 10, (long)game.Host.Server.State.Player["player"]["materia"]);
+            // The rival attacks: the next start reports it; the trap is re-armed (10 materia) and the destroyed union flag
+            // (layout 20) rebuilt (100 materia, master_field_object_level_upgrade 110001), both kept by the server.
+            game.Line("server attack");
+            int mark = game.LogMark();
+            game.Line("server maintenance Back soon");
+            game.Fire("ui", "SHOW_WINDOW_RANKING");
+            game.Fire("PopupWindow", "ShowEnd");
+            game.Line("server maintenance off");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Initialize] StateDone"), 900);
+            game.Press("title", "_root.btn");
+            game.Fire("title", "gameStartTitle");
+            game.Until(() => Jobs19To23Tests.Row("alertBattleResult", "txtName", "Rival") != null, 900);
+            game.Tap("alertBattleResult", "btnOKAlertBattleResult");
+            TapObject(game, (long)trap["field_layout_id"]);
+            Jobs14To18Tests.CloseTips(game);
+            game.Tap("buildingMenu", "btnBuildingMenuTrapAllSelect");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => !(bool)trap["devastation"], 300);
+            TapMap(game, 2, 2);
+            TapObject(game, 20);
+            Jobs14To18Tests.CloseTips(game);
+            game.Tap("buildingMenu", "btnBuildingMenuRepair");
+            game.Tap("buildingDetail", "btnPriceBuildingDetail");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            game.Until(() => (long)Object(game, 20)["master_field_object_id"] == 110000 && (long)game.Host.Server.State.Player["player"]["materia"] == materia - 120, 300);
+            Assert.Equal(materia - 120, AnimalMain.Instance.UserData.GetPlayerMateria());
+            TapMap(game, 2, 2);
         }
 
         // Job 7: with the only alchemist building a frost tower (306006, second card of Defense, 20 materia, 600 s), the

@@ -77,6 +77,13 @@ namespace Susanoo.Tests
             Assert.Equal(crystal - 10, Data.GetPlayerCrystal());
             Assert.Equal(crystal - 10, ServerLong(game, "crystal"));
             Assert.True(Data.IsShielded());
+            // The purchase is kept for the next start's cool-down: sold again a day on (master_field_object_level_unlock 29).
+            lock (game.Host.Server.State.Lock)
+            {
+                var bought = game.Host.Server.State.Player["player"]["shield"][0];
+                Assert.Equal(950000, (long)bought["master_field_object_id"]);
+                Assert.InRange((long)bought["unlock_time"] - GameServer.GameState.Now, 86400 - 60, 86400);
+            }
             Answer(game, "OkPress");
             BackHome(game);
         }
@@ -354,6 +361,11 @@ namespace Susanoo.Tests
             Assert.Equal(orb - 200, ServerLong(game, "orb"));
             Assert.Equal(crystal - 1, ServerLong(game, "crystal"));
             Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.Idle, MapObject(7).state);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            // Its skills show tier 2 as new (master_field_lord_level 600002); the server keeps it read.
+            game.Tap("buildingMenu", "btnBuildingMenuLordSkill");
+            CloseTip(game, "skillEdit");
+            game.Until(() => ServerLord(game, 600000, "opened_skill_tier") == 2, 100);
             game.Tap("windowBase", "btnCloseWindowBase");
             Jobs06To09Tests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));

@@ -110,7 +110,7 @@ namespace Susanoo.Tests
         }
 
         /// <summary>Closes the game-play tips the home screen opened (they show over the next screen too, in its middle).</summary>
-        static void CloseTips(Game game)
+        internal static void CloseTips(Game game)
         {
             foreach (string tip in LwfHost.Names().Where(n => n.StartsWith("tutorial.") && LwfHost.Shown(n)).ToList()) {
                 game.Tap(tip, "btnCloseTutorial");

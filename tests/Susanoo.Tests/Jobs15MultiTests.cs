@@ -50,7 +50,7 @@ namespace Susanoo.Tests
             }
         }
 
-        // The player's private lobby: his union invited, the rival comes in, greets and is ready; the player's ready starts their battle.
+        // The player's private lobby: his union invited, the rival comes in, greets and then is ready; the player's ready starts their battle.
         [Fact]
         public void PrivateLobbyHoldsTheInvitedUnionMemberAndBothGoToBattle()
         {
@@ -65,6 +65,8 @@ namespace Susanoo.Tests
             bool mine;
             game.Until(() => AnimalMain.Instance.UserData.TryGetPlayerNameAndCheckMyself(2002, out name, out mine) && name == "Rival", 300);
             game.Until(() => Shows("lobby", "txtName", "Rival") && Shows("lobby", "txtMessage", "Hi, ready when you are"), 600);
+            // He gets ready after he came in: the lobby's line names him.
+            game.Until(() => Shows("lobby", "txtMessage", "Rival is ready."), 300);
             int mark = game.LogMark();
             game.Tap("lobby", "btnReadyLobby");
             Battles.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattle") && LwfHost.Shown("battleCharaSelector"), 3000);

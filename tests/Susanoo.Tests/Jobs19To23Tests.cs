@@ -159,6 +159,13 @@ namespace Susanoo.Tests
             // He is made an elder from the member list, then excluded.
             OpenFlagMenu(game);
             game.Tap("buildingMenu", "btnBuildingMenuUnionDetail");
+            // The leader's edit of the union's message is kept in its state.
+            game.Tap("myUnion", "btnEdit");
+            game.Press("unionCreate", "_root.target.unionCreate.btnDescription");
+            Player.KeyboardText = "We fight";
+            game.Frames(2);
+            game.Tap("unionCreate", "btnComplete");
+            game.Until(() => (string)union["message"] == "We fight", 300);
             TouchRow(game, "myUnion", "txtPlayerName", "Rival", ".btnMc.scroll_pane_btn");
             game.Tap("myUnion", "btnPromotionToElder");
             game.Until(() => union.Keys.Contains("roles") && (long)union["roles"]["2002"] == 1 && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
@@ -220,6 +227,11 @@ namespace Susanoo.Tests
             Assert.EndsWith(".rankUnitTop31", Row("ranking", "txtPlayerName", "Player"));
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateUnionRanking"), 300);
+            // The unions held are listed; the rival's row opens its detail.
+            TouchRow(game, "ranking", "txtUnionName", "Union 3001", ".btnMc.btn");
+            game.Tap("ranking", "btnUnionBattleLog");
+            game.Until(() => Row("unionJoinDetail", "txtUnionId", "3001") != null, 300);
+            game.Fire("windowBase2", "CLOSE_WindowBase2Event");
             CloseWindow(game);
         }
     
