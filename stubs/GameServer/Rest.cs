@@ -40,7 +40,7 @@ namespace GameServer
 			handlers["union/chat/add"] = (req, rep) => rep["union_id"] = Json.Long(state.Player["player"], "union_id");
 			handlers["union/search"] = (req, rep) => rep["union"] = RtsCommands.Union(state, Json.ULong(req, "union_id"));
 			handlers["player/treasure/close"] = (req, rep) => rep["player_rune_id"] = Field.CloseTreasure(state, Json.Long(req, "treasure_queue_id"));
-			handlers["player/treasure/relottery"] = (req, rep) => rep["treasure_queue"] = Json.Copy(Json.Get(state.Player["player"], "treasure_queue")) ?? Json.Array();
+			handlers["player/treasure/relottery"] = TreasureRelottery;
 			handlers["battle/npc/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", Json.Get(req, "client_data") ?? req, PlayerId));
 			handlers["battle/player/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_pvp", Json.Get(req, "client_data") ?? req, PlayerId));
 			handlers["tutorial/battle/start"] = (req, rep) => Merge(rep, RtsCommands.BattleInit(state, "battle_npc", req, PlayerId));
@@ -276,21 +276,61 @@ namespace GameServer
 			reply["mission"] = list;
 		}
 
-		/// <summary>The reward is collected (status 4); count is the cleared missions still to collect (status 2, 3).</summary>
+		/// <summary>Resources of master_mission_reward's types (MasterMissionReward.RewardType: 1 materia, 2 orb, 3 crystal).</summary>
+		static readonly string[] RewardResources = { null, "materia", "orb", "crystal" };
+
+		/// <summary>
+		/// The reward is collected (status 4): the player gets the materia, orb and crystal its
+		/// master_mission_reward rows give; count is the cleared missions still to collect (status 2, 3).
+		/// </summary>
 		void MissionGet(JsonData request, JsonData reply)
 		{
 			JsonData mission = state.Player["player"]["mission"];
 			JsonData missions = Json.Get(mission, "status");
+			long id = Json.Long(request, "master_mission_id");
 			int count = 0;
 			for (int i = 0; missions != null && i < missions.Count; i++) {
-				if (Json.Long(missions[i], "master_mission_id") == Json.Long(request, "master_mission_id")) {
+				if (Json.Long(missions[i], "master_mission_id") == id && Json.Long(missions[i], "status") != 4) {
 					missions[i]["status"] = 4;
+					JsonData rewards = state.MasterTable(3, "master_mission_reward");
+					for (int j = 0; rewards != null && j < rewards.Count; j++) {
+						long type = Json.Long(rewards[j], "type");
+						if (Json.Long(rewards[j], "master_mission_id") == id && type > 0 && type < RewardResources.Length) {
+							JsonData player = state.Player["player"];
+							player[RewardResources[type]] = Json.Long(player, RewardResources[type]) + Json.Long(rewards[j], "quantity");
+						}
+					}
 				}
 				long status = Json.Long(missions[i], "status");
 				count += status == 2 || status == 3 ? 1 : 0;
 			}
 			mission["mission_complete_total"] = count;
 			reply["count"] = count;
+		}
+
+		/// <summary>
+		/// A draw again uses up the prize drawn: the box closes again on the first of its prizes
+		/// (contain_prize_ids) not yet drawn, which joins opened_prize_ids (whose count TreasureQueue
+		/// holds against available_orb_relottery_count); the reply is the queue.
+		/// </summary>
+		void TreasureRelottery(JsonData request, JsonData reply)
+		{
+			JsonData queue = Json.Get(state.Player["player"], "treasure_queue");
+			for (int i = 0; queue != null && i < queue.Count; i++) {
+				if (Json.Long(queue[i], "id") != Json.Long(request, "treasure_queue_id")) {
+					continue;
+				}
+				List<string> opened = new List<string>(Json.Str(queue[i], "opened_prize_ids").Split(','));
+				foreach (string prize in Json.Str(queue[i], "contain_prize_ids").Split(',')) {
+					if (!opened.Contains(prize)) {
+						queue[i]["opened_prize_ids"] = string.Join(",", opened) + "," + prize;
+						queue[i]["stock_prize_id"] = long.Parse(prize);
+						queue[i]["status"] = 0;
+						break;
+					}
+				}
+			}
+			reply["treasure_queue"] = Json.Copy(queue) ?? Json.Array();
 		}
 
 		void PlayerUpdateAll(JsonData request, JsonData reply)

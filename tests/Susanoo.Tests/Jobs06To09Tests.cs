@@ -299,10 +299,12 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
-        // Job 26: the box on the map (server data: layout 26, its queue entry 26 holding prize 26, rune 2).
+        // Job 26: the box on the map (server data: layout 26, its queue entry 26 holding prize 26, rune 2, then prize 1, rune 1;
+        // one orb draw again, used up by any draw again).
         [Fact]
         public void TappingTheTreasureBoxOpensItAndTakingTheRuneAddsIt()
         {
+            const string Orb = "_root.target.result.btnLotteryOrb.btn";
             Game game = Game.AtHome();
             Data data = AnimalMain.Instance.UserData;
             JsonData server = game.Host.Server.State.Player["player"];
@@ -311,6 +313,7 @@ namespace Susanoo.Tests
             OpenTreasureBox(game);
             game.Until(() => (int)server["treasure_queue"][0]["status"] == 1, 100);
             Assert.Null(Object(game, 26));
+            Assert.Contains(Orb, LwfHost.Buttons("treasureLottery"));
             // A draw again for crystals: one prize opened prices it at level 1, 10 crystals (master_field_object_level_upgrade 162001).
             long crystal = data.GetPlayerCrystal();
             game.Tap("treasureLottery", "btnLotteryCrystal");
@@ -322,6 +325,8 @@ namespace Susanoo.Tests
             Assert.Equal(crystal - 10, data.GetPlayerCrystal());
             game.Press("treasureLottery", "_root.target.treasureBox.btn");
             game.Fire("treasureLottery", "ON_OPEN_TREASUREBOX");
+            game.Until(() => LwfHost.Buttons("treasureLottery").Contains("_root.target.result.btnGetTreasure.btn"), 300);
+            Assert.DoesNotContain(Orb, LwfHost.Buttons("treasureLottery"));
             game.Tap("treasureLottery", "btnGetTreasure");
             game.Tap("tutorial.GamePlay_Tips_2", "btnOKTutorial");
             game.Until(() => !LwfHost.Names().Contains("treasureLottery"), 300);
@@ -329,7 +334,7 @@ namespace Susanoo.Tests
             Assert.Equal(newRunes + 1, data.GetNumberOfNewRune());
             game.Until(() => server["treasure_queue"].Count == 0, 100);
             JsonData rune = server["rune"][server["rune"].Count - 1];
-            Assert.Equal(2, (int)rune["master_rune_id"]);
+            Assert.Equal(1, (int)rune["master_rune_id"]);
             game.Until(() => data.GetRuneData().Last().getRune().player_rune_id == (ulong)(long)rune["player_rune_id"], 100);
             Game.AtHome();
         }

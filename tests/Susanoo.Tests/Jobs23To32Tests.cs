@@ -30,7 +30,7 @@ namespace Susanoo.Tests
             }
         }
 
-        /// <summary>A touch on a button (btnMcYes, btnMcNo) of the notice's row in the list (rows named by their place).</summary>
+        /// <summary>A touch on a button (btnMc, btnMcYes, btnMcNo) of the notice's row in the list (rows named by their place).</summary>
         void TouchNotice(ulong noticeId, string button)
         {
             int row = UserData.GetNoticeListFromCache().Select(n => n.NoticeId).ToList().IndexOf(noticeId);
@@ -71,12 +71,17 @@ namespace Susanoo.Tests
             game.Until(() => ViewEngine.GetInstance().GetCommonInformation() == null, 300);
         }
 
+        // Notice 14's row opens its page (webview_url), whose close button leaves the list open.
         [Fact]
         public void NoticesAreListedAndADeclinedLobbyInvitationIsDeleted()
         {
             int mark = game.LogMark();
             OpenInfo(mark);
             Assert.Equal(new ulong[] { 14, 114 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId).Take(2));
+            TouchNotice(14, "btnMc");
+            Shows("about:blank");
+            game.Fire("CommonInformation", "ClosePress");
+            game.Until(() => ViewEngine.GetInstance().GetCommonInformation() == null && LwfHost.Shown("notice"), 300);
             int listed = Server("announce_notifications").Count;
             TouchNotice(114, "btnMcNo");
             game.Until(() => Server("announce_notifications").Count == listed - 1, 300);

@@ -29,19 +29,27 @@ namespace Susanoo.Tests
             return Enumerable.Range(0, missions.Count).Select(i => missions[i]).First(m => (int)m["master_mission_id"] == id);
         }
 
+        // Mission 1's reward (master_mission_reward: 10 materia) reaches the server's player; the list's row of mission 2 opens its detail.
         [Fact]
         public void ClearedMissionRewardIsCollectedFromTheCategoryWindow()
         {
+            long materia = (long)game.Host.Server.State.Player["player"]["materia"];
             OpenMenu(game, "btnMissionUIExpand");
             game.Tap("missionCategory", "btnReward");
             game.Tap("rewardGetDialog", "btnOk");
-            game.Until(() => (int)Mission(1)["status"] == 4, 300);
+            game.Until(() => { lock (game.Host.Server.State.Lock) { return (int)Mission(1)["status"] == 4; } }, 300);
             Assert.Equal(0, (int)game.Host.Server.State.Player["player"]["mission"]["mission_complete_total"]);
+            Assert.Equal(materia + 10, (long)game.Host.Server.State.Player["player"]["materia"]);
             // The refreshed category unblocks the screen; a person's touch waits for it. It shows the next mission, not yet cleared.
             game.Until(() => !LwfHost.Shown("rewardGetDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             Assert.Equal(new[] { "_root.target.missionCategory.building.btnInfo.btn" }, LwfHost.Buttons("missionCategory").Where(b => b.Contains(".building.")));
+            int mark = game.LogMark();
+            game.Tap("missionCategory", "btnList");
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked && LwfHost.Buttons("missionList").Any(b => b.EndsWith(".unit0.btnInfo.btn")), 300);
+            game.Touch("missionList", "_root.target.missionList.scrollMaskSet.target.unit0.btnInfo.btn");
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Mission] StateWaitMissionDetail") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             game.Tap("windowBase", "btnCloseWindowBase");
-            game.Until(() => game.Logged("[StateMachine:Mission] StateDone"), 100);
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Mission] StateDone"), 100);
         }
 
         [Fact]
