@@ -434,13 +434,16 @@ namespace GameServer
 			return expire;
 		}
 
-		/// <summary>The player takes the resource values the client reports after its action.</summary>
+		/// <summary>
+		/// The player's resources change by what the client reports its action changed (after less
+		/// before), so that what the server credited meanwhile (a mission's reward) is kept.
+		/// </summary>
 		public static void StoreResources(JsonData player, JsonData request)
 		{
 			foreach (string resource in new string[] { "materia", "orb", "crystal" }) {
-				JsonData after = Json.Get(request, resource + "_after") ?? Json.Get(Json.Get(request, "client_data"), resource + "_after");
-				if (after != null) {
-					player["player"][resource] = Json.Long(request.ContainsKey(resource + "_after") ? request : request["client_data"], resource + "_after");
+				JsonData values = request.ContainsKey(resource + "_after") ? request : Json.Get(request, "client_data");
+				if (Json.Get(values, resource + "_after") != null) {
+					player["player"][resource] = Json.Long(player["player"], resource) + Json.Long(values, resource + "_after") - Json.Long(values, resource + "_before", Json.Long(player["player"], resource));
 				}
 			}
 		}

@@ -4,14 +4,15 @@ namespace Jalsato.Service.Susanoo.Ui
 	{
 		/// <summary>
 		/// Resource types of the master tables (materia 0, orb 1, crystal 2 as in the upgrade
-		/// master; troops are the capacity of the union flag).
+		/// master; troops are the soldier capacity of the resource level master, type 2 as Map
+		/// reads it for the union flag and the gate).
 		/// </summary>
 		public enum ResourceType : byte
 		{
 			MATERIA = 0,
 			ARTIFACT = 1,
 			CRYSTAL = 2,
-			TROOP = 3,
+			TROOP = 2,
 		}
 
 		public enum LordSquareId : uint
