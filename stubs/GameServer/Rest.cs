@@ -10,7 +10,7 @@ namespace GameServer
 	/// Endpoints are the client's command class names split at capitals (PlayerFieldAll ->
 	/// player/field/all), listed in endpoints.txt. A listed endpoint answers status 1 with what its
 	/// handler adds; any other answers status 0 with an error. Requests that carry
-	/// materia/orb/crystal _after set the player's resources to those values. replies.json holds
+	/// materia/orb/crystal _before and _after move the player's resources by their difference. replies.json holds
 	/// the fixed fields of endpoints without a handler (empty lists, code 0).
 	/// </summary>
 	public class Rest
