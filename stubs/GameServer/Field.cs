@@ -37,6 +37,13 @@ namespace GameServer
 				if (o != null) {
 					int level = (int)Json.Long(o, "field_object_level") + 1;
 					Start(state, o, State.Upgrading, Json.Long(req, "event_time", GameState.Now), level);
+					// A barrack's upgrade drains its queue: the client refunds it in the command's after.
+					JsonData queues = Json.Get(state.Player["player"], "produce_queue");
+					for (int i = queues == null ? -1 : queues.Count - 1; i >= 0; i--) {
+						if (Json.Long(queues[i], "barrack_id") == Json.Long(o, "field_layout_id")) {
+							((System.Collections.IList)queues).RemoveAt(i);
+						}
+					}
 				}
 			};
 			Action<JsonData, JsonData> cancel = (req, rep) => {
