@@ -146,13 +146,25 @@ namespace Susanoo.Tests
             Assert.Equal(new object[] { "Send knights", 2L, player["union_id"].ToString(), 20L }, new object[] { (string)request["comment"], (long)request["type"], request["union_id"].ToString(), (long)request["reinforcement"]["require_count"] });
             // The next request waits for the cool-down.
             Assert.False(Data.CanRequestReinforcements());
-            // The rival asked to join the new union: let in from the info window's union notices.
+            // The rival asked to join the new union, twice: one request declined, the other let in from the info window's union notices.
             var rival = game.Host.Server.State.Others[0]["player"];
+            lock (game.Host.Server.State.Lock) { GameServer.Notices.JoinRequest(game.Host.Server.State, rival); }
             Jobs06To09Tests.TapMap(game, 2, 2);
+            // He, in another union, is invited from the ranking's row: the server's answer is toasted.
+            Toast.SharedInstance().ClearMessages();
+            OpenRanking(game);
+            TouchRow(game, "ranking", "txtPlayerName", "Rival", ".btnMc.btn");
+            TouchAtRest(game, "ranking", "_root.target.rankingPlayer.playerMenu.scrollMaskSet.btnUnionInviteBattleLog.btn");
+            game.Fire("ranking", "onPressbtnUnionInviteBattleLog");
+            game.Until(() => AlertToastTests.Toasts().Contains("Invitation sent") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            CloseWindow(game);
             int mark = game.LogMark();
             game.Fire("ui", "SHOW_WINDOW_INFO");
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown3.btn");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateUnionNews"), 300);
+            TouchRow(game, "unionNotice", "txtTitle", "Join request", ".btnMcNo.btn");
+            game.Until(() => Data.GetUnionNoticeListFromCache().Length == 1 && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            Assert.NotEqual((long)player["union_id"], (long)rival["union_id"]);
             TouchRow(game, "unionNotice", "txtTitle", "Join request", ".btnMcYes.btn");
             game.Until(() => (long)rival["union_id"] == (long)player["union_id"] && Data.GetUnionNoticeListFromCache().Length == 0, 300);
             CloseWindow(game);
