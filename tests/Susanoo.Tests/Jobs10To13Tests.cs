@@ -465,6 +465,22 @@ namespace Susanoo.Tests
             game.Until(() => !LwfHost.Names().Contains("lordDetail"), 300);
             Jobs06To09Tests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
+            // In a stage battle Sage (the second lord card) is put and his charged skill shows his own cut-in.
+            Jobs14To18Tests.EnterFirstStage(game);
+            Jobs14To18Tests.StartBattle(game);
+            Jobs14To18Tests.SelectUnit(game, 1);
+            game.Touch(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
+            game.Until(() => Jobs14To18Tests.MovieShown("battleCharaSelector", "btnSkill"), 600);
+            Jobs14To18Tests.SelectUnit(game, 1);
+            game.Until(() => LwfHost.Shown("battleCutIn.lord_lemlus"), 300);
+            game.Fire("battleCutIn.lord", "EndCutIn");
+            int mark = game.LogMark();
+            game.Tap("battleAfter", "btnSurrenderBattle");
+            game.Fire("PopupWindow", "OkPress");
+            game.Fire("PopupWindow", "Done");
+            Jobs14To18Tests.Until(game, () => LwfHost.Shown("battleResultMain"), 900);
+            game.Tap("battleResultMain", "btnBackHomeBattleResult");
+            Jobs14To18Tests.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateDone") && Jobs14To18Tests.AtHome(), 900);
         }
 
         [Fact]

@@ -117,7 +117,7 @@ namespace Susanoo.Tests
             }
         }
 
-        static void EnterFirstStage(Game game)
+        internal static void EnterFirstStage(Game game)
         {
             EnterFirstArea(game);
             int mark = game.LogMark();
@@ -145,7 +145,7 @@ namespace Susanoo.Tests
         }
 
         /// <summary>A touch on the field starts the battle once its popup is confirmed.</summary>
-        static void StartBattle(Game game)
+        internal static void StartBattle(Game game)
         {
             int mark = game.LogMark();
             game.Touch(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
@@ -195,7 +195,7 @@ namespace Susanoo.Tests
             }
         }
 
-        static bool MovieShown(string lwf, string instance)
+        internal static bool MovieShown(string lwf, string instance)
         {
             return LwfHost.Find(lwf).Movies().Any(m => m.name == instance && m.IsShown);
         }
