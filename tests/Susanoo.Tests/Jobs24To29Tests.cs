@@ -115,11 +115,12 @@ namespace Susanoo.Tests
         /// <summary>The server's player gets the given tutorial scene (7: cleared), typed in the player, and the game starts again to the title and past it.</summary>
         void RestartWithTutorial(int scene, System.Func<bool> started)
         {
+            game.Line("server tutorial " + scene);
             AnimalMain.Instance.Restart();
             game.Frames(5);
-            game.Until(() => LwfHost.Buttons("title").Contains("_root.btn"), 3000);
-            // Set at the title, after the last session's tutorial commands have reached the server.
+            // Set again before the player data is asked for, over a tutorial command of the ended game still on its way.
             game.Line("server tutorial " + scene);
+            game.Until(() => LwfHost.Buttons("title").Contains("_root.btn"), 3000);
             game.Press("title", "_root.btn");
             game.Fire("title", "gameStartTitle");
             game.Until(started, 3000);
