@@ -118,8 +118,6 @@ namespace Susanoo.Tests
             game.Line("server tutorial " + scene);
             AnimalMain.Instance.Restart();
             game.Frames(5);
-            // Set again before the player data is asked for, over a tutorial command of the ended game still on its way.
-            game.Line("server tutorial " + scene);
             game.Until(() => LwfHost.Buttons("title").Contains("_root.btn"), 3000);
             game.Press("title", "_root.btn");
             game.Fire("title", "gameStartTitle");
