@@ -115,6 +115,8 @@ namespace Susanoo.Tests
         /// <summary>The server's player gets the given tutorial scene (7: cleared), typed in the player, and the game starts again to the title and past it.</summary>
         void RestartWithTutorial(int scene, System.Func<bool> started)
         {
+            // A second first: a scene's progress command sent just after the last one seen would set the scene back.
+            game.Frames(30);
             game.Line("server tutorial " + scene);
             AnimalMain.Instance.Restart();
             game.Frames(5);
