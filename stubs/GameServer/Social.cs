@@ -426,7 +426,7 @@ namespace GameServer
 			JsonData union = Json.Object();
 			ulong unionId = Json.ULong(player, "union_id");
 			union["id"] = (long)unionId;
-			union["master_field_object_id"] = unionId == 0 ? 0 : 1;
+			union["master_field_object_id"] = unionId == 0 ? 0 : Json.Long(RtsCommands.Union(state, unionId), "master_field_object_id");
 			union["name"] = unionId == 0 ? "" : Json.Str(RtsCommands.Union(state, unionId), "union_name");
 			row["union"] = union;
 			return row;

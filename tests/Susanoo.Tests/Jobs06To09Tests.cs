@@ -249,6 +249,7 @@ namespace Susanoo.Tests
             Jobs14To18Tests.CloseTips(game);
             game.Tap("buildingMenu", "btnBuildingMenuRepair");
             game.Tap("buildingDetail", "btnPriceBuildingDetail");
+            game.Until(() => LwfHost.Texts("PopupWindow").Any(t => t.text == "Repair the union flag for 100?"), 300);
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
             game.Until(() => (long)Object(game, 20)["master_field_object_id"] == 110000 && (long)game.Host.Server.State.Player["player"]["materia"] == materia - 120, 300);

@@ -153,6 +153,8 @@ namespace Susanoo.Tests
             // He, in another union, is invited from the ranking's row: the server's answer is toasted.
             Toast.SharedInstance().ClearMessages();
             OpenRanking(game);
+            // The player's row flies his union's red flag (the newest one attached).
+            game.Until(() => Row("ranking", "txtPlayerName", "Player") + ".targetFlag" == LwfHost.Find("flag_s.flagRed")?.parent.GetFullName(), 300);
             TouchRow(game, "ranking", "txtPlayerName", "Rival", ".btnMc.btn");
             TouchAtRest(game, "ranking", "_root.target.rankingPlayer.playerMenu.scrollMaskSet.btnUnionInviteBattleLog.btn");
             game.Fire("ranking", "onPressbtnUnionInviteBattleLog");
