@@ -398,6 +398,8 @@ namespace LWF
 		public float width = 1, height = 1, hitX, hitY;
 		/// <summary>Whether the art gave it its hit area.</summary>
 		internal bool mSized;
+		/// <summary>The event the art raises at its release (null: none).</summary>
+		internal string mRelease;
 
 		public Button(LWF lwf, Movie parent, string name)
 		{
@@ -414,11 +416,12 @@ namespace LWF
 			return px >= Math.Min(o.x, e.x) && px < Math.Max(o.x, e.x) && py >= Math.Min(o.y, e.y) && py < Math.Max(o.y, e.y);
 		}
 
-		/// <summary>Whether the program registered a handler that a touch on this button would run.</summary>
+		/// <summary>Whether the program registered a handler that a touch on this button would run, or the art raises an event at its release.</summary>
 		public bool HasHandlers
 		{
 			get
 			{
+				if (mRelease != null) { return true; }
 				foreach (var kv in mEH) { if (kv.Key != "enterFrame" && kv.Key != "load" && kv.Value.Count > 0) { return true; } }
 				return false;
 			}
@@ -442,6 +445,7 @@ namespace LWF
 			if (unloaded || parent.isUnloaded) { return; }
 			List<Action> l;
 			if (mEH.TryGetValue(ev, out l)) { foreach (var h in l.ToArray()) { h(); } }
+			if (ev == "release" && mRelease != null) { lwf.DispatchEvent(mRelease, parent, this); }
 		}
 	}
 

@@ -68,10 +68,11 @@ namespace LWF
 
 	/// <summary>
 	/// The data of one .lwf file. The art is blank: empty bytes make one root movie of one frame. Placeholder art is
-	/// text lines: "event NAME" (an event the timeline raises), "button PATH W H [X Y]" (the hit area of the buttons
-	/// at PATH), "movie PATH X Y" (where the movies at PATH sit), "attach PATH" (the movies at PATH hold only what the
-	/// program attaches into them, no timeline children). PATH is the end of a dotted instance path, whose
-	/// steps may name a linkage instead; the last line that matches wins.
+	/// text lines: "event NAME" (an event the timeline raises), "button PATH W H [X Y [EVENT]]" (the hit area of the
+	/// buttons at PATH, and the event their release raises as the timeline would), "movie PATH X Y" (where the movies
+	/// at PATH sit), "attach PATH" (the movies at PATH hold only what the program attaches into them, no timeline
+	/// children). PATH is the end of a dotted instance path, whose steps may name a linkage instead; the last line
+	/// that matches wins.
 	/// </summary>
 	public class Data
 	{
@@ -98,7 +99,7 @@ namespace LWF
 				if (w.Length < 2) { continue; }
 				int id = names.Count;
 				if (w[0] == "event") { ev.Add(new Format.Event { stringId = id }); }
-				else if (w[0] == "button") { bt.Add(new Format.Button { stringId = id, width = F(w, 2), height = F(w, 3), x = F(w, 4), y = F(w, 5) }); }
+				else if (w[0] == "button") { bt.Add(new Format.Button { stringId = id, width = F(w, 2), height = F(w, 3), x = F(w, 4), y = F(w, 5), release = w.Length > 6 ? w[6] : null }); }
 				else if (w[0] == "movie" || w[0] == "attach") { pl.Add(new Format.Place { stringId = id, x = F(w, 2), y = F(w, 3), container = w[0] == "attach" }); }
 				else { continue; }
 				names.Add(w[1]);
@@ -133,7 +134,7 @@ namespace LWF
 
 		internal void Size(Button b)
 		{
-			foreach (var p in buttons) { if (At(b, strings[p.stringId])) { b.width = p.width; b.height = p.height; b.hitX = p.x; b.hitY = p.y; b.mSized = true; } }
+			foreach (var p in buttons) { if (At(b, strings[p.stringId])) { b.width = p.width; b.height = p.height; b.hitX = p.x; b.hitY = p.y; b.mRelease = p.release; b.mSized = true; } }
 		}
 
 		private static bool At(Object o, string path)
@@ -179,11 +180,12 @@ namespace LWF.Format
 		public int stringId;
 	}
 
-	/// <summary>A placeholder button: its path (stringId) and hit area.</summary>
+	/// <summary>A placeholder button: its path (stringId), hit area and the event its release raises (or null).</summary>
 	public class Button
 	{
 		public int stringId;
 		public float width, height, x, y;
+		public string release;
 	}
 
 	/// <summary>A placeholder place: the path (stringId) of the movies and where they sit, or that they are containers.</summary>

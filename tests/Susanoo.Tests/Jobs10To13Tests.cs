@@ -290,6 +290,11 @@ namespace Susanoo.Tests
             Answer(game, "OkPress");
             Assert.False(game.LoggedSince(mark, "[StateMachine:CrystalShop] StateWaitOrder"));
             game.Tap("shop", "btnAgeVerificationShop");
+            // The back key closes the age check as its close button does; asked again.
+            game.Until(() => LwfHost.Shown("crystalPurchaseAgeDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Line("key escape");
+            game.Until(() => !LwfHost.Shown("crystalPurchaseAgeDialog"), 100);
+            game.Tap("shop", "btnAgeVerificationShop");
             game.Fire("crystalPurchaseAgeDialog", "onButtonNo");
             int year = System.DateTime.Today.Year - 10, group, y, m, d;
             game.Line("page system.Change y=" + year + " m=1 d=1");

@@ -71,7 +71,7 @@ namespace Susanoo.Tests
             game.Until(() => ViewEngine.GetInstance().GetCommonInformation() == null, 300);
         }
 
-        // Notice 14's row opens its page (webview_url), whose close button leaves the list open.
+        // Notice 14's row opens its page (webview_url), whose back key (its back button) leaves the list open.
         [Fact]
         public void NoticesAreListedAndADeclinedLobbyInvitationIsDeleted()
         {
@@ -80,8 +80,9 @@ namespace Susanoo.Tests
             Assert.Equal(new ulong[] { 14, 114 }, UserData.GetNoticeListFromCache().Select(n => n.NoticeId).Take(2));
             TouchNotice(14, "btnMc");
             Shows("about:blank");
-            game.Fire("CommonInformation", "ClosePress");
-            game.Until(() => ViewEngine.GetInstance().GetCommonInformation() == null && LwfHost.Shown("notice"), 300);
+            game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Line("key escape");
+            game.Until(() => ViewEngine.GetInstance().GetCommonInformation() == null && WebView.Shown == null && LwfHost.Shown("notice"), 300);
             int listed = Server("announce_notifications").Count;
             TouchNotice(114, "btnMcNo");
             game.Until(() => Server("announce_notifications").Count == listed - 1, 300);
