@@ -98,7 +98,7 @@ namespace Susanoo.Tests
 
         const long UnionFlag = 20;
 
-        // The union flag's menu: on the search tab the rival's union found by its id, its row opening its detail; the create tab: a name typed, a flag bought, the price pressed (orb); soldiers asked for
+        // The union flag's menu: on the search tab the rival's union found by its id, its row opening its detail; the create tab: a name typed, a flag bought, the join condition touched, the price pressed (orb); soldiers asked for
         // from the flag's menu; on the detail tab a member made an elder and excluded; then the union left.
         [Fact]
         public void UnionIsFoundedUnderABoughtFlagAsksForSoldiersAndIsLeft()
@@ -128,13 +128,18 @@ namespace Susanoo.Tests
             Assert.Equal(20, (long)player["union_flags_purchased"][0]);
             Assert.Equal(crystal - 10, Data.GetPlayerCrystal());
             Assert.Equal(crystal - 10, (long)player["crystal"]);
+            // The join condition is picked by a touch on its pull-down's entry.
+            TouchAtRest(game, "unionCreate", "_root.target.unionCreate.btnPullDown_join.btn");
+            game.Fire("unionCreate", "onShowUnionCreatePullDown_join");
+            TouchRow(game, "unionCreate", "txt", "Invite only", ".btnMc.btn");
+            game.Fire("unionCreate", "onHideUnionCreatePullDown_join");
             game.Tap("unionCreate", "btnPriceUnionCreate");
             game.Until(() => (long)player["union_id"] != 0 && Data.PlayerHasJoinedUnion(), 300);
             // The union costs 10 orb (master_field_object_level_upgrade 950001).
             Assert.Equal(orb - 10, Data.GetPlayerOrb());
             Assert.Equal(orb - 10, (long)player["orb"]);
             var union = game.Host.Server.State.Unions[(ulong)(long)player["union_id"]];
-            Assert.Equal(new object[] { "Rivals", 20L }, new object[] { (string)union["union_name"], (long)union["master_field_object_id"] });
+            Assert.Equal(new object[] { "Rivals", 20L, 1L }, new object[] { (string)union["union_name"], (long)union["master_field_object_id"], (long)union["qualify"] });
             // The flag's menu comes back, now with the union's detail and the soldier request.
             game.Tap("buildingMenu", "btnBuildingMenuSoldierRequest");
             game.Press("messageInputDialog", "_root.btnBase");
