@@ -1,6 +1,7 @@
 // Stand-in for the LWF runtime: movies and buttons as plain objects; timeline children appear on demand by name, placed and sized by the placeholder art (Data).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace LWF
 {
@@ -201,7 +202,8 @@ namespace LWF
 			if (movies != null) { movies.Add(this); }
 			if (buttons != null) { buttons.AddRange(mButtons.Values); }
 			foreach (var m in mChildren.Values) { m.Collect(movies, buttons); }
-			foreach (var m in mAttached.Values) { m.Collect(movies, buttons); }
+			// Attached movies stack by depth, as the runtime draws them: the later in the list lies over the earlier.
+			foreach (var m in mAttached.Values.OrderBy(a => a.depth)) { m.Collect(movies, buttons); }
 		}
 
 		// Attachments made by the program. The callbacks follow the runtime's order (load, post-load, unload,

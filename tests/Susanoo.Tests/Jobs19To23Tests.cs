@@ -239,9 +239,13 @@ namespace Susanoo.Tests
             Assert.EndsWith(".rankUnitTop31", Row("ranking", "txtPlayerName", "Player"));
             PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown2.btn");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateUnionRanking"), 300);
-            // The unions held are listed; the rival's row opens its detail.
+            // The unions held are listed; the rival's row opens its detail: its menu, closed once by a touch beside it, opened again takes its first touch.
             TouchRow(game, "ranking", "txtUnionName", "Union 3001", ".btnMc.btn");
-            game.Tap("ranking", "btnUnionBattleLog");
+            game.Touch(20, 20);
+            game.Until(() => !LwfHost.Buttons("ranking").Any(b => b.Contains(".playerMenu.")), 30);
+            TouchRow(game, "ranking", "txtUnionName", "Union 3001", ".btnMc.btn");
+            TouchAtRest(game, "ranking", "_root.target.rankingUnion.playerMenu.scrollMaskSet.btnUnionBattleLog.btn");
+            game.Fire("ranking", "onPressbtnUnionBattleLog");
             game.Until(() => Row("unionJoinDetail", "txtUnionId", "3001") != null, 300);
             game.Fire("windowBase2", "CLOSE_WindowBase2Event");
             CloseWindow(game);
