@@ -216,7 +216,7 @@ namespace LWF
 			DetachMovie(attachName);
 			mIsAttachTarget = true;
 			var m = new Movie(lwf, this, attachName, linkageName);
-			m.depth = depth >= 0 ? depth : mAttached.Count;
+			m.depth = depth >= 0 ? depth : mAttached.Count == 0 ? 0 : mAttached.Values.Max(a => a.depth) + 1;
 			mAttached[attachName] = m;
 			lwf.data.Place(m);
 			m.mCallbacks.Add("load", onAttachCallBack);
