@@ -126,10 +126,11 @@ namespace Susanoo.Tests
             game.Until(started, 3000);
         }
 
-        /// <summary>The starter player, tutorial cleared, at home again.</summary>
+        /// <summary>The starter player, tutorial cleared, at home again, its black fade-in ended.</summary>
         void RestartAtHome()
         {
             RestartWithTutorial(7, () => LwfHost.Shown("ui") && !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy);
+            game.Fire("blackFadeOut", "onFadeOut");
             game.Frames(30);
         }
 
