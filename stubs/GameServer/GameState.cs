@@ -93,7 +93,8 @@ namespace GameServer
 		/// The player's typed line "server NAME [VALUE]" (off clears): maintenance MESSAGE, refuse on,
 		/// rtserror CODE, loginbonus DAY, review on, popup URL (conf.review, conf.popup_url), tutorial
 		/// SCENE (7: cleared), player new (new_player.json), attack (the rival attacks the player's
-		/// village now, RtsCommands.Attack). The next answer shows it.
+		/// village now, RtsCommands.Attack), invite (union 3001 invites the player, Notices.Invite). The
+		/// next answer shows it.
 		/// </summary>
 		public string Set(string name, string value)
 		{
@@ -121,6 +122,9 @@ namespace GameServer
 					break;
 				case "attack":
 					return "server attack: battle " + RtsCommands.Attack(this, Others[0]);
+				case "invite":
+					Notices.Invite(this, RtsCommands.Union(this, 3001));
+					return "server invite: union 3001";
 				default:
 					return "unknown server state " + name;
 				}

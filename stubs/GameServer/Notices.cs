@@ -9,7 +9,8 @@ namespace GameServer
 	/// The player's "announce_notifications" and "union_notifications" lists (player.json) are
 	/// what notification/announce/list and notification/union/list answer; a delete or an
 	/// approval removes the notice it names; an approved join request's player (player_id) joins the
-	/// player's union. A listed lobby invitation naming its sender (player_id) has his lobby open.
+	/// player's union, an approved invitation's union (union_id) takes the player in and is answered.
+	/// A listed lobby invitation naming its sender (player_id) has his lobby open.
 	/// </summary>
 	public static class Notices
 	{
@@ -31,6 +32,10 @@ namespace GameServer
 					if (asking != null && Json.ULong(notices[i], "player_notification_union_id") == Json.ULong(req, "player_notification_union_id") && Json.Long(req, "approval") == 1) {
 						asking["player"]["union_id"] = state.Player["player"]["union_id"];
 					}
+					if (Json.Long(notices[i], "type") == 4 && Json.ULong(notices[i], "player_notification_union_id") == Json.ULong(req, "player_notification_union_id") && Json.Long(req, "approval") == 1) {
+						state.Player["player"]["union_id"] = notices[i]["union_id"];
+						rep["union"] = RtsCommands.Union(state, Json.ULong(notices[i], "union_id"));
+					}
 				}
 				Remove(state, "union_notifications", "player_notification_union_id", Json.ULong(req, "player_notification_union_id"));
 			};
@@ -47,6 +52,20 @@ namespace GameServer
 			notice["player_id"] = (long)Json.ULong(player, "player_id");
 			notice["player_name"] = Json.Str(player, "player_name");
 			notice["master_personal_league_id"] = Json.Long(player, "personal_league_id");
+			state.Player["union_notifications"].Add(notice);
+		}
+
+		/// <summary>That union invites the player (a union notice of type 4).</summary>
+		public static void Invite(GameState state, JsonData union)
+		{
+			JsonData notice = Json.Object();
+			notice["player_notification_union_id"] = (long)state.NextId++;
+			notice["type"] = 4;
+			notice["checked"] = false;
+			notice["opened_at"] = GameState.Now;
+			notice["union_id"] = union["union_id"];
+			notice["union_name"] = union["union_name"];
+			notice["master_field_object_id"] = union["master_field_object_id"];
 			state.Player["union_notifications"].Add(notice);
 		}
 

@@ -212,6 +212,34 @@ namespace Susanoo.Tests
             }
         }
 
+        // Union 3001 invites the player (server invite): the info window's union tab lists it, Yes takes him in; a second
+        // invitation's Yes is refused while he is in a union, its No removes it.
+        [Fact]
+        public void UnionsInvitationIsAcceptedFromTheInfoWindow()
+        {
+            Game game = AtHome();
+            var player = game.Host.Server.State.Player["player"];
+            Toast.SharedInstance().ClearMessages();
+            foreach (string answer in new[] { "Invitation accepted", "You are already in a union." })
+            {
+                game.Line("server invite");
+                int mark = game.LogMark();
+                game.Fire("ui", "SHOW_WINDOW_INFO");
+                PressWhenReady(game, "windowBase", "_root.targetTab.tab.tabDown3.btn");
+                game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateUnionNews") && Row("unionNotice", "txtComment", "Union 3001 invites you to join.") != null, 300);
+                TouchRow(game, "unionNotice", "txtTitle", "Union invitation", ".btnMcYes.btn");
+                game.Until(() => AlertToastTests.Toasts().Contains(answer) && (long)player["union_id"] == 3001 && Data.PlayerHasJoinedUnion(), 300);
+                if (answer == "Invitation accepted")
+                {
+                    CloseWindow(game);
+                }
+            }
+            TouchRow(game, "unionNotice", "txtTitle", "Union invitation", ".btnMcNo.btn");
+            game.Until(() => AlertToastTests.Toasts().Contains("Invitation declined") && Data.GetUnionNoticeListFromCache().Length == 0, 300);
+            CloseWindow(game);
+            LeaveRivalsUnion(game);
+        }
+
         // The crystal present's row, then all the others.
         [Fact]
         public void PresentBoxReceivesOnePresentThenAll()
