@@ -16,7 +16,7 @@ namespace Susanoo.Tests
             "master_exchange", 11, "type", 9, "master_exchange", 11, "from_value", 75, "master_exchange", 11, "to_value", 2,
             "master_exchange", 12, "type", 9, "master_exchange", 12, "from_value", 100, "master_exchange", 12, "to_value", 3,
             "master_exchange", 24, "type", 16, "master_exchange", 24, "from_value", 1, "master_exchange", 24, "to_value", 5,
-            "master_exchange", 25, "type", 16, "master_exchange", 25, "from_value", 3, "master_exchange", 25, "to_value", 9)
+            "master_exchange", 25, "from_value", 0, "master_exchange", 26, "to_value", 9)
         {
         }
 
