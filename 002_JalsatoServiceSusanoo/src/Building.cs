@@ -391,6 +391,7 @@ namespace Jalsato.Service.Susanoo {
         //Union
         private Union unionState;
         private ulong targetUnionId;
+        private Action changeStateByUnionDetailClose;
         private bool isUnionInvitationDone;
 
         //Union News
@@ -756,6 +757,7 @@ namespace Jalsato.Service.Susanoo {
                         if (unionAttach != null && unionAttach.Length >= 2)
                         {
                             targetUnionId = (ulong)unionAttach[1];
+                            changeStateByUnionDetailClose = StateFriends;
                             mStateMachine.SwitchTo(StateWaitUnionDetail);
                         }
                         break;
@@ -2086,6 +2088,7 @@ namespace Jalsato.Service.Susanoo {
                         if (unionAttach != null && unionAttach.Length >= 2)
                         {
                             targetUnionId = (ulong)unionAttach[1];
+                            changeStateByUnionDetailClose = StateRanking;
                             mStateMachine.SwitchTo(StateWaitUnionDetail);
                         }
                         break;
@@ -3409,6 +3412,7 @@ namespace Jalsato.Service.Susanoo {
                         if (unionAttach != null && unionAttach.Length >= 2)
                         {
                             targetUnionId = (ulong)unionAttach[1];
+                            changeStateByUnionDetailClose = StateUnionRanking;
                             mStateMachine.SwitchTo(StateWaitUnionDetail);
                         }
                         break;
@@ -4782,7 +4786,7 @@ namespace Jalsato.Service.Susanoo {
             else
             {
                 // A non-zero targetPlayerId means a member was picked to visit; zero returns to
-                // ranking.
+                // the state that opened the detail.
                 if (unionState.targetPlayerId != 0)
                 {
                     nextState = NextStateID.VISIT;
@@ -4796,7 +4800,7 @@ namespace Jalsato.Service.Susanoo {
                 }
                 else
                 {
-                    mStateMachine.SwitchTo(StateRanking);
+                    mStateMachine.SwitchTo(changeStateByUnionDetailClose);
                 }
                 // Cleared so the next union detail builds a fresh view.
                 unionState = null;

@@ -255,6 +255,10 @@ namespace Susanoo.Tests
             game.Fire("ranking", "onPressbtnUnionBattleLog");
             game.Until(() => Row("unionJoinDetail", "txtUnionId", "3001") != null, 300);
             game.Fire("windowBase2", "CLOSE_WindowBase2Event");
+            // Closed, the detail goes back to the union tab: its info button opens the union league page.
+            game.Tap("ranking", "btnInfoRanking");
+            game.Until(() => LwfHost.Shown("unionLeagueDetail"), 300);
+            game.Fire("windowBase2", "CLOSE_WindowBase2Event");
             CloseWindow(game);
         }
     
