@@ -6,19 +6,26 @@ namespace LWF.Host
 {
 	public static class LwfHost
 	{
-		/// <summary>Names of the live LWFs (data name, without ".lwf"), oldest first.</summary>
+		/// <summary>Names of the live LWFs (data name, without ".lwf"), oldest first; not those the program detached, nor those attached into them.</summary>
 		public static List<string> Names()
 		{
-			return LWF.instances.Select(l => l.name).ToList();
+			return LWF.instances.Where(Listed).Select(l => l.name).ToList();
 		}
 
-		/// <summary>The newest live LWF of that name (also accepted: the name with ".lwf", or its LWFObject's lwfName).</summary>
+		// A detached LWF keeps its attach name with no parent.
+		static bool Listed(LWF l)
+		{
+			while (l.parent != null) { l = l.parent.lwf; }
+			return l.attachName == null;
+		}
+
+		/// <summary>The newest listed LWF of that name (also accepted: the name with ".lwf", or its LWFObject's lwfName).</summary>
 		public static LWF Find(string lwfName)
 		{
 			string bare = lwfName.EndsWith(".lwf") ? lwfName.Substring(0, lwfName.Length - 4) : lwfName;
 			for (int i = LWF.instances.Count - 1; i >= 0; i--)
 			{
-				if (LWF.instances[i].name == bare) { return LWF.instances[i]; }
+				if (LWF.instances[i].name == bare && Listed(LWF.instances[i])) { return LWF.instances[i]; }
 			}
 			return null;
 		}
