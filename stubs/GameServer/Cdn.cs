@@ -14,8 +14,9 @@ namespace GameServer
 	/// blank mesh (frame rate 30, every table and the sequence list empty), except the ground
 	/// meshes "sheet" and "shadow", which MeshGround reads directly: they hold one empty frame in
 	/// a sequence "_root@:&lt;name_lwf&gt;" per field object. Any other path holds one entry
-	/// "&lt;basename&gt;.lwf": the placeholder art Data/art/&lt;basename&gt;.txt (the LWF stand-in's Data
-	/// reads it), or empty, a blank movie.
+	/// "&lt;basename&gt;.lwf": the placeholder art Data/art/&lt;basename&gt;.txt, else that of the basename's
+	/// part before its first dot (the tips "tutorial.*" share tutorial.txt; the LWF stand-in's Data reads
+	/// it), or empty, a blank movie.
 	/// </summary>
 	public class Cdn
 	{
@@ -91,6 +92,9 @@ namespace GameServer
 			} else {
 				string name = path.Substring(path.LastIndexOf('/') + 1);
 				string art = Path.Combine(artDirectory, name + ".txt");
+				if (!File.Exists(art)) {
+					art = Path.Combine(artDirectory, name.Split('.')[0] + ".txt");
+				}
 				writer.Write((uint)1);
 				Entry(writer, name + ".lwf", File.Exists(art) ? File.ReadAllBytes(art) : new byte[0]);
 			}
