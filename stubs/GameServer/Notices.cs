@@ -28,11 +28,14 @@ namespace GameServer
 			handlers["union/member/approval"] = (req, rep) => {
 				JsonData notices = state.Player["union_notifications"];
 				for (int i = 0; i < notices.Count; i++) {
+					if (Json.ULong(notices[i], "player_notification_union_id") != Json.ULong(req, "player_notification_union_id") || Json.Long(req, "approval") != 1) {
+						continue;
+					}
 					JsonData asking = state.FindPlayer(Json.ULong(notices[i], "player_id"));
-					if (asking != null && Json.ULong(notices[i], "player_notification_union_id") == Json.ULong(req, "player_notification_union_id") && Json.Long(req, "approval") == 1) {
+					if (asking != null) {
 						asking["player"]["union_id"] = state.Player["player"]["union_id"];
 					}
-					if (Json.Long(notices[i], "type") == 4 && Json.ULong(notices[i], "player_notification_union_id") == Json.ULong(req, "player_notification_union_id") && Json.Long(req, "approval") == 1) {
+					if (Json.Long(notices[i], "type") == 4) {
 						state.Player["player"]["union_id"] = notices[i]["union_id"];
 						rep["union"] = RtsCommands.Union(state, Json.ULong(notices[i], "union_id"));
 					}
@@ -44,29 +47,31 @@ namespace GameServer
 		/// <summary>That player asks to join the player's union (a union notice of type 1).</summary>
 		public static void JoinRequest(GameState state, JsonData player)
 		{
-			JsonData notice = Json.Object();
-			notice["player_notification_union_id"] = (long)state.NextId++;
-			notice["type"] = 1;
-			notice["checked"] = false;
-			notice["opened_at"] = GameState.Now;
+			JsonData notice = UnionNotice(state, 1);
 			notice["player_id"] = (long)Json.ULong(player, "player_id");
 			notice["player_name"] = Json.Str(player, "player_name");
 			notice["master_personal_league_id"] = Json.Long(player, "personal_league_id");
-			state.Player["union_notifications"].Add(notice);
 		}
 
 		/// <summary>That union invites the player (a union notice of type 4).</summary>
 		public static void Invite(GameState state, JsonData union)
 		{
-			JsonData notice = Json.Object();
-			notice["player_notification_union_id"] = (long)state.NextId++;
-			notice["type"] = 4;
-			notice["checked"] = false;
-			notice["opened_at"] = GameState.Now;
+			JsonData notice = UnionNotice(state, 4);
 			notice["union_id"] = union["union_id"];
 			notice["union_name"] = union["union_name"];
 			notice["master_field_object_id"] = union["master_field_object_id"];
+		}
+
+		// A new unread union notice of that type in the player's list.
+		static JsonData UnionNotice(GameState state, int type)
+		{
+			JsonData notice = Json.Object();
+			notice["player_notification_union_id"] = (long)state.NextId++;
+			notice["type"] = type;
+			notice["checked"] = false;
+			notice["opened_at"] = GameState.Now;
 			state.Player["union_notifications"].Add(notice);
+			return notice;
 		}
 
 		static void Remove(GameState state, string list, string idKey, ulong id)
