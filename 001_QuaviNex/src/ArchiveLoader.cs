@@ -113,9 +113,6 @@ public class ArchiveLoader : UnityEngine.MonoBehaviour
     /// </summary>
     private ArchiveLoader()
     {
-        // The device type is still null here, so the base path becomes persistentDataPath +
-        // "/assets/en/".
-        this.language = "en";
         this.mRequestLock = new object();
         this.mResultLock = new object();
         this.mRequestQueue = new List<Request>();
@@ -217,6 +214,9 @@ public class ArchiveLoader : UnityEngine.MonoBehaviour
     /// </summary>
     private void Awake()
     {
+        // The device type is still null here, so the base path becomes persistentDataPath +
+        // "/assets/en/".
+        this.language = "en";
         // A single worker loads every archive, one at a time, in queue order.
         this.mThread = new System.Threading.Thread(this.ThreadLoop);
         this.mThread.Start();
@@ -344,9 +344,8 @@ public class ArchiveLoader : UnityEngine.MonoBehaviour
             {
                 // The request moves to the front only if its relative path is in the prioritized
                 // set.
-                if (this.mPrioritizedPaths.Contains(pPath))
+                if (this.mPrioritizedPaths.Contains(pPath) && this.mRequestQueue.Remove(request))
                 {
-                    this.mRequestQueue.Remove(request);
                     this.mRequestQueue.Insert(0, request);
                 }
             }
@@ -369,9 +368,8 @@ public class ArchiveLoader : UnityEngine.MonoBehaviour
                 request.AddCallback(pCallback);
                 request.AddCount();
                 // A merged request still moves to the front when its path is prioritized.
-                if (this.mPrioritizedPaths.Contains(pPath))
+                if (this.mPrioritizedPaths.Contains(pPath) && this.mRequestQueue.Remove(request))
                 {
-                    this.mRequestQueue.Remove(request);
                     this.mRequestQueue.Insert(0, request);
                 }
             }
