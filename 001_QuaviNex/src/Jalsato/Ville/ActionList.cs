@@ -16,6 +16,7 @@ namespace Jalsato.Ville
 		
 		public ActionList()
 		{
+			mList = new List<Action>();
 		}
 		
 		public void DoAction()
