@@ -117,12 +117,12 @@ public class ArchiveCache {
                 return;
             }
 
+            mArchiveIdMap.Remove(id);
             if (c.Unref() <= 0) {
                 if (mArchivePathMap.TryGetValue(c.mPath, out l) && l == c) {
                     ArchiveLoader.SharedInstance().Cancel(c.mPath);
                     mArchivePathMap.Remove(c.mPath);
                 }
-                mArchiveIdMap.Remove(id);
             }
         }
     }
@@ -137,11 +137,11 @@ public class ArchiveCache {
                 return;
             }
 
+            mArchiveIdMap.Remove(id);
             if (c.Unref() <= 0) {
                 if (mArchivePathMap.TryGetValue(c.mPath, out l) && l == c) {
                     mArchivePathMap.Remove(c.mPath);
                 }
-                mArchiveIdMap.Remove(id);
 
                 c.mArchive.Release();
             }
@@ -331,8 +331,12 @@ public class ArchiveDownloader : MonoBehaviour {
             return null;
         }
 
-        using (var sr = new StreamReader(path, Encoding.ASCII)) {
-            content = sr.ReadToEnd();
+        try {
+            using (var sr = new StreamReader(path, Encoding.ASCII)) {
+                content = sr.ReadToEnd();
+            }
+        } catch (Exception) {
+            return null;
         }
 
         return content;
@@ -384,7 +388,7 @@ public class ArchiveDownloader : MonoBehaviour {
                         r.www.Dispose();
                         r.www = null;
                         r.state = STATE.TO_WRITE_ON_BACKGROUND;
-                        Monitor.Pulse(mRequestLock);
+                        Monitor.PulseAll(mRequestLock);
                     } else {
                         ++loads;
                     }
@@ -417,9 +421,6 @@ public class ArchiveDownloader : MonoBehaviour {
                     r.www.threadPriority = UnityEngine.ThreadPriority.Low;
                 }
                 if (r.state == STATE.CANCELED || r.state == STATE.DONE) {
-                    if (r.callback != null) {
-                        r.callback(r.path, r.status);
-                    }
                     if (keys == null) {
                         keys = new List<string>();
                     }
@@ -432,8 +433,15 @@ public class ArchiveDownloader : MonoBehaviour {
             }
 
             if (keys != null) {
+                var done = new List<Request>();
                 foreach (var key in keys) {
+                    done.Add(mRequestQueue[key]);
                     mRequestQueue.Remove(key);
+                }
+                foreach (var d in done) {
+                    if (d.callback != null) {
+                        d.callback(d.path, d.status);
+                    }
                 }
             }
         }
@@ -552,7 +560,7 @@ public class ArchiveDownloader : MonoBehaviour {
                     mProgress = 0f;
                 }
             }
-            Monitor.Pulse(mRequestLock);
+            Monitor.PulseAll(mRequestLock);
         }
     }
 
