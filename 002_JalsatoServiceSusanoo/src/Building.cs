@@ -713,7 +713,10 @@ namespace Jalsato.Service.Susanoo {
                         if (!success)
                         {
                             Toast.SharedInstance().PopupMessage(error, Color.red);
-                            mStateMachine.SwitchTo(StateOption);
+                            if (ViewEngine.GetInstance().GetUIController<Ui.OptionMain>(OPTION_MENU_UI_NAME) != null)
+                            {
+                                mStateMachine.SwitchTo(StateOption);
+                            }
                         }
                     });
                     break;
@@ -3814,6 +3817,10 @@ namespace Jalsato.Service.Susanoo {
         public void RefreshInfoBadge()
         {
             Ui.WindowBase uiController = ViewEngine.GetInstance().GetUIController<Ui.WindowBase>("windowBase");
+            if (uiController == null)
+            {
+                return;
+            }
 
             int noticeBadge, presentBadge, unionNoticeBadge;
             int unionRankingBadgeNum = 0;
@@ -4315,7 +4322,7 @@ namespace Jalsato.Service.Susanoo {
             {
                 isFriendUnionInvitationDone = false;
                 ViewEngine.GetInstance().UnlockInteraction("UnionInvite");
-                mStateMachine.SwitchTo(StateRanking);
+                mStateMachine.SwitchTo(StateFriends);
             }
         }
         
