@@ -530,7 +530,11 @@ namespace Jalsato.Service.Susanoo
 												   crystalLogItem);
 					break;
 				default:
-					break;
+					ViewEngine.GetInstance().RemoveWindowUI("windowBase");
+					mStateMachine.SwitchTo(StateError);
+					_statePhase = 0;
+					_stateNext = null;
+					return;
 				}
 				mStateMachine.SwitchTo(StateWaitHistory);
 				// Set after the switch so StateWaitHistory resumes at event polling and reuses the
