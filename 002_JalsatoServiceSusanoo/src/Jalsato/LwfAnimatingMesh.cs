@@ -299,6 +299,10 @@ namespace Ville {
 				
 				if (info == null || info.meshInfo == null || datum.material == null) {
 					ErrorEngine.LogError("[LWFAnimatingMesh] mesh null : " + meshName);
+					if (info == null || info.meshInfo == null) {
+						this.current.Clear();
+						return;
+					}
 				}
 				
 				if (!LwfMeshResourceCache.SharedInstance().IsRetained(this.meshFilters[meshIndex].sharedMesh))
