@@ -112,13 +112,13 @@ namespace Jalsato.Ville
 
 
 		private static bool isAdreno() {
-			return UnityEngine.SystemInfo.graphicsDeviceName.Substring(0, 7) == "Adreno ";
+			return UnityEngine.SystemInfo.graphicsDeviceName.StartsWith("Adreno ", System.StringComparison.Ordinal);
 		}
 		private static bool isAdreno2xx() {
-			return UnityEngine.SystemInfo.graphicsDeviceName.Substring(0, 8) == "Adreno 2";
+			return UnityEngine.SystemInfo.graphicsDeviceName.StartsWith("Adreno 2", System.StringComparison.Ordinal);
 		}
 		private static bool isMali4xx() {
-			return UnityEngine.SystemInfo.graphicsDeviceName.Substring(0, 6) == "Mali-4";
+			return UnityEngine.SystemInfo.graphicsDeviceName.StartsWith("Mali-4", System.StringComparison.Ordinal);
 		}
 
 		public static string ArchiveType() {
