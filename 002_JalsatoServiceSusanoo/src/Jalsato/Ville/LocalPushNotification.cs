@@ -67,6 +67,9 @@ namespace Jalsato.Ville
         public static void Schedule(long unixtime, string message, ulong key, bool isOption = false)
         {
             if (!Settings.SharedInstance().AllowNotice) {
+                if (!isOption) {
+                    dataList.Add(new LocalPushData(unixtime, message, key, LocalPushData.State.Canceled));
+                }
                 return;
             }
 
