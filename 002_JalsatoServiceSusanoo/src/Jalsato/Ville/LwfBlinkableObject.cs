@@ -82,7 +82,10 @@ namespace Jalsato.Ville
                 yield return null;
             }
             mAlpha = 1.0f;
-            lwf.rootMovie.SetAlpha(1.0f);
+            if (null != lwf)
+            {
+                lwf.rootMovie.SetAlpha(1.0f);
+            }
 
             mIsBlinking = false;
         }
