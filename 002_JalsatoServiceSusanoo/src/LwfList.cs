@@ -326,7 +326,7 @@ public class LwfList : LwfIntegration {
 		// false, the list is vertical.
 		bool scrollHorizontal = !ScrollHorizontal();
 		if (mScrollHorizontalDelegator != null) {
-			scrollHorizontal = mScrollHorizontalDelegator();
+			scrollHorizontal = !mScrollHorizontalDelegator();
 		}
 		
 		//lwfファイルの情報からいくつListがあるか取得する。
@@ -912,7 +912,7 @@ public class LwfList : LwfIntegration {
 			}
 			int tmpOffset = (int)(mCurrentPosition.x / rowMove.x);
 			offset = mCurrentPosition.x - rowMove.x * tmpOffset;
-			this.mItemOffset = -(tmpOffset);
+			this.mItemOffset = -(tmpOffset * this.mNumberOfColumnsInRow);
 		}
 		
 		Vector2 vOffset = Vector2.zero;
@@ -963,10 +963,10 @@ public class LwfList : LwfIntegration {
 				float walkArea = mListIndicatorTailBasePosition.y - mListIndicatorHeadBasePosition.y;
 
 				//インジケーターの位置
-				indicatorHead.MoveTo(indicatorHead.GetX(), indicatorHead.GetY() + walkArea * moveSize );
-				indicatorBody.MoveTo(indicatorBody.GetX(), indicatorBody.GetY() + walkArea * moveSize );
+				indicatorHead.MoveTo(indicatorHead.GetX(), mListIndicatorHeadBasePosition.y + walkArea * moveSize );
+				indicatorBody.MoveTo(indicatorBody.GetX(), mListIndicatorHeadBasePosition.y + walkArea * moveSize );
 				indicatorGauge.ScaleTo( 1.0f, gaugeRatio );
-				indicatorTail.MoveTo(indicatorTail.GetX(), indicatorTail.GetY() + walkArea * ( endScrollRatio - 1.0f ) - 1.0f );
+				indicatorTail.MoveTo(indicatorTail.GetX(), mListIndicatorTailBasePosition.y + walkArea * ( endScrollRatio - 1.0f ) - 1.0f );
 			} else {
 				float totalSize = (this.mNumberOfRows) * rowMove.x;
 				//ヘッダーのムービーは常にスクロールでリストの隣を移動しなくてはならない
@@ -980,10 +980,10 @@ public class LwfList : LwfIntegration {
 				float walkArea = mListIndicatorTailBasePosition.x - mListIndicatorHeadBasePosition.x;
 				
 				//インジケーターの位置
-				indicatorHead.MoveTo(indicatorHead.GetX() + walkArea * moveSize, indicatorHead.GetY());
-				indicatorBody.MoveTo(indicatorBody.GetX() + walkArea * moveSize, indicatorBody.GetY());
+				indicatorHead.MoveTo(mListIndicatorHeadBasePosition.x + walkArea * moveSize, indicatorHead.GetY());
+				indicatorBody.MoveTo(mListIndicatorHeadBasePosition.x + walkArea * moveSize, indicatorBody.GetY());
 				indicatorGauge.ScaleTo( gaugeRatio, 1);
-				indicatorTail.MoveTo(indicatorTail.GetX() + walkArea * ( endScrollRatio - 1.0f ) - 1.0f, indicatorTail.GetY());
+				indicatorTail.MoveTo(mListIndicatorTailBasePosition.x + walkArea * ( endScrollRatio - 1.0f ) - 1.0f, indicatorTail.GetY());
 			}
 		}
 
