@@ -446,6 +446,11 @@ namespace Jalsato.Service.Susanoo.Map
 			{
 				ef.Scaling(CRITICAL_HIT_SCALE);
 			}
+			//通常時は等倍に戻す
+			else
+			{
+				ef.Scaling(1.0f);
+			}
 
 			ef.MoveWorldPosition(hitPos);
 			ef.Play();
