@@ -31,7 +31,7 @@ namespace Jalsato.Service.Susanoo.Map
             // The barrier is parented to the character's game object, unlike Davin's arrow rain.
             barrier = Factory<FordBarrier>.Create("BARRIER", character.gameObject);
             barrier.Init(fieldObjectName, obj.id, coefficientOfPriority, skillEffectPlayer);
-            mapEngine.RemoveManageEffect(barrier);
+            mapEngine.AddManageEffect(barrier);
         }
 
         /// <summary>
