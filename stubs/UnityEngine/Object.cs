@@ -397,7 +397,7 @@ namespace UnityEngine
             }
         }
 
-        internal void StopAllCoroutines()
+        public void StopAllCoroutines()
         {
             foreach (Coroutine c in coroutines.ToArray())
             {

@@ -318,6 +318,7 @@ namespace Jalsato.Service.Susanoo.Map
 		public void Clear()
 		{
 			StopCoroutine("PoolExe");
+			StopAllCoroutines();
 
 			ClearBattleLordPool();
 
