@@ -37,8 +37,8 @@ namespace Jalsato.Service.Susanoo.Map
         private MeshEffect gateIdle = null;
         private MeshEffect lordSquareIdle = null;
         /// <summary>
-        /// This holds the last lord type passed to PlayLordSquareIdle and changes only there. It
-        /// starts at 0, so a first call with type 0 creates nothing.
+        /// This holds the last lord type passed to PlayLordSquareIdle. StopLordSquareIdle and
+        /// Destory reset it to 0. It starts at 0, so a first call with type 0 creates nothing.
         /// </summary>
         private byte currentLordType = 0;
         private MeshEffect materiaMineIdle = null;
@@ -73,6 +73,7 @@ namespace Jalsato.Service.Susanoo.Map
             attackRangeOut = null;
             gateIdle = null;
             lordSquareIdle = null;
+            currentLordType = 0;
             materiaMineIdle = null;
             orbStorageIdle = null;
             soldierIcon = null;
@@ -428,7 +429,7 @@ namespace Jalsato.Service.Susanoo.Map
 
         /// <summary>
         /// The effect is rebuilt only when the type differs from the last one, so repeated calls
-        /// with the same type do nothing. StopLordSquareIdle leaves currentLordType unchanged.
+        /// with the same type do nothing. StopLordSquareIdle resets currentLordType to 0.
         /// </summary>
         public void PlayLordSquareIdle(byte lordType)
         {
@@ -470,6 +471,7 @@ namespace Jalsato.Service.Susanoo.Map
             {
                 lordSquareIdle.Destroy();
                 lordSquareIdle = null;
+                currentLordType = 0;
             }
         }
         
