@@ -594,7 +594,7 @@ namespace Jalsato.Service.Susanoo.Map
     protected void CalculateTargetHitWorldPosition(ref MapObject obj)
     {
       Vector3 targetLocalPosition;
-      if(obj.targetId >= 0 && mapEngine.FieldObjects[obj.targetId] != null)
+      if(obj.targetId >= 0 && mapEngine.FieldObjects.Length > obj.targetId && mapEngine.FieldObjects[obj.targetId] != null)
       {
         // ユニットターゲット
         targetLocalPosition = mapEngine.FieldObjects[obj.targetId].GetWorldPositionOfHitProgramObject();
