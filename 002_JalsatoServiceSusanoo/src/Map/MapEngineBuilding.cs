@@ -214,7 +214,8 @@ namespace Jalsato.Service.Susanoo.Map
 		/// </summary>
 		protected override void CheckChildren(FieldObject garbage)
 		{
-			if (okCancel != null && okCancel.gameObject.transform.parent == garbage.GetGameObject().transform) {
+			GameObject garbageObject = garbage.GetGameObject();
+			if (okCancel != null && garbageObject != null && okCancel.gameObject.transform.parent == garbageObject.transform) {
 				okCancel.gameObject.SetActive(false);
 				okCancel.gameObject.transform.parent = null;
 			}
