@@ -99,7 +99,10 @@ namespace Jalsato.Service.Susanoo.Map
             {
                 // The old end handler is cleared first. Otherwise it could still fire later and
                 // reset the state of the new cut-in.
-                cutin.ClearEH(BattleCutInEvent.ON_END_CUT_IN);
+                if (cutin != null)
+                {
+                    cutin.ClearEH(BattleCutInEvent.ON_END_CUT_IN);
+                }
                 ViewEngine.GetInstance().RemoveUI(cutInUIName);
 
                 isCutInDisplaying = false;
