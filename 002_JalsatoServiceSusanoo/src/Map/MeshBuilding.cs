@@ -706,7 +706,10 @@ namespace Jalsato.Service.Susanoo.Map
                 if (selectedOrFloatingState == SelectedOrFloatingState.Floating)
                 {
                     // When coming from hover, the scale is only restored and not pulsed.
-                    selectedScalePhase = SelectedScalePhase.Reset;
+                    if (selectedScalePhase != SelectedScalePhase.None)
+                    {
+                        selectedScalePhase = SelectedScalePhase.Reset;
+                    }
                 }
                 else
                 {
