@@ -128,6 +128,8 @@ namespace Jalsato.Service.Susanoo.Map
 				combine[index].transform = matrix;	
 			}
 
+			if(!LwfMeshResourceCache.SharedInstance().IsRetained(meshFilters[0].sharedMesh))
+				Object.Destroy(meshFilters[0].sharedMesh);
 			meshFilters[0].sharedMesh = new Mesh();
 			meshFilters[0].sharedMesh.CombineMeshes(combine);
 			meshFilters[0].sharedMesh.Optimize();
