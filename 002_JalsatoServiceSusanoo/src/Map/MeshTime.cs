@@ -74,7 +74,7 @@ namespace Jalsato.Service.Susanoo.Map
 
 			// init data
 			completeTime = new MeshTime.TimeDetail();
-			completeTime.day = 1;  completeTime.hour = 1;  completeTime.minute = 1;  completeTime.second = 1;
+			completeTime.day = -1;  completeTime.hour = -1;  completeTime.minute = -1;  completeTime.second = -1;
 
 			times = new MeshTime.TimeStrings();
 			// "1" is the frame for digit 0, so the timer starts as all zeros.
@@ -109,12 +109,12 @@ namespace Jalsato.Service.Susanoo.Map
             // The largest unit above zero chooses the layout; e.g. 90061 s is 1 day 1 h 1 min 1 s
             // and shows days 01 and hours 01.
             TimeSpan ts = (new TimeSpan(0, 0, sec));
+            MeshTime.TimeMode prevMode = timeMode;
             if(ts.Days > 0)
             {
                 timeMode = MeshTime.TimeMode.DayHour;
-                // Replays only when one of the two shown values changes; the layout mode is still
-                // updated on every call.
-                if(completeTime.day != ts.Days || completeTime.hour != ts.Hours)
+                // Replays only when the layout mode or one of the two shown values changes.
+                if(prevMode != timeMode || completeTime.day != ts.Days || completeTime.hour != ts.Hours)
                 {
                     completeTime.day = ts.Days;
                     completeTime.hour = ts.Hours;
@@ -126,7 +126,7 @@ namespace Jalsato.Service.Susanoo.Map
             else if(ts.Hours > 0)
             {
                 timeMode = MeshTime.TimeMode.HourMinute;
-                if(completeTime.hour != ts.Hours || completeTime.minute != ts.Minutes)
+                if(prevMode != timeMode || completeTime.hour != ts.Hours || completeTime.minute != ts.Minutes)
                 {
                     completeTime.hour = ts.Hours;
                     completeTime.minute = ts.Minutes;
@@ -138,7 +138,7 @@ namespace Jalsato.Service.Susanoo.Map
             else if(ts.Minutes > 0)
             {
                 timeMode = MeshTime.TimeMode.MinuteSecond;
-                if(completeTime.minute != ts.Minutes || completeTime.second != ts.Seconds)
+                if(prevMode != timeMode || completeTime.minute != ts.Minutes || completeTime.second != ts.Seconds)
                 {
                     completeTime.minute = ts.Minutes;
                     completeTime.second = ts.Seconds;
@@ -151,7 +151,7 @@ namespace Jalsato.Service.Susanoo.Map
             {
                 // This branch also covers zero seconds.
                 timeMode = MeshTime.TimeMode.SecondOnly;
-                if(completeTime.second != ts.Seconds)
+                if(prevMode != timeMode || completeTime.second != ts.Seconds)
                 {
                     completeTime.second = ts.Seconds;
 					
