@@ -299,7 +299,7 @@ namespace Jalsato.Service.Susanoo.Map
 			// the hit point.
 			hitIntervalCounter++;
 			
-			prevPosition = obj.position;
+			this.prevPosition = obj.position;
 			this.prevWorldPosition = bulletWorldPosition;
 			
 			return;
