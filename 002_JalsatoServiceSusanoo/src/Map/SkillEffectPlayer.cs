@@ -703,6 +703,10 @@ namespace Jalsato.Service.Susanoo.Map
 		/// </summary>
 		public void PlayDemoRyzac(float radius)
 		{
+			if (this.demoRyzac == null)
+			{
+				return;
+			}
 			const string prefabName = "EF_ryzac_skillA_start";
 			float delay = GetDelay(prefabName, "SKILL_DEMO");
 
