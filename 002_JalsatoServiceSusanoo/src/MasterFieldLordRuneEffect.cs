@@ -142,7 +142,7 @@ public class MasterFieldLordRuneEffect :
 			case ActionTypes.Point:
 				return ActionParameter1;
 			case ActionTypes.Ratio:
-				return baseHp * ActionParameter1;
+				return baseHp * ActionParameter1 / 1000;
 			default:
 				return 0;
 			}
@@ -161,7 +161,7 @@ public class MasterFieldLordRuneEffect :
 			case ActionTypes.Point:
 				return ActionParameter1;
 			case ActionTypes.Ratio:
-				return baseDamage * ActionParameter1;
+				return baseDamage * ActionParameter1 / 1000;
 			default:
 				return 0;
 			}
