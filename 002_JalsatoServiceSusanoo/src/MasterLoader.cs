@@ -61,7 +61,14 @@ namespace Jalsato.Service.Susanoo
 					thread.Abort();
 				}
 				ExceptionInBackGround = null;
-				thread = new Thread( LoadAll );
+				thread = new Thread( () => {
+					try {
+						LoadAll();
+					} catch( ThreadAbortException ) {
+					} catch( Exception e ) {
+						ExceptionInBackGround = e;
+					}
+				} );
 				thread.Start();	
 			} catch( Exception e ) {
 #if UNITY_EDITOR	
