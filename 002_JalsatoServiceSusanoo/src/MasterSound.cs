@@ -52,7 +52,7 @@ namespace Jalsato.Service.Susanoo
 			{
 				return new Element()
 				{
-					SoundId = ID_BGM_MAIN_THEME,
+					SoundId = ID_BGM_OPENING,
 					Category = SoundCategory.BGM | SoundCategory.Loopable,
 					Filename = "bgm_op",
 					Volume = 80,
