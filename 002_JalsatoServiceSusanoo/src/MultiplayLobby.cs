@@ -770,10 +770,10 @@ namespace Jalsato.Service.Susanoo
 		
 		private void GoToBattle()
 		{
-			// This only flags the battle and switches to StateDone. StateLobby builds BattleInfo
+			// This only flags the battle and switches to StateLobby. StateLobby builds BattleInfo
 			// when it sees the flag.
 			this.isDoneForBattle = true;
-			mStateMachine.SwitchTo(this.StateDone);
+			mStateMachine.SwitchTo(this.StateLobby);
 		}
 		
 		private void DismissLobby()
