@@ -361,7 +361,7 @@ namespace Jalsato.Service.Susanoo
 				try {
 					// On init status other than 1, or a SusanooException, a fresh attempt is
 					// scheduled 10 s later. A failure at 200000 retries at 210000.
-					if (now >= TryReconnectScheduleTime) {
+					if (rtsConnect != null && now >= TryReconnectScheduleTime) {
 						rtsConnect.Update();
 						if (rtsConnect.Done) {
 							if (rtsConnect.InitResponse.status == 1) {
@@ -978,7 +978,7 @@ namespace Jalsato.Service.Susanoo
 			StringBuilder sb = new StringBuilder();
 			JsonWriter writer = new JsonWriter(sb);
 			CreateRtsUpdateBegin(ref writer, pluginFrameNumber, appFrameNumber);
-			CreateRtsUpdateAddUnion(ref writer, eventId, pluginFrameNumber, ref position);
+			CreateRtsUpdateAddUnion(ref writer, GetEventId(), pluginFrameNumber, ref position);
 			CreateRtsUpdateEnd(ref writer);
 			string json = sb.ToString();
 			byte[] data = Encoding.UTF8.GetBytes(json);
@@ -991,7 +991,7 @@ namespace Jalsato.Service.Susanoo
 			JsonWriter writer = new JsonWriter(sb);
 
 			CreateRtsUpdateBegin(ref writer, pluginFrameNumber, appFrameNumber);
-			CreateRtsUpdateAddUnion(ref writer, eventId, pluginFrameNumber, ref position);
+			CreateRtsUpdateAddUnion(ref writer, GetEventId(), pluginFrameNumber, ref position);
 			CreateRtsUpdateEnd(ref writer);
 			string json = sb.ToString();
 			byte[] data = Encoding.UTF8.GetBytes(json);
