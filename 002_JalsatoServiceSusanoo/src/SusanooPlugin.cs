@@ -422,6 +422,12 @@ namespace Jalsato.Service.Susanoo
 
         private static Dictionary<Key, KeyValueDelegate> keyValueDelegateMap = new Dictionary<Key, KeyValueDelegate>();
 
+        // Held for the lifetime of the process so the native side keeps valid callback pointers.
+        private static readonly StringParameterDelegate errorCallbackDelegate = ErrorCallback;
+        private static readonly StringParameterDelegate warningCallbackDelegate = WarningCallback;
+        private static readonly UIntParameterDelegate soundCallbackDelegate = SoundCallback;
+        private static readonly KeyValueDelegate keyValueCallbackDelegate = KeyValueCallback;
+
         public static string DyingMessage { get; private set; }
 
         public static void RegisterKeyValueDelegate(Key key, KeyValueDelegate keyValueDelegate)
@@ -648,7 +654,7 @@ namespace Jalsato.Service.Susanoo
             // sounds raised during loading are routed to the handlers below. LoadMaster is the
             // only place they are set, so it must run before the other calls if their messages are
             // to arrive.
-            SU_SetCallbacks(ErrorCallback, WarningCallback, SoundCallback, KeyValueCallback);
+            SU_SetCallbacks(errorCallbackDelegate, warningCallbackDelegate, soundCallbackDelegate, keyValueCallbackDelegate);
             return SU_LoadMaster(json);
         }
 
