@@ -241,7 +241,9 @@ public class SusanooSoundEngine : MonoBehaviour, IDisposable
 			}
 		} else {
 			if ((category & mSoundBGM.Master.Category) != 0) {
-				StopSound(mSoundBGM, fadeout, null);
+				if (mSoundBGM.Source != null) {
+					StopSound(mSoundBGM, fadeout, null);
+				}
 				mSoundBGM = null;
 			}
 		}
@@ -287,7 +289,7 @@ public class SusanooSoundEngine : MonoBehaviour, IDisposable
 		foreach(var sound in AllSounds())
 		{
 			// AllSounds also yields mSoundBGM, which can be null.
-			if(sound != null && sound.Master != null && (category & sound.Master.Category) != 0)
+			if(sound != null && sound.Master != null && sound.Source != null && (category & sound.Master.Category) != 0)
 			{
 				sound.Source.mute = mute;
 			}
@@ -468,6 +470,9 @@ public class SusanooSoundEngine : MonoBehaviour, IDisposable
 			// When the clip fails to load, the BGM stays unstarted and is tried again next frame.
 			AudioClip audioClip = AudioClipForSound(mSoundBGM);
 			if (audioClip != null) {
+				if (mSoundBGM.Source != null) {
+					mAudioSourcesUnused.Push(mSoundBGM.Source);
+				}
 				mSoundBGM.Source = mAudioSourcesUnused.Pop();
 				mSoundBGM.Source.clip = audioClip;
 				// Volume is a percentage: 80 gives 0.8.
