@@ -407,8 +407,9 @@ public class TimeLibrary
 				Timer t = aPair.Value;
 				if (t.Fire(GetTime()))
 				{
-					// Only queues the removal; the queue below applies it after enumeration ends.
-					RemoveTimer(aPair.Key);
+					// Only queues the removal, ahead of queued adds; the queue below applies it after enumeration ends.
+					string aKey = aPair.Key;
+					mAddRemoveAction = (System.Action)(() => mTimers.Remove(aKey)) + mAddRemoveAction;
 				}
 			}
 		}
@@ -424,7 +425,7 @@ public class TimeLibrary
 			// 削除してしまうとListの数が変わってしまう。
 			List<DelegateCallbackTimer> aRemove = null;
 			// l is captured here, so callbacks added while firing are checked on the next Step.
-			for (int i=0, l=mDelegateCallbackTimers.Count; i<l; ++i)
+			for (int i=0, l=mDelegateCallbackTimers.Count; i<l && i<mDelegateCallbackTimers.Count; ++i)
 			{
 				if (mDelegateCallbackTimers[i].Fire(GetTime()))
 				{
