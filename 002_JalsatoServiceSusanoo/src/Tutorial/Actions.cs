@@ -592,7 +592,7 @@ namespace Jalsato.Service.Susanoo.Tutorial
 		}
 		
 		protected override bool IsTriggered(Event e, object o) {
-			return (e == Jalsato.Service.Susanoo.Tutorial.Event.SendChat && (int)o == index);
+			return (e == Jalsato.Service.Susanoo.Tutorial.Event.SendChat && (o == null || (int)o == index));
 		}
 		public static Arrow MakeArrow(int index) {
 			string movieClipPath = string.Format("_root.targetMain.main.btn{0}BattleChat", index + 1);
