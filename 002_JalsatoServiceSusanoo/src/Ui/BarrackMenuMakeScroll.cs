@@ -580,12 +580,8 @@ namespace Jalsato.Service.Susanoo.Ui {
 			this._btnSwipe.ClearEH(LwfButtonEvent.RELEASE);
 			this._btnSwipe.ClearEH(LwfButtonEvent.ROLL_OUT);
 
-			float endX = this.touchX;
-			float diffX = this._firstX - endX;
-
-			// The button is released here only if the finger ended within 1 px horizontally of
-			// where it started.
-			if (this._isPressUnit && diffX < 1f && diffX > -1f) {
+			// The button is released here if it is still pressed when the finger lifts.
+			if (this._isPressUnit) {
 				this._nowUnit.release();
 			}
 
