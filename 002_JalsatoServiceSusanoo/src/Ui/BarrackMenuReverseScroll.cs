@@ -328,7 +328,7 @@ namespace Jalsato.Service.Susanoo.Ui
             {
                 if (this._unitArr[i].id == id)
                 {
-                    this._targetUnit.DetachMovie("unit" + this._unitArr[i].id);
+                    this._targetUnit.DetachMovie(this._unitArr[i].name);
                     this._unitArr[i].finalize();
                     this._unitArr.RemoveAt(i);
                     break;
@@ -344,12 +344,13 @@ namespace Jalsato.Service.Susanoo.Ui
 
         public void addUnit(BarrackSoldierMakeData data)
         {
+            var index = this._reservingDataArr.Length;
             this._reservingDataArr.Add(data);
             this._targetUnit.AttachMovie(this.LINKAGE_UNIT, data.name, -1, false, null, delegate (LWF.Movie a)
             {
                 var barrackMenuReverseUnit = new BarrackMenuReverseUnit(a);
                 barrackMenuReverseUnit.initialize(data.name, data.numMake);
-                barrackMenuReverseUnit.setX((this.UNIT_W + this.DISTANCE_W) * (float)this._reservingDataArr.Length);
+                barrackMenuReverseUnit.setX((this.UNIT_W + this.DISTANCE_W) * (float)index);
                 this._unitArr.Add(barrackMenuReverseUnit);
             }, null, null, null, null);
             var num = this._unitArr.Length;
@@ -613,12 +614,10 @@ namespace Jalsato.Service.Susanoo.Ui
             this.mc.ClearEH(LwfEvent.ENTER_FRAME);
             this._btnSwipe.ClearEH(LwfButtonEvent.RELEASE);
             this._btnSwipe.ClearEH(LwfButtonEvent.ROLL_OUT);
-            var num = this.touchX;
-            var num2 = this._firstX - num;
-            // The press animation is only released here if the finger is within 1 unit of where it
-            // started. Otherwise it was already released when the finger left the button, or the
-            // drag never started on a button.
-            if (this._isPressBtn && num2 < 1f && num2 > -1f)
+            // The press animation is released here if the button is still held. Otherwise it was
+            // already released when the finger left the button, or the drag never started on a
+            // button.
+            if (this._isPressBtn)
             {
                 this._nowUnit.release();
             }
