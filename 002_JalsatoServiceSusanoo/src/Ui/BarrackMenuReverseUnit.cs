@@ -90,8 +90,8 @@ namespace Jalsato.Service.Susanoo.Ui
             this._num = null;
             this._btnMinus.finalize();
             this._btnMinus = null;
-            // Detaches by the same "icon_big." name that `setLwf` attached it under.
-            this._target.DetachLWFObject("icon_big." + this.name);
+            // Detaches by the same "icon." name that `setLwf` attached it under.
+            this._target.DetachLWFObject("icon." + this.name);
             this._target = null;
         }
     }
