@@ -738,13 +738,15 @@ namespace Jalsato.Service.Susanoo.Ui
 		
 		public override void finalize ()
 		{
-			_num100.finalize();
-			_num10.finalize();
-			_num1.finalize();
+			if (_num1 != null) {
+				_num100.finalize();
+				_num10.finalize();
+				_num1.finalize();
+				_numBig.finalize();
+			}
 			_num100 = null;
 			_num10 = null;
 			_num1 = null;
-			_numBig.finalize();
 			_numBig = null;
 			base.finalize();
 		}
