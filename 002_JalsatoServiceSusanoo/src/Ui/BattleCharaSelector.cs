@@ -368,7 +368,7 @@ namespace Jalsato.Service.Susanoo.Ui
 
             // True when a press lands during inertia scrolling, so the new swipe starts from that
             // same press.
-            if (shouldStartSwipeImmeidately)
+            if (shouldStartSwipeImmeidately && !IsCutInActive)
             {
                 _startSwipe();
             }
@@ -663,7 +663,7 @@ namespace Jalsato.Service.Susanoo.Ui
             this._movePower *= 0.8f;
             this._target.x += this._movePower;
 
-            if (Mathf.Abs(this._target.x) > this._btnsW)
+            if (this._target.x < -this._btnsW)
             {
                 this._target.x = -this._btnsW;
             }
