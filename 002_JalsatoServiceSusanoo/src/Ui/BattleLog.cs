@@ -956,7 +956,7 @@ namespace Jalsato.Service.Susanoo.Ui {
 			this._btnBase.ClearEH(LwfButtonEvent.PRESS);
 			this._btnBase.ClearEH(LwfButtonEvent.RELEASE);
 			this._btnBase.ClearEH(LwfButtonEvent.ROLL_OUT);
-			var count	= this._visibleUnitList.Length;
+			var count	= this._visibleUnitList != null ? this._visibleUnitList.Length : 0;
 			for(var i = 0; i < count; i++) {
 				var unit	= this._visibleUnitList[i];
 				unit.finalize();
