@@ -75,6 +75,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			_mapView.AddEH(MapViewBattleMap.BACK, () => {
 				_nowMapNum -= 1;
 				MapData mapData = mapDataArr[_nowMapNum-1];
+				_nowMapId = mapData.MapId;
 				
 				_headerView.setTitle(true, mapData.IsClear, _nowMapNum, 0);
 				_headerView.hideBtnBack();
@@ -86,6 +87,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			_mapView.AddEH(MapViewBattleMap.NEXT, () => {
 				_nowMapNum += 1;
 				MapData mapData = mapDataArr[_nowMapNum-1];
+				_nowMapId = mapData.MapId;
 
 				_headerView.setTitle(true, mapData.IsClear, _nowMapNum, 0);
 				_headerView.hideBtnBack();
