@@ -413,7 +413,7 @@ namespace Jalsato.Service.Susanoo.Ui
                 flgFinger = true;
                 _onInfo();
             }
-            if(_nowBtn != null && xLen < 1 && xLen > -1)
+            if(_nowBtn != null && _isPressUnit && !flgFinger && xLen < 1 && xLen > -1)
             {
                 _onInfo();
             }
