@@ -130,7 +130,7 @@ namespace Jalsato.Service.Susanoo.Ui
 
 			if (useUnionFlagName != null && useUnionFlagName != string.Empty)
 			{
-				var num = btnIndex;
+				var num = btnIndex++;
 				_target.AttachMovie(LINKAGE_UNIT, "soldierUnit" + (num), -1, false, null, (m) =>
 				{
 					var unit = new BattleResultSoldierUnit(m);
@@ -141,9 +141,9 @@ namespace Jalsato.Service.Susanoo.Ui
 			}
 
 			//スワイプ可能
-			if ((DISTANCE + BTN_W) * _unitArr.Length > SHOW_AREA_W)
+			if ((DISTANCE + BTN_W) * btnIndex > SHOW_AREA_W)
 			{
-				_btnsW = (BTN_W + DISTANCE) * _unitArr.Length - SHOW_AREA_W - TARGET_X + (25);
+				_btnsW = (BTN_W + DISTANCE) * btnIndex - SHOW_AREA_W - TARGET_X + (25);
 				_isMustSwipe = true;
 			}
 			else
@@ -392,7 +392,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			_target.x += _movePower;
 			
 			//mc端
-			if (Mathf.Abs(_target.x) > _btnsW)
+			if (_target.x < -_btnsW)
 			{
 				_movePower = _btnsW - Mathf.Abs(beforeX);
 				_target.x = -_btnsW;
