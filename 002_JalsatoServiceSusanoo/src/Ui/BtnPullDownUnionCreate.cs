@@ -71,6 +71,7 @@ namespace Jalsato.Service.Susanoo.Ui
 
 		void SetText( string str ){
 			setTxt("txt", str);
+			_num.setVisible(false);
 		}
 
 		void setNumber( int num , bool lessThan ){
