@@ -736,6 +736,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			
 			// Detaches "nc" while mc still exists, before base.finalize.
 			this.hideNecessaryCondition();
+			this.hideRestTime();
 			
 			base.finalize();
 		}
