@@ -260,15 +260,22 @@ namespace Jalsato.Service.Susanoo.Ui
 			if(_upgradeExp != null)
 			{
 				_upgradeExp.finalize();
-				mc.DetachMovie("upgradeTimeView");
+				mc.DetachMovie("upgradeExp");
 				_upgradeExp = null;
 			}
 			
 			if(_upgradeTimeView != null)
 			{
 				_upgradeTimeView.finalize();
-				mc.DetachMovie("necessaryCondition");
+				mc.DetachMovie("upgradeTimeView");
 				_upgradeTimeView = null;
+			}
+			
+			if(_necessaryCondition != null)
+			{
+				_necessaryCondition.finalize();
+				mc.DetachMovie("necessaryCondition");
+				_necessaryCondition = null;
 			}
 			
 			if(mc["upGrading"] != null)
