@@ -52,6 +52,8 @@ namespace Jalsato.Service.Susanoo.Ui
 				string nowNum = "" + numNow;
 				int numLen = nowNum.Length;
 				this._plusNum.setX(this._nowNum.getX() + _xArr[numLen]);
+				this._gaugeBarPlus.setVisible(true);
+				this._plusNum.setVisible(true);
 			}
 			else{
 				this._gaugeBarPlus.setVisible(false);
