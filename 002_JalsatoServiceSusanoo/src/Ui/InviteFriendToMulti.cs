@@ -647,9 +647,9 @@ namespace Jalsato.Service.Susanoo.Ui
             // Per-frame and button handlers are removed first so no callback runs on the fields
             // nulled below.
             mc.ClearEH(LwfEvent.ENTER_FRAME);
+            _removeVisibleUnitList();
             _scrollMaskSet = null;
             _target = null;
-            _removeVisibleUnitList();
             _nowUnit = null;
             _paperEdge.finalize();
             _paperEdge = null;
@@ -810,7 +810,7 @@ namespace Jalsato.Service.Susanoo.Ui
         /// </summary>
         public void detachLwfs()
         {
-            _targetUser.DetachLWFObject("userIcon." + _iconNameUser);
+            _targetUser.DetachLWFObject("userIcon" + _index);
             _targetLeague.DetachLWFObject("iconLeague_m." + _iconNameLeague);
             _targetFlag.DetachLWFObject("flag_s." + _iconNameFlag);
         }
