@@ -34,6 +34,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			int len = bonusDataArr.Length;
 			for (int i=0; i<len; i++) {
 				LoginBonus.BonusData bonusData = bonusDataArr[i];
+				int index = i;
 				this._target.AttachMovie(this.LINKAGE_UNIT, "unit" + i, -1, false, null,
 					delegate(Movie a) {// onLoaded
 					ListUnitLoginBonusSeven unit = new ListUnitLoginBonusSeven(a);
@@ -43,7 +44,7 @@ namespace Jalsato.Service.Susanoo.Ui
 					
 						// Units sit UNIT_W apart by array index, so index 3 lands at 3 * 132.8 =
 						// 398.4.
-						unit.setX(i * self.UNIT_W);
+						unit.setX(index * self.UNIT_W);
 					
 					
 						self._unitArr.Add(unit);
