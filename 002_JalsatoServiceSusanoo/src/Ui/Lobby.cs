@@ -189,7 +189,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		public void removeUser(ulong playerId)
 		{
 			// Closes the troop popup first if it belongs to the player who is leaving.
-			if (this._soldierScroll != null && playerId == this._soldierScroll.PlayerId)
+			if (this._soldierScroll != null && this._btnSoldierScroll != null && playerId == this._soldierScroll.PlayerId)
 			{
 				this._hideSoldierScroll();
 			}
