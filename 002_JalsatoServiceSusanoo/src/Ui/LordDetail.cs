@@ -22,6 +22,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		private float _goalX2;
 		private float _moveX;
 		private bool _isNext;
+		private bool _isSliding;
 		
 		private ListEx<LordDetailData> _lordDataArr;
 		
@@ -99,7 +100,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		/// </summary>
 		private void _back()
 		{
-			if(this._nowUnit.getLordName() == this._lordDataArr[0].LordName){
+			if(this._isSliding || this._nowUnit.getLordName() == this._lordDataArr[0].LordName){
 				return;
 			}
 			
@@ -129,6 +130,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			LordDetailData prevLordData = this._lordDataArr[(nowNumber-1)];
 			
 			this._isNext = false;
+			this._isSliding = true;
 			
 			// The incoming unit takes whichever slot is empty, so the slot alternates on each
 			// slide.
@@ -148,7 +150,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		/// </summary>
 		private void _next()
 		{
-			if(this._nowUnit.getLordName() == this._lordDataArr[this._lordDataArr.Length-1].LordName){
+			if(this._isSliding || this._nowUnit.getLordName() == this._lordDataArr[this._lordDataArr.Length-1].LordName){
 				return;
 			}
 			
@@ -174,6 +176,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			LordDetailData prevLordData = this._lordDataArr[(nowNumber+1)];
 			
 			this._isNext = true;
+			this._isSliding = true;
 			
 			if(this._detailUnit1 != null){
 				this._addUnit(2, NEXT_X, prevLordData);
@@ -237,6 +240,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		{
 			this.ClearEH(LwfEvent.ENTER_FRAME);
 			
+			this._isSliding = false;
 			if(this._detailUnit1.getX() != 0) {
 				this._removeUnit1();
 				this._nowUnit = this._detailUnit2;
