@@ -256,18 +256,18 @@ namespace Jalsato.Service.Susanoo.Ui {
 			if(len < SWIPE_DISTANCE && len > -SWIPE_DISTANCE) {
 				// Re-arms after a short drag or a blocked end so later touches still work. A
 				// successful BACK or NEXT leaves detection unarmed.
-				_btnBase.AddEH(LwfButtonEvent.PRESS, _checkSwipe);
+				_btnBase.AddEH(LwfButtonEvent.PRESS, _startSwipe);
 			} else if (len > 0) {
 				if(!_isLeftLimit) {
 					DispatchE(LordDetailEvent.BACK);
 				} else {
-					_btnBase.AddEH(LwfButtonEvent.PRESS, _checkSwipe);
+					_btnBase.AddEH(LwfButtonEvent.PRESS, _startSwipe);
 				}
 			} else {
 				if(!_isRightLimit) {
 					DispatchE(LordDetailEvent.NEXT);
 				} else {
-					_btnBase.AddEH(LwfButtonEvent.PRESS, _checkSwipe);
+					_btnBase.AddEH(LwfButtonEvent.PRESS, _startSwipe);
 				}
 			}
 		}
