@@ -53,11 +53,13 @@ namespace Jalsato.Service.Susanoo.Ui {
 				_numLVAfter.setNum(lordLvUpData.NextLV);
 				_numLVAfterLimit.setNum(lordLvUpData.NextLV);
 				_numLVAfterLimit.setVisible(false);
+				_numLVAfter.setVisible(true);
 				_detailAfter.init(lordLvUpData.DetailArr);
 			} else {
 				_numLVAfter.setNum(lordLvUpData.MaxLV);
 				_numLVAfterLimit.setNum(lordLvUpData.MaxLV);
 				_numLVAfter.setVisible(false);
+				_numLVAfterLimit.setVisible(true);
 			}
 			_numLVMax.setNum(lordLvUpData.MaxLV);
 			_numLVBefore.setNum(lordLvUpData.NowLV);
