@@ -781,7 +781,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				_setSwipe();
 			}
 			
-			_scrollBar.setScroll(SHOW_AREA_W, _btnsW, TARGET_X, _target.x);
+			_scrollBar.setScroll(SHOW_AREA_W, (BTN_W + DISTANCE_X) * MathEx.Ceil((float)_btnArr.Length / 2), TARGET_X, _target.x);
 			_paperEdge.setMove(_target.x - beforeDiff);
 
 			_checkShowcaseVisible();
