@@ -198,7 +198,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			int hensu_testTargetLength = _userUnitArr.Length;
 			for (var i =0; i < hensu_testTargetLength; i++) {
 				var hensu_userUnit = _userUnitArr [i];
-				if (hensu_userUnit != null) {
+				if (hensu_userUnit != null && i == id) {
 					hensu_userUnit.finalize ();
 					_targetUserUnit.DetachMovie ("userUnit" + i);
 					hensu_userUnit = null;
