@@ -208,7 +208,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				mapUnit.ClearEH(MapUnitBattleMap.PRE_GO_AREA);
 				mapUnit.ClearEH(MapUnitBattleMap.ON_GO_AREA);
 				mapUnit.finalize();
-				_targetMap.DetachMovie("map" + i);
+				_targetMap.DetachMovie("map" + _mapNum);
 				if (mapUnit == _mapUnit) {
 					_mapUnit = null;
 				}
