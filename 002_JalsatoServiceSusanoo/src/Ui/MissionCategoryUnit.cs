@@ -151,6 +151,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		{
 			_targetRune1.DetachLWFObject("reward_rune1_"+_id);
 			_targetRune2.DetachLWFObject("reward_rune2_"+_id);
+			_targetFlag.DetachLWFObject("reward_flag_"+_id);
 			this.initialize(data);
 		}
 
