@@ -605,7 +605,7 @@ namespace Jalsato.Service.Susanoo.Ui {
 			float before = _target.y;
 			_target.y += _movePower;
 			
-			if(Mathf.Abs(_target.y) > _btnsH) {
+			if(_target.y < -_btnsH) {
 				this._movePower = this._btnsH - Mathf.Abs(before);
 
 				_target.y = -this._btnsH;
