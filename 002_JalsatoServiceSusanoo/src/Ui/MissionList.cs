@@ -298,7 +298,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				// Binary search over rows. This needs _dataList sorted by ascending y, which
 				// initialize, pushBack and remove keep.
 				int i = 0;
-				int num3 = this._dataList.Length;
+				int num3 = this._dataList.Length - 1;
 				while (i <= num3)
 				{
 					num = MathEx.Floor((float) ((i + num3) / 2));
@@ -715,7 +715,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			this._movePower = this._movePower * 0.8f;
 			float num = this._target.y;
 			this._target.y = this._target.y + this._movePower;
-			if (Mathf.Abs(this._target.y) > this._btnsH)
+			if (this._target.y < - this._btnsH)
 			{
 				this._target.y = - this._btnsH;
 			}
@@ -790,7 +790,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			{
 				this._target.DetachMovie("unit" + i);
 			}
-			num = this._dataList.Length;
+			num = (this._dataList != null) ? this._dataList.Length : 0;
 			for (int j = 0; j < num; j++)
 			{
 				this._dataList[j] = null;
