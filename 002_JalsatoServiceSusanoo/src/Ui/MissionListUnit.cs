@@ -98,6 +98,9 @@ namespace Jalsato.Service.Susanoo.Ui
 			this.data = data;
 			this._btnInfo.init();
 			this._btnReward.init();
+			this._targetRune1.DetachLWFObject("reward_rune1_" + this._id);
+			this._targetRune2.DetachLWFObject("reward_rune2_" + this._id);
+			this._targetFlag.DetachLWFObject("reward_flag_" + this._id);
 			this.setId(data.detail.id);
 			this.setMissionType(data.detail.missionType);
 			this.setMissionName(data.detail.missionName);
