@@ -301,9 +301,9 @@ namespace Jalsato.Service.Susanoo.Ui
         {
             float playerInfoNum = playerInfos.Length;
             _asLogAreaHeight = PLAYER_UNIT_HEIGHT * playerInfoNum;
-            // Compared against the current _target.y, which refreshMemberList does not reset. At y
+            // Compared as if _target.y were 0, since refreshMemberList does not reset it. At y
             // 0, 4 members (304) fit, while 5 members (380) need swiping.
-            if (_getBottomY() > ROOL_AREA_BOTTOM_Y) {
+            if (_asLogAreaHeight > ROOL_AREA_BOTTOM_Y) {
                 _isMustSwipe = true;
             } else {
                 _isMustSwipe = false;
@@ -636,7 +636,7 @@ namespace Jalsato.Service.Susanoo.Ui
         {
             // Only one menu action is dispatched per member list. The flag is cleared only by
             // refreshMemberList.
-            if(_isDispatchEvent) return;
+            if(_isDispatchEvent || _btnDeleteMenu == null) return;
             
             if (_playerMenu != null)
             {
