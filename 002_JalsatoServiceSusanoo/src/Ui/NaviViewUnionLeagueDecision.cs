@@ -85,6 +85,10 @@ namespace Jalsato.Service.Susanoo.Ui{
         private void _close()
         {
             // Clearing _isTween tells finalize the tween no longer needs stopping.
+            if (this._isTween && this._delayTween != null)
+            {
+                this._delayTween.Stop();
+            }
             this._isTween = false;
             this._btn.ClearEH(LwfButtonEvent.PRESS);
             this.DispatchE(NaviViewUnionLeagueDecision.CLOSE);
