@@ -318,6 +318,8 @@ namespace Jalsato.Service.Susanoo.Ui
                 Unit = null;
             }
             this._btnArr = null;
+            this.mc.DetachMovie("no");
+            this._target.y = (float)(TARGET_Y);
             // Passing false means a refreshed list that is empty always shows the no-notice movie.
             this.init(noticeDataArr, false);
         }
