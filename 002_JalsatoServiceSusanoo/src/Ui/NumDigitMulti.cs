@@ -70,6 +70,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			else
 			{
 				_setShowPlusMinus(false, false);
+				nNum = (nNum < 0) ? (-nNum) : nNum;
 			}
 			
 			string str = "" + nNum;
