@@ -107,6 +107,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			// scroll bar.
 			this._isShowRecAll = isShowRecAll;
 			OptionMain self = this;
+			this._btnClose.ClearEH(SubButton.PRESS);
 			this._btnClose.AddEH(SubButton.PRESS, delegate
 			{
 				self._close();
@@ -280,6 +281,7 @@ namespace Jalsato.Service.Susanoo.Ui
 
 		public override void finalize()
 		{
+			this._clearOnPressEvent();
 			this._scrollMaskSet = null;
 			this._paperEdge = null;
 			this._inRoll.finalize();
@@ -302,6 +304,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			this._btnSerialCode.ClearEH(SubButton.PRESS);
 			this._btnSerialCode.finalize();
 			this._btnSerialCode = null;
+			base.finalize();
 		}
 	}
 }
