@@ -127,6 +127,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			hideBtn.ClearEH(SubButton.PRESS);
 			hideBtn.setVisible(false);
 
+			showBtn.ClearEH(SubButton.PRESS);
 			showBtn.AddEH(SubButton.PRESS, () => {
 				// Passes the name of the button about to be shown, which is the new state.
 				// Instance names must equal the LINKAGE constants, or the switch below matches
