@@ -123,6 +123,7 @@ internal class PullDownRuneScroll : ViewBase
 		// This gives 89 * len - 410. With 5 rows it is 35, so the list scrolls between -35 and 43.
 		// With 4 rows it is -54, and any value of 0 or less turns off dragging and inertia.
 		_btnsH = ((BTN_H + DISTANCE)*len) - SHOH_AREA_H - TARGET_Y + 25f;	// どうしてもこの数値がでるので無理やり加算処理
+		_isMustSwipe = _btnsH > 0;
 		
 		lwfSetEventHandler("onShowRuneEquipRuneScrollPullDown", (m, b) => {
 			_onShow();
@@ -486,8 +487,8 @@ internal class PullDownRuneScroll : ViewBase
 
 		// 移動量が少なすぎた
 		bool isTap = false;
-		// A tap needs the row still held and less than 1 of vertical travel from the first touch.
-		if (_isPressBtn && tempY < 1 && tempY > -1)
+		// A tap needs the row still held and less than the drag threshold of vertical travel from the first touch.
+		if (_isPressBtn && Mathf.Abs(tempY) < ScreenParameters.DragStartThreshold)
 		{
 			isTap = true;
 			//ボタンを押されたときの処理
@@ -530,7 +531,7 @@ internal class PullDownRuneScroll : ViewBase
 		_target.y += _movePower;
 
 		// 上へ移動しすぎた
-		if (Mathf.Abs(_target.y) > _btnsH)
+		if (_target.y < -_btnsH)
 		{
 			// パワーを無理やり変えるのは好きではないなぁ
 			_movePower = _btnsH - Mathf.Abs(tempTargetY);
