@@ -616,11 +616,11 @@ namespace Jalsato.Service.Susanoo.Ui {
                 _rankBtnUnit = null;
             }
             if (_lineDown != null) {
-                mc.DetachMovie("lineDown");
+                _target.DetachMovie("lineDown");
                 _lineDown = null;
             }
             if (_lineUp != null) {
-                mc.DetachMovie("lineUp");
+                _target.DetachMovie("lineUp");
                 _lineUp = null;
             }
             
