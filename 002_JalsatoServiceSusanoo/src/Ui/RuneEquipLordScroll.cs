@@ -321,7 +321,7 @@ namespace Jalsato.Service.Susanoo.Ui{
 			float prevX = _target.x;
 			float before = _target.x;
 			_target.x += _movePower;
-			if(Mathf.Abs(_target.x) > _btnsW){
+			if(_target.x < -_btnsW){
 				_movePower = _btnsW - Mathf.Abs(prevX);
 				_target.x = -_btnsW;
 			}else if(_target.x > TARGET_X){
