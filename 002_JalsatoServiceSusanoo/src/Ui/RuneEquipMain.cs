@@ -395,6 +395,10 @@ namespace Jalsato.Service.Susanoo.Ui
 		/// </summary>
 		private void _removeRuneEffect()
 		{
+			if (_runeEffectArr == null)
+			{
+				return;
+			}
 			int max = _runeEffectArr.Length;
 			for  (int i = 0; i < max; i++)
 			{
@@ -530,7 +534,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		{
 			_nowNumBtn = nowNumBtn;
 			
-			if (_runeScroll == null)
+			if (_runeScroll == null || _lordDataArr.Length == 0)
 			{
 				return;
 			}
