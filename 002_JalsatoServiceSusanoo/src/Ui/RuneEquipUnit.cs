@@ -266,9 +266,9 @@ namespace Jalsato.Service.Susanoo.Ui
         /// <param name="restTime">残り修復時間</param>
         private void setRepairTime(int restTime)
         {
-            // Unchanged times are skipped, so the view is redrawn only when the countdown moves.
+            // Unchanged nonzero times are skipped, so the view is redrawn only when the countdown moves.
             // Only nonzero times are stored in _prevRepairTime.
-            if(_repairView != null && restTime != _prevRepairTime)
+            if(_repairView != null && (restTime == 0 || restTime != _prevRepairTime))
             {
                 // 修復時間が残っていればルーンの修復時間を進める処理開始
                 if(restTime == 0)
