@@ -425,12 +425,14 @@ namespace Jalsato.Service.Susanoo.Ui
 				tmpRuneUnit.showCheckbox();
 			}
 			
+			_btnSell.ClearEH(SubButton.PRESS);
 			_btnSell.AddEH(SubButton.PRESS , delegate(){
 				_onSell();
 			});
 			_btnSell.enable();
 			_btnSell.setVisible(true);
 
+			_btnCancel.ClearEH(SubButton.PRESS);
 			_btnCancel.AddEH(SubButton.PRESS , delegate(){
 				int unitLen = _unitArr.Length;
 				
@@ -495,6 +497,22 @@ namespace Jalsato.Service.Susanoo.Ui
 					
 					_unitArr.Remove(tmpUnit);
 				}
+				tmpUnit.finalize();
+				_targetRuneUnit.DetachMovie("runeUnit" + i);
+			}
+
+			_unitArr = new ListEx<RuneUnit>();
+			int dataLen = _runeDataArr.Length;
+
+			for(i = 0 ; i < dataLen ; i++)
+			{
+				RuneData runeData = _runeDataArr[i];
+				_targetRuneUnit.AttachMovie(LINKAGE_RUNEUNIT , "runeUnit" + i , -1 , false , null , (mc) => {
+					RuneUnit newUnit = new RuneUnit(mc);
+					newUnit.init(runeData , this);
+					if(this._isSelectMode) newUnit.showCheckbox();
+					this._unitArr.Add(newUnit);
+				} , null , null , null , null);
 			}
 
 			//x座標をリセットして、ステータスの復活
