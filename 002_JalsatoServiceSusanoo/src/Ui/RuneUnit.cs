@@ -327,7 +327,7 @@ namespace Jalsato.Service.Susanoo.Ui
 						_targetEffect3 = null;
 						_targetEffectArr = null;
 
-						_runeTarget.DetachMovie( "rune" );
+						_runeTarget.DetachLWF( "rune" );
 						_runeTarget = null;
 						_runeData = null;
 
