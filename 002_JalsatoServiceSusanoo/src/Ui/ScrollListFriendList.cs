@@ -279,8 +279,16 @@ namespace Jalsato.Service.Susanoo.Ui
             {
                 ScrollUnitFriendList unit = _visibleUnitList[i];
                 unit.finalize();
-                _target.DetachMovie("unit" + i);
                 unit = null;
+            }
+            int restLen = _restUnitList.Length;
+            for (int i = 0; i < restLen; i++)
+            {
+                _restUnitList[i].finalize();
+            }
+            for (int i = 0; i < len + restLen; i++)
+            {
+                _target.DetachMovie("unit" + i);
             }
         }
 
@@ -300,6 +308,7 @@ namespace Jalsato.Service.Susanoo.Ui
             else
             {
                 // This handler is cleared in _startSwipe, so one press starts exactly one swipe.
+                _btnBase.ClearEH(LwfButtonEvent.PRESS);
                 _btnBase.AddEH(LwfButtonEvent.PRESS, () =>
                 {
                     // スワイプ開始
@@ -663,6 +672,7 @@ namespace Jalsato.Service.Susanoo.Ui
                 // another press.
                 _btnBase.AddEH(LwfButtonEvent.PRESS, () =>
                 {
+                    mc.ClearEH(LwfEvent.ENTER_FRAME);
                     _setSwipe(true);
                 });
                 
@@ -871,11 +881,11 @@ namespace Jalsato.Service.Susanoo.Ui
             mc.ClearEH(LwfEvent.ENTER_FRAME);
 
             _scrollMaskSet = null;
-            _target = null;
 
             _targetBanner = null;
 
             _removeVisibleUnitList();
+            _target = null;
 
             _nowUnit = null;
 
@@ -1053,9 +1063,9 @@ namespace Jalsato.Service.Susanoo.Ui
         // 標的とのリンクを外します。
          public void detachTarget()
         {
-            // Names are rebuilt from the stored icon names, so they must be detached before init
-            // stores new ones.
-            _targetUser.DetachLWFObject("userIcon." + _iconNameUser);
+            // Names are rebuilt from the stored id and icon names, so they must be detached before
+            // init stores new ones.
+            _targetUser.DetachLWFObject("userIcon" + _id.ToString());
             _targetLeague.DetachLWFObject("iconLeague_m." + _iconNameLeague);
             _targetFlag.DetachLWFObject("flag_s." + _iconNameFlag);
         }
