@@ -148,6 +148,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			}
 
 			_scrollBar.setScroll( SHOW_AREA_H, btnH, TARGET_Y, TARGET_Y );
+			mc.ClearEH( LwfEvent.ENTER_FRAME );
 			_setSwipe();
 		}
 
@@ -161,8 +162,11 @@ namespace Jalsato.Service.Susanoo.Ui
 			{
 				ScrollUnitUnionJoin unit = _visibleUnitList[i];
 				unit.finalize();
-				_target.DetachMovie( "unionUnit" + i );
 				unit = null;
+			}
+			for( int i = 0, n = _visibleUnitList.Length + _restUnitList.Length; i < n; i++ )
+			{
+				_target.DetachMovie( "unionUnit" + i );
 			}
 		}
 
@@ -178,6 +182,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				return;
 			}
 			
+			_btnBase.ClearEH(LwfButtonEvent.PRESS);
 			_btnBase.AddEH(LwfButtonEvent.PRESS, () =>
 			{
 				_startSwipe();
@@ -483,6 +488,7 @@ namespace Jalsato.Service.Susanoo.Ui
 					// A press during inertia starts a new drag immediately.
 					_btnBase.AddEH(LwfButtonEvent.PRESS, () =>
 					{
+						mc.ClearEH( LwfEvent.ENTER_FRAME );
 						_setSwipe( true );
 						
 					});
