@@ -105,6 +105,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			this._btnArr = new ListEx<UnitPullDownUnionJoin>();
 			for (var i = 0; i < len; i++) {
 				UnionCreate.Info pdData = pullDownDataArr [i];
+				int index = i;
 
 
 				var tmpLinkage = LINKAGE_UNIT;
@@ -120,15 +121,15 @@ namespace Jalsato.Service.Susanoo.Ui
 					null,
 					(Movie mc2) => {
 						UnitPullDownUnionJoin unit = new UnitPullDownUnionJoin(mc2);
-						bool isFirst = (i == 0);
-						bool isLast = (i == len - 1);
+						bool isFirst = (index == 0);
+						bool isLast = (index == len - 1);
 						bool isCheck = pdData.isCheck;
 
 						bool isNum = pdData.isNum;
 						bool lessThan = pdData.lessThan;
 						unit.init (pdData.id, pdData.content, isCheck, isFirst, isLast, isNum, lessThan);
 
-						unit.setY ( ( ( BTN_H + DISTANCE ) * i ) );
+						unit.setY ( ( ( BTN_H + DISTANCE ) * index ) );
 						this._btnArr.Add( unit);
 				});
 			}
