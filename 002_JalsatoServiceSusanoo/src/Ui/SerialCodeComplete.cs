@@ -45,8 +45,8 @@ internal class SerialCodeComplete : ViewBase
 		this.mc.scaleY = this.mc.scaleX = _mcScale * BLACK_FRONT_ALPHA;
 		this.mc.Visible = false;
 		
-		setX( _width / 2f );
-		setY( _height / 2f );
+		setX( width / 2f );
+		setY( height / 2f );
 	}
 	
 	/// <summary>
