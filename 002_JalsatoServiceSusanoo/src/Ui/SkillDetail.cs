@@ -389,6 +389,11 @@ namespace Jalsato.Service.Susanoo.Ui
 
 			//lwf上での移動
 
+			if (btnIndex == BTN_INDEX_LEFT){
+				this._skillDetailBg.y += yPlus;
+				this._skillImage.y += yPlus;
+			}
+
 			this._targets[btnIndex].y += yPlus;
 			this._explanations [btnIndex].setMove (yPlus);
 			this._paperEdges [btnIndex].setMove (yPlus);
