@@ -356,6 +356,7 @@ namespace Jalsato.Service.Susanoo.Ui {
 				this._setSwipe();
 			}
 			if(!isTapping) {
+				if(this._isPressBtn) this._nowBtn.release();
 				this._movePower = this._isMustSwipe ? this._pY1 - this._pY0 : 0;
 				// No momentum for a tiny last movement, no scroll range, or a list that doesn't
 				// swipe.
