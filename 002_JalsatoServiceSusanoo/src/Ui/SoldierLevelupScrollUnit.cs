@@ -86,8 +86,8 @@ namespace Jalsato.Service.Susanoo.Ui
         }
         
         /// <summary>
-        /// Refreshes an existing row. Price visibility is only ever turned off here, so a price
-        /// movie hidden earlier stays hidden.
+        /// Refreshes an existing row. Price visibility follows the new data, showing the price movie
+        /// that matches affordability unless the soldier is at max level.
         /// </summary>
         public void updateData (SoldierLevelupData soldierLevelupData) {
             _numPrice.setIcon(soldierLevelupData.TypePrice);
@@ -96,8 +96,10 @@ namespace Jalsato.Service.Susanoo.Ui
             _numPriceNotEnough.setNum(soldierLevelupData.NumPrice);
             if (soldierLevelupData.IsEnough == true) {
                 _numPriceNotEnough.setVisible(false);
+                _numPrice.setVisible(!soldierLevelupData.IsMaxLevel);
             } else {
                 _numPrice.setVisible(false);
+                _numPriceNotEnough.setVisible(!soldierLevelupData.IsMaxLevel);
             }
             _numLv.setNum(soldierLevelupData.NumLv);
             _isUnLock = soldierLevelupData.IsUnLock;
