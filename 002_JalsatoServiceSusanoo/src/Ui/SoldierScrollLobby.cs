@@ -104,14 +104,15 @@ namespace Jalsato.Service.Susanoo.Ui
             {
                 var lData = lordDataArr[lordIndex];
                 var lordTarget = _target;
+                var lordPos = lordIndex;
                 Action<LWF.Movie> onLordLoad = delegate (LWF.Movie unitMc)
                 {
                     UnitSoldierScrollLobby unit = new UnitSoldierScrollLobby(unitMc);
                     unit.init("lord", lData.Name, lData.LvNum, lData.UseNum);
                     // Units fill each column top then bottom. Index i goes to column floor(i / 2)
                     // and row i % 2, so index 3 lands at x = 79, y = 102.
-                    unit.setX((BTN_W + DISTANCE_X) * MathEx.Floor(lordIndex / 2));
-                    unit.setY((BTN_H + DISTANCE_Y) * (lordIndex % 2));
+                    unit.setX((BTN_W + DISTANCE_X) * MathEx.Floor(lordPos / 2));
+                    unit.setY((BTN_H + DISTANCE_Y) * (lordPos % 2));
                     _btnArr.Add(unit);
                 };
 
