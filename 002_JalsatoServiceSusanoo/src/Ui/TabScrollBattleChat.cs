@@ -316,6 +316,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		{
 			// Tab presses are ignored while the tutorial is busy.
 			if (TutorialEngine.Instance.IsBusy) {
+				this._setSwipe();
 				return;
 			}
 			int         hensu_testTargetLength = _btnArr.Length;
