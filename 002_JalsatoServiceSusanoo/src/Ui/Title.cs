@@ -107,7 +107,7 @@ namespace Jalsato.Service.Susanoo.Ui
                                         _loading.setX(_width / 2 - this.mc.x/2);
                                     }
                                     // Places the loading panel 100 units above the bottom edge.
-                                    _loading.setY(_height - 100f - this.mc.y);
+                                    _loading.setY(_height - 100f - (_isTablet ? this.mc.y / 2 : this.mc.y));
 
                                     _loading.setAlpha(0f);
                                     _loading.AddTween().Alpha(1f).Duration(15).Start();
@@ -171,7 +171,7 @@ namespace Jalsato.Service.Susanoo.Ui
                                         _tapToStart.y = _height - 114f - this.mc.y;
                                     } else {
                                         _tapToStart.x = _width / 2 - this.mc.x / 2;
-                                        _tapToStart.y = _height - 114f - this.mc.y;
+                                        _tapToStart.y = _height - 114f - this.mc.y / 2;
                                     }
                                 }, null, null, null);
 
