@@ -380,7 +380,7 @@ namespace Jalsato.Service.Susanoo.Ui
 
 			_plusNum = plusNum;
 			// Each frame adds a tenth of plusNum. From 50/100, numPlus(20) steps 52, 54 and so on.
-			// The handler stops at either end or after the eleventh frame, whichever comes first.
+			// The handler stops at either end or after the tenth frame, whichever comes first.
 			_currentPlusNum = plusNum/10f;
 			_plusCount = 0;
 
@@ -411,7 +411,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			}
 
 			_plusCount++;
-			if (_plusCount>10)
+			if (_plusCount>=10)
 			{
 				mc.ClearEH(LwfEvent.ENTER_FRAME);
 			}
