@@ -241,6 +241,15 @@ namespace Jalsato.Service.Susanoo.Ui
 
 		public void initBattleResultChat(ListEx<ChatData> dataList)
 		{
+			_data2unit = new Dictionary<ChatData,UnionChatUnit>();
+			if(_visibleUnitList != null && _restUnitList != null)
+			{
+				int unitLen = _visibleUnitList.Length+_restUnitList.Length;
+				for(int i=0;i<unitLen;i++)
+				{
+					_target.DetachMovie("unit"+i);
+				}
+			}
 			mc.ClearEH(LwfEvent.ENTER_FRAME);
 			_btnTxtInput.ClearEH(LwfButtonEvent.PRESS);
 			_btnInfo.ClearEH(LwfButtonEvent.PRESS);
@@ -500,7 +509,22 @@ namespace Jalsato.Service.Susanoo.Ui
 				// Only the first entry with this id is removed.
 				if(_dataList[i].id == id)
 				{
+					ChatData removed = _dataList[i];
+					if(removed.prev != null)
+					{
+						removed.prev.next = removed.next;
+					}
+					if(removed.next != null)
+					{
+						removed.next.prev = removed.prev;
+					}
+					_data2unit.Remove(removed);
 					_dataList.RemoveAt(i);
+					len = _dataList.Length;
+					for(int j=i;j<len;j++)
+					{
+						_dataList[j].y = (j == 0) ? 0.0f : _dataList[j-1].y+_dataList[j-1].height+DISTANCE;
+					}
 					break;
 				}
 			}
@@ -517,6 +541,13 @@ namespace Jalsato.Service.Susanoo.Ui
 					break;
 				}
 			}
+			len = _visibleUnitList.Length;
+			for(int i=0;i<len;i++)
+			{
+				_visibleUnitList[i].setY(_visibleUnitList[i].data.y);
+			}
+			_checkShowcaseVisible();
+			_update();
 		}
 
 		private void _checkShowcaseVisible()
@@ -535,6 +566,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				if(edY < 0 || SHOW_AREA_H < stY)
 				{
 					unit.setVisible(false);
+					_data2unit.Remove(unit.data);
 					_visibleUnitList.RemoveAt(visibleUnitLen);
 					_restUnitList.Add(unit);
 				}
