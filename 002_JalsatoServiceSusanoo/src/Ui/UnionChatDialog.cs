@@ -159,10 +159,10 @@ namespace Jalsato.Service.Susanoo.Ui
 
 			_targetUnit.x = TARGET_X;
 
-			if ((DISTANCE_W + UNIT_W) * MathEx.Ceil (boardNum / 3) + TARGET_X > SHOW_AREA_W) {
+			if ((DISTANCE_W + UNIT_W) * MathEx.Ceil (boardNum / 2f) + TARGET_X > SHOW_AREA_W) {
 				// _btnsW is how far left the units may scroll. _checkSwipe and _lastMoveSwipe
 				// clamp _targetUnit.x to the range from -_btnsW to TARGET_X.
-				_btnsW = (UNIT_W + DISTANCE_W) * MathEx.Ceil (boardNum / 3) - DISTANCE_W - SHOW_AREA_W - TARGET_X;
+				_btnsW = (UNIT_W + DISTANCE_W) * MathEx.Ceil (boardNum / 2f) - DISTANCE_W - SHOW_AREA_W - TARGET_X;
 				// swipe
 				_isMustSwipe = true;
 			} else {
