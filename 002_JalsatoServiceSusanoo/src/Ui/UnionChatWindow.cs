@@ -120,8 +120,8 @@ namespace Jalsato.Service.Susanoo.Ui
 
 			LWF.Movie centerMC		= this.mc.SearchMovieInstance("frameCenter");
 			// With scale 1 and offset 0 this is 1.0. With the tablet example above it is
-			// (783.9+160)/522.6*1.5, about 2.71.
-			centerMC.scaleY			 = (522.6f*_scale + offset) / 522.6f * _scale;
+			// (522.6+160)/522.6, about 1.31.
+			centerMC.scaleY			 = (522.6f + offset) / 522.6f;
 
 			// mcのスケール調整
 			this.mc.scaleX*= _scale;
