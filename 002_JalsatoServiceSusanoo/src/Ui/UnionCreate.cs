@@ -205,10 +205,6 @@ namespace Jalsato.Service.Susanoo.Ui
 
 				setTxt("txtUnionName", data.unionName);
 				setTxt(TXT_unionNameFix,string.Empty);
-				_btnUnionName.AddEH( LwfButtonEvent.PRESS, (() =>
-				{
-					self.DispatchE( UnionCreateEvent.PUSH_TXT_UNION_NAME );
-				}));
 			}
 				
 			//フラグ選択ボタン.
@@ -218,10 +214,13 @@ namespace Jalsato.Service.Susanoo.Ui
 			}));
 				
 			//ユニオン名変更ボタン.
-			_btnUnionName.AddEH( LwfButtonEvent.PRESS, (() =>
+			if( isNewCreate )
 			{
-				self.DispatchE( UnionCreateEvent.PUSH_TXT_UNION_NAME );
-			}));
+				_btnUnionName.AddEH( LwfButtonEvent.PRESS, (() =>
+				{
+					self.DispatchE( UnionCreateEvent.PUSH_TXT_UNION_NAME );
+				}));
+			}
 
 			//ユニオン説明変更ボタン.
 			_btnDescription.AddEH( LwfButtonEvent.PRESS, (() =>
