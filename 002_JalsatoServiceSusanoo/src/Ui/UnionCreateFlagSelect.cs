@@ -406,7 +406,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				// A fling under 1 in magnitude, or a grid that cannot scroll, re-arms the swipe at
 				// once. Otherwise inertia runs every frame, and a new press cuts it short by
 				// starting a swipe immediately.
-				if (this._movePower < 1f && this._movePower > -1f || (this._btnsW <= 0f || !this._isMustSwipe)) {
+				if (this._movePower < 1f && this._movePower > -1f || (this._btnsW >= TARGET_X || !this._isMustSwipe)) {
 					this._setSwipe ();
 				} else {
 					UnionCreateFlagSelect _this = this;
@@ -427,9 +427,9 @@ namespace Jalsato.Service.Susanoo.Ui
 			this._movePower *= 0.8f;
 			float num = this._targetFlagUnit.x;
 			this._targetFlagUnit.x += this._movePower;
-			if (Mathf.Abs (this._targetFlagUnit.x) > this._btnsW) {
-				this._movePower = this._btnsW - Mathf.Abs (num);
-				this._targetFlagUnit.x = -this._btnsW;
+			if (this._targetFlagUnit.x < this._btnsW) {
+				this._movePower = this._btnsW - num;
+				this._targetFlagUnit.x = this._btnsW;
 			} else if (this._targetFlagUnit.x > TARGET_X) {
 				this._movePower = TARGET_X - num;
 				this._targetFlagUnit.x = TARGET_X;
@@ -447,7 +447,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				this.mc.ClearEH (LwfEvent.ENTER_FRAME);
 				this._setSwipe ();
 			}
-			this._scrollBar.setScroll (755f, (UNIT_W + DISTANCE_W) * MathEx.Ceil (this._unitArr.Length / 3), TARGET_X, this._targetFlagUnit.x);
+			this._scrollBar.setScroll (755f, this._getScrollWidth (this._unitArr.Length), TARGET_X, this._targetFlagUnit.x);
 			this._paperEdge.setMove (this._targetFlagUnit.x - num);
 			this._checkShowcaseVisible ();
 		}
