@@ -510,11 +510,12 @@ namespace Jalsato.Service.Susanoo.Ui
         PlayerMenuUnionDetail.VISIT,
         () =>
         {
-          if (_playerMenu != null)
+          if (_btnDeleteMenu == null)
           {
-            this._hidePlayerMenu();
-            this._setPressEvent();
+            return;
           }
+          this._hidePlayerMenu();
+          this._setPressEvent();
           // _nowUnit is still set here, because closing the menu does not clear it.
           DispatchEventE(new object[] { UnionDetailEvent.PUSH_PLAYER_VISIT, _nowUnit.getPlayerInfo() });
         }
@@ -523,11 +524,12 @@ namespace Jalsato.Service.Susanoo.Ui
         PlayerMenuUnionDetail.APPOINT,
         () =>
         {
-          if (_playerMenu != null)
+          if (_btnDeleteMenu == null)
           {
-            this._hidePlayerMenu();
-            this._setPressEvent();
+            return;
           }
+          this._hidePlayerMenu();
+          this._setPressEvent();
           DispatchEventE(new object[] { UnionDetailEvent.PUSH_PLAYER_APPOINT, _nowUnit.getPlayerInfo() });
         }
       );
@@ -535,11 +537,12 @@ namespace Jalsato.Service.Susanoo.Ui
         PlayerMenuUnionDetail.DEMOTION,
         () =>
         {
-          if (_playerMenu != null)
+          if (_btnDeleteMenu == null)
           {
-            this._hidePlayerMenu();
-            this._setPressEvent();
+            return;
           }
+          this._hidePlayerMenu();
+          this._setPressEvent();
           DispatchEventE(new object[] { UnionDetailEvent.PUSH_PLAYER_DEMOTION, _nowUnit.getPlayerInfo() });
         }
       );
@@ -547,11 +550,12 @@ namespace Jalsato.Service.Susanoo.Ui
         PlayerMenuUnionDetail.EXCLUDE,
         () =>
         {
-          if (_playerMenu != null)
+          if (_btnDeleteMenu == null)
           {
-            this._hidePlayerMenu();
-            this._setPressEvent();
+            return;
           }
+          this._hidePlayerMenu();
+          this._setPressEvent();
           DispatchEventE(new object[] { UnionDetailEvent.PUSH_PLAYER_EXCLUDE, _nowUnit.getPlayerInfo() });
         }
       );
