@@ -130,6 +130,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		{
             if (ableToJoin)
             {
+                _btnJoin.ClearEH(SubButton.PRESS);
                 _btnJoin.AddEH(SubButton.PRESS, () => DispatchE(UnionJoinDetailEvent.PUSH_JOIN));
                 _btnJoin.enable();
             }
@@ -151,6 +152,21 @@ namespace Jalsato.Service.Susanoo.Ui
 		/// </summary>
 		public void refreshUnionMemberList(MyUnion.PlayerInfo[] playerInfos)
 		{
+            if (_unitArr != null)
+            {
+                int _len = _unitArr.Length;
+                for (int _i = 0; _i < _len; _i++)
+                {
+                    if (_unitArr[_i] != null)
+                    {
+                        _unitArr[_i].finalize();
+                        _unitArr[_i] = null;
+                    }
+                    _target.DetachMovie("unit" + _i);
+                }
+            }
+            _paperEdge.setMove(-_target.y);
+            _target.y = 0;
             _unitArr = new ListEx<UnitUnionJoinDetail>();
             _initScrollMask(playerInfos);
             _setPressEvent(false);
