@@ -94,6 +94,7 @@ namespace Jalsato.Service.Susanoo.Ui{
             _isTween = true;
             _delayTween = TweenLWF.LWFTween.AddTween(this.mc).Delay(60).OnComplete(_ =>
             {
+                if (!self._isTween) return;
                 self._isTween = false;
                 self.DispatchE(UnionLeagueDecisionEvent.SHOW_NAVI);
 
@@ -176,6 +177,7 @@ namespace Jalsato.Service.Susanoo.Ui{
             this._plate3.finalize();
             this._plate3 = null;
             this._plateArr = null;
+            this._isTween = false;
             this._hideNavi();
             
             base.finalize();
