@@ -82,6 +82,8 @@ namespace Jalsato.Service.Susanoo.Ui
 			if (this._btnArr != null)
 			{
 				this._removeCurrentNotices();
+				this.mc.DetachMovie("no");
+				this._target.y = this.TARGET_Y;
 			}
 			this._btnArr = new ListEx<UnitUnionNotice>();
 			int len = noticeDataArr.Length;
