@@ -175,9 +175,10 @@ namespace Jalsato.Service.Susanoo.Ui
         {
           BtnUnitSkillEdit btnUnitSkillEdit = this._btnArr[index];
           btnUnitSkillEdit.finalize();
-          this._targetArr[index].DetachMovie("btn" + (object) index);
           btnUnitSkillEdit = (BtnUnitSkillEdit) null;
         }
+        for (int index = 0; index < this._targetArr.Length; ++index)
+          this._targetArr[index].DetachMovie("btn" + (object) index);
         this._btnArr = (ListEx<BtnUnitSkillEdit>) null;
       }
       if (this._paparArr != null)
@@ -187,9 +188,10 @@ namespace Jalsato.Service.Susanoo.Ui
         {
           PaperUnitSkillEdit unitSkillEdit = this._paparArr[index];
           unitSkillEdit.finalize();
-          this._targetArr[index].DetachMovie("paper" + (object) index);
           unitSkillEdit = (PaperUnitSkillEdit) null;
         }
+        for (int index = 0; index < this._targetArr.Length; ++index)
+          this._targetArr[index].DetachMovie("paper" + (object) index);
         this._paparArr = (ListEx<PaperUnitSkillEdit>) null;
       }
       this._target1 = (Movie) null;
