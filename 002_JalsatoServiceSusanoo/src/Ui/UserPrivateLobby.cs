@@ -203,6 +203,7 @@ namespace Jalsato.Service.Susanoo.Ui
                 if (unit.getPlayerId() == userData.PlayerId)
                 {
                     unit.update(userData.UserName, userData.IsReady, userData.LeagueName, userData.LordNum, userData.SoldierNum, userData.TrophyNum);
+                    unit.ClearEH(UnitUserLobby.ON_SOLDIER_DETAIL);
                     unit.AddEH(UnitUserLobby.ON_SOLDIER_DETAIL, delegate
                     {
                         self._onSoldierDetail((ulong)((object[])LWF.Movie.args)[1]);
@@ -261,6 +262,8 @@ namespace Jalsato.Service.Susanoo.Ui
                         movedUnit.AddTween().Y(newY).Duration(6).Start();
                     }
                 }
+                _setEnableBtnInvite();
+                _setVisibleLine();
             }
         }
 
