@@ -194,6 +194,7 @@ namespace Jalsato.Service.Susanoo.Ui
         {
             WindowBase self = this;
 
+            self._btnClose.ClearEH(SubButton.PRESS);
             self._btnClose.AddEH(SubButton.PRESS, () => {
                 // While a tutorial is running it can swallow the close. Otherwise the tutorial is
                 // told about the close before CLOSE is dispatched.
