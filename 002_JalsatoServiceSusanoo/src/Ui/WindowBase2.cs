@@ -73,6 +73,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		private void RegisterWindowEvents(string windowType)
 		{
 			WindowBase2 self = this;
+			this._btnClose.ClearEH(SubButton.PRESS);
 			this._btnClose.AddEH(SubButton.PRESS, () => {
 				// A running tutorial may veto closing. Otherwise it is told of the close before
 				// CLOSE is dispatched.
@@ -123,6 +124,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		public void	initTabs(Dictionary<string, ViewEngine.TabParams> tabViews, string nowViewName, bool enableBackButton = false){
 			this.tabViews = tabViews;
 			this.currentTabView = nowViewName;
+			this._backEnabled = enableBackButton;
 			this.RegisterWindowEvents(tabViews[nowViewName].LwfFileName);
 			this._attachLWF(this._target, tabViews[nowViewName].LwfFileName, nowViewName, () => {
 				this.view = (ViewBase)Activator.CreateInstance(Type.GetType(LwfUI.Name2ClassName(tabViews[nowViewName].LwfFileName)), new object[] { this._target[nowViewName], (int)this._width, (int)this._height, this._isTablet });
@@ -153,6 +155,9 @@ namespace Jalsato.Service.Susanoo.Ui
 			this.currentTabView = nowViewName;
 			ViewEngine.GetInstance().RegisterUIEventsForWindow(tabViews[nowViewName].LwfFileName, "windowBase2");
 			this.RegisterWindowEvents(tabViews[nowViewName].LwfFileName);
+			if (this._backEnabled) {
+				this.enableBtnBack();
+			}
 			this._attachLWF(this._target, tabViews[nowViewName].LwfFileName, nowViewName, () => {
 				this.view = (ViewBase)Activator.CreateInstance(Type.GetType(LwfUI.Name2ClassName(tabViews[nowViewName].LwfFileName)), new object[] { this._target[nowViewName], (int)this._width, (int)this._height, this._isTablet });
 				foreach (var eventType in LwfUI.Events(tabViews[nowViewName].LwfFileName)) {
@@ -316,6 +321,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		private ViewBase view;
 		private string currentTabView;
 		private Dictionary<string, ViewEngine.TabParams> tabViews;
+		private bool _backEnabled;
 		
 		public void	enableBtnBack(){
 			WindowBase2 self = this;
