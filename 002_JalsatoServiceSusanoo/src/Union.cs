@@ -908,6 +908,10 @@ namespace Jalsato.Service.Susanoo {
 							
 							unionCreateObj.getUnionStatus(out unionCreateName, out selectedFlagId, out unionCreateDescription, out unionCreateQualify, out unionCreateStyle, out unionCreateTalk, out unionCreateRequiredTrophy);
 
+							if (this.CheckUnionNameAndDescription(ref unionCreateName, ref unionCreateDescription) == false) {
+								break;
+							}
+
 							ViewEngine.GetInstance().BlockInteraction(kUnionLoading, true, 0f);
 
 							this.unionInfoUpdateFinished = false;
@@ -2159,7 +2163,11 @@ namespace Jalsato.Service.Susanoo {
 
 				// On success the member list from the kick callback is applied.
 				if (this.unionMemberKickFinishedError == null) {
-					this.RefreshUnionMemberListItems(this.unionPlayerInfoArrayRefreshed);
+					if (this.displayType == DisplayType.SingleDetailMyUnion) {
+						this.RefreshUnionMemberListItemsForSingle(this.unionPlayerInfoArrayRefreshed);
+					} else {
+						this.RefreshUnionMemberListItems(this.unionPlayerInfoArrayRefreshed);
+					}
 					this.unionPlayerInfoArrayRefreshed = null;
 				} else {
 					Toast.SharedInstance().PopupMessage(this.unionMemberKickFinishedError, UnityEngine.Color.red);
@@ -2193,6 +2201,8 @@ namespace Jalsato.Service.Susanoo {
 				if (this.unionMemberRoleUpdateFinishedError != null) {
 					Toast.SharedInstance().PopupMessage(this.unionMemberRoleUpdateFinishedError, UnityEngine.Color.red);
 					this.unionMemberRoleUpdateFinishedError = null;
+				} else if (this.displayType == DisplayType.SingleDetailMyUnion) {
+					this.RefreshUnionMemberListItemsForSingle(this.unionMembersUpdated);
 				} else {
 					this.RefreshUnionMemberListItems(this.unionMembersUpdated);
 				}
