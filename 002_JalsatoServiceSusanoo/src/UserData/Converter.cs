@@ -61,7 +61,7 @@ public class Converter {
 		if (rate == null) {
 			rate = MasterExchange.GetRate(MasterExchange.ExchangeType.CrystalToCash);
 		}
-		if (crystal == 0) {
+		if (crystal <= 0) {
 			return 0;
 		}
 		// Greedy: each step takes the highest tier whose previous FromValue doubled is below the
