@@ -629,7 +629,9 @@ namespace Jalsato.Service.Susanoo.UserData
 					}
 					
 					GetUnionMembersByUnionId(player.union.id, (playerInfoArray) => {
-						playerInfoArray = UpdateUnionMemberRole(targetPlayerId, newRole, playerInfoArray);
+						if (playerInfoArray != null) {
+							playerInfoArray = UpdateUnionMemberRole(targetPlayerId, newRole, playerInfoArray);
+						}
 						onCompletion(true, null, playerInfoArray, shouldDemotionToElder);
 						
 					});
@@ -695,7 +697,9 @@ namespace Jalsato.Service.Susanoo.UserData
 						cmd.onReceiveUnionMemberKick = (response) =>{
 							if (response.code == 0) {
 								GetUnionMembersByUnionId(player.union.id, (unionPlayerInfoList) => {
-									unionPlayerInfoList = RemoveKickedUnionMember(targetPlayerId, unionPlayerInfoList);
+									if (unionPlayerInfoList != null) {
+										unionPlayerInfoList = RemoveKickedUnionMember(targetPlayerId, unionPlayerInfoList);
+									}
 									onCompletion(true, null, unionPlayerInfoList);
 								});
 								
