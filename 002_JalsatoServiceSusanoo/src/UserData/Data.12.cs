@@ -753,7 +753,7 @@ namespace Jalsato.Service.Susanoo.UserData
                 // being toasted again on later polls.
                 ulong existingId = toastedMsgId.Find(t => t == id);
                 if(existingId != 0)
-                    return;
+                    continue;
                 
                 string text = (string) msg["text"];
                 Toast.SharedInstance().PopupMessage(text, Color.red);
