@@ -216,8 +216,16 @@ namespace Jalsato.Service.Susanoo.UserData
             /// </summary>
             public void PlayerStatusChange(PlayerStatus playerDataCache, PlayerStatus newPlayerData)
             {
-                // Ready or Unready is enqueued on every call, even when the status is unchanged.
-                // TryDequeAction filters by comparing with the cache.
+                // Ready or Unready is enqueued only when the status changes. TryDequeAction
+                // skips an action whose status is no longer the cached one.
+                PlayerStatus.Status previousStatus = playerDataCache.status;
+                // This must stay before the enqueue, so that a dispatch, immediate or later,
+                // compares the action's status with the latest cached value.
+                playerDataCache.status = newPlayerData.status;
+                if (previousStatus == newPlayerData.status)
+                {
+                    return;
+                }
                 if (newPlayerData.status == PlayerStatus.Status.Ready)
                 {
                     EnqueAction(DelegateType.Ready, newPlayerData);
@@ -226,10 +234,6 @@ namespace Jalsato.Service.Susanoo.UserData
                 {
                     EnqueAction(DelegateType.Unready, newPlayerData);
                 }
-                // This must stay after the enqueue. An immediate dispatch in TryDequeAction
-                // compares the action's status with this cached value, which at that point is
-                // still the previous one.
-                playerDataCache.status = newPlayerData.status;
             }
             public void DeletePlayer(PlayerStatus playerDataCache, int index)
             {
@@ -325,14 +329,14 @@ namespace Jalsato.Service.Susanoo.UserData
                             break;
                         case LobbyAction.Type.SetReady:
                             // 古かったら表示しない
-                            if (playerData.status != action.status)
+                            if (playerData.status == action.status)
                             {
                                 setReady(action.playerId);
                             }
                             break;
                         case LobbyAction.Type.SetUnready:
                             // 古かったら表示しない
-                            if (playerData.status != action.status)
+                            if (playerData.status == action.status)
                             {
                                 unsetReady(action.playerId);
                             }
