@@ -528,7 +528,10 @@ namespace Jalsato.Service.Susanoo.UserData
         public void RemoveDecoration(MapObject mapObject)
         {
             PlayerFieldObjectDecorationDelete command = new PlayerFieldObjectDecorationDelete();
-            command.request.field_layout_id = mapObject.field_layout_id;
+            command.onSend = () =>
+            {
+                command.request.field_layout_id = mapObject.field_layout_id;
+            };
             SusanooCommunicationEngine.GetInstance().AddCommand(command);
 
             RemoveFieldObject(mapObject);
