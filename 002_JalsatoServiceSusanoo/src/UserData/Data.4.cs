@@ -128,7 +128,9 @@ namespace Jalsato.Service.Susanoo.UserData {
         Pay(masterUpgrade);
         command.UpdateAfter();
         command.onSend = () => {
-          request.alchemist_house_id = alchemistHouse.field_layout_id;
+          if (alchemistHouse != null) {
+            request.alchemist_house_id = alchemistHouse.field_layout_id;
+          }
         };
         SusanooCommunicationEngine.GetInstance().AddCommand(command);
       } // !upgradeMode
