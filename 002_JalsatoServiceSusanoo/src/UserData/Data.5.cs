@@ -1026,8 +1026,12 @@ namespace Jalsato.Service.Susanoo.UserData {
                 playerName,
                 (success, errorMessage) =>
                 {
-                    // The name is applied locally and sent to the server in both outcomes. The
-                    // moderation result only changes the code reported to the caller.
+                    // The name is applied locally and sent to the server only when moderation
+                    // accepts it. Otherwise the caller receives the moderation error code.
+                    if (!success) {
+                        onReceive(PlayerNameSetError.ModerationError);
+                        return;
+                    }
                     player.SetPlayerName(playerName);
 
                     PlayerProfileNameSet cmd = new PlayerProfileNameSet();
