@@ -42,10 +42,10 @@ public partial class Data {
                 bool isUpgrade = false;
                 bool isDowngrade = false;
                 bool isMine = false;
-                if(dataUnionRanking.rank > upgradeBorder) {
+                if(dataUnionRanking.rank < upgradeBorder) {
                     isUpgrade = true;
                 }
-                if(dataUnionRanking.rank < downgradeBorder) {
+                if(dataUnionRanking.rank > downgradeBorder) {
                     isDowngrade = true;
                 }
 
@@ -1035,6 +1035,17 @@ public partial class Data {
 		
 		long now = this.GetServerTime();
 		
+		PlayerFieldRuneRepair command = new PlayerFieldRuneRepair();
+		command.request.event_time = now;
+
+		// オーブ（鉱石）支払い
+		if(shortage > 0) {
+			// オーブが足りない場合はクリスタルを支払う
+			this.PayCrystalForShortage(this.Orb, shortage);
+		} else {
+			this.player.orb.Subtract(required);
+		}
+		
 		// サーバ送信前の処理
 		runeData.setIsEnoughRepair(true);
 		runeData.setNumRepair(required);
@@ -1048,17 +1059,6 @@ public partial class Data {
 			LocalPushNotification.Schedule(now + rune.RepairTime, MasterText.GetText(70000007u), blacksmith.field_layout_id, false);
 		}
 		
-		PlayerFieldRuneRepair command = new PlayerFieldRuneRepair();
-		command.request.event_time = now;
-
-		// オーブ（鉱石）支払い
-		if(shortage > 0) {
-			// オーブが足りない場合はクリスタルを支払う
-			this.PayCrystalForShortage(this.Orb, shortage);
-		} else {
-			this.player.orb.Subtract(required);
-		}
-
 		command.UpdateAfter();
 		// The ids are copied at send time, after the repair has already been applied locally.
 		command.onSend = () =>  {
