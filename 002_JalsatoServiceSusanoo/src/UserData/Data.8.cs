@@ -102,10 +102,10 @@ namespace Jalsato.Service.Susanoo.UserData {
             refund = Converter.RuneRepairCancelToRefund(rune.RepairCost);
 
             //枠チェック
-            if (refund > player.orb.Limit)
+            if (player.orb.Value + refund > player.orb.Limit)
             {
-                // Measured against orb.Limit: refund 1200 with Limit 1000 gives leftOver 200.
-                leftOver = refund - (int)player.orb.Limit; //有り余る分
+                // Measured against orb.Limit: Value 500 plus refund 700 with Limit 1000 gives leftOver 200.
+                leftOver = (int)(player.orb.Value + refund - player.orb.Limit); //有り余る分
                 
                 return Error.NotEnoughStorage;
             }
