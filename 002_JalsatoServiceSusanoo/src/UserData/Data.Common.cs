@@ -78,8 +78,8 @@ namespace Jalsato.Service.Susanoo.UserData
 				string activeSkillName = MasterText.GetText(masterLord.ActiveSkillName);
 				string description = MasterText.GetText(fieldObject.Description);
 
-				// Totals start from the current-level figures, while each rune bonus is sized from
-				// the max-level figures.
+				// Totals start from the current-level figures, and each rune bonus is sized from
+				// the current-level figures.
 				int attackPointFormerWithRune = attackPoint;
 				int hpFormerWithRune = hp;
 				// Slot states: "no" means no slot entry, "empty" means the slot id does not match
@@ -99,8 +99,8 @@ namespace Jalsato.Service.Susanoo.UserData
 							MasterFieldLordRune.Element masterRune = MasterFieldLordRune.Get(playerRune.master_rune_id);
 							if (masterRune != null)
 							{
-								attackPointFormerWithRune += masterRune.GetDamageToIncreaseForEquippedLord(attackPointFormer);
-								hpFormerWithRune += masterRune.GetHpMaxToIncrease(hpFormer);
+								attackPointFormerWithRune += masterRune.GetDamageToIncreaseForEquippedLord(attackPoint);
+								hpFormerWithRune += masterRune.GetHpMaxToIncrease(hp);
 								runePlacement[i] = "equip";
 
 								runes[i] = new LordDetailData.RuneData(masterRune.Icon,playerRune.quantity,masterRune.UsageCount);
