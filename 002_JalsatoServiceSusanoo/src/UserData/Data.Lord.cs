@@ -158,19 +158,19 @@ namespace Jalsato.Service.Susanoo.UserData
             SusanooCommunicationEngine.GetInstance().AddCommand(playerFieldLordSetCommand);
 
             // Must stay before the lord lookup below, which reads the lord id from the square
-            // after this call. The plugin gets level 1 here, while SetPluginLord passes the lord's
-            // real level.
+            // after this call. The plugin gets the lord's real level, as in SetPluginLord.
             square.SetLord(lordId);
 
-            // set lord to SP plugin
-            int mapObjectId = buildingEngine.SetLord(square.id, lordId, 1);
-
-            // save map object id to Player.lord
             var lord = player.GetLord(square.lord_master_field_object_id);
             if (lord == null)
             {
                 throw new InvalidOperationException("No lord in player lord list " + square.lord_master_field_object_id);
             }
+
+            // set lord to SP plugin
+            int mapObjectId = buildingEngine.SetLord(square.id, lordId, lord.field_object_level);
+
+            // save map object id to Player.lord
             lord.SetMapObjectId(mapObjectId);
         }
 
