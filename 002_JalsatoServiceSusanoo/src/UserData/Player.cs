@@ -616,7 +616,7 @@ namespace Jalsato.Service.Susanoo.UserData
 
 		public bool IsLeaguechanged()
 		{
-			return personal_league_id == last_personal_league_id;
+			return personal_league_id != last_personal_league_id;
 		}
 
 		public void ResetLastPersonalLeague()
@@ -2547,7 +2547,7 @@ namespace Jalsato.Service.Susanoo.UserData
 				var keys = new ListEx<uint>(fieldLookup.Keys);
 				int i = keys.Count - 1;
 
-				if (i > 0)
+				if (i >= 0)
 				{
 					return keys[i];
 				}
@@ -3529,7 +3529,7 @@ namespace Jalsato.Service.Susanoo.UserData
 			public static UnionNotificationResult Load(JsonData json) {
 				return new UnionNotificationResult() {
 					success = (json["code"] == null) ? true : false,
-					code = (int) json["code"]
+					code = (json["code"] == null) ? 0 : (int) json["code"]
 				};
 			}
 			
