@@ -159,9 +159,9 @@ namespace Susanoo.Tests
         }
 
         [Fact]
-        public void EmptyPrizeListFailsToParse()
+        public void EmptyPrizeListCountsNoOpenedPrize()
         {
-            Assert.Throws<System.FormatException>(() => Entry("", 0, 0).OpenedCount);
+            Assert.Equal(0, Entry("", 0, 0).OpenedCount);
         }
     }
 

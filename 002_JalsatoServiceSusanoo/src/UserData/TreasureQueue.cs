@@ -20,12 +20,16 @@ namespace Jalsato.Service.Susanoo.UserData
         public uint stock_prize_id;
 
         /// <summary>
-        /// Expects comma-separated unsigned integers. An empty string splits into one empty
-        /// element, and uint.Parse throws FormatException on it.
+        /// Expects comma-separated unsigned integers. An empty or missing string gives an
+        /// empty list.
         /// </summary>
         private List<uint> ToList(string source)
         {
             List<uint> list = new List<uint>();
+            if (string.IsNullOrEmpty(source))
+            {
+                return list;
+            }
             string[] strArray = source.Split(',');
             for (int i = 0; i < strArray.Length; i++)
             {
