@@ -212,8 +212,12 @@ namespace Jalsato.Service.Susanoo.UserData
             }
             if ((dialog == Dialog.EndTrainSupportByPalaceLevel) || (dialog == Dialog.EndTrainSupportByNpc))
             {
-                // onFinish is not passed on, so it is never called for these two dialogs.
-                TutorialEngine.Instance.Ui.ShowConversation(0x2d, null);
+                TutorialEngine.Instance.Ui.ShowConversation(0x2d, i => {
+                    if (onFinish != null)
+                    {
+                        onFinish();
+                    }
+                });
             }
             else
             {
