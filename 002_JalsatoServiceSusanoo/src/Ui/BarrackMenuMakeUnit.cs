@@ -122,7 +122,7 @@ namespace Jalsato.Service.Susanoo.Ui {
 			this._time = null;
 			// Detaches with the same key setLwf attached with, so _name must still hold the name
 			// used there.
-			this._target.DetachLWFObject("icon_big." + this._name);
+			this._target.DetachLWFObject("icon." + this._name);
 			this._target = null;
 		}
 	}
