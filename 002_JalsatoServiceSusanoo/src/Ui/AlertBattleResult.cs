@@ -354,7 +354,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			_target.y += _movePower;
 			// When a limit is passed, the step is trimmed to the distance that was left, and the
 			// target is pinned to the limit.
-			if (Math.Abs(_target.y) > _btnsH)
+			if (_target.y < -_btnsH)
 			{
 				_movePower = _btnsH - Math.Abs(beforeTargetY);
 				_target.y = -_btnsH;
