@@ -1309,10 +1309,9 @@ namespace Jalsato.Service.Susanoo.Ui
 			_target.x										+= _movePower;
 
 
-			// In range, target.x is always negative because TARGET_X is -159. An absolute value
-			// beyond _btnsW therefore means it passed the left end, and _movePower becomes the
-			// remaining distance to that end.
-			if(UnityEngine.Mathf.Abs(_target.x) > _btnsW)
+			// Below -_btnsW the list passed the left end, and _movePower becomes the remaining
+			// distance to that end.
+			if(_target.x < -_btnsW)
 			{
 				_movePower									= _btnsW - UnityEngine.Mathf.Abs(nowX);
 				_target.x									= -_btnsW;
