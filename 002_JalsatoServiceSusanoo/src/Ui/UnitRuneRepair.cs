@@ -288,12 +288,12 @@ internal class UnitRuneRepair : ViewBase
 		// The icon exists only when init found an equipping lord name.
 		if( _iconTarget[ "icon" ] != null )
 		{
-			_iconTarget.DetachMovie( "icon" );
+			_iconTarget.DetachLWFObject( "icon" );
 		}
 		_iconTarget = null;
 		_equipLord = null;
 		
-		_runeTarget.DetachMovie( "rune" );
+		_runeTarget.DetachLWFObject( "rune" );
 		_runeTarget = null;
 		
 		_runeData = null;
