@@ -403,7 +403,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			this._gaugeBar = null;
 			// The icon exists only when the rune was equipped at init.
 			if (_iconTarget ["icon"] != null) {
-				this._iconTarget.DetachMovie ("icon");
+				this._iconTarget.DetachLWFObject ("icon");
 			}
 			this._iconTarget = null;
 			this._equipLord = null;
