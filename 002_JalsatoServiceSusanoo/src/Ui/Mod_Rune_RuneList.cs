@@ -68,7 +68,7 @@ namespace Jalsato.Service.Susanoo.Ui{
 		public override void finalize(){
 			// The icon is attached only for equipped runes, so it may be absent here.
 			if(_iconTarget["icon"]!=null){
-				_iconTarget.DetachMovie("icon");
+				_iconTarget.DetachLWFObject("icon");
 			}
 			_iconTarget=null;
 			_runeData=null;
