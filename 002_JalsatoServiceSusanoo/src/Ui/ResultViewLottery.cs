@@ -303,7 +303,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			_target2 = null;
 			_target3 = null;
 			_targetArr = null;
-			if (_targetRuneRare["rune_type"] != null) { _targetRuneRare.DetachMovie("rune_type"); }
+			if (_targetRuneRare["rune_type"] != null) { _targetRuneRare.DetachLWFObject("rune_type"); }
 			_targetRuneRare = null;
 			base.finalize();
 		}
