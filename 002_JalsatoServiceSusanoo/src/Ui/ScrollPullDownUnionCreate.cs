@@ -88,21 +88,22 @@ namespace Jalsato.Service.Susanoo.Ui
 
 			for( int i = 0 ; i < len; i++ ) {
 				UnionCreate.Info pdData = pullDownDataArr[i];
+				int index = i;
 				string  linkageName = LINKAGE_UNIT;
 				if( pdData.isNum ) linkageName = LINKAGE_NUM_UNIT;
 				// Each option is attached under `_target` as "unit" + i. `finalize` detaches these
 				// by the same names.
 				_target.AttachMovie( linkageName, "unit" + i, -1, false, null, (LWF.Movie mc) => {
 					UnitPullDownUnionCreate unit = new UnitPullDownUnionCreate( mc );
-					bool isFirst = i == 0;
-					bool isLast = i == len - 1;
+					bool isFirst = index == 0;
+					bool isLast = index == len - 1;
 					bool isCheck = pdData.isCheck;
 					bool isNum = pdData.isNum;
 					bool lessThan = pdData.lessThan;
 					unit.init(pdData.id, pdData.content, isCheck, isFirst, isLast, isNum, lessThan );
 					// Rows are stacked at a 72 pitch (60 height + 12 gap), so row 3 sits at y =
 					// 216.
-					unit.setY( (BTN_H + DISTANCE) * i );
+					unit.setY( (BTN_H + DISTANCE) * index );
 					_btnArr.Add( unit );
 				});
 			}
