@@ -1296,7 +1296,7 @@ namespace Jalsato.Service.Susanoo {
 			}
 			var myUnionObj = wBase2.View<MyUnion>();
 
-			if (myUnionObj == null) {
+			if (myUnionObj == null || unionPlayerInfoList == null) {
 				return;
 			}
 
@@ -1589,7 +1589,7 @@ namespace Jalsato.Service.Susanoo {
 			}
 			var myUnionObj = wBase.View<MyUnion> ();
 
-			if (myUnionObj == null) {
+			if (myUnionObj == null || unionPlayerInfoList == null) {
 				return;
 			}
 
