@@ -128,6 +128,8 @@ namespace Jalsato.Service.Susanoo.Ui
 		/// </summary>
 		public void addBtnEventPrivate() {
 			UnitUserLobby t = this;
+			this._btn.ClearEH( LwfButtonEvent.PRESS );
+			this._btn.ClearEH( LwfButtonEvent.RELEASE );
 			this._btn.AddEH( LwfButtonEvent.PRESS, delegate() {
 				t.press();
 			});
