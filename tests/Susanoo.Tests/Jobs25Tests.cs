@@ -47,8 +47,29 @@ namespace Susanoo.Tests
             game.Tap("friendList", "btnVisitFriendList");
             Jobs14To18Tests.Until(game, () => LwfHost.Shown("anotherField"), 600);
             Assert.Equal("Rival", AnimalMain.Instance.UserData.GetPlayerName());
+            // Back home as the leader of a union of his own (the server's), he invites the rival from the list, which then closes.
+            var player = game.Host.Server.State.Player["player"];
+            lock (game.Host.Server.State.Lock)
+            {
+                var union = game.Host.Server.State.Unions[3002] = GameServer.RtsCommands.Union(game.Host.Server.State, 3002);
+                union["leader_id"] = (long)player["player_id"];
+                player["union_id"] = 3002;
+            }
             game.Tap("anotherField", "btnBackHomeAnotherField");
             Jobs14To18Tests.Until(game, () => Jobs14To18Tests.AtHome() && AnimalMain.Instance.UserData.GetPlayerName() == "Player", 900);
+            Jobs24To29Tests.OpenMenu(game, "btnFriendUIExpand");
+            Jobs19To23Tests.TouchRow(game, "friendList", "txtUserName", "Rival", ".btnMc.btn");
+            int mark = game.LogMark();
+            Jobs19To23Tests.TouchAtRest(game, "friendList", "_root.target.friendList.scrollListFriendList.playerMenu.scrollMaskSet.btnInviteFriendList.btn");
+            game.Fire("friendList", "onPressbtnInviteFriendList");
+            game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateFriends") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            game.Tap("windowBase", "btnCloseWindowBase");
+            game.Until(() => !LwfHost.Shown("friendList") && Jobs14To18Tests.AtHome(), 300);
+            lock (game.Host.Server.State.Lock)
+            {
+                player["union_id"] = 0;
+                game.Host.Server.State.Unions.Remove(3002);
+            }
             ToggleFacebook();
             Assert.False(AnimalMain.Instance.UserData.IsFacebookLoggedIn());
         }
