@@ -188,6 +188,10 @@ namespace Susanoo.Tests
             TouchRow(game, "myUnion", "txtPlayerName", "Rival", ".btnMc.scroll_pane_btn");
             game.Tap("myUnion", "btnPromotionToElder");
             game.Until(() => union.Keys.Contains("roles") && (long)union["roles"]["2002"] == 1 && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
+            // A menu action pressed while the menu, touched away, fades out is not taken.
+            TouchRow(game, "myUnion", "txtPlayerName", "Rival", ".btnMc.scroll_pane_btn");
+            game.Press("myUnion", "_root.target.myUnion.btnMc.scroll_pane_btn");
+            game.Tap("myUnion", "btnExclude");
             TouchRow(game, "myUnion", "txtPlayerName", "Rival", ".btnMc.scroll_pane_btn");
             game.Tap("myUnion", "btnExclude");
             game.Tap("messageInputDialog", "btnYesMessageInputDialog");
