@@ -1,4 +1,4 @@
-/* Stand-in for libArchiveLoader.so (archive reader of Q/Archive.2.cs and Q/ArchiveLoader.cs) reading the plain ARC0 container. */
+/* Stand-in for libArchiveLoader.so (archive reader of Q/Archive.cs and Q/ArchiveLoader.cs) reading the plain ARC0 container. */
 /*
  * ARC0 container (.arc, also StreamingAssets .bytes), little-endian, no compression or encryption:
  *   "ARC0"            4 bytes ASCII

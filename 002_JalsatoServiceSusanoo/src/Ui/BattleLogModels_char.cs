@@ -1196,8 +1196,8 @@ namespace Jalsato.Service.Susanoo.Ui
 
 			if(_t0 != 0)
 			{
-				UnityEngine.Vector2 blamnec                                 = new UnityEngine.Vector2(x-_firstX,y-_firstY);
-				float dLength                   = blamnec.magnitude;
+				UnityEngine.Vector2 delta                                 = new UnityEngine.Vector2(x-_firstX,y-_firstY);
+				float dLength                   = delta.magnitude;
 
 				// Movement shorter than DragStartThreshold does not scroll yet, so a short tap
 				// leaves the list in place. If the touch is held for more than 0.3 s, the drag
