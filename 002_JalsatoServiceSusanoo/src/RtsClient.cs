@@ -1726,12 +1726,12 @@ namespace Jalsato.Service.Susanoo
 					ulong playerId = player.id;
 					int ready = (int)player.ready; //	0:未決定 1:決定
 					
-					// Any ready value other than 1 counts as NotReady. welled is always false here.
+					// Any ready value other than 1 counts as NotReady. hasReceivedDetail is always false here.
 					LobbyInfo.PlayerStatus.Status state = (ready == 1) ? LobbyInfo.PlayerStatus.Status.Ready : LobbyInfo.PlayerStatus.Status.NotReady;
-					bool welled = false;
+					bool hasReceivedDetail = false;
 					
 					playerStatus.Add(
-							new LobbyInfo.PlayerStatus(playerId, state, welled));
+							new LobbyInfo.PlayerStatus(playerId, state, hasReceivedDetail));
 				}
 				updateLobbyPlayerStatus(playerStatus);
 			}

@@ -123,14 +123,14 @@ namespace Jalsato.Service.Susanoo.ServerAPI
             }
 
             // Only positive counts are forwarded, and only when user data is loaded.
-            var ffd = jdata["mission_complete"];
-            if (ffd != null)
+            var missionComplete = jdata["mission_complete"];
+            if (missionComplete != null)
             {
-                if (ffd.GetInt() > 0)
+                if (missionComplete.GetInt() > 0)
                 {
                     if (AnimalMain.Instance.UserData != null)
                     {
-                        AnimalMain.Instance.UserData.CompleteButUnseenMissionsHandler(ffd.GetInt());
+                        AnimalMain.Instance.UserData.CompleteButUnseenMissionsHandler(missionComplete.GetInt());
                     }
                 }
             }

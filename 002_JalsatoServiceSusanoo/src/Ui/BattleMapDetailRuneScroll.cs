@@ -452,7 +452,7 @@ namespace Jalsato.Service.Susanoo.Ui
             // The speed decays by 0.8 each frame: starting at 10, it falls below 1 after 11 frames
             // (10 × 0.8^11 ≈ 0.86).
             _movePower *= 0.8f;
-            float xRemem = _target.x;
+            float startX = _target.x;
             _target.x += _movePower;
 
             // The final step is still applied and then clamped; reaching either edge also stops
@@ -475,7 +475,7 @@ namespace Jalsato.Service.Susanoo.Ui
                 mc.ClearEH(LwfEvent.ENTER_FRAME);
                 _setSwipe();
             }
-            _paperEdge.setMove(_target.x - xRemem);
+            _paperEdge.setMove(_target.x - startX);
             _checkShowcaseVisible();
         }
 

@@ -93,17 +93,17 @@ namespace Jalsato.Service.Susanoo.Ui
 		{			
 			//ユーザデータの設置------------------------------------------------//
 			_userUnitArr = new ListEx<UserUnitBattleChat>();
-			int         hensu_testTargetLength = userDataArr.Length;
-			for (var i = 0; i < hensu_testTargetLength; i++) {
+			int         len = userDataArr.Length;
+			for (var i = 0; i < len; i++) {
 				var        userData = userDataArr[i];
 				// Each unit is named "userUnit"+i. removeUserUnit and finalize detach by the same
 				// name.
 				_targetUserUnit.AttachMovie (LINKAGE_USER_UNIT, "userUnit" + i, -1, false, null, (Movie a) => {
-					var hensu_a      = new UserUnitBattleChat(a);
-					hensu_a.init (i, userData.UserName, userData.UserIconName, userData.TrophyNum, userData.PlayerId);
+					var unit      = new UserUnitBattleChat(a);
+					unit.init (i, userData.UserName, userData.UserIconName, userData.TrophyNum, userData.PlayerId);
 					// Units sit UNIT_W apart in a row, so the third one (i 2) is at x 204.
-					hensu_a.setX (UNIT_W*i);
-					_userUnitArr.Add (hensu_a);
+					unit.setX (UNIT_W*i);
+					_userUnitArr.Add (unit);
 				});
 			}
 
@@ -157,10 +157,10 @@ namespace Jalsato.Service.Susanoo.Ui
 		/// </summary>
 		public void setTxtBtnContribute(ListEx<BattleChatPhraseData> contributeTxtArr)
 		{
-			int    hensu_length = contributeTxtArr.Length;
+			int    length = contributeTxtArr.Length;
 			for (var i = 0; i < 6; i++) {
 				BtnContributeBattleChat	_btn      = _btnArr [i];
-				if (i < hensu_length) {
+				if (i < length) {
 					//コントリビュートボタン初期化
 					_btnInit(i, contributeTxtArr);
 				} else {
@@ -195,13 +195,13 @@ namespace Jalsato.Service.Susanoo.Ui
 		//消去処理------------------------------------------------------//
 		public void removeUserUnit(int id)
 		{
-			int hensu_testTargetLength = _userUnitArr.Length;
-			for (var i =0; i < hensu_testTargetLength; i++) {
-				var hensu_userUnit = _userUnitArr [i];
-				if (hensu_userUnit != null && i == id) {
-					hensu_userUnit.finalize ();
+			int len = _userUnitArr.Length;
+			for (var i =0; i < len; i++) {
+				var userUnit = _userUnitArr [i];
+				if (userUnit != null && i == id) {
+					userUnit.finalize ();
 					_targetUserUnit.DetachMovie ("userUnit" + i);
-					hensu_userUnit = null;
+					userUnit = null;
 				}
 			}
 		}
@@ -223,8 +223,8 @@ namespace Jalsato.Service.Susanoo.Ui
 		public override void finalize()
 		{
 			// Press handlers are cleared before each child is finalized.
-			int hensu_testTargetLength = _btnArr.Length;
-			for (var i = 0; i < hensu_testTargetLength; i++) {
+			int len = _btnArr.Length;
+			for (var i = 0; i < len; i++) {
 				BtnContributeBattleChat pos = _btnArr [i];
 				pos.ClearEH (SubButton.PRESS);
 				pos.finalize ();
@@ -234,8 +234,8 @@ namespace Jalsato.Service.Susanoo.Ui
 			_btnArrow.ClearEH (SubButton.PRESS);
 			_btnArrow.finalize ();;
 			_btnArrow = null;
-			int hensu_length = _userUnitArr.Length;
-			for (var i = 0; i < hensu_length; i++) {
+			int length = _userUnitArr.Length;
+			for (var i = 0; i < length; i++) {
 				UserUnitBattleChat userUnit = _userUnitArr [i];
 				if (userUnit != null) {
 					userUnit.finalize ();

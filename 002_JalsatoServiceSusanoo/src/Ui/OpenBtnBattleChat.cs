@@ -27,19 +27,19 @@ namespace Jalsato.Service.Susanoo.Ui
 		{			
 			//ユーザデータの設置------------------------------------------------//
 			_iconArr = new ListEx<UserIconBattleChat>();
-			int         hensu_testTargetLength = usersData.Length;
-			for (var i = 0; i < hensu_testTargetLength; i++) {
+			int         len = usersData.Length;
+			for (var i = 0; i < len; i++) {
 				var        userData = usersData[i];
 				_target.AttachMovie (LINKAGE_ICON, "icon" + i, -1, false, null, (Movie a) => {
-					var hensu_a      = new UserIconBattleChat(a);
+					var icon      = new UserIconBattleChat(a);
 					// Icon frames are 1-based, so slot 0 uses frame 1. This matches what
 					// UserUnitBattleChat passes.
-					hensu_a.init (i + 1, userData.UserIconName, userData.PlayerId);
+					icon.init (i + 1, userData.UserIconName, userData.PlayerId);
 					// Icons stack ICON_H apart at 0.7 scale, so the fourth icon (i 3) is at y 135.
-					hensu_a.setY (ICON_H*i);
-					hensu_a.setScaleX (0.7f);
-					hensu_a.setScaleY (0.7f);
-					_iconArr.Add (hensu_a);
+					icon.setY (ICON_H*i);
+					icon.setScaleX (0.7f);
+					icon.setScaleY (0.7f);
+					_iconArr.Add (icon);
 				});
 			}
 				
@@ -65,8 +65,8 @@ namespace Jalsato.Service.Susanoo.Ui
 			_btnArrow.ClearEH (SubButton.PRESS);
 			_btnArrow.finalize ();;
 			_btnArrow = null;
-			int hensu_length = _iconArr.Length;
-			for (var i = 0; i < hensu_length; i++) {
+			int len = _iconArr.Length;
+			for (var i = 0; i < len; i++) {
 				UserIconBattleChat userIcon = _iconArr [i];
 				userIcon.finalize ();
 				// Detaches by the same "icon"+i names used when attaching.

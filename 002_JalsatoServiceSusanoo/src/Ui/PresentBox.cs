@@ -618,7 +618,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		{
 			var self = this;
 			var length = this._btnArr.Length;
-			var isAborder = false;
+			var isRemoved = false;
 			for (var i = 0; i < length; i++)
 			{
 				var unit = this._btnArr[i];
@@ -637,10 +637,10 @@ namespace Jalsato.Service.Susanoo.Ui
 					// Steps back so the row that moved into slot i is visited. That row is the
 					// first one to tween.
 					i--;
-					isAborder = true;
+					isRemoved = true;
 				}
 
-				if (isAborder && unit != null)
+				if (isRemoved && unit != null)
 				{
 					var nextY = unit.getY() - this.BTN_H - this.DISTANCE;
 					unit.AddTween().Y(nextY).Duration(5).OnComplete((_)=>{self._setScrollBar();}).Start();

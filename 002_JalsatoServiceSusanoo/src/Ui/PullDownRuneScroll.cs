@@ -193,15 +193,15 @@ internal class PullDownRuneScroll : ViewBase
 	public void ChangeChecked()
 	{
 		// Rows are matched by label text, so menus that share a label are all checked.
-		foreach(PullDownRuneScrollMenu ddd in _pullDownDataArr)
+		foreach(PullDownRuneScrollMenu menu in _pullDownDataArr)
 		{
-			if(ddd.str==_nowBtn.getSortText())
+			if(menu.str==_nowBtn.getSortText())
 			{
-				ddd.isCheck = true;
+				menu.isCheck = true;
 			}
 			else
 			{
-				ddd.isCheck = false;
+				menu.isCheck = false;
 			}
 		}
 		
@@ -323,14 +323,14 @@ internal class PullDownRuneScroll : ViewBase
 		for (int i= 0;i < len; ++i)
 		{
 			UnitPullDownRuneScroll unit = _btnArr[i];
-			SizeData ssss = unit.getSize();
+			SizeData size = unit.getSize();
 			
 			
-			float nowX = ssss.getMinX() + _target.x + _pointPlusX;
-			float nowX1 = ssss.getMaxX() + _target.x + _pointPlusX;
+			float nowX = size.getMinX() + _target.x + _pointPlusX;
+			float nowX1 = size.getMaxX() + _target.x + _pointPlusX;
 			
-			float nowY = ssss.getMinY() + _target.y + _pointPlusY;
-			float nowY1 = ssss.getMaxY() + _target.y + _pointPlusY;
+			float nowY = size.getMinY() + _target.y + _pointPlusY;
+			float nowY1 = size.getMaxY() + _target.y + _pointPlusY;
 			
 			//このタッチポイントが押したときの座標
 			if(_firstX >= nowX && _firstX <= nowX1 && _firstY >= nowY && _firstY <= nowY1)
@@ -440,12 +440,12 @@ internal class PullDownRuneScroll : ViewBase
 
 		if(_isPressBtn == true)
 		{
-			SizeData ssss = _nowBtn.getSize();
-			float nowX = ssss.getMinX() + _target.x + _pointPlusX;
-			float nowX1 = ssss.getMaxX() + _target.x + _pointPlusX;
+			SizeData size = _nowBtn.getSize();
+			float nowX = size.getMinX() + _target.x + _pointPlusX;
+			float nowX1 = size.getMaxX() + _target.x + _pointPlusX;
 			
-			float nowY = ssss.getMinY() + _target.y + _pointPlusY;
-			float nowY1 = ssss.getMaxY() + _target.y + _pointPlusY;
+			float nowY = size.getMinY() + _target.y + _pointPlusY;
+			float nowY1 = size.getMaxY() + _target.y + _pointPlusY;
 			
 			//押されているボタンと今のポイントがあっているかチェック
 			if(_pX1 < nowX || _pX1 > nowX1 || _pY1 < nowY || _pY1 > nowY1)

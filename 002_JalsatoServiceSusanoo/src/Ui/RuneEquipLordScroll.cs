@@ -63,8 +63,8 @@ namespace Jalsato.Service.Susanoo.Ui{
 		public void init(ListEx<LordData> lordDataArr , float xx, float yy, int selectLordID){
 			_btnArr = new ListEx<BtnLordScroll>();
 
-			int lnt = lordDataArr.Length;
-			for(int i = 0 ; i < lnt ; i++){
+			int len = lordDataArr.Length;
+			for(int i = 0 ; i < len ; i++){
 				LordData lordData = lordDataArr[i];
 				// selectLordID is compared with the list index i, not with any field of LordData.
 				_target.AttachMovie(LINKAGE_BTNLORD, "btnLord" + i, -1, false, null, (mc) => {
@@ -104,8 +104,8 @@ namespace Jalsato.Service.Susanoo.Ui{
 		/// hidden only when it lies wholly outside them.
 		/// </summary>
 		private void _checkShowcaseVisible(){
-			int lnt = _btnArr.Length;
-			for(int i = 0 ; i < lnt ; i++){
+			int len = _btnArr.Length;
+			for(int i = 0 ; i < len ; i++){
 				BtnLordScroll btn = _btnArr[i];
 				if(btn != null){
 					float x1 = btn.getX() + _target.x;
@@ -182,8 +182,8 @@ namespace Jalsato.Service.Susanoo.Ui{
 		}
 
 		private void _checkBtnPush(){
-			int lnt = _btnArr.Length;
-			for(int i = 0 ; i < lnt ; i++){
+			int len = _btnArr.Length;
+			for(int i = 0 ; i < len ; i++){
 				BtnLordScroll btn = _btnArr[i];
 				SizeData bs       = btn.getSize();
 				float x1          = bs.getMinX() + _target.x + _pointPlusX;
@@ -201,8 +201,8 @@ namespace Jalsato.Service.Susanoo.Ui{
 		}
 
 		private void _allBtnReset(){
-			int lnt = _btnArr.Length;
-			for(int i = 0 ; i < lnt ; i++){
+			int len = _btnArr.Length;
+			for(int i = 0 ; i < len ; i++){
 				BtnLordScroll btn = _btnArr[i];
 				btn.reset();
 			}
@@ -352,8 +352,8 @@ namespace Jalsato.Service.Susanoo.Ui{
 			_btnBase.ClearEH(LwfButtonEvent.RELEASE);
 			_btnBase.ClearEH(LwfButtonEvent.ROLL_OUT);
 
-			int lnt = _btnArr.Length;
-			for(int i = 0 ; i < lnt ; i++){
+			int len = _btnArr.Length;
+			for(int i = 0 ; i < len ; i++){
 				BtnLordScroll btn = _btnArr[i];
 				btn.finalize();
 				// The name matches the one given in init for the same index.

@@ -105,13 +105,12 @@ namespace Jalsato.Service.Susanoo.Ui
 		public SizeData getBtnSize(){
 			// Button bounds in the parent's coordinates, with width and height scaled by _btnMc.
 			// For example, mc.x 10, _btnMc.x 5, width 200 and scaleX 0.5 give x 15..115.
-			float a = mc.x + this._btnMc.x;
-			float b = (mc.x + this._btnMc.x +( _btn.width * this._btnMc.scaleX));
-			float c = (mc.y + this._btnMc.y);
-			float d = (mc.y + this._btnMc.y + ( _btn.height * this._btnMc.scaleY));
+			float minX = mc.x + this._btnMc.x;
+			float maxX = (mc.x + this._btnMc.x +( _btn.width * this._btnMc.scaleX));
+			float minY = (mc.y + this._btnMc.y);
+			float maxY = (mc.y + this._btnMc.y + ( _btn.height * this._btnMc.scaleY));
 
-			SizeData dd = new SizeData(a,b,c,d);
-			return dd;
+			return new SizeData(minX,maxX,minY,maxY);
 		}
 
 		public void detachTarget(){

@@ -62,19 +62,19 @@ namespace Jalsato.Service.Susanoo.Ui
 		{
 			//バトン設置------------------------------------//
 			_btnArr = new ListEx<TabUnitBattleChat>();
-			int         hensu_testTargetLength = tabCategoryArr.Length;
-			for (var i = 0; i < hensu_testTargetLength; i++) {
+			int         len = tabCategoryArr.Length;
+			for (var i = 0; i < len; i++) {
 				uint        category = tabCategoryArr[i];
 				_target.AttachMovie (LINKAGE_UNIT, "unit" + i, -1, false, null, (Movie a) => {
-					var hensu_a      = new TabUnitBattleChat(a);
-					hensu_a.init (category);
-					hensu_a.setEnable(true);
+					var unit      = new TabUnitBattleChat(a);
+					unit.init (category);
+					unit.setEnable(true);
 					// Tabs stack BTN_H apart. Tab 0 starts out selected, so it is disabled.
-					hensu_a.setY (BTN_H*i);
-					_btnArr.Add (hensu_a);
+					unit.setY (BTN_H*i);
+					_btnArr.Add (unit);
 					if (i == 0) {
 						//初めは開いているウインドウを選択不可にする
-						hensu_a.setEnable(false);
+						unit.setEnable(false);
 					}
 				});
 			}
@@ -85,8 +85,8 @@ namespace Jalsato.Service.Susanoo.Ui
 			// Scrolling is needed only when the tabs plus a 10-unit margin overflow. With 6 tabs,
 			// 451.85 visible and TARGET_Y 0, 532 overflows and _btnsH, the furthest upward scroll,
 			// is 80.15.
-			if (BTN_H*hensu_testTargetLength+10 > SHOW_AREA_H) {
-				_btnsH = BTN_H*hensu_testTargetLength-SHOW_AREA_H-TARGET_Y+10;
+			if (BTN_H*len+10 > SHOW_AREA_H) {
+				_btnsH = BTN_H*len-SHOW_AREA_H-TARGET_Y+10;
 				_isMustSwipe = true;
 			} else {
 				_isMustSwipe = false;
@@ -142,19 +142,19 @@ namespace Jalsato.Service.Susanoo.Ui
 			});
 			if (_isMustSwipe == true) {
 				mc.AddEH (LwfEvent.ENTER_FRAME, () => {
-					var hensu_x = touchX;
-					var hensu_y = touchY;
-					var hensu_t = UnityEngine.Time.time;
+					var x = touchX;
+					var y = touchY;
+					var t = UnityEngine.Time.time;
 					// While undecided, check every frame. After that, sample only when the touch
 					// moves or 0.3 s pass, keeping the last two samples for fling speed.
 					if (_t0 != 0) {
 						this._checkSwipe();
-					} else if (_pX1 != hensu_x || _pY1 != hensu_y || hensu_t - _t1 > 0.3f) {
-						_t1  = hensu_t;
+					} else if (_pX1 != x || _pY1 != y || t - _t1 > 0.3f) {
+						_t1  = t;
 						_pX0 = _pX1;
-						_pX1 = hensu_x;
+						_pX1 = x;
 						_pY0 = _pY1;
-						_pY1 = hensu_y;
+						_pY1 = y;
 						this._checkSwipe ();
 					}
 				});
@@ -167,17 +167,17 @@ namespace Jalsato.Service.Susanoo.Ui
 		/// </summary>
 		private void _checkBtnPush()
 		{
-			var hensu_length         = _btnArr.Length;
-			for (var i = 0; i < hensu_length; i++) {
-				var hensu_btn      = _btnArr [i];
-				if (hensu_btn.getEnable()) {
-					SizeData          hensu_size = hensu_btn.getBtnSize();
-					float             hensu_minX = hensu_size.getMinX()+_target.x+_pointPlusX;
-					float             hensu_maxX = hensu_size.getMaxX()+_target.x+_pointPlusX;
-					float             hensu_minY = hensu_size.getMinY()+_target.y+_pointPlusY;
-					float             hensu_maxY = hensu_size.getMaxY()+_target.y+_pointPlusY;
-					if (_firstX >= hensu_minX && _firstX <= hensu_maxX && _firstY >= hensu_minY && _firstY <= hensu_maxY) {
-						_nowBtn = hensu_btn;
+			var length         = _btnArr.Length;
+			for (var i = 0; i < length; i++) {
+				var btn      = _btnArr [i];
+				if (btn.getEnable()) {
+					SizeData          size = btn.getBtnSize();
+					float             minX = size.getMinX()+_target.x+_pointPlusX;
+					float             maxX = size.getMaxX()+_target.x+_pointPlusX;
+					float             minY = size.getMinY()+_target.y+_pointPlusY;
+					float             maxY = size.getMaxY()+_target.y+_pointPlusY;
+					if (_firstX >= minX && _firstX <= maxX && _firstY >= minY && _firstY <= maxY) {
+						_nowBtn = btn;
 						_isPressBtn = true;
 						_anyPressed = true;
 						OnTap ();
@@ -189,14 +189,14 @@ namespace Jalsato.Service.Susanoo.Ui
 
 		private void _checkSwipe()
 		{
-			var hensu_x = touchX;
-			var hensu_y = touchY;
+			var x = touchX;
+			var y = touchY;
 			if (_t0 != 0) {
-				var         hensu_delta = new Vector2(hensu_x-_firstX, hensu_y-_firstY);
-				var         hensu_dist = hensu_delta.magnitude;
+				var         delta = new Vector2(x-_firstX, y-_firstY);
+				var         dist = delta.magnitude;
 				// A touch held inside the drag threshold for more than 0.3 s counts as a press on
 				// a tab. Moving past the threshold makes it a drag.
-				if (hensu_dist < ScreenParameters.DragStartThreshold) {
+				if (dist < ScreenParameters.DragStartThreshold) {
 					if (UnityEngine.Time.time - _t0 > 0.3f) {
 						_t0 = 0;
 						this._checkBtnPush();
@@ -211,10 +211,10 @@ namespace Jalsato.Service.Susanoo.Ui
 			if (_anyPressed) {
 				// Once a tab is pressed, y is pinned to the last value, so the list stops
 				// following the finger.
-				hensu_y = _beforeY;
+				y = _beforeY;
 			}
 			// The list follows the finger: moving down by 10 raises _target.y by 10.
-			_target.y  -= _isMustSwipe ? _beforeY-hensu_y : 0;
+			_target.y  -= _isMustSwipe ? _beforeY-y : 0;
 
 			// Keeps the list between -_btnsH and TARGET_Y.
 			if (_target.y < -_btnsH) {
@@ -222,7 +222,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			} else if (_target.y > TARGET_Y) {
 				_target.y = TARGET_Y;
 			}
-			_beforeY    = hensu_y;
+			_beforeY    = y;
 			_beforeTargetY = _target.y;
 			_checkBtnPushing();
 		}
@@ -233,13 +233,13 @@ namespace Jalsato.Service.Susanoo.Ui
 				return;
 			}
 			if (_isPressBtn == true) {
-				SizeData          hensu_size = _nowBtn.getBtnSize();
-				float             hensu_minX = hensu_size.getMinX()+_target.x+_pointPlusX;
-				float             hensu_maxX = hensu_size.getMaxX()+_target.x+_pointPlusX;
-				float             hensu_minY = hensu_size.getMinY()+_target.y+_pointPlusY;
-				float             hensu_maxY = hensu_size.getMaxY()+_target.y+_pointPlusY;
+				SizeData          size = _nowBtn.getBtnSize();
+				float             minX = size.getMinX()+_target.x+_pointPlusX;
+				float             maxX = size.getMaxX()+_target.x+_pointPlusX;
+				float             minY = size.getMinY()+_target.y+_pointPlusY;
+				float             maxY = size.getMaxY()+_target.y+_pointPlusY;
 				// Drops the press once the latest touch sample leaves the tab.
-				if (_pX1 < hensu_minX || _pX1 > hensu_maxX || _pY1 < hensu_minY || _pY1 > hensu_maxY) {
+				if (_pX1 < minX || _pX1 > maxX || _pY1 < minY || _pY1 > maxY) {
 					_isPressBtn=false;
 					_nowBtn = null;
 				}
@@ -248,14 +248,14 @@ namespace Jalsato.Service.Susanoo.Ui
 
 		private void _endSwipe()
 		{
-			var        hensu_x = touchX;
-			var        hensu_y = touchY;
+			var        x = touchX;
+			var        y = touchY;
 			// A release before the tap-or-drag decision, inside the threshold, is hit-tested here
 			// as a quick tap.
 			if (_t0 != 0) {
-				var         hensu_delta = new Vector2(hensu_x-_firstX, hensu_y-_firstY);
-				var         hensu_dist = hensu_delta.magnitude;
-				if (hensu_dist < ScreenParameters.DragStartThreshold) {
+				var         delta = new Vector2(x-_firstX, y-_firstY);
+				var         dist = delta.magnitude;
+				if (dist < ScreenParameters.DragStartThreshold) {
 					this._checkBtnPush();
 					this._checkBtnPushing();
 				}
@@ -264,15 +264,15 @@ namespace Jalsato.Service.Susanoo.Ui
 			mc.ClearEH(LwfEvent.ENTER_FRAME);
 			_btnBase.ClearEH (LwfButtonEvent.RELEASE);
 			_btnBase.ClearEH (LwfButtonEvent.ROLL_OUT);
-			var        hensu_testTargetPos = _firstY-hensu_y;
-			bool       hensu_isEvent = false;
+			var        moveY = _firstY-y;
+			bool       isEvent = false;
 			// A tab fires only if the press survived and the finger moved less than 1 unit
 			// vertically overall.
-			if (_isPressBtn == true && hensu_testTargetPos < 1 && hensu_testTargetPos > -1) {
-				hensu_isEvent = true;
+			if (_isPressBtn == true && moveY < 1 && moveY > -1) {
+				isEvent = true;
 				this._onPress();
 			}
-			if (!hensu_isEvent) {
+			if (!isEvent) {
 				_movePower = _isMustSwipe ? _pY1-_pY0 : 0;
 				// Below 1 unit per sample, or with nothing to scroll, no inertia is used and the
 				// list just re-arms.
@@ -319,11 +319,11 @@ namespace Jalsato.Service.Susanoo.Ui
 				this._setSwipe();
 				return;
 			}
-			int         hensu_testTargetLength = _btnArr.Length;
-			for (var i = 0; i < hensu_testTargetLength; i++) {
-				TabUnitBattleChat hensu_btn = _btnArr [i];
+			int         len = _btnArr.Length;
+			for (var i = 0; i < len; i++) {
+				TabUnitBattleChat btn = _btnArr [i];
 				// Enable all, then disable the chosen tab, so exactly one tab shows as selected.
-				hensu_btn.setEnable(true);
+				btn.setEnable(true);
 			}
 			_nowBtn.setEnable (false);
 			DispatchEventE (PRESS_TAB, _nowBtn.getCategoryTextID());
@@ -338,8 +338,8 @@ namespace Jalsato.Service.Susanoo.Ui
 			_btnBase.ClearEH (LwfButtonEvent.RELEASE); 
 			_btnBase.ClearEH (LwfButtonEvent.ROLL_OUT); 
 			_btnBase   = null;
-			int hensu_testTargetLength = _btnArr.Length;
-			for (var i = 0; i < hensu_testTargetLength; i++) {
+			int len = _btnArr.Length;
+			for (var i = 0; i < len; i++) {
 				TabUnitBattleChat pos = _btnArr [i];
 				pos.finalize ();
 				// Detaches by the same "unit"+i names used when attaching.

@@ -69,12 +69,12 @@ namespace Jalsato.Service.Susanoo.Ui
 		/// </summary>
 		public SizeData getBtnSize()
 		{
-			float                hensu_minX = mc.x+_btnMc.x;
-			float                hensu_maxX = mc.x+_btnMc.x+_btn.width*_btnMc.scaleX;
-			float                hensu_minY = mc.y+_btnMc.y;
-			float                hensu_maxY = mc.y+_btnMc.y+_btn.height*_btnMc.scaleY;
-			SizeData             hensu_result = new SizeData(hensu_minX, hensu_maxX, hensu_minY, hensu_maxY);
-			return                                          hensu_result;
+			float                minX = mc.x+_btnMc.x;
+			float                maxX = mc.x+_btnMc.x+_btn.width*_btnMc.scaleX;
+			float                minY = mc.y+_btnMc.y;
+			float                maxY = mc.y+_btnMc.y+_btn.height*_btnMc.scaleY;
+			SizeData             result = new SizeData(minX, maxX, minY, maxY);
+			return                                          result;
 		}
 
         public override void finalize ()

@@ -65,14 +65,14 @@ public class Conf {
         int status,
         long opened_at,
         long closed_at,
-        long mitme,
+        long mtime,
         uint top_master_union_league_id){
       this.id = id;
       // Status values other than 0 and 100 are kept as unnamed enum values.
       this.status = (Status)status;
       this.opened_at = opened_at;
       this.closed_at = closed_at;
-      this.mtime = mitme;
+      this.mtime = mtime;
       this.top_master_union_league_id = top_master_union_league_id;
     }
 
