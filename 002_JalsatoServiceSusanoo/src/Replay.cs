@@ -259,7 +259,7 @@ namespace Jalsato.Service.Susanoo
 				// frames gives 61 s. An empty trace has no last entry to read.
 				JsonData jsonData14 = jsonData13[jsonData13.Count - 1];
 				int num2 = (int)jsonData14["frame"];
-				this.data.time = (int)Math.Ceiling((double)((float)num2 / (float)SusanooPlugin.GetFrameRate()));
+				this.data.time = (int)Math.Ceiling((float)num2 / SusanooPlugin.GetFrameRate());
 			});
 			this.mStateMachine.SwitchTo(new Action(this.StateWaitReplayData));
 		}

@@ -139,8 +139,7 @@ namespace Jalsato.Service.Susanoo
 			// Callbacks are registered before connecting, so no event or packet arrives without a
 			// handler.
 			this.client.SetCallbacks(new OnEvent(EventCb), new OnReceive(OnReceivedCb), null);
-			bool isSuccess = this.client.ConnectServer(Host, Port);
-			return isSuccess;			
+			return this.client.ConnectServer(Host, Port);
 		}
 		
 		/// <summary>
@@ -778,8 +777,7 @@ namespace Jalsato.Service.Susanoo
 			CreateRtsUpdateBegin(ref writer, pluginFrameNumber, appFrameNumber);
 			CreateRtsUpdateEnd(ref writer);
 			string json = sb.ToString();
-			byte[] data = Encoding.UTF8.GetBytes(json);
-			return data;
+			return Encoding.UTF8.GetBytes(json);
 		}
 		
 		/// <summary>

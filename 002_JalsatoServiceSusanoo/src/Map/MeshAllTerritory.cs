@@ -73,21 +73,21 @@ namespace Jalsato.Service.Susanoo.Map
 			loadMeshNames = new Dictionary<int, string>();
 
 			loadMeshNames.Add(0, "noBorder");
-			loadMeshNames.Add((int)NO_TERRITORY_BL, "BL");
-			loadMeshNames.Add((int)NO_TERRITORY_BR, "BR");
-			loadMeshNames.Add((int)NO_TERRITORY_FL, "FL");
-			loadMeshNames.Add((int)NO_TERRITORY_FR, "FR");
-			loadMeshNames.Add((int)(0 + NO_TERRITORY_BL + NO_TERRITORY_BR), "B");
-			loadMeshNames.Add((int)(0 + NO_TERRITORY_BL + NO_TERRITORY_FL), "L");
-			loadMeshNames.Add((int)(0 + NO_TERRITORY_BR + NO_TERRITORY_FR), "R");
-			loadMeshNames.Add((int)(0 + NO_TERRITORY_FL + NO_TERRITORY_FR), "F");
-			loadMeshNames.Add((int)(0 + NO_TERRITORY_BL + NO_TERRITORY_FR), "BL_FR");
-			loadMeshNames.Add((int)(0 + NO_TERRITORY_BR + NO_TERRITORY_FL), "BR_FL");
-			loadMeshNames.Add((int)(0 + NO_TERRITORY_BL + NO_TERRITORY_BR + NO_TERRITORY_FR), "BL_BR_FR");
-			loadMeshNames.Add((int)(0 + NO_TERRITORY_BR + NO_TERRITORY_FL + NO_TERRITORY_FR), "BR_FL_FR");
-			loadMeshNames.Add((int)(0 + NO_TERRITORY_BL + NO_TERRITORY_FL + NO_TERRITORY_FR), "BL_FL_FR");
-			loadMeshNames.Add((int)(0 + NO_TERRITORY_BL + NO_TERRITORY_BR + NO_TERRITORY_FL), "BL_BR_FL");
-			loadMeshNames.Add((int)(0 + NO_TERRITORY_BL + NO_TERRITORY_BR + NO_TERRITORY_FL + NO_TERRITORY_FR), "ALL");
+			loadMeshNames.Add(NO_TERRITORY_BL, "BL");
+			loadMeshNames.Add(NO_TERRITORY_BR, "BR");
+			loadMeshNames.Add(NO_TERRITORY_FL, "FL");
+			loadMeshNames.Add(NO_TERRITORY_FR, "FR");
+			loadMeshNames.Add(NO_TERRITORY_BL + NO_TERRITORY_BR, "B");
+			loadMeshNames.Add(NO_TERRITORY_BL + NO_TERRITORY_FL, "L");
+			loadMeshNames.Add(NO_TERRITORY_BR + NO_TERRITORY_FR, "R");
+			loadMeshNames.Add(NO_TERRITORY_FL + NO_TERRITORY_FR, "F");
+			loadMeshNames.Add(NO_TERRITORY_BL + NO_TERRITORY_FR, "BL_FR");
+			loadMeshNames.Add(NO_TERRITORY_BR + NO_TERRITORY_FL, "BR_FL");
+			loadMeshNames.Add(NO_TERRITORY_BL + NO_TERRITORY_BR + NO_TERRITORY_FR, "BL_BR_FR");
+			loadMeshNames.Add(NO_TERRITORY_BR + NO_TERRITORY_FL + NO_TERRITORY_FR, "BR_FL_FR");
+			loadMeshNames.Add(NO_TERRITORY_BL + NO_TERRITORY_FL + NO_TERRITORY_FR, "BL_FL_FR");
+			loadMeshNames.Add(NO_TERRITORY_BL + NO_TERRITORY_BR + NO_TERRITORY_FL, "BL_BR_FL");
+			loadMeshNames.Add(NO_TERRITORY_BL + NO_TERRITORY_BR + NO_TERRITORY_FL + NO_TERRITORY_FR, "ALL");
 		}
 		
 		private void ChangeMesh()

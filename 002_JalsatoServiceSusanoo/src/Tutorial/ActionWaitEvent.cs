@@ -43,7 +43,7 @@ namespace Jalsato
 							return e == waitEvent;
 						if (e == waitEvent && o is int) {
 							if (index != null) {
-								int num = (int)((int)o);
+								int num = (int)o;
 								if ( num == index.GetValueOrDefault() && index != null )
 								{
 									return true;

@@ -665,8 +665,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		private string _getBuildStr(float buildNum, float maxBuildNum)
 		{
 			// Example: 3 and 5 give "3/5".
-			var buildStr = "" + buildNum + "/" + maxBuildNum;
-			return buildStr;
+			return "" + buildNum + "/" + maxBuildNum;
 		}
 		
 		public override void finalize()

@@ -205,7 +205,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			}
 			else
 			{
-				data.y = (float) 0;
+				data.y = 0f;
 				data.prev = null;
 			}
 			data.next = null;
@@ -491,7 +491,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			this._pY0 = num3;
 			this._beforeY = this._firstY;
 			this._beforeTargetY = this._target.y;
-			this._movePower = (float) 0;
+			this._movePower = 0f;
 			MissionList missionList = this;
 			this._btnBase.AddEH(LwfButtonEvent.RELEASE, new Action(() =>
 			{
@@ -515,7 +515,7 @@ namespace Jalsato.Service.Susanoo.Ui
 					// Once the tap phase ends, positions are sampled only when the touch moves or
 					// 0.3 s pass. That makes _pY1 - _pY0 the last real movement, which _endSwipe
 					// uses as fling speed.
-					if (missionList._t0 != (float) 0)
+					if (missionList._t0 != 0f)
 					{
 						missionList._checkSwipe();
 					}
@@ -576,14 +576,14 @@ namespace Jalsato.Service.Susanoo.Ui
 		{
 			float num = this.touchX;
 			float num2 = this.touchY;
-			if (this._t0 != (float) 0)
+			if (this._t0 != 0f)
 			{
 				float magnitude = new UnityEngine.Vector2(num - this._firstX, num2 - this._firstY).magnitude;
 				if (magnitude < ScreenParameters.DragStartThreshold)
 				{
 					if (UnityEngine.Time.time - this._t0 > 0.3f)
 					{
-						this._t0 = (float) 0;
+						this._t0 = 0f;
 						this._checkBtnPush();
 					}
 					else
@@ -593,7 +593,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				}
 				else
 				{
-					this._t0 = (float) 0;
+					this._t0 = 0f;
 				}
 			}
 			// While a button is held, the delta is forced to zero so the list doesn't scroll under
@@ -603,7 +603,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				num2 = this._beforeY;
 			}
 			// Equivalent to adding (touchY - _beforeY), so content follows the finger.
-			this._target.y -= ((!this._isMustSwipe) ? ((float) 0) : (this._beforeY - num2));
+			this._target.y -= ((!this._isMustSwipe) ? (0f) : (this._beforeY - num2));
 			// Clamp to [-_btnsH, TARGET_Y].
 			if (this._target.y < - this._btnsH)
 			{
@@ -658,7 +658,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			MissionList missionList = this;
 			float num = this.touchX;
 			float num2 = this.touchY;
-			if (this._t0 != (float) 0)
+			if (this._t0 != 0f)
 			{
 				float magnitude = new UnityEngine.Vector2(num - this._firstX, num2 - this._firstY).magnitude;
 				if (magnitude < ScreenParameters.DragStartThreshold)
@@ -666,7 +666,7 @@ namespace Jalsato.Service.Susanoo.Ui
 					this._checkBtnPush();
 					this._checkBtnPushing();
 				}
-				this._t0 = (float) 0;
+				this._t0 = 0f;
 			}
 			this.mc.ClearEH(LwfEvent.ENTER_FRAME);
 			this._btnBase.ClearEH(LwfButtonEvent.RELEASE);
@@ -680,11 +680,11 @@ namespace Jalsato.Service.Susanoo.Ui
 					this._onPress();
 				}
 			}
-			this._movePower = ((!this._isMustSwipe) ? ((float) 0) : (this._pY1 - this._pY0));
+			this._movePower = ((!this._isMustSwipe) ? (0f) : (this._pY1 - this._pY0));
 			// No fling when the last movement is under 1, there is no scroll range, or scrolling
 			// is off. Otherwise a new press during the fling restarts the swipe right away, which
 			// stops the momentum.
-			if (((this._movePower < 1f && this._movePower > -1f) || this._btnsH <= (float) 0) || !this._isMustSwipe)
+			if (((this._movePower < 1f && this._movePower > -1f) || this._btnsH <= 0f) || !this._isMustSwipe)
 			{
 				this._setSwipe(false);
 			}

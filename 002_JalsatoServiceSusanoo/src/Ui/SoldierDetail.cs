@@ -141,8 +141,8 @@ namespace Jalsato.Service.Susanoo.Ui
       // at 870 and the old one at 0. Both move -870 in steps of about -124.3 per frame, ending at
       // 0 and -870.
       float num = this._isNext ? this.BACK_X : this.NEXT_X;
-      this._goalX1 = (float) ((double) this._detailUnit1.getX() + (double) num);
-      this._goalX2 = (float) ((double) this._detailUnit2.getX() + (double) num);
+      this._goalX1 = this._detailUnit1.getX() + num;
+      this._goalX2 = this._detailUnit2.getX() + num;
       this._moveX = num / 7f;
       // Both units must be attached first. Only the attach callback calls this, after the other
       // slot is already filled.
@@ -150,8 +150,8 @@ namespace Jalsato.Service.Susanoo.Ui
     }
     private void _moving()
     {
-      this._detailUnit1.setX((float) ((double) this._detailUnit1.getX() + (double) this._moveX));
-      this._detailUnit2.setX((float) ((double) this._detailUnit2.getX() + (double) this._moveX));
+      this._detailUnit1.setX(this._detailUnit1.getX() + this._moveX);
+      this._detailUnit2.setX(this._detailUnit2.getX() + this._moveX);
       // Only unit 1 is tested because both share the same step. Unit 2 is snapped alongside it.
       if (this._isNext)
       {

@@ -209,10 +209,10 @@ namespace Jalsato.Service.Susanoo.UserData
             // This is integer division, so an AttackRange of 35 shows as 3.
             var rangeText = (fieldMilitaryLevel.AttackRange / 10).ToString(); // in unit.
             // An AttackArea of 0 picks the first text; any other value picks the second.
-            var areaTypeText = fieldMilitaryLevel.AttackArea == 0 ? MasterText.GetText(10000200) : MasterText.GetText(10000201);
+            var areaTypeText = fieldMilitaryLevel.AttackArea == 0 ? MasterText.GetText(MasterText.DAMAGE_TYPE_REF_NUM) : MasterText.GetText(10000201);
             // Text ids are a base plus the target code taken from the military master.
-            var priorityTargetText = MasterText.GetText((uint)(10000100 + fieldMilitary.PriorityTarget));
-            var attackTargetText = MasterText.GetText((uint)(10000000 + fieldMilitary.AttackTarget));
+            var priorityTargetText = MasterText.GetText((uint)(MasterText.PRIORITY_TARGET_REF_NUM + fieldMilitary.PriorityTarget));
+            var attackTargetText = MasterText.GetText((uint)(MasterText.ATTACK_TARGET_REF_NUM + fieldMilitary.AttackTarget));
 
             defenseData = new BuildingDetailDefenseData(rangeText, areaTypeText, attackTargetText, priorityTargetText, true);
         }

@@ -68,11 +68,11 @@ namespace Jalsato.Service.Susanoo.UserData
 				int hpFormer = (int)lordFormLevel.Hp;
 				// Text ids are a fixed base plus the master field value, so the text table must
 				// hold an entry for every value the field can take.
-				string type = MasterText.GetText((uint)(10001000 + fieldObject.TypeSpecific));
-				string priorityTarget = MasterText.GetText((uint)(10000100 + military.PriorityTarget));
-				string attackArea = militaryLevel.AttackArea == 0 ? MasterText.GetText(10000200) : MasterText.GetText(10000201);
-				string attackRange = MasterText.GetText((uint)(militaryLevel.AttackRange == 0 ? 10000300 : 10000301)) + " (" + MasterText.GetText((uint)(10000000 + military.AttackTarget)) + ")";
-				string layer = MasterText.GetText((uint)(10000400 + fieldObject.Layer)) + " (" + MasterText.GetText(15000000) + ": " + militaryLevel.MoveSpeed/10 + ")";
+				string type = MasterText.GetText((uint)(MasterText.LORD_TYPE_REF_NUM + fieldObject.TypeSpecific));
+				string priorityTarget = MasterText.GetText((uint)(MasterText.PRIORITY_TARGET_REF_NUM + military.PriorityTarget));
+				string attackArea = militaryLevel.AttackArea == 0 ? MasterText.GetText(MasterText.DAMAGE_TYPE_REF_NUM) : MasterText.GetText(10000201);
+				string attackRange = MasterText.GetText((uint)(militaryLevel.AttackRange == 0 ? MasterText.ATTACK_TYPE_REF_NUM : 10000301)) + " (" + MasterText.GetText((uint)(MasterText.ATTACK_TARGET_REF_NUM + military.AttackTarget)) + ")";
+				string layer = MasterText.GetText((uint)(MasterText.MOVE_TYPE_REF_NUM + fieldObject.Layer)) + " (" + MasterText.GetText(MasterText.DISPLAY_SPEED) + ": " + militaryLevel.MoveSpeed/10 + ")";
 				MasterFieldLord.Element masterLord = MasterFieldLord.Get(lordSelect.LordId);
 				string skillName = MasterText.GetText(masterLord.PassiveSkillName);
 				string activeSkillName = MasterText.GetText(masterLord.ActiveSkillName);

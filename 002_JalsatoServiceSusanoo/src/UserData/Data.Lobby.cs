@@ -909,7 +909,7 @@ namespace Jalsato.Service.Susanoo.UserData {
                 return false;
             }
             
-            url = (string) conf.popupUrl[0];
+            url = conf.popupUrl[0];
             conf.popupUrl.Remove(conf.popupUrl[0]);
             
             return true;
