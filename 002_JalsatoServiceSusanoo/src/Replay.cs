@@ -111,10 +111,10 @@ namespace Jalsato.Service.Susanoo
 					// Cycles playback speed 1x, 2x, 4x, then back to 1x. speedIndex is local to
 					// InitUi, so each run starts again at 1x, matching the ratio reset in Destroy.
 					speedIndex = (speedIndex + 1) % speedList.Count;
-					int num = speedList[speedIndex];
-					MapRootObject.Instance.GameFrameRateRatio = (float)num;
-					this.replayEngine.Speed = num;
-					this.battleReplay.setNumForward(num);
+					int speed = speedList[speedIndex];
+					MapRootObject.Instance.GameFrameRateRatio = (float)speed;
+					this.replayEngine.Speed = speed;
+					this.battleReplay.setNumForward(speed);
 				});
 			});
 			MapRootObject.Instance.IsReplay = true;
@@ -136,8 +136,8 @@ namespace Jalsato.Service.Susanoo
 			// Start is called on every tick until loading begins. AfterTreatment then runs as the
 			// transition callback.
 			Transition.GetInstance().Start(new Action(this.AfterTreatment), false);
-			bool flag = Transition.GetInstance().IsNowLoading();
-			if (flag)
+			bool isNowLoading = Transition.GetInstance().IsNowLoading();
+			if (isNowLoading)
 			{
 				this.mStateMachine.Exit();
 			}
@@ -174,78 +174,78 @@ namespace Jalsato.Service.Susanoo
 			{
 				this.replayData = json;
 				this.data = new Replay.UiInitData();
-				JsonData jsonData = JsonMapper.ToObject(json);
-				JsonData jsonData2 = jsonData["init_data"];
-				this.players = jsonData2["players"]["offense"];
-				JsonData jsonData3 = jsonData2["players"]["defense"];
+				JsonData replayJson = JsonMapper.ToObject(json);
+				JsonData initData = replayJson["init_data"];
+				this.players = initData["players"]["offense"];
+				JsonData defense = initData["players"]["defense"];
 				this.info = this.GetBattleInfo(this.replayData);
 				this.offenseId = AnimalMain.Instance.UserData.GetPlayerId();
 				// For NPC or multi battles with a master field id, the defender name comes from
 				// master text. Otherwise the player name is used.
-				if ((this.info.IsNpcBattle() || this.info.IsMultiBattle()) && jsonData3["master_world_field_id"] != null)
+				if ((this.info.IsNpcBattle() || this.info.IsMultiBattle()) && defense["master_world_field_id"] != null)
 				{
-					uint masterId = (uint)jsonData3["master_world_field_id"];
+					uint masterId = (uint)defense["master_world_field_id"];
 					this.data.defenseUserName = MasterText.GetText(MasterWorldField.GetNameById(masterId));
 				}
 				else
 				{
-					this.data.defenseUserName = (string)jsonData3["player_name"];
+					this.data.defenseUserName = (string)defense["player_name"];
 					if (!offense)
 					{
 						// Only the last offense entry's id survives this loop.
 						for (int i = 0; i < this.players.Count; i++)
 						{
-							JsonData jsonData4 = this.players[i];
-							this.offenseId = (ulong)jsonData4["player_id"];
+							JsonData offensePlayer = this.players[i];
+							this.offenseId = (ulong)offensePlayer["player_id"];
 						}
 					}
 				}
-				this.data.defenseLeagueName = this.GetLeagueName((uint)jsonData3["personal_league_id"]);
-				JsonData jsonData5 = jsonData2["map"];
-				JsonData jsonData6 = jsonData5["static_field_object"];
+				this.data.defenseLeagueName = this.GetLeagueName((uint)defense["personal_league_id"]);
+				JsonData map = initData["map"];
+				JsonData staticFieldObjects = map["static_field_object"];
 				this.data.defenseMateria = 0;
 				this.data.defenseOrb = 0;
 				// Only materia and orb entries tagged with offenseId are summed, so the totals are
 				// what that attacker could take.
-				for (int j = 0; j < jsonData6.Count; j++)
+				for (int j = 0; j < staticFieldObjects.Count; j++)
 				{
-					JsonData jsonData7 = jsonData6[j];
-					JsonData jsonData8 = jsonData7["materia_multi"];
-					if (jsonData8 != null)
+					JsonData fieldObject = staticFieldObjects[j];
+					JsonData materiaMulti = fieldObject["materia_multi"];
+					if (materiaMulti != null)
 					{
-						for (int k = 0; k < jsonData8.Count; k++)
+						for (int k = 0; k < materiaMulti.Count; k++)
 						{
-							JsonData jsonData9 = jsonData8[k];
-							if ((ulong)jsonData9["player_id"] == this.offenseId)
+							JsonData materia = materiaMulti[k];
+							if ((ulong)materia["player_id"] == this.offenseId)
 							{
-								this.data.defenseMateria += (int)jsonData9["quantity"];
+								this.data.defenseMateria += (int)materia["quantity"];
 							}
 						}
 					}
-					JsonData jsonData10 = jsonData7["orb_multi"];
-					if (jsonData10 != null)
+					JsonData orbMulti = fieldObject["orb_multi"];
+					if (orbMulti != null)
 					{
-						for (int l = 0; l < jsonData10.Count; l++)
+						for (int l = 0; l < orbMulti.Count; l++)
 						{
-							JsonData jsonData11 = jsonData10[l];
-							if ((ulong)jsonData11["player_id"] == this.offenseId)
+							JsonData orb = orbMulti[l];
+							if ((ulong)orb["player_id"] == this.offenseId)
 							{
-								this.data.defenseOrb += (int)jsonData11["quantity"];
+								this.data.defenseOrb += (int)orb["quantity"];
 							}
 						}
 					}
 				}
-				this.data.numDefenseTreasureBoxes = (int)jsonData3["treasure_box_num"];
+				this.data.numDefenseTreasureBoxes = (int)defense["treasure_box_num"];
 				for (int m = 0; m < this.players.Count; m++)
 				{
-					JsonData jsonData12 = this.players[m];
-					ulong num = (ulong)jsonData12["player_id"];
+					JsonData player = this.players[m];
+					ulong playerId = (ulong)player["player_id"];
 					// In a defense replay every entry passes, so the last player's name and league
 					// win. In an offense replay only the entry matching offenseId is used.
-					if (!offense || num == this.offenseId)
+					if (!offense || playerId == this.offenseId)
 					{
-						this.data.attackUserName = (string)jsonData12["player_name"];
-						this.data.attackLeagueName = this.GetLeagueName((uint)jsonData12["personal_league_id"]);
+						this.data.attackUserName = (string)player["player_name"];
+						this.data.attackLeagueName = this.GetLeagueName((uint)player["personal_league_id"]);
 						this.data.offenseMateria = 0;
 						// The attacker starts at 0, and the maxima are the defense totals computed
 						// above.
@@ -254,12 +254,12 @@ namespace Jalsato.Service.Susanoo
 						this.data.offenseMaxOrb = this.data.defenseOrb;
 					}
 				}
-				JsonData jsonData13 = jsonData["trace"];
+				JsonData trace = replayJson["trace"];
 				// Battle length comes from the last trace frame, rounded up. At 30 fps, 1830
 				// frames gives 61 s. An empty trace has no last entry to read.
-				JsonData jsonData14 = jsonData13[jsonData13.Count - 1];
-				int num2 = (int)jsonData14["frame"];
-				this.data.time = (int)Math.Ceiling((float)num2 / SusanooPlugin.GetFrameRate());
+				JsonData lastTrace = trace[trace.Count - 1];
+				int frame = (int)lastTrace["frame"];
+				this.data.time = (int)Math.Ceiling((float)frame / SusanooPlugin.GetFrameRate());
 			});
 			this.mStateMachine.SwitchTo(new Action(this.StateWaitReplayData));
 		}
@@ -287,45 +287,45 @@ namespace Jalsato.Service.Susanoo
 			{
 				BattleResult result = this.replayEngine.GetResult();
 				// Star count is the condition index plus one, so a null condition shows 1 star.
-				int valueOrDefault = MasterExchange.GetStarConditionFromDestructionRate(this.destructionRate, true) + 1;
+				int stars = MasterExchange.GetStarConditionFromDestructionRate(this.destructionRate, true) + 1;
 				int offenseTrophy = MasterExchange.GetOffenseTrophy(this.destructionRate, result.trophiesToGainOnWin, result.trophiesToGainOnLose);
 				// The attacker's trophy gain is shown negated as the change on the other side.
 				int trophiesToDelta = -offenseTrophy;
 				BattleReplayResult battleReplayResult = c as BattleReplayResult;
 				if (this.info.IsMultiBattle())
 				{
-					ListEx<BattleResultMultiUserData> listEx = new ListEx<BattleResultMultiUserData>();
+					ListEx<BattleResultMultiUserData> multiUserData = new ListEx<BattleResultMultiUserData>();
 					for (int i = 0; i < this.players.Count; i++)
 					{
-						JsonData jsonData = this.players[i];
-						ulong num = (ulong)jsonData["player_id"];
-						bool isMe = num == AnimalMain.Instance.UserId;
-						string playerName = (string)jsonData["player_name"];
-						ushort trophiesOnFinish = (ushort)jsonData["trophy"];
-						uint num2 = (uint)jsonData["union_master_field_object_id"];
-						string text = null;
-						if (result.unionUnitsCommitted[num])
+						JsonData player = this.players[i];
+						ulong playerId = (ulong)player["player_id"];
+						bool isMe = playerId == AnimalMain.Instance.UserId;
+						string playerName = (string)player["player_name"];
+						ushort trophiesOnFinish = (ushort)player["trophy"];
+						uint unionFlagId = (uint)player["union_master_field_object_id"];
+						string unionFlagName = null;
+						if (result.unionUnitsCommitted[playerId])
 						{
-							text = MasterUnionFlag.GetNameLwfById(num2);
+							unionFlagName = MasterUnionFlag.GetNameLwfById(unionFlagId);
 						}
-						BattleResultMultiUserData element = new BattleResultMultiUserData(num, playerName, isMe, result.destructionRate[num], result.usedLords[num], result.usedSoldiers[num], text);
-						((List<BattleResultMultiUserData>)listEx).Add(element);
+						BattleResultMultiUserData element = new BattleResultMultiUserData(playerId, playerName, isMe, result.destructionRate[playerId], result.usedLords[playerId], result.usedSoldiers[playerId], unionFlagName);
+						((List<BattleResultMultiUserData>)multiUserData).Add(element);
 					}
 					// At 100% destruction, remaining resources show as 0 and losses as the full
 					// defense totals.
-					bool flag = this.destructionRate == 100;
-					battleReplayResult.initMulti(flag ? 0 : result.remainingMateria, flag ? 0 : result.remainingOrbs, trophiesToDelta, 0, flag ? this.data.defenseMateria : (this.data.defenseMateria - result.remainingMateria), flag ? this.data.defenseOrb : (this.data.defenseOrb - result.remainingOrbs), offenseTrophy, result.numTreasureBoxes, true, false, this.destructionRate, valueOrDefault, listEx);
+					bool fullDestruction = this.destructionRate == 100;
+					battleReplayResult.initMulti(fullDestruction ? 0 : result.remainingMateria, fullDestruction ? 0 : result.remainingOrbs, trophiesToDelta, 0, fullDestruction ? this.data.defenseMateria : (this.data.defenseMateria - result.remainingMateria), fullDestruction ? this.data.defenseOrb : (this.data.defenseOrb - result.remainingOrbs), offenseTrophy, result.numTreasureBoxes, true, false, this.destructionRate, stars, multiUserData);
 				}
 				else
 				{
 					// Outside multi battles, only the first offense player is reported.
-					JsonData jsonData2 = this.players[0];
-					ulong key = (ulong)jsonData2["player_id"];
-					uint num3 = (uint)jsonData2["union_master_field_object_id"];
-					bool flag2 = AnimalMain.Instance.UserData.replayMode == UserData.Data.ReplayMode.OFFENSE;
+					JsonData player = this.players[0];
+					ulong playerId = (ulong)player["player_id"];
+					uint unionFlagId = (uint)player["union_master_field_object_id"];
+					bool isOffense = AnimalMain.Instance.UserData.replayMode == UserData.Data.ReplayMode.OFFENSE;
 					// Offense replays show the condition plus one. Defense replays use the
 					// non-offense condition without the plus one.
-					battleReplayResult.init(result.remainingMateria, result.remainingOrbs, trophiesToDelta, this.data.numDefenseTreasureBoxes, this.data.defenseMateria - result.remainingMateria, this.data.defenseOrb - result.remainingOrbs, offenseTrophy, result.numTreasureBoxes, flag2, this.info.IsPvpBattle(), this.destructionRate, flag2 ? valueOrDefault : MasterExchange.GetStarConditionFromDestructionRate(this.destructionRate, false), result.usedLords[key], result.usedSoldiers[key], result.unionUnitsCommitted[key] ? MasterUnionFlag.GetNameLwfById(num3) : null);
+					battleReplayResult.init(result.remainingMateria, result.remainingOrbs, trophiesToDelta, this.data.numDefenseTreasureBoxes, this.data.defenseMateria - result.remainingMateria, this.data.defenseOrb - result.remainingOrbs, offenseTrophy, result.numTreasureBoxes, isOffense, this.info.IsPvpBattle(), this.destructionRate, isOffense ? stars : MasterExchange.GetStarConditionFromDestructionRate(this.destructionRate, false), result.usedLords[playerId], result.usedSoldiers[playerId], result.unionUnitsCommitted[playerId] ? MasterUnionFlag.GetNameLwfById(unionFlagId) : null);
 				}
 				battleReplayResult.AddEH(BattleReplayResultEvent.BACK_HOME, delegate
 				{
@@ -347,8 +347,8 @@ namespace Jalsato.Service.Susanoo
 		private void StateStartReplay()
 		{
 			// The transition stays up until every field object is initialized.
-			bool flag = !this.replayEngine.WasInitializedAllFieldObjects();
-			if (!flag)
+			bool notAllInitialized = !this.replayEngine.WasInitializedAllFieldObjects();
+			if (!notAllInitialized)
 			{
 				Transition.GetInstance().End();
 				this.mStateMachine.SwitchTo(new Action(this.StateWaitReplay));
@@ -364,49 +364,49 @@ namespace Jalsato.Service.Susanoo
 			}
 			// battleReplay is assigned only in the ChangeUI callback, so updates are skipped until
 			// the view exists.
-			bool flag = this.battleReplay == null;
-			if (!flag)
+			bool noView = this.battleReplay == null;
+			if (!noView)
 			{
-				bool flag2 = this.homePressed;
-				if (flag2)
+				bool homeRequested = this.homePressed;
+				if (homeRequested)
 				{
 					this.mStateMachine.SwitchTo(new Action(this.StateDone));
 				}
 				this.replayEngine.Update();
 				// Remaining time is clamped at 0 and pushed to the UI only when it changes.
-				int num = this.data.time - this.replayEngine.TimeInSeconds;
-				bool flag3 = num < 0;
-				if (flag3)
+				int remainingTime = this.data.time - this.replayEngine.TimeInSeconds;
+				bool belowZero = remainingTime < 0;
+				if (belowZero)
 				{
-					num = 0;
+					remainingTime = 0;
 				}
-				bool flag4 = this.time != num;
-				if (flag4)
+				bool timeChanged = this.time != remainingTime;
+				if (timeChanged)
 				{
-					this.time = num;
+					this.time = remainingTime;
 					this.battleReplay.timeCount(this.time);
 				}
 				int destructionRate = this.replayEngine.DestructionRate;
 				// Here a null condition yields 0 stars, since the null survives the addition.
-				int valueOrDefault = (MasterExchange.GetStarConditionFromDestructionRate(destructionRate, true) + 1);
-				bool flag5 = destructionRate != this.destructionRate;
-				if (flag5)
+				int stars = (MasterExchange.GetStarConditionFromDestructionRate(destructionRate, true) + 1);
+				bool rateChanged = destructionRate != this.destructionRate;
+				if (rateChanged)
 				{
 					// The second argument is the increase since the last reported rate.
-					this.battleReplay.changeDamage(destructionRate, destructionRate - this.destructionRate, valueOrDefault);
+					this.battleReplay.changeDamage(destructionRate, destructionRate - this.destructionRate, stars);
 					this.destructionRate = destructionRate;
 				}
 				int defenseMateria = this.replayEngine.DefenseMateria;
 				// Only drops are reported, as losses, and the stored value follows them down.
-				bool flag6 = defenseMateria < this.defenseMateria;
-				if (flag6)
+				bool materiaDropped = defenseMateria < this.defenseMateria;
+				if (materiaDropped)
 				{
 					this.battleReplay.changeNumMateria(this.defenseMateria - defenseMateria);
 					this.defenseMateria = defenseMateria;
 				}
 				int defenseOrb = this.replayEngine.DefenseOrb;
-				bool flag7 = defenseOrb < this.defenseOrb;
-				if (flag7)
+				bool orbDropped = defenseOrb < this.defenseOrb;
+				if (orbDropped)
 				{
 					this.battleReplay.changeNumOrb(this.defenseOrb - defenseOrb);
 					this.defenseOrb = defenseOrb;
@@ -417,8 +417,8 @@ namespace Jalsato.Service.Susanoo
 		private void StateWaitReplayData()
 		{
 			// Needs both the parsed reply and an active loading transition.
-			bool flag = this.replayData != null && Transition.GetInstance().IsNowLoading();
-			if (flag)
+			bool ready = this.replayData != null && Transition.GetInstance().IsNowLoading();
+			if (ready)
 			{
 				MapEngine.GCBeforeBattle();
 				this.InitUi();
@@ -426,23 +426,23 @@ namespace Jalsato.Service.Susanoo
 				// Reset each run so the first damage delta counts from 0, including when the
 				// battle is watched again.
 				this.destructionRate = 0;
-				JsonData jsonData = JsonMapper.ToObject(this.replayData);
-				string text = jsonData["init_data"].ToJson();
+				JsonData replayJson = JsonMapper.ToObject(this.replayData);
+				string initData = replayJson["init_data"].ToJson();
 				// Lord assets are preloaded from init_data before the engine is built.
-				MapEngine.PreloadBattleLord(text);
+				MapEngine.PreloadBattleLord(initData);
 				this.mStateMachine.SwitchTo(new Action(this.StateWaitViewReady));
 			}
 		}
 
 		private void StateWaitResult()
 		{
-			bool flag = this.homePressed;
-			if (flag)
+			bool homeRequested = this.homePressed;
+			if (homeRequested)
 			{
 				this.mStateMachine.SwitchTo(new Action(this.StateDone));
 			}
-			bool flag2 = this.replayPressed;
-			if (flag2)
+			bool replayRequested = this.replayPressed;
+			if (replayRequested)
 			{
 				// OneMoreReplay runs as the transition callback and removes the result view and
 				// the engine. replayData is kept, so the data is not requested again.
@@ -460,8 +460,8 @@ namespace Jalsato.Service.Susanoo
 
 		private void StateWaitViewReady()
 		{
-			bool flag = !MapEngine.IsFinishPreloadBattleLord();
-			if (!flag)
+			bool preloading = !MapEngine.IsFinishPreloadBattleLord();
+			if (!preloading)
 			{
 				// The engine is built only after the preload finishes.
 				this.replayEngine = new ReplayEngine(this.replayData, this.info, this.offenseId);
@@ -471,8 +471,8 @@ namespace Jalsato.Service.Susanoo
 
 		private Battle.Info GetBattleInfo(string json)
 		{
-			JsonData jsonData = JsonMapper.ToObject(json);
-			string mode = (string)jsonData["init_data"]["conf"]["mode"];
+			JsonData replayJson = JsonMapper.ToObject(json);
+			string mode = (string)replayJson["init_data"]["conf"]["mode"];
 			Battle.Info.BattleMode battleMode = Battle.Info.GetBattleMode(mode);
 			Battle.Info info = new Battle.Info();
 			Battle.Info.AttackMode attackMode;
@@ -486,7 +486,7 @@ namespace Jalsato.Service.Susanoo
 				attackMode = Battle.Info.AttackMode.DEFENCE;
 			}
 			info.SetModes(battleMode, Battle.Info.PlayMode.REPLAY, attackMode, Battle.Info.RevengeMode.NOT_REVENGE);
-			info.fieldId = this.GetFieldId(jsonData);
+			info.fieldId = this.GetFieldId(replayJson);
 			return info;
 		}
 
