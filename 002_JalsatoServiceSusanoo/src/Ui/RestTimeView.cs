@@ -42,17 +42,17 @@ namespace Jalsato.Service.Susanoo.Ui
 			int resMinute = MathEx.Floor((restTime - resDate * 60 * 60 * 24 - resTime * 60 * 60) / 60);
 			int resSecond = restTime - resDate * 60 * 60 * 24 - resTime * 60 * 60 - resMinute * 60;
 			
-			int num1, num2, num3, num4;
+			int pair1Tens, pair1Ones, pair2Tens, pair2Ones;
 			
 			// Only the two largest units are shown: days with hours, hours with minutes, then
 			// minutes with seconds.
 			if (resDate > 0)
 			{
 				this.mc.GotoAndStop("day");
-				num1 = MathEx.Floor(resDate / 10);
-				num2 = resDate - num1 * 10;
-				num3 = MathEx.Floor(resTime / 10);
-				num4 = resTime - num3 * 10;
+				pair1Tens = MathEx.Floor(resDate / 10);
+				pair1Ones = resDate - pair1Tens * 10;
+				pair2Tens = MathEx.Floor(resTime / 10);
+				pair2Ones = resTime - pair2Tens * 10;
 				this._num1_1.setVisible(true);
 				this._num1_10.setVisible(true);
 				this._num2_1.setVisible(true);
@@ -61,10 +61,10 @@ namespace Jalsato.Service.Susanoo.Ui
 			else if (resTime > 0)
 			{
 				mc.GotoAndStop("hour");
-				num1 = MathEx.Floor(resTime / 10);
-				num2 = resTime - num1 * 10;
-				num3 = MathEx.Floor(resMinute / 10);
-				num4 = resMinute - num3 * 10;
+				pair1Tens = MathEx.Floor(resTime / 10);
+				pair1Ones = resTime - pair1Tens * 10;
+				pair2Tens = MathEx.Floor(resMinute / 10);
+				pair2Ones = resMinute - pair2Tens * 10;
 				this._num1_1.setVisible(true);
 				this._num1_10.setVisible(true);
 				this._num2_1.setVisible(true);
@@ -75,10 +75,10 @@ namespace Jalsato.Service.Susanoo.Ui
 				this.mc.GotoAndStop("minute");
 				if (this._withoutSecond)
 				{
-					num1 = 0;
-					num2 = 0;
-					num3 = MathEx.Floor(resMinute / 10);
-					num4 = resMinute - num3 * 10;
+					pair1Tens = 0;
+					pair1Ones = 0;
+					pair2Tens = MathEx.Floor(resMinute / 10);
+					pair2Ones = resMinute - pair2Tens * 10;
 					this._num1_1.setVisible(false);
 					this._num1_10.setVisible(false);
 					this._num2_1.setVisible(true);
@@ -86,10 +86,10 @@ namespace Jalsato.Service.Susanoo.Ui
 				}
 				else
 				{
-					num1 = MathEx.Floor(resMinute / 10);
-					num2 = resMinute - num1 * 10;
-					num3 = MathEx.Floor(resSecond / 10);
-					num4 = resSecond - num3 * 10;
+					pair1Tens = MathEx.Floor(resMinute / 10);
+					pair1Ones = resMinute - pair1Tens * 10;
+					pair2Tens = MathEx.Floor(resSecond / 10);
+					pair2Ones = resSecond - pair2Tens * 10;
 					this._num1_1.setVisible(true);
 					this._num1_10.setVisible(true);
 					this._num2_1.setVisible(true);
@@ -99,12 +99,12 @@ namespace Jalsato.Service.Susanoo.Ui
 			}
 			else
 			{
-				// Only pair 1 is used for seconds; pair 2 stays hidden because num3 is 0.
+				// Only pair 1 is used for seconds; pair 2 stays hidden because pair2Tens is 0.
 				this.mc.GotoAndStop("second");
-				num1 = MathEx.Floor(resSecond / 10);
-				num2 = resSecond - num1 * 10;
-				num3 = 0;
-				num4 = 0;
+				pair1Tens = MathEx.Floor(resSecond / 10);
+				pair1Ones = resSecond - pair1Tens * 10;
+				pair2Tens = 0;
+				pair2Ones = 0;
 				this._num1_1.setVisible(true);
 				this._num1_10.setVisible(true);
 				this._num2_1.setVisible(false);
@@ -113,16 +113,16 @@ namespace Jalsato.Service.Susanoo.Ui
 			}
 			
 			
-			this._num1_10.setNum(num1);
-			this._num1_1.setNum(num2);
-			this._num2_10.setNum(num3);
-			this._num2_1.setNum(num4);
+			this._num1_10.setNum(pair1Tens);
+			this._num1_1.setNum(pair1Ones);
+			this._num2_10.setNum(pair2Tens);
+			this._num2_1.setNum(pair2Ones);
 			
 			// isHide10 hides a tens digit that is 0 and shows it otherwise; without it the
 			// branch's visibility stands and a leading 0 shows.
 			if (isHide10)
 			{
-				if (num1 == 0)
+				if (pair1Tens == 0)
 				{
 					this._num1_10.setVisible(false);
 				}
@@ -130,7 +130,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				{
 					this._num1_10.setVisible(true);
 				}
-				if (num3 == 0)
+				if (pair2Tens == 0)
 				{
 					this._num2_10.setVisible(false);
 				}
