@@ -219,9 +219,9 @@ namespace Jalsato.Service.Susanoo.Ui
 			for (int i = this._unitArr.Length, j = 0; j < i; j++) {
 				FlagUnit flagUnit = this._unitArr [j];
 				if (flagUnit != null) {
-					float num = flagUnit.getX () + this._targetFlagUnit.x;
-					float num2 = flagUnit.getX () + UNIT_W + this._targetFlagUnit.x;
-					if (num > VISIBLE_MIN || num2 < VISIBLE_MAX) {
+					float left = flagUnit.getX () + this._targetFlagUnit.x;
+					float right = flagUnit.getX () + UNIT_W + this._targetFlagUnit.x;
+					if (left > VISIBLE_MIN || right < VISIBLE_MAX) {
 						flagUnit.setVisible (false);
 					} else {
 						flagUnit.setVisible (true);
@@ -274,20 +274,20 @@ namespace Jalsato.Service.Susanoo.Ui
 			});
 			if (this._isMustSwipe) {
 				this.mc.AddEH (LwfEvent.ENTER_FRAME, delegate {
-					float num = touchX;
-					float num2 = touchY;
+					float currentX = touchX;
+					float currentY = touchY;
 					float time = Time.time;
 					// While _t0 is nonzero, the gesture is still undecided between a tap and a
 					// drag. After that, a sample is stored only when the touch moved or 0.3s
 					// passed, so _pX1 - _pX0 holds the last real movement used as fling power.
 					if (this._t0 != 0f) {
 						_this._checkSwipe ();
-					} else if (this._pX1 != num || this._pY1 != num2 || time - this._t1 > 0.3f) {
+					} else if (this._pX1 != currentX || this._pY1 != currentY || time - this._t1 > 0.3f) {
 						this._t1 = time;
 						this._pX0 = this._pX1;
-						this._pX1 = num;
+						this._pX1 = currentX;
 						this._pY0 = this._pY1;
-						this._pY1 = num2;
+						this._pY1 = currentY;
 						_this._checkSwipe ();
 					}
 				});
@@ -301,11 +301,11 @@ namespace Jalsato.Service.Susanoo.Ui
 				SizeData btnSize = flagUnit.getBtnSize ();
 				// _pointPlusX and _pointPlusY shift the button bounds into the same space as the
 				// touch point.
-				float num = btnSize.getMinX () + this._targetFlagUnit.x + this._pointPlusX;
-				float num2 = btnSize.getMaxX () + this._targetFlagUnit.x + this._pointPlusX;
-				float num3 = btnSize.getMinY () + this._targetFlagUnit.y + this._pointPlusY;
-				float num4 = btnSize.getMaxY () + this._targetFlagUnit.y + this._pointPlusY;
-				if (this._firstX >= num && this._firstX <= num2 && this._firstY >= num3 && this._firstY <= num4) {
+				float minX = btnSize.getMinX () + this._targetFlagUnit.x + this._pointPlusX;
+				float maxX = btnSize.getMaxX () + this._targetFlagUnit.x + this._pointPlusX;
+				float minY = btnSize.getMinY () + this._targetFlagUnit.y + this._pointPlusY;
+				float maxY = btnSize.getMaxY () + this._targetFlagUnit.y + this._pointPlusY;
+				if (this._firstX >= minX && this._firstX <= maxX && this._firstY >= minY && this._firstY <= maxY) {
 					this._nowFlagUnit = flagUnit;
 					this._isPressUnit = true;
 					this._anyPressed = true;
@@ -317,10 +317,10 @@ namespace Jalsato.Service.Susanoo.Ui
 
 		private void _checkSwipe ()
 		{
-			float num = touchX;
-			float num2 = touchY;
+			float currentX = touchX;
+			float currentY = touchY;
 			if (this._t0 != 0f) {
-				Vector2 vector = new Vector2 (num - this._firstX, num2 - this._firstY);
+				Vector2 vector = new Vector2 (currentX - this._firstX, currentY - this._firstY);
 				float magnitude = vector.magnitude;
 				// A touch held still for over 0.3s counts as a press on a unit. Moving past the
 				// threshold makes it a drag, and no unit is hit-tested.
@@ -338,18 +338,18 @@ namespace Jalsato.Service.Susanoo.Ui
 			// Once a unit was pressed, the current x is replaced by the previous one, so the grid
 			// does not scroll under the finger.
 			if (this._anyPressed) {
-				num = this._beforeX;
+				currentX = this._beforeX;
 			}
-			this._targetFlagUnit.x -= (this._isMustSwipe ? (this._beforeX - num) : 0f);
+			this._targetFlagUnit.x -= (this._isMustSwipe ? (this._beforeX - currentX) : 0f);
 			if (this._targetFlagUnit.x < this._btnsW) {
 				this._targetFlagUnit.x = this._btnsW;
 			} else if (this._targetFlagUnit.x > TARGET_X) {
 				this._targetFlagUnit.x = TARGET_X;
 			}
-			float num3 = this._targetFlagUnit.x - this._beforeTargetX;
-			this._paperEdge.setMove (num3);
+			float deltaX = this._targetFlagUnit.x - this._beforeTargetX;
+			this._paperEdge.setMove (deltaX);
 			this._scrollBar.setScroll (755f, this._getScrollWidth (this._unitArr.Length), TARGET_X, this._targetFlagUnit.x);
-			this._beforeX = num;
+			this._beforeX = currentX;
 			this._beforeTargetX = this._targetFlagUnit.x;
 			this._checkShowcaseVisible ();
 			this._checkBtnPushing ();
@@ -364,13 +364,13 @@ namespace Jalsato.Service.Susanoo.Ui
 				return;
 			}
 			SizeData btnSize = this._nowFlagUnit.getBtnSize ();
-			float num = btnSize.getMinX () + this._targetFlagUnit.x + this._pointPlusX;
-			float num2 = btnSize.getMaxX () + this._targetFlagUnit.x + this._pointPlusX;
-			float num3 = btnSize.getMinY () + this._targetFlagUnit.y + this._pointPlusY;
-			float num4 = btnSize.getMaxY () + this._targetFlagUnit.y + this._pointPlusY;
+			float minX = btnSize.getMinX () + this._targetFlagUnit.x + this._pointPlusX;
+			float maxX = btnSize.getMaxX () + this._targetFlagUnit.x + this._pointPlusX;
+			float minY = btnSize.getMinY () + this._targetFlagUnit.y + this._pointPlusY;
+			float maxY = btnSize.getMaxY () + this._targetFlagUnit.y + this._pointPlusY;
 			// The press is cancelled if the last sampled point leaves the pressed button, so
 			// sliding off a flag does not select it.
-			if (this._pX1 < num || this._pX1 > num2 || this._pY1 < num3 || this._pY1 > num4) {
+			if (this._pX1 < minX || this._pX1 > maxX || this._pY1 < minY || this._pY1 > maxY) {
 				this._isPressUnit = false;
 			}
 		}
@@ -378,12 +378,12 @@ namespace Jalsato.Service.Susanoo.Ui
 		private void _endSwipe ()
 		{
 			this._checkShowcaseVisible ();
-			float num = touchX;
-			float num2 = touchY;
+			float currentX = touchX;
+			float currentY = touchY;
 			// A quick tap released before the 0.3s hold timeout is hit-tested here instead of in
 			// _checkSwipe.
 			if (this._t0 != 0f) {
-				Vector2 vector = new Vector2 (num - this._firstX, num2 - this._firstY);
+				Vector2 vector = new Vector2 (currentX - this._firstX, currentY - this._firstY);
 				float magnitude = vector.magnitude;
 				if (magnitude < ScreenParameters.DragStartThreshold) {
 					this._checkBtnPush ();
@@ -394,14 +394,14 @@ namespace Jalsato.Service.Susanoo.Ui
 			this.mc.ClearEH (LwfEvent.ENTER_FRAME);
 			this._btnSwipe.ClearEH (LwfButtonEvent.RELEASE);
 			this._btnSwipe.ClearEH (LwfButtonEvent.ROLL_OUT);
-			float num3 = this._firstX - num;
-			bool flag = false;
+			float dragX = this._firstX - currentX;
+			bool pushed = false;
 			// A unit is chosen only if it is still pressed and the release is within 1 unit
 			// horizontally of the start point.
-			if (this._isPressUnit && num3 < 1f && num3 > -1f) {
-				flag = this._onPush ();
+			if (this._isPressUnit && dragX < 1f && dragX > -1f) {
+				pushed = this._onPush ();
 			}
-			if (!flag) {
+			if (!pushed) {
 				this._movePower = (this._isMustSwipe ? (this._pX1 - this._pX0) : 0f);
 				// A fling under 1 in magnitude, or a grid that cannot scroll, re-arms the swipe at
 				// once. Otherwise inertia runs every frame, and a new press cuts it short by
@@ -425,13 +425,13 @@ namespace Jalsato.Service.Susanoo.Ui
 			// Power decays by 0.8 each frame, for example 20, 16, 12.8. The fling stops once it
 			// drops below 1 in magnitude or reaches either bound.
 			this._movePower *= 0.8f;
-			float num = this._targetFlagUnit.x;
+			float prevX = this._targetFlagUnit.x;
 			this._targetFlagUnit.x += this._movePower;
 			if (this._targetFlagUnit.x < this._btnsW) {
-				this._movePower = this._btnsW - num;
+				this._movePower = this._btnsW - prevX;
 				this._targetFlagUnit.x = this._btnsW;
 			} else if (this._targetFlagUnit.x > TARGET_X) {
-				this._movePower = TARGET_X - num;
+				this._movePower = TARGET_X - prevX;
 				this._targetFlagUnit.x = TARGET_X;
 			}
 			if (this._movePower < 1f && this._movePower > -1f) {
@@ -448,7 +448,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				this._setSwipe ();
 			}
 			this._scrollBar.setScroll (755f, this._getScrollWidth (this._unitArr.Length), TARGET_X, this._targetFlagUnit.x);
-			this._paperEdge.setMove (this._targetFlagUnit.x - num);
+			this._paperEdge.setMove (this._targetFlagUnit.x - prevX);
 			this._checkShowcaseVisible ();
 		}
 		
