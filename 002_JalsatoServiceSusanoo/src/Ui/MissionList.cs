@@ -279,17 +279,17 @@ namespace Jalsato.Service.Susanoo.Ui
 		private void _checkShowcaseVisible()
 		{
 			MissionListUnit missionListUnit;
-			int num = this._visibleUnitList.Length;
+			int index = this._visibleUnitList.Length;
 			// Walks backward so RemoveAt doesn't shift entries not yet checked.
-			while (num > 0)
+			while (index > 0)
 			{
-				num--;
-				missionListUnit = this._visibleUnitList[num];
-				float num2 = missionListUnit.getY() + this._target.y - this.TARGET_Y;
-				if (num2 < this.VISIBLE_MAX || num2 > this.VISIBLE_MIN)
+				index--;
+				missionListUnit = this._visibleUnitList[index];
+				float offset = missionListUnit.getY() + this._target.y - this.TARGET_Y;
+				if (offset < this.VISIBLE_MAX || offset > this.VISIBLE_MIN)
 				{
 					missionListUnit.setVisible(false);
-					this._visibleUnitList.RemoveAt(num);
+					this._visibleUnitList.RemoveAt(index);
 					this._restUnitList.Add(missionListUnit);
 				}
 			}
@@ -298,24 +298,24 @@ namespace Jalsato.Service.Susanoo.Ui
 				// Binary search over rows. This needs _dataList sorted by ascending y, which
 				// initialize, pushBack and remove keep.
 				int i = 0;
-				int num3 = this._dataList.Length - 1;
-				while (i <= num3)
+				int high = this._dataList.Length - 1;
+				while (i <= high)
 				{
-					num = MathEx.Floor((float) ((i + num3) / 2));
-					float num5 = this._dataList[num].y + this._target.y - this.TARGET_Y;
-					if (num5 > this.VISIBLE_MAX && num5 < this.VISIBLE_MIN)
+					index = MathEx.Floor((float) ((i + high) / 2));
+					float offset = this._dataList[index].y + this._target.y - this.TARGET_Y;
+					if (offset > this.VISIBLE_MAX && offset < this.VISIBLE_MIN)
 					{
 						break;
 					}
-					if (num5 <= this.VISIBLE_MAX)
+					if (offset <= this.VISIBLE_MAX)
 					{
-						i = num + 1;
+						i = index + 1;
 						continue;
 					}
-					num3 = num - 1;
+					high = index - 1;
 				}
 				// No row falls in the band, so there is nothing to show.
-				if (i > num3)
+				if (i > high)
 				{
 					return ;
 				}
@@ -341,8 +341,8 @@ namespace Jalsato.Service.Susanoo.Ui
 				}
 				// These lines use missionListUnit, so they depend on the AttachMovie callback
 				// having run before it returns.
-				missionListUnit.initialize(this._dataList[num]);
-				missionListUnit.setY(this._dataList[num].y);
+				missionListUnit.initialize(this._dataList[index]);
+				missionListUnit.setY(this._dataList[index].y);
 				missionListUnit.setVisible(true);
 				this._visibleUnitList.Insert(0, missionListUnit);
 			}
@@ -352,22 +352,22 @@ namespace Jalsato.Service.Susanoo.Ui
 			MissionListInfo missionListInfo = this._visibleUnitList[0].data.prev;
 			while (missionListInfo != null)
 			{
-				float num6 = missionListInfo.y + this._target.y - this.TARGET_Y;
-				if (!(num6 > this.VISIBLE_MAX))
+				float offset = missionListInfo.y + this._target.y - this.TARGET_Y;
+				if (!(offset > this.VISIBLE_MAX))
 				{
 					break;
 				}
-				int num7;
+				int restIndex;
 				if (this._restUnitList.Length > 0)
 				{
-					num7 = this._restUnitList.Length - 1;
-					missionListUnit = this._restUnitList[num7];
-					this._restUnitList.RemoveAt(num7);
+					restIndex = this._restUnitList.Length - 1;
+					missionListUnit = this._restUnitList[restIndex];
+					this._restUnitList.RemoveAt(restIndex);
 				}
 				else
 				{
-					int num8 = this._visibleUnitList.Length + this._restUnitList.Length;
-					this._target.AttachMovie(this.LINKAGE_UNIT, "unit" + num8, - 1, false, null, new Action<LWF.Movie>(a =>
+					int unitCount = this._visibleUnitList.Length + this._restUnitList.Length;
+					this._target.AttachMovie(this.LINKAGE_UNIT, "unit" + unitCount, - 1, false, null, new Action<LWF.Movie>(a =>
 					{
 						missionListUnit = new MissionListUnit(a);
 						return ;
@@ -386,22 +386,22 @@ namespace Jalsato.Service.Susanoo.Ui
 			missionListInfo = this._visibleUnitList[this._visibleUnitList.Length - 1].data.next;
 			while (missionListInfo != null)
 			{
-				float num9 = missionListInfo.y + this._target.y - this.TARGET_Y;
-				if (!(num9 < this.VISIBLE_MIN))
+				float offset = missionListInfo.y + this._target.y - this.TARGET_Y;
+				if (!(offset < this.VISIBLE_MIN))
 				{
 					break;
 				}
-				int num7;
+				int restIndex;
 				if (this._restUnitList.Length > 0)
 				{
-					num7 = this._restUnitList.Length - 1;
-					missionListUnit = this._restUnitList[num7];
-					this._restUnitList.RemoveAt(num7);
+					restIndex = this._restUnitList.Length - 1;
+					missionListUnit = this._restUnitList[restIndex];
+					this._restUnitList.RemoveAt(restIndex);
 				}
 				else
 				{
-					int num8 = this._visibleUnitList.Length + this._restUnitList.Length;
-					this._target.AttachMovie(this.LINKAGE_UNIT, "unit" + num8, - 1, false, null, new Action<LWF.Movie>(a =>
+					int unitCount = this._visibleUnitList.Length + this._restUnitList.Length;
+					this._target.AttachMovie(this.LINKAGE_UNIT, "unit" + unitCount, - 1, false, null, new Action<LWF.Movie>(a =>
 					{
 						missionListUnit = new MissionListUnit(a);
 						return ;
@@ -480,15 +480,15 @@ namespace Jalsato.Service.Susanoo.Ui
 			this._nowBtn = null;
 			this._firstX = this.touchX;
 			this._firstY = this.touchY;
-			float num = UnityEngine.Time.time;
-			this._t1 = num;
-			this._t0 = num;
-			float num2 = this._firstX;
-			this._pX1 = num2;
-			this._pX0 = num2;
-			float num3 = this._firstY;
-			this._pY1 = num3;
-			this._pY0 = num3;
+			float startTime = UnityEngine.Time.time;
+			this._t1 = startTime;
+			this._t0 = startTime;
+			float startX = this._firstX;
+			this._pX1 = startX;
+			this._pX0 = startX;
+			float startY = this._firstY;
+			this._pY1 = startY;
+			this._pY0 = startY;
 			this._beforeY = this._firstY;
 			this._beforeTargetY = this._target.y;
 			this._movePower = 0f;
@@ -550,11 +550,11 @@ namespace Jalsato.Service.Susanoo.Ui
 				{
 					continue;
 				}
-				float num = btnSize.getMinX() + this._target.x + this._pointPlusX;
-				float num2 = btnSize.getMaxX() + this._target.x + this._pointPlusX;
-				float num3 = btnSize.getMinY() + this._target.y + this._pointPlusY;
-				float num4 = btnSize.getMaxY() + this._target.y + this._pointPlusY;
-				if (this._firstX >= num && this._firstX <= num2 && this._firstY >= num3 && this._firstY <= num4)
+				float minX = btnSize.getMinX() + this._target.x + this._pointPlusX;
+				float maxX = btnSize.getMaxX() + this._target.x + this._pointPlusX;
+				float minY = btnSize.getMinY() + this._target.y + this._pointPlusY;
+				float maxY = btnSize.getMaxY() + this._target.y + this._pointPlusY;
+				if (this._firstX >= minX && this._firstX <= maxX && this._firstY >= minY && this._firstY <= maxY)
 				{
 					this._nowBtn = missionListUnit;
 					this._nowBtn.press();
@@ -574,11 +574,11 @@ namespace Jalsato.Service.Susanoo.Ui
 		/// </summary>
 		private void _checkSwipe()
 		{
-			float num = this.touchX;
-			float num2 = this.touchY;
+			float currentX = this.touchX;
+			float currentY = this.touchY;
 			if (this._t0 != 0f)
 			{
-				float magnitude = new UnityEngine.Vector2(num - this._firstX, num2 - this._firstY).magnitude;
+				float magnitude = new UnityEngine.Vector2(currentX - this._firstX, currentY - this._firstY).magnitude;
 				if (magnitude < ScreenParameters.DragStartThreshold)
 				{
 					if (UnityEngine.Time.time - this._t0 > 0.3f)
@@ -600,10 +600,10 @@ namespace Jalsato.Service.Susanoo.Ui
 			// it.
 			if (this._anyPressed)
 			{
-				num2 = this._beforeY;
+				currentY = this._beforeY;
 			}
 			// Equivalent to adding (touchY - _beforeY), so content follows the finger.
-			this._target.y -= ((!this._isMustSwipe) ? (0f) : (this._beforeY - num2));
+			this._target.y -= ((!this._isMustSwipe) ? (0f) : (this._beforeY - currentY));
 			// Clamp to [-_btnsH, TARGET_Y].
 			if (this._target.y < - this._btnsH)
 			{
@@ -616,7 +616,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			this._movePower = this._target.y - this._beforeTargetY;
 			this._paperEdge.setMove(this._movePower);
 			this._scrollBar.setScroll(this.SHOW_AREA_H, (this.UNIT_H + this.DISTANCE) * this._dataList.Length, this.TARGET_Y, this._target.y);
-			this._beforeY = num2;
+			this._beforeY = currentY;
 			this._beforeTargetY = this._target.y;
 			this._checkShowcaseVisible();
 			this._checkBtnPushing();
@@ -635,11 +635,11 @@ namespace Jalsato.Service.Susanoo.Ui
 			if (this._isPressBtn)
 			{
 				SizeData btnSize = this._nowBtn.getBtnSize();
-				float num = btnSize.getMinX() + this._target.x + this._pointPlusX;
-				float num2 = btnSize.getMaxX() + this._target.x + this._pointPlusX;
-				float num3 = btnSize.getMinY() + this._target.y + this._pointPlusY;
-				float num4 = btnSize.getMaxY() + this._target.y + this._pointPlusY;
-				if (this._pX1 < num || this._pX1 > num2 || this._pY1 < num3 || this._pY1 > num4)
+				float minX = btnSize.getMinX() + this._target.x + this._pointPlusX;
+				float maxX = btnSize.getMaxX() + this._target.x + this._pointPlusX;
+				float minY = btnSize.getMinY() + this._target.y + this._pointPlusY;
+				float maxY = btnSize.getMaxY() + this._target.y + this._pointPlusY;
+				if (this._pX1 < minX || this._pX1 > maxX || this._pY1 < minY || this._pY1 > maxY)
 				{
 					this._isPressBtn = false;
 					this._nowBtn.release();
@@ -656,11 +656,11 @@ namespace Jalsato.Service.Susanoo.Ui
 		private void _endSwipe()
 		{
 			MissionList missionList = this;
-			float num = this.touchX;
-			float num2 = this.touchY;
+			float currentX = this.touchX;
+			float currentY = this.touchY;
 			if (this._t0 != 0f)
 			{
-				float magnitude = new UnityEngine.Vector2(num - this._firstX, num2 - this._firstY).magnitude;
+				float magnitude = new UnityEngine.Vector2(currentX - this._firstX, currentY - this._firstY).magnitude;
 				if (magnitude < ScreenParameters.DragStartThreshold)
 				{
 					this._checkBtnPush();
@@ -671,11 +671,11 @@ namespace Jalsato.Service.Susanoo.Ui
 			this.mc.ClearEH(LwfEvent.ENTER_FRAME);
 			this._btnBase.ClearEH(LwfButtonEvent.RELEASE);
 			this._btnBase.ClearEH(LwfButtonEvent.ROLL_OUT);
-			float num3 = this._firstY - num2;
+			float dragY = this._firstY - currentY;
 			if (this._isPressBtn)
 			{
 				this._nowBtn.release();
-				if (num3 < 1f && num3 > -1f)
+				if (dragY < 1f && dragY > -1f)
 				{
 					this._onPress();
 				}
@@ -713,7 +713,7 @@ namespace Jalsato.Service.Susanoo.Ui
 		private void _lastMoveSwipe()
 		{
 			this._movePower = this._movePower * 0.8f;
-			float num = this._target.y;
+			float prevY = this._target.y;
 			this._target.y = this._target.y + this._movePower;
 			if (this._target.y < - this._btnsH)
 			{
@@ -741,7 +741,7 @@ namespace Jalsato.Service.Susanoo.Ui
 				this._setSwipe(false);
 			}
 			// Passes the actual displacement after clamping, not the raw momentum.
-			this._paperEdge.setMove(this._target.y - num);
+			this._paperEdge.setMove(this._target.y - prevY);
 			this._scrollBar.setScroll(this.SHOW_AREA_H, (this.UNIT_H + this.DISTANCE) * this._dataList.Length, this.TARGET_Y, this._target.y);
 			this._beforeTargetY = this._target.y;
 			this._checkShowcaseVisible();
@@ -785,13 +785,13 @@ namespace Jalsato.Service.Susanoo.Ui
 		/// </summary>
 		public override void finalize()
 		{
-			float num = this._visibleUnitList.Length + this._restUnitList.Length;
-			for (int i = 0; i < num; i++)
+			float count = this._visibleUnitList.Length + this._restUnitList.Length;
+			for (int i = 0; i < count; i++)
 			{
 				this._target.DetachMovie("unit" + i);
 			}
-			num = (this._dataList != null) ? this._dataList.Length : 0;
-			for (int j = 0; j < num; j++)
+			count = (this._dataList != null) ? this._dataList.Length : 0;
+			for (int j = 0; j < count; j++)
 			{
 				this._dataList[j] = null;
 			}
