@@ -9,7 +9,7 @@ using Player = UnityEngine.Host.Player;
 
 namespace Susanoo.Tests
 {
-    // Job 30: archives through the native stand-in (ARC0 files written here) and the downloader.
+    // Archives through the native stand-in (ARC0 files written here) and the downloader.
     [Collection("Rules")]
     public class ArchiveTests
     {

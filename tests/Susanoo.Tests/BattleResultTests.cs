@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Jobs 17, 18, 24: stars, trophies and the battle log's win flag from master_exchange.
+    // Stars, trophies and the battle log's win flag from master_exchange.
     [Collection("Rules")]
     public class BattleResultTests : EditedMasters
     {

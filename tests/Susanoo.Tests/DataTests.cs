@@ -12,7 +12,7 @@ using Error = Jalsato.Service.Susanoo.UserData.Data.Error;
 
 namespace Susanoo.Tests
 {
-    // Jobs 5-12: the home field's rules in Data, on the server stand-in's player (layouts: 1 palace, 2 materia
+    // The home field's rules in Data, on the server stand-in's player (layouts: 1 palace, 2 materia
     // storage, 3 orb storage, 4 materia mine, 5 barrack, 6 alchemist house) with the server time held at Now.
     [Collection("Rules")]
     public class DataTests : EditedMasters

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Job 15: the real-time packet (big-endian header, SHA-1 over header, payload and seed).
+    // The real-time packet (big-endian header, SHA-1 over header, payload and seed).
     [Collection("Rules")]
     public class IzanagiTests
     {

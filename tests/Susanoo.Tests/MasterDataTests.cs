@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Job 4: master tables stored encrypted by category, reloaded by version, mapped onto rows.
+    // Master tables stored encrypted by category, reloaded by version, mapped onto rows.
     [Collection("Rules")]
     public class MasterDataTests : EditedMasters
     {

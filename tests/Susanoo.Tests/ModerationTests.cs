@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Job 20: names pass the keyword filter when it answers UNKNOWN (no list yet) or MATCH.
+    // Names pass the keyword filter when it answers UNKNOWN (no list yet) or MATCH.
     [Collection("Rules")]
     public class ModerationTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Jobs 3-5: the HTTP command layer (ServerAPI, SusanooCommunicationEngine).
+    // The HTTP command layer (ServerAPI, SusanooCommunicationEngine).
     [Collection("Rules")]
     public class CommandTests
     {

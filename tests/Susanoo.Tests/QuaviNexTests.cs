@@ -7,7 +7,7 @@ using Player = UnityEngine.Host.Player;
 
 namespace Susanoo.Tests
 {
-    // Job 32: payment results through GGLReceiver from the store stand-in (unpaid unless a test says otherwise).
+    // Payment results through GGLReceiver from the store stand-in (unpaid unless a test says otherwise).
     [Collection("Rules")]
     public class PaymentTests : IDisposable
     {
@@ -93,7 +93,7 @@ namespace Susanoo.Tests
         }
     }
 
-    // Job 33: the modal alert and the toast stack, timed by Time.time.
+    // The modal alert and the toast stack, timed by Time.time.
     [Collection("Rules")]
     public class AlertToastTests
     {

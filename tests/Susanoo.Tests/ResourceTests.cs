@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Job 5: the held resources the home screen shows are clamped to the storage limit.
+    // The held resources the home screen shows are clamped to the storage limit.
     public class ResourceTests
     {
         [Fact]

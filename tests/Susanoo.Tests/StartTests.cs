@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Jobs 1-5: first start through install, terms, title, login, meta, real-time login, master
+    // First start through install, terms, title, login, meta, real-time login, master
     // data, assets and player data to the playable home screen.
     [Collection("Play 00")]
     public class StartTests
@@ -22,7 +22,7 @@ namespace Susanoo.Tests
             Assert.Equal(1, current);
         }
 
-        // Job 5: the back key, once the fade-in has ended. The first home screen's tip takes it first (its close button); then it asks to quit, and Cancel keeps the game.
+        // The back key, once the fade-in has ended. The first home screen's tip takes it first (its close button); then it asks to quit, and Cancel keeps the game.
         [Fact]
         public void TheBackKeyClosesTheTipThenAsksToQuit()
         {

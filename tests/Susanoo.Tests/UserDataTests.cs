@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Job 14: shields bought in the shop stack on an active one and restart a lapsed one.
+    // Shields bought in the shop stack on an active one and restart a lapsed one.
     [Collection("Rules")]
     public class ShieldTests : EditedMasters
     {
@@ -41,7 +41,7 @@ namespace Susanoo.Tests
         }
     }
 
-    // Job 12: the barrack's production queue (Player.cs:1771-2040). Soldier 500000: value 5, 60 s; 501000: value 1, 20 s.
+    // The barrack's production queue (Player). Soldier 500000: value 5, 60 s; 501000: value 1, 20 s.
     [Collection("Rules")]
     public class ProduceQueueTests : EditedMasters
     {
@@ -131,7 +131,7 @@ namespace Susanoo.Tests
         }
     }
 
-    // Job 21: treasure lottery queue entries.
+    // Treasure lottery queue entries.
     [Collection("Rules")]
     public class TreasureQueueTests
     {
@@ -165,7 +165,7 @@ namespace Susanoo.Tests
         }
     }
 
-    // Job 12: a gate's free room is its capacity less the value of the soldiers in it, and may go negative.
+    // A gate's free room is its capacity less the value of the soldiers in it, and may go negative.
     [Collection("Rules")]
     public class GateTests : EditedMasters
     {

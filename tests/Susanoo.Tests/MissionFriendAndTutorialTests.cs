@@ -6,9 +6,9 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Jobs 24-29: missions, friends and invitations, options and serial code, shared dialogs.
+    // Missions, friends and invitations, options and serial code, shared dialogs.
     [Collection("Play 30")]
-    public class Jobs24To29Tests
+    public class MissionFriendAndTutorialTests
     {
         readonly Game game = Game.AtHome();
 
@@ -197,7 +197,7 @@ namespace Susanoo.Tests
         {
             Jalsato.Service.Susanoo.UserData.Map.MapObject o = AnimalMain.Instance.UserData.FindFieldObject(Jalsato.Service.Susanoo.TutorialEngine.Instance.CurrentFieldObjectId);
             float half = MasterFieldObject.GetSizeById(o.master_field_object_id) / 2f;
-            Jobs06To09Tests.TapMap(game, o.x + 1 - half, o.y + 1 - half);
+            VillageTests.TapMap(game, o.x + 1 - half, o.y + 1 - half);
         }
 
         /// <summary>The building menu's finish-now, then YES in the crystal dialog once the input block has passed.</summary>
@@ -250,16 +250,16 @@ namespace Susanoo.Tests
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Resource");
-                Jobs10To13Tests.TouchCard(game, 2, "btnBuy");
+                ShopRuneAndCrystalTests.TouchCard(game, 2, "btnBuy");
                 PlaceBought();
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
                 FinishNow();
                 TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.CancelMapTap));
-                Jobs06To09Tests.TapMap(game, 2, 2);
+                VillageTests.TapMap(game, 2, 2);
                 game.Tap("tutorial.Construction_Tips_2", "btnOKTutorial");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
-                Jobs06To09Tests.TapObject(game, 1);
+                VillageTests.TapObject(game, 1);
                 game.Tap("buildingMenu", "btnBuildingMenuUpdate");
                 game.Tap("buildingDetail", "btnPriceBuildingDetail");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.FieldObjectMenu, "ON_PRESS_USE_GEM_BUILDINGMENU"), 300);
@@ -269,22 +269,22 @@ namespace Susanoo.Tests
                 Jalsato.Service.Susanoo.UserData.Data data = AnimalMain.Instance.UserData;
                 Assert.Equal(2, (int)data.Palace.field_object_level);
                 Assert.Equal(2, Enumerable.Range(0, 256).Select(i => data.FindById(i)).Count(o => o != null && o.master_field_object_id == 103000 && o.state == 0));
-                Jobs06To09Tests.TapMap(game, 2, 2);
+                VillageTests.TapMap(game, 2, 2);
                 game.Tap("tutorial.Construction_Tips_3", "btnOKTutorial");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Defense");
-                Jobs10To13Tests.TouchCard(game, 1, "btnBuy");
+                ShopRuneAndCrystalTests.TouchCard(game, 1, "btnBuy");
                 PlaceBought();
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
                 FinishNow();
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.CancelMapTap), 300);
-                Jobs06To09Tests.TapMap(game, 2, 2);
+                VillageTests.TapMap(game, 2, 2);
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Defense");
-                Jobs10To13Tests.TouchCard(game, 0, "btnBuy");
+                ShopRuneAndCrystalTests.TouchCard(game, 0, "btnBuy");
                 System.Func<int> walls = () => Enumerable.Range(0, 256).Select(i => AnimalMain.Instance.UserData.FindById(i)).Count(o => o != null && o.master_field_object_id == 9650);
                 for (int i = 0; i < 6; i++)
                 {
@@ -307,7 +307,7 @@ namespace Susanoo.Tests
                 game.Frames(30);
                 for (int i = 0; i < 10; i++)
                 {
-                    Jobs06To09Tests.MakeFirstTile(game);
+                    VillageTests.MakeFirstTile(game);
                 }
                 Assert.Equal(left - 250, AnimalMain.Instance.UserData.GetPlayerMateria());
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.TapShorten), 300);
@@ -375,7 +375,7 @@ namespace Susanoo.Tests
                 TalkUntil(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop));
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Army");
-                Jobs10To13Tests.TouchCard(game, 2, "btnBuy");
+                ShopRuneAndCrystalTests.TouchCard(game, 2, "btnBuy");
                 PlaceBought();
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.MapTap, null), 300);
                 TapTutorialObject();
@@ -383,7 +383,7 @@ namespace Susanoo.Tests
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.StartShop), 300);
                 game.Tap("ui", "btnShopUIMain");
                 ShopCategory("Lord");
-                Jobs10To13Tests.TouchCard(game, 2, "btnBuy");
+                ShopRuneAndCrystalTests.TouchCard(game, 2, "btnBuy");
                 game.Fire("PopupWindow", "OkPress");
                 game.Fire("PopupWindow", "Done");
                 game.Tap("lordReleaseDialog", "btnCloseLordReleaseDialog");
@@ -417,13 +417,13 @@ namespace Susanoo.Tests
             if (unit >= 0)
             {
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.SelectUnit, unit), 600);
-                Jobs14To18Tests.SelectUnit(game, unit);
+                BattleAndVisitTests.SelectUnit(game, unit);
             }
             game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.PlaceUnit, new UnityEngine.Vector3(x, y, 0)), 300);
             int committed = TutorialEngine.Instance.BattleEngine.NumOffenseUnitsCommitted;
             for (int i = 0; i < count; i++)
             {
-                Jobs06To09Tests.TapMap(game, x, y);
+                VillageTests.TapMap(game, x, y);
             }
             Assert.Equal(committed + count, TutorialEngine.Instance.BattleEngine.NumOffenseUnitsCommitted);
         }
@@ -440,9 +440,9 @@ namespace Susanoo.Tests
                 TalkUntil(() => LwfHost.Shown("tutorial.Battle_Tips_1"));
                 game.Tap("tutorial.Battle_Tips_1", "btnOKTutorial");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.SelectUnit, 3), 600);
-                Jobs14To18Tests.SelectUnit(game, 3);
+                BattleAndVisitTests.SelectUnit(game, 3);
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.PlaceUnit, new UnityEngine.Vector3(30, 39, 0)), 300);
-                Jobs06To09Tests.TapMap(game, 30, 34);
+                VillageTests.TapMap(game, 30, 34);
                 Assert.Equal(0, TutorialEngine.Instance.BattleEngine.NumOffenseUnitsCommitted);
                 PlaceUnits(-1, 30, 39, 10);
                 game.Tap("tutorial.Battle_Tips_2", "btnOKTutorial");
@@ -457,7 +457,7 @@ namespace Susanoo.Tests
                 game.Until(() => LwfHost.Shown("tutorial.Battle_Tips_4"), 900);
                 game.Tap("tutorial.Battle_Tips_4", "btnOKTutorial");
                 game.Until(() => Waits(Jalsato.Service.Susanoo.Tutorial.Event.SelectUnit, 0), 600);
-                Jobs14To18Tests.SelectUnit(game, 0);
+                BattleAndVisitTests.SelectUnit(game, 0);
                 game.Until(() =>
                 {
                     if (LwfHost.Shown("battleCutIn.lord")) LwfHost.Fire("battleCutIn.lord", "EndCutIn");
@@ -472,7 +472,7 @@ namespace Susanoo.Tests
                 game.Until(() => LwfHost.Shown("tutorial.Battle_Tips_6"), 600);
                 Assert.Equal(7, (int)tutorial["progress"]);
                 game.Tap("tutorial.Battle_Tips_6", "btnOKTutorial");
-                Jobs14To18Tests.Until(game, () =>
+                BattleAndVisitTests.Until(game, () =>
                 {
                     LwfHost.Press("tutorialConversation", "_root.btn");
                     return (int)tutorial["scene_id"] == 2;
@@ -499,7 +499,7 @@ namespace Susanoo.Tests
                 game.Fire("PopupWindow", "Done");
                 PlaceUnits(1, 21, 38, 10);
                 JsonData tutorial = game.Host.Server.State.Player["player"]["tutorial"];
-                Jobs14To18Tests.Until(game, () => (int)tutorial["scene_id"] == 4 && LwfHost.Shown("tutorialConversation") && LwfHost.Shown("ui"), 3000);
+                BattleAndVisitTests.Until(game, () => (int)tutorial["scene_id"] == 4 && LwfHost.Shown("tutorialConversation") && LwfHost.Shown("ui"), 3000);
                 Assert.Equal(15, (int)tutorial["progress"]);
                 Assert.Equal("scene=Battle2(4)", AnimalMain.Instance.UserData.Tutorial.ToString());
             }
@@ -576,7 +576,7 @@ namespace Susanoo.Tests
                 game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
                 int mark = game.LogMark();
                 game.Touch("battleMap", "_root.targetStage.stageView.target.xunit0.btnMc.btn");
-                Jobs14To18Tests.Until(game, () => !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy && game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattleStarted"), 1500);
+                BattleAndVisitTests.Until(game, () => !Jalsato.Service.Susanoo.TutorialEngine.Instance.IsBusy && game.LoggedSince(mark, "[StateMachine:Battle] StateWaitBattleStarted"), 1500);
                 Assert.True((bool)game.Host.Server.State.Player["player"]["tutorial"]["cleared"]);
                 Assert.Equal(19, (int)game.Host.Server.State.Player["player"]["tutorial"]["progress"]);
             }

@@ -7,10 +7,10 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Jobs 1-4: error dialog and restart, first-run rules, start-up gates, master and asset update.
+    // Error dialog and restart, first-run rules, start-up gates, master and asset update.
     // Each test restarts the game and brings it back to the home screen.
     [Collection("Play 90")]
-    public class Jobs01To04Tests
+    public class RestartAndStartUpGateTests
     {
         const string Home = "[StateMachine:Building] StateWait";
 
@@ -33,7 +33,7 @@ namespace Susanoo.Tests
             Assert.False(log.Has("[StateMachine:Main] StateStartAgreementDialog"));
         }
 
-        // Job 33: an error while the start-up assets install shows the IMGUI alert; its OK restarts the game.
+        // An error while the start-up assets install shows the IMGUI alert; its OK restarts the game.
         [Fact]
         public void AnErrorBeforeTheUiIsReadyShowsAnAlertWhoseOkRestarts()
         {

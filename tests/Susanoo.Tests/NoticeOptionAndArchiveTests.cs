@@ -12,11 +12,11 @@ using UnionNotification = Jalsato.Service.Susanoo.UserData.Player.UnionNotificat
 
 namespace Susanoo.Tests
 {
-    // Jobs 23 and 27: notices (a lobby invitation accepted: job 19) and union notices of the info window; the options' switches, help with
-    // the inquiry form (job 32: the store's xuid and unfinished-order queries), credit. Job 31: an
+    // Notices (a lobby invitation accepted) and union notices of the info window; the options' switches, help with
+    // the inquiry form (the store's xuid and unfinished-order queries), credit. An
     // animation from its archive.
     [Collection("Play 35")]
-    public class Jobs23To32Tests
+    public class NoticeOptionAndArchiveTests
     {
         readonly Game game = Game.AtHome();
 
@@ -45,7 +45,7 @@ namespace Susanoo.Tests
 
         void OpenInfo(int mark)
         {
-            Jobs24To29Tests.OpenMenu(game, "btnInfoUIExpand");
+            MissionFriendAndTutorialTests.OpenMenu(game, "btnInfoUIExpand");
             UntilState(mark, "StateNews");
         }
 
@@ -90,7 +90,7 @@ namespace Susanoo.Tests
             CloseWindow();
         }
 
-        // Job 19 from a notice: the rival's lobby invitation accepted joins his lobby; the player's leave keeps it his.
+        // From a notice: the rival's lobby invitation accepted joins his lobby; the player's leave keeps it his.
         [Fact]
         public void AcceptedLobbyInvitationJoinsTheRivalsLobbyAndLeavingKeepsItHis()
         {
@@ -135,7 +135,7 @@ namespace Susanoo.Tests
         public void OptionSwitchesAreKeptAndHelpOpensTheInquiryFormWithTheStoresAnswers()
         {
             int mark = game.LogMark();
-            Jobs24To29Tests.OpenMenu(game, "btnOptionUIExpand");
+            MissionFriendAndTutorialTests.OpenMenu(game, "btnOptionUIExpand");
             UntilState(mark, "StateOption");
             game.Until(() => !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             // The switches of SE, BGM and notices (rows at y 250, 330, 410 of the 640-high option screen; a touch's y counts from the
@@ -169,20 +169,20 @@ namespace Susanoo.Tests
         public void AnimationIsShownFromItsArchiveAndOneWithoutArchiveNever()
         {
             LWF.LWF arrow = null, missing = null;
-            LwfLoader.Load("arrow", "job31", l => arrow = l);
-            LwfLoader.Load("noSuchScreen", "job31", l => missing = l);
+            LwfLoader.Load("arrow", "archiveAnimation", l => arrow = l);
+            LwfLoader.Load("noSuchScreen", "archiveAnimation", l => missing = l);
             game.Until(() => arrow != null, 300);
             game.Frames(30);
             Assert.Equal("arrow", arrow.name);
             Assert.Null(missing);
             Assert.False(LwfHost.Shown("PopupWindow"));
-            UnityEngine.Object.Destroy(UnityEngine.GameObject.Find("job31(arrow)"));
-            UnityEngine.Object.Destroy(UnityEngine.GameObject.Find("job31(noSuchScreen)"));
+            UnityEngine.Object.Destroy(UnityEngine.GameObject.Find("archiveAnimation(arrow)"));
+            UnityEngine.Object.Destroy(UnityEngine.GameObject.Find("archiveAnimation(noSuchScreen)"));
             game.Frames(1);
         }
     }
 
-    // Job 23's present rules in Data.ReceiveAllPresent: a present expires at its closed_at; crystals
+    // The present rules in Data.ReceiveAllPresent: a present expires at its closed_at; crystals
     // over 100000 in all are none of them taken.
     [Collection("Rules")]
     public class PresentRuleTests

@@ -10,9 +10,9 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Jobs 6-9: build from the shop, the building menu, moving/removing/collecting on the map, soldiers.
+    // Build from the shop, the building menu, moving/removing/collecting on the map, soldiers.
     [Collection("Play 20")]
-    public class Jobs06To09Tests
+    public class VillageTests
     {
         const uint TrainingCentre = 106000;
 
@@ -90,7 +90,7 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
-        // Job 8: the tree (layout 9) costs 100 materia and takes 5 s to remove (master_field_object_level_upgrade 800001).
+        // The tree (layout 9) costs 100 materia and takes 5 s to remove (master_field_object_level_upgrade 800001).
         [Fact]
         public void TreeRemovedFromItsMenuIsPaidForAndGoneWhenItsTimeIsUp()
         {
@@ -108,7 +108,7 @@ namespace Susanoo.Tests
             Game.AtHome();
         }
 
-        // Job 8: the orb storage (layout 3), once selected, dragged from (26, 20) to the free spot (32, 20), both on the screen.
+        // The orb storage (layout 3), once selected, dragged from (26, 20) to the free spot (32, 20), both on the screen.
         [Fact]
         public void SelectedStorageDraggedToAFreeSpotMovesThere()
         {
@@ -132,7 +132,7 @@ namespace Susanoo.Tests
             return MapCamera.Instance.camera.WorldToScreenPoint(GridPosition.GridCordinateToPosition((int)x + 1 - half, (int)y + 1 - half));
         }
 
-        // Jobs 8 and 6: the statue (layout 10) removed from its menu, then one bought again from the shop's Others (the
+        // The statue (layout 10) removed from its menu, then one bought again from the shop's Others (the
         // fifth card, after the alchemist house, the two shields and the rune case) for 100 materia (900001) and placed.
         [Fact]
         public void StatueRemovedThenBoughtAgainFromTheShopAndPlaced()
@@ -157,7 +157,7 @@ namespace Susanoo.Tests
             Assert.Equal(materia - 100, (long)game.Host.Server.State.Player["player"]["materia"]);
         }
 
-        // Job 6: the Fennel statue (900006, the sixth card of Others) costs 3000 materia, more than held and within the
+        // The Fennel statue (900006, the sixth card of Others) costs 3000 materia, more than held and within the
         // 4000 limit: the shortage is offered in crystals, and declining it buys and places nothing.
         [Fact]
         public void ShortageOfferedInCrystalsAndDeclinedBuysNothing()
@@ -177,7 +177,7 @@ namespace Susanoo.Tests
             Assert.DoesNotContain(Enumerable.Range(0, 64).Select(i => data.FindById(i)), o => o != null && o.master_field_object_id == 900006);
         }
 
-        // Job 7: with the only alchemist removing the rock (layout 106, 100 materia, 600 s), the palace upgrade first
+        // With the only alchemist removing the rock (layout 106, 100 materia, 600 s), the palace upgrade first
         // offers to free him; nature work is cancelled rather than finished, then the upgrade starts. Cancelled after.
         [Fact]
         public void BusyAlchemistIsFreedByCancellingTheRockRemovalForThePalaceUpgrade()
@@ -206,7 +206,7 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
-        // Job 6: the bomb trap (400006), the fourth card of Defense, costs 10 materia (400026) and needs no alchemist.
+        // The bomb trap (400006), the fourth card of Defense, costs 10 materia (400026) and needs no alchemist.
         [Fact]
         public void TrapBoughtFromTheShopIsPlacedWithOk()
         {
@@ -236,17 +236,17 @@ namespace Susanoo.Tests
             game.Until(() => game.LoggedSince(mark, "[StateMachine:Initialize] StateDone"), 900);
             game.Press("title", "_root.btn");
             game.Fire("title", "gameStartTitle");
-            game.Until(() => Jobs19To23Tests.Row("alertBattleResult", "txtName", "Rival") != null, 900);
+            game.Until(() => UnionRankingAndInfoTests.Row("alertBattleResult", "txtName", "Rival") != null, 900);
             game.Tap("alertBattleResult", "btnOKAlertBattleResult");
             TapObject(game, (long)trap["field_layout_id"]);
-            Jobs14To18Tests.CloseTips(game);
+            BattleAndVisitTests.CloseTips(game);
             game.Tap("buildingMenu", "btnBuildingMenuTrapAllSelect");
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
             game.Until(() => !(bool)trap["devastation"], 300);
             TapMap(game, 2, 2);
             TapObject(game, 20);
-            Jobs14To18Tests.CloseTips(game);
+            BattleAndVisitTests.CloseTips(game);
             game.Tap("buildingMenu", "btnBuildingMenuRepair");
             game.Tap("buildingDetail", "btnPriceBuildingDetail");
             game.Until(() => LwfHost.Texts("PopupWindow").Any(t => t.text == "Repair the union flag for 100?"), 300);
@@ -257,7 +257,7 @@ namespace Susanoo.Tests
             TapMap(game, 2, 2);
         }
 
-        // Job 7: with the only alchemist building a frost tower (306006, second card of Defense, 20 materia, 600 s), the
+        // With the only alchemist building a frost tower (306006, second card of Defense, 20 materia, 600 s), the
         // rock's removal first offers to finish the tower now for crystals (TimeToCrystal of the time left). Cancelled after.
         [Fact]
         public void BusyAlchemistIsFreedByFinishingTheTowerNowForTheRockRemoval()
@@ -330,7 +330,7 @@ namespace Susanoo.Tests
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
-        // Job 26: the box on the map (server data: layout 26, its queue entry 26 holding prize 26, rune 2, then prize 1, rune 1;
+        // The box on the map (server data: layout 26, its queue entry 26 holding prize 26, rune 2, then prize 1, rune 1;
         // one orb draw again, used up by any draw again).
         [Fact]
         public void TappingTheTreasureBoxOpensItAndTakingTheRuneAddsIt()
@@ -462,11 +462,11 @@ namespace Susanoo.Tests
         }
     }
 
-    // Jobs 6 and 7: the rules of building and finishing now, on the server stand-in's player.
+    // The rules of building and finishing now, on the server stand-in's player.
     [Collection("Rules")]
     public class BuildingRules : EditedMasters
     {
-        // Job 7: finishing now costs the time left in crystals (TimeToCrystal rows 60 s -> 1, 3600 s -> 20); an
+        // Finishing now costs the time left in crystals (TimeToCrystal rows 60 s -> 1, 3600 s -> 20); an
         // expired timer costs nothing, is not offered and charges nothing.
         [Fact]
         public void PriceIsTheTimeLeftInCrystalsAndAnExpiredTimerIsNotOffered()
@@ -491,7 +491,7 @@ namespace Susanoo.Tests
             Assert.Equal(10, data.GetPlayerCrystal());
         }
 
-        // Job 6: with the only alchemist busy, buildings, defences, fences, resources and nature need one; the
+        // With the only alchemist busy, buildings, defences, fences, resources and nature need one; the
         // alchemist house itself and decorations do not (palace level 2, so each is under its cap).
         [Fact]
         public void ConstructionNeedsAFreeAlchemistExceptForTheHouseAndDecorations()
@@ -520,7 +520,7 @@ namespace Susanoo.Tests
         }
     }
 
-    // Job 26: the price of a draw again, on a box with two prizes opened (levels 2 of 162000 and 910000: 20 crystals,
+    // The price of a draw again, on a box with two prizes opened (levels 2 of 162000 and 910000: 20 crystals,
     // 200 orbs) and no orb draws left.
     [Collection("Rules")]
     public class TreasureRules : EditedMasters

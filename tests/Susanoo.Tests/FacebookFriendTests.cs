@@ -5,19 +5,19 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Job 25: friends through the Facebook stand-in (its data: <persistentDataPath>/facebook.json).
+    // Friends through the Facebook stand-in (its data: <persistentDataPath>/facebook.json).
     [Collection("Play 42")]
-    public class Jobs25Tests
+    public class FacebookFriendTests
     {
         readonly Game game = Game.AtHome();
 
         /// <summary>The Facebook button of the options (signs in, or out when signed in), then the options close.</summary>
         void ToggleFacebook()
         {
-            Jobs24To29Tests.OpenMenu(game, "btnOptionUIExpand");
+            MissionFriendAndTutorialTests.OpenMenu(game, "btnOptionUIExpand");
             bool signedIn = AnimalMain.Instance.UserData.IsFacebookLoggedIn();
             // The switch (80 x 90) shows its top below the roll's last row.
-            UnityEngine.Vector2 facebook = Jobs19To23Tests.AtRest(game, "optionMain", "_root.scroll.scrollMaskSet.inRoll.btnFacebookOption");
+            UnityEngine.Vector2 facebook = UnionRankingAndInfoTests.AtRest(game, "optionMain", "_root.scroll.scrollMaskSet.inRoll.btnFacebookOption");
             game.Touch(facebook.x + 40, facebook.y - 5);
             game.Until(() => AnimalMain.Instance.UserData.IsFacebookLoggedIn() != signedIn, 100);
             game.Tap("optionMain", "btnCloseOption");
@@ -40,12 +40,12 @@ namespace Susanoo.Tests
             }
             ToggleFacebook();
             game.Until(() => (long)game.Host.Server.State.Player["player"]["facebook_uid"] == 100000000001001, 100);
-            Jobs24To29Tests.OpenMenu(game, "btnFriendUIExpand");
-            Jobs19To23Tests.TouchRow(game, "friendList", "txtUserName", "Rival", ".btnMc.btn");
+            MissionFriendAndTutorialTests.OpenMenu(game, "btnFriendUIExpand");
+            UnionRankingAndInfoTests.TouchRow(game, "friendList", "txtUserName", "Rival", ".btnMc.btn");
             // The one friend who plays is listed.
             Assert.Equal(new[] { "Rival" }, LwfHost.Texts("friendList").Where(t => t.name == "txtUserName").Select(t => t.text));
             game.Tap("friendList", "btnVisitFriendList");
-            Jobs14To18Tests.Until(game, () => LwfHost.Shown("anotherField"), 600);
+            BattleAndVisitTests.Until(game, () => LwfHost.Shown("anotherField"), 600);
             Assert.Equal("Rival", AnimalMain.Instance.UserData.GetPlayerName());
             // Back home as the leader of a union of his own (the server's), he invites the rival from the list, which then closes.
             var player = game.Host.Server.State.Player["player"];
@@ -56,15 +56,15 @@ namespace Susanoo.Tests
                 player["union_id"] = 3002;
             }
             game.Tap("anotherField", "btnBackHomeAnotherField");
-            Jobs14To18Tests.Until(game, () => Jobs14To18Tests.AtHome() && AnimalMain.Instance.UserData.GetPlayerName() == "Player", 900);
-            Jobs24To29Tests.OpenMenu(game, "btnFriendUIExpand");
-            Jobs19To23Tests.TouchRow(game, "friendList", "txtUserName", "Rival", ".btnMc.btn");
+            BattleAndVisitTests.Until(game, () => BattleAndVisitTests.AtHome() && AnimalMain.Instance.UserData.GetPlayerName() == "Player", 900);
+            MissionFriendAndTutorialTests.OpenMenu(game, "btnFriendUIExpand");
+            UnionRankingAndInfoTests.TouchRow(game, "friendList", "txtUserName", "Rival", ".btnMc.btn");
             int mark = game.LogMark();
-            Jobs19To23Tests.TouchAtRest(game, "friendList", "_root.target.friendList.scrollListFriendList.playerMenu.scrollMaskSet.btnInviteFriendList.btn");
+            UnionRankingAndInfoTests.TouchAtRest(game, "friendList", "_root.target.friendList.scrollListFriendList.playerMenu.scrollMaskSet.btnInviteFriendList.btn");
             game.Fire("friendList", "onPressbtnInviteFriendList");
             game.Until(() => game.LoggedSince(mark, "[StateMachine:Building] StateFriends") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             game.Tap("windowBase", "btnCloseWindowBase");
-            game.Until(() => !LwfHost.Shown("friendList") && Jobs14To18Tests.AtHome(), 300);
+            game.Until(() => !LwfHost.Shown("friendList") && BattleAndVisitTests.AtHome(), 300);
             lock (game.Host.Server.State.Lock)
             {
                 player["union_id"] = 0;
@@ -79,12 +79,12 @@ namespace Susanoo.Tests
         {
             WriteFriends();
             ToggleFacebook();
-            Jobs15MultiTests.OpenAbyssGate(game);
+            CoopLobbyBattleTests.OpenAbyssGate(game);
             game.Tap("lobbySelectDialog", "btnPrivateLobbySelect");
             game.Until(() => LwfHost.Buttons("lobby").Contains("_root.target.lobby.stageInfo.btnReadyLobby.btn") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             ulong lobbyId = game.Host.Server.State.Lobbies.Keys.Single();
             game.Tap("lobby", "btnInviteFriendLobby");
-            Jobs19To23Tests.TouchRow(game, "inviteFriendToMulti", "txtUserName", "Rival", ".btnMc.btn");
+            UnionRankingAndInfoTests.TouchRow(game, "inviteFriendToMulti", "txtUserName", "Rival", ".btnMc.btn");
             game.Tap("inviteFriendToMulti", "btnInviteInviteFriendToMulti");
             game.Until(() => !LwfHost.Shown("inviteFriendToMulti"), 300);
             lock (game.Host.Server.State.Lock)
@@ -97,7 +97,7 @@ namespace Susanoo.Tests
             game.Until(() => game.Host.Server.State.Lobbies.Count == 0, 300);
             game.Tap("lobbySelectDialog", "btnCloseLobbySelect");
             game.Tap("battleMap", "btnCloseBattleMap");
-            Jobs14To18Tests.Until(game, Jobs14To18Tests.AtHome, 600);
+            BattleAndVisitTests.Until(game, BattleAndVisitTests.AtHome, 600);
             ToggleFacebook();
         }
     }

@@ -2,18 +2,18 @@ using System.Linq;
 using Jalsato.Service.Susanoo;
 using LWF.Host;
 using Xunit;
-using Battles = Susanoo.Tests.Jobs14To18Tests;
+using Battles = Susanoo.Tests.BattleAndVisitTests;
 
 namespace Susanoo.Tests
 {
-    // Jobs 19 and 15 (multi): the abyss gate's lobbies (public; private with an invited union member) and their co-op battles, chats and results, to home.
+    // The abyss gate's lobbies (public; private with an invited union member) and their co-op battles, chats and results, to home.
     [Collection("Play 45")]
-    public class Jobs15MultiTests
+    public class CoopLobbyBattleTests
     {
         /// <summary>The rival's union (3001) joined or left from his row of the ranking.</summary>
         static void RivalsUnion(Game game, bool join)
         {
-            Jobs19To23Tests.RivalFromRanking(game, "btnUnionBattleLog");
+            UnionRankingAndInfoTests.RivalFromRanking(game, "btnUnionBattleLog");
             if (join) {
                 game.Tap("unionJoinDetail", "btnJoin");
             } else {
@@ -33,7 +33,7 @@ namespace Susanoo.Tests
         /// <summary>A text field of the screen that shows the value.</summary>
         static bool Shows(string lwf, string text, string value)
         {
-            return Jobs19To23Tests.Row(lwf, text, value) != null;
+            return UnionRankingAndInfoTests.Row(lwf, text, value) != null;
         }
 
         /// <summary>The multi stage of the first area, from the home screen.</summary>
@@ -43,7 +43,7 @@ namespace Susanoo.Tests
             game.Press("battleMap", "_root.mapView.targetMap.map1.point2.btn");
             game.Fire("battleMap", "onHideAreaPoint");
             game.Fire("battleMap", "goArea_mapUnit");
-            Jobs19To23Tests.TouchAtRest(game, "battleMap", "_root.targetStage.stageView.target.xunit0.btnMc.btn");
+            UnionRankingAndInfoTests.TouchAtRest(game, "battleMap", "_root.targetStage.stageView.target.xunit0.btnMc.btn");
             game.Frames(30);
             if (LwfHost.Shown("tutorial.GamePlay_Tips_4")) {
                 game.Tap("tutorial.GamePlay_Tips_4", "btnOKTutorial");

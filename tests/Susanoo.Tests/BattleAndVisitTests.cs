@@ -7,9 +7,9 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Jobs 14-18: world map, battles, battle log, replay, visit.
+    // World map, battles, battle log, replay, visit.
     [Collection("Play 05")]
-    public class Jobs14To18Tests
+    public class BattleAndVisitTests
     {
         /// <summary>The home screen's HUD is back and the own village loaded.</summary>
         internal static bool AtHome()

@@ -13,9 +13,9 @@ using UnionApi = Jalsato.Service.Susanoo.ServerAPI.Union;
 
 namespace Susanoo.Tests
 {
-    // Jobs 19-23: multiplayer lobby, union, union chat and reinforcements, ranking, info window.
+    // Multiplayer lobby, union, union chat and reinforcements, ranking, info window.
     [Collection("Play 40")]
-    public class Jobs19To23Tests
+    public class UnionRankingAndInfoTests
     {
         static UserDataData Data { get { return AnimalMain.Instance.UserData; } }
 
@@ -154,7 +154,7 @@ namespace Susanoo.Tests
             // The rival asked to join the new union, twice: one request declined, the other let in from the info window's union notices.
             var rival = game.Host.Server.State.Others[0]["player"];
             lock (game.Host.Server.State.Lock) { GameServer.Notices.JoinRequest(game.Host.Server.State, rival); }
-            Jobs06To09Tests.TapMap(game, 2, 2);
+            VillageTests.TapMap(game, 2, 2);
             // He, in another union, is invited from the ranking's row: the server's answer is toasted.
             Toast.SharedInstance().ClearMessages();
             OpenRanking(game);
@@ -202,13 +202,13 @@ namespace Susanoo.Tests
             game.Fire("PopupWindow", "Done");
             game.Until(() => (long)player["union_id"] == 0 && !Data.PlayerHasJoinedUnion() && !LwfHost.Shown("windowBase"), 300);
             // Away from the flag's menu.
-            Jobs06To09Tests.TapMap(game, 2, 2);
+            VillageTests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
         static void OpenFlagMenu(Game game)
         {
-            Jobs06To09Tests.TapObject(game, UnionFlag);
+            VillageTests.TapObject(game, UnionFlag);
             // The first tap on the flag explains the unions.
             if (LwfHost.Shown("tutorial.GamePlay_Tips_7"))
             {
@@ -341,10 +341,10 @@ namespace Susanoo.Tests
             Game game = AtHome();
             var player = game.Host.Server.State.Player["player"];
             RivalFromRanking(game, "btnVisitBattleLog");
-            Jobs14To18Tests.Until(game, () => LwfHost.Shown("anotherField"), 600);
+            BattleAndVisitTests.Until(game, () => LwfHost.Shown("anotherField"), 600);
             player["last_personal_league_id"] = 2;
             game.Tap("anotherField", "btnBackHomeAnotherField");
-            Jobs14To18Tests.Until(game, () => LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn") && Data.GetPlayerName() == "Player" && !ViewEngine.GetInstance().IsInteractionBlocked, 900);
+            BattleAndVisitTests.Until(game, () => LwfHost.Buttons("ui").Contains("_root.btnAttackUIMain.btn") && Data.GetPlayerName() == "Player" && !ViewEngine.GetInstance().IsInteractionBlocked, 900);
             player["last_personal_league_id"] = 1;
             int mark = game.LogMark();
             game.Fire("ui", "SHOW_WINDOW_RANKING");
@@ -388,7 +388,7 @@ namespace Susanoo.Tests
             game.Until(() => Data.donations.ContainsKey(2002) && Fighters() == fighters - 1, 300);
             // The fighter left the gate; the server has it with the rival, off the player's soldiers, counted in the request.
             Assert.Equal(1u, Data.donations[2002]);
-            Assert.Equal(fighters - 1, Jobs14To18Tests.Soldiers(game, 500000));
+            Assert.Equal(fighters - 1, BattleAndVisitTests.Soldiers(game, 500000));
             var given = state.Others[0]["player"]["union_unit"];
             Assert.Equal(new long[] { 1, 500000, 1 }, new long[] { given.Count, (long)given[0]["master_field_object_id"], (long)given[0]["quantity"] });
             Assert.Equal(1, (long)request["reinforcement"]["received_count"]);
@@ -432,7 +432,7 @@ namespace Susanoo.Tests
         }
     }
 
-    // Job 20: a union is paid with orb, the shortage with crystal; a refusal refunds what was taken.
+    // A union is paid with orb, the shortage with crystal; a refusal refunds what was taken.
     [Collection("Rules")]
     public class UnionPaymentTests : EditedMasters
     {

@@ -6,9 +6,9 @@ using Xunit;
 
 namespace Susanoo.Tests
 {
-    // Jobs 5, 11-13: home screen refresh, runes, shop, crystals, driven from the home screen's HUD.
+    // Home screen refresh, runes, shop, crystals, driven from the home screen's HUD.
     [Collection("Play 10")]
-    public class Jobs10To13Tests
+    public class ShopRuneAndCrystalTests
     {
         static Jalsato.Service.Susanoo.UserData.Data Data { get { return AnimalMain.Instance.UserData; } }
 
@@ -214,7 +214,7 @@ namespace Susanoo.Tests
             game.Until(() => ServerRuneSlot(game) == 0, 100);
             game.Tap("runeEquipMain", "btnCloseRuneEquip");
             game.Until(() => !LwfHost.Names().Contains("runeEquipMain"), 100);
-            Jobs06To09Tests.TapMap(game, 2, 2);
+            VillageTests.TapMap(game, 2, 2);
             BackHome(game);
         }
 
@@ -228,7 +228,7 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Buttons("barrackMenu").Any(b => b.EndsWith(".selectBtnSwipe")), 300);
             game.Frames(30);
             // The first tile's make button, then the queued fighter's minus in the make strip.
-            Jobs06To09Tests.MakeFirstTile(game);
+            VillageTests.MakeFirstTile(game);
             Assert.Equal(materia - 25, Data.GetPlayerMateria());
             game.Frames(10);
             game.Touch("barrackMenu", "_root.target.barrackMenu.makeScrollMaskSet.target.soldier_fighter.btn.btn");
@@ -240,7 +240,7 @@ namespace Susanoo.Tests
                 var queue = game.Host.Server.State.Player["player"]["produce_queue"];
                 Assert.Equal(0, queue.Count == 0 ? 0 : queue[queue.Count - 1]["soldier"].Count);
             }
-            Jobs06To09Tests.TapMap(game, 2, 2);
+            VillageTests.TapMap(game, 2, 2);
             BackHome(game);
         }
 
@@ -334,7 +334,7 @@ namespace Susanoo.Tests
         }
     }
 
-    // Jobs 9 and 10 after the village has grown (Jobs06To09: a training centre, the palace at level 2).
+    // Soldiers and lords after the village has grown (VillageTests: a training centre, the palace at level 2).
     [Collection("Play 25")]
     public class TrainingCentreAndLordTests
     {
@@ -362,7 +362,7 @@ namespace Susanoo.Tests
             }
             Assert.Equal(Jalsato.Service.Susanoo.UserData.Map.MapObject.State.UnitUpgrading, MapObject(Layout(game, 106000)).state);
             game.Tap("windowBase", "btnCloseWindowBase");
-            Jobs06To09Tests.TapMap(game, 2, 2);
+            VillageTests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
@@ -393,7 +393,7 @@ namespace Susanoo.Tests
             CloseTip(game, "skillEdit");
             game.Until(() => ServerLord(game, 600000, "opened_skill_tier") == 2, 100);
             game.Tap("windowBase", "btnCloseWindowBase");
-            Jobs06To09Tests.TapMap(game, 2, 2);
+            VillageTests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
@@ -418,7 +418,7 @@ namespace Susanoo.Tests
             Assert.Equal(crystal - 1, Data.GetPlayerCrystal());
             Assert.Equal(crystal - 1, ServerLong(game, "crystal"));
             game.Tap("windowBase", "btnCloseWindowBase");
-            Jobs06To09Tests.TapMap(game, 2, 2);
+            VillageTests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
@@ -451,7 +451,7 @@ namespace Susanoo.Tests
             game.Until(() => LwfHost.Shown("crystalConsumptionDialog") && !ViewEngine.GetInstance().IsInteractionBlocked, 300);
             game.Fire("crystalConsumptionDialog", "onButtonYes");
             game.Until(() => MapObject(square).state == Jalsato.Service.Susanoo.UserData.Map.MapObject.State.Idle, 300);
-            Jobs06To09Tests.TapMap(game, 2, 2);
+            VillageTests.TapMap(game, 2, 2);
             // An empty square with a free lord offers the change of lord.
             TapObject(game, square);
             game.Tap("buildingMenu", "btnBuildingMenuLordChange");
@@ -462,30 +462,30 @@ namespace Susanoo.Tests
             game.Until(() => ServerSquareLord(game, square) == 601000, 100);
             Assert.Equal(601000u, MapObject(square).lord_master_field_object_id);
             // The square's Info: Sage's detail (master_field_military 601000), closed.
-            Jobs06To09Tests.TapMap(game, 2, 2);
+            VillageTests.TapMap(game, 2, 2);
             TapObject(game, square);
             game.Tap("buildingMenu", "btnBuildingMenuInfo");
             game.Until(() => LwfHost.Texts("lordDetail").Any(t => t.name == "txtExp" && t.text == "Sage description"), 300);
             game.Tap("windowBase", "btnCloseWindowBase");
             game.Until(() => !LwfHost.Names().Contains("lordDetail"), 300);
-            Jobs06To09Tests.TapMap(game, 2, 2);
+            VillageTests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
             // In a stage battle Sage (the second lord card) is put and his charged skill shows his own cut-in.
-            Jobs14To18Tests.EnterFirstStage(game);
-            Jobs14To18Tests.StartBattle(game);
-            Jobs14To18Tests.SelectUnit(game, 1);
+            BattleAndVisitTests.EnterFirstStage(game);
+            BattleAndVisitTests.StartBattle(game);
+            BattleAndVisitTests.SelectUnit(game, 1);
             game.Touch(UnityEngine.Screen.width / 2, UnityEngine.Screen.height / 2);
-            game.Until(() => Jobs14To18Tests.MovieShown("battleCharaSelector", "btnSkill"), 600);
-            Jobs14To18Tests.SelectUnit(game, 1);
+            game.Until(() => BattleAndVisitTests.MovieShown("battleCharaSelector", "btnSkill"), 600);
+            BattleAndVisitTests.SelectUnit(game, 1);
             game.Until(() => LwfHost.Shown("battleCutIn.lord_lemlus"), 300);
             game.Fire("battleCutIn.lord", "EndCutIn");
             int mark = game.LogMark();
             game.Tap("battleAfter", "btnSurrenderBattle");
             game.Fire("PopupWindow", "OkPress");
             game.Fire("PopupWindow", "Done");
-            Jobs14To18Tests.Until(game, () => LwfHost.Shown("battleResultMain"), 900);
+            BattleAndVisitTests.Until(game, () => LwfHost.Shown("battleResultMain"), 900);
             game.Tap("battleResultMain", "btnBackHomeBattleResult");
-            Jobs14To18Tests.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateDone") && Jobs14To18Tests.AtHome(), 900);
+            BattleAndVisitTests.Until(game, () => game.LoggedSince(mark, "[StateMachine:Battle] StateDone") && BattleAndVisitTests.AtHome(), 900);
         }
 
         [Fact]
@@ -524,9 +524,9 @@ namespace Susanoo.Tests
             game.Until(() => Data.GetPlayerCrystal() == crystal - 1, 100);
             game.Until(() => ServerLong(game, "crystal") == crystal - 1 && ServerLong(game, "orb") == orb - 9, 100);
             Assert.Equal(3, Data.GetRuneData().First(r => r.getRune().player_rune_id == 10).getRune().quantity);
-            game.Until(() => Jobs10To13Tests.ServerRune(game, 10, "quantity") == "3", 100);
+            game.Until(() => ShopRuneAndCrystalTests.ServerRune(game, 10, "quantity") == "3", 100);
             game.Tap("windowBase", "btnCloseWindowBase");
-            Jobs06To09Tests.TapMap(game, 2, 2);
+            VillageTests.TapMap(game, 2, 2);
             Assert.False(LwfHost.Shown("buildingMenu"));
         }
 
@@ -539,7 +539,7 @@ namespace Susanoo.Tests
             game.Press("shop", "_root.windowShop.btnArmy.btn");
             game.Fire("shop", "ON_HIDEbtnArmy");
             game.Fire("shop", "COMPLETE_SHOPMAIN");
-            Jobs10To13Tests.TouchCard(game, card, "btnInfo");
+            ShopRuneAndCrystalTests.TouchCard(game, card, "btnInfo");
             game.Fire("shop", "ON_SHOW_DETAILWINDOW");
             game.Tap("shop", "btnBuyDetailView");
             game.Fire("fieldOkCancel", "OkPress");
@@ -636,11 +636,11 @@ namespace Susanoo.Tests
         {
             var o = MapObject(layoutId);
             float half = MasterFieldObject.GetSizeById(o.master_field_object_id) / 2f;
-            Jobs06To09Tests.TapMap(game, o.x + 1 - half, o.y + 1 - half);
+            VillageTests.TapMap(game, o.x + 1 - half, o.y + 1 - half);
         }
     }
 
-    // Jobs 10 and 11: the rules of lord skills, lord orb prices and rune cases in Data, on the server stand-in's
+    // The rules of lord skills, lord orb prices and rune cases in Data, on the server stand-in's
     // player (layout 7: the lord square of lord 600000; skill effects 1, 10 cost 1 and 11 costs 2 in tier 1;
     // SkillPointToCrystal 1 -> 1, 10 -> 10).
     [Collection("Rules")]
