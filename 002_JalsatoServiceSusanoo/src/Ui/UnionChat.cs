@@ -146,14 +146,7 @@ namespace Jalsato.Service.Susanoo.Ui
 			_btnInfo.ClearEH(LwfButtonEvent.PRESS);
 			_btnSubmit.ClearEH(LwfButtonEvent.PRESS);
 			_targetUnionFlag.DetachLWFObject("flag");
-			if(_visibleUnitList != null && _restUnitList != null)
-			{
-				int len = _visibleUnitList.Length+_restUnitList.Length;
-				for(int i=0;i<len;i++)
-				{
-					_target.DetachMovie("unit"+i);
-				}
-			}
+			_detachUnits();
 			_btnBase.ClearEH(LwfButtonEvent.RELEASE);
 			_btnBase.ClearEH(LwfButtonEvent.ROLL_OUT);
 			_btnBase.ClearEH(LwfButtonEvent.PRESS);
@@ -239,17 +232,23 @@ namespace Jalsato.Service.Susanoo.Ui
 			}
 		}
 
-		public void initBattleResultChat(ListEx<ChatData> dataList)
+		// Detaches the rows of an earlier initialize, named by their slot index.
+		private void _detachUnits()
 		{
-			_data2unit = new Dictionary<ChatData,UnionChatUnit>();
 			if(_visibleUnitList != null && _restUnitList != null)
 			{
-				int unitLen = _visibleUnitList.Length+_restUnitList.Length;
-				for(int i=0;i<unitLen;i++)
+				int len = _visibleUnitList.Length+_restUnitList.Length;
+				for(int i=0;i<len;i++)
 				{
 					_target.DetachMovie("unit"+i);
 				}
 			}
+		}
+
+		public void initBattleResultChat(ListEx<ChatData> dataList)
+		{
+			_data2unit = new Dictionary<ChatData,UnionChatUnit>();
+			_detachUnits();
 			mc.ClearEH(LwfEvent.ENTER_FRAME);
 			_btnTxtInput.ClearEH(LwfButtonEvent.PRESS);
 			_btnInfo.ClearEH(LwfButtonEvent.PRESS);
