@@ -67,6 +67,8 @@ namespace Susanoo.Tests
             Assert.Equal(sent.Serial, got.Serial);
             Assert.Equal(data, dataBuffer.Take(got.DataLength));
             Assert.False(protocol.UnPack(buffer.Take(buffer.Length - 1).ToArray(), 5, protocol.AllocatePacket(), dataBuffer));
+            buffer[buffer.Length - 1] ^= 1;
+            Assert.False(protocol.UnPack(buffer, 5, protocol.AllocatePacket(), dataBuffer));
         }
 
         [Fact]

@@ -292,7 +292,7 @@ namespace Izanagi.Common
 
             Buffer.BlockCopy(buffer, offset + IzanagiOffsetSerial, pkt.Serial, 0, IzanagiSerialSize);
 
-            return true;
+            return VerifyCryptoDigest(buffer, offset, pkt);
         }
 
         public static int GetPayloadLength(byte[] buffer)
