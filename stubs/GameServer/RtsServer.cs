@@ -171,23 +171,15 @@ namespace GameServer
 			return buffer;
 		}
 
-		/// <summary>Null (and a line on stderr) when the packet's hash does not match.</summary>
+		/// <summary>Null (and a line on stderr) when the packet is bad or its hash does not match.</summary>
 		IzanagiPacket Unpack(byte[] buffer)
 		{
 			IzanagiPacket p = new IzanagiPacket();
 			p.Init();
-			byte[] signed;
 			// The protocol's hash buffer is shared by the connections and the pushes.
 			lock (protocol) {
 				if (!protocol.UnPack(buffer, p, new byte[IzanagiProtocol.GetPayloadLength(buffer)])) {
-					throw new IOException("bad packet");
-				}
-				signed = new byte[p.PacketLength];
-				protocol.Pack(signed, p);
-			}
-			for (int i = IzanagiProtocol.IzanagiOffsetHash; i < IzanagiProtocol.IzanagiHeaderSize; i++) {
-				if (signed[i] != buffer[i]) {
-					Console.Error.WriteLine("GameServer rts: hash mismatch, packet " + p.CommandGroup + "/" + p.CommandCode + " dropped");
+					Console.Error.WriteLine("GameServer rts: bad packet or hash mismatch, packet " + p.CommandGroup + "/" + p.CommandCode + " dropped");
 					return null;
 				}
 			}
