@@ -367,12 +367,6 @@ namespace Jalsato.Service.Susanoo.UserData
             facebookState = FacebookState.Initializing;
             FB.Init(() =>
             {
-                // onComplete runs before the state is set below, so inside it GetFacebookState
-                // still returns Initializing.
-                if (onComplete != null)
-                {
-                    onComplete();
-                }
                 if (FB.IsLoggedIn)
                 {
                     facebookState = FacebookState.LoggedIn;
@@ -382,6 +376,11 @@ namespace Jalsato.Service.Susanoo.UserData
                 {
                     facebookState = FacebookState.Initialized;
                     RemoveFacebookPreference();
+                }
+                // onComplete runs after the state is set above, so inside it a login can start.
+                if (onComplete != null)
+                {
+                    onComplete();
                 }
             }, isGameShown => { });
         }
