@@ -75,6 +75,18 @@ namespace Susanoo.Tests
         }
 
         [Fact]
+        public void FriendsFetchedFromTheSignInCallbackArrive()
+        {
+            WriteFriends();
+            var data = AnimalMain.Instance.UserData;
+            bool? fetched = null;
+            data.FacebookLogin((signedIn, error) => data.FacebookGetFriends(false, (success, friendsError) => fetched = success));
+            game.Until(() => fetched != null, 100);
+            data.FacebookLogout();
+            Assert.True(fetched);
+        }
+
+        [Fact]
         public void FriendInvitedFromThePrivateLobbyIsSentToTheServer()
         {
             WriteFriends();

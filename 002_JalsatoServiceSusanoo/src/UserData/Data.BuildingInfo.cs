@@ -407,19 +407,19 @@ namespace Jalsato.Service.Susanoo.UserData
             {
                 if (result.Error == null)
                 {
-                    // In both branches onComplete runs before the state changes, so inside it the
-                    // state still reads LoggingIn.
+                    // In both branches onComplete runs after the state changes, so inside it the
+                    // state no longer reads LoggingIn.
                     if (FB.IsLoggedIn)
                     {
-                        onComplete(true, null);
                         facebookState = FacebookState.LoggedIn;
                         SaveFacebookPreference();
+                        onComplete(true, null);
                     }
                     else
                     {
-                        onComplete(false, MasterText.GetText(130000001));
                         facebookState = FacebookState.Initialized;
                         RemoveFacebookPreference();
+                        onComplete(false, MasterText.GetText(130000001));
                     }
                 }
                 else
@@ -427,8 +427,8 @@ namespace Jalsato.Service.Susanoo.UserData
                     // On an error the state goes back to Initialized, but the stored flag is left
                     // as it is.
                     var message = MasterText.GetText(130000000) + "  (" + result.Error + ")";
-                    onComplete(false, message);
                     facebookState = FacebookState.Initialized;
+                    onComplete(false, message);
                 }
             });
         }
