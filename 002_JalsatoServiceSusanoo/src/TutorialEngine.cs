@@ -109,11 +109,12 @@ namespace Jalsato.Service.Susanoo
 			this.Ui.Update();
 			Event(Tutorial.Event.Update);
 
-			// Fires Timer once and then disarms. It is checked after the Update event, so a
-			// SetTimer(0) made during that event fires in the same frame.
+			// Disarms and then fires Timer once, so a SetTimer made during that event (the next
+			// step's Init) stays armed. It is checked after the Update event, so a SetTimer(0) made
+			// during that event fires in the same frame.
 			if (Time.time >= timer) {
-				Event(Tutorial.Event.Timer);
 				timer = float.MaxValue;
+				Event(Tutorial.Event.Timer);
 			}
 		}
 

@@ -160,6 +160,45 @@ namespace Susanoo.Tests
             }
         }
 
+        /// <summary>Two timed steps in a row, then one waiting for the mission entry.</summary>
+        class TwoTimedSteps : Jalsato.Service.Susanoo.Tutorial.TutorialBase
+        {
+            public TwoTimedSteps()
+            {
+                steps = new System.Collections.Generic.List<Jalsato.Service.Susanoo.Tutorial.Step>
+                {
+                    new Jalsato.Service.Susanoo.Tutorial.Step.Builder().AddActionAsTrigger(new Jalsato.Service.Susanoo.Tutorial.ActionTimer(0.5f)).Build(),
+                    new Jalsato.Service.Susanoo.Tutorial.Step.Builder().AddActionAsTrigger(new Jalsato.Service.Susanoo.Tutorial.ActionTimer(0.5f)).Build(),
+                    new Jalsato.Service.Susanoo.Tutorial.Step.Builder().AddActionAsTrigger(new Jalsato.Service.Susanoo.Tutorial.ActionWaitEvent(Jalsato.Service.Susanoo.Tutorial.Event.Mission)).Build(),
+                };
+            }
+
+            public int Left { get { return steps.Count; } }
+
+            public override Jalsato.Service.Susanoo.UserData.Tutorial.Scene Scene
+            {
+                get { return Jalsato.Service.Susanoo.UserData.Tutorial.Scene.Building3; }
+            }
+        }
+
+        // The second step's timer is armed by its Init while the first step's Timer event runs, and fires too.
+        [Fact]
+        public void TimedStepAfterATimedStepFiresToo()
+        {
+            var field = typeof(TutorialEngine).GetField("tutorial", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var tutorial = new TwoTimedSteps();
+            field.SetValue(TutorialEngine.Instance, tutorial);
+            try
+            {
+                tutorial.Start();
+                game.Until(() => tutorial.Left == 1, 90);
+            }
+            finally
+            {
+                field.SetValue(TutorialEngine.Instance, null);
+            }
+        }
+
         static bool Waits(Jalsato.Service.Susanoo.Tutorial.Event e, object o = null)
         {
             return !Jalsato.Service.Susanoo.TutorialEngine.Instance.ShouldSkip(e, o);
