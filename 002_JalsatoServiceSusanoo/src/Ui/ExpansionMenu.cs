@@ -131,9 +131,11 @@ namespace Jalsato.Service.Susanoo.Ui
 		    _btnArrow.disable();
 		    
 		    lwfSetEventHandler(ON_OPEN, (m, b) => {
-				// When the tutorial is busy at this moment, _onOpenMenu does not run. The arrow
-				// then stays disabled and this handler stays attached.
+				// When the tutorial is busy at this moment, only the timeline stops; _onOpenMenu
+				// does not run. The arrow then stays disabled, so the menu stays open for the
+				// tutorial's mission entry (which closes it), and this handler stays attached.
 				if (TutorialEngine.Instance.IsBusy) {
+					mc.Stop();
 					return;
 				}
 				this._onOpenMenu();
