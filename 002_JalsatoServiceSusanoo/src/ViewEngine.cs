@@ -969,7 +969,7 @@ public class ViewEngine
 		);
 	}
 
-	public void AddRuneEquipMainUI(Action onClose = null, Action onBack = null, uint lordID = 0, ulong playerRuneID = 0, string name = "")
+	public void AddRuneEquipMainUI(Action onClose = null, Action onBack = null, uint lordID = 0, ulong playerRuneID = 0, string name = "runeEquipMain")
 	{
 		escapeActions.Clear();
 
