@@ -19,7 +19,10 @@ namespace Jalsato.Service.Susanoo.Ui
 		 */
 		//	---------------------------------------------------------
 		public LevelView(LWF.Movie mc) : base(mc)
-		{  }
+		{
+			_numLv = new NumDigit3(this.mc.SearchMovieInstance("numLv", true));
+			_gaugeBar = new GaugeBar(this.mc.SearchMovieInstance("gageBar", true));
+		}
 
 		private NumDigit3 _numLv;
 		private GaugeBar _gaugeBar;
